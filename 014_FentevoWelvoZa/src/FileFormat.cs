@@ -1,0 +1,7 @@
+namespace Fentevo.WelvoZa
+{
+    /// <summary>
+    /// Names are lower case, so ToString() gives the file extension directly, for example xlsx.
+    /// </summary>
+    public enum FileFormat { pdf, xls, xlsx, csv, ods};
+}

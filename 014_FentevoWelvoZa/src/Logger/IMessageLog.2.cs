@@ -1,0 +1,26 @@
+using System;
+
+namespace Fentevo.WelvoZa.Logger;
+
+/// <summary>
+/// Overloads differ only in how much context (function name, exception, debug level) goes with the
+/// message.
+/// </summary>
+public interface IMessageLog
+{
+    void LogMessage(Message messageType, string? messageKeyword, string? parameters);
+
+    void LogMessage(Message messageType, string? messageKeyword, string? parameters, string? function);
+
+    void LogMessage(
+        Message messageType,
+        string? messageKeyword,
+        string? parameters,
+        string? function,
+        Exception? ex,
+        int msgDebugLevel = -1);
+
+    void LogMessage(Message messageType, string? messageKeyword, Exception ex);
+
+    int GetXMLLogLevel();
+}

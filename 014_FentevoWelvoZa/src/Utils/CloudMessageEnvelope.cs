@@ -1,0 +1,12 @@
+namespace Fentevo.WelvoZa.Utils
+{
+    public class CloudMessageEnvelope
+    {
+        public string Message { get; set; } = string.Empty;
+
+        public CloudMessageEnvelope()
+        {
+
+        }
+    }
+}

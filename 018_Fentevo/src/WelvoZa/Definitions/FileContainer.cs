@@ -1,0 +1,17 @@
+using System.Xml.Serialization;
+
+namespace Fentevo.WelvoZa.Definitions
+{
+    /// <summary>
+    /// Named file whose contents are carried as an XML element string.
+    /// </summary>
+    [XmlRoot]
+    public class FileContainer
+    {
+        [XmlAttribute]
+        public string Name { get; set; }
+        
+        [XmlElement]
+        public string Contents { get; set; }
+    }
+}

@@ -1,0 +1,25 @@
+namespace Fentevo.WelvoZa.Definitions
+{
+    /// <summary>
+    /// Only the first two values are explicit. The rest count on from one, so inserting a member
+    /// shifts every later value.
+    /// </summary>
+    public enum SettingParamTypes
+    {
+        input = 0,
+        ipinput = 1,
+        numeric,
+        select,
+        checkbox,
+        admin,
+        password,
+        mailinput,
+        time,
+        multiselect,
+        button,
+        multidropdown,
+        timespan,
+        textarea,
+        timelist
+    }
+}

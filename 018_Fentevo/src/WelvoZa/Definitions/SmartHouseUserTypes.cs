@@ -1,0 +1,13 @@
+namespace Fentevo.WelvoZa.Definitions
+{
+    /// <summary>
+    /// Byte-backed; Unknown is 0, so default(SmartHouseUserTypes) is Unknown.
+    /// </summary>
+    public enum SmartHouseUserTypes : byte
+    {
+        Unknown,
+
+        Admin,
+        User
+    }
+}

@@ -1,0 +1,193 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing.Imaging;
+using Fentevo.FentevoLib.Logger;
+
+using System.Xml.Serialization;
+using System.Xml;
+using Fentevo.Application.Definitions;
+using Fentevo.Application.Managers;
+using Fentevo.Domain;
+using Fentevo.FentevoLib;
+using Fentevo.FentevoLib.Definitions;
+using Fentevo.DAL;
+using Fentevo.Rest.Services;
+using Fentevo.Rest.Shared.Responses;
+using Fentevo.Rest.Shared.Requests;
+using Fentevo.Rest.Services.Users;
+
+using Fentevo.DomainMapper;
+using Fentevo.Rest.Services.Attendances.Responses;
+using Fentevo.Application.Repositories;
+using Fentevo.Domain.Attendances;
+using Fentevo.Application.Attendance;
+
+using Fentevo.Application.Exports;
+
+namespace Fentevo.Rest.Services.Exports
+{
+     /// <summary>
+     /// Service for handling user exports
+     /// </summary>
+     public class ExportService : ServiceBase, IExportService
+     {
+          /// <summary>
+          /// Log object for purpouse of debugging
+          /// </summary>
+          private IMessageLog log;
+
+          public ExportService()
+          {
+               log = GetLogger(typeof(ExportService));
+          }
+
+          /// <summary>
+          /// Generate report based on the passed parameters
+          /// </summary>
+          /// <param name="request"></param>
+          /// <returns></returns>
+          public ExportServiceResponse GenerateExport(ExportServiceRequest request)
+          {
+               using (LockManager.Locker.UpgradableReadLock())
+               {
+                    string language = "en";
+
+                    if (sessionData != null && sessionData.Admin != null)
+                         language = sessionData.Admin.Language;
+                    else if (sessionData != null && sessionData.User != null)
+                         language = sessionData.User.Language;
+
+                    ExportServiceResponse r = new ExportServiceResponse();
+
+                    DataExport dataExport = new DataExport(sessionData);
+
+                    using (DBManager.dbHelper.GetConnection())
+                    {
+                         log.LogMessage(MessageIds.PROCESS_GENERAL, "GenerateExport " + request.ExportType.ToString(), "", "");
+                         string filename = null;
+
+                         Type sourceObject;
+
+                         // If the request is for extracting users
+                         if (request.ExportType == DataExport.ExportType.UsersAttend
+                         || request.ExportType == DataExport.ExportType.UsersCardAccess
+                         || request.ExportType == DataExport.ExportType.UsersOrgChart
+                         || request.ExportType == DataExport.ExportType.UsersRFIDTimeout
+                         || request.ExportType == DataExport.ExportType.UsersRFIDNoTimeout
+                         || request.ExportType == DataExport.ExportType.UsersRFIDExpiring
+                         || request.ExportType == DataExport.ExportType.UsersBiometricsExpiring
+                         || request.ExportType == DataExport.ExportType.UsersUserRights)
+                         {
+                              filename = dataExport.Generate(
+                                   request.ExportType,
+                                   request.ExportFormat,
+                                   request.UserIds,
+                                   request.FromDate,
+                                   request.ToDate,
+                                   request.PredictWorktime,
+                                   language,
+                                   request.UserExportType,
+                                   out sourceObject);
+                         } else // If request is for extracting attendances
+                         {
+
+                              filename = dataExport.GenerateAttendances(
+                                   request.ExportType,
+                                   request.ExportFormat,
+                                   request.UserIds,
+                                   request.FromDate,
+                                   request.ToDate,
+                                   request.PredictWorktime,
+                                   language,
+                                   request.UserExportType,
+                                   out sourceObject);
+                         }
+
+                         r.Filename = filename;
+
+                         if (!String.IsNullOrEmpty(filename))
+                         {
+                              r.url = CodeksConfigManager.GeneratedExportsFolder + r.Filename;
+                              SaveTraceMessage(
+                                   ServiceIds.EXPORT,
+                                   TraceAction.READ,
+                                   sourceObject,
+                                   0,
+                                   "Generated export: " + filename);
+                         }
+                         else
+                         {
+                              r.Status = ExportServiceResponse.StatusGenerateFailed;
+                              r.Message = "ta_generate_export_failed";
+                              r.Translated = false;
+                         }
+                    }
+
+                    return r;
+               }
+          }
+     }
+     
+     #region Request/Response
+
+     [XmlRoot("exports_request")]
+     public class ExportServiceRequest
+     {
+          /// <summary>
+          /// Type of export
+          /// </summary>
+          [XmlAttribute("exporttype")]
+          public DataExport.ExportType ExportType { get; set; }
+
+          /// <summary>
+          /// Format of the export file
+          /// </summary>
+          [XmlAttribute("exportformat")]
+          public DataExport.ExportFormat ExportFormat { get; set; }
+
+          [XmlAttribute("userexporttype")]
+          public DataExport.UserExportType UserExportType { get; set; }
+
+          /// <summary>
+          /// From date
+          /// </summary>
+          [XmlElement("fromdate")]
+          public DateTime FromDate { get; set; }
+
+          /// <summary>
+          /// To date
+          /// </summary>
+          [XmlElement("todate")]
+          public DateTime ToDate { get; set; }
+
+          /// <summary>
+          /// Should work time be generated
+          /// </summary>
+          [XmlElement("predictworktime")]
+          public Boolean PredictWorktime { get; set; }
+
+          /// <summary>
+          /// List of user id's to extract
+          /// </summary>
+          [XmlElement("userid")] 
+          public List<Int32> UserIds { get; set; }
+     }
+
+     [XmlRoot("exports_response")]
+     public class ExportServiceResponse : ServiceResponseBase
+     {
+          public ExportServiceResponse()
+          {
+          }
+
+          [XmlElement("filename")]
+          public string Filename { get; set; }
+
+          [XmlElement("url")]
+          public string url { get; set; }
+
+          public const int StatusGenerateFailed = -1;
+     }
+
+     #endregion
+}

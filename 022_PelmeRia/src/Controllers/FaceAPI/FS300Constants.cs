@@ -1,0 +1,6 @@
+namespace PelmeRia.Controllers.FaceAPI
+{
+    internal class FS300Constants
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using Fentevo.Listeners;
+
+namespace Fentevo.Application.Services.MqttMsgHandlers.MqttMsgHandlerFactories
+{
+	public class MqttLoginHandlerFactory : IMqttMsgHandlerFactory
+	{
+		public IMqttMessageHandler GetMqttMsgHandler()
+		{
+			return new MqttLoginHandler();
+		}
+	}
+}

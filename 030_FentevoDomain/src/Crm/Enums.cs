@@ -1,0 +1,44 @@
+namespace Fentevo.Domain.Crm
+{
+    public enum WorkTaskCreator
+    {
+        /// <summary>
+        /// Undefined is 0, so it is what an uninitialized value reads as.
+        /// </summary>
+        Undefined,
+        CodeksUser,
+        Email,
+        External
+    }
+
+    public enum WorkTaskMessageType
+    {
+        Undefined,
+        Comment,
+        Email,
+        External,
+        Draft
+    }
+
+    public enum WorkTaskParticipantType
+    {
+        Undefined,
+        Assignee,
+        Observer,
+        Responsible
+    }
+
+    public enum WorkTaskStatus
+    {
+        Undefined,
+        Open,
+        Closed
+    }
+
+    public enum RecordedTimeSource
+    {
+        Undefined,
+        PhoneCall,
+        RemoteConnection
+    }
+}

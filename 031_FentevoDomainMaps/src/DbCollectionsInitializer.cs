@@ -1,0 +1,20 @@
+using Cacheer;
+using Fentevo.Domain;
+using Fentevo.Domain.CodeRegisters;
+using Fentevo.Domain.Fabric;
+using Fentevo.Domain.StockStates;
+using Fentevo.DomainMapper;
+
+namespace Fentevo.DomainMaps
+{
+    public partial class DbCollectionsInitializer
+    {
+
+        /// <summary>
+        /// The constructor is empty and sets no state; instances are built only for the partial
+        /// class members.
+        /// </summary>
+        public DbCollectionsInitializer()
+        {    }
+    }
+}

@@ -1,0 +1,438 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using log4net;
+
+using Fentevo.DAL;
+using Fentevo.Domain;
+namespace Fentevo.DomainMaps
+{
+	/// <summary>
+	/// Class that contains the static method for the class object.
+	/// </summary>
+	public class HotelReservationRoomMap
+	{
+		
+		public static void SetSQLs(string insert, string select, string update, string primaryKeyWhereClause, string tableName)
+		{
+			InsertProperties = insert;
+			SelectProperties = select;
+			UpdateProperties = update;
+			PrimaryKeyWhereClause = primaryKeyWhereClause;
+			TableName = tableName;
+		}
+
+		public static string SelectPropertiesWithAlias(string alias)
+		{
+			string result = alias + "." + SelectProperties.Replace(", ", ", " + alias + ".");
+			return result;
+		}
+		
+		protected static string InsertProperties = string.Empty;
+		public static string SelectProperties {get; private set;} = string.Empty;
+		protected static string UpdateProperties = string.Empty;
+		protected static string PrimaryKeyWhereClause = string.Empty;
+		protected static string TableName = string.Empty;
+
+		/// <summary>
+		/// Inserts a new object in the database.
+		/// </summary>
+		/// <param name="objHotelReservationRoom">The object to be inserted.</param>
+		/// <returns>The id assigned to the inserted object.</returns>
+		public static int Insert(HotelReservationRoom objHotelReservationRoom)
+		{
+			string strSql = "INSERT INTO " + DBManager.IQC + TableName + DBManager.IQC + InsertProperties;
+
+			using (FentevoCommand command = DBManager.dbHelper.CreateCommand())
+			{
+				command.CommandText = strSql;
+
+				AddParameters(command, objHotelReservationRoom);
+
+				objHotelReservationRoom.Id = DBManager.dbHelper.ExecuteInsert(command, typeof(HotelReservationRoom));
+			}
+
+			return objHotelReservationRoom.Id;
+		}
+
+		/// <summary>
+		/// Updates an existing record in the database with new values.
+		/// </summary>
+		/// <param name="objHotelReservationRoom">The object to be updated.</param>
+		/// <returns>Number of rows affected.</returns>
+		public static int Update(HotelReservationRoom objHotelReservationRoom)
+		{
+			string strSql = "UPDATE " + DBManager.IQC + TableName + DBManager.IQC
+				+ " SET " + UpdateProperties + PrimaryKeyWhereClause;
+			
+			using (FentevoCommand command = DBManager.dbHelper.CreateCommand())
+			{
+				command.CommandText = strSql;
+			
+				DbParameter paramId = command.CreateParameter();
+				paramId.DbType = DbType.Int32;
+				paramId.ParameterName = "par_Id";
+				paramId.Value = objHotelReservationRoom.Id;
+				command.Parameters.Add(paramId);
+
+				AddParameters(command, objHotelReservationRoom);
+
+				return command.ExecuteNonQuery();
+			}
+		}
+
+		/// <summary>
+		/// Retrieves a single object based on its 'uniqueId'.
+		/// </summary>
+		/// <param name="id">Unique id of the object to retrieve.</param>
+		/// <returns>The retrieved object if it was found in the DB. 'null' if the object was not present in the DB.</returns>
+		public static HotelReservationRoom Select(int id)
+		{
+			string strSql = "SELECT " + SelectProperties + " FROM " + DBManager.IQC  + TableName + DBManager.IQC + PrimaryKeyWhereClause;
+			
+			using (FentevoCommand command = DBManager.dbHelper.CreateCommand())
+			{
+				command.CommandText = strSql;
+				
+				DbParameter paramId = command.CreateParameter();
+				paramId.DbType = DbType.Int32;
+				paramId.ParameterName = "par_Id";
+				paramId.Value = id;
+				command.Parameters.Add(paramId);
+
+				HotelReservationRoom retReservationRoom = new HotelReservationRoom();
+				using (DbDataReader dbReader = command.ExecuteReader(CommandBehavior.SingleRow))
+				{
+					if (dbReader.HasRows && dbReader.Read())
+					{
+						retReservationRoom = MapFromReader(dbReader);
+					}
+					else
+					{
+						return null;
+					}
+				}
+
+				return retReservationRoom;
+			}
+		}
+		
+		/// <summary>
+		/// Retrieves all objects.
+		/// </summary>
+		/// <returns>A list of all objects in the database.</returns>
+		public static List<HotelReservationRoom> SelectAll()
+		{
+			return SelectAll(null, null);
+		}
+
+		/// <summary>
+		/// Selects all.
+		/// </summary>
+		/// <param name="cacheWhereClause">The cache where clause.</param>
+		/// <param name="dbParams">The database parameters.</param>
+		/// <returns>A list of all objects in the database.</returns>
+		public static List<HotelReservationRoom> SelectAll(string cacheWhereClause = null, List<DbMapParameter> dbParams = null)
+		{
+			string strSql = "SELECT " + SelectProperties
+				+ " FROM " + DBManager.IQC + TableName + DBManager.IQC;
+
+			if (cacheWhereClause != null)
+				strSql += " " + cacheWhereClause;
+			
+			using (FentevoCommand command = DBManager.dbHelper.CreateCommand())
+			{
+				if (dbParams != null && dbParams.Count > 0)
+				{
+					foreach(var param in dbParams)
+					{
+						DbParameter sqlParameter = command.CreateParameter();
+						sqlParameter.ParameterName = param.Name;
+						sqlParameter.DbType = param.ParamType;
+						sqlParameter.Value = param.Value;
+						DBManager.dbHelper.PrepareParameter(ref sqlParameter);
+						command.Parameters.Add(sqlParameter);
+					}
+				}
+
+				command.CommandText = strSql;
+			
+				List<HotelReservationRoom> list = new List<HotelReservationRoom>();
+				using (DbDataReader dbReader = command.ExecuteReader())
+				{
+					while (dbReader.HasRows && dbReader.Read())
+					{
+						list.Add(MapFromReader(dbReader));
+					}
+				}
+
+				return list;
+			}
+		}
+
+		/// <summary>
+		/// Retrieves a list of objects based on sql query + parameters provided.
+		/// </summary>
+		/// <param name="sqlWhere">The SQL where.</param>
+		/// <param name="dbParams">The database parameters.</param>
+		public static List<HotelReservationRoom> SelectAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+		{
+			return SlicedSelectAllWhere(sqlWhere, dbParams, 0, 0);
+		}
+		
+		/// <summary>
+		/// This method should be used only when pagination is needed to display data on a page.
+		/// Selects all entries matching the where clause.
+		/// </summary>
+		/// <returns>The list of all objects in the database that are match the where clause</returns>
+		public static List<HotelReservationRoom> SlicedSelectAllWhere(string sqlWhere, List<DbMapParameter> dbParams, int limit, int offset)
+		{
+			sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
+			string strSql = "SELECT " + SelectProperties + " FROM " + DBManager.IQC  + TableName + DBManager.IQC
+				+ " " + sqlWhere;
+
+			strSql = DBManager.dbHelper.AddOffsetLimitClauses(strSql, limit, offset);
+
+			using (FentevoCommand command = DBManager.dbHelper.CreateCommand())
+			{
+				command.CommandText = strSql;
+
+				if (dbParams != null && dbParams.Count > 0)
+				{
+					foreach(var param in dbParams)
+					{
+						DbParameter sqlParameter = command.CreateParameter();
+						sqlParameter.ParameterName = param.Name;
+						sqlParameter.DbType = param.ParamType;
+						sqlParameter.Value = param.Value;
+						DBManager.dbHelper.PrepareParameter(ref sqlParameter);
+						command.Parameters.Add(sqlParameter);
+					}
+				}
+
+				List<HotelReservationRoom> list = new List<HotelReservationRoom>();
+				using (DbDataReader dbReader = command.ExecuteReader())
+				{
+					while (dbReader.HasRows && dbReader.Read())
+					{
+						list.Add(MapFromReader(dbReader));
+					}
+				}
+
+				return list;
+			}
+		}
+
+		/// <summary>
+		/// Selects a list of objects using a custom SQL query + parameters.
+		/// </summary>
+		/// <param name="sql">The SQL.</param>
+		/// <param name="dbParams">The database parameters.</param>
+		public static List<HotelReservationRoom> SelectAllCustom(string sql, List<DbMapParameter> dbParams)
+		{
+			return SlicedSelectAllCustom(sql, dbParams, 0, 0);
+		}
+		
+		/// <summary>
+		/// Selects a list of objects using a custom SQL query + parameters.
+		/// This method allows slicing results (limit and offset)
+		/// </summary>
+		/// <param name="sql">The SQL.</param>
+		/// <param name="dbParams">The database parameters.</param>
+		/// <param name="limit">Maximum number of 'rows' to retrieve</param>
+		/// <param name="offset">Number of rows to be skipped before starting to read results from DB</param>
+		public static List<HotelReservationRoom> SlicedSelectAllCustom(string sql, List<DbMapParameter> dbParams, int limit, int offset)
+		{
+			string strSql = sql;
+			strSql = DBManager.dbHelper.PrepareWhereClause(strSql);
+
+			strSql = DBManager.dbHelper.AddOffsetLimitClauses(strSql, limit, offset);
+			
+			using (FentevoCommand command = DBManager.dbHelper.CreateCommand())
+			{
+				command.CommandText = strSql;
+
+				if (dbParams != null && dbParams.Count > 0)
+				{
+					foreach(var param in dbParams)
+					{
+						DbParameter sqlParameter = command.CreateParameter();
+						sqlParameter.ParameterName = param.Name;
+						sqlParameter.DbType = param.ParamType;
+						sqlParameter.Value = param.Value;
+						DBManager.dbHelper.PrepareParameter(ref sqlParameter);
+						command.Parameters.Add(sqlParameter);
+					}
+				}
+
+				List<HotelReservationRoom> list = new List<HotelReservationRoom>();
+				using (DbDataReader dbReader = command.ExecuteReader())
+				{
+					while (dbReader.HasRows && dbReader.Read())
+					{
+						list.Add(MapFromReader(dbReader));
+					}
+				}
+
+				return list;
+			}
+		}
+
+		/// <summary>
+		/// Selects one object from the database
+		/// Same as Select, but instead of searching by id, searches based on the value
+		/// of SqlWhere clause
+		/// </summary>
+		/// <param name="sqlWhere">The SQL where clause</param>
+		/// <param name="dbParams">The Values of the Parameters</param>
+		/// <returns>A single object from the database</returns>
+		public static HotelReservationRoom SelectOneWhere(string sqlWhere, List<DbMapParameter> dbParams)
+		{
+			var list = SlicedSelectAllWhere(sqlWhere, dbParams, 1, 0);
+			if (list != null && list.Count > 0)
+				return list[0];
+			else
+				return null;
+		}
+
+		/// <summary>
+		/// Returns the count of all objects that match the where clause.
+		/// </summary>
+		/// <param name="sqlWhere">The SQL where clause</param>
+		/// <param name="dbParams">The Values of the Parameters</param>
+		/// <returns>Number of records that match the where clause</returns>
+		public static int Count(string sqlWhere, List<DbMapParameter> dbParams)
+		{
+			sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
+			string strSql = "SELECT count(*) FROM "
+				+ DBManager.IQC + TableName + DBManager.IQC
+				+ " " + sqlWhere;
+
+			using (FentevoCommand command = DBManager.dbHelper.CreateCommand())
+			{
+				command.CommandText = strSql;
+
+				if (dbParams != null && dbParams.Count > 0)
+				{
+					foreach(var param in dbParams)
+					{
+						DbParameter sqlParameter = command.CreateParameter();
+						sqlParameter.ParameterName = param.Name;
+						sqlParameter.DbType = param.ParamType;
+						sqlParameter.Value = param.Value;
+						DBManager.dbHelper.PrepareParameter(ref sqlParameter);
+						command.Parameters.Add(sqlParameter);
+					}
+				}
+
+				int retVal = Convert.ToInt32(command.ExecuteScalar());
+				return retVal;
+			}
+		}
+		
+		/// <summary>
+		/// Deletes an object from the databse.
+		/// </summary>
+		/// <param name="objHotelReservationRoom">The object to be deleted.</param>
+		/// <returns>Number of rows affected.</returns>
+		public static int Delete(HotelReservationRoom objHotelReservationRoom)
+		{
+			string strSql = "DELETE FROM "
+				+ DBManager.IQC + TableName + DBManager.IQC
+				+ PrimaryKeyWhereClause;
+			
+			using (FentevoCommand command = DBManager.dbHelper.CreateCommand())
+			{
+				command.CommandText = strSql;
+
+				DbParameter paramId = command.CreateParameter();
+				paramId.DbType = DbType.Int32;
+				paramId.ParameterName = "par_Id";
+				paramId.Value = objHotelReservationRoom.Id;
+				command.Parameters.Add(paramId);
+
+				return command.ExecuteNonQuery();
+			}
+		}
+
+		/// <summary>
+		/// Deletes all matching the sqlWhere clause.
+		/// </summary>
+		/// <param name="sqlWhere">The SQL where.</param>
+		/// <param name="dbParams">The database parameters.</param>
+		/// <returns>int Affected rows</returns>
+		public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+		{
+			sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
+			string strSql = "DELETE FROM "
+					+ DBManager.IQC + TableName + DBManager.IQC
+					+ " " + sqlWhere;
+
+			using (FentevoCommand command = DBManager.dbHelper.CreateCommand())
+			{
+				command.CommandText = strSql;
+
+				if (dbParams != null && dbParams.Count > 0)
+				{
+					foreach(var param in dbParams)
+					{
+						DbParameter sqlParameter = command.CreateParameter();
+						sqlParameter.ParameterName = param.Name;
+						sqlParameter.DbType = param.ParamType;
+						sqlParameter.Value = param.Value;
+						DBManager.dbHelper.PrepareParameter(ref sqlParameter);
+						command.Parameters.Add(sqlParameter);
+					}
+				}
+
+				int retVal = Convert.ToInt32(command.ExecuteNonQuery());
+				return retVal;
+			}
+		}
+
+
+		/// <summary>
+		/// Maps the table fields to the object properties (corresponding setters are called.)
+		/// </summary>
+		/// <param name="dbReader">Data row with values to map to object properties.</param>
+		/// <returns>The HotelReservationRoom with properties initialized.</returns>
+		public static HotelReservationRoom MapFromReader(DbDataReader dbReader)
+		{
+			HotelReservationRoom obj = new HotelReservationRoom();
+
+			            if (!dbReader.IsDBNull(0))
+                obj.Id = dbReader.GetInt32(0);
+            
+            if (!dbReader.IsDBNull(1))
+                obj.ReservationId = dbReader.GetInt32(1);
+            
+            if (!dbReader.IsDBNull(2))
+                obj.RoomId = dbReader.GetInt32(2);
+            return obj;
+		}
+
+		/// <summary>
+		/// Adds the parameters.
+		/// </summary>
+		/// <param name="command">The command.</param>
+		/// <param name="objHotelReservationRoom">The object to be inserted or updated.</param>
+		public static void AddParameters(FentevoCommand command, HotelReservationRoom objHotelReservationRoom)
+		{
+			            DbParameter paramReservationId = command.CreateParameter();
+            paramReservationId.ParameterName = "p1_ReservationId";
+            paramReservationId.DbType = DbType.Int32;
+            paramReservationId.Value = objHotelReservationRoom.ReservationId;
+            DBManager.dbHelper.PrepareParameter(ref paramReservationId);
+            command.Parameters.Add(paramReservationId);
+            
+            DbParameter paramRoomId = command.CreateParameter();
+            paramRoomId.ParameterName = "p2_RoomId";
+            paramRoomId.DbType = DbType.Int32;
+            paramRoomId.Value = objHotelReservationRoom.RoomId;
+            DBManager.dbHelper.PrepareParameter(ref paramRoomId);
+            command.Parameters.Add(paramRoomId);
+            
+		}
+	}
+}

@@ -1,0 +1,14 @@
+namespace Fentevo.Models.Fifo
+{
+    /// <summary>
+    /// Undefined is first, so it is the default value of the enum.
+    /// </summary>
+    public enum FifoApplianceStates
+    {
+        Undefined,
+        Ready,
+        WaitingKeyCard,
+        WaitingKeyInserted,
+        WaitingKeyOut
+    }
+}

@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+using System.Xml.Serialization;
+using Fentevo.Domain;
+
+
+namespace Fentevo.Rest.Services.Apps.Hotel
+{
+  /// <summary>
+  /// Only ReservationId, Firstname and Lastname carry DataMember, so only they travel in
+  /// data-contract form. Every other member is carried only through XML.
+  /// </summary>
+  [XmlRoot]
+  [DataContract]
+  public class HotelReservationRequest
+  {
+    [XmlAttribute]
+    [DataMember]
+    public int ReservationId { get; set; }
+    [XmlAttribute]
+    public int ReservationGuestId { get; set; }
+    /// <summary>
+    /// TimeIn and TimeOut are non-nullable, so missing attributes become DateTime.MinValue.
+    /// </summary>
+    [XmlAttribute]
+    public DateTime TimeIn { get; set; }
+    [XmlAttribute]
+    public DateTime TimeOut { get; set; }
+    [XmlAttribute]
+    public ReservationGuestType GuestType { get; set; }
+    [XmlAttribute]
+    [DataMember]
+    public string Firstname { get; set; }
+    [XmlAttribute]
+    [DataMember]
+    public string Lastname { get; set; }
+    [XmlAttribute]
+    public string Company { get; set; }
+    [XmlAttribute]
+    public string Email { get; set; }
+    [XmlAttribute]
+    public string Phone { get; set; }
+    [XmlAttribute]
+    public string Address { get; set; }
+    [XmlAttribute]
+    public string City { get; set; }
+    [XmlAttribute]
+    public string PostCode { get; set; }
+    [XmlAttribute]
+    public string Country { get; set; }
+    [XmlAttribute]
+    public DocumentType Document { get; set; }
+    [XmlAttribute]
+    public string DocumentNumber { get; set; }
+    [XmlAttribute]
+    public int NumberOfRooms { get; set; }
+    [XmlAttribute]
+    public int NumberOfAdults { get; set; }
+    [XmlAttribute]
+    public int NumberOfChildren { get; set; }
+    [XmlAttribute]
+    public int ActiveVisitorId { get; set; }
+    [XmlAttribute] 
+    public int HotelRoomId { get; set; }
+    [XmlAttribute]
+    public string Comment { get; set; }
+    [XmlAttribute]
+    public bool ManualSendMail { get; set; }
+
+    /// <summary>
+    /// Sent as repeated ReservedRoomId elements, one per room, and left null if none are sent.
+    /// </summary>
+    [XmlElement]
+    public List<int> ReservedRoomId { get; set; }
+    [XmlElement]
+    public List<HotelReservationGuest> ReservationGuests { get; set; }
+    [XmlElement]
+    public List<GuestCard> GuestCards { get; set; }
+    [XmlElement]
+    public List<ActiveVisitorService> GuestAdditionalServices { get; set; }
+
+    public HotelReservationRequest() { }
+  }
+}

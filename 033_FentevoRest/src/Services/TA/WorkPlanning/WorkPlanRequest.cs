@@ -1,0 +1,44 @@
+using System;
+using System.Collections.Generic;
+using Fentevo.Domain.TA;
+using System.Runtime.Serialization;
+using Fentevo.FentevoLib.Definitions;
+
+namespace Fentevo.Rest.Services.TA.WorkPlanning
+{
+    [DataContract()]
+    public class WorkPlanRequest
+    {
+        [DataMember]
+        public int Id { get; set; }
+        [DataMember]
+        public int ForUserId { get; set; }
+        [DataMember]
+        public List<int> UserIds { get; set; }
+        [DataMember]
+        public int TemplateId { get; set; }
+        [DataMember]
+        public int WorkPlanId { get; set; }
+        [DataMember]
+        public string Name { get; set; }
+        [DataMember]
+        public string TemplateFile { get; set; }
+        [DataMember]
+        public PeriodModes PeriodMode { get; set; }
+        [DataMember]
+        public string Template { get; set; }
+        [DataMember]
+        public List<WorkPlanData> WorkPlanData { get; set; }
+        /// <summary>
+        /// The lowercase name is the wire name.
+        /// </summary>
+        [DataMember]
+        public bool getRealisationData { get; set; }
+        /// <summary>
+        /// StartDate and EndDate lack DataMember, so the data contract serializer neither reads nor
+        /// writes them; after deserialisation both are DateTime.MinValue.
+        /// </summary>
+        public DateTime StartDate { get; set; }
+        public DateTime EndDate { get; set; }
+    }
+}
