@@ -22,6 +22,7 @@ namespace Fentevo.ScaleManager
         /// </summary>
         TransmissionError = 31,
         InvalidCommand = 32,
-        InvalidParameter = 33
+        InvalidParameter = 33,
+        OK = 34,
     }
 }

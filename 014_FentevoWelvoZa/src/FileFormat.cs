@@ -1,4 +1,4 @@
-namespace Fentevo.WelvoZa
+namespace Fentevo.FentevoLib
 {
     /// <summary>
     /// Names are lower case, so ToString() gives the file extension directly, for example xlsx.

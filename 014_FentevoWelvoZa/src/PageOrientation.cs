@@ -1,4 +1,4 @@
-namespace Fentevo.WelvoZa
+namespace Fentevo.FentevoLib
 {
     /// <summary>
     /// Portrait is zero and so is the default for an unset field.

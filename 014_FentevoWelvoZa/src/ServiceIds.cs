@@ -1,6 +1,6 @@
 using System;
 
-namespace Fentevo.WelvoZa
+namespace Fentevo.FentevoLib
 {
     /// <summary>
     /// Enum for identifying Fentevo services parameters.

@@ -1,4 +1,4 @@
-namespace Fentevo.WelvoZa
+namespace Fentevo.FentevoLib
 {
     /// <summary>
     /// None is set to -1 so the following members count up from zero; AdminSession is 0 and

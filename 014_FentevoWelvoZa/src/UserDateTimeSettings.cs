@@ -4,7 +4,7 @@ using System.Xml.Serialization;
 using System.Globalization;
 
 
-namespace Fentevo.WelvoZa
+namespace Fentevo.FentevoLib
 {
     /// <summary>
     /// Each pattern is stored as an XML attribute of this root, and the parameterless constructor

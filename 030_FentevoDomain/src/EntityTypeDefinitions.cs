@@ -30,7 +30,30 @@ namespace Fentevo.Domain
         FrontDeskVisitors,
         AccessControl,
         KeyManager,
-        RelayController
+        RelayController,
+        Access = 5,
+        ACCESSGROUP = 6,
+        AccessList = 7,
+        ACTYPE_FRONTDESK = 8,
+        Advanced = 9,
+        Combined = 10,
+        DIRECT = 11,
+        Elevator = 12,
+        FD = 13,
+        FrontDesk = 14,
+        FrontDeskGroup = 15,
+        FrontDeskVisitor = 16,
+        lift = 17,
+        Places = 18,
+        RemoteControl = 19,
+        Standard = 20,
+        standard = Standard,
+        TIME_ATTENDANCE = TimeAttendance,
+        TIMETABLES = 21,
+        User = 22,
+        UserGroup = 23,
+        Visitor = 24,
+        VisitorAccess = 25,
     }
 
     /// <summary>
@@ -51,7 +74,19 @@ namespace Fentevo.Domain
         /// <summary>
         ///     hote guest
         /// </summary>
-        HotelGuest
+        HotelGuest,
+        DayGuestForFree = 3,
+        DB = 4,
+        Employee = 5,
+        HOTEL = 6,
+        Master = 7,
+        regular = 8,
+        Replacement = 9,
+        UnknownPerson = 10,
+        unregulated = 11,
+        VisitProcessVisitor = 12,
+        WithAccess = 13,
+        WithoutAccess = 14,
     }
 
     public enum AddressStatuses
@@ -82,7 +117,13 @@ namespace Fentevo.Domain
         Primary, //1
         Secondary, //2
         HotelGuestCard, //3
-        HotelPermanentCard //4
+        HotelPermanentCard, //4
+        AssignedToReader = 5,
+        AVAILABLE = 6,
+        DeactivatedProgrammed = 7,
+        DeactivatedUISelected = 8,
+        NotAssigned = 9,
+        PRESENT = 10,
     }
 
     /// <summary>
@@ -95,7 +136,27 @@ namespace Fentevo.Domain
         SetDayWorktime, //2
         SetDayWorktimeToWO, //3
         SetIntervalDefinedTime, //4
-        SetIntervalDuration //5
+        SetIntervalDuration, //5
+        ACTUAL_TIME = 6,
+        AddEntry = 7,
+        AddEntryWithFixedTime = 8,
+        AUTO_FROM = 9,
+        BEFORE = 10,
+        Combine = 11,
+        DAY_WORK_TIME = 12,
+        DAY_WORK_TIME_TO_WORKOBLIGATION = 13,
+        DEFINED_TIME = 14,
+        DURATION = 15,
+        Fixed = 16,
+        FIXED_TIME = 17,
+        FromBeginning = 18,
+        FromEnd = 19,
+        NO_AUTO_FROM = 20,
+        NONE = 21,
+        NotSet = 22,
+        PlannedTime = 23,
+        PlannedTimePresent = 24,
+        PlannedTimeTotal = 25,
     }
 
     /// <summary>
@@ -111,7 +172,27 @@ namespace Fentevo.Domain
         /// <summary>
         /// This takes 5, keeping it aligned member by member with AutoFromModifierType.
         /// </summary>
-        SetIntervalDuration
+        SetIntervalDuration,
+        ACTUAL_TIME = 6,
+        AddExit = 7,
+        AddExitWithFixedInterval = 8,
+        AddExitWithFixedTime = 9,
+        AFTER = 10,
+        AUTO_TO = 11,
+        DAY_WORK_TIME = 12,
+        DAY_WORK_TIME_TO_WORKOBLIGATION = 13,
+        Duration = 14,
+        DURATION_BY_HOUR = 15,
+        DURATION_IN_TIME = 16,
+        Fixed = 17,
+        FIXED_TIME = 18,
+        NO_AUTO_TO = 19,
+        NONE = 20,
+        NotSet = 21,
+        RealTimeDuration = 22,
+        RealTimeTimeOfDay = 23,
+        TimeOfDay = 24,
+        WorkObligation = 25,
     }
 
     public enum CardHolderType
@@ -119,13 +200,18 @@ namespace Fentevo.Domain
         User,
         ActiveVisitor,
         ReservationGuest,
-        Undefined
+        Undefined,
+        Person = 4,
     }
 
     public enum CounterType
     {
         Basic,
-        Parking
+        Parking,
+        CT_PARKING_COUNTER = 2,
+        Passage = 3,
+        Permanent = 4,
+        Standard = 5,
     }
 
     public enum DailyAllowanceType
@@ -148,7 +234,8 @@ namespace Fentevo.Domain
         /// <summary>
         ///     Full.
         /// </summary>
-        Full
+        Full,
+        None = 4,
     }
 
     public enum DepartmentType
@@ -158,7 +245,8 @@ namespace Fentevo.Domain
         Department,
         SubDepartment,
         Unit,
-        SubUnit
+        SubUnit,
+        ORGANIZATION_UNIT = 6,
     }
 
     public enum DeviceStatusDataType
@@ -204,7 +292,17 @@ namespace Fentevo.Domain
         Card,
         PIN,
         Bluetooth,
-        Wifi
+        Wifi,
+        Auto = 4,
+        BT01 = 5,
+        CARD = Card,
+        Code = 6,
+        Codeks = 7,
+        Keypad = 8,
+        Mobile = 9,
+        Virtual = 10,
+        VIRTUAL = Virtual,
+        VRKEYPAD = 11,
     }
 
     /// <summary>
@@ -216,7 +314,12 @@ namespace Fentevo.Domain
         StopAtModifierType,
         AutoFromModifierType,
         AutoToModifierType,
-        MaxDurationModifierType
+        MaxDurationModifierType,
+        AUTO_FROM__MODIFIER = 5,
+        AUTO_TO__MODIFIER = 6,
+        MAX_DURATION__MODIFIER = 7,
+        START_AT__MODIFIER = 8,
+        STOP_AT__MODIFIER = 9,
     }
 
     /// <summary>
@@ -238,7 +341,10 @@ namespace Fentevo.Domain
         ///     ACandTA.
         /// </summary>
         ACandTA,
-        SmartHouse
+        SmartHouse,
+        NO_LOCATION = 4,
+        SINGLE_LOCATION = 5,
+        SPECIFIC_LOCATION = 6,
     }
 
     //opis brojeva je na SQL timesheet.IntervalType kolona
@@ -287,7 +393,125 @@ namespace Fentevo.Domain
         SelectableTimeCut,
         Notification,
         SmartHouse,
-        OvertimeAnnounce
+        OvertimeAnnounce,
+        Absent = 27,
+        ACCESS = Access,
+        ACCESS_INTERV = 28,
+        ACCESS_INTERV_MINUTE_COUNTED = 29,
+        ASSIGN_IVL_TO_TIMETABLE_8 = 30,
+        ATTENDANCE_IN = 31,
+        ATTENDANCE_NONE = 32,
+        ATTENDANCE_OUT = 33,
+        AutoInterval = 34,
+        AUTOMATIC = Automatic,
+        AUTOMATIC_INSERT = AutomaticInsert,
+        AUTOMATIC_TIME_CUT = AutomaticTimeCut,
+        AutomaticInterval = 35,
+        BLOCK_COND_STATISTIC = 36,
+        Break = 37,
+        BreakOnWorkDay = 38,
+        BreakOpening = 39,
+        BUSINESS = Business,
+        Button4 = 40,
+        Button5 = 41,
+        Button6 = 42,
+        ButtonActiveCallDetectBoth = 43,
+        ButtonActiveCallDetectInner = 44,
+        ButtonActiveCallDetectOuter = 45,
+        ButtonActively = 46,
+        ButtonAlwaysOpen = 47,
+        ButtonBlock = 48,
+        ButtonPassively = 49,
+        ButtonUnBlock = 50,
+        CallAlarm = 51,
+        CallForOvertime = 52,
+        CANCEL = Cancel,
+        CC = 53,
+        Combined = 54,
+        ComparativeTable = 55,
+        COND_STAT = 56,
+        Condition_Lateness = 57,
+        Condition_Leave = 58,
+        Condition_PartOfPresence = 59,
+        CONDT = 60,
+        Day = 61,
+        DnevnaStatistika = 62,
+        DodajStatistiko = 63,
+        EnterExit = 64,
+        ENTRY = Entry,
+        ENTRY_EXIT = EntryExit,
+        Error = 65,
+        EXIT = Exit,
+        GENERAL_PURPOSE = GeneralPurpose,
+        Generic = 66,
+        GuardianTour = 67,
+        Ignore = 68,
+        INFO = Info,
+        InputCheck = 69,
+        IntervalQuittance = 70,
+        IntervalTimetableSelection = 71,
+        IntervalTypeAllPresent = 72,
+        IntervalTypeEntryExit = 73,
+        IntervalTypeLate = 74,
+        IntervalTypeOvertime = 75,
+        IntervalTypePresenceUndefined = 76,
+        IT_Week = 77,
+        Keypad = 78,
+        KEYPAD_INTERVAL = 79,
+        Lateness = 80,
+        Leave = 81,
+        LeavingWork = 82,
+        LeavingWorkPlace = 83,
+        LUNCH = Lunch,
+        LunchUndefined = 84,
+        Napaka = 85,
+        NOTIFICATION = Notification,
+        Okno = 86,
+        OrBoth = 87,
+        OutTime = 88,
+        Overtime = 89,
+        OVERTIME_ANNOUNCE = OvertimeAnnounce,
+        PairedStandard = 90,
+        PERMIT_INTERVAL = 91,
+        Public_Holiday = 92,
+        PUNCH = 93,
+        Regular = 94,
+        Response = 95,
+        RFTerminalActively = 96,
+        RFTerminalPassively = 97,
+        Safe = 98,
+        SafeUser = 99,
+        SELECTABLE_TIME_CUT = SelectableTimeCut,
+        Send = 100,
+        ShiftSchedule = 101,
+        SLKInner = 102,
+        SLKOuter = 103,
+        smartControlInterval = 104,
+        SMARTHOUSE = SmartHouse,
+        SPAN = 105,
+        Standard = 106,
+        STANDBY_INTERVAL = 107,
+        Statistika = 108,
+        Switch = 109,
+        SYS_ERROR = SysError,
+        SYS_OVERTIME = SysOvertime,
+        SYS_PRIVATE = SysPrivate,
+        SysUndefined = 110,
+        Tid = 111,
+        TIME_CUT = TimeCut,
+        TimeAndAttendance = 112,
+        Timetable = 113,
+        TIMETABLE_COMPARISON = 114,
+        TIMETABLE_SELECTION = TimetableSelection,
+        Union = 115,
+        userInterval = 116,
+        WORK = 117,
+        WORK_INTERVAL = 118,
+        WORK_INTERVAL_MARKED_HOUR_COUNTED = 119,
+        WORK_INTERVAL_MARKED_MINUTE_COUNTED = 120,
+        WORK_OBLIGATION = WorkObligation,
+        WorkingTime = 121,
+        zaposlitveneStatistike = 122,
     }
 
     public enum IssueTicketStatuses
@@ -313,7 +537,30 @@ namespace Fentevo.Domain
         /// <summary>
         /// This implicitly takes 9, following the numbered list.
         /// </summary>
-        SumDurationsPerLocation
+        SumDurationsPerLocation,
+        AbsoluteLate = 10,
+        ByPlaceDayQuota = 11,
+        CLEAR_AFTER_INTERVAL = 12,
+        DailyQuota = 13,
+        DAY_WORK_TIME = 14,
+        DAY_WORK_TIME_TO_WORKOBLIGATION = 15,
+        DayObligation = 16,
+        DayObligationPlusSum = 17,
+        DayObligationWithTolerance = 18,
+        Default = 19,
+        Divisible = 20,
+        EndWithToleranceFrom = 21,
+        FirstInterval = 22,
+        No = 23,
+        None = 24,
+        OncePerDayOnPlaceLevel = 25,
+        ROUND_DOWN = 26,
+        ROUND_TO_WORKOBLIGATION = 27,
+        SET_DAY_WORK_TIME = SetDayWorktime,
+        SET_DAY_WORK_TIME_TO_WORKOBLIGATION = 28,
+        SUM_DURATION = 29,
+        SUM_DURATION_PER_LOCATION = 30,
+        SUM_DURATION_TO_IN_END = 31,
     }
 
     public enum OfflineCommandStatus
@@ -324,7 +571,17 @@ namespace Fentevo.Domain
         Dequeued,
         Executed,
         Canceled,
-        Error
+        Error,
+        Done = 7,
+        EXECUTE = 8,
+        Executing = 9,
+        FAIL = 10,
+        Finished = 11,
+        NONEXISTENT = 12,
+        PROGRESS = 13,
+        Sent = 14,
+        SUCCESS = 15,
+        TIMEOUT = 16,
     }
 
     public enum OfflineCommandType
@@ -334,7 +591,8 @@ namespace Fentevo.Domain
         DeleteUser,
         InitializeUser,
         AssignSystem,
-        ExecuteFunction
+        ExecuteFunction,
+        EraseAllUsers = 6,
     }
 
     public enum PlaceCounterAction
@@ -343,7 +601,12 @@ namespace Fentevo.Domain
         Increment,
         Decrement,
         TAPresenceInHouse,
-        TAPresence
+        TAPresence,
+        Automatic = 5,
+        DoNothing = 6,
+        Manually = 7,
+        UponEnter = 8,
+        UponExit = 9,
     }
 
     /// <summary>
@@ -397,7 +660,31 @@ namespace Fentevo.Domain
         KmFifoUnit,
         KmFifoSlot,
         KeyManagerLocker,
-        KeyManagerUnit
+        KeyManagerUnit,
+        All = 14,
+        CONTROLLER = 15,
+        Door = 16,
+        EQUIPMENT_CABINET = EquipmentCabinet,
+        Exit = 17,
+        ExtendedKeymanagerController = 18,
+        Exterminator = 19,
+        Fifo = 20,
+        FifoDispensingUnit = 21,
+        Gate = 22,
+        IN_OUT = 23,
+        KeymanagerController = 24,
+        KeymanagerKeyTagReader = 25,
+        Kiosk = 26,
+        LIFT = 27,
+        Parking = 28,
+        PT_PASSAGE = 29,
+        ReaderOut = 30,
+        Readers = 31,
+        ScaleTrap = 32,
+        SingleKeymanager = 33,
+        Slot = 34,
+        SoftwareDevice = 35,
+        SUPPORT_PLC = 36,
     }
 
     /// <summary>
@@ -417,7 +704,10 @@ namespace Fentevo.Domain
         BeginingOfMonth,
         Month,
         Day,
-        Week
+        Week,
+        CurrentMonth = 4,
+        LastMonth = 5,
+        LastWeek = 6,
     }
 
     public enum ReportTypes
@@ -450,7 +740,80 @@ namespace Fentevo.Domain
         PlaceReservationReport = 128,
         AssemblyPointReport = 129,
         PriorityEventReport = 130,
-        TravelOrderReport = 131
+        TravelOrderReport = 131,
+        ActNotServedTA_2004 = 132,
+        AddonAbsence = 133,
+        AddonTA = 134,
+        AdministratorReport = 135,
+        AllCalendars = 136,
+        AssemblyPointPresence = 137,
+        CardIssue = 138,
+        CardsIssue = 139,
+        CounterReport = 140,
+        CountReport = 141,
+        CurrentPresence = 142,
+        Custom = 143,
+        CustomReport = 144,
+        DayReport = 145,
+        EBolDocuments = 146,
+        EntryExitError = 147,
+        Events = 148,
+        FirstLast = 149,
+        FullPeriodReport = 150,
+        FullPeriodStatistics = 151,
+        GroupAccesses = 152,
+        GroupAccessesReport = 153,
+        HardareEventsExport = 154,
+        HardwareList = 155,
+        HoursRealizationReport = 156,
+        InsideFacility = 157,
+        IssuedEBolDocuments = 158,
+        KeyManager = 159,
+        LeaveReport = 160,
+        Leaves = 161,
+        MonthlyOvertime = 162,
+        MonthlyOvertimes = 163,
+        MonthlySaldo = 164,
+        NotPresentUsers = 165,
+        OvertimeOrderReport = 166,
+        PeriodReport = 167,
+        PlaceReservation = 168,
+        PresentUsers = 169,
+        PresentUsersReport = 170,
+        QUALITY_CONTROL_COST = 171,
+        ShiftTimetableReport = 172,
+        SingleCalendar = 173,
+        StatisticsReport = 174,
+        Sums = 175,
+        SystemEventReport = 176,
+        TAAbsenceAnnounce = 177,
+        TAAbsenceOverview = 178,
+        TaCurrentlyPresentReport = 179,
+        TaCurrentlyPresentReportADV = 180,
+        TADay = 181,
+        TAError = 182,
+        TALunch = 183,
+        TAOvertimeAnnounce = 184,
+        TAPeriod = 185,
+        TAPermitReport = 186,
+        TAPresenceAnnounce = 187,
+        TAPresentUsers = 188,
+        TAStatistics = 189,
+        TAWorktime = 190,
+        TAWorktimeReport = 191,
+        Timetable = 192,
+        TimetableReport = 193,
+        TravelOrder = 194,
+        UnconfirmedTA = 195,
+        Undefined = 196,
+        UserAccesses = 197,
+        UserAccessesReport = 198,
+        UserCardReport = 199,
+        Users = 200,
+        UsersReport = 201,
+        VisitorsReport = 202,
+        WorkHourRecord = 203,
+        WorkHoursRecordsReport = 204,
     }
 
     /// <summary>
@@ -474,7 +837,30 @@ namespace Fentevo.Domain
         Rejected = 4,
         CheckingIn = 5,
         CheckingOut = 6,
-        CheckedIn = 7
+        CheckedIn = 7,
+        Absent = 8,
+        AnnounceApproved = 9,
+        AnnounceCheckedIn = 10,
+        AnnounceInProgress = 11,
+        AnnounceLeft = 12,
+        AnnounceProcessed = 13,
+        AnnounceRejected = 14,
+        AnnounceWaitingApproval = 15,
+        Approved = 16,
+        ArrivalConfirmed = 17,
+        ArrivalProcessed = 18,
+        CancelledDoNotSend = 19,
+        Confirmed = 20,
+        Created = 21,
+        Current = 22,
+        Denied = 23,
+        DepartureConfirmed = 24,
+        Finished = 25,
+        Missing = 26,
+        New = 27,
+        PENDING = Pending,
+        Postponed = 28,
+        Proposed = 29,
     }
 
     /// <summary>
@@ -491,7 +877,26 @@ namespace Fentevo.Domain
         RoundUpToDefinedTime,
         RoundDownToDefinedTime,
         RoundUpToMinutes,
-        RoundDownToMinutes
+        RoundDownToMinutes,
+        ACTUAL_TIME = 10,
+        ADD_MINUTES = AddMinutes,
+        AfterTimetableStart = 11,
+        ALWAYS = 12,
+        EXACT_AFTER = 13,
+        EXACT_AT = 14,
+        FIXED_TIME = 15,
+        Flexible = 16,
+        FromRegion = 17,
+        NONE = 18,
+        None = NONE,
+        ROUND_ADD_MINUTES = 19,
+        ROUND_DEFINED_TIME_DOWN = 20,
+        ROUND_DEFINED_TIME_UP = 21,
+        ROUND_DOWN_TIME = 22,
+        ROUND_SUB_MINUTES = 23,
+        ROUND_UP_TIME = 24,
+        SUBSTRACT_MINUTES = 25,
+        ToRegion = 26,
     }
 
     /// <summary>
@@ -517,7 +922,37 @@ namespace Fentevo.Domain
         Error_E002,
         OnlyExit_E003,
         HolidayHours, // za DM i Intervale od nedešlje do subote, M-S
-        PreviousLeave // Korisnik ima dozvolu da korsti staro odustvo preko SPT.
+        PreviousLeave, // Korisnik ima dozvolu da korsti staro odustvo preko SPT.
+        Absent = 15,
+        Error = 16,
+        Holiday = 17,
+        IntervalCodeTypeAbsence = 18,
+        IntervalCodeTypePresence = 19,
+        IntervalCodeTypeSickAbsence = 20,
+        NONE = 21,
+        NoReturn = 22,
+        NOT_PRESENT = 23,
+        NotPresent = NOT_PRESENT,
+        OnlyEntry = 24,
+        OnlyExit = 25,
+        Private = 26,
+        Skipp = 27,
+        StrongAbsence300 = 28,
+        SysError = 29,
+        SysHoliday = 30,
+        SysHolidayInHours = 31,
+        SysLate = 32,
+        SysLeave = 33,
+        SysNoReturn = 34,
+        SysNotPresent = 35,
+        SysOldLeave = 36,
+        SysOnlyEntry = 37,
+        SysOnlyExit = 38,
+        SysPreviousLeave = 39,
+        SysWeekEnd = 40,
+        SysWorkTime = 41,
+        WorkObligationHoursAbsence2 = 42,
+        WorkTime = 43,
     }
 
     /// <summary>
@@ -544,7 +979,12 @@ namespace Fentevo.Domain
         WORK_HOURS_MINUS_STAT_YES_DRIVE_YES,
         WORK_HOURS_HOME_WORK,
         WORK_HOURS_YES_NO_DRIVE,
-        WORK_HOURS_YES_NO_LUNCH
+        WORK_HOURS_YES_NO_LUNCH,
+        Calculate = 20,
+        Holiday = 21,
+        IntervalType = 22,
+        Leave = 23,
+        OldLeave = 24,
     }
 
     /// <summary>
@@ -564,7 +1004,49 @@ namespace Fentevo.Domain
         FixedAndRealHours,
         WorkObligationPlusSaldo,
         WorkObligationOrReal,
-        WorkObligationMinusReal
+        WorkObligationMinusReal,
+        AddFullDaysHours = 13,
+        AskHoursCName = 14,
+        CompleteToWorkObligation = 15,
+        Constant = 16,
+        ConstantAndSumTime = 17,
+        ConstantHours = 18,
+        Fix_none = 19,
+        Fixauto_none = 20,
+        FixedHoursSumtime = 21,
+        FixTime = 22,
+        FromValue = 23,
+        HandSum = 24,
+        HandTimeSumtime = 25,
+        HourFund = 26,
+        Hours = 27,
+        Indijv = 28,
+        MaxWorkObligationWorktime = 29,
+        MinWorkObligationWorktime = 30,
+        MonthlySum = 31,
+        Optimum = 32,
+        Personal = 33,
+        SliceConstSumTime = 34,
+        SmallerOfTwoZeroIfNot = 35,
+        SumForInterval = 36,
+        SumtimeSmallerThanZero = 37,
+        TAAddWoSubShortest = 38,
+        TAKeepOnlyPositiveNotRounded = 39,
+        TotalWorktime = 40,
+        TransferFullDaysHours = 41,
+        Unknown = 42,
+        Varied = 43,
+        WOB30MIN = 44,
+        WorkAndObligetionTime = 45,
+        WorkObligationIfOvertime = 46,
+        WorkObligationOrSumtime = 47,
+        WorkObligationSumtime = 48,
+        WorkObligationWorktime = 49,
+        WorkObligationWorktimeFixed = 50,
+        WorkObligationWorktimeOrTotal = 51,
+        WorkTime = 52,
+        WorktimeLeave = 53,
+        WrkHoursCount = 54,
     }
 
     /// <summary>
@@ -575,7 +1057,16 @@ namespace Fentevo.Domain
         RegularSaldo,
         Overtime,
         HoursFund,
-        UseHoursFund
+        UseHoursFund,
+        AddToDirectOvertime = 4,
+        All = 5,
+        Fund = 6,
+        FUND = Fund,
+        HourFund = 7,
+        Month = 8,
+        USEFUND = 9,
+        WorkObligation = 10,
+        Worktime = 11,
     }
 
     /// <summary>
@@ -586,7 +1077,13 @@ namespace Fentevo.Domain
         None,
         Discard,
         AddToStat,
-        AddToOvertime
+        AddToOvertime,
+        FundAdd = 4,
+        FundInHours = 5,
+        HideWhenOverflow = 6,
+        Notification = 7,
+        PassOverflow = 8,
+        PassOverflowAndNotification = 9,
     }
 
     /// <summary>
@@ -622,7 +1119,14 @@ namespace Fentevo.Domain
         /// <summary>
         ///     StatPeriodMax in hours.
         /// </summary>
-        MaxOvertime
+        MaxOvertime,
+        FixedAttendance = 6,
+        FixedAttendanceAndFixedLimit = 7,
+        FixedAttendanceAndTimetableLimit = 8,
+        FixedLimit = 9,
+        TimetableLimit = 10,
+        WorkHoursAdditionalYear = 11,
+        WorkHoursSingleYear = 12,
     }
 
     /// <summary>
@@ -663,7 +1167,13 @@ namespace Fentevo.Domain
         /// <summary>
         ///     Zaokruži na neparno ili parno Workobligation koje je veće od salda statistike.
         /// </summary>
-        RoundUpToWorkObligation
+        RoundUpToWorkObligation,
+        Above = 7,
+        AboveMinutesAndShift = 8,
+        AboveOrBelow = 9,
+        AboveOrBelowMinutesAndShift = 10,
+        Below = 11,
+        BelowMinutesAndShift = 12,
     }
 
     /// <summary>
@@ -680,7 +1190,26 @@ namespace Fentevo.Domain
         RoundUpToDefinedTime,
         RoundDownToDefinedTime,
         RoundUpToMinutes,
-        RoundDownToMinutes
+        RoundDownToMinutes,
+        ACTUAL_TIME = 10,
+        ADD_MINUTES = AddMinutes,
+        ALWAYS = 11,
+        BeforeTimetableEnd = 12,
+        EXACT_AT = 13,
+        EXACT_BEFORE = 14,
+        FIXED_TIME = 15,
+        Flexible = 16,
+        FromRegion = 17,
+        NONE = 18,
+        None = NONE,
+        ROUND_ADD_MINUTES = 19,
+        ROUND_DEFINED_TIME_DOWN = 20,
+        ROUND_DEFINED_TIME_UP = 21,
+        ROUND_DOWN_TIME = 22,
+        ROUND_SUB_MINUTES = 23,
+        ROUND_UP_TIME = 24,
+        SUBSTRACT_MINUTES = 25,
+        ToRegion = 26,
     }
 
     public enum TariffClasses
@@ -705,7 +1234,9 @@ namespace Fentevo.Domain
     {
         NoVehicle,
         CompanyVehicle,
-        PrivateVehicle
+        PrivateVehicle,
+        COMPANY = 3,
+        Transport = 4,
     }
 
     public enum TravelOrderStates
@@ -720,7 +1251,11 @@ namespace Fentevo.Domain
         Rejected,
         WaitingForCostsApproval,
         CostsRejected,
-        Completed
+        Completed,
+        COMPLETED = Completed,
+        Created = 8,
+        REJECTED = Rejected,
+        Signed = 9,
     }
 
     /// <summary>
@@ -732,7 +1267,9 @@ namespace Fentevo.Domain
         Pending,
         Changed,
         Canceled,
-        Error
+        Error,
+        VALID = 5,
+        Valid = VALID,
     }
 
     public enum UserCardStatus
@@ -782,7 +1319,68 @@ namespace Fentevo.Domain
         /// <summary>
         ///     БРоја за pin
         /// </summary>
-        KeypadCode
+        KeypadCode,
+        Access = 10,
+        AccessPlan = 11,
+        Admin = 12,
+        Anonymous = 13,
+        ApplicationCard = 14,
+        Canteen = 15,
+        Card = 16,
+        CARDNUMBER = 17,
+        CardNumber = CARDNUMBER,
+        Code = 18,
+        Copersmart = 19,
+        Default = 20,
+        Disabled = 21,
+        FDGuest = 22,
+        FDReplacement = 23,
+        FDVisitor = 24,
+        Front = 25,
+        FrontDesk = 26,
+        FrontdeskReplacement = 27,
+        FrontDeskVisitor = 28,
+        FrontdeskVisitor = FrontDeskVisitor,
+        Guard = 29,
+        GuestCard = 30,
+        Hotelcard = 31,
+        HotelGuest = 32,
+        HOTELGUEST = HotelGuest,
+        Intercom = 33,
+        Key = 34,
+        KEY_HOLDER = 35,
+        KeyManager = 36,
+        KeyReturn = 37,
+        Keytag = 38,
+        KeyTag = Keytag,
+        Master = 39,
+        MobileHotelcard = 40,
+        MobileKey = 41,
+        MqttUser = 42,
+        NoAccess = 43,
+        NoAccessCard = 44,
+        None = 45,
+        NONE = None,
+        NORMAL = 46,
+        OnlyAlarmPopup = 47,
+        OnlyOpenPopup = 48,
+        Parking = 49,
+        SecondVisitorCard = 50,
+        SimpleTemporary = 51,
+        Standard = 52,
+        Timereg = 53,
+        User = 54,
+        UserOnly = 55,
+        UserWithoutCard = 56,
+        ValueCard = 57,
+        Vehicle = 58,
+        Vehicle_registration_plate = VehicleRegistrationPlate,
+        VehicleRegPlate = 59,
+        VISIT_FINALLY = 60,
+        VISIT_TEMPORARY = 61,
+        Visitor = 62,
+        VisitorCard = 63,
+        WorkingTime = 64,
     }
 
     public enum UserListType
@@ -792,7 +1390,10 @@ namespace Fentevo.Domain
         /// </summary>
         Public,
 
-        Private
+        Private,
+        AllUsers = 2,
+        Informative = 3,
+        Users = 4,
     }
 
     public enum ViewTypes
@@ -802,7 +1403,8 @@ namespace Fentevo.Domain
         /// </summary>
         UnderlyingPicture = 0, // kartica
 
-        SmartLayout = 1
+        SmartLayout = 1,
+        Layout = 2,
     }
 
     /// <summary>

@@ -92,6 +92,8 @@ namespace Fentevo.Domain
         {
             HotelGuest,
             FrontDeskGuest,
+            Present = 2,
+            TravellerInGroup = 3,
         }
         public enum GuestStatus
         {
@@ -99,6 +101,12 @@ namespace Fentevo.Domain
             Active,
             Left,
             Canceled,
+            ArrivalConfirmed = 4,
+            CheckedIn = 5,
+            New = 6,
+            NotArrived = 7,
+            NotArriving = 8,
+            Proccessed = 9,
         }
     }
 }

@@ -6,6 +6,7 @@ namespace Fentevo.Domain
     public enum GroupCounterTypes
     {
         Departments = 0,
+        Department = 1,
     }
     
     /// <summary>

@@ -23,7 +23,8 @@ namespace Fentevo.Domain
             Stop = 5,
             DimmerDefault = 6,
             DimmerCustom = 7, //makro ma pouzivat hodnotu dimra zobranu z device
-            Custom = 8 //makro ma pouzivat ciselnu hodnotu z poznamky macra MacroNoteList
+            Custom = 8, //makro ma pouzivat ciselnu hodnotu z poznamky macra MacroNoteList
+            SmartDevice = 9,
         }
 
         [Property]

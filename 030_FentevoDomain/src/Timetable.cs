@@ -120,7 +120,23 @@ namespace Fentevo.Domain
             SecondLunchInHours = 2,
             NoLunch = 3,
             SecondLunchInHoursOrStandard = 4,
-            SecondLunchFromSurplusHours = 5
+            SecondLunchFromSurplusHours = 5,
+            BothCalculateTimeCountSheduled = 6,
+            DaysWithAccumulated = 7,
+            DEPARTMENTDEFAULT = 8,
+            HoursAndMinutes = 9,
+            LunchSheduled = 10,
+            LunchSheduledCalculateTime = 11,
+            Minutes = 12,
+            MINUTES = Minutes,
+            NEVER = 13,
+            OFF = 14,
+            ONCE = 15,
+            Percent = 16,
+            PRIORITYSECOND = 17,
+            SecondLunchSheduled = 18,
+            TIMEINTERVALYES = 19,
+            WITHOUTSECOND = 20,
         }
 
         [XmlAttribute("lunchcountmode"), Property(Default = "0")]
@@ -137,6 +153,11 @@ namespace Fentevo.Domain
             DoubleDrive = 1,
             StandardMultiCount = 2,
             NoDrive = 3,
+            DEPARTMENTDEFAULT = 4,
+            DRIVEROUTE = 5,
+            NEVER = 6,
+            ONCE = 7,
+            TWICE = 8,
         }
 
         [XmlAttribute("drivecountmode"), Property(Default = "0")]
@@ -163,6 +184,24 @@ namespace Fentevo.Domain
             Shifts			= 3,
             Lunch			= 4,
             Reservations	= 5,
+            Access = 6,
+            AllPresent = 7,
+            ComparativeTable = 8,
+            Custom = 9,
+            Cycle = 10,
+            DayAndNightShifts = 11,
+            LunchTimetable = 12,
+            None = 13,
+            NONE = None,
+            Normal = 14,
+            Reservation = 15,
+            ScheduleWorkTime = 16,
+            ShiftPlanning = 17,
+            TimeAttendanceBasic = 18,
+            TimeAttendanceFlexi = 19,
+            TimeAttendanceSchedule = 20,
+            TimeAttendanceTasks = 21,
+            TYPE_ACCESS = 22,
         }
 
         [XmlAttribute, Property(Default = "0")]

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace Fentevo.WelvoZa.Locale
+namespace Fentevo.FentevoLib.Locale
 {
     public  class FentevoLicensePlateHIKEncoding
     {

@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 
-namespace Fentevo.WelvoZa.Locale
+namespace Fentevo.FentevoLib.Locale
 {
     public class FentevoUnicodeEncoding : System.Text.UnicodeEncoding
     {

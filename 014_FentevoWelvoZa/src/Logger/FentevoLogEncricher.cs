@@ -1,7 +1,7 @@
 using Serilog.Core;
 using Serilog.Events;
 
-namespace Fentevo.WelvoZa.Logger
+namespace Fentevo.FentevoLib.Logger
 {
     /// <summary>
     /// Holds a property name and maximum length; the shown code only stores them.

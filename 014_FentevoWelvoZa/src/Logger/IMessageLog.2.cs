@@ -1,6 +1,6 @@
 using System;
 
-namespace Fentevo.WelvoZa.Logger;
+namespace Fentevo.FentevoLib.Logger;
 
 /// <summary>
 /// Overloads differ only in how much context (function name, exception, debug level) goes with the

@@ -1,3 +1,3 @@
-namespace Fentevo.WelvoZa.Logger
+namespace Fentevo.FentevoLib.Logger
 {
 }

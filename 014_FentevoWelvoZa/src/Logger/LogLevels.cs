@@ -1,4 +1,4 @@
-namespace Fentevo.WelvoZa.Logger;
+namespace Fentevo.FentevoLib.Logger;
 
 /// <summary>
 /// Values rise with verbosity, from FATAL at 1 to DEBUG at 6.
@@ -10,5 +10,10 @@ public enum LogLevels
     INFO = 4,
     WARNING = 3,
     ERROR = 2,
-    FATAL = 1
+    FATAL = 1,
+    Communication = TRACE,
+    Error = ERROR,
+    Fatal = FATAL,
+    Info = INFO,
+    Warning = WARNING,
 }

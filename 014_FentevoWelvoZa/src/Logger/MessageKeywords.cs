@@ -1,4 +1,4 @@
-namespace Fentevo.WelvoZa.Logger
+namespace Fentevo.FentevoLib.Logger
 {
     /// <summary>
     /// Values are const, so each is copied into every assembly that uses it at compile time; after

@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Reflection;
 
-namespace Fentevo.WelvoZa.Logger
+namespace Fentevo.FentevoLib.Logger
 {
 
     // Summary:

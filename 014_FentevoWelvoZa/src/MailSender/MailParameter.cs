@@ -1,4 +1,4 @@
-namespace Fentevo.WelvoZa.MailSender
+namespace Fentevo.FentevoLib.MailSender
 {
     /// <summary>
     /// A name-value pair whose Keyword is matched against the mail content.

@@ -1,4 +1,4 @@
-namespace Fentevo.WelvoZa.NetUtils;
+namespace Fentevo.FentevoLib.NetUtils;
 
 public enum DownloadStatus
 {

@@ -1,9 +1,9 @@
-using Fentevo.WelvoZa.Logger;
+using Fentevo.FentevoLib.Logger;
 using System;
 using System.Net;
 using System.Security.Cryptography;
 
-namespace Fentevo.WelvoZa.NetUtils
+namespace Fentevo.FentevoLib.NetUtils
 {
     /// <summary>
     /// Downloads to fileName and verifies it against the given MD5. The file is deleted and retried

@@ -1,8 +1,8 @@
-using Fentevo.WelvoZa.Definitions;
+using Fentevo.FentevoLib.Definitions;
 using System;
 using System.Net;
 
-namespace Fentevo.WelvoZa.NetUtils
+namespace Fentevo.FentevoLib.NetUtils
 {
     public static class IPAddressExtentions
     {

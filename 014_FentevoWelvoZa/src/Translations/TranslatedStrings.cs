@@ -1,12 +1,12 @@
-using Fentevo.WelvoZa.Definitions;
+using Fentevo.FentevoLib.Definitions;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using System.Security.Cryptography;
-using Fentevo.WelvoZa.Utils;
+using Fentevo.FentevoLib.Utils;
 using System.Web;
-using Fentevo.WelvoZa.Logger;
+using Fentevo.FentevoLib.Logger;
 
-namespace Fentevo.WelvoZa.Translations
+namespace Fentevo.FentevoLib.Translations
 {
     /// <summary>
     /// Static keyword table. The static constructor sets each keyword and English text, then fills

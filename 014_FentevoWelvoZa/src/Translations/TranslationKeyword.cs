@@ -1,13 +1,13 @@
-using Fentevo.WelvoZa.Definitions;
+using Fentevo.FentevoLib.Definitions;
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using System.Security.Cryptography;
-using Fentevo.WelvoZa.Utils;
+using Fentevo.FentevoLib.Utils;
 using System.Web;
-using Fentevo.WelvoZa.Logger;
+using Fentevo.FentevoLib.Logger;
 
-namespace Fentevo.WelvoZa.Translations
+namespace Fentevo.FentevoLib.Translations
 {
     /// <summary>
     /// A keyword with its English fallback and a per-language cache filled by TranslatedStrings at

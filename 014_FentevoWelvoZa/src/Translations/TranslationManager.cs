@@ -5,9 +5,9 @@ using System.IO;
 using System.Reflection;
 using System.Configuration;
 using System.Web;
-using Fentevo.WelvoZa.Utils;
+using Fentevo.FentevoLib.Utils;
 
-namespace Fentevo.WelvoZa.Translations
+namespace Fentevo.FentevoLib.Translations
 {
     /// <summary>
     /// Loads all translations once, in the static constructor, into a language-to-keyword map. Only

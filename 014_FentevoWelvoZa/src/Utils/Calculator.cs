@@ -6,10 +6,10 @@ using System.Text;
 using System.Management;
 using System.Globalization;
 using System.Net.NetworkInformation;
-using Fentevo.WelvoZa.Logger;
-using Fentevo.WelvoZa.Definitions;
+using Fentevo.FentevoLib.Logger;
+using Fentevo.FentevoLib.Definitions;
 
-namespace Fentevo.WelvoZa.Utils
+namespace Fentevo.FentevoLib.Utils
 {
     enum ActivationStatus
     {
@@ -26,21 +26,21 @@ namespace Fentevo.WelvoZa.Utils
 
     class Calculator
     {
-        Fentevo.WelvoZa.Logger.IMessageLog log;
+        Fentevo.FentevoLib.Logger.IMessageLog log;
         LicenseData sData;
         Verify v;
 
-        void Log(Fentevo.WelvoZa.Logger.Message t, string msg)
+        void Log(Fentevo.FentevoLib.Logger.Message t, string msg)
         {
             if (log == null)
-                log = Fentevo.WelvoZa.Logger.MessageLogFactory.GetMessageLogger();
+                log = Fentevo.FentevoLib.Logger.MessageLogFactory.GetMessageLogger();
             log.LogMessage(t, "Calculator: : " + msg);
         }
         public Calculator()
         {
             v = new Verify();
             sData = new LicenseData();
-            log = Fentevo.WelvoZa.Logger.MessageLogFactory.GetMessageLogger();
+            log = Fentevo.FentevoLib.Logger.MessageLogFactory.GetMessageLogger();
         }
 
        

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace Fentevo.WelvoZa.Utils
+namespace Fentevo.FentevoLib.Utils
 {
     public class CircularQueue<T> : Queue<T>
     {

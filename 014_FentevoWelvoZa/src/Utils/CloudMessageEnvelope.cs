@@ -1,4 +1,4 @@
-namespace Fentevo.WelvoZa.Utils
+namespace Fentevo.FentevoLib.Utils
 {
     public class CloudMessageEnvelope
     {

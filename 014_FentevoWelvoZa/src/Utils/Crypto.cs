@@ -4,7 +4,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Configuration;
 
-namespace Fentevo.WelvoZa.Utils
+namespace Fentevo.FentevoLib.Utils
 {
     public class Crypto
     {
@@ -286,7 +286,7 @@ namespace Fentevo.WelvoZa.Utils
             byte[] PasswordPlainTextFromBase64ByteStep1 = Convert.FromBase64String(base64encoded);
 
             // Encrypt the byte[]
-            byte[] encryptedPasswordByte = Fentevo.WelvoZa.Utils.Crypto.JEncryptAES(PasswordPlainTextFromBase64ByteStep1, databaseEncryptionKey);
+            byte[] encryptedPasswordByte = Fentevo.FentevoLib.Utils.Crypto.JEncryptAES(PasswordPlainTextFromBase64ByteStep1, databaseEncryptionKey);
 
             // Convert the encrypted byte[] to string (base 64)
             string EncryptedPasswordBase64string = Convert.ToBase64String(encryptedPasswordByte);
@@ -297,7 +297,7 @@ namespace Fentevo.WelvoZa.Utils
         public static string decryptBase64StringToPlainText(string encryptedPasswordBase64String)
         {
             byte[] encryptedPasswordByteStep1 = Convert.FromBase64String(encryptedPasswordBase64String);
-            byte[] decryptedPasswordByteStep2 = Fentevo.WelvoZa.Utils.Crypto.JDecryptAES(encryptedPasswordByteStep1, databaseEncryptionKey);
+            byte[] decryptedPasswordByteStep2 = Fentevo.FentevoLib.Utils.Crypto.JDecryptAES(encryptedPasswordByteStep1, databaseEncryptionKey);
             string decryptedPasswordPlainText = System.Text.Encoding.UTF8.GetString(decryptedPasswordByteStep2);
 
             return decryptedPasswordPlainText;

@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using System.Security.Cryptography;
 
-namespace Fentevo.WelvoZa.Utils
+namespace Fentevo.FentevoLib.Utils
 {
     public class CryptoRSALight
     {

@@ -1,8 +1,8 @@
 using System;
 using System.Linq;
-using Fentevo.WelvoZa.Translations;
+using Fentevo.FentevoLib.Translations;
 
-namespace Fentevo.WelvoZa.Utils
+namespace Fentevo.FentevoLib.Utils
 {
     public static class DateTimeUtils
     {

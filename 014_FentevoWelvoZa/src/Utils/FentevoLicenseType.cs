@@ -1,4 +1,4 @@
-namespace Fentevo.WelvoZa.Utils
+namespace Fentevo.FentevoLib.Utils
 {
     /// <summary>
     /// Типы лицензий

@@ -2,7 +2,7 @@ using System;
 using System.Security.Cryptography;
 using System.Text;
 
-namespace Fentevo.WelvoZa.Utils
+namespace Fentevo.FentevoLib.Utils
 {
     public static class Hashing
     {

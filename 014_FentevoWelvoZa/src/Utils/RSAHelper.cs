@@ -1,4 +1,4 @@
-using Fentevo.WelvoZa.Definitions;
+using Fentevo.FentevoLib.Definitions;
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -9,7 +9,7 @@ using System.Text.Json;
 using System.Xml;
 using System.Xml.Serialization;
 
-namespace Fentevo.WelvoZa.Utils
+namespace Fentevo.FentevoLib.Utils
 {
     /// <summary>
     /// Wraps one RSA key pair used for raw encryption, signing, and hybrid XML encryption of

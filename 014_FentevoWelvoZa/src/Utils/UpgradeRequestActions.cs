@@ -1,4 +1,4 @@
-namespace Fentevo.WelvoZa.Utils;
+namespace Fentevo.FentevoLib.Utils;
 
 /// <summary>
 /// Implicit values 0, 1, 2; reordering changes stored or sent numbers.
@@ -7,5 +7,6 @@ public enum UpgradeRequestActions
 {
     UpgradeVersion,
     Activate,
-    Deactivate
+    Deactivate,
+    UpgradeToV10 = 3,
 }

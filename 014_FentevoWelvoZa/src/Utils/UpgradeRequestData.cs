@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 
-namespace Fentevo.WelvoZa.Utils
+namespace Fentevo.FentevoLib.Utils
 {
     /// <summary>
     /// Upgrade request data. Only the action, contact details, system GUID and licence list take

@@ -1,8 +1,8 @@
 using System.Xml.Serialization;
 using System.Xml;
-using Fentevo.WelvoZa.Logger;
+using Fentevo.FentevoLib.Logger;
 
-namespace Fentevo.WelvoZa.Utils
+namespace Fentevo.FentevoLib.Utils
 {
     /// <summary>
     /// Serialized by XmlSerializer, so every property is written as an attribute; the parameterless

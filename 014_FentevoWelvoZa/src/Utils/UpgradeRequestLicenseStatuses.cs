@@ -1,4 +1,4 @@
-namespace Fentevo.WelvoZa.Utils;
+namespace Fentevo.FentevoLib.Utils;
 
 public enum UpgradeRequestLicenseStatuses
 {
@@ -7,5 +7,6 @@ public enum UpgradeRequestLicenseStatuses
     /// </summary>
     NotActivated,
     Activated,
-    Invalid
+    Invalid,
+    activated = Activated,
 }

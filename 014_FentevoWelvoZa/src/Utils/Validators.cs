@@ -7,7 +7,7 @@ using System.Text.Json;
 using System.Net.Sockets;
 using System.Web;
 
-namespace Fentevo.WelvoZa.Utils
+namespace Fentevo.FentevoLib.Utils
 {
     public class Validators
     {

@@ -1,7 +1,7 @@
 using System.Globalization;
 using System.Xml.Serialization;
 
-namespace Fentevo.WelvoZa
+namespace Fentevo.FentevoLib
 {
     [XmlRoot("UserDateTimeSettings")]
     public class UserDateTimeSettings

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Fentevo.WelvoZa.Definitions;
+using Fentevo.FentevoLib.Definitions;
 
 namespace Fentevo.eVem
 {

@@ -24,6 +24,14 @@ namespace Fentevo.eVem
         Bolezen3Dni = 13,
         Sobivanje = 14,
         Bolezen46Clen = 15,
-        SobivanjeZOtrokom = 16
+        SobivanjeZOtrokom = 16,
+        Empty = 17,
+        KarantenaZaradiKuge = 18,
+        NegaClana = 19,
+        PoskodbaPo3Osebi = 20,
+        PoskodbaPriAktivZak = 21,
+        SpremstvoClana = 22,
+        TransplantacijaDarovalca = 23,
+        UsposabljanjeZaRehUOtroka = 24,
     }
 }

@@ -17,6 +17,9 @@ namespace Fentevo.eVem
         /// The values are not in order and not contiguous. Each one is a fixed certificate type
         /// code, so it cannot be renumbered.
         /// </summary>
-        ePODK = 75
+        ePODK = 75,
+        EBOL75 = 91,
+        EBOL77_MODRO = 92,
+        EBOL90_ZELENO = 93,
     }
 }

@@ -30,7 +30,14 @@ namespace Fentevo.Application.EventProcessors
     Error,
     ErrorHandling,
     ErrorHandlingWaitOpenDoor,
-    ErrorHandlingWaitCloseDoor
+    ErrorHandlingWaitCloseDoor,
+    CheckingTrapEmptyAftertEntryToSecure = 21,
+    EnteredForEntry = 22,
+    EnteredForExit = 23,
+    ErrorOccured = 24,
+    WaitCloseDoorInErrorHandling = 25,
+    WaitErrorResolved = 26,
+    WaitOpenDoorInErrorHandling = 27,
   }
 
   [DataContract]

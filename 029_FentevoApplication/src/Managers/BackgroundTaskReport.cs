@@ -18,7 +18,10 @@ namespace Fentevo.Application.Managers
             Active = 2,
             Completed = 3,
             Failed = 4,
-            Canceled = 5
+            Canceled = 5,
+            FailedWithException = 6,
+            Waiting = 7,
+            Working = 8,
         };
 
         [XmlAttribute("id")]

@@ -6,5 +6,8 @@ namespace Fentevo.Application.Managers
     /// Stan sesji.
     /// </summary>
     public enum SessionStatus
-    { Valid, Invalid }
+    { Valid, Invalid,
+    NOK = 2,
+    OK = 3,
+}
 }

@@ -58,7 +58,10 @@ namespace Fentevo.Application.Repositories
             CustomField1,
             CustomField2,
             CustomField3,
-            VehicleRegistrationPlate
+            VehicleRegistrationPlate,
+            ExportId = ExportID,
+            ExternalId = ExternalID,
+            PersonalId = PersonalID,
         }
 
         /// <summary>
@@ -68,7 +71,8 @@ namespace Fentevo.Application.Repositories
         public enum ExternalEventProcessorEndpointResponseContent
         {
             AlwaysFunNone,
-            FunPulseIfAccess
+            FunPulseIfAccess,
+            AccessesForUser = 2,
         }
 
         /// <summary>

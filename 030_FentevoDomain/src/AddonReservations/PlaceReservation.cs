@@ -99,7 +99,11 @@ namespace Fentevo.Domain.AddonReservations
             ADDED = 0,
             SENT = 1,
             CHANGED = 2,
-            CANCELED = 3
+            CANCELED = 3,
+            Canceled = CANCELED,
+            Cancelled = 4,
+            deleted = 5,
+            Sent = SENT,
         }
 
         [DataMember] public string LastAndFirstName { get; set; }

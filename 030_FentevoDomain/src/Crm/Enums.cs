@@ -17,7 +17,11 @@ namespace Fentevo.Domain.Crm
         Comment,
         Email,
         External,
-        Draft
+        Draft,
+        AddEmail = 5,
+        NapredekDelovneNaloge = 6,
+        WithContent = 7,
+        WorkTaskMessage = 8,
     }
 
     public enum WorkTaskParticipantType
@@ -32,7 +36,11 @@ namespace Fentevo.Domain.Crm
     {
         Undefined,
         Open,
-        Closed
+        Closed,
+        Completed = 3,
+        DONE = 4,
+        Opened = 5,
+        TODO = 6,
     }
 
     public enum RecordedTimeSource

@@ -23,7 +23,9 @@ namespace Fentevo.Domain.Lunch
             ArrivalSchedules,
             ShowCurrentDay,
             LimitOneMeal,
-            RegisterTaPlace
+            RegisterTaPlace,
+            GenerateTaEventPlaceId = 6,
+            SendHardwareEvent = 7,
         }
 
         public const string lunchSettingKeyPrefix = "LunchPlace";

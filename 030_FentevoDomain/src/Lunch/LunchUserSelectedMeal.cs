@@ -91,7 +91,13 @@ namespace Fentevo.Domain.Lunch
             DidNotOrder,
             DidNotEat,
             Changed,
-            Canceled
+            Canceled,
+            CANCELED = Canceled,
+            CHANGED_MEAL = 6,
+            DID_NOT_PLAN = 7,
+            NORMAL_MEAL = 8,
+            NOT_EATEN = 9,
+            UNDEFINED = 10,
         }
 
         /// <summary>
@@ -102,21 +108,46 @@ namespace Fentevo.Domain.Lunch
             Unordered = 0,
             Ordered = 1,
             Used = 2,
-            Canceled = 3
+            Canceled = 3,
+            CANCELED = Canceled,
+            Cancelled = 4,
+            Confirmed = 5,
+            Finished = 6,
+            LUNCH_STATUS_ORDERED = 7,
+            NO_LUNCH = 8,
+            NoChange = 9,
+            NotServed = 10,
+            OK = 11,
+            ON_PLACE = 12,
+            ORDERED = Ordered,
+            Received = 13,
+            Recurring = 14,
+            Served = 15,
+            STATUS_ORDERED = 16,
         }
 
         public enum LunchUserChangeType
         {
             UserDefined = 0,
             ManagerDefined = 1,
-            SystemAssigned = 2
+            SystemAssigned = 2,
+            Admin = 3,
+            ByCook = 4,
+            Canteen = 5,
+            NewLunch = 6,
+            ORDER = 7,
+            User = 8,
         }
 
         public enum LunchUserReportUsers
         {
             All,
             OnlyNormal,
-            OnlySelfPayed
+            OnlySelfPayed,
+            GUEST_ONLY = 3,
+            OnlyEmployers = 4,
+            OnlyNonEmployeers = 5,
+            PAY_ONLY = 6,
         }
 
         /// <summary>
@@ -126,7 +157,13 @@ namespace Fentevo.Domain.Lunch
         {
             Codeks,
             Visitor,
-            Unknown
+            Unknown,
+            EMPLOYEE = 3,
+            Guest = 4,
+            NORMAL = 5,
+            User = 6,
+            VISITOR = Visitor,
+            VisitorUser = 7,
         }
     }
 }

@@ -12,6 +12,8 @@ namespace Fentevo.Domain.Mail
         Pending, // Initial
         Processed,
         Canceled,
-        Error
+        Error,
+        New = 5,
+        Success = 6,
     }
 }

@@ -21,7 +21,56 @@ namespace Fentevo.Domain.TA
         Pending_Cancellation_For_Replacement,
         Rejected_Cancellation_By_Replacement,
         Pending_Middle_Addressee = 10, // Novi status koji se koristi za potvrđivanje ili odbijanje od strane posrdne osobe u procesu najave prisustva
-        Rejected_Middle_Addressee // Odbijen zahtev od strane posredne osobe
+        Rejected_Middle_Addressee, // Odbijen zahtev od strane posredne osobe
+        Accepted = 12,
+        ApproveCancellation = 13,
+        APPROVED = Approved,
+        CancelConfirmed = 14,
+        CanceledApprovalRequired = 15,
+        CanceledApproved = 16,
+        CanceledRejected = 17,
+        CanceledReplacementApprovalRequired = 18,
+        CanceledReplacementRejected = 19,
+        CANCELLATION_APPROVED = 20,
+        CANCELLATION_REJECTED = 21,
+        CancellationApproved = CANCELLATION_APPROVED,
+        CancellationOngoing = 22,
+        CancellationRejected = CANCELLATION_REJECTED,
+        Cancelled = 23,
+        CancelledApproved = 24,
+        CancelRejected = 25,
+        CancelRequested = 26,
+        CompletedWaitingCancellation = 27,
+        CompletedWaitingConfirmation = 28,
+        Deleted = 29,
+        HandledToTA = 30,
+        InReview = 31,
+        MiddleAddresseeRejected = 32,
+        MiddleAddresseeRequired = 33,
+        Modified = 34,
+        New = 35,
+        NotProcessed = 36,
+        OnGoing = 37,
+        PENDING = Pending,
+        PendingCancellation = Pending_Cancellation,
+        PendingHandledToTA = 38,
+        PendingPaperwork = 39,
+        ProcessingDepartmentAdmin = 40,
+        ProcessingHR = 41,
+        ProcessingLeaveManager = 42,
+        ProcessingReplacement = 43,
+        ProcessingSupervisor = 44,
+        RejectCancellation = 45,
+        REJECTED = Rejected,
+        REJECTED_CANCELLED = 46,
+        RejectedApproved = 47,
+        ReplacementRejected = 48,
+        ReplacementRequired = 49,
+        REQUEST_FOR_CANCELLING_APPROVED = 50,
+        Requested = 51,
+        Revoked = 52,
+        Waiting = 53,
+        WaitingForConfirmation = 54,
     }
 
     /// <summary>
@@ -34,7 +83,10 @@ namespace Fentevo.Domain.TA
         /// Pending is 0, so an unset status reads as pending.
         /// </summary>
         Pending = 0,
-        Approved = 1
+        Approved = 1,
+        Cancelled = 2,
+        Confirmed = 3,
+        Default = 4,
     }
 
     public enum ExitReasonType
@@ -47,7 +99,13 @@ namespace Fentevo.Domain.TA
     {
         Group,
         Calendar,
-        TimeAttendanceEnd
+        TimeAttendanceEnd,
+        A = 3,
+        D = 4,
+        K = 5,
+        UserFuture = 6,
+        UserNow = 7,
+        UserPast = 8,
     }
 
     /// <summary>
@@ -73,7 +131,22 @@ namespace Fentevo.Domain.TA
         NetCommands,
         ServerProcessing,
         UserRequestConfirm,
-        EBolImport
+        EBolImport,
+        AutomaticStatistic = 8,
+        Command = 9,
+        CorrectionByPerson = 10,
+        EBOL_CODEKS = 11,
+        EBolDoc = 12,
+        Editor = 13,
+        interval = 14,
+        LeaveAnnouncement = 15,
+        rawdata = 16,
+        Statistic = 17,
+        system = 18,
+        Timetable = 19,
+        WDR_MANUAL = 20,
+        WebInterface = 21,
+        WTDATASRC_EVENTS_UPDATE = 22,
     }
 
     /// <summary>
@@ -88,7 +161,66 @@ namespace Fentevo.Domain.TA
         Interval,
         TimeCut,
         SecondaryDayMaster,
-        Standby
+        Standby,
+        Absence = 6,
+        accepted = 7,
+        Addons = 8,
+        AddSecondaryStatistic = 9,
+        Allday = 10,
+        business_travel_on_business_premises = 11,
+        ChargeDay = 12,
+        DAILY = 13,
+        Day = 14,
+        DayInterval = 15,
+        dayrecord = 16,
+        Drive = 17,
+        Event = 18,
+        HalfOvertime = 19,
+        HOLIDAY = 20,
+        HOLIT = 21,
+        INMovementRecord = 22,
+        IntervalWork = 23,
+        LastDayPart = 24,
+        LegacyWorktime = 25,
+        Lunch = 26,
+        Master = 27,
+        NonPaidAbsence = 28,
+        Normal = 29,
+        OUTMovementRecord = 30,
+        Pair = 31,
+        Prepared = 32,
+        RawData = 33,
+        REQUEST = 34,
+        SDay = 35,
+        Secondary = 36,
+        SecondaryDay = 37,
+        SHIFT = 38,
+        SplitType = 39,
+        STAND_BY = Standby,
+        standby = Standby,
+        StandByInterval = 40,
+        StandbyWork = 41,
+        Statistic = 42,
+        STATISTIC = Statistic,
+        Statistics = 43,
+        Sub = 44,
+        Subinterval = 45,
+        TA = 46,
+        TAWO = 47,
+        TempInterwall = 48,
+        TriggeredIn = 49,
+        UserEvent = 50,
+        Vyhodnocen = 51,
+        Work = 52,
+        WORK = Work,
+        Worktime = 53,
+        WorkTime = Worktime,
+        worktime = Worktime,
+        Worktime2 = 54,
+        WorkTime2 = Worktime2,
+        WorktimeNULL = 55,
+        WRT_Interval = 56,
+        WS = 57,
     }
 
     public enum SaldoTransferRequestStatus
@@ -101,14 +233,20 @@ namespace Fentevo.Domain.TA
         Canceled,
         Rejected,
         Pending,
-        Approved
+        Approved,
+        CanceledByUser = 2,
+        Requested = 3,
     }
 
     public enum ShiftTypes
     {
         Shift,
         Standby,
-        GroupShift
+        GroupShift,
+        Overall = 3,
+        Regular = 4,
+        User = 5,
+        Work = 6,
     }
 
     public enum TaCorrectionDetailAction
@@ -116,7 +254,11 @@ namespace Fentevo.Domain.TA
         None,
         Add,
         Change,
-        Ignore
+        Ignore,
+        Delete = 4,
+        Insert = 5,
+        Modify = 6,
+        Update = 7,
     }
 
     public enum TADailySumRecordType
@@ -124,7 +266,10 @@ namespace Fentevo.Domain.TA
         Undefined = 0,
         Initial,
         Change,
-        Manual
+        Manual,
+        ChangeBalance = 4,
+        Daily = 5,
+        InitialBalance = 6,
     }
 
     public enum TADailySumType
@@ -132,7 +277,21 @@ namespace Fentevo.Domain.TA
         Undefined = 0,
         WorkdayStreak = 1,
         StandardLeave,
-        WorktimeLimit
+        WorktimeLimit,
+        BalanceForInterval = 4,
+        ComparativeSaldo = 5,
+        CustomSaving = 6,
+        IsCountBalance = 7,
+        IsPropertyBalance = 8,
+        Leave = 9,
+        LEAVE_TYPE = 10,
+        LEAVE_YEAR = 11,
+        Statistic = 12,
+        StatisticIncasso = 13,
+        StatisticOutside = 14,
+        VacationSum = 15,
+        WeeklyWorkTime = 16,
+        Worktime = 17,
     }
 
     public enum TADailySumPeriodType
@@ -145,14 +304,19 @@ namespace Fentevo.Domain.TA
         Yearly,
         Monthly,
         Weekly,
-        Daily
+        Daily,
+        None = 6,
     }
 
     public enum ImportCommandOperation
     {
         Undefined = 0,
         SET_DAY_STAT = 1,
-        SET_ENTRY_EXIT_TIME = 2
+        SET_ENTRY_EXIT_TIME = 2,
+        AddLeave = 3,
+        AttendanceOpenClose = 4,
+        NewStat = 5,
+        SetEntryExit = 6,
     }
 
     public enum TemplateTypes
@@ -182,6 +346,19 @@ namespace Fentevo.Domain.TA
         FAILED = -1,
         PENDING = 0,
         Parsed = 1,
-        OK = 2
+        OK = 2,
+        ERR_UNKNOWN_COMMAND = 3,
+        Error = 4,
+        Failure = 5,
+        ImportCommandError_Changed = 6,
+        ImportCommandError_InavlidParameters = 7,
+        ImportCommandError_NoChange = 8,
+        ImportCommandError_OK = 9,
+        ImportCommandResultOk = 10,
+        ImportCommandResultUnknownError = 11,
+        OKWarn = 12,
+        PARSED = Parsed,
+        READY = 13,
+        Success = 14,
     }
 }

@@ -14,6 +14,9 @@ namespace Fentevo.Domain.TA
 			StandardSaldoToPlus = 0,
 			SaldoToStimulation = 1,
 			SaldoToOvertime = 2,
+			ONLY_POSITIVE = 3,
+			OVERTIME_STIMULATION_PLUS = 4,
+			STIMULATION_OVERTIME_PLUS = 5,
 		}
 
 		/// <summary>

@@ -15,7 +15,9 @@ public class ReportLunchFilters
         // Lunch report with user list
         UserReport = 1,
         // Report of users who either came or didn't came at lunch
-        OrdersByArrivalReport = 3
+        OrdersByArrivalReport = 3,
+        Order = 4,
+        Usage = 5,
     }
 
     // Enum for selecting source of users to process

@@ -7,7 +7,7 @@ using Fentevo.Application.TA;
 using Fentevo.DAL;
 using Fentevo.Domain;
 using Fentevo.Domain.TA;
-using Fentevo.Domain.AdminRight;
+using static Fentevo.Domain.AdminRight;
 using Fentevo.DomainMapper;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.Models;

@@ -1,6 +1,6 @@
 using System;
 
-namespace Fentevo.WelvoZa.Definitions
+namespace Fentevo.FentevoLib.Definitions
 {
     /// <summary>
     /// Shared constants for ports, broker addresses, MQTT topics, limits and JWT claim names.

@@ -1,4 +1,4 @@
-namespace Fentevo.WelvoZa.Definitions
+namespace Fentevo.FentevoLib.Definitions
 {
     /// <summary>
     /// Explicit values start at 1, so default(ControlTypeDefinition) is 0, which names no member.

@@ -1,6 +1,6 @@
 using System.Xml.Serialization;
 
-namespace Fentevo.WelvoZa.Definitions
+namespace Fentevo.FentevoLib.Definitions
 {
     /// <summary>
     /// Controller function definition stored as XML attributes.

@@ -1,7 +1,7 @@
 using System.Runtime.Serialization;
 using System.Text.Json.Serialization;
 
-namespace Fentevo.WelvoZa.Definitions
+namespace Fentevo.FentevoLib.Definitions
 {
     /// <summary>
     /// Class for sorting rows returned from server. Used in DataTablesRequest

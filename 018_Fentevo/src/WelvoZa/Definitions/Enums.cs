@@ -1,6 +1,6 @@
 using System;
 
-namespace Fentevo.WelvoZa.Definitions
+namespace Fentevo.FentevoLib.Definitions
 {
     public enum HotelRoomStatus
     {
@@ -19,20 +19,42 @@ namespace Fentevo.WelvoZa.Definitions
         RoomStatusReport,
         ReservationsByRoomsReport,
         ReservationsReport,
-        RoomsByReservationsReport
+        RoomsByReservationsReport,
+        HotelVisitors = 5,
+        RESERVATIONS = 6,
+        RESERVATIONS_BY_ROOM = 7,
+        ReservationsByRooms = 8,
+        ReservationsList = 9,
+        ROOM_BY_RESERVATIONS = 10,
+        ROOM_STATUS = 11,
+        RoomsByReservation = 12,
+        RoomStatus = ROOM_STATUS,
+        VISITORS = 13,
     }
 
     public enum DriveRouteStatuses
     {
         Active,
-        WaitingConfirmation
+        WaitingConfirmation,
+        ACTIVE = Active,
+        Announced = 2,
+        Disabled = 3,
+        Enabled = 4,
+        PENDING_ADMIN_APPROVAL = 5,
     }
 
     public enum DriveRouteTypes
     {
         UserHomeRoute,
         UserRegularRoute,
-        CommonRegularRoute
+        CommonRegularRoute,
+        ANNOUNCEMENT = 3,
+        DAILY = 4,
+        DefualtDriveRoute = 5,
+        DRT_USER = 6,
+        Initial = 7,
+        Regular = 8,
+        UserRoute = 9,
     }
 
     /// <summary>
@@ -43,7 +65,13 @@ namespace Fentevo.WelvoZa.Definitions
         Error = -2,
         Undefined = -1,
         SQLLight = 1,
-        Advance = 2
+        Advance = 2,
+        AdvancedDatabase = Advance,
+        BasicDatabase = SQLLight,
+        ErrorDb = Error,
+        NoDatabase = 3,
+        SQLight = SQLLight,
+        unlicensed = 4,
     }
 
     public enum EVemTraceAction
@@ -56,7 +84,22 @@ namespace Fentevo.WelvoZa.Definitions
         GetNewEbolDocuments,
         EBolDocumentViewed,
         ManualTriggerEBolImport,
-        EBolDocumentManuallyImported
+        EBolDocumentManuallyImported,
+        bndDOK = 9,
+        EBOL_OPEN_DOCUMENT = 10,
+        EBOL_UPDATE = 11,
+        EBOLProcessing = 12,
+        GET_EBOL = GetEBol,
+        GET_EBOL_GET_LETO_MESEC = 13,
+        GET_EBOL_LIST = 14,
+        GET_EBOL_LIST_UPDATE_CHECK = 15,
+        ImportEBoLDocument = 16,
+        INIT = 17,
+        MANUAL_EBOL_ADD = 18,
+        MANUAL_EBOL_IMPORT = 19,
+        ReadDocument = 20,
+        TriggerImport = 21,
+        UpdateDocument = 22,
     }
 
     public enum ExportType
@@ -69,7 +112,16 @@ namespace Fentevo.WelvoZa.Definitions
         TAStatisticsExport,
         TAExportTimetablesIntervalsStatistics,
         SAPExport,
-        BAANExport
+        BAANExport,
+        BAAN = 9,
+        BELVABEX = 10,
+        SAP = 11,
+        STATS = 12,
+        TA_STATISTICS = TAStatistics,
+        TA_STATISTICS_EACH_USER = 13,
+        TA_USERS = 14,
+        ZENDENIA_ABSENCE = 15,
+        ZENDENIA_OT = 16,
     }
 
     public enum ImportType
@@ -80,7 +132,11 @@ namespace Fentevo.WelvoZa.Definitions
     public enum ExportFormat
     {
         CSV,
-        XML
+        XML,
+        csv = CSV,
+        Csv = CSV,
+        Excel = 2,
+        xml = XML,
     }
 
     public enum ImportFormat
@@ -121,7 +177,26 @@ namespace Fentevo.WelvoZa.Definitions
         MarkedForMaintenance,
         TakenToMaintenance,
         MarkedForCleaning,
-        TakenToCleaning
+        TakenToCleaning,
+        CleaningIssuedToUser = 7,
+        CleaningReturnedByUser = 8,
+        ConnectInProgress = 9,
+        Empty = 10,
+        Enabled = 11,
+        IN_MAINTENANCE = 12,
+        IssuedToUser = 13,
+        LOCKED = 14,
+        MaintenanceIssuedToUser = 15,
+        MaintenanceReturnedByUser = 16,
+        MARKED_FOR_CLEANING = MarkedForCleaning,
+        MARKED_FOR_MAINTENANCE = MarkedForMaintenance,
+        ON_CLEANING = 17,
+        Ready = 18,
+        ReadyForCleaning = 19,
+        ReadyForMaintenance = 20,
+        RENTED = 21,
+        ReturnedByUser = 22,
+        UNLOCKED = 23,
     }
 
     public enum LunchOrderChangeType
@@ -144,6 +219,31 @@ namespace Fentevo.WelvoZa.Definitions
         WeekSum,
         ComparativeSaldo,
         WorktimeSaldo,
+        ComparativeSaldo1 = 11,
+        CurrentTime = 12,
+        DateAndTime = 13,
+        DaySum = 14,
+        ErrorCode = 15,
+        Fund = 16,
+        Line2 = 17,
+        Line3 = 18,
+        Line4 = 19,
+        MessageLine1 = 20,
+        MessageLine1_2 = 21,
+        MessageLine2 = 22,
+        MessageNone = 23,
+        None = 24,
+        Plan = 25,
+        ProcessingAnimation = 26,
+        Saldo1 = 27,
+        Saldo2 = 28,
+        TotalTime = 29,
+        UserFirstLastName = 30,
+        UserFullName = 31,
+        UserLastFirstName = 32,
+        UserLastIntervalTimeInfo = 33,
+        UserLastLunchSum = 34,
+        UserLastTimetableView = 35,
     }
 
     public enum AbsenceConfirmationAction
@@ -152,7 +252,32 @@ namespace Fentevo.WelvoZa.Definitions
         NotifyAdmin,
         SkipManual,
         OverwriteManual,
-        DeleteManual
+        DeleteManual,
+        AbsenceConfirmationActionAsk = 5,
+        AbsenceConfirmationActionOverwriteManualChanges = 6,
+        AbsenceConfirmationActionResetManualChanges = 7,
+        AbsenceConfirmationActionSkipManualChanges = 8,
+        Commit = 9,
+        Confirm = 10,
+        Delete = 11,
+        KeepDaysAndRecomputeManual = 12,
+        Leave = 13,
+        NONE = None,
+        Overwrite = 14,
+        OVERWRITE_MANUAL_CHANGES = 15,
+        OverWriteManualChanges = OVERWRITE_MANUAL_CHANGES,
+        OverwriteManualChanges = OVERWRITE_MANUAL_CHANGES,
+        OverwriteManualValues = 16,
+        Recompute = 17,
+        RecomputeManualDays = 18,
+        RequestReset = 19,
+        Reset = 20,
+        RESET_MANUAL_CHANGES = 21,
+        ResetManualChanges = RESET_MANUAL_CHANGES,
+        Skip = 22,
+        SKIP_MANUAL_CHANGES = 23,
+        SkipManualChanges = SKIP_MANUAL_CHANGES,
+        SkipManualValues = 24,
     }
 
     public enum LcdLineContentInterval
@@ -162,7 +287,14 @@ namespace Fentevo.WelvoZa.Definitions
         GeneralIntervalStart,
         GeneralIntervalEnd,
         InfoPresent,
-        InfoNotPresent
+        InfoNotPresent,
+        Enter = 6,
+        Error = 7,
+        InFast = 8,
+        InHome = 9,
+        InInterval = 10,
+        Out = 11,
+        TemperatureOk = 12,
     }
 
     public enum PeriodModes
@@ -171,7 +303,26 @@ namespace Fentevo.WelvoZa.Definitions
         Monthly,
         Weekly,
         Daily,
-        Periodic
+        Periodic,
+        AfterOneTime = 5,
+        ApprovalDate = 6,
+        ATONCE = 7,
+        ByMonths = 8,
+        CALENDAR_YEAR = 9,
+        DAY = 10,
+        month = 11,
+        MONTH = month,
+        MONTHLY = Monthly,
+        MonthlyPeriod = 12,
+        Mounth = 13,
+        PerMinutes = 14,
+        Quarterly = 15,
+        START_YEAR = 16,
+        Staticstic = 17,
+        WEEK = 18,
+        Week = WEEK,
+        YEAR = 19,
+        Year = YEAR,
     }
 
     public enum FentevoLicenseType
@@ -181,7 +332,15 @@ namespace Fentevo.WelvoZa.Definitions
         Addon,
         App,
         CoreOption,
-        General
+        General,
+        AddonApplication = 6,
+        addons = 7,
+        all = 8,
+        CODEKS_CORE = 9,
+        CODEKS_DB_TYPE = 10,
+        None = 11,
+        Plugin = 12,
+        ThirdPartyHardware = 13,
     }
 
     /// <summary>
@@ -207,6 +366,13 @@ namespace Fentevo.WelvoZa.Definitions
         CodeksPass = 1001,
         CodeksMobility = 1002,
         CodeksSmartHouse = 1003,
+        CloudManagerService = 1004,
+        FentevoMobile = 1005,
+        FentevoMobileOnline = 1006,
+        FentevoMobilePro = 1007,
+        FentevoWebAPI = 1008,
+        SessionUniqueKey = 1009,
+        Unknown = 1010,
     }
 
     /// <summary>
@@ -225,7 +391,14 @@ namespace Fentevo.WelvoZa.Definitions
         General,
         Department,
         UserList,
-        Group
+        Group,
+        AccessGroup = 4,
+        None = 5,
+        OrgLocation = 6,
+        PCT_Department = 7,
+        PCT_TotalUsersInLocation = 8,
+        PCT_VisitorList = 9,
+        VisitorLog = 10,
     }
 
     public enum ExternalSystemRegistrationStatus
@@ -245,7 +418,15 @@ namespace Fentevo.WelvoZa.Definitions
         LessThan,
         GreaterOrEqual,
         LessOrEqual,
-        Ignore
+        Ignore,
+        Different = 7,
+        Greater = 8,
+        GreaterEqual = 9,
+        Lower = 10,
+        LowerEqual = 11,
+        NA = 12,
+        Unlimited = 13,
+        Value = 14,
     }
 
     /// <summary>
@@ -264,7 +445,15 @@ namespace Fentevo.WelvoZa.Definitions
         DisableMode,
         ChangePauseTimer,
         ChangePulseTimer,
-        LightType
+        LightType,
+        Dimmer1 = 14,
+        Enabled = 15,
+        Macro3Action = 16,
+        Macro3Param = 17,
+        SegmentValue = 18,
+        SwitchDelay = 19,
+        SwitchType = 20,
+        ThermostatT1 = 21,
     }
 
     public enum CounterValueChangeType
@@ -272,7 +461,11 @@ namespace Fentevo.WelvoZa.Definitions
         Ignore,
         Increment,
         Decrement,
-        NoChange
+        NoChange,
+        Manually = 4,
+        NonSpecific = 5,
+        UponEntry = 6,
+        UponExit = 7,
     }
 
     public enum PathLocationType
@@ -300,7 +493,9 @@ namespace Fentevo.WelvoZa.Definitions
         /// <summary>
         /// Background tasks (TA users statuses, import)
         /// </summary>
-        BackgroundTasks
+        BackgroundTasks,
+        DashboardCheckForUpgrade = 3,
+        DB10License = 4,
     }
 
     /// <summary>
@@ -317,7 +512,8 @@ namespace Fentevo.WelvoZa.Definitions
         Ringing,
         Connected,
         Terminated,
-        Missed
+        Missed,
+        Unknown = 4,
     }
 
     public enum PhoneCallTypes
@@ -331,7 +527,10 @@ namespace Fentevo.WelvoZa.Definitions
     public enum HotelAdditionalServiceType
     {
         Access,
-        Service
+        Service,
+        ASR_PLACE = 2,
+        ConnectedPlace = 3,
+        PLACE = 4,
     }
 
     public enum NotificationMessages
@@ -340,7 +539,9 @@ namespace Fentevo.WelvoZa.Definitions
         UpdatesLicenceExpiring,
         UpdatesLicenceExpired,
         DuplicatedTAUserStatusesDeleted,
-        DuplicatedUserReferenceIds
+        DuplicatedUserReferenceIds,
+        MsgReferenceIds = 5,
+        MsgTAStatus = 6,
     }
 
     /// <summary>
@@ -363,7 +564,14 @@ namespace Fentevo.WelvoZa.Definitions
         csv,
         jpeg,
         png,
-        none
+        none,
+        JpegImage = 9,
+        JPG = 10,
+        NoAttachment = 11,
+        PNG = png,
+        PngImage = 12,
+        UNSET = 13,
+        XML = xml,
     }
 
     public enum FileFormat
@@ -372,13 +580,27 @@ namespace Fentevo.WelvoZa.Definitions
         xls,
         xlsx,
         csv,
-        ods
+        ods,
+        CSV = csv,
+        html = 5,
+        HTML = html,
+        None = 6,
+        Ods = ods,
+        PDF = pdf,
+        Pdf = pdf,
+        Xls = xls,
+        XLSM = 7,
+        Xlsx = xlsx,
     }
 
     public enum FileStorageType
     {
         Database,
-        FileSystem
+        FileSystem,
+        DATABASE = Database,
+        FileDatabase = 2,
+        Input = 3,
+        No = 4,
     }
 
     /// <summary>
@@ -402,6 +624,11 @@ namespace Fentevo.WelvoZa.Definitions
         /// All bits set in 4 bytes marks an empty record.
         /// </summary>
         EmptyRecord4Bytes = 0xFFFFFFFF, // 0xFFFFFFFF or 4294967295
+        CardDecoder26BitSource = 0xFFFFFA,
+        Emergency = 0xFFFFFFF9,
+        Emergency26Bit = 0xFFFFF9,
+        Empty = 0xFFFFFFFB,
+        PcInputSnifferSource = 0xFFFFFFFA,
     }
 
     /// <summary>
@@ -418,12 +645,17 @@ namespace Fentevo.WelvoZa.Definitions
         RIndex = 0x06,
         RMiddle = 0x07,
         RRing = 0x08,
-        RPinky = 0x09
+        RPinky = 0x09,
+        NONE = 10,
     }
 
     public enum PageOrientation
     {
         Portrait,
-        Landscape
+        Landscape,
+        landscape = Landscape,
+        LANDSCAPE = Landscape,
+        Lanscape = 2,
+        portrait = Portrait,
     }
 }

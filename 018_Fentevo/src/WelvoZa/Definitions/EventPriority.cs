@@ -1,6 +1,6 @@
 using System.Xml.Serialization;
 
-namespace Fentevo.WelvoZa.Definitions
+namespace Fentevo.FentevoLib.Definitions
 {
     /// <summary>
     /// Display colour assigned to an event priority.

@@ -1,6 +1,6 @@
 using System.Xml.Serialization;
 
-namespace Fentevo.WelvoZa.Definitions
+namespace Fentevo.FentevoLib.Definitions
 {
     /// <summary>
     /// Named file whose contents are carried as an XML element string.

@@ -1,4 +1,4 @@
-namespace Fentevo.WelvoZa.Definitions
+namespace Fentevo.FentevoLib.Definitions
 {
     /// <summary>Service caller types</summary>
     public enum ServiceCallerTypes : int
@@ -14,6 +14,17 @@ namespace Fentevo.WelvoZa.Definitions
 
         /// <summary>System</summary>
         System = 2,
+        ADMIN = Admin,
+        administrator = 3,
+        Administrator = administrator,
+        API = 4,
+        CloudClientLibrary = 5,
+        MQTT = 6,
+        Operator = 7,
+        SCT_PP = 8,
+        USER = User,
+        user = User,
+        Web = 9,
     }
 
 }

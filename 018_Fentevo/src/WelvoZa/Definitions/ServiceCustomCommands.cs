@@ -1,4 +1,4 @@
-namespace Fentevo.WelvoZa.Definitions
+namespace Fentevo.FentevoLib.Definitions
 {
     /// <summary>Defined custom commands for service</summary>
     public enum ServiceCustomCommands : int

@@ -1,4 +1,4 @@
-namespace Fentevo.WelvoZa.Definitions
+namespace Fentevo.FentevoLib.Definitions
 {
     /// <summary>
     /// Valid is zero, so a default or unset value reads as a valid session.

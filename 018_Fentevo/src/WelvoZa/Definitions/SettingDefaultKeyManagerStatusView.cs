@@ -1,4 +1,4 @@
-namespace Fentevo.WelvoZa.Definitions
+namespace Fentevo.FentevoLib.Definitions
 {
     /// <summary>
     /// Standard is zero, so an unset setting falls back to the standard view.
@@ -7,5 +7,6 @@ namespace Fentevo.WelvoZa.Definitions
     {
         Standard = 0,
         Extended = 1,
+        Simple = 2,
     }
 }

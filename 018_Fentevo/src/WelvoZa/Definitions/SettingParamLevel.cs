@@ -1,4 +1,4 @@
-namespace Fentevo.WelvoZa.Definitions
+namespace Fentevo.FentevoLib.Definitions
 {
     /// <summary>
     /// Lower-case member names are kept because their text form may be read or written by name.

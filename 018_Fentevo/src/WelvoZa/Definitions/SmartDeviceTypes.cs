@@ -1,6 +1,6 @@
 using System;
 
-namespace Fentevo.WelvoZa.Definitions
+namespace Fentevo.FentevoLib.Definitions
 {
     /// <summary>
     /// The underlying type is Byte, so values must stay within zero to 255. Zero is not defined.

@@ -1,4 +1,4 @@
-namespace Fentevo.WelvoZa.Definitions
+namespace Fentevo.FentevoLib.Definitions
 {
     /// <summary>
     /// Twenty is skipped, so Contactor is twenty-one. Numbers are likely stored, so existing ones
@@ -25,7 +25,49 @@ namespace Fentevo.WelvoZa.Definitions
         Light = 17,
         Level = 18,
         Humidity = 19,
-        Contactor = 21
+        Contactor = 21,
+        Blinds = 22,
+        ColorLED = 23,
+        ColorLEDPWM = 24,
+        Dimmer = 25,
+        Door = 26,
+        Gate = 27,
+        Impuls = 28,
+        PressureSensor = 29,
+        Requirement = 30,
+        RGB = 31,
+        RGBDimmer = 32,
+        Scenario = 33,
+        SensorNotification = 34,
+        Shade = 35,
+        Shades = 36,
+        Shutter = 37,
+        SmartLed_OneColor = 38,
+        SmartLed_ThreeColors = 39,
+        SmartLevelAdjuster = 40,
+        SmartRoutine = 41,
+        Socket = 42,
+        Switch = 43,
+        T_Alarm = 44,
+        T_AlarmScenario = 45,
+        T_ArmDisarmIr = 46,
+        T_BistableRelay = 47,
+        T_Delay = 48,
+        T_Dimmer = 49,
+        T_DimmerRgb = 50,
+        T_Door = 51,
+        T_Fan = 52,
+        T_Group = 53,
+        T_Light = 54,
+        T_RGB = 55,
+        T_RgbStripLED = 56,
+        T_RollerLight = 57,
+        T_Shadows = 58,
+        T_Thermostat = 59,
+        TemperatureAndHumiditySensor = 60,
+        TemperatureSensor = 61,
+        VirtualSwitch = 62,
+        WiFiSocket = 63,
     }
 
 }

@@ -1,4 +1,4 @@
-namespace Fentevo.WelvoZa.Definitions
+namespace Fentevo.FentevoLib.Definitions
 {
     /// <summary>
     /// Byte-backed; Unknown is 0, so default(SmartHouseUserTypes) is Unknown.

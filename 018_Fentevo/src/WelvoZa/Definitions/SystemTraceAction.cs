@@ -1,6 +1,6 @@
-using Fentevo.WelvoZa.Definitions;
+using Fentevo.FentevoLib.Definitions;
 
-namespace Fentevo.WelvoZa.Definitions
+namespace Fentevo.FentevoLib.Definitions
 {
     /// <summary>
     /// The values are likely stored in trace records, so a new action must be added at the end with
@@ -20,6 +20,15 @@ namespace Fentevo.WelvoZa.Definitions
         SentMail = 9,
         ScaleTrapStateChanged = 10,
         ScaleTrapReset = 11,
-        ScaleTrapStateTimeout = 12
+        ScaleTrapStateTimeout = 12,
+        AUTOMATIC_LUNCH_ORDERING = AutomaticLunchOrdering,
+        EMail = 13,
+        EMailReceived = 14,
+        NewDayNWDNoWork = 15,
+        NewDayNWDWork = 16,
+        ScaleTrapError = 17,
+        ScaleTrapStateSetTo = 18,
+        SendingTables = 19,
+        SystemFailure = 20,
     }
 }

@@ -1,4 +1,4 @@
-namespace Fentevo.WelvoZa.Definitions
+namespace Fentevo.FentevoLib.Definitions
 {
     /// <summary>
     /// Ignore is zero, so a default filter applies no presence condition.
@@ -9,6 +9,11 @@ namespace Fentevo.WelvoZa.Definitions
         Present = 1,
         PresentInHouse = 2,
         PresentNotInHouse = 3,
-        NotPresent = 4
+        NotPresent = 4,
+        AnyStatus = 5,
+        OffClock = 6,
+        OnWork = 7,
+        PresentOffWork = 8,
+        PresentOnHouse = 9,
     }
 }

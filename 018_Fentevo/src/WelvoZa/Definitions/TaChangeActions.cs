@@ -1,4 +1,4 @@
-namespace Fentevo.WelvoZa.Definitions
+namespace Fentevo.FentevoLib.Definitions
 {
     /// <summary>
     /// Actions are grouped by tens: statistics, day edits, intervals, recalculation, overtime and
@@ -40,5 +40,21 @@ namespace Fentevo.WelvoZa.Definitions
         IgnorePermitChange = 55,
         IgnoreOvertimeAnnounceChange = 56,
         IgnoreCommandChange = 57,
+        AddSecondaryStatisticToInterval = 58,
+        CaseChangeManually = 59,
+        ChangeIntervalStatistics = 60,
+        DeleteIntervalOrDay = 61,
+        HandDrive = 62,
+        IGNORE = 63,
+        IgnoreAutomaticStatistic = 64,
+        IgnoreCommand = 65,
+        IgnoreLeaveAnnounce = 66,
+        IgnoreOvertimeAnnounce = 67,
+        IgnorePermit = 68,
+        IgnorePunches = 69,
+        TaAddHardwareEvent = 70,
+        TAEE = 71,
+        UpdateLeaveAnnounce = 72,
+        YearTransfer = 73,
     }
 }

@@ -1,4 +1,4 @@
-namespace Fentevo.WelvoZa.Definitions
+namespace Fentevo.FentevoLib.Definitions
 {
     /// <summary>
     /// The values are likely persisted with change records, so new properties should take new
@@ -24,5 +24,27 @@ namespace Fentevo.WelvoZa.Definitions
         Permit = 15,
         OvertimeAnnounce = 16,
         Command = 17,
+        AM_timetable = 18,
+        EventTime = 19,
+        HandDriveCount = 20,
+        HandLunch2Count = 21,
+        HandLunchCount = 22,
+        HardwareEventTime = 23,
+        IgnoreEvent = 24,
+        IgnoreInTA = 25,
+        IN_TIME = 26,
+        INTERVAL = Interval,
+        InTime = IN_TIME,
+        InTimeDelete = 27,
+        OUT_TIME = 28,
+        OutTime = OUT_TIME,
+        OutTimeDelete = 29,
+        Properties = 30,
+        STAT = 31,
+        Stat = STAT,
+        StatEventInterval = 32,
+        TAEE_event = 33,
+        Timetable = 34,
+        Type = 35,
     }
 }

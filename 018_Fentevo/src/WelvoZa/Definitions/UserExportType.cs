@@ -1,4 +1,4 @@
-namespace Fentevo.WelvoZa.Definitions
+namespace Fentevo.FentevoLib.Definitions
 {
     /// <summary>
     /// The numbers are likely stored per user, so a new export format takes the next free number.
@@ -11,6 +11,13 @@ namespace Fentevo.WelvoZa.Definitions
         ExportOnlyDays = 3,
         ExportOnlyHoursShort = 4,
         ExportOnlyHoursMinutes = 5,
-        LargoExport = 6
+        LargoExport = 6,
+        BrabevoMonthlyDataExport = 7,
+        BrabevoUsersExport = 8,
+        BralelioMonthlyDataExport = 9,
+        BralelioUsersExport = 10,
+        DdvUserExport = 11,
+        LargoSpecialUsersExport = 12,
+        ZaldatecUsersExport = 13,
     }
 }

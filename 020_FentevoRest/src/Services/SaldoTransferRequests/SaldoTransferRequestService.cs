@@ -7,7 +7,7 @@ namespace Fentevo.Rest.Services.SaldoTransferRequests
     using Fentevo.Application.Repositories;
     using Fentevo.Application.Repositories.TA;
     using Fentevo.Application.TA;
-    using Fentevo.Domain.AdminRight;
+    using static Fentevo.Domain.AdminRight;
     using Fentevo.Domain.TA;
     using Fentevo.FentevoLib.Definitions;
 

@@ -8,7 +8,7 @@ using Fentevo.Application.TA;
 using Fentevo.Application.TA.DataTypes;
 using Fentevo.DAL;
 using Fentevo.DAL.ExceptionHandling;
-using Fentevo.Domain.AdminRight;
+using static Fentevo.Domain.AdminRight;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.Rest.Shared.Responses;

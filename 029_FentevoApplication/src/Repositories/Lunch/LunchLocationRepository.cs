@@ -1,7 +1,7 @@
 using System.Data;
 using Fentevo.DAL;
 using Fentevo.Domain;
-using Fentevo.Domain.AdminRight;
+using static Fentevo.Domain.AdminRight;
 using Fentevo.Domain.Lunch;
 using Fentevo.DomainMaps;
 

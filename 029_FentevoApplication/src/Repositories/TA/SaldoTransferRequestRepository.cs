@@ -1,7 +1,7 @@
 #nullable disable
 using Fentevo.DAL;
 using Fentevo.Domain;
-using Fentevo.Domain.AdminRight;
+using static Fentevo.Domain.AdminRight;
 using Fentevo.Domain.TA;
 using Fentevo.DomainMaps;
 using Fentevo.FentevoLib.Logger;

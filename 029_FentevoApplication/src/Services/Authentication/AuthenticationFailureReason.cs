@@ -16,4 +16,5 @@ public enum AuthenticationFailureReason
     LogonNotPermitted,
     ServerUnavailable,
     Unknown,
+    AccountRestricted = 11,
 }

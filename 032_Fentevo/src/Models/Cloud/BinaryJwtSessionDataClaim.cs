@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Fentevo.Domain.AdminRight;
+using static Fentevo.Domain.AdminRight;
 
 /// <summary>
 /// Binary version of data stored in JWT Session claim

@@ -13,5 +13,6 @@ namespace Fentevo.Models.Fifo
         ExtendedKeyManager,
 
         FifoKeyManager,
+        FifoDeliveryUnit = 3,
     }
 }

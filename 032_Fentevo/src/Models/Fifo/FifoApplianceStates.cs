@@ -9,6 +9,13 @@ namespace Fentevo.Models.Fifo
         Ready,
         WaitingKeyCard,
         WaitingKeyInserted,
-        WaitingKeyOut
+        WaitingKeyOut,
+        KeyOpened = 5,
+        KeyOut = 6,
+        KeyReturnFirstStage = 7,
+        NormalMode = 8,
+        Online = 9,
+        Waiting = 10,
+        WaitingKeyInsert = 11,
     }
 }

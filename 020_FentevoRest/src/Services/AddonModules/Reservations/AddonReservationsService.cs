@@ -9,7 +9,7 @@ using PT = Fentevo.Application.TA;
 using PS = Fentevo.Application.Services;
 using Fentevo.Domain.AddonReservations;
 using System.Linq;
-using Fentevo.Domain.AdminRight;
+using static Fentevo.Domain.AdminRight;
 using Fentevo.Application.Managers;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.DAL;

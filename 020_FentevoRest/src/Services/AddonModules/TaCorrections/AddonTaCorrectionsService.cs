@@ -5,7 +5,7 @@ using System.ServiceModel;
 using System.ServiceModel.Web;
 using Fentevo.DAL.DBManager;
 using Fentevo.Domain;
-using Fentevo.Domain.AdminRight;
+using static Fentevo.Domain.AdminRight;
 using Fentevo.Domain.TA;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.ExtentionMethods;

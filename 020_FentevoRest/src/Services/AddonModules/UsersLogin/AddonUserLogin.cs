@@ -28,7 +28,7 @@ using Fentevo.FentevoLib.Utils;
 using AttendanceEventToAttendance = Fentevo.Rest.Services.AdminModules.Worktimes.AttendanceEventToAttendance;
 using System.ComponentModel;
 using System.Globalization;
-using Fentevo.Domain.AdminRight;
+using static Fentevo.Domain.AdminRight;
 using System.ServiceModel;
 using Fentevo.Domain.Mails;
 using Fentevo.Rest.Services.UserModules.PermitService;

@@ -1,6 +1,6 @@
 using System.Xml.Serialization;
 using System.Collections.Generic;
-using Fentevo.Domain.AdminRight;
+using static Fentevo.Domain.AdminRight;
 
 namespace Fentevo.Rest.Services.AddonModules.UsersLogin
 {

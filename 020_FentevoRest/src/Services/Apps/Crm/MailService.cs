@@ -6,7 +6,7 @@ using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.Repositories.Crm;
 using Fentevo.DAL;
-using Fentevo.Domain.AdminRight;
+using static Fentevo.Domain.AdminRight;
 using Fentevo.Domain.Mail;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;

@@ -9,7 +9,7 @@ using Fentevo.Application.Managers;
 using Fentevo.DAL;
 using Fentevo.Application.Repositories.Crm;
 using DAL.DBManager;
-using Fentevo.Domain.AdminRight;
+using static Fentevo.Domain.AdminRight;
 using Fentevo.Domain.Crm;
 using Fentevo.Application.Logger;
 using Fentevo.FentevoLib.Logger;

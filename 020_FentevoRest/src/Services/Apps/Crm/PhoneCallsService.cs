@@ -11,7 +11,7 @@ using Fentevo.Application.Repositories.Crm;
 using Fentevo.DAL;
 using DAL.DBManager;
 using Fentevo.Domain.Crm;
-using Fentevo.Domain.AdminRight;
+using static Fentevo.Domain.AdminRight;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.Application.Logger;
 

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using Fentevo.FentevoLib.Logger;
 using System.ServiceModel;
 using Fentevo.Application.Managers;
-using Fentevo.Domain.AdminRight;
+using static Fentevo.Domain.AdminRight;
 using Fentevo.FentevoLib.Utils;
 using MimeKit.Utils;
 using System.Linq;

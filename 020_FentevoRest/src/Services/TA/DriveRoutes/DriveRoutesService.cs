@@ -3,7 +3,7 @@ using Fentevo.Application.Repositories;
 using Fentevo.Application.Repositories.TA;
 using Fentevo.DAL;
 using Fentevo.Domain;
-using Fentevo.Domain.AdminRight;
+using static Fentevo.Domain.AdminRight;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.Rest.Shared.Requests;
 using Fentevo.Rest.Shared.Responses;

@@ -6,7 +6,7 @@ using Fentevo.Application.Repositories;
 using Fentevo.Application.Services;
 using Fentevo.DAL;
 using Fentevo.Domain;
-using Fentevo.Domain.AdminRight;
+using static Fentevo.Domain.AdminRight;
 using Fentevo.Domain.TA;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Translations;

@@ -19,7 +19,7 @@ using Fentevo.Application.Repositories;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories.TA;
 using Fentevo.Application.TA;
-using Fentevo.Domain.AdminRight;
+using static Fentevo.Domain.AdminRight;
 using Fentevo.Domain.Lunch;
 using Fentevo.Application.Repositories.Lunch;
 

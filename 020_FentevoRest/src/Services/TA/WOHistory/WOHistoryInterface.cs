@@ -12,7 +12,7 @@ using Fentevo.Domain;
 using Fentevo.Domain.TA;
 using Fentevo.Application.Repositories.TA;
 using Fentevo.FentevoLib.Definitions;
-using Fentevo.Domain.AdminRight;
+using static Fentevo.Domain.AdminRight;
 using System.Transactions;
 
 namespace Fentevo.Rest.Services.TA.WOHistory

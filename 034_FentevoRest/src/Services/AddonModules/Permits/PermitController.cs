@@ -9,7 +9,7 @@ using System.Linq;
 using System.Text;
 using Fentevo.Application.Repositories;
 using Fentevo.Domain;
-using Fentevo.Domain.AdminRight;
+using static Fentevo.Domain.AdminRight;
 using System.IO;
 using Fentevo.DAL;
 using Fentevo.Application.Repositories.TA;

@@ -27,7 +27,7 @@ using Fentevo.FentevoLib.Translations;
 using System.Runtime.ConstrainedExecution;
 using Fentevo.FentevoLib.ExtentionMethods;
 using System.ComponentModel.DataAnnotations;
-using Fentevo.Domain.AdminRight;
+using static Fentevo.Domain.AdminRight;
 using MimeKit;
 
 namespace Fentevo.Rest.Services.AddonModules.PresenceAnnounces

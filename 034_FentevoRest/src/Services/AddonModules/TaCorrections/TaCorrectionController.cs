@@ -2,7 +2,7 @@ using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.Repositories.TA;
 using Fentevo.Domain;
-using Fentevo.Domain.AdminRight;
+using static Fentevo.Domain.AdminRight;
 using Fentevo.Domain.HardwareEvents;
 using Fentevo.Domain.TA;
 using Fentevo.Domain.Timetable;

@@ -8,7 +8,7 @@ using Fentevo.Application.Repositories.WebAutomation.Models;
 using Fentevo.CustomCryptoKeys;
 using Fentevo.DAL;
 using Fentevo.Domain;
-using Fentevo.Domain.AdminRight;
+using static Fentevo.Domain.AdminRight;
 using Fentevo.DomainMaps;
 using Fentevo.DomainMaps.Filters;
 using Fentevo.FentevoLib.Definitions;

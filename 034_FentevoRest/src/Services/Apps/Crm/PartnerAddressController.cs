@@ -4,7 +4,7 @@ namespace Fentevo.Rest.Services.Apps.Crm
     using Fentevo.Application.Repositories.Crm;
     using Fentevo.DAL;
     using Fentevo.Domain;
-    using Fentevo.Domain.AdminRight;
+    using static Fentevo.Domain.AdminRight;
     using Fentevo.Domain.Crm;
     using Fentevo.FentevoLib.Definitions;
     using Fentevo.FentevoLib.Logger;

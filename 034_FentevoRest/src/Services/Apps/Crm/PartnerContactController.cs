@@ -3,7 +3,7 @@ using Fentevo.Application.Repositories.Crm;
 using Fentevo.DAL;
 using Fentevo.DAL.Managers;
 using Fentevo.Domain;
-using Fentevo.Domain.AdminRight;
+using static Fentevo.Domain.AdminRight;
 using Fentevo.Domain.Crm;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;

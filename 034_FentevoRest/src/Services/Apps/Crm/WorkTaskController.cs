@@ -8,7 +8,7 @@ using Fentevo.Application.Repositories;
 using Fentevo.Application.Repositories.Crm;
 using Fentevo.DAL;
 using Fentevo.Domain;
-using Fentevo.Domain.AdminRight;
+using static Fentevo.Domain.AdminRight;
 using Fentevo.Domain.Crm;
 using Fentevo.Domain.Mail;
 using Fentevo.DomainMaps;

@@ -4,7 +4,7 @@ using Fentevo.Application.Repositories.Lunch;
 using Fentevo.Application.Repositories.TA;
 using Fentevo.Application.TA;
 using Fentevo.Domain;
-using Fentevo.Domain.AdminRight;
+using static Fentevo.Domain.AdminRight;
 using Fentevo.Domain.Lunch;
 using Fentevo.Domain.TA;
 using Fentevo.DomainMapper;

@@ -1,7 +1,7 @@
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Domain;
-using Fentevo.Domain.AdminRight;
+using static Fentevo.Domain.AdminRight;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.Rest.Controllers;
 using Fentevo.Rest.Extensions;

@@ -8,7 +8,7 @@ using Fentevo.Application.TA.DataTypes;
 using Fentevo.DAL;
 using Fentevo.DataTypes;
 using Fentevo.Domain;
-using Fentevo.Domain.AdminRight;
+using static Fentevo.Domain.AdminRight;
 using Fentevo.Domain.TA;
 using Fentevo.DomainMapper;
 using Fentevo.DomainMaps;

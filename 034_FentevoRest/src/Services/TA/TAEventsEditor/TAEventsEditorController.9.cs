@@ -9,7 +9,7 @@ using Fentevo.Application.TA;
 using Fentevo.Application.TA.DataTypes;
 using Fentevo.DAL;
 using Fentevo.Domain;
-using Fentevo.Domain.AdminRight;
+using static Fentevo.Domain.AdminRight;
 using Fentevo.Domain.EventNumbers;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Utils;

@@ -22,6 +22,18 @@ public enum Responses
     MissingConfirmationCode         ,
     MissingSmartHubName				   ,
     UserDoesNotExist					,
-    UnableToSendMail					
+    UnableToSendMail,					
     
-}
+    DatabaseConnectionFailed = 16,
+    DatabaseError = 17,
+    DeserializationError = 18,
+    EmptyResponse = 19,
+    InvalidResponse = 20,
+    InvalidStepUserInformatin = 21,
+    NotConnected = 22,
+    OK = 23,
+    OperationFailed = 24,
+    ParsingError = 25,
+    UnexpectedError = 26,
+    WrongProgramVersion = 27,
+    }
