@@ -16,6 +16,7 @@ using Fentevo.FentevoLib.Translations;
 using GemBox.Spreadsheet;
 using PelmeRia;
 using Fentevo.Application.Reporting;
+using Fentevo.DomainMapper;
 
 
 namespace DrameLio

@@ -17,10 +17,11 @@ using Fentevo.FentevoLib;
 using PelmeRia;
 using PelmeRia.Helpers;
 using PelmeRia.Manager;
-using FentevoObject = Fentevo.Domain.FentevoObject;
+using FentevoObject = Fentevo.DomainMapper.FentevoObject;
 using Fentevo.Application.Managers.Api;
 using System.Text.RegularExpressions;
 using Fentevo.Application;
+using Fentevo.DomainMapper;
 
 namespace DrameLio
 {

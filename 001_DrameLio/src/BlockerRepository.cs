@@ -8,6 +8,7 @@ using Castle.ActiveRecord;
 using Fentevo.Application;
 using Fentevo.Application.Repositories;
 using Com.StellmanGreene.CSVReader;
+using Fentevo.DomainMapper;
 
 namespace DrameLio
 {

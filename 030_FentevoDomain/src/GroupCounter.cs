@@ -1,6 +1,7 @@
 using System;
 using System.Xml.Serialization;
 using Castle.ActiveRecord;
+using FentevoObject = Fentevo.DomainMapper.FentevoObject;
 
 namespace Fentevo.Domain
 {

@@ -9,11 +9,5 @@ namespace Fentevo.Domain
         Department = 1,
     }
     
-    /// <summary>
-    /// Minimal contract for records kept in the collection cache.
-    /// </summary>
-    public interface IFentevoObject {
-		int Id {get; set;}
-		bool Deleted {get; set;}
-	}
+    // IFentevoObject (Id, Deleted) is Fentevo.DomainMapper.IFentevoObject (007), which the domain classes implement.
 }

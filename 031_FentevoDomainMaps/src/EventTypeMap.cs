@@ -4,6 +4,7 @@ using Fentevo.Domain;
 using System.Data;
 using System.Data.Common;
 using Utils;
+using Fentevo.DomainMapper;
 namespace Fentevo.DomainMaps
 {
 public class EventTypeMap

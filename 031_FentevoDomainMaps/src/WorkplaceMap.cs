@@ -6,6 +6,7 @@ using System.Data.Common;
 using Fentevo.Domain;
 
 using Fentevo.DAL;
+using Fentevo.DomainMapper;
 
 namespace Fentevo.DomainMaps
 {

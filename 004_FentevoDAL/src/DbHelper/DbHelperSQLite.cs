@@ -10,7 +10,7 @@ using Fentevo.DomainMapper.ModelData;
 
 namespace Fentevo.DAL.DbHelper
 {
-    public class DbHelperSQLite : DbHelperBase, IDbHelper
+    public class DbHelperSQLite : DbHelperBase<SQLiteConnection>, IDbHelper
     {
         readonly IMessageLog log = MessageLogFactory.GetMessageLogger(typeof(DbHelperSQLite), "");
 
@@ -44,7 +44,7 @@ namespace Fentevo.DAL.DbHelper
             return DbType.Boolean;
         }
 
-        public IsolationLevel GetDbIsolationLevel()
+        public override IsolationLevel GetDbIsolationLevel()
         {
             return IsolationLevel.Serializable;
         }
@@ -54,56 +54,7 @@ namespace Fentevo.DAL.DbHelper
             return "last_insert_rowid()";
         }
 
-        DbConnection IDbHelper.GetConnectionObject()
-        {
-            return base.GetConnectionObject();
-        }
-
-        public IDisposable GetConnection()
-        {
-            if (dbContext == null)
-            {
-                dbContext = new DbContext();
-            }
-
-            // The context holds at most one open connection. A nested caller gets an
-            // EmptyDisposable, so disposing it leaves the outer connection open; only the caller
-            // that opened the connection closes it.
-            if (dbContext.hasConnection)
-            {
-                return new EmptyDisposable();
-            }
-            else
-            {
-                // if not opened, then open the _nativeConnection
-                SQLiteConnection connection = new SQLiteConnection(connectionString);
-                dbContext.Connection = connection;
-                // The handler is attached before Open so that disposing the connection always
-                // clears hasConnection. Without it the next GetConnection would hand out an
-                // EmptyDisposable for a connection that is already closed.
-                connection.Disposed += new EventHandler(OnDbConnectionDisposed);
-
-                connection.Open();
-                // The flag is set only after Open succeeds. If Open throws, the context still
-                // references the new connection but hasConnection stays false, so the next call
-                // tries again.
-                dbContext.hasConnection = true;
-
-                return connection;
-            }
-        }
-
-        /// <summary>
-        /// Runs when the outer using block disposes the connection returned by GetConnection; it
-        /// resets the context so the next call opens a new connection.
-        /// </summary>
-        public void OnDbConnectionDisposed(Object sender, EventArgs e)
-        {
-            dbContext.Connection.Close();
-            dbContext.hasConnection = false;
-        }
-
-        DbCommand IDbHelper.CreateCommand()
+        FentevoCommand IDbHelper.CreateCommand()
         {
             return base.CreateCommand();
         }
@@ -185,9 +136,41 @@ namespace Fentevo.DAL.DbHelper
                 ")"});
         }
 
-        int IDbHelper.ExecuteInsert(DbCommand command)
+        int IDbHelper.ExecuteInsert(FentevoCommand command, Type domainType)
         {
-            return base.ExecuteInsert(command);
+            return base.ExecuteInsert(command, domainType);
+        }
+
+        /// <summary>
+        /// CAST to INTEGER drops the fraction toward zero: 2.7 gives 2 and -2.7 gives -2.
+        /// </summary>
+        public string CreateTruncate(string number)
+        {
+            return "CAST(" + number + " AS INTEGER)";
+        }
+
+        /// <summary>
+        /// Starts from January 1st of the year and adds month-1 months and day-1 days, so parts out
+        /// of range roll over: month 13 lands in January of the next year.
+        /// </summary>
+        public string CreateDate(string year, string month, string day)
+        {
+            return "date(printf('%04d-01-01', " + year + "), '+' || ((" + month + ") - 1) || ' months', '+' || ((" + day + ") - 1) || ' days')";
+        }
+
+        public string CreateYear(string date)
+        {
+            return "CAST(strftime('%Y', " + date + ") AS INTEGER)";
+        }
+
+        public string CreateMonth(string date)
+        {
+            return "CAST(strftime('%m', " + date + ") AS INTEGER)";
+        }
+
+        public string CreateDay(string date)
+        {
+            return "CAST(strftime('%d', " + date + ") AS INTEGER)";
         }
 
         public bool CheckVersion()
@@ -200,9 +183,9 @@ namespace Fentevo.DAL.DbHelper
 
             // The three schema snapshots are read once, under a single connection. Columns and
             // indexes added later in this method are not reflected in them.
-            using (GetConnection())
+            using (FentevoConnection holder = GetConnection())
             {
-                DbConnection connection = base.GetConnectionObject();
+                DbConnection connection = holder.Connection;
 
                 tablesShemaInfo = connection.GetSchema("Tables");
                 columnsShemaInfo = connection.GetSchema("Columns");
@@ -352,7 +335,7 @@ namespace Fentevo.DAL.DbHelper
                         sql += Mapper.GetPropertyCreate(property);
                         using (GetConnection())
                         {
-                            using(DbCommand command = base.CreateCommand())
+                            using(FentevoCommand command = base.CreateCommand())
                             {
                                 command.CommandText = sql;
                                 // Schema changes use the extended timeout instead of the normal
@@ -379,7 +362,7 @@ namespace Fentevo.DAL.DbHelper
 
                         using (GetConnection())
                         {
-                            using (DbCommand command = base.CreateCommand())
+                            using (FentevoCommand command = base.CreateCommand())
                             {
                                 command.CommandText = Mapper.MakeSQLCreateIndex(table, "", index);
                                 command.CommandTimeout = extendedDatabaseTimeout;
@@ -398,7 +381,7 @@ namespace Fentevo.DAL.DbHelper
 
                 using (GetConnection())
                 {
-                    using(DbCommand command = base.CreateCommand())
+                    using(FentevoCommand command = base.CreateCommand())
                     {
                         List<string> sql = Mapper.MakeSQLCreateTable(table, "");
 

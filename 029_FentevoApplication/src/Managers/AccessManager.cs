@@ -4,6 +4,7 @@ using System.Linq;
 using Fentevo.Domain;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.TA;
+using Fentevo.DomainMapper;
 
 namespace Fentevo.Application.Managers
 {

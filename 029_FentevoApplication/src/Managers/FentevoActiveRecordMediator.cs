@@ -9,6 +9,9 @@ using Fentevo.Domain;
 using System.Linq;
 using System.Reflection;
 using Fentevo.FentevoLib.Definitions;
+using Fentevo.DomainMapper;
+using PrimaryKeyAttribute = Castle.ActiveRecord.PrimaryKeyAttribute;
+using PropertyAttribute = Castle.ActiveRecord.PropertyAttribute;
 
 namespace Fentevo.Application.Managers
 {

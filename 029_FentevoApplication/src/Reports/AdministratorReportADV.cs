@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using Fentevo.FentevoLib;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
+using Fentevo.DomainMapper;
 
 namespace Fentevo.Application.Reports
 {

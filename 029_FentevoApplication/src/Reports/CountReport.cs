@@ -9,6 +9,7 @@ using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Utils;
+using Fentevo.DomainMapper;
 
 namespace Fentevo.Application.Reports {
 	/// <summary>

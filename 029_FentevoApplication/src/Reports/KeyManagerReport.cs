@@ -13,6 +13,7 @@ using Siberix.Report;
 using Siberix.Report.Grid;
 using Siberix.Report.Section;
 using Siberix.Report.Text;
+using Fentevo.DomainMapper;
 
 namespace Fentevo.Application.Reports
 {

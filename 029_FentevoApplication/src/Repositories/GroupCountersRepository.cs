@@ -2,6 +2,7 @@ using Fentevo.Domain;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Fentevo.DomainMapper;
 
 namespace Fentevo.Application.Repositories
 {

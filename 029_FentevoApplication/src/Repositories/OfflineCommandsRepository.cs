@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Fentevo.Domain;
+using Fentevo.DomainMapper;
 
 namespace Fentevo.Application.Repositories
 {

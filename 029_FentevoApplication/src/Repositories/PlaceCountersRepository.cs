@@ -1,6 +1,7 @@
 using Fentevo.Domain;
 using System.Collections.Generic;
 using System.Linq;
+using Fentevo.DomainMapper;
 using DomainMapper = Fentevo.DomainMapper;
 
 namespace Fentevo.Application.Repositories;

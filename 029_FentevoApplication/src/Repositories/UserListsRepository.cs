@@ -3,6 +3,7 @@ using Fentevo.DomainMaps;
 using Fentevo.FentevoLib.Logger;
 using System.Collections.Generic;
 using System.Linq;
+using Fentevo.DomainMapper;
 
 namespace Fentevo.Application.Repositories
 {

@@ -20,6 +20,7 @@ using PelmeRia.FENVIRO.Operations;
 using PelmeRia.Manager;
 using PelmeRia.Res;
 using Fentevo.Application.Repositories;
+using Fentevo.DomainMapper;
 
 namespace Fentevo.Application.Services
 {

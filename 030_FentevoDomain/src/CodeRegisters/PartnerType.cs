@@ -1,3 +1,4 @@
+using Fentevo.DomainMapper;
 namespace Fentevo.Domain.CodeRegisters
 {
     //Typ partnera

@@ -5,6 +5,7 @@ using Fentevo.Domain;
 using Fentevo.Rest.Services.Users;
 using Fentevo.Rest.Shared.Responses;
 using Microsoft.AspNetCore.Mvc;
+using Fentevo.DomainMapper;
 
 namespace Fentevo.Rest.Controllers
 {

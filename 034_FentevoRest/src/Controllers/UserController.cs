@@ -16,6 +16,7 @@ using Fentevo.Domain;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.Application.Managers;
+using Fentevo.DomainMapper;
 
 namespace Fentevo.Rest.Controllers
 {

@@ -18,6 +18,7 @@ using Fentevo.Rest.Jct;
 using Fentevo.FentevoLib.Definitions;
 using System.Web;
 using System.Collections.Generic;
+using Fentevo.DomainMapper;
 
 namespace Fentevo.Rest.Services.Http
 {

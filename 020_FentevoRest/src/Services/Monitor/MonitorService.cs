@@ -16,6 +16,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Fentevo.DomainMapper;
 using EventProcessors = Fentevo.Application.EventProcessors;
 
 namespace Fentevo.Rest.Services.Monitor

@@ -17,6 +17,7 @@ using Jantard.Shared.Services.Lunch.Response;
 using Fentevo.Application.Managers.DeviceSDK.Request;
 using Fentevo.Domain.Lunch;
 using Fentevo.Rest.Places.Requests;
+using Fentevo.DomainMapper;
 
 namespace Fentevo.Rest.Services.Places
 {

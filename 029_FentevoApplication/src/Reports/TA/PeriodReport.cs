@@ -19,6 +19,7 @@ using Fentevo.Application.TA.DataTypes;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Utils;
+using Fentevo.DomainMapper;
 
 namespace Fentevo.Application.Reports.TA
 {

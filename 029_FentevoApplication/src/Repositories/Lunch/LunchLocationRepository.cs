@@ -4,6 +4,7 @@ using Fentevo.Domain;
 using static Fentevo.Domain.AdminRight;
 using Fentevo.Domain.Lunch;
 using Fentevo.DomainMaps;
+using Fentevo.DomainMapper;
 
 namespace Fentevo.Application.Repositories.Lunch;
 

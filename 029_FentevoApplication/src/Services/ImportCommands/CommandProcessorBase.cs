@@ -3,6 +3,7 @@ using Fentevo.FentevoLib.Definitions;
 using Fentevo.Application.Repositories;
 using Fentevo.Domain;
 using Fentevo.Domain.TA;
+using Fentevo.DomainMapper;
 
 namespace Fentevo.Application.Services.ImportCommands
 {

@@ -12,6 +12,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
+using Fentevo.DomainMapper;
 
 namespace Fentevo.Application.Services.SmartHubCommandProcessors
 {

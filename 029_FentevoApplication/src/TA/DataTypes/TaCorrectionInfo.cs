@@ -1,6 +1,7 @@
 using System.Xml.Serialization;
 using System;
 using Fentevo.Domain.TA;
+using Fentevo.DomainMapper;
 
 namespace Fentevo.Application.TA.DataTypes
 {

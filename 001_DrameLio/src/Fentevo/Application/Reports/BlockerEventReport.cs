@@ -8,6 +8,7 @@ using Fentevo.Application.Repositories;
 using Fentevo.Application;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Logger;
+using Fentevo.DomainMapper;
 
 namespace Fentevo.Application.Reports
 {

@@ -12,6 +12,7 @@ using Fentevo.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Fentevo.DomainMapper;
 
 namespace Fentevo.Rest.Services.Apps.Crm
 {

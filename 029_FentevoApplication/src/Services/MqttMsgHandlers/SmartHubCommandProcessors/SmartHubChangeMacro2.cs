@@ -8,6 +8,7 @@ using Fentevo.SmartHub.Services.SmartHubCommandProcessors;
 using PelmeRia;
 using PelmeRia.Definitions;
 using System.Text.Json;
+using Fentevo.DomainMapper;
 
 namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
 {

@@ -1,6 +1,7 @@
 using Fentevo.Domain.TA;
 using System;
 using System.Xml.Serialization;
+using Fentevo.DomainMapper;
 
 namespace Fentevo.Application.TA.DataTypes {
     /// <summary>

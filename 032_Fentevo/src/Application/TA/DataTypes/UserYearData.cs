@@ -1,4 +1,5 @@
 using System.Xml.Serialization;
+using Fentevo.DomainMapper;
 
 namespace Fentevo.Application.TA.DataTypes
 {

@@ -21,6 +21,7 @@ using Microsoft.AspNetCore.Mvc;
 using UserCard = Fentevo.Domain.UserCard;
 
 using PelmeRia;
+using Fentevo.DomainMapper;
 
 namespace Fentevo.Rest.Services.TA.TAEventsEditor;
 

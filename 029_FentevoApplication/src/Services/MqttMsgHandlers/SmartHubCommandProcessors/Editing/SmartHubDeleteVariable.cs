@@ -6,6 +6,7 @@ using Fentevo.FentevoLib.Utils;
 using Fentevo.Models.Cloud;
 using Fentevo.SmartHub.Services.SmartHubCommandProcessors;
 using System;
+using Fentevo.DomainMapper;
 
 namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors.Editing
 {
