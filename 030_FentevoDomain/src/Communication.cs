@@ -4,7 +4,6 @@ using System;
 using System.Xml.Serialization;
 using System.Collections.Generic;
 using PelmeRia;
-using PelmeRia.Definitions.Events;
 
 namespace Fentevo.Domain
 {

@@ -687,14 +687,7 @@ namespace Fentevo.Domain
         SUPPORT_PLC = 36,
     }
 
-    /// <summary>
-    ///     Статус на корисникот во однос на остварунвање на повластницата
-    /// </summary>
-    public enum PriorityAtPlaceStatus
-    {
-        Inactive = 0,
-        Active = 1
-    }
+    // PriorityAtPlaceStatus stands in EventPriorityAtPlace.cs, with the stored numbers and a Deleted member.
 
     /// <summary>
     ///     Тип кој го дефинира почетнио ден

@@ -26,7 +26,7 @@ namespace Fentevo.Domain
         [Property(Default="0")]		
         public bool Deleted { get; set; }
         
-        [XmlIgnore]
+        [XmlIgnoreElement]
         [IgnoreDataMember]
         public bool EnableOnLoadFiltering = false;
     }

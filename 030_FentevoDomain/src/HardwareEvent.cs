@@ -38,7 +38,7 @@ namespace Fentevo.Domain
     [DataMember]
     public int EventId { get; set; }
 
-    [XmlIgnore]
+    [XmlIgnoreElement]
     [JsonIgnore]
     public bool IsTimeAttendance => EventNumbers.TAEvents.Contains( EventId );
 
@@ -186,7 +186,7 @@ namespace Fentevo.Domain
     [JsonIgnore]
     public string UserToken { get; set; }
 
-    [XmlIgnore]
+    [XmlIgnoreElement]
     [JsonIgnore]
     public User TokenUser { get; set; }
 
@@ -276,7 +276,7 @@ namespace Fentevo.Domain
       set => UserId = value;
     }
 
-    [XmlIgnore]
+    [XmlIgnoreElement]
     [Property( Index = "IX_HardwareEvents_UserId" )]
     [JsonIgnore]
     public int UserId { get; set; }
@@ -284,7 +284,7 @@ namespace Fentevo.Domain
     /// <summary>
     /// Each read does a new lookup. Callers checking User more than once repeat it.
     /// </summary>
-    [XmlIgnore]
+    [XmlIgnoreElement]
     [JsonIgnore]
     public User User => User.GetIfSet( UserId );
 
@@ -518,7 +518,7 @@ namespace Fentevo.Domain
     [DataMember]
     public int IOPin { get; set; }
 
-    [XmlIgnore]
+    [XmlIgnoreElement]
     [Property]
     [JsonIgnore]
     public DateTime FetchedTimestampUtc { get; set; }
@@ -528,7 +528,7 @@ namespace Fentevo.Domain
     [DataMember]
     public int AlarmNewState { get; set; }
 
-    [XmlIgnoreAttribute]
+    [XmlIgnoreAttributeAttribute]
     [Property( ForeignKey = typeof( OvertimeAnnounce ) )]
     [DataMember]
     public int? OvertimeAnnounceId { get; set; }
@@ -567,25 +567,25 @@ namespace Fentevo.Domain
     /// UTCOffset and DSTDelta are in minutes. Example: EventTime 10:00 with UTCOffset 60 and
     /// DSTDelta 60 gives 08:00 UTC.
     /// </summary>
-    [XmlIgnore]
+    [XmlIgnoreElement]
     [JsonIgnore]
     public DateTime UtcEventTime => EventTime.AddMinutes( -UTCOffset - DSTDelta );
 
     /// <summary>
     /// Duration in milliseconds after the event registration in which the event is considered "live"
     /// </summary>
-    [XmlIgnore]
+    [XmlIgnoreElement]
     [JsonIgnore]
     public const int LiveEventTimeout = 10000;
 
     /// <summary>
     /// This is negative when the event time lies ahead of the current UTC time.
     /// </summary>
-    [XmlIgnore]
+    [XmlIgnoreElement]
     [JsonIgnore]
     double LiveEventOffset => DateTime.UtcNow.Subtract( UtcEventTime ).TotalMilliseconds;
 
-    [XmlIgnore]
+    [XmlIgnoreElement]
     [JsonIgnore]
     public bool IsLiveEvent => LiveEventOffset < HardwareEvent.LiveEventTimeout;
 

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using PelmeRia;
-using FentevoWeb.Json;
 using System.Text.Json.Serialization;
 using Fentevo.DomainMapper;
 
@@ -30,7 +29,7 @@ namespace Fentevo.Domain
         [XmlAttribute("name"), Property()]
         public string Name { get; set; }
 
-        [XmlIgnore, Property()]
+        [XmlIgnoreElement, Property()]
         public PlaceTypes Type { get; set; }
 
 
@@ -52,7 +51,7 @@ namespace Fentevo.Domain
             }
         }
 
-        [XmlIgnore]
+        [XmlIgnoreElement]
         public List<Place> Places { get; set; }
 
         [Property(BelongsTo = typeof(Place)), XmlAttribute("parent")]
@@ -86,7 +85,7 @@ namespace Fentevo.Domain
             set { ConnectedReader = value; }
         }
 
-        [Property(), XmlIgnore]
+        [Property(), XmlIgnoreElement]
         /// <summary>
         /// Connected autoopen timetable
         /// </summary>
@@ -366,7 +365,7 @@ namespace Fentevo.Domain
             set { }
         }
 
-        [XmlIgnore]
+        [XmlIgnoreElement]
         public bool VirtualControllerNeedTableSend { get; set; }
 
         [XmlAttribute]

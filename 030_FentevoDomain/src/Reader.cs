@@ -45,7 +45,7 @@ namespace Fentevo.Domain
 
 
 
-        [XmlIgnore, Property()]
+        [XmlIgnoreElement, Property()]
         public int ConnectedPlace { get; set; }
 
 
@@ -98,7 +98,7 @@ namespace Fentevo.Domain
         /// <summary>
         /// Reader parameters and controller parameters that are belongs to this Reader
         /// </summary>
-        [XmlIgnore]
+        [XmlIgnoreElement]
         private List<ReaderParameter> _Parameters { get; set; }
 
         [XmlElement("parameter")]
@@ -130,7 +130,7 @@ namespace Fentevo.Domain
         /// <summary>
         /// Is this Finger reading device? (Finger reader or Finger reader in Controller)
         /// </summary>
-        [XmlIgnore]
+        [XmlIgnoreElement]
         public bool IsFingerReader
         {
             get {
@@ -154,7 +154,7 @@ namespace Fentevo.Domain
         /// <summary>
         /// Is this protocol bus? (This reader can be connected to other readers)
         /// </summary>
-        [XmlIgnore]
+        [XmlIgnoreElement]
         public bool IsProtocolBus
         {
             get
@@ -174,7 +174,7 @@ namespace Fentevo.Domain
             }
         }
 
-        [XmlIgnore]
+        [XmlIgnoreElement]
         public byte Tag
         {
             get {
@@ -213,7 +213,7 @@ namespace Fentevo.Domain
         }
 
 
-        [XmlIgnore]
+        [XmlIgnoreElement]
         public byte CardType
         {
             get {

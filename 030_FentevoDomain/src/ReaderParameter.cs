@@ -2,10 +2,8 @@ using System.Xml.Serialization;
 using Fentevo.FentevoLib;
 using System.Xml;
 using Fentevo.DomainMapper;
-using FentevoWeb.Json;
 using System.Text.Json.Serialization;
 using Fentevo.FentevoLib.ExtentionMethods;
-using FentevoWeb.ExtentionMethods;
 
 namespace Fentevo.Domain
 {

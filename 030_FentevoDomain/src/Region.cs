@@ -1,7 +1,6 @@
 using Fentevo.FentevoLib;
 using System;
 using System.Xml.Serialization;
-using FentevoWeb.Json;
 using System.Text.Json.Serialization;
 using Fentevo.DomainMapper;
 

@@ -22,7 +22,7 @@ namespace Fentevo.Domain
         /// <summary>
         /// Only the stored Value keeps the real text. XML and JSON both go through ProtectedValue.
         /// </summary>
-        [XmlIgnore]
+        [XmlIgnoreElement]
         [JsonIgnore]
         [Property]
         public string Value { get; set; }
@@ -39,7 +39,7 @@ namespace Fentevo.Domain
             set => Value = IsProtected(value) ? Value : value;
         }
 
-        [XmlIgnore]
+        [XmlIgnoreElement]
         [JsonIgnore]
         [Property(ColumnType = "StringClob")]
         public string ExtendedValue { get; set; }

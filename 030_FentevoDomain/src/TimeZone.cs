@@ -1,4 +1,3 @@
-using Fentevo.Domain.Logging;
 using Fentevo.DomainMapper;
 using System;
 

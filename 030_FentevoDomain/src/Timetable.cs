@@ -1,5 +1,4 @@
 using Fentevo.DomainMapper;
-using Fentevo.Domain.Logging;
 using System;
 using System.Data.Common;
 using System.Text.Json.Serialization;

@@ -1,5 +1,4 @@
 using Fentevo.DomainMapper;
-using Fentevo.Domain.Logging;
 using System.Text.Json.Serialization;
 using System.Xml.Serialization;
 

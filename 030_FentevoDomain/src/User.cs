@@ -29,7 +29,7 @@ namespace Fentevo.Domain
         /// Created separately for every instance and never serialized. Clone shares this same
         /// object between the original and the copy.
         /// </summary>
-        [XmlIgnore] public ObjectLocker Locker = new ObjectLocker();
+        [XmlIgnoreElement] public ObjectLocker Locker = new ObjectLocker();
 
         [XmlAttribute]
         [Property]
@@ -156,7 +156,7 @@ namespace Fentevo.Domain
         /// Keeps only the low 32 bits of a numeric card, so "4294967297" (2^32 + 1) gives "1".
         /// Returns null when the card is empty, has non-digits or is larger than ulong.
         /// </summary>
-        [XmlIgnore]
+        [XmlIgnoreElement]
         public string CardTruncated
         {
             get
@@ -233,7 +233,7 @@ namespace Fentevo.Domain
         [Property(Default="0")]
         public int DynamicAccess { set; get; }
 
-        [XmlIgnore]
+        [XmlIgnoreElement]
         [Property(Default = "0")]
         public int LastEventId { get; set; }
 
@@ -268,7 +268,7 @@ namespace Fentevo.Domain
         /// Never written to XML directly; it leaves only through ProtectedPassword, which decides
         /// whether it is masked.
         /// </summary>
-        [XmlIgnore]
+        [XmlIgnoreElement]
         [Property]
         public string Password { get; set; }
 
@@ -488,7 +488,7 @@ namespace Fentevo.Domain
         /// Set by the caller before serializing to choose between masked and plain passwords. It is
         /// not serialized itself, so it is false after deserialization.
         /// </summary>
-        [XmlIgnore]
+        [XmlIgnoreElement]
         public bool isExport { get; set; }
 
         public override string ToString()

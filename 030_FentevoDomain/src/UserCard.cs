@@ -74,7 +74,7 @@ namespace Fentevo.Domain
         /// Keeps the low 32 bits of a numeric card, e.g. 4294967297 gives "1"; returns null when
         /// Card does not parse as UInt64.
         /// </summary>
-        [XmlIgnore]
+        [XmlIgnoreElement]
         public String CardTruncated
         {
             get
@@ -164,7 +164,7 @@ namespace Fentevo.Domain
         /// Keypad entries show the Card value alone, otherwise the description is prefixed with " -
         /// ".
         /// </summary>
-        [XmlIgnore, JsonIgnore]
+        [XmlIgnoreElement, JsonIgnore]
         public String LongDescription
         {
             get
@@ -181,7 +181,7 @@ namespace Fentevo.Domain
             }
         }
 
-        [XmlIgnore, JsonIgnore]
+        [XmlIgnoreElement, JsonIgnore]
         public String CardIcon
         {
             get

@@ -1,5 +1,6 @@
 using Fentevo.DomainMapper;
 using System.Runtime.Serialization;
+using VeloceRezije.DynamicEnumerations.Types;
 
 namespace Fentevo.Domain
 {

@@ -45,7 +45,7 @@ namespace Fentevo.Domain
 			}
 		}
 
-		[XmlIgnore]
+		[XmlIgnoreElement]
 		public System.Collections.Generic.IList<ViewObject> Objects
 		{
 			get

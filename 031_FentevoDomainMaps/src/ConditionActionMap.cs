@@ -10,7 +10,6 @@ namespace Fentevo.DomainMaps
 	using Fentevo.FentevoLibEX;
 	using Fentevo.FentevoLib;
 	using Fentevo.FentevoLib.Definitions;
-	using DAL;
 	using DomainMapper;
     /// <summary>
     /// Static data mapper for ConditionAction rows; every statement is assembled from the SQL

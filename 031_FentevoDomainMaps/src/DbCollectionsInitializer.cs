@@ -1,8 +1,5 @@
-using Cacheer;
 using Fentevo.Domain;
 using Fentevo.Domain.CodeRegisters;
-using Fentevo.Domain.Fabric;
-using Fentevo.Domain.StockStates;
 using Fentevo.DomainMapper;
 
 namespace Fentevo.DomainMaps

@@ -6,7 +6,6 @@ using System.Text;
 
 using Fentevo.Domain.CodeRegisters;
 using Fentevo.DAL;
-using Cacheer;
 using Fentevo.DomainMapper;
 
 namespace Fentevo.DomainMaps

@@ -1,4 +1,3 @@
-using DAL;
 using Fentevo.DAL;
 using Fentevo.Domain;
 using log4net;

@@ -1,9 +1,7 @@
 using Fentevo.DAL;
-using Fentevo.Definitions;
 using Fentevo.Domain;
 using System.Data;
 using System.Data.Common;
-using Utils;
 using Fentevo.DomainMapper;
 namespace Fentevo.DomainMaps
 {

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using Domain.Shared;
-using DAL;
 using DomainMapper;
 
 /// <summary>

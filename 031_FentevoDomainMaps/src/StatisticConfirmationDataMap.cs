@@ -5,7 +5,6 @@ using Fentevo.Domain.TA;
 using Fentevo.FentevoLib;
 using Fentevo.DAL;
 using Fentevo.FentevoLib.Definitions;
-using DAL;
 using System.Data.Common;
 using Fentevo.Domain;
 

@@ -4,9 +4,7 @@ using System.Collections.Generic;
 
 using Fentevo.DAL;
 using Fentevo.DomainMapper;
-using DAL;
 using Fentevo.Utils.DateUtils;
-using Fentevo.Utils;
 using Fentevo.Domain.TA;
 
 namespace Fentevo.DomainMaps

@@ -5,7 +5,6 @@ using System.Data.Common;
 using System.Linq;
 using log4net;
 using Fentevo.FentevoLib.Definitions;
-using DAL;
 using Fentevo.DAL;
 using Fentevo.Domain;
 using Fentevo.Domain.Crm;

@@ -68,7 +68,7 @@ namespace Fentevo.Domain.TA
         /// <summary>
         /// Report template file.
         /// </summary>
-        [XmlIgnore]
+        [XmlIgnoreElement]
         [Property(ColumnType = "BinaryBlob")]
         public byte [] TemplateFile { get; set; }
 

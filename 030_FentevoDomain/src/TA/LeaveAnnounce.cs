@@ -134,11 +134,11 @@ namespace Fentevo.Domain.TA
         /// IcsGuid and IcsSequence are stored but omitted from XML; IcsSequence is nullable so a
         /// missing calendar sequence differs from zero.
         /// </summary>
-        [XmlIgnoreAttribute()]
+        [XmlIgnoreAttributeAttribute()]
         [Property()]
         public string IcsGuid { get; set; }
 
-        [XmlIgnoreAttribute()]
+        [XmlIgnoreAttributeAttribute()]
         [Property()]
         public int? IcsSequence { get; set; }
     }

@@ -226,14 +226,14 @@ namespace Fentevo.Domain.TA
         /// <summary>
         /// Unique identifier for iCalendar
         /// </summary>
-        [XmlIgnore()]
+        [XmlIgnoreElement()]
         [Property()]
         public string IcsGuid { get; set; }
 
         /// <summary>
         /// Incremental part of unique identifier for iCalendar
         /// </summary>
-        [XmlIgnore()]
+        [XmlIgnoreElement()]
         [Property()]
         public int? IcsSequence { get; set; }
 

@@ -125,7 +125,7 @@ namespace Fentevo.Domain.TA
         /// <summary>
         /// Not written to XML and not marked as a stored property.
         /// </summary>
-        [XmlIgnoreAttribute()]
+        [XmlIgnoreAttributeAttribute()]
         public int WoPercentSumTime { get; set; }
 
         [XmlAttribute("statid")]
