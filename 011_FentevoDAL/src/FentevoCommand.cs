@@ -31,6 +31,19 @@ namespace Fentevo.DAL
       this.Command.CommandTimeout = commandTimeout;
     }
 
+    /// <summary>
+    /// Creates a parameter with its name, type and value set, without adding it, so the caller can
+    /// prepare it for the dialect first. A null value becomes DBNull.Value.
+    /// </summary>
+    public DbParameter CreateParameter(string name, DbType dbType, object? value)
+    {
+      var dbParameter = this.CreateParameter();
+      dbParameter.ParameterName = name;
+      dbParameter.DbType = dbType;
+      dbParameter.Value = value ?? DBNull.Value;
+      return dbParameter;
+    }
+
     public void AddParameter(string name, DbType dbType, object? value)
     {
       var dbParameter = this.CreateParameter();

@@ -24,7 +24,7 @@ namespace Fentevo.Domain
     /// </summary>
     internal class XmlIgnoreAttribute : Attribute
     {
-        public XmlIgnoreAttributeAttribute()
+        public XmlIgnoreAttribute()
         {
             throw new Exception("XmlIgnore should not be used in Fentevo.Domain! Use XmlIgnoreElementAttribute or XmlIgnoreAttributeAttribute instead.");
         }

@@ -50,7 +50,7 @@ namespace Fentevo.Domain
       // contract are dropped and recomputed from EventId.
       get
       {
-        return EventType.GetOneByPropertyIfSet( "Code", EventId );
+        return FentevoObjectCollection<EventType>.GetOneByPropertyIfSet( "Code", EventId );
       }
       set
       {
@@ -65,7 +65,7 @@ namespace Fentevo.Domain
       {
         EventType eventObj;
         // An EventId with no matching EventType shows as its number.
-        if( (eventObj = EventType.GetOneByPropertyIfSet( "Code", EventId )) == null )
+        if( (eventObj = FentevoObjectCollection<EventType>.GetOneByPropertyIfSet( "Code", EventId )) == null )
         {
           return EventId.ToString();
         }
@@ -100,7 +100,7 @@ namespace Fentevo.Domain
       {
         var name = "";
         EventType eventObj;
-        if( (eventObj = EventType.GetOneByPropertyIfSet( "Code", EventId )) == null )
+        if( (eventObj = FentevoObjectCollection<EventType>.GetOneByPropertyIfSet( "Code", EventId )) == null )
         {
           name = EventId.ToString();
         }
@@ -140,7 +140,7 @@ namespace Fentevo.Domain
         // its number.
         if( this.Button == 0 ) return string.Empty;
 
-        var button = KeypadButton.GetOneByPropertyIfSet( "KeyCode", this.Button );
+        var button = FentevoObjectCollection<KeypadButton>.GetOneByPropertyIfSet( "KeyCode", this.Button );
 
         if( button == null )
         {
@@ -286,7 +286,7 @@ namespace Fentevo.Domain
     /// </summary>
     [XmlIgnoreElement]
     [JsonIgnore]
-    public User User => User.GetIfSet( UserId );
+    public User User => FentevoObjectCollection<User>.GetIfSet( UserId );
 
     [XmlAttribute( "userpicturesource" )]
     [DataMember]

@@ -1,4 +1,3 @@
-using FentevoLib.DomainEnum.OfflineCommand;
 using Fentevo.DomainMapper;
 using System;
 using System.Xml.Serialization;

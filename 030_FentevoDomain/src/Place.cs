@@ -54,7 +54,7 @@ namespace Fentevo.Domain
         [XmlIgnoreElement]
         public List<Place> Places { get; set; }
 
-        [Property(BelongsTo = typeof(Place)), XmlAttribute("parent")]
+        [Property(BelongsTo = "Fentevo.Domain.Place"), XmlAttribute("parent")]
         public int Parent { get; set; }
 
 

@@ -161,12 +161,12 @@ namespace Fentevo.Domain
         public string SoundName { get; set;}
 
         /// <summary>
-        /// The XML name is "dimagename" and the stored name is given by prime as "DImageName",
+        /// The XML name is "dimagename" and the stored name is given by column as "DImageName",
         /// while the C# name is ImageAName; renaming any one of them breaks the matching on that
         /// side.
         /// </summary>
         [XmlAttribute("dimagename")]
-        [Property(prime: "DImageName")]
+        [Property(column: "DImageName")]
         public string ImageAName { get; set;}
 
         [XmlAttribute("position")]

@@ -16,7 +16,7 @@ namespace Fentevo.Domain
     public class Setting : FentevoObject
     {
         [XmlAttribute("key")]
-        [Property(prime: "codekskey")]
+        [Property(column: "codekskey")]
         public string Key { get; set; }
 
         /// <summary>

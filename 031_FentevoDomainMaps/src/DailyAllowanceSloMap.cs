@@ -48,7 +48,7 @@ namespace Fentevo.DomainMaps
                 AddParameters(command, objDailyAllowanceSlo);
                 // ExecuteInsert's return value becomes the object's Id, and Insert returns that
                 // same value.
-                objDailyAllowanceSlo.Id = DBManager.dbHelper.ExecuteInsert(command);
+                objDailyAllowanceSlo.Id = DBManager.dbHelper.ExecuteInsert(command, typeof(DailyAllowanceSlo));
             }
             return objDailyAllowanceSlo.Id;
         }

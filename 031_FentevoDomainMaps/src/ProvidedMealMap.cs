@@ -80,7 +80,7 @@ namespace Fentevo.DomainMaps
 
                 // The id returned by ExecuteInsert is written back onto the passed object as well
                 // as returned, so the caller's instance carries its new key.
-                objProvidedMeal.Id = DBManager.dbHelper.ExecuteInsert(command);
+                objProvidedMeal.Id = DBManager.dbHelper.ExecuteInsert(command, typeof(ProvidedMeal));
             }
 
             return objProvidedMeal.Id;

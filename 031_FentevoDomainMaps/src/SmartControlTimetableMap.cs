@@ -8,6 +8,7 @@ using System.Data;
 using System.Data.Common;
 using Domain.Shared;
 using DomainMapper;
+using Fentevo.DAL;
 
 /// <summary>
 /// DTO SmartControlTimetable mapper

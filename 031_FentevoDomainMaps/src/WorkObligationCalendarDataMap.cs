@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using Fentevo.DAL;
 using Fentevo.DomainMapper;
-using Fentevo.Utils.DateUtils;
 using Fentevo.Domain.TA;
 
 namespace Fentevo.DomainMaps
