@@ -85,14 +85,14 @@ namespace CodeksConsoleWorkerService
 
                 if (!CodeksConfigManager.hasValidCoreProductLicense)
                 {
-                    log.Fatal($"MSG{((int)MessageCodes.MissingOrInvalidInitLicense).ToString()} Missing or invalid Codeks core product licence. Abort Codeks service start.");
+                    log.Fatal($"MSG{((int)Message.MissingOrInvalidInitLicense).ToString()} Missing or invalid Codeks core product licence. Abort Codeks service start.");
                     if(OperatingSystem.IsWindows())
                     {
                         EventLog.WriteEntry("Missing or invalid Codeks core product licence. Abort Codeks service start.", EventLogEntryType.Error, 1);
                     }
                     // Exits the whole process with the message code as its exit code, so neither
                     // timers nor hardware start without a valid core licence.
-                    Environment.Exit((int)MessageCodes.MissingOrInvalidInitLicense);
+                    Environment.Exit((int)Message.MissingOrInvalidInitLicense);
                 }
 
                 TimerManager.SetupTimers();

@@ -120,8 +120,8 @@ public class Worker : BackgroundService
 
             if (!CodeksConfigManager.hasValidCoreProductLicense)
             {
-                log.Fatal($"MSG{((int)MessageCodes.MissingOrInvalidInitLicense).ToString()} Missing or invalid Codeks core product licence. Abort Codeks service start.");
-                Environment.Exit((int)MessageCodes.MissingOrInvalidInitLicense);
+                log.Fatal($"MSG{((int)Message.MissingOrInvalidInitLicense).ToString()} Missing or invalid Codeks core product licence. Abort Codeks service start.");
+                Environment.Exit((int)Message.MissingOrInvalidInitLicense);
             }
             // The broker connection and both subscriptions are made before timers and the web host
             // start, so a failure here aborts the start.

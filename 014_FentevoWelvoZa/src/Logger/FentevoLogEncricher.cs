@@ -4,7 +4,7 @@ using Serilog.Events;
 namespace Fentevo.FentevoLib.Logger
 {
     /// <summary>
-    /// Holds a property name and maximum length; the shown code only stores them.
+    /// Holds a property name and maximum length, and cuts that property of each log event to the length.
     /// </summary>
     public class FentevoLogEncricher : ILogEventEnricher
     {
@@ -15,6 +15,15 @@ namespace Fentevo.FentevoLib.Logger
         {
             this.propertyName = propertyName;
             this.maxLength = maxLength;
+        }
+
+        /// <summary>
+        /// Cuts the text of the named property to maxLength characters.
+        /// </summary>
+        public void Enrich(LogEvent logEvent, ILogEventPropertyFactory propertyFactory)
+        {
+            if (logEvent.Properties.TryGetValue(propertyName, out var value) && value is ScalarValue { Value: string text } && text.Length > maxLength)
+                logEvent.AddOrUpdateProperty(propertyFactory.CreateProperty(propertyName, text.Substring(0, maxLength)));
         }
     }
 }

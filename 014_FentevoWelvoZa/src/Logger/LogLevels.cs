@@ -16,4 +16,5 @@ public enum LogLevels
     Fatal = FATAL,
     Info = INFO,
     Warning = WARNING,
+    Debug = DEBUG,
 }

@@ -15,6 +15,13 @@ namespace Fentevo.FentevoLib.Translations
     /// </summary>
     public class TranslationManager
     {
+        /// <summary>
+        /// Holds no members of its own; named by callers that alias it.
+        /// </summary>
+        public static class CommonTranslations
+        {
+        }
+
         private static XmlDocument TranslationsXML;
         private static Dictionary<string,Dictionary<string, string>> Translations;
         public static string defaultLanguage;
@@ -93,13 +100,21 @@ namespace Fentevo.FentevoLib.Translations
             }
             var translationsPath = JDirectory.SafePathCombine(db_root, new string[] { "jantartranslations.xml" });
 
-            TranslationsXML = new XmlDocument();
             // Falls back to the file next to the assembly when WebRoot has none.
             if (!System.IO.File.Exists(translationsPath))
             {
                 //back to old location
                 translationsPath = JDirectory.SafePathCombine(path, new string[] { "jantartranslations.xml" });
             }
+            Init(translationsPath);
+        }
+
+        /// <summary>
+        /// Loads the translations from the given file, replacing those loaded before.
+        /// </summary>
+        public static void Init(string translationsPath)
+        {
+            TranslationsXML = new XmlDocument();
             if (System.IO.File.Exists(translationsPath))
             {
                 XmlTextReader textReader = new XmlTextReader(translationsPath);

@@ -56,7 +56,7 @@ namespace Fentevo.Application.EventProcessors
             {
                 if (!Managers.HardwareManager.Instance.IsFifoApplianceReader(ec.Place.Id))
                 {
-                    Log(Messages.JANT_GENERAL_EVENT_PROCESS_INFO, "Not FIFO reader, skip event");
+                    Log(Message.JANT_GENERAL_EVENT_PROCESS_INFO, "Not FIFO reader, skip event");
                     return;
                 }
 
@@ -85,14 +85,14 @@ namespace Fentevo.Application.EventProcessors
                 {
                     // Request opening slot for key return
 
-                    Log(Messages.JANT_GENERAL_EVENT_PROCESS_INFO,
+                    Log(Message.JANT_GENERAL_EVENT_PROCESS_INFO,
                         $"Processing FIFO Keymanager Pass event for key tag {ec.Event.User.LastAndFirstName} at reader {ec.Reader.Name}");
 
                     // A return request restarts an appliance that is still inside an earlier flow
                     // instead of refusing it.
                     if (fifoAppliance.State != FifoApplianceStates.Online)
                     {
-                        Log(Messages.JANT_GENERAL_EVENT_PROCESS_INFO,
+                        Log(Message.JANT_GENERAL_EVENT_PROCESS_INFO,
                             "Reseting appliance state, user returning key before previous state timeout");
 
                         fifoAppliance.ReSetState();
@@ -103,7 +103,7 @@ namespace Fentevo.Application.EventProcessors
                 else if (ec.Event.User.CardType == UserCardType.KeyTag)
                 {
                     // Normal key read - open free slot
-                    Log(Messages.JANT_GENERAL_EVENT_PROCESS_INFO,
+                    Log(Message.JANT_GENERAL_EVENT_PROCESS_INFO,
                         $"Processing FIFO Keymanager Pass event for key tag {ec.Event.User.LastAndFirstName} at reader {ec.Reader.Name}");
 
                     OpenSlotForKeyReturn(ec, fifoAppliance);
@@ -162,12 +162,12 @@ namespace Fentevo.Application.EventProcessors
         /// </summary>
         private void IssueKeyToUser(Managers.EventContext ec, FifoApplianceStateHolder fifoAppliance)
         {
-            Log(Messages.JANT_GENERAL_EVENT_PROCESS_INFO,
+            Log(Message.JANT_GENERAL_EVENT_PROCESS_INFO,
                 $"Processing FIFO Keymanager Pass event for user {ec.Event.User.LastAndFirstName} at reader {ec.Reader.Name}");
 
             if (fifoAppliance.State != FifoApplianceStates.Online)
             {
-                Log(Messages.JANT_GENERAL_EVENT_PROCESS_INFO,
+                Log(Message.JANT_GENERAL_EVENT_PROCESS_INFO,
                     $"Reseting Fifo state, user requesting key before previous timeout");
                 fifoAppliance.ReSetState();
             }
@@ -176,7 +176,7 @@ namespace Fentevo.Application.EventProcessors
             // cleaning or maintenance is allowed even when the user already holds one.
             if (ec.Event.Button == buttonIssueKey && fifoAppliance.DoesUserAlreadyHaveKey(ec.Event.UserId))
             {
-                Log(Messages.JANT_FIFO_KEYMANAGER_PROCESS_INFO, "User already has key");
+                Log(Message.JANT_FIFO_KEYMANAGER_PROCESS_INFO, "User already has key");
                 ec.Event.Notes = TranslationManager.Translate("fifo_already_has_key","User already has key", Managers.CodeksConfigManager.codeksDefaultLanguage);
 
                 var lines = new[] {
@@ -191,7 +191,7 @@ namespace Fentevo.Application.EventProcessors
             var availableKeys = fifoAppliance.GetNextFifoKey(ec.Event.User.Id, ec.Event.Button);
             if (availableKeys.Count == 0)
             {
-                Log(Messages.JANT_FIFO_KEYMANAGER_PROCESS_INFO, "Unable to find next available slot");
+                Log(Message.JANT_FIFO_KEYMANAGER_PROCESS_INFO, "Unable to find next available slot");
                 ec.Event.Notes = TranslationManager.Translate("fifo_no_more_slots", "Unable to find next available slot", Managers.CodeksConfigManager.codeksDefaultLanguage);
 
                 var lines = new[] {
@@ -245,7 +245,7 @@ namespace Fentevo.Application.EventProcessors
                     // The mask is sent high byte first. 0x0005 becomes { 0x00, 0x05 }.
                     byte[] bytes = new byte[] { (byte)(combinedMask >> 8), (byte)combinedMask };
 
-                    Log(Messages.JANT_GENERAL_EVENT_PROCESS_INFO, $"Allowing keys: { Convert.ToString(combinedMask, 2) + Convert.ToString(bytes[1], 2) }");
+                    Log(Message.JANT_GENERAL_EVENT_PROCESS_INFO, $"Allowing keys: { Convert.ToString(combinedMask, 2) + Convert.ToString(bytes[1], 2) }");
                     Managers.HardwareManager.Instance.ExecuteFunction((short)FunctionTypes.FifoSlotActionStart, stateHolders[0].ParentUnitPlaceId, 0, controllerId, bytes);
 
                     fifoAppliance.KeyOpened(ec.Event.User);
@@ -259,7 +259,7 @@ namespace Fentevo.Application.EventProcessors
             var slot = fifoAppliance.GetReturnedKeySlot(ec.Event.User);
             if (slot != null)
             {
-                Log(Messages.JANT_GENERAL_EVENT_PROCESS_INFO,
+                Log(Message.JANT_GENERAL_EVENT_PROCESS_INFO,
                     $"Register returning key: {slot.Name} by {ec.Event.User.LastAndFirstName}");
 
                 var lines = new[] {
@@ -287,19 +287,19 @@ namespace Fentevo.Application.EventProcessors
             var appliance = Managers.HardwareManager.Instance.GetFifoApplianceBySlotPlaceId(ec.Place.Id);
             if (appliance is null)
             {
-                Log(Messages.JANT_FIFO_KEYMANAGER_PROCESS_ERROR,
+                Log(Message.JANT_FIFO_KEYMANAGER_PROCESS_ERROR,
                     $"Unable to find FIFO Keymanager for place [{ec.Place.Id}] {ec.Place.GetFullName()}");
                 return;
             }
 
             if (appliance.State != FifoApplianceStates.KeyOut)
             {
-                Log(Messages.JANT_FIFO_KEYMANAGER_PROCESS_ERROR,
+                Log(Message.JANT_FIFO_KEYMANAGER_PROCESS_ERROR,
                     $"Invalid FIFO Keymanager state [{appliance.State.ToString()}] for KeyOut event on place  [{ec.Place.Id}] {ec.Place.GetFullName()}. Expected {FifoApplianceStates.KeyOut.ToString()}");
                 return;
             }
 
-            Log(Messages.JANT_FIFO_KEYMANAGER_PROCESS_INFO,
+            Log(Message.JANT_FIFO_KEYMANAGER_PROCESS_INFO,
                 $"Processing FIFO Keymanager Key Out event for place {ec.Reader.Name}");
 
             // A null or non-positive id means no holder was recorded, and the event keeps its
@@ -311,11 +311,11 @@ namespace Fentevo.Application.EventProcessors
                 if (user is not null)
                     PopulateEventContextWithUserData(ec, user);
                 else
-                    Log(Messages.JANT_FIFO_KEYMANAGER_PROCESS_ERROR,
+                    Log(Message.JANT_FIFO_KEYMANAGER_PROCESS_ERROR,
                         $"Unable to find user for issued keytag for place [{ec.Place.Id}] {ec.Place.GetFullName()}");
             }
             else
-                Log(Messages.JANT_FIFO_KEYMANAGER_PROCESS_ERROR,
+                Log(Message.JANT_FIFO_KEYMANAGER_PROCESS_ERROR,
                     $"Unable to find user for issued keytag for place [{ec.Place.Id}] {ec.Place.GetFullName()}");
 
             var lastUser = appliance.GetLastUser();
@@ -325,7 +325,7 @@ namespace Fentevo.Application.EventProcessors
             }
             else
             {
-                Log(Messages.JANT_FIFO_KEYMANAGER_PROCESS_ERROR, $"Key issued for unknown user");
+                Log(Message.JANT_FIFO_KEYMANAGER_PROCESS_ERROR, $"Key issued for unknown user");
                 ec.Event.Notes = "Key issued for unknown user";
             }
 
@@ -350,19 +350,19 @@ namespace Fentevo.Application.EventProcessors
             var appliance = Managers.HardwareManager.Instance.GetFifoApplianceBySlotPlaceId(ec.Place.Id);
             if (appliance is null)
             {
-                Log(Messages.JANT_FIFO_KEYMANAGER_PROCESS_ERROR,
+                Log(Message.JANT_FIFO_KEYMANAGER_PROCESS_ERROR,
                     $"Unable to find FIFO Keymanager for place [{ec.Place.Id}] {ec.Place.GetFullName()}");
                 return;
             }
 
             if (appliance.State != FifoApplianceStates.WaitingKeyInsert)
             {
-                Log(Messages.JANT_FIFO_KEYMANAGER_PROCESS_ERROR,
+                Log(Message.JANT_FIFO_KEYMANAGER_PROCESS_ERROR,
                     $"Invalid FIFO Keymanager state [{appliance.State.ToString()}] for Inserted event for place  [{ec.Place.Id}] {ec.Place.GetFullName()}. Expected {FifoApplianceStates.WaitingKeyInsert.ToString()}");
                 return;
             }
 
-            Log(Messages.JANT_FIFO_KEYMANAGER_PROCESS_INFO,
+            Log(Message.JANT_FIFO_KEYMANAGER_PROCESS_INFO,
                 $"Processing FIFO Keymanager Key Inserted event for place {ec.Reader.Name}");
 
             var returningKey = appliance.GetReturningKey();

@@ -258,7 +258,7 @@ namespace Fentevo.Application.EventProcessors
 
             if (!FENVIRO.HasController(controller.Id))
             {
-                Log(Messages.JANT_GLOBAL_APB_CONTROLLER_DISABLED,
+                Log(Message.JANT_GLOBAL_APB_CONTROLLER_DISABLED,
                     $"Controller {controller.Name} has Global Anti Passback enabled, but controller is disabled.");
                 return;
             }
@@ -268,7 +268,7 @@ namespace Fentevo.Application.EventProcessors
             Console.WriteLine($"GAPB on {controller.Name} for {ec.Event.TokenUser.LastAndFirstName} dir {status.ToString()}");
 
             FENVIRO.AddOperation(controller.Id, op);
-            Log(Messages.JANT_GLOBAL_APB_OPERATION_ADDED,
+            Log(Message.JANT_GLOBAL_APB_OPERATION_ADDED,
                 $"Added FentevoOperationSetGlobalAntiPassBackDirection on controller {controller.Name}");
         }
     }

@@ -106,7 +106,7 @@ namespace Fentevo.Application.EventProcessors {
 
             // High byte first. A code of 0x0105 becomes {0x01, 0x05}.
             byte[] cmd = new byte[] { (byte)(code >> 8), (byte)(code & 0xff) };
-            Log(MessageIds.CMD_PROCESSING, "Allowing keys: " + System.Convert.ToString(cmd[0], 2) + System.Convert.ToString(cmd[1], 2));
+            Log(Message.CMD_PROCESSING, "Allowing keys: " + System.Convert.ToString(cmd[0], 2) + System.Convert.ToString(cmd[1], 2));
             HardwareManager.Instance.ExecuteFunction((int)FunctionIds.AllowKeyTake, eventContext.Event.PlaceId, 0, eventContext.Controller.Id, cmd, 0);
             // The event is reported as granted once slots have been unlocked.
             eventContext.Event.EventId = (int) EventsMapper.ReasonIds.granted;
@@ -116,14 +116,14 @@ namespace Fentevo.Application.EventProcessors {
 
         private void ProcessKeyReturn() {
             if ((!lastAllowedEventInfos.ContainsKey(eventContext.Controller.Id)) || (lastAllowedEventInfos[eventContext.Controller.Id].User == null)) {
-                Log(MessageIds.CMD_PROCESSING, "Unauthorised key return attempt, no user card registered");
+                Log(Message.CMD_PROCESSING, "Unauthorised key return attempt, no user card registered");
                 return;
             }
             // A return is rejected when it comes more than maxKeyTakeTime seconds after the last
             // key action. Last action at 12:00:00 means a return at 12:00:10 passes and one at
             // 12:00:11 fails.
             if (lastAllowedEventInfos[eventContext.Controller.Id].LastKeyAction.AddSeconds(maxKeyTakeTime) < eventContext.Event.EventTime) {
-                Log(MessageIds.CMD_PROCESSING, "Unauthorised key return attempt, timeout after user registration or last key event");
+                Log(Message.CMD_PROCESSING, "Unauthorised key return attempt, timeout after user registration or last key event");
                 return;
             }
 
@@ -136,7 +136,7 @@ namespace Fentevo.Application.EventProcessors {
                 Reader reader = readers.FirstOrDefault(r => r.ConnectedPlace == access.PlaceId);
                 if (reader == null) return;
                 if (reader.ReaderNumber > 0) {
-                    Log(MessageIds.CMD_PROCESSING, "Opening slot [" + reader.ReaderNumber.ToString() + "] for key " + PlacesRepository.GetFullPlaceName(access.PlaceId));
+                    Log(Message.CMD_PROCESSING, "Opening slot [" + reader.ReaderNumber.ToString() + "] for key " + PlacesRepository.GetFullPlaceName(access.PlaceId));
                     // Slot index is zero-based, so reader 3 sends byte 2.
                     byte[] cmd = new byte[] { (byte)(reader.ReaderNumber - 1) };
                     HardwareManager.Instance.ExecuteFunction((int)FunctionIds.OpenKeyManagerSlot, eventContext.Event.PlaceId, 0, eventContext.Controller.Id, cmd, 0);
@@ -163,7 +163,7 @@ namespace Fentevo.Application.EventProcessors {
             eventContext.Event.Department = lastAllowedEventInfos[eventContext.Controller.Id].User.DepartmentId != 0 ? FentevoObjectCollection<Department>.Get(lastAllowedEventInfos[eventContext.Controller.Id].User.DepartmentId).Name : "";
             lastAllowedEventInfos[eventContext.Controller.Id].LastKeyAction = eventContext.Event.EventTime;
 
-            Log(MessageIds.CMD_PROCESSING, "Software added token");
+            Log(Message.CMD_PROCESSING, "Software added token");
         }
     }
 }

@@ -27,7 +27,7 @@ namespace Fentevo.Application.EventProcessors {
 
         public override async Task<bool> TryProcessAsync(EventContext ec) {
 
-            this.Log(MessageIds.CMD_RECEIVED, "publishing event");
+            this.Log(Message.CMD_RECEIVED, "publishing event");
 
             // With no MQTT connection the method returns false before looking at the event.
             if (!MqttListener.Instance.IsMQTTClientConnected()) {

@@ -28,7 +28,7 @@ namespace Fentevo.Application.EventProcessors {
             scaleTrapStateBoxes = new List<ScaleTrapStateBox>();
             List<Place> scaleTraps = Fentevo.Application.Repositories.PlacesRepository.GetPlaceByType(PlaceTypes.ScaleTrap);
             if (scaleTraps.Count == 0) {
-                log.LogMessage(MessageIds.CMD_EXEC, "Disabling scale trap processor - no traps defined");
+                log.LogMessage(Message.CMD_EXEC, "Disabling scale trap processor - no traps defined");
                 Enabled = false;
                 return false;
             }
@@ -42,11 +42,11 @@ namespace Fentevo.Application.EventProcessors {
                 string trapeExitPlaceName = string.Empty;
 
                 scaleTrap.Places = Fentevo.Application.Repositories.PlacesRepository.FindSubPlaces(scaleTrap.Id, PlaceTypes.Passage);
-                log.LogMessage(MessageIds.CMD_PROCESSING, "Configureing trap: " + scaleTrap.Name);
+                log.LogMessage(Message.CMD_PROCESSING, "Configureing trap: " + scaleTrap.Name);
                 // A wrong passage count is only logged; the trap is still configured from whatever
                 // readers are found.
                 if (scaleTrap.Places.Count != 3) {
-                    log.LogMessage(MessageIds.CMD_EXEC_FAILURE, "Scale trap expoect 3 passages, found: " + scaleTrap.Places.Count);
+                    log.LogMessage(Message.CMD_EXEC_FAILURE, "Scale trap expoect 3 passages, found: " + scaleTrap.Places.Count);
                 }
 
                 foreach (Place place in scaleTrap.Places.Where(p => p.Type == PlaceTypes.Passage).ToList()) {
@@ -74,7 +74,7 @@ namespace Fentevo.Application.EventProcessors {
                 }
                 // Place id 0 marks a direction for which no reader was found.
                 if (trapEntryPlaceId == 0 || trapeExitPlaceId == 0 || trapOkPlaceId == 0) {
-                    log.LogMessage(MessageIds.CMD_EXEC_FAILURE, "Scale trap requires Entry, Exit and Pass reader - one or more are missing");
+                    log.LogMessage(Message.CMD_EXEC_FAILURE, "Scale trap requires Entry, Exit and Pass reader - one or more are missing");
                     continue;
                 }
 
@@ -85,12 +85,12 @@ namespace Fentevo.Application.EventProcessors {
         }
 
         public bool ResetTrap(int placeId) {
-            log.LogMessage(MessageIds.CMD_PROCESSING, "IN");
+            log.LogMessage(Message.CMD_PROCESSING, "IN");
             // When several boxes share a trap id, only the first is reset.
             ScaleTrapStateBox? box = scaleTrapStateBoxes.Where(sb => sb.TrapId == placeId).FirstOrDefault();
             if (box != null) return box.ResetTrapState();
             else {
-                log.LogMessage(MessageIds.CMD_EXEC_FAILURE, "Don't have scale trap with id " + placeId);
+                log.LogMessage(Message.CMD_EXEC_FAILURE, "Don't have scale trap with id " + placeId);
                 return false;
             }
         }
@@ -109,14 +109,14 @@ namespace Fentevo.Application.EventProcessors {
             if (!scaleTrapEvents.Contains(ec.Event.EventId)) return;
             // Only live events change trap state.
             if (!ec.Event.IsLiveEvent) {
-                log.LogMessage(MessageIds.CMD_EXEC, "Not live event - ignoring");
+                log.LogMessage(Message.CMD_EXEC, "Not live event - ignoring");
                 return;
             }
             // The first trap claiming the event's place handles it. A place in no trap is only
             // logged.
             ScaleTrapStateBox? box = scaleTrapStateBoxes.Where(sb => sb.IsTrapPassage(ec.Event.PlaceId)).FirstOrDefault();
             if (box != null) box.ProcessEvent(ec);
-            else log.LogMessage(MessageIds.CMD_EXEC_FAILURE, "Not a scale trap place: [" + ec.Event.PlaceId + "] " + ec.Event.PlaceName);
+            else log.LogMessage(Message.CMD_EXEC_FAILURE, "Not a scale trap place: [" + ec.Event.PlaceId + "] " + ec.Event.PlaceName);
         }
     }
 }

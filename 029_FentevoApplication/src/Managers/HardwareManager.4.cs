@@ -27,8 +27,8 @@ namespace Fentevo.Application.Managers
         /// </summary>
         public async Task SendUsersForPlaces(BackgroundTask task)
         {
-            log.LogMessage(MessageIDs.MSG_BACKGROUND_STATUS_UPDATE, "IN", "", nameof(SendUsersForPlaces));
-            log.LogMessage(MessageIDs.MSG_BACKGROUND_STATUS_UPDATE, "Setting up hardware devices...", null, nameof(SendUsersForPlaces));
+            log.LogMessage(Message.MSG_BACKGROUND_STATUS_UPDATE, "IN", "", nameof(SendUsersForPlaces));
+            log.LogMessage(Message.MSG_BACKGROUND_STATUS_UPDATE, "Setting up hardware devices...", null, nameof(SendUsersForPlaces));
             task.Progress.Report(0, "Setting up hardware devices...");
             var taskData = task.State as SendUsersTaskData;
             Dictionary<int, Dictionary<int, FentevoData>> hardware;
@@ -40,7 +40,7 @@ namespace Fentevo.Application.Managers
             }
             catch (Exception ex)
             {
-                log.LogMessage(MessageIDs.MSG_BACKGROUND_ERROR_OCCURED, nameof(SendUsersForPlaces), ex);
+                log.LogMessage(Message.MSG_BACKGROUND_ERROR_OCCURED, nameof(SendUsersForPlaces), ex);
                 task.Progress.Fail(ex.Message);
                 throw;
             }
@@ -86,7 +86,7 @@ namespace Fentevo.Application.Managers
             {
                 try
                 {
-                    log.LogMessage(MessageIDs.MSG_REPORT_INFO, "Collecting and optimizing data...", null, nameof(SendUsersForPlaces));
+                    log.LogMessage(Message.MSG_REPORT_INFO, "Collecting and optimizing data...", null, nameof(SendUsersForPlaces));
                     task.Progress.Report(10, "Collecting and optimizing data...");
                     sw.Start();
                     // A negative Id stands for a place whose id is its negation. Its cached
@@ -99,7 +99,7 @@ namespace Fentevo.Application.Managers
                     }
                     setup.CollectHardwareDataForPlaces(controllers.Values.ToList(), now, taskData.SendAllFingers);
                     sw.Stop();
-                    log.LogMessage(MessageIDs.MSG_REPORT_INFO, "Collecting data took " + sw.ElapsedMilliseconds + " ms", null, nameof(SendUsersForPlaces));
+                    log.LogMessage(Message.MSG_REPORT_INFO, "Collecting data took " + sw.ElapsedMilliseconds + " ms", null, nameof(SendUsersForPlaces));
                     task.Progress.Report(50, "Collecting data took " + sw.ElapsedMilliseconds + " ms");
                     foreach (var pair in fingerControllers)
                     {
@@ -136,7 +136,7 @@ namespace Fentevo.Application.Managers
                 }
                 catch (Exception ex)
                 {
-                    log.LogMessage(MessageIDs.MSG_BACKGROUND_ERROR_OCCURED, nameof(SendUsersForPlaces), ex);
+                    log.LogMessage(Message.MSG_BACKGROUND_ERROR_OCCURED, nameof(SendUsersForPlaces), ex);
                     task.Progress.Fail(ex.Message);
                     throw;
                 }
@@ -197,13 +197,13 @@ namespace Fentevo.Application.Managers
                         }
                         if (!FENVIRO.HasController(c.Id))
                         {
-                            log.LogMessage(MessageIDs.MSG_REPORT_INFO, "Skipping missing controller", c.Name);
+                            log.LogMessage(Message.MSG_REPORT_INFO, "Skipping missing controller", c.Name);
                             continue;
                         }
 
                         if (c.IsOffline)
                         {
-                            log.LogMessage(MessageIDs.MSG_REPORT_INFO, "Skipping offline controller", c.Name);
+                            log.LogMessage(Message.MSG_REPORT_INFO, "Skipping offline controller", c.Name);
                             continue;
                         }
 
@@ -212,7 +212,7 @@ namespace Fentevo.Application.Managers
                         // controller is skipped.
                         if (!hardware.TryGetValue(c.Parent, out var controllerData) || !controllerData.TryGetValue(c.Id, out var settings) || settings == null)
                         {
-                            log.LogMessage(MessageIDs.MSG_REPORT_INFO, "Skipping controller with missing settings", c.Name);
+                            log.LogMessage(Message.MSG_REPORT_INFO, "Skipping controller with missing settings", c.Name);
                             continue;
                         }
                         // Skipped controllers never restart the stopwatch, so each timing covers
@@ -232,11 +232,11 @@ namespace Fentevo.Application.Managers
                         {
                             if (setup.PlaceReservations.TryGetValue(c.Id, out var placeReservations))
                             {
-                                log.LogMessage(MessageIDs.MSG_REPORT_INFO, "Setting up place reservations for controller", c.Name);
+                                log.LogMessage(Message.MSG_REPORT_INFO, "Setting up place reservations for controller", c.Name);
                                 options.PlaceReservations = placeReservations.Select(pr => pr.ToPelmeRiaPlaceReservation()).ToList();
-                                log.LogMessage(MessageIDs.MSG_REPORT_INFO, "Found " + options.PlaceReservations.Count + " place reservations for controller", c.Name);
+                                log.LogMessage(Message.MSG_REPORT_INFO, "Found " + options.PlaceReservations.Count + " place reservations for controller", c.Name);
                             }
-                            log.LogMessage(MessageIDs.MSG_REPORT_INFO, "Setting up holidays, macros and routines for controller", c.Name);
+                            log.LogMessage(Message.MSG_REPORT_INFO, "Setting up holidays, macros and routines for controller", c.Name);
                             //copy macros reference in feature setup
                             SetupMacros(setup, c, out var hwMacros, out var eventMacros, out var smartMacros2, out var smartRoutines);
                             // This iterates over a copy because settings.Set changes the
@@ -259,23 +259,23 @@ namespace Fentevo.Application.Managers
                             options.EventMacros = eventMacros;
                             options.SmartMacros2 = smartMacros2;
                             options.SmartRoutines = smartRoutines;
-                            log.LogMessage(MessageIDs.MSG_REPORT_INFO, "Found " + options.Holidays.Count + " holidays for controller", c.Name);
-                            log.LogMessage(MessageIDs.MSG_REPORT_INFO, "Found " + options.Macros.Count + " macros for controller", c.Name);
-                            log.LogMessage(MessageIDs.MSG_REPORT_INFO, "Found " + options.EventMacros.Count + " event macros for controller", c.Name);
-                            log.LogMessage(MessageIDs.MSG_REPORT_INFO, "Found " + options.SmartMacros2.Count + " smart macros for controller", c.Name);
-                            log.LogMessage(MessageIDs.MSG_REPORT_INFO, "Found " + options.SmartRoutines.Count + " smart routines for controller", c.Name);
+                            log.LogMessage(Message.MSG_REPORT_INFO, "Found " + options.Holidays.Count + " holidays for controller", c.Name);
+                            log.LogMessage(Message.MSG_REPORT_INFO, "Found " + options.Macros.Count + " macros for controller", c.Name);
+                            log.LogMessage(Message.MSG_REPORT_INFO, "Found " + options.EventMacros.Count + " event macros for controller", c.Name);
+                            log.LogMessage(Message.MSG_REPORT_INFO, "Found " + options.SmartMacros2.Count + " smart macros for controller", c.Name);
+                            log.LogMessage(Message.MSG_REPORT_INFO, "Found " + options.SmartRoutines.Count + " smart routines for controller", c.Name);
                         }
                         // Users are built for real, screen and finger controllers. For any other
                         // controller, options.Users stays unset.
                         if (c.Id > 0 || FentevoDevices.IsScreenController(c.Type) || c.IsFingerController)
                         {
                             options.Users = new List<PelmeRiaUser>();
-                            log.LogMessage(MessageIDs.MSG_REPORT_INFO, "Setting up users for controller", c.Name);
+                            log.LogMessage(Message.MSG_REPORT_INFO, "Setting up users for controller", c.Name);
                             foreach (var u in setup.Users[c])
                             {
                                 options.Users.AddRange(u.TransformToPelmeRiaUser(c, false));
                             }
-                            log.LogMessage(MessageIDs.MSG_REPORT_INFO, "Found " + options.Users.Count + " users for controller", c.Name);
+                            log.LogMessage(Message.MSG_REPORT_INFO, "Found " + options.Users.Count + " users for controller", c.Name);
                         }
                         // Screen controllers get empty collections even when their Id is not above
                         // 0. The collections are only filled for Ids above 0.
@@ -287,7 +287,7 @@ namespace Fentevo.Application.Managers
                         }
                         if (c.Id > 0)
                         {
-                            log.LogMessage(MessageIDs.MSG_REPORT_INFO, "Setting up intervals for controller", c.Name);
+                            log.LogMessage(Message.MSG_REPORT_INFO, "Setting up intervals for controller", c.Name);
                             foreach (var i in setup.Intervals[c])
                             {
                                 foreach (var interval in i.ConvertToPelmeRiaTimeInterval(c))
@@ -298,7 +298,7 @@ namespace Fentevo.Application.Managers
                                     options.Intervals.Add(Tuple.Create(interval.Id, interval.Function, interval.AlternativeFunction, interval.IntervalFunction, interval.OutputsOverride), interval);
                                 }
                             }
-                            log.LogMessage(MessageIDs.MSG_REPORT_INFO, "Found " + options.Intervals.Count + " intervals for controller", c.Name);
+                            log.LogMessage(Message.MSG_REPORT_INFO, "Found " + options.Intervals.Count + " intervals for controller", c.Name);
 
                             var readers = c.Readers;
                             var afTuples = new List<Tuple<int, int, int, int, Timetable, Interval>>();
@@ -350,7 +350,7 @@ namespace Fentevo.Application.Managers
                                 var outputsOverride = afTuple.Item4;
                                 var timetable = afTuple.Item5;
                                 var interval = afTuple.Item6;
-                                log.LogMessage(MessageIDs.MSG_REPORT_INFO, "AutoOpen on " + c.Name + ", timetable " + timetable.Name, "");
+                                log.LogMessage(Message.MSG_REPORT_INFO, "AutoOpen on " + c.Name + ", timetable " + timetable.Name, "");
                                 var af = new PelmeRiaAutomaticFunction();
                                 af.Reader = readerNumber;
                                 af.Function = (int)AutomaticFunctions.AF_INTERVAL;
@@ -368,21 +368,21 @@ namespace Fentevo.Application.Managers
                                     af.Intervals.Add(intervalKey);
                                     if (options.Intervals.TryAdd(intervalKey, afi))
                                     {
-                                        log.LogMessage(MessageIDs.MSG_REPORT_INFO, "Adding interval to the interval list - " + interval.Name, "");
+                                        log.LogMessage(Message.MSG_REPORT_INFO, "Adding interval to the interval list - " + interval.Name, "");
                                     }
                                 }
-                                log.LogMessage(MessageIDs.MSG_REPORT_INFO, "AutoOpen on interval " + interval.Name, "");
+                                log.LogMessage(Message.MSG_REPORT_INFO, "AutoOpen on interval " + interval.Name, "");
                             }
 
                             // Timed anti-passback is built only when both parameters parse as
                             // integers, neither is 65535, and they differ.
                             if (!int.TryParse(c.GetParameterValue("PathTimedAPBStart"), out var timedApbStart) || timedApbStart == 65535 || !int.TryParse(c.GetParameterValue("PathTimedAPBEnd"), out var timedApbEnd) || timedApbEnd == 65535 || timedApbStart == timedApbEnd)
                             {
-                                log.LogMessage(MessageIDs.MSG_REPORT_INFO, "Timed Anti Pass-back not configured", "", nameof(SendUsersForPlaces));
+                                log.LogMessage(Message.MSG_REPORT_INFO, "Timed Anti Pass-back not configured", "", nameof(SendUsersForPlaces));
                             }
                             else
                             {
-                                log.LogMessage(MessageIDs.MSG_REPORT_INFO, "Timed Anti Pass-back, prepare interval structure", "", nameof(SendUsersForPlaces));
+                                log.LogMessage(Message.MSG_REPORT_INFO, "Timed Anti Pass-back, prepare interval structure", "", nameof(SendUsersForPlaces));
                                 var timedApbIntervalId = int.MinValue;
                                 // This applies on every weekday and on holidays and rest days,
                                 // with no action of its own.
@@ -415,7 +415,7 @@ namespace Fentevo.Application.Managers
                                     af.Intervals.Add(intervalKey);
                                     if (options.Intervals.TryAdd(intervalKey, afi))
                                     {
-                                        log.LogMessage(MessageIDs.MSG_REPORT_INFO, "Adding timed APB interval to the interval list", "");
+                                        log.LogMessage(Message.MSG_REPORT_INFO, "Adding timed APB interval to the interval list", "");
                                     }
                                 }
                             }
@@ -477,14 +477,14 @@ namespace Fentevo.Application.Managers
                         // The upload is started but not awaited. The method returns once every
                         // task has been attached.
                         task.AttachChildTask(BackgroundTask.PelmeRiaOperationAction, joSetUsers, joSetUsers.Name, progressWeight).Start();
-                        log.LogMessage(MessageIDs.MSG_BACKGROUND_STATUS_UPDATE, task.ToString(), c.ToString(), nameof(SendUsersForPlaces), null, 3);
+                        log.LogMessage(Message.MSG_BACKGROUND_STATUS_UPDATE, task.ToString(), c.ToString(), nameof(SendUsersForPlaces), null, 3);
                         sw.Stop();
-                        log.LogMessage(MessageIDs.MSG_REPORT_INFO, "Preparing data for controller " + c.Name + " took " + sw.ElapsedMilliseconds + " ms", "");
+                        log.LogMessage(Message.MSG_REPORT_INFO, "Preparing data for controller " + c.Name + " took " + sw.ElapsedMilliseconds + " ms", "");
                     }
                 }
                 catch (Exception ex)
                 {
-                    log.LogMessage(MessageIDs.MSG_BACKGROUND_ERROR_OCCURED, nameof(SendUsersForPlaces), ex);
+                    log.LogMessage(Message.MSG_BACKGROUND_ERROR_OCCURED, nameof(SendUsersForPlaces), ex);
                     task.Progress.Fail(ex.Message);
                     throw;
                 }

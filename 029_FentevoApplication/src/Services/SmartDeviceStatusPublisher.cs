@@ -51,7 +51,7 @@ namespace Fentevo.Application.Services
             // entry, not queued.
             if (!_semaphoreSlimPublishData.Wait(100))
             {
-                log.LogMessage((int)MessageCodes.wibCustomInformation, "Publishing statuses skipped, 100ms waiting line", "", "ProcessCommandAsync", null, 1);
+                log.LogMessage(Message.wibCustomInformation, "Publishing statuses skipped, 100ms waiting line", "", "ProcessCommandAsync", null, 1);
                 return;
             }
             // The finally releases the slot even when the polling task throws, which await t
@@ -130,7 +130,7 @@ namespace Fentevo.Application.Services
                 var message = "SaveSensorData";
                 if (sender != null)
                     message += " - sender: " + sender.ToString();
-                log.LogMessage((int)MessageCodes.wibFunctionStart, "IN", "", message, null, 10);
+                log.LogMessage(Message.wibFunctionStart, "IN", "", message, null, 10);
 
                 // A different operation type fails this cast; the catch below logs the exception.
                 var operation = (GetSmartHouseStatuses)operationBase;
@@ -161,7 +161,7 @@ namespace Fentevo.Application.Services
             }
             catch (Exception ex)
             {
-                log.LogMessage((int)MessageCodes.wibCustomError, $"Failed to save sensor data in Fentevo operation: {ex.Message}", "", "Publish", null, 1);
+                log.LogMessage(Message.wibCustomError, $"Failed to save sensor data in Fentevo operation: {ex.Message}", "", "Publish", null, 1);
             }
         }
 
@@ -176,7 +176,7 @@ namespace Fentevo.Application.Services
                 var message = "Publish";
                 if (sender != null)
                     message += " - sender: " + sender.ToString();
-                log.LogMessage((int)MessageCodes.wibFunctionStart, "IN", "", message, null, 10);
+                log.LogMessage(Message.wibFunctionStart, "IN", "", message, null, 10);
 
                 var operation = (GetSmartHouseStatuses)operationBase;
                 var activeRoutinesIds = new List<int>();
@@ -248,7 +248,7 @@ namespace Fentevo.Application.Services
             }
             catch (Exception ex)
             {
-                log.LogMessage((int)MessageCodes.wibCustomError, $"Failed to publish status in Fentevo operation: {ex.Message}", "", "Publish", null, 1);
+                log.LogMessage(Message.wibCustomError, $"Failed to publish status in Fentevo operation: {ex.Message}", "", "Publish", null, 1);
             }
         }
 

@@ -22,7 +22,7 @@ namespace Fentevo.Application.Services
 
 		public static UsersServiceResponse Get(UsersServiceRequest request, List<int> allowedDepartments)
 		{
-			log.LogMessage((int)MessageCodes.wibFunctionStart, "IN", "", "Get", null, 10);
+			log.LogMessage(Message.wibFunctionStart, "IN", "", "Get", null, 10);
 			// The upgradable read lock is held for the whole call, including all repository reads.
 			using (LockManager.Locker.UpgradableReadLock())
 			{
@@ -36,7 +36,7 @@ namespace Fentevo.Application.Services
 					// list with no error status.
 					if (allowedDepartments.Count == 0 && userId == 0)
 					{
-						log.LogMessage((int)MessageCodes.wibNoRights, "User has no rights on departments", "", "Get", null, 3);
+						log.LogMessage(Message.wibNoRights, "User has no rights on departments", "", "Get", null, 3);
 						response.Users = new List<User>();
 						return response;
 					}
@@ -125,7 +125,7 @@ namespace Fentevo.Application.Services
 					response.Users = new List<User>();
                 }
 
-				log.LogMessage((int)MessageCodes.wibFunctionEnd, "OUT", "", "Get", null, 10);
+				log.LogMessage(Message.wibFunctionEnd, "OUT", "", "Get", null, 10);
 				return response;
 			}
 		}

@@ -63,7 +63,7 @@ namespace Fentevo.Rest.Services.Exports
 
                     using (DBManager.dbHelper.GetConnection())
                     {
-                         log.LogMessage(MessageIds.PROCESS_GENERAL, "GenerateExport " + request.ExportType.ToString(), "", "");
+                         log.LogMessage(Message.PROCESS_GENERAL, "GenerateExport " + request.ExportType.ToString(), "", "");
                          string filename = null;
 
                          Type sourceObject;

@@ -19,14 +19,14 @@ namespace Fentevo.Application.Services.ChangedControllerMarkers
 
         public AccessRevisionControllerMarker(DateTime revisionDateFrom, DateTime revisionDateTo)
         {
-            log.LogMessage(MessageDefinitions.AddObject, "IN", "", "", null, 10);
+            log.LogMessage(Message.AddObject, "IN", "", "", null, 10);
             _revisionDateFrom = revisionDateFrom;
             _revisionDateTo = revisionDateTo;
         }
 
         public override void CollectAffectedControllers()
         {
-            log.LogMessage(MessageDefinitions.AddObject, "IN", "", "CollectAffectedControllers", null, 10);
+            log.LogMessage(Message.AddObject, "IN", "", "CollectAffectedControllers", null, 10);
             var revisions = AccessRevisionsRepository.GetAll(_revisionDateFrom, _revisionDateTo);
             // Accesses are taken as of the range end, and only those whose AccessRevisionId is one
             // of the revisions found in the range count.

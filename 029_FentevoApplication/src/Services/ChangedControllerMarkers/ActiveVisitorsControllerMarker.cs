@@ -21,7 +21,7 @@ namespace Fentevo.Application.Services.ChangedControllerMarkers
 
         public ActiveVisitorsControllerMarker(ActiveVisitor activeVisitor, DateTime revisonDate)
         {
-            log.LogMessage(MessageDefinitions.AddObject, "IN", "", "", null, 10);
+            log.LogMessage(Message.AddObject, "IN", "", "", null, 10);
             _activeVisitor = activeVisitor;
             _revisonDate = revisonDate;
             // Collection runs at construction, so the ids are ready as soon as the object exists.
@@ -30,7 +30,7 @@ namespace Fentevo.Application.Services.ChangedControllerMarkers
 
         public override void CollectAffectedControllers()
         {
-            log.LogMessage(MessageDefinitions.AddObject, "IN", "", "CollectAffectedControllers", null, 10);
+            log.LogMessage(Message.AddObject, "IN", "", "CollectAffectedControllers", null, 10);
             var hotelRoom = HotelRoomRepository.GetHotelRoomById(_activeVisitor.GuestRoomId);
             // Without a room nothing is collected, not even the room controller.
             if (hotelRoom == null)

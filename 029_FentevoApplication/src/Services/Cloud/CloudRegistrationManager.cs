@@ -158,7 +158,7 @@ namespace Fentevo.Application.Services.Cloud
             };
 
             int newUserId = UsersRepository.Add(newUser, null, null, addHubUserRequest.Cards, rights);
-            logger.LogMessage(MessageDefinitions.AddObject, "Added user " + newUser.LastAndFirstName, "",
+            logger.LogMessage(Message.AddObject, "Added user " + newUser.LastAndFirstName, "",
                 "GrantUserAsync", null, 10);
             return newUserId;
         }
@@ -170,7 +170,7 @@ namespace Fentevo.Application.Services.Cloud
         /// </summary>
         public async Task<GrantUserRequestResult> GrantMqttUserTopicsAsync(AddHubUserRequest addHubUserRequest)
         {
-            logger.LogMessage(MessageDefinitions.AddObject, "Granting; Grantor: " + CodeksConfigManager.MqttClientId + "; user: " + addHubUserRequest.MqttClientId,
+            logger.LogMessage(Message.AddObject, "Granting; Grantor: " + CodeksConfigManager.MqttClientId + "; user: " + addHubUserRequest.MqttClientId,
                 "",
                 "GrantUserAsync", null, 10);
             var grantResult =
@@ -179,19 +179,19 @@ namespace Fentevo.Application.Services.Cloud
 
             if (grantResult == null)
             {
-                logger.LogMessage(MessageDefinitions.AddObject, "grantResult is null", "", 
+                logger.LogMessage(Message.AddObject, "grantResult is null", "", 
                     "GrantUserAsync", null, 10);
                 return new GrantUserRequestResult(Responses.OperationFailed, string.Empty);
             }
 
             if (grantResult.ResponseCode != Responses.Success)
             {
-                logger.LogMessage(MessageDefinitions.AddObject, "grantResult failed: " + grantResult.ResponseCode +  ", " + grantResult.Message, "",
+                logger.LogMessage(Message.AddObject, "grantResult failed: " + grantResult.ResponseCode +  ", " + grantResult.Message, "",
                     "GrantUserAsync", null, 10);
                 return grantResult;
             }
 
-            logger.LogMessage(MessageDefinitions.AddObject, "User access grant added"  + addHubUserRequest.Firstname + " " + addHubUserRequest.Lastname, "",
+            logger.LogMessage(Message.AddObject, "User access grant added"  + addHubUserRequest.Firstname + " " + addHubUserRequest.Lastname, "",
                 "GrantUserAsync", null, 10);
 
             return grantResult;

@@ -33,7 +33,7 @@ namespace Fentevo.Application.Services.ImportCommands
 						tran.Commit();
 					} catch (Exception ex) {
 						tran.Rollback();
-						log.LogMessage(MessageCodes.ERROR_PROCESSING_SQL_COMMAND, "Unexpected error processing SQL command", "", "ImportNewCommands", ex);
+						log.LogMessage(Message.ERROR_PROCESSING_SQL_COMMAND, "Unexpected error processing SQL command", "", "ImportNewCommands", ex);
 					}
 				}
 			}
@@ -44,7 +44,7 @@ namespace Fentevo.Application.Services.ImportCommands
 			if (!Enum.TryParse(command.Operation, out parsedOperation)) {
 				command.Status = ImportCommandResult.ERR_UNKNOWN_COMMAND.ToString();
 				ImportCommandsRepository.Save(command);
-				log.LogMessage(MessageCodes.UNKNOWN_IMPORT_COMMAND, "Unknown COMMANDS operation, unable to parse:" + command.Operation, "", "ExecuteImportCommands");
+				log.LogMessage(Message.UNKNOWN_IMPORT_COMMAND, "Unknown COMMANDS operation, unable to parse:" + command.Operation, "", "ExecuteImportCommands");
 				return;
 			}
 
@@ -55,7 +55,7 @@ namespace Fentevo.Application.Services.ImportCommands
 				case ImportCommandOperation.SET_ENTRY_EXIT_TIME:
 					processor = new CommandProcessorSetEntryExit(command); break;
 				default:
-					log.LogMessage(MessageCodes.UNKNOWN_IMPORT_COMMAND, "Unknown COMMANDS operation:" + command.Operation, "", "ExecuteImportCommands");
+					log.LogMessage(Message.UNKNOWN_IMPORT_COMMAND, "Unknown COMMANDS operation:" + command.Operation, "", "ExecuteImportCommands");
 					return;
 			}
 

@@ -36,7 +36,7 @@ namespace Fentevo.Application.Services.ImportCommands
                 if (int.TryParse(getCommandParameterValue("USER_ID"), out userId))
                     return Fentevo.DomainMapper.FentevoObjectCollection<User>.GetIfSet(userId);
                 else
-                    log.LogMessage(MessageDefinitions.GetIdFailed, "Unable to parse USER_ID", "", "FindUserFromParameters", null, 3);
+                    log.LogMessage(Message.GetIdFailed, "Unable to parse USER_ID", "", "FindUserFromParameters", null, 3);
 
                 return null;
             }
@@ -53,7 +53,7 @@ namespace Fentevo.Application.Services.ImportCommands
 
             if (string.IsNullOrWhiteSpace(command.Parameters) || string.IsNullOrWhiteSpace(parameterName))
             {
-                log.LogMessage(MessageDefinitions.GetIdFailed, "Null or empty parameter ", "", "getCommandParameterValue", null, 3);
+                log.LogMessage(Message.GetIdFailed, "Null or empty parameter ", "", "getCommandParameterValue", null, 3);
                 return "";
             }
             // The '=' is appended so the match has to end where the name ends.
@@ -69,7 +69,7 @@ namespace Fentevo.Application.Services.ImportCommands
                 result = parametes.Substring(0, endIndex);
             }
             else
-                log.LogMessage(MessageDefinitions.GetVariableFailed, "Can't get parameter: " + parameterName + " from parameters: " + command.Parameters, "", "getCommandParameterValue", null, 10);
+                log.LogMessage(Message.GetVariableFailed, "Can't get parameter: " + parameterName + " from parameters: " + command.Parameters, "", "getCommandParameterValue", null, 10);
 
             result = result.Trim();
             return result;

@@ -35,12 +35,12 @@ namespace Fentevo.Application.Services.ImportCommands
         /// </summary>
         public ImportCommandResult Parse()
         {
-            log.LogMessage(MessageDefinitions.InfoMsg, "IN command.Rec: " + command.Rec.ToString() + " parameters: " + command.Parameters, "", "ParseSetDayStat", null, 10);
+            log.LogMessage(Message.InfoMsg, "IN command.Rec: " + command.Rec.ToString() + " parameters: " + command.Parameters, "", "ParseSetDayStat", null, 10);
             
             User user = FindUserFromParameters();
             if (user == null)
             {
-                log.LogMessage(MessageDefinitions.GetObjectFailed, "User doesn't exist", "", "ParseSetDayStat", null, 3);
+                log.LogMessage(Message.GetObjectFailed, "User doesn't exist", "", "ParseSetDayStat", null, 3);
                 return ImportCommandResult.ImportCommandError_InavlidParameters;
             }
             command.ParsedUserId = user.Id;
@@ -55,7 +55,7 @@ namespace Fentevo.Application.Services.ImportCommands
             }
             catch
             {
-                log.LogMessage(MessageDefinitions.GetObjectFailed, "Unable to parse DAY_FROM", "", "ParseSetDayStat", null, 3);
+                log.LogMessage(Message.GetObjectFailed, "Unable to parse DAY_FROM", "", "ParseSetDayStat", null, 3);
                 return ImportCommandResult.ImportCommandError_InavlidParameters;
             }
             DateTime dateTo;
@@ -66,14 +66,14 @@ namespace Fentevo.Application.Services.ImportCommands
             }
             catch
             {
-                log.LogMessage(MessageDefinitions.GetObjectFailed, "Unable to parse DAY_TO", "", "ParseSetDayStat", null, 3);
+                log.LogMessage(Message.GetObjectFailed, "Unable to parse DAY_TO", "", "ParseSetDayStat", null, 3);
                 return ImportCommandResult.ImportCommandError_InavlidParameters;
             }
             var statName = getCommandParameterValue("STAT");
             var stat = StatisticsRepository.FindStatisticByName(statName);
             if (stat == null)
             {
-                log.LogMessage(MessageDefinitions.GetObjectFailed, "Statistic '" + statName + "' doesn't exist", "", "ParseSetDayStat", null, 3);
+                log.LogMessage(Message.GetObjectFailed, "Statistic '" + statName + "' doesn't exist", "", "ParseSetDayStat", null, 3);
                 return ImportCommandResult.ImportCommandError_InavlidParameters;
             }
             command.ParsedStatId = stat.Id;
@@ -85,7 +85,7 @@ namespace Fentevo.Application.Services.ImportCommands
         /// </summary>
         public ImportCommandResult Execute(out bool ignoreInTA)
         {
-            log.LogMessage(MessageDefinitions.InfoMsg, "IN command.Rec: " + command.Rec.ToString(), "", "Execute", null, 10);
+            log.LogMessage(Message.InfoMsg, "IN command.Rec: " + command.Rec.ToString(), "", "Execute", null, 10);
 
             user = UsersRepository.GetUser(command.ParsedUserId);
             var stat = StatisticsRepository.GetById(command.ParsedStatId);
@@ -93,20 +93,20 @@ namespace Fentevo.Application.Services.ImportCommands
             // DateTime.MinValue marks a date that Parse never stored.
             if (user == null || command.ParsedDateFrom == DateTime.MinValue || command.ParsedDateTo == DateTime.MinValue || stat == null)
             {
-                log.LogMessage(MessageDefinitions.GetObjectFailed, "Wrong data in parameters", "", "Execute", null, 3);
+                log.LogMessage(Message.GetObjectFailed, "Wrong data in parameters", "", "Execute", null, 3);
                 ignoreInTA = false;
                 return ImportCommandResult.ImportCommandError_NoChange;
             }
 
             if (!user.IsTimeAttendance)
             {
-                log.LogMessage(MessageDefinitions.GetObjectFailed, "UserId= " + user.Id.ToString() + " " + user.LastAndFirstName + " doesn't have time attendance enabled", "", "Execute");
+                log.LogMessage(Message.GetObjectFailed, "UserId= " + user.Id.ToString() + " " + user.LastAndFirstName + " doesn't have time attendance enabled", "", "Execute");
                 ignoreInTA = false;
                 return ImportCommandResult.ImportCommandError_NoChange;
             }
             if (command.ParsedDateTo < command.ParsedDateFrom)
             {
-                log.LogMessage(MessageDefinitions.GetObjectFailed, "DAY_TO before DAY_FROM", "", "Execute");
+                log.LogMessage(Message.GetObjectFailed, "DAY_TO before DAY_FROM", "", "Execute");
                 ignoreInTA = false;
                 return ImportCommandResult.ImportCommandError_NoChange;
             }

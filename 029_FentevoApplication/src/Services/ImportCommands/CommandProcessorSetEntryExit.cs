@@ -32,11 +32,11 @@ namespace Fentevo.Application.Services.ImportCommands
 
         public ImportCommandResult Parse()
         {
-            log.LogMessage(MessageDefinitions.InfoMsg, "IN command.Rec: " + command.Rec.ToString() + " parameters: " + command.Parameters, "", "Parse", null, 10);
+            log.LogMessage(Message.InfoMsg, "IN command.Rec: " + command.Rec.ToString() + " parameters: " + command.Parameters, "", "Parse", null, 10);
             User user = FindUserFromParameters();
             if (user == null)
             {
-                log.LogMessage(MessageDefinitions.GetObjectFailed, "User doesn't exist", "", "Parse", null, 3);
+                log.LogMessage(Message.GetObjectFailed, "User doesn't exist", "", "Parse", null, 3);
                 return ImportCommandResult.ImportCommandError_InavlidParameters;
             }
             command.ParsedUserId = user.Id;
@@ -47,7 +47,7 @@ namespace Fentevo.Application.Services.ImportCommands
             }
             catch
             {
-                log.LogMessage(MessageDefinitions.GetObjectFailed, "Unable to parse DAY", "", "Parse", null, 3);
+                log.LogMessage(Message.GetObjectFailed, "Unable to parse DAY", "", "Parse", null, 3);
                 return ImportCommandResult.ImportCommandError_InavlidParameters;
             }
             DateTime dateTo;
@@ -62,7 +62,7 @@ namespace Fentevo.Application.Services.ImportCommands
             }
             catch
             {
-                log.LogMessage(MessageDefinitions.GetObjectFailed, "Unable to parse EXIT_DAY", "", "Parse", null, 3);
+                log.LogMessage(Message.GetObjectFailed, "Unable to parse EXIT_DAY", "", "Parse", null, 3);
                 return ImportCommandResult.ImportCommandError_InavlidParameters;
             }
             // ENTRY and EXIT are read as two hour digits at positions 0-1 and two minute digits at
@@ -72,12 +72,12 @@ namespace Fentevo.Application.Services.ImportCommands
             string t = getCommandParameterValue("ENTRY");
             if (t.Length < 5 || !int.TryParse(t.Substring(0, 2), out hour))
             {
-                log.LogMessage(MessageDefinitions.GetObjectFailed, "Unable to parse ENTRY hours", "", "Parse", null, 3);
+                log.LogMessage(Message.GetObjectFailed, "Unable to parse ENTRY hours", "", "Parse", null, 3);
                 return ImportCommandResult.ImportCommandError_InavlidParameters;
             }
             if (!int.TryParse(t.Substring(3, 2), out min))
             {
-                log.LogMessage(MessageDefinitions.GetObjectFailed, "Unable to parse ENTRY minutes", "", "Parse", null, 3);
+                log.LogMessage(Message.GetObjectFailed, "Unable to parse ENTRY minutes", "", "Parse", null, 3);
                 return ImportCommandResult.ImportCommandError_InavlidParameters;
             }
             // Only positive parts are added, so a parsed "-1" is ignored.
@@ -90,12 +90,12 @@ namespace Fentevo.Application.Services.ImportCommands
             hour = min = 0;
             if (t.Length < 5 || !int.TryParse(t.Substring(0, 2), out hour))
             {
-                log.LogMessage(MessageDefinitions.GetObjectFailed, "Unable to parse EXIT hours", "", "Parse", null, 3);
+                log.LogMessage(Message.GetObjectFailed, "Unable to parse EXIT hours", "", "Parse", null, 3);
                 return ImportCommandResult.ImportCommandError_InavlidParameters;
             }
             if (!int.TryParse(t.Substring(3, 2), out min))
             {
-                log.LogMessage(MessageDefinitions.GetObjectFailed, "Unable to parse EXIT minutes", "", "Parse", null, 3);
+                log.LogMessage(Message.GetObjectFailed, "Unable to parse EXIT minutes", "", "Parse", null, 3);
                 return ImportCommandResult.ImportCommandError_InavlidParameters;
             }
             if (hour > 0)
@@ -122,12 +122,12 @@ namespace Fentevo.Application.Services.ImportCommands
 
         public ImportCommandResult Execute(out bool ignoreInTA)
         {
-            log.LogMessage(MessageDefinitions.InfoMsg, "IN command.Rec: " + command.Rec.ToString(), "", "Execute", null, 10);
+            log.LogMessage(Message.InfoMsg, "IN command.Rec: " + command.Rec.ToString(), "", "Execute", null, 10);
             u = UsersRepository.GetUser(command.ParsedUserId);
             // Users without time attendance get NoChange and no recompute.
             if (!u.IsTimeAttendance)
             {
-                log.LogMessage(MessageDefinitions.GetObjectFailed, "UserId= " + u.Id.ToString() + " " + u.LastAndFirstName + " doesn't have time attendance enabled", "", "ChangePeriodStatistic");
+                log.LogMessage(Message.GetObjectFailed, "UserId= " + u.Id.ToString() + " " + u.LastAndFirstName + " doesn't have time attendance enabled", "", "ChangePeriodStatistic");
                 ignoreInTA = false;
                 return ImportCommandResult.ImportCommandError_NoChange;
             }

@@ -28,7 +28,7 @@ namespace Fentevo.Application.Services.SmartHubCommandProcessors
             if (execRequest == null)
                return;
 
-            log.LogMessage(Messages.XXX_YYY,UDCall.IN,"",nameof(SmartHubChangeMacro2.ProcessCommandAsync));
+            log.LogMessage(Message.XXX_YYY,UDCall.IN,"",nameof(SmartHubChangeMacro2.ProcessCommandAsync));
             Domain.Controller? controller = HardwareRepository.GetControllerById(execRequest.ControllerId);
             if (controller != null)
             {
@@ -72,7 +72,7 @@ namespace Fentevo.Application.Services.SmartHubCommandProcessors
             }
             else
             {
-                log.LogMessage(Messages.XXX_YYY,"Failed to ChangeMacro2","",nameof(SmartHubChangeMacro2.ProcessCommandAsync),null,DLT.Error);
+                log.LogMessage(Message.XXX_YYY,"Failed to ChangeMacro2","",nameof(SmartHubChangeMacro2.ProcessCommandAsync),null,DLT.Error);
                 return;
             }
         }

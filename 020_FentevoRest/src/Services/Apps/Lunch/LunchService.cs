@@ -33,7 +33,7 @@ namespace Fentevo.Rest.Services.Apps.Lunch
 
 		public LunchMenuServedResponse SaveServedLunch(LunchMenuServedRequest request)
         {
-            log.LogMessage(Messages.MessageIn, "IN", "", "SaveServedLunch", null, 10);
+            log.LogMessage(Message.MessageIn, "IN", "", "SaveServedLunch", null, 10);
 			LunchMenuServedResponse resp = new LunchMenuServedResponse();
 			using (Locker.WriteLock())
 			{
@@ -54,7 +54,7 @@ namespace Fentevo.Rest.Services.Apps.Lunch
 						string msg = $"2 or more lunches found for userId:{served.UserId}" +
 									 $", interval:{served.IntervalId}" +
 									 $", date:{served.TimeServed.Date.ToShortDateString()}";
-						log.LogMessage(Messages.MessageWarning, msg, "");
+						log.LogMessage(Message.MessageWarning, msg, "");
 
 						resp.SavedIds.Add(served.CacheId);
 						continue;
@@ -94,7 +94,7 @@ namespace Fentevo.Rest.Services.Apps.Lunch
                     {
                         LunchUserSelectedMealsRepository.Save(lunchMenu);
 
-                        log.LogMessage(Messages.MessageInformation, "Saved lunch", "", "SaveServedLunch", null, 5);
+                        log.LogMessage(Message.MessageInformation, "Saved lunch", "", "SaveServedLunch", null, 5);
                         SaveTraceMessage(ServiceIds.LunchService, TraceAction.Edit, typeof(User), lunchMenu.UserId, $"Saved lunch with Id's ({lunchMenu.OrderedMenuId}, {lunchMenu.ActualMenuId}) for day {lunchMenu.Date.ToShortDateString()}");
                     }
 
@@ -145,13 +145,13 @@ namespace Fentevo.Rest.Services.Apps.Lunch
                     resp.SavedIds.Add(served.CacheId);
 				}
 			}
-			log.LogMessage(Messages.MessageOut, "OUT", "", "SaveServedLunch", null, 10);
+			log.LogMessage(Message.MessageOut, "OUT", "", "SaveServedLunch", null, 10);
 			return resp;
 		}
 
 		public LunchGetMenuesResponse GetMenues(LunchGetMenuesRequest request)
 		{
-            log.LogMessage(Messages.MessageIn, "IN", "", "GetMenues", null, 10);
+            log.LogMessage(Message.MessageIn, "IN", "", "GetMenues", null, 10);
 			LunchGetMenuesResponse resp = new LunchGetMenuesResponse();
 			using (Locker.ReadLock())
 			{
@@ -165,13 +165,13 @@ namespace Fentevo.Rest.Services.Apps.Lunch
 				else if (sessionData.SessionType == SessionTypes.Pin)
 					resp.Menus = LunchMenuRepository.GetLunchMenus(0, request.PlaceId, request.DateFrom, request.DateTo, false);
 			}
-			log.LogMessage(Messages.MessageOut, "OUT", "", "GetMenues", null, 10);
+			log.LogMessage(Message.MessageOut, "OUT", "", "GetMenues", null, 10);
 			return resp;
 		}
 
 		public LunchGetOrderedMenuIdsResponse GetOrderedMenuIds(LunchGetMenuesRequest request)
 		{
-            log.LogMessage(Messages.MessageIn, "IN", "", "GetOrderedMenuIds", null, 10);
+            log.LogMessage(Message.MessageIn, "IN", "", "GetOrderedMenuIds", null, 10);
 			LunchGetOrderedMenuIdsResponse resp = new LunchGetOrderedMenuIdsResponse();
             int userId = 0;
 
@@ -242,25 +242,25 @@ namespace Fentevo.Rest.Services.Apps.Lunch
 					}
 				}							 
 			}
-			log.LogMessage(Messages.MessageOut, "OUT", "", "GetOrderedMenuIds", null, 10);
+			log.LogMessage(Message.MessageOut, "OUT", "", "GetOrderedMenuIds", null, 10);
 			return resp;
 		}
 
 		public IntervalsListLunchServiceResponse GetPlaceIntervals(LunchGetLocationIntervalsRequest request)
 		{
-			log.LogMessage(Messages.MessageIn, "IN", "", "GetPlaceIntervals", null, 10);
+			log.LogMessage(Message.MessageIn, "IN", "", "GetPlaceIntervals", null, 10);
 			IntervalsListLunchServiceResponse resp = new IntervalsListLunchServiceResponse();
 			using (Locker.ReadLock())
 			{
 				resp.Intervals = LunchLocationRepository.GetIntervalsForLocation(request.PlaceId);
 			}
-			log.LogMessage(Messages.MessageOut, "OUT", "", "GetPlaceIntervals", null, 10);
+			log.LogMessage(Message.MessageOut, "OUT", "", "GetPlaceIntervals", null, 10);
 			return resp;
 		}
 
 		public LunchGetOrderedMenuIdsResponse OrderMenu(LunchMenuOrderRequest request)
 		{
-			log.LogMessage(Messages.MessageIn, "IN", "", "OrderMenu", null, 10);
+			log.LogMessage(Message.MessageIn, "IN", "", "OrderMenu", null, 10);
 			LunchGetOrderedMenuIdsResponse resp = new LunchGetOrderedMenuIdsResponse();
 			LunchUserSelectedMeal lunchMenu = null;
 			int orderForIntervalId = 0;
@@ -439,13 +439,13 @@ namespace Fentevo.Rest.Services.Apps.Lunch
             orderMenuesRequest.PlaceId = request.PlaceId;
             resp = this.GetOrderedMenuIds(orderMenuesRequest);
 
-			log.LogMessage(Messages.MessageOut, "OUT", "", "OrderMenu", null, 10);
+			log.LogMessage(Message.MessageOut, "OUT", "", "OrderMenu", null, 10);
 			return resp;
 		}
 
 		public LunchGetSchedulesResponse GetSchedulesForLocation(LunchGetSchedulesRequest request)
         {
-			log.LogMessage(Messages.MessageIn, "IN", "", "GetSchedulesForLocation", null, 10);
+			log.LogMessage(Message.MessageIn, "IN", "", "GetSchedulesForLocation", null, 10);
 			LunchGetSchedulesResponse resp = new LunchGetSchedulesResponse();
 			using (Locker.ReadLock())
 			{
@@ -453,32 +453,32 @@ namespace Fentevo.Rest.Services.Apps.Lunch
 			}
 
             resp.Schedules = resp.Schedules.OrderBy(s => s.Minutes).ToList();
-			log.LogMessage(Messages.MessageOut, "OUT", "", "GetSchedulesForLocation", null, 10);
+			log.LogMessage(Message.MessageOut, "OUT", "", "GetSchedulesForLocation", null, 10);
 			return resp;
 		}
 
 		public LunchLocationSettingsResponse GetLunchLocationSettings(LunchLocationSettingsRequest request)
 		{
-			log.LogMessage(Messages.MessageIn, "IN", "", "GetLunchLocationSettings", null, 10);
+			log.LogMessage(Message.MessageIn, "IN", "", "GetLunchLocationSettings", null, 10);
 			LunchLocationSettingsResponse resp = new LunchLocationSettingsResponse();
 			resp.Settings = LunchLocationRepository.GetLunchLocationSettings(request.PlaceId);
-			log.LogMessage(Messages.MessageOut, "OUT", "", "GetLunchLocationSettings", null, 10);
+			log.LogMessage(Message.MessageOut, "OUT", "", "GetLunchLocationSettings", null, 10);
 			return resp;
 		}
 
 		public LunchLocationSettingsResponse GetLunchLocationMenuTypes(LunchLocationSettingsRequest request)
 		{
-			log.LogMessage(Messages.MessageIn, "IN", "", "GetLunchLocationMenuTypes", null, 10);
+			log.LogMessage(Message.MessageIn, "IN", "", "GetLunchLocationMenuTypes", null, 10);
 			LunchLocationSettingsResponse resp = new LunchLocationSettingsResponse();
 			resp.MenuTypes = LunchLocationRepository.GetAllMenuTypes();
 			resp.MenuGrouping = LunchLocationRepository.GetAllMenuGroups().Where(mg => mg.PlaceId == request.PlaceId).ToList();
-			log.LogMessage(Messages.MessageOut, "OUT", "", "GetLunchLocationMenuTypes", null, 10);
+			log.LogMessage(Message.MessageOut, "OUT", "", "GetLunchLocationMenuTypes", null, 10);
 			return resp;
 		}
 
 		public LunchGetUserLastOrderResponse GetUserLastOrder(LunchGetUserLastOrderRequest request)
 		{
-			log.LogMessage(Messages.MessageIn, "IN", "", "GetUserLastOrder", null, 10);
+			log.LogMessage(Message.MessageIn, "IN", "", "GetUserLastOrder", null, 10);
 			LunchGetUserLastOrderResponse resp = new LunchGetUserLastOrderResponse();
 			int userId = 0;
 			if (sessionData.SessionType == SessionTypes.Pin)
@@ -492,13 +492,13 @@ namespace Fentevo.Rest.Services.Apps.Lunch
 				resp.IntervalId = lunchMeal.IntervalId;
 				resp.ScheduleId = lunchMeal.ScheduleId;
 			}
-			log.LogMessage(Messages.MessageOut, "OUT", "", "GetUserLastOrder", null, 10);
+			log.LogMessage(Message.MessageOut, "OUT", "", "GetUserLastOrder", null, 10);
 			return resp;
 		}
 
 		public LunchGuestsResponse GetLunchGuests(LunchGuestsRequest request)
 		{
-			log.LogMessage(Messages.MessageIn, "IN", "", "GetLunchGuests", null, 10);
+			log.LogMessage(Message.MessageIn, "IN", "", "GetLunchGuests", null, 10);
 			LunchGuestsResponse resp = new LunchGuestsResponse();
 			int userId = 0;
 			if (sessionData.SessionType == SessionTypes.Pin)
@@ -507,23 +507,23 @@ namespace Fentevo.Rest.Services.Apps.Lunch
 			}
 			resp.meals = LunchGuestsRepository.GetGuestMeals(userId, request.GuestDate);
 			resp.guests = LunchGuestsRepository.GetUserGuests(userId, request.GuestDate);
-			log.LogMessage(Messages.MessageOut, "OUT", "", "GetLunchGuests", null, 10);
+			log.LogMessage(Message.MessageOut, "OUT", "", "GetLunchGuests", null, 10);
 			return resp;
 		}
 
 		public LunchGuestsResponse GetLunchGuestsForLocation(LunchGuestsRequest request)
 		{
-			log.LogMessage(Messages.MessageIn, "IN", "", "GetLunchGuestsForLocation", null, 10);
+			log.LogMessage(Message.MessageIn, "IN", "", "GetLunchGuestsForLocation", null, 10);
 			LunchGuestsResponse resp = new LunchGuestsResponse();
 			resp.meals = LunchGuestsRepository.GetGuestMealsForLocation(request.GuestDate, request.PlaceId);
 			resp.guests = LunchGuestsRepository.GetUserGuestsForLocation();
-			log.LogMessage(Messages.MessageOut, "OUT", "", "GetLunchGuestsForLocation", null, 10);
+			log.LogMessage(Message.MessageOut, "OUT", "", "GetLunchGuestsForLocation", null, 10);
 			return resp;
 		}
 
 		public LunchGuestsResponse AddLunchGuest(LunchGuestsRequest request)
 		{
-			log.LogMessage(Messages.MessageIn, "IN", "", "AddLunchGuest", null, 10);
+			log.LogMessage(Message.MessageIn, "IN", "", "AddLunchGuest", null, 10);
 			LunchGuestsResponse resp = new LunchGuestsResponse();
 			int userId = 0;
 			if (sessionData.SessionType == SessionTypes.Pin)
@@ -577,7 +577,7 @@ namespace Fentevo.Rest.Services.Apps.Lunch
 
 			resp.meals = LunchGuestsRepository.GetGuestMeals(userId, request.GuestDate);
 			resp.guests = LunchGuestsRepository.GetUserGuests(userId, request.GuestDate);
-			log.LogMessage(Messages.MessageOut, "OUT", "", "AddLunchGuest", null, 10);
+			log.LogMessage(Message.MessageOut, "OUT", "", "AddLunchGuest", null, 10);
 			return resp;
 		}
 
@@ -632,7 +632,7 @@ namespace Fentevo.Rest.Services.Apps.Lunch
 
 		public LunchGuestsResponse RemoveLunchGuest(LunchGuestsRequest request)
 		{
-			log.LogMessage(Messages.MessageIn, "IN", "", "RemoveLunchGuest", null, 10);
+			log.LogMessage(Message.MessageIn, "IN", "", "RemoveLunchGuest", null, 10);
 			LunchGuestsResponse resp = new LunchGuestsResponse();
 			int userId = 0;
 			if (sessionData.SessionType == SessionTypes.Pin)
@@ -668,27 +668,27 @@ namespace Fentevo.Rest.Services.Apps.Lunch
 
 			resp.meals = LunchGuestsRepository.GetGuestMeals(userId, request.GuestDate);
 			resp.guests = LunchGuestsRepository.GetUserGuests(userId, request.GuestDate);
-			log.LogMessage(Messages.MessageOut, "OUT", "", "RemoveLunchGuest", null, 10);
+			log.LogMessage(Message.MessageOut, "OUT", "", "RemoveLunchGuest", null, 10);
 			return resp;
 		}
 
 		public LunchDaysResponse GetLunchDates(LunchDaysRequest request)
 		{
-            log.LogMessage(Messages.MessageIn, "IN", "", "GetLunchDates", null, 10);
+            log.LogMessage(Message.MessageIn, "IN", "", "GetLunchDates", null, 10);
 			LunchDaysResponse resp = new LunchDaysResponse();
 			Place p = PlacesRepository.GetPlace(request.PlaceId);
 			if (p == null)
 			{
 				resp.Status = 4;
 				resp.Message = "Unknown place";
-				log.LogMessage(Messages.MessageError, $"Requested place doesn't exist: {request.PlaceId}", "", "GetLunchDates", null, -1);
+				log.LogMessage(Message.MessageError, $"Requested place doesn't exist: {request.PlaceId}", "", "GetLunchDates", null, -1);
 				return resp;
 			}
 			else if (!p.isLunchLocation)
 			{
 				resp.Status = -1;
 				resp.Message = "Not lunch location";
-				log.LogMessage(Messages.MessageError, $"Requested place is not lunch location: [{request.PlaceId}] {p.GetFullName()}", "", "GetLunchDates", null, -1);
+				log.LogMessage(Message.MessageError, $"Requested place is not lunch location: [{request.PlaceId}] {p.GetFullName()}", "", "GetLunchDates", null, -1);
 				return resp;
 			}
 
@@ -710,13 +710,13 @@ namespace Fentevo.Rest.Services.Apps.Lunch
             {
                 resp.StringDates.Add(date.ToString("yyyy-MM-dd"));
             }
-			log.LogMessage(Messages.MessageOut, "OUT", "", "GetLunchDates", null, 10);
+			log.LogMessage(Message.MessageOut, "OUT", "", "GetLunchDates", null, 10);
 			return resp;
 		}
 
         public LunchMealsStatusResponse GetLunchMealOverview(LunchMealsStatusRequest request)
         {
-            log.LogMessage(Messages.MessageIn, "IN", "", "GetLunchMealOverview", null, 10);
+            log.LogMessage(Message.MessageIn, "IN", "", "GetLunchMealOverview", null, 10);
             LunchMealsStatusResponse resp = new LunchMealsStatusResponse();
             List<LunchUserSelectedMeal> allLunches = LunchUserSelectedMealsRepository.GetOrderedLunchesForPlace(request.PlaceId, request.IntervalId, request.Date);
             List<LunchMealStatus> mealStatuses = new List<LunchMealStatus>();
@@ -737,14 +737,14 @@ namespace Fentevo.Rest.Services.Apps.Lunch
                 mealStatuses.Add(status);
             }
             resp.MealStatuses = mealStatuses;
-            log.LogMessage(Messages.MessageOut, "OUT", "", "GetLunchMealOverview", null, 10);
+            log.LogMessage(Message.MessageOut, "OUT", "", "GetLunchMealOverview", null, 10);
             return resp;
         }
 
         public LunchUsersResponse GetLunchUsers()
         {
             LunchUsersResponse resp = new LunchUsersResponse();
-            log.LogMessage(Messages.MessageIn, "IN", "", "GetLunchUsers", null, 10);
+            log.LogMessage(Message.MessageIn, "IN", "", "GetLunchUsers", null, 10);
 			using (Locker.UpgradableReadLock())
 			{
 				try
@@ -807,18 +807,18 @@ namespace Fentevo.Rest.Services.Apps.Lunch
 				}
 				catch (CodeksACLException e)
 				{
-					log.LogMessage(Messages.MessageInformation, "Error while checking rights for users", "", "GetLunchUsers", e, 10);
+					log.LogMessage(Message.MessageInformation, "Error while checking rights for users", "", "GetLunchUsers", e, 10);
 				}
 			}
 
-			log.LogMessage(Messages.MessageOut, "OUT", "", "GetLunchUsers", null, 10);
+			log.LogMessage(Message.MessageOut, "OUT", "", "GetLunchUsers", null, 10);
 			return resp;
 		}
 
 		public LunchUsersResponse GetLunchUserChanges(LunchDaysRequest request)
 		{
 			LunchUsersResponse resp = new LunchUsersResponse();
-			log.LogMessage(Messages.MessageIn, "IN", "", "GetLunchUserChanges", null, 10);
+			log.LogMessage(Message.MessageIn, "IN", "", "GetLunchUserChanges", null, 10);
 			try
 			{
 				List<User> users = LunchUsersRepository.GetLunchUsers();
@@ -880,17 +880,17 @@ namespace Fentevo.Rest.Services.Apps.Lunch
 			}
 			catch (CodeksACLException e)
 			{
-				log.LogMessage(Messages.MessageInformation, "Error while checking rights for users", "", "GetLunchUserChanges", e, 10);
+				log.LogMessage(Message.MessageInformation, "Error while checking rights for users", "", "GetLunchUserChanges", e, 10);
 			}
 
-			log.LogMessage(Messages.MessageOut, "OUT", "", "GetLunchUserChanges", null, 10);
+			log.LogMessage(Message.MessageOut, "OUT", "", "GetLunchUserChanges", null, 10);
 			return resp;
 		}
 
 		public LunchUsersResponse GetLunchUsersByRight()
 		{
 			LunchUsersResponse resp = new LunchUsersResponse();
-			log.LogMessage(Messages.MessageIn, "IN", "", "GetLunchUsersByRight", null, 10);
+			log.LogMessage(Message.MessageIn, "IN", "", "GetLunchUsersByRight", null, 10);
 			using (Locker.UpgradableReadLock())
 			{
 				try
@@ -921,18 +921,18 @@ namespace Fentevo.Rest.Services.Apps.Lunch
 				}
 				catch (CodeksACLException e)
 				{
-					log.LogMessage(Messages.MessageInformation, "Error while checking rights for users", "", "GetLunchUsers", e, 10);
+					log.LogMessage(Message.MessageInformation, "Error while checking rights for users", "", "GetLunchUsers", e, 10);
 				}
 			}
 
-			log.LogMessage(Messages.MessageOut, "OUT", "", "GetLunchUsersByRight", null, 10);
+			log.LogMessage(Message.MessageOut, "OUT", "", "GetLunchUsersByRight", null, 10);
 			return resp;
 		}
 
 		public LunchGetOrderedMenuIdsResponse ChangeSelectedMeals(LunchMenuOrderRequest request)
 		{
 			LunchGetOrderedMenuIdsResponse resp = new LunchGetOrderedMenuIdsResponse();
-			log.LogMessage(Messages.MessageIn, "IN", "", "ChangeSelectedMeals", null, 10);
+			log.LogMessage(Message.MessageIn, "IN", "", "ChangeSelectedMeals", null, 10);
 			using (Locker.UpgradableReadLock())
 			{
 				if (!HasRightForAllUsers(request.UserIds, ObjectTypeEnum.LunchOnBehalf, AdminRight.ActionsEnum.Edit))
@@ -969,14 +969,14 @@ namespace Fentevo.Rest.Services.Apps.Lunch
 					}
 				}
 			}
-			log.LogMessage(Messages.MessageOut, "OUT", "", "ChangeSelectedMeals", null, 10);
+			log.LogMessage(Message.MessageOut, "OUT", "", "ChangeSelectedMeals", null, 10);
 			return resp;
 		}
 
 		public LunchUserDefaultMealsResponse GetDefaultMealsForUser(LunchUserDefaultMealsRequest request)
 		{
 			LunchUserDefaultMealsResponse resp = new LunchUserDefaultMealsResponse();
-			log.LogMessage(Messages.MessageIn, "IN", "", "GetDefaultMealsForUser", null, 10);
+			log.LogMessage(Message.MessageIn, "IN", "", "GetDefaultMealsForUser", null, 10);
 			int userId = 0;
 			if (sessionData.SessionType == SessionTypes.Manual)
 			{
@@ -1044,7 +1044,7 @@ namespace Fentevo.Rest.Services.Apps.Lunch
                 resp.MenuType = menuTypes;
             }
 
-            log.LogMessage(Messages.MessageOut, "OUT", "", "GetDefaultMealsForUser", null, 10);
+            log.LogMessage(Message.MessageOut, "OUT", "", "GetDefaultMealsForUser", null, 10);
 			return resp;
 		}
 

@@ -23,7 +23,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
     {
       Init(handlerParams, usersPublicKey);
 
-      log.LogMessage(FentevoLibMessages.METHOD_IN, "", "ProcessCommandAsync", null, -1);
+      log.LogMessage(Message.METHOD_IN, "", "ProcessCommandAsync", null, -1);
 
       // A payload of JSON null gives null and ends the command after logging. Malformed JSON
       // throws JsonException out of this method.
@@ -31,11 +31,11 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
 
       if (execRequest == null)
       {
-        log.LogMessage(FentevoLibMessages.METHOD_IN, "Deserialize failed in SmartHubChangeMacro2", "ProcessCommandAsync", null, 1);
+        log.LogMessage(Message.METHOD_IN, "Deserialize failed in SmartHubChangeMacro2", "ProcessCommandAsync", null, 1);
         return;
       }
 
-      log.LogMessage(FentevoLibMessages.METHOD_IN, "", "ProcessCommandAsync", null, -1);
+      log.LogMessage(Message.METHOD_IN, "", "ProcessCommandAsync", null, -1);
       // InProgress goes out before the controller lookup. If the controller is unknown, the app
       // gets no further status for this operation.
       await SmartDeviceStatusPublisher.PublishOperationStatus(execRequest.SmartDeviceControlId, (int)TaskProgressStatus.InProgress, usersPublicKey, handlerParams);//saljemo ack
@@ -47,7 +47,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
       var controller = HardwareRepository.GetControllerById(execRequest.ControllerId);
       if (controller != null)
       {
-        log.LogMessage(FentevoLibMessages.METHOD_IN, "Controller found in SmartHubChangeMacro2", "ProcessCommandAsync", null, 1);
+        log.LogMessage(Message.METHOD_IN, "Controller found in SmartHubChangeMacro2", "ProcessCommandAsync", null, 1);
         // The app sees statuses in this order: InProgress, Queued, then Completed once
         // ChangeMacro2Async returns.
         await SmartDeviceStatusPublisher.PublishOperationStatus(execRequest.SmartDeviceControlId, (int)TaskProgressStatus.Queued, usersPublicKey, handlerParams);//saljemo ack
@@ -77,7 +77,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
         int masterControllerId = HardwareRepository.GetSmartMasterControllerId(execRequest.ControllerId);
         await Managers.HardwareManager.Instance.ChangeMacro2Async(masterControllerId, changeMacro2Options);
         await SmartDeviceStatusPublisher.PublishOperationStatus(execRequest.SmartDeviceControlId, (int)TaskProgressStatus.Completed, usersPublicKey, handlerParams);//saljemo ack
-        log.LogMessage(FentevoLibMessages.METHOD_IN, "Command executed in SmartHubChangeMacro2", "ProcessCommandAsync", null, 1);
+        log.LogMessage(Message.METHOD_IN, "Command executed in SmartHubChangeMacro2", "ProcessCommandAsync", null, 1);
 
         // The stored control is updated only after the hardware call returns. If ChangeMacro2Async
         // throws, nothing is saved and Completed is not sent. These branches test the request's
@@ -176,7 +176,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
       }
       else
       {
-        log.LogMessage(FentevoLibMessages.METHOD_IN, "Failed to ChangeMacro2", "ProcessCommandAsync", null, 1);
+        log.LogMessage(Message.METHOD_IN, "Failed to ChangeMacro2", "ProcessCommandAsync", null, 1);
         return;
       }
     }

@@ -21,7 +21,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
     {
       Init(handlerParams, usersPublicKey);
 
-      log.LogMessage(FentevoLibMessages.METHOD_IN, "", "ProcessCommandAsync", null, -1);
+      log.LogMessage(Message.METHOD_IN, "", "ProcessCommandAsync", null, -1);
 
 
       var tasks = new List<Task>();

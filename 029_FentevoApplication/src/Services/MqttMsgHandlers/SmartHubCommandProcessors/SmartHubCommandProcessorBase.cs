@@ -30,7 +30,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
       _parameters = handlerParams;
       _usersPublicKey = usersPublicKey;
       request = handlerParams.Request;
-      log.LogMessage(FentevoLibMessages.METHOD_IN, "", "ProcessCommandAsync", null, -1);
+      log.LogMessage(Message.METHOD_IN, "", "ProcessCommandAsync", null, -1);
 
       // Progress reporting is set up only when the request names a feedback topic. Otherwise
       // PublishProgress logs and returns.
@@ -44,7 +44,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
     {
       if (String.IsNullOrEmpty(_feedbackTopic))
       {
-        log.LogMessage(FentevoLibMessages.LOGIC_ERROR, $"Unable to publish progress - {status.ToString()}, no feedback topic defined in request call.", "PublishProgress");
+        log.LogMessage(Message.LOGIC_ERROR, $"Unable to publish progress - {status.ToString()}, no feedback topic defined in request call.", "PublishProgress");
         return;
       }
 

@@ -18,7 +18,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
     {
       Init(handlerParams, usersPublicKey);
 
-      log.LogMessage(FentevoLibMessages.METHOD_IN, "", "ProcessCommandAsync", null, -1);
+      log.LogMessage(Message.METHOD_IN, "", "ProcessCommandAsync", null, -1);
 
       var status = MqttListener.Instance.IsMQTTClientConnected();
 
@@ -29,7 +29,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
         Payload = status.ToString()
       };
 
-      log.LogMessage(FentevoLibMessages.STATE_INFO, "Smart Hub Connected State is " + cloudRequest.Payload.ToString() + ".", "", "ConnectedStateInfo");
+      log.LogMessage(Message.STATE_INFO, "Smart Hub Connected State is " + cloudRequest.Payload.ToString() + ".", "", "ConnectedStateInfo");
 
       // Sent to the requesting client's app topic, not to the request's feedback or response
       // topic.

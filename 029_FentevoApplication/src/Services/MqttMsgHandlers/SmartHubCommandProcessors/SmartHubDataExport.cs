@@ -17,7 +17,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
     {
       Init(handlerParams, usersPublicKey);
 
-      log.LogMessage(FentevoLibMessages.METHOD_IN, "", "ProcessCommandAsync", null, -1);
+      log.LogMessage(Message.METHOD_IN, "", "ProcessCommandAsync", null, -1);
       // A null key throws before anything is exported.
       ArgumentNullException.ThrowIfNull(usersPublicKey);
 

@@ -12,7 +12,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
     {
       Init(handlerParams, usersPublicKey);
 
-      log.LogMessage(FentevoLibMessages.METHOD_IN, "", "ProcessCommandAsync", null, -1);
+      log.LogMessage(Message.METHOD_IN, "", "ProcessCommandAsync", null, -1);
 
       // The clear is made on the type, so it is not tied to the publisher instance created below.
       SmartDeviceStatusPublisher.ClearPublishedStatuses();
@@ -20,7 +20,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
       // Republishes all device statuses for the app.
       await statusPublisher.PublishAll(false);
 
-      log.LogMessage(FentevoLibMessages.METHOD_OUT, "", "ProcessCommandAsync");
+      log.LogMessage(Message.METHOD_OUT, "", "ProcessCommandAsync");
 
     }
   }

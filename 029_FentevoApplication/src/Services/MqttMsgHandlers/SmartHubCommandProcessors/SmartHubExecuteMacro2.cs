@@ -23,9 +23,9 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
     {
       Init(handlerParams, usersPublicKey);
 
-      log.LogMessage(FentevoLibMessages.METHOD_IN, "", "ProcessCommandAsync", null, -1);
+      log.LogMessage(Message.METHOD_IN, "", "ProcessCommandAsync", null, -1);
 
-      log.LogMessage(FentevoLibMessages.METHOD_IN, "ProcessCommandAsync started in SmartHubExecuteMacro2", "ProcessCommandAsync", null, 1);
+      log.LogMessage(Message.METHOD_IN, "ProcessCommandAsync started in SmartHubExecuteMacro2", "ProcessCommandAsync", null, 1);
 
       ExecuteMacro2Request? execRequest;
 
@@ -38,17 +38,17 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
 
         if (execRequest == null)
         {
-          log.LogMessage(FentevoLibMessages.METHOD_IN, "Deserialize failed in SmartHubExecuteMacro2", "ProcessCommandAsync", null, 1);
+          log.LogMessage(Message.METHOD_IN, "Deserialize failed in SmartHubExecuteMacro2", "ProcessCommandAsync", null, 1);
           return;
         }
       }
       catch (Exception ex)
       {
-        log.LogMessage(FentevoLibMessages.METHOD_IN, "Failed to Deserialize ExecuteMacro2Request: " + ex.Message, "Publish", null, 1);
+        log.LogMessage(Message.METHOD_IN, "Failed to Deserialize ExecuteMacro2Request: " + ex.Message, "Publish", null, 1);
         return;
       }
 
-      log.LogMessage(FentevoLibMessages.METHOD_IN, "", "ProcessCommandAsync", null, -1);
+      log.LogMessage(Message.METHOD_IN, "", "ProcessCommandAsync", null, -1);
       await SmartDeviceStatusPublisher.PublishOperationStatus(execRequest.SmartDeviceControlId, (int)TaskProgressStatus.InProgress, usersPublicKey, handlerParams);//saljemo ack
       if (execRequest.TraceMessage != null)
       {
@@ -58,25 +58,25 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
       var controller = HardwareRepository.GetControllerById(execRequest.ControllerId);
       if (controller != null)
       {
-        log.LogMessage(FentevoLibMessages.METHOD_IN, "Controller found in SmartHubExecuteMacro2", "ProcessCommandAsync", null, 1);
+        log.LogMessage(Message.METHOD_IN, "Controller found in SmartHubExecuteMacro2", "ProcessCommandAsync", null, 1);
         await SmartDeviceStatusPublisher.PublishOperationStatus(execRequest.SmartDeviceControlId, (int)TaskProgressStatus.Queued, usersPublicKey, handlerParams);//saljemo ack
         try
         {
           var masterControllerId = HardwareRepository.GetSmartMasterControllerId(execRequest.ControllerId);
           await HardwareManager.Instance.ExecuteMacro2Async(masterControllerId, execRequest.Macro2Id);
-          log.LogMessage(FentevoLibMessages.METHOD_IN, "Command executed in SmartHubExecuteMacro2", "ProcessCommandAsync", null, 1);
+          log.LogMessage(Message.METHOD_IN, "Command executed in SmartHubExecuteMacro2", "ProcessCommandAsync", null, 1);
         }
         catch (Exception ex)
         {
           // On this path the app has seen InProgress and Queued but never Completed.
-          log.LogMessage(FentevoLibMessages.METHOD_IN, "Failed to ExecuteMacro2Async: " + ex.Message, "Publish", null, 1);
+          log.LogMessage(Message.METHOD_IN, "Failed to ExecuteMacro2Async: " + ex.Message, "Publish", null, 1);
           return;
         }
         // Completed is sent once the hardware call returns, which can be before the physical
         // action ends. The publishes below follow the action as it runs.
         await SmartDeviceStatusPublisher.PublishOperationStatus(execRequest.SmartDeviceControlId, (int)TaskProgressStatus.Completed, usersPublicKey, handlerParams); //saljemo ack
         await Task.Delay(100);
-        log.LogMessage(FentevoLibMessages.METHOD_IN, "Publishing statuses in SmartHubExecuteMacro2", "ProcessCommandAsync", null, 1);
+        log.LogMessage(Message.METHOD_IN, "Publishing statuses in SmartHubExecuteMacro2", "ProcessCommandAsync", null, 1);
         var statusPublisher = new SmartDeviceStatusPublisher();
         await statusPublisher.PublishAll(false);
         int pickedDelayMilisec = 0;
@@ -180,7 +180,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
       }
       else
       {
-        log.LogMessage(FentevoLibMessages.METHOD_IN, "Failed to found controller in SmartHubExecuteMacro2", "ProcessCommandAsync", null, 1);
+        log.LogMessage(Message.METHOD_IN, "Failed to found controller in SmartHubExecuteMacro2", "ProcessCommandAsync", null, 1);
         return;
       }
     }

@@ -108,7 +108,7 @@ namespace Fentevo.Rest.Services.AddonModules.eVem
             {
                 result.Status = (int)eServiceResponseStatus.UnknownError;
                 result.Message = "Failed to execute eBol import";
-                log.LogMessage(Messages.EBOL_IMPORT_FAILED, "Failed to import eBol documents", "");
+                log.LogMessage(Message.EBOL_IMPORT_FAILED, "Failed to import eBol documents", "");
             }
 
             return result;
@@ -279,7 +279,7 @@ namespace Fentevo.Rest.Services.AddonModules.eVem
                     catch (Exception x)
                     {
                         var ex = x;
-                        log.LogMessage(Messages.EBOL_IMPORTUSER_FAILED, "Exception when processing user ebol documents. Trying rollback.", ex);
+                        log.LogMessage(Message.EBOL_IMPORTUSER_FAILED, "Exception when processing user ebol documents. Trying rollback.", ex);
                         try
                         {
                             // A failure during rollback is only logged. The caller always gets the
@@ -289,7 +289,7 @@ namespace Fentevo.Rest.Services.AddonModules.eVem
                         catch (Exception x1)
                         {
                             var ex1 = x1;
-                            log.LogMessage(Messages.EBOL_IMPORTUSER_FAILED, "Processing user ebol documents rollback exception", ex1);
+                            log.LogMessage(Message.EBOL_IMPORTUSER_FAILED, "Processing user ebol documents rollback exception", ex1);
                         }
 
                         result.Status = (int)eServiceResponseStatus.ExceptionOccured;
@@ -723,7 +723,7 @@ namespace Fentevo.Rest.Services.AddonModules.eVem
                     catch (Exception x)
                     {
                         var ex = x;
-                        log.LogMessage(Messages.EBOL_UPDATE_FAILED, "Exception processing UserDocument changes. Trying rollback.", ex);
+                        log.LogMessage(Message.EBOL_UPDATE_FAILED, "Exception processing UserDocument changes. Trying rollback.", ex);
                         try
                         {
                             tran.Rollback();
@@ -731,7 +731,7 @@ namespace Fentevo.Rest.Services.AddonModules.eVem
                         catch (Exception x1)
                         {
                             var ex1 = x1;
-                            log.LogMessage(Messages.EBOL_UPDATE_FAILED, "Processing UserDocument changes rollback exception", ex1);
+                            log.LogMessage(Message.EBOL_UPDATE_FAILED, "Processing UserDocument changes rollback exception", ex1);
                         }
                         response.Status = (int)eServiceResponseStatus.ExceptionOccured;
                         response.Message = "Prišlo je do napake na strežniku. Prosim počakajte nekaj sekund in poskusite znova.";

@@ -26,7 +26,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
         public async Task ProcessCommandAsync(MqttMsgHandlerParameters handlerParams, RSAHelper usersPublicKey)
         {
             Init(handlerParams, usersPublicKey);
-            log.LogMessage(Messages.IN, "");
+            log.LogMessage(Message.IN, "");
             PublishProgress(TaskProgressStatus.started, 10, "Smart Hub: Download layout image operation started");
             // The payload string is written into a stream and rewound to position 0 so the
             // deserializer reads it from the start. Without the rewind it would see an empty
@@ -72,7 +72,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
                             // images gathered so far are not sent.
                             if (imageString.Length == 0)
                             {
-                                log.LogMessage(Messages.DIGEST_MISSING_LAYOUT_IMAGE_DATA, "Missing layout image data");
+                                log.LogMessage(Message.DIGEST_MISSING_LAYOUT_IMAGE_DATA, "Missing layout image data");
                                 PublishProgress(TaskProgressStatus.stoppedFatalError, 100, "Smart Hub: Missing layout image data");
                                 return;
                             }
@@ -80,7 +80,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
                             sendLayoutImagesRequest.ViewIds.Add(viewId);
                             sendLayoutImagesRequest.ImageBase64Strings.Add(Convert.ToBase64String(imageString));
                             PublishProgress(TaskProgressStatus.inProgress, 50, "Smart Hub: Preparing image for Layout: " + view.Name);
-                            log.LogMessage(Messages.DIGEST_SEND_LAYOUT_IMAGES);
+                            log.LogMessage(Message.DIGEST_SEND_LAYOUT_IMAGES);
                         }
                         else
                         {
@@ -103,7 +103,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
             }
             catch (Exception ex)
             {
-                log.LogMessage(Messages.EXCEPTION, "Failed to download layout image: " + ex.Message);
+                log.LogMessage(Message.EXCEPTION, "Failed to download layout image: " + ex.Message);
                 PublishProgress(TaskProgressStatus.stoppedFatalError, 100, "Smart Hub: Unable to download layout image");
                 return;
             }

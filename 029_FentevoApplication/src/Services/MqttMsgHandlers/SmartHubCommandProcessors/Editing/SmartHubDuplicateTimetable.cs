@@ -23,7 +23,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
         public async Task ProcessCommandAsync(MqttMsgHandlerParameters handlerParams, RSAHelper usersPublicKey)
         {
             Init(handlerParams, usersPublicKey);
-            log.LogMessage(Messages.IN, "");
+            log.LogMessage(Message.IN, "");
             PublishProgress(TaskProgressStatus.started, 10, "Smart Hub: Duplicate timetable operation started");
             // A null or non-numeric payload fails TryParse and goes to the error branch.
             if (int.TryParse(request?.Payload, out var timetableId))
@@ -48,7 +48,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
                         }
                         catch (Exception ex)
                         {
-                            log.LogMessage(Messages.EXCEPTION, "Failed to duplicate timetable: " + ex.Message);
+                            log.LogMessage(Message.EXCEPTION, "Failed to duplicate timetable: " + ex.Message);
                             PublishProgress(TaskProgressStatus.stoppedFatalError, 100, "Smart Hub: unable to duplicate timetable");
                             transaction.Rollback();
                             return;

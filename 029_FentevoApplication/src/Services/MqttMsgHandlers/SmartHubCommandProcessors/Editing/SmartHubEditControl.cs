@@ -26,7 +26,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
         public async Task ProcessCommandAsync(MqttMsgHandlerParameters handlerParams, RSAHelper usersPublicKey)
         {
             Init(handlerParams, usersPublicKey);
-            log.LogMessage(Messages.IN, "");
+            log.LogMessage(Message.IN, "");
             PublishProgress(TaskProgressStatus.started, 10, "Smart Hub: Edit control operation started");
             // Rewound to position 0 so the deserializer reads the written payload from its start.
             var stream = new MemoryStream();
@@ -48,7 +48,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
             }
             catch (Exception ex)
             {
-                log.LogMessage(Messages.EXCEPTION, "Failed to edit control: " + ex.Message);
+                log.LogMessage(Message.EXCEPTION, "Failed to edit control: " + ex.Message);
                 PublishProgress(TaskProgressStatus.stoppedFatalError, 100, "Smart Hub: unable to edit control");
                 return;
             }
@@ -160,7 +160,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
                     }
                     catch (Exception ex)
                     {
-                        log.LogMessage(Messages.EXCEPTION, "Failed to edit control: " + ex.Message);
+                        log.LogMessage(Message.EXCEPTION, "Failed to edit control: " + ex.Message);
                         PublishProgress(TaskProgressStatus.stoppedFatalError, 100, "Smart Hub: Failed to edit control");
                         transaction.Rollback();
                         return;

@@ -26,7 +26,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
         public async Task ProcessCommandAsync(MqttMsgHandlerParameters message, RSAHelper usersPublicKey)
         {
             Init(message, usersPublicKey);
-            log.LogMessage(Messages.IN, "");
+            log.LogMessage(Message.IN, "");
             PublishProgress(TaskProgressStatus.started, 10, "Smart Hub: Edit group operation started");
             var stream = new MemoryStream();
             var writer = new StreamWriter(stream);
@@ -72,7 +72,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
                     }
                     catch (Exception ex)
                     {
-                        log.LogMessage(Messages.EXCEPTION, "Failed to edit group: " + ex.Message);
+                        log.LogMessage(Message.EXCEPTION, "Failed to edit group: " + ex.Message);
                         PublishProgress(TaskProgressStatus.stoppedFatalError, 100, "Smart Hub: unable to edit group");
                         transaction.Rollback();
                         return;

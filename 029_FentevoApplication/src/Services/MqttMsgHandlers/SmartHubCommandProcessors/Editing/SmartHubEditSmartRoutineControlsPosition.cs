@@ -21,7 +21,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
 		public async Task ProcessCommandAsync(MqttMsgHandlerParameters handlerParams, RSAHelper usersPublicKey)
 		{
 			Init(handlerParams, usersPublicKey);
-			log.LogMessage(MessageCodes.DETAILED_LOG, "IN", "", "ProcessCommandAsync");
+			log.LogMessage(Message.DETAILED_LOG, "IN", "", "ProcessCommandAsync");
 
 			PublishProgress(TaskProgressStatus.Started, 10, @"Smart Hub: Edit routines position operation started");
 
@@ -29,7 +29,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
 			
 			if (editSmartRoutinePositionRequest == null)
 			{
-				log.LogMessage(MessageCodes.UNEXPECTED_ERROR, "Unexpected error: editSmartRoutinePositionRequest is null", "", "ProcessCommandAsync");  
+				log.LogMessage(Message.UNEXPECTED_ERROR, "Unexpected error: editSmartRoutinePositionRequest is null", "", "ProcessCommandAsync");  
 				PublishProgress(TaskProgressStatus.Failed, 100, "Unexpected error: editSmartRoutinePositionRequest is null");
 				return;
 			}
@@ -54,7 +54,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
 					}
 					catch (System.Exception ex)
 					{
-						log.LogMessage(MessageCodes.DETAILED_LOG, "Failed to edit routines position: " + ex.Message, "", "ProcessCommandAsync", null, 1);
+						log.LogMessage(Message.DETAILED_LOG, "Failed to edit routines position: " + ex.Message, "", "ProcessCommandAsync", null, 1);
 						PublishProgress(TaskProgressStatus.Failed, 100, "Smart Hub: unable to edit routines position");
 						transaction.Rollback();
 						return;

@@ -21,7 +21,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
 	    public async Task ProcessCommandAsync(MqttMsgHandlerParameters handlerParams, RSAHelper usersPublicKey)
 	    {
 			Init(handlerParams, usersPublicKey);
-			log.LogMessage(MessageCodes.DETAILED_LOG, "IN", "", "ProcessCommandAsync");
+			log.LogMessage(Message.DETAILED_LOG, "IN", "", "ProcessCommandAsync");
 
 			PublishProgress(TaskProgressStatus.Started, 10, @"Smart Hub: Edit timetable operation started");
 			
@@ -52,7 +52,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
 					}
 					catch (System.Exception ex)
 					{
-						log.LogMessage(MessageCodes.DETAILED_LOG, "Failed to edit timetable: " + ex.Message, "", "ProcessCommandAsync", null, 1);
+						log.LogMessage(Message.DETAILED_LOG, "Failed to edit timetable: " + ex.Message, "", "ProcessCommandAsync", null, 1);
 						PublishProgress(TaskProgressStatus.Failed, 100, "Smart Hub: unable to edit timetable");
 						transaction.Rollback();
 						return;
@@ -87,7 +87,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
 					}
 					catch (System.Exception ex)
 					{
-						log.LogMessage(MessageCodes.DETAILED_LOG, "Failed to update timetable intervals: " + ex.Message, "", "ProcessCommandAsync", null, 1);
+						log.LogMessage(Message.DETAILED_LOG, "Failed to update timetable intervals: " + ex.Message, "", "ProcessCommandAsync", null, 1);
 						PublishProgress(TaskProgressStatus.Failed, 100, "Smart Hub: unable to update timetable intervals");
 						transaction.Rollback();
 						return;

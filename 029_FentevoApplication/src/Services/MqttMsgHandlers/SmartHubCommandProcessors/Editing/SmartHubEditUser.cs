@@ -21,7 +21,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
 		public async Task ProcessCommandAsync(MqttMsgHandlerParameters handlerParams, RSAHelper usersPublicKey)
 		{
 			Init(handlerParams, usersPublicKey);
-			log.LogMessage(MessageCodes.DETAILED_LOG, "IN", "", "ProcessCommandAsync");
+			log.LogMessage(Message.DETAILED_LOG, "IN", "", "ProcessCommandAsync");
 
 			PublishProgress(TaskProgressStatus.Started, 10, @"Smart Hub: Edit user operation started");
 
@@ -29,7 +29,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
 
 			if (editUserRequest == null)
 			{
-				log.LogMessage(MessageCodes.UNEXPECTED_ERROR, "Unexpected error: editUserRequest is null", "", "ProcessCommandAsync");  
+				log.LogMessage(Message.UNEXPECTED_ERROR, "Unexpected error: editUserRequest is null", "", "ProcessCommandAsync");  
 				PublishProgress(TaskProgressStatus.Failed, 100, "Unexpected error: editUserRequest is null");
 				return;
 			}
@@ -91,7 +91,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
 					}
 					catch (System.Exception ex)
 					{
-						log.LogMessage(MessageCodes.DETAILED_LOG, "Failed to edit user: " + ex.Message, "", "ProcessCommandAsync", null, 1);
+						log.LogMessage(Message.DETAILED_LOG, "Failed to edit user: " + ex.Message, "", "ProcessCommandAsync", null, 1);
 						PublishProgress(TaskProgressStatus.Failed, 100, "Smart Hub: unable to edit user");
 						transaction.Rollback();
 						return;

@@ -21,7 +21,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
 	    public async Task ProcessCommandAsync(MqttMsgHandlerParameters message, RSAHelper usersPublicKey)
 		{
 			Init(message, usersPublicKey);
-			log.LogMessage(MessageCodes.DETAILED_LOG, "IN", "", "ProcessCommandAsync");
+			log.LogMessage(Message.DETAILED_LOG, "IN", "", "ProcessCommandAsync");
 
 			PublishProgress(TaskProgressStatus.Started, 10, @"Smart Hub: Edit variable operation started");
 			
@@ -60,7 +60,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
 					}
 					catch (System.Exception ex)
 					{
-						log.LogMessage(MessageCodes.DETAILED_LOG, "Failed to edit variable: " + ex.Message, "", "ProcessCommandAsync", null, 1);
+						log.LogMessage(Message.DETAILED_LOG, "Failed to edit variable: " + ex.Message, "", "ProcessCommandAsync", null, 1);
 						PublishProgress(TaskProgressStatus.Failed, 100, "Smart Hub: unable to edit variable");
 						transaction.Rollback();
 						return;

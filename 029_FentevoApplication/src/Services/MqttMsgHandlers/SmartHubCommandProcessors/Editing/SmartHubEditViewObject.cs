@@ -20,7 +20,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
 		public async Task ProcessCommandAsync(MqttMsgHandlerParameters handlerParams, RSAHelper usersPublicKey)
 		{
 			Init(handlerParams, usersPublicKey);
-			log.LogMessage(MessageCodes.DETAILED_LOG, "IN", "", "ProcessCommandAsync");
+			log.LogMessage(Message.DETAILED_LOG, "IN", "", "ProcessCommandAsync");
 
 			PublishProgress(TaskProgressStatus.Started, 10, @"Smart Hub: Edit layout object operation started");
 			
@@ -56,7 +56,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
 							transaction.Commit();
 						}
 						catch (System.Exception ex) {
-							log.LogMessage(MessageCodes.DETAILED_LOG, "Failed to edit layout object: " + ex.Message, "", "ProcessCommandAsync", null, 1);
+							log.LogMessage(Message.DETAILED_LOG, "Failed to edit layout object: " + ex.Message, "", "ProcessCommandAsync", null, 1);
 							PublishProgress(TaskProgressStatus.Failed, 100, "Smart Hub: unable to edit layout object");
 							transaction.Rollback();
 							return;

@@ -17,7 +17,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
 		public async Task ProcessCommandAsync(MqttMsgHandlerParameters message, RSAHelper usersPublicKey)
 		{
 			Init(message, usersPublicKey);
-			log.LogMessage(MessageCodes.DETAILED_LOG, "IN", "", "ProcessCommandAsync");
+			log.LogMessage(Message.DETAILED_LOG, "IN", "", "ProcessCommandAsync");
 
 			PublishProgress(TaskProgressStatus.Started, 10, @"Smart Hub: Reset palette operation started");
 
@@ -27,7 +27,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
 				CodeksConfigManager.UpdateLastDbChangeForHardware();
 			}
 			catch (System.Exception ex) {
-				log.LogMessage(MessageCodes.DETAILED_LOG, "Failed to reset palette: " + ex.Message, "", "ProcessCommandAsync", null, 1);
+				log.LogMessage(Message.DETAILED_LOG, "Failed to reset palette: " + ex.Message, "", "ProcessCommandAsync", null, 1);
 				PublishProgress(TaskProgressStatus.Failed, 100, "Smart Hub: unable to reset palette");
 				return;
 			}

@@ -34,7 +34,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
         public async Task ProcessCommandAsync(MqttMsgHandlerParameters handlerParams, RSAHelper usersPublicKey)
         {
             Init(handlerParams, usersPublicKey);
-            log.LogMessage(Messages.IN, "");
+            log.LogMessage(Message.IN, "");
             PublishProgress(TaskProgressStatus.started, 10, "Smart Hub: Edit device operation started");
             try
             {
@@ -54,7 +54,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
             catch (Exception ex)
             {
                 PublishProgress(TaskProgressStatus.stoppedFatalError, 100, "Smart Hub: Failed to read edit device request");
-                log.LogMessage(Messages.EXCEPTION, "Failed to edit device: " + ex.Message);
+                log.LogMessage(Message.EXCEPTION, "Failed to edit device: " + ex.Message);
                 return;
             }
 
@@ -92,7 +92,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
                     }
                     catch (Exception ex)
                     {
-                        log.LogMessage(Messages.EXCEPTION, "Failed to edit communication: " + ex.Message);
+                        log.LogMessage(Message.EXCEPTION, "Failed to edit communication: " + ex.Message);
                         PublishProgress(TaskProgressStatus.stoppedFatalError, 100, "Smart Hub: unable to edit communication");
                         transaction.Rollback();
                         return;
@@ -111,7 +111,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
                             // a rollback.
                             if (!HardwareRepository.CheckAddress(oldCommunication, int.Parse(wrapper.ControllerParametersWrapper.listControllerParameters.First(cp => cp.Keyword.Equals("Address")).Value), oldController))
                             {
-                                log.LogMessage(Messages.EXCEPTION, "Failed to add controller: " + wrapper.ControllersWrapper.listControllers[0].Name);
+                                log.LogMessage(Message.EXCEPTION, "Failed to add controller: " + wrapper.ControllersWrapper.listControllers[0].Name);
                                 PublishProgress(TaskProgressStatus.stoppedFatalError, 100, "Smart Hub: unable to add controller - duplicate address");
                                 transaction.Rollback();
                                 return;
@@ -142,7 +142,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
                     {
                         // A failure in any stage also discards the earlier stages' changes,
                         // because all stages share one transaction.
-                        log.LogMessage(Messages.EXCEPTION, "Failed to edit controller: " + ex.Message);
+                        log.LogMessage(Message.EXCEPTION, "Failed to edit controller: " + ex.Message);
                         PublishProgress(TaskProgressStatus.stoppedFatalError, 100, "Smart Hub: unable to edit controller");
                         transaction.Rollback();
                         return;
@@ -170,7 +170,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
                     }
                     catch (Exception ex)
                     {
-                        log.LogMessage(Messages.EXCEPTION, "Failed to edit reader: " + ex.Message);
+                        log.LogMessage(Message.EXCEPTION, "Failed to edit reader: " + ex.Message);
                         PublishProgress(TaskProgressStatus.stoppedFatalError, 100, "Smart Hub: unable to edit reader");
                         transaction.Rollback();
                         return;

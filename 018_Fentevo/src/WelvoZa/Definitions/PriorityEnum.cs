@@ -1,0 +1,6 @@
+namespace Fentevo.FentevoLib.Definitions
+{
+    public enum PriorityEnum
+    {
+    }
+}

@@ -1,0 +1,5 @@
+namespace Fentevo.Cloud.CloudUsersManagement.DTO;
+
+public class CloudUserInfo
+{
+}
