@@ -318,7 +318,7 @@ namespace Fentevo.DAL.DbHelper
                         log.LogMessage(Message.DbHelperMSSQL_Table_Missing_Column, table.GetTableName() + " Column doesn't exist, adding: " + prop.Column);
 						// A missing column is added immediately, while type or length mismatches
 						// are only logged and never altered.
-						string sql = "ALTER TABLE " + Mapper.GetFullTableName(table) + " ADD ";
+						string sql = "ALTER TABLE " + Mapper.GetFullTableName(table, "") + " ADD ";
                         sql += Mapper.GetPropertyCreate(prop);
 						using (FentevoCommand command = this.CreateCommand())
 						{
@@ -352,7 +352,7 @@ namespace Fentevo.DAL.DbHelper
 				log.LogMessage(Message.DbHelperMSSQL_Table_Missing_Column, "Create table: " + table.GetTableName());
 				// Table creation may need several statements, run one by one in list order; an
 				// empty list creates nothing.
-				List<string> sqlCh = Mapper.MakeSQLCreateTable(table);
+				List<string> sqlCh = Mapper.MakeSQLCreateTable(table, "");
 				if (sqlCh.Count > 0)
 				{
 					foreach(string sql in sqlCh)

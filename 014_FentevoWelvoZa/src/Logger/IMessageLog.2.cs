@@ -8,7 +8,8 @@ namespace Fentevo.FentevoLib.Logger;
 /// </summary>
 public interface IMessageLog
 {
-    void LogMessage(Message messageType, string? messageKeyword, string? parameters);
+    // parameters may be left out: the database helpers log a message with its text alone
+    void LogMessage(Message messageType, string? messageKeyword, string? parameters = null);
 
     void LogMessage(Message messageType, string? messageKeyword, string? parameters, string? function);
 

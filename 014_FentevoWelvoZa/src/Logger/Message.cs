@@ -404,4 +404,16 @@ public enum Message
     wibFunctionStart = 103004,
     wibNoRights = 107004,
     XXX_YYY = 110004,
+
+    // database schema check messages of the database helpers (004, 006, 015, 017)
+    DB_012 = DataError,
+    DB_013 = DataWarn,
+    DB_014 = DataInfo,
+    DbSchemaError = DataError,
+    DbSchemaWarning = DataWarn,
+    DbSchemaChange = DataInfo,
+    DbHelperMSSQL_Table_NoPkColumn = DataError,
+    DbHelperMSSQL_Table_Definition_Not_Match = DataError,
+    DbHelperMSSQL_Column_Definition_Not_Match = DataWarn,
+    DbHelperMSSQL_Table_Missing_Column = DataInfo,
 }
