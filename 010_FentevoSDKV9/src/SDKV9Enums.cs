@@ -80,7 +80,9 @@ namespace Fentevo.SDK.V9
 
         FUN_KM_RETURN_KEY = 44,         // If a KeyMaster user is logged in, exiting that account
 
-        FUN_FORMAT = 63                 // Factory format
+        FUN_FORMAT = 63,                 // Factory format
+        Nothing = 64,
+        OpenLock = 65,
     };
 
     /// <summary>
@@ -90,7 +92,7 @@ namespace Fentevo.SDK.V9
     /// </summary>
     public enum SDKV9Table
     {
-        TABLE_USERS = 1,                 /* users                            */
+        TABLE_USERS = 1,,                 /* users                            */
         TABLE_TIME_INTERVALS = 2,        /* time intervals                   */
         TABLE_STRUCTURES = 3,            /* structures                       */
         TABLE_TIME_RECORDS = 4,          /* access plans                     */
@@ -133,6 +135,40 @@ namespace Fentevo.SDK.V9
         TABLE_FIRMWARE = 99,             /* firmware of the devices          */
         TABLE_SOUNDS = 128,              /* sounds                           */
         TABLE_PICTURES = 160             /* images                           */
+        Application = TABLE_APPLICATION,
+        AutoStructuresTable = TABLE_AUTO_STRUCTURE,
+        DateTime = TABLE_DATE_TIME,
+        DEVICES = TABLE_DEVICES,
+        DuettoDevices = 161,
+        KEYS = TABLE_KEYS,
+        MAC_V2 = 162,
+        MEMBERS = 163,
+        MEMBERS_IDS = 164,
+        ReaderDynamic = TABLE_DYNAMIC,
+        READERS = 165,
+        SENSORS = 166,
+        StructuresTable = TABLE_STRUCTURES,
+        SYS_DOORS_TABLE_NO = 167,
+        System = TABLE_SYSTEM,
+        SYSTEM_V2 = 168,
+        TblDynamicData = TABLE_DYNAMIC,
+        TblDynamicSmartHouseData = TABLE_DYNAMIC,
+        TblEvents = TABLE_EVENTS,
+        TblLanNetwork = 169,
+        TblMacros2 = TABLE_MACROS2,
+        TblMaster = TABLE_MASTER,
+        TblNames = TABLE_NAMES,
+        TblRouine = TABLE_ROUTINES,
+        TblScreen = TABLE_SCREEN_TEXT,
+        TblScreenText = TABLE_SCREEN_TEXT,
+        TblSystem2Info = 170,
+        TblSystemReaders = 171,
+        TblTemperatures = TABLE_TEMPERATURE,
+        TblTimeIntervals = TABLE_TIME_INTERVALS,
+        TblUsers = TABLE_USERS,
+        TimeRecordsTable = TABLE_TIME_RECORDS,
+        UsersNamesTable = TABLE_NAMES,
+        UsersTable = TABLE_USERS,
     };
 
     /// <summary>
@@ -148,6 +184,43 @@ namespace Fentevo.SDK.V9
         DataBytes = 5,
         ByteFlag = 11,
         ShortFlag = 12,
-        LongFlag = 14
+        LongFlag = 14,
+        Bit = ByteFlag,
+        BIT = ByteFlag,
+        BitByte = ByteFlag,
+        BYTE = Byte,
+        BYTE_ARRAY = DataBytes,
+        ByteArray = DataBytes,
+        CHAR = Byte,
+        Data = DataBytes,
+        DATA_ARRAY = DataBytes,
+        DWORD_BIT = LongFlag,
+        eBool = ByteFlag,
+        eByte = Byte,
+        eData = DataBytes,
+        eUInt16 = UShort,
+        eUInt32 = ULong,
+        euInt32Boolean = LongFlag,
+        Flag = ByteFlag,
+        Int = ULong,
+        Integer16 = UShort,
+        Integer32 = ULong,
+        Integer8 = Byte,
+        Long = ULong,
+        UINT_16 = UShort,
+        UINT_32 = ULong,
+        UINT_8 = Byte,
+        UINT16 = UShort,
+        UInt16 = UShort,
+        UINT16_BIT_FLAG = ShortFlag,
+        UInt16Flag = ShortFlag,
+        UInt32 = ULong,
+        UINT32 = ULong,
+        UInt8 = Byte,
+        UNSIGNED_BYTE = Byte,
+        UNSIGNED_LONG = ULong,
+        UNSIGNED_WORD = UShort,
+        Word16 = ShortFlag,
+        Word32 = LongFlag,
     };
 }

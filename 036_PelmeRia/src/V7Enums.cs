@@ -7,7 +7,22 @@ namespace PelmeRia
         V7                              = 0x00,
         V9                              = 0x01,
         StandaloneReader                = 0x02,
-        ZKProSDK                        = 0x03
+        ZKProSDK                        = 0x03,
+        DLV36 = 4,
+        FENTEVO = 5,
+        JCP_PROT7 = V7,
+        JCP_PROT9 = V9,
+        OLD_PROTOCOL = V7,
+        PROG = 6,
+        PROG_TT = 7,
+        PROTOCOL_V9 = V9,
+        Sdk = ZKProSDK,
+        Unknown = -1,
+        V1_4_0_SLOVAK = 8,
+        V9Plus = 9,
+        Version2 = 10,
+        ZK = ZKProSDK,
+        ZKTECO = ZKProSDK,
     }
 
     public enum ReaderType
@@ -45,6 +60,131 @@ namespace PelmeRia
         ControllerAsReader              = 0x1e,
         Wiegand_72bit                   = 0x1f,
         Direct_Hid                      = 0x20,
+        AnprCamera = ANPR,
+        BleSmartLockHID = 33,
+        ChipKeyPad = 34,
+        Cn520x_W = 35,
+        Cn573x_W = 36,
+        Cn725x_W = 37,
+        CodexFingerprint = 38,
+        Controller122 = 39,
+        Controller150 = 40,
+        ControllerAsReader2 = 41,
+        CtrFingerReader = 42,
+        Datacs = 43,
+        DFReader232 = 44,
+        EC10 = 45,
+        EC10wkSlave = 46,
+        EncodaFingerprint = 47,
+        Extender5030 = 48,
+        ExternalController_iLock_OSDP = 49,
+        ExternalController_RS_232 = 50,
+        ExternalController_RS_232_iLock_OSDP = 51,
+        ExternalController_RS_485 = 52,
+        ExternalController_RS_485_iLock_OSDP = 53,
+        ExternalController_RS_485_RS_232_iLock_OSDP = 54,
+        ExternalController_Wiegand = 55,
+        FaceReader = 56,
+        FentevoRP = 57,
+        FENVIRO_Nano_40 = 58,
+        FENVIRO_Nano_ACE = 59,
+        FENVIRO_Nano_ACE_MINI = 60,
+        FENVIRO_Nano_IO = 61,
+        FENVIRO_Nano_IO_MINI = 62,
+        FENVIRO_Nano_RLY_2 = 63,
+        FENVIRO_Nano_TCA = 64,
+        FENVIRO18 = 65,
+        FENVIRO18b = 66,
+        FENVIRO20 = 67,
+        FENVIRO20_W = 68,
+        FENVIRO6 = 69,
+        FENVIRO6RD = 70,
+        FENVIRO6RD_W = 71,
+        FENVIRO6W = 72,
+        Finger_Zk_9 = 73,
+        FingerReader = Finger,
+        FPV91 = 74,
+        Generic_RS232 = 75,
+        Generic_WiegandUSB = 76,
+        IBUTTON = 77,
+        InputPanel = 78,
+        IntegratedBLE = 79,
+        Internal = 80,
+        IO = IO_module,
+        IOMOD = IO_module,
+        IRIS = 81,
+        KEY = Key,
+        KEYBOARD = Keyboard,
+        KeypadBle = 82,
+        MAG = Magnetic_stripe,
+        Magnetic = Magnetic_stripe,
+        MagneticStripe = Magnetic_stripe,
+        MifareClassic = 83,
+        MifareDesfire = 84,
+        Modbus = 85,
+        ModbusInput = 86,
+        ModbusOutput = 87,
+        ModbusRelay = 88,
+        NfcBle = 89,
+        Offline = 90,
+        OMNIKEY = 91,
+        OSDP = 92,
+        OutReaderFingerCTR = 93,
+        OutReaderRFIDCTR = 94,
+        PAReaderFingerReaderCTR = 95,
+        PAReaderProtocolReader = 96,
+        PROTOCOL_V9_CREDENTIAL_READER = 97,
+        ProtocolReader = Protocol,
+        Proximity = 98,
+        R1WK = R1W_K,
+        R4W26 = R4W_26bit,
+        ReaderProtocolReader = 99,
+        ReaderV1 = 100,
+        RemoteApExit = 101,
+        RexFReader = RexF_reader,
+        RexFVirtual = 102,
+        RFIDCardReader = 103,
+        RS485Direct = 104,
+        RS485Finger = 105,
+        RS485HID = 106,
+        RS485Keypad = 107,
+        RS485ProtocolBus = 108,
+        RS485Wieg = 109,
+        RT_TransponderInput = 110,
+        rutcBluetoothManindra = 111,
+        rutcOpenAppBluetoothManindra = 112,
+        SecardNetworked = 113,
+        SecardNetworked_v8 = 114,
+        SOFT = 115,
+        STANDARD = 116,
+        TcpAnpr = 117,
+        TcpAnpr_In = 118,
+        TcpAnpr_Out = 119,
+        UDPFinger = 120,
+        WIE26 = Wiegand_26bit,
+        WIE37 = 121,
+        Wieg42 = 122,
+        Wiegand = wiegand,
+        WIEGAND = wiegand,
+        Wiegand_60bit = 123,
+        WIEGAND_FAIL = 124,
+        Wiegand192 = 125,
+        Wiegand192AG = 126,
+        Wiegand26 = Wiegand_26bit,
+        Wiegand72 = Wiegand_72bit,
+        WiegandDown = 127,
+        WiegandExp = 128,
+        WiegandInout = 129,
+        WiegandInoutA = 130,
+        WiegandOsdp = 131,
+        WiegandOut = 132,
+        WiegandUp = 133,
+        WiegandV2 = 134,
+        WiegandV2Exp = 135,
+        WiegandV2Out = 136,
+        Wifi = 137,
+        WIRE_NO_LED_NO_CURRENT = 138,
+        wOSDP = 139,
     }
 
     public enum ReaderDirection
@@ -52,6 +192,10 @@ namespace PelmeRia
         Entry = 1,
         Exit = 2,
         Pass = 3,
+        BOTH = 4,
+        In = 5,
+        InOut = 6,
+        Out = 7,
     }
 
     /// <summary>
@@ -93,6 +237,16 @@ namespace PelmeRia
         Custom = 0x58,
         Locking = 0x4C,
         Unlocking = 0x55,
+        DelayMs = 89,
+        M3SwitchEnable = 90,
+        MacroNoAction = 91,
+        Party = 92,
+        PulseMs = 93,
+        SegmentValue = 94,
+        SelectedMacro2 = 95,
+        SelectedMacro3 = 96,
+        SetDimmer = 97,
+        Thermostatic = 98,
     }
 
     public enum MacroType
@@ -104,7 +258,18 @@ namespace PelmeRia
         TamperB = 4,
         FaceTempStarter = 5,
         FaceTempOK = 6,
-        FaceTempAlarm = 7
+        FaceTempAlarm = 7,
+        FaceTempStart = 8,
+        INTERVAL = 9,
+        INTERVAL_RELEASE = 10,
+        Macro = 11,
+        Master = 12,
+        PERSON_INTERVAL_RELEASE = 13,
+        PopulusTamper = 14,
+        RexTamper = 15,
+        SWITCH = 16,
+        TamperPopulus = 17,
+        TamperREX = 18,
     }
 
     /// <summary>
@@ -148,12 +313,54 @@ namespace PelmeRia
         /// RSA public key (data).
         /// </summary>
         RsaPublicKey = 9,
+        Card = 10,
+        CardNumber = 11,
+        CarNumberPlate = 12,
+        EMID = 13,
+        FINGER = 14,
+        Finger = FINGER,
+        Fingerprint = 15,
+        FP = 16,
+        IDT_VEHICLEREGISTRATIONPLATE = 17,
+        IP = 18,
+        KEY = 19,
+        KEYPAD = 20,
+        KeypadPIN = 21,
+        Kind9 = 22,
+        LicensePlate = 23,
+        LocalID_Keypad = 24,
+        MifareUltralyte = 25,
+        MobileCard = 26,
+        MobilePhone = 27,
+        NONE = 28,
+        None = NONE,
+        NOTSET = 29,
+        Pin = 30,
+        ProximityCard = 31,
+        REGISTRATIONPLATE = 32,
+        RegistrationPlate = REGISTRATIONPLATE,
+        Steck = 33,
+        UID_NumberOnCard = 34,
+        UID_PINorUID = 35,
+        UID_RFIDandPin = 36,
+        UID_UNKNOWN = 37,
+        UserIDTypeUndefined = 38,
+        VehicleRegistrationPlate = 39,
+        VIRTUALCARD = 40,
     }
 
     public enum CommunicationBus
     {
         Controller = 0x00,
         Reader = 0x01,
+        FENTEVO = 2,
+        Fentevo = FENTEVO,
+        JCP_IBUS = 3,
+        JCP_SBUS = 4,
+        NET = 5,
+        NONE = 6,
+        RS485 = 7,
+        V9_SEC = 8,
     }
 
     public enum V7MacroReaderAction
@@ -178,6 +385,20 @@ namespace PelmeRia
         Ok6x = 7,
         Ok3x = 8,
         Ok2x = 9,
+        BUZZER_10_60_LONG = 10,
+        BUZZER_16_300_PULSE4_SHORT = 11,
+        BUZZER_2_300_PULSE9_SHORT = 12,
+        BUZZER_2_60_SHORT = 13,
+        BUZZER_3_60_LONG = 14,
+        BUZZER_30x1200_Pulse300 = 15,
+        BUZZER_32_300_LONG = 16,
+        BUZZER_5_60_SHORT = 17,
+        BUZZER_64_1000_LONG = 18,
+        BUZZER_NONE = 19,
+        NoSound = 20,
+        Short = 21,
+        Single = 22,
+        SND_Beep_Ok = 23,
     }
 
     /// <summary>
@@ -200,7 +421,12 @@ namespace PelmeRia
         /// <summary>
         /// Default sound.
         /// </summary>
-        Default
+        Default,
+        BasicAudio = 1,
+        Buzzer = 2,
+        BuzzerMultiMelody = 3,
+        Items8 = 4,
+        Simple = 5,
     }
 
     public enum V7MacroInputCondition
@@ -248,6 +474,29 @@ namespace PelmeRia
         TcpIp = 1,
         USB = 2,
         Virtual = 3,
+        ETHERNET = TcpIp,
+        Ethernet = TcpIp,
+        JTTCOM = 4,
+        Modem = 5,
+        Net = TcpIp,
+        Network = TcpIp,
+        NETWORK = TcpIp,
+        PARALEL = 6,
+        RS232 = Serial,
+        RS485 = Serial,
+        SERIAL = Serial,
+        Serial232 = Serial,
+        Simplex = 7,
+        Socket = TcpIp,
+        SOCKET = TcpIp,
+        SOCKETSERVER = 8,
+        Tcp = TcpIp,
+        TCP = TcpIp,
+        TCP_IP = TcpIp,
+        TCPClient = TcpIp,
+        TCPIP = TcpIp,
+        Usb = USB,
+        UsbSerial = USB,
     }
 
     public enum ScreenKeypadImage
@@ -256,6 +505,7 @@ namespace PelmeRia
         ImageA = 1,
         ImageB = 2,
         ImageC = 3,
+        NoImage = 4,
     }
 
     /// <summary>
@@ -272,6 +522,15 @@ namespace PelmeRia
         R480x320 = 5,
         FixedLCD = 6,
         Mobile = 0xFF,
+        COLOR_1280X800 = 256,
+        COLOR_480x320 = 257,
+        ColorOLED_128x128 = 258,
+        Full = 259,
+        FullColorTouchLCD = 260,
+        FullColorTouchLCD_7inch = 261,
+        MonochromeGLCD_128x64 = 262,
+        MonochromeOLED_128x64_SEG = 263,
+        MonochromeOLED96x16 = 264,
     }
 
     public enum DynamicTableOffset
@@ -297,7 +556,33 @@ namespace PelmeRia
         MobileNFC = 6,
         CodeksService = 7,
         TaCorrection = 8,
-        ExternalHardware = 9
+        ExternalHardware = 9,
+        AccessPluginAccept = 10,
+        Alarm = 11,
+        AlarmPanel = 12,
+        API = 13,
+        AutoGenerated = 14,
+        DBLocal = 15,
+        ES_LUNCH_SERVED = 16,
+        ES_SYSTEM = 17,
+        ExternalSuper = 18,
+        Import = 19,
+        ManualEdit = 20,
+        ManualIntegration = 21,
+        MobileIntegration = 22,
+        MobileIntegrationOffline = 23,
+        server = 24,
+        SRA = 25,
+        SysAdmin = 26,
+        TA = 27,
+        Undefined = 28,
+        WebAdmin = 29,
+        WebAdminMobile = 30,
+        WebAppEditor = 31,
+        WebAppEmployee = 32,
+        WebUser = 33,
+        WegaFeedback = 34,
+        xlapi = 35,
     }
 
     /// <summary>
@@ -371,7 +656,17 @@ namespace PelmeRia
         ScaleTrapError = 0x73,
         TrapStateTimeout = 0x74,
         CommunicationLostWithController = 0x75,
-        CommunicationWithControllerReestablished = 0x76
+        CommunicationWithControllerReestablished = 0x76,
+        CardAllowingPass = 119,
+        CardRegistering = 120,
+        CreditDisable = 121,
+        CreditEnable = 122,
+        DoorClose = 123,
+        DoorLock = 124,
+        DoorOpen = 125,
+        DoorOpenTooLong = 126,
+        OperationFailed = 127,
+        ScaleWeighingError = 128,
     }
 
     public enum AutomaticTableSending
@@ -379,6 +674,8 @@ namespace PelmeRia
         Disabled = 0,
         TriggerPeriod = 1,
         FixedTimes = 2,
+        AfterChange = 3,
+        AtFixedPoints = 4,
     }
 
     /// <summary>
@@ -407,6 +704,9 @@ namespace PelmeRia
         NEO = 6,
         GUM = 7,
         XXX = 11,
+        SA1 = 12,
+        SD1 = 13,
+        SM1 = 14,
     }
 
     public enum CnCardTypes
@@ -459,6 +759,8 @@ namespace PelmeRia
         M = 15,
         S = 16,
         G = 17,
+        Power = 18,
+        StandAlone = 19,
     }
 
     public enum CnCommercialFamilies
@@ -472,6 +774,8 @@ namespace PelmeRia
         O = 7,
         H = 8,
         P = 9,
+        CN354 = 10,
+        Mipro = 11,
     }
 
     /// <summary>
@@ -536,7 +840,21 @@ namespace PelmeRia
         /// <summary>
         /// Humidity
         /// </summary>
-        Humidity = 0x55
+        Humidity = 0x55,
+        AirQuality = 87,
+        AmbientHumiditySensor = 88,
+        CO2 = 89,
+        InsideTemp = 90,
+        OutdoorHum = 91,
+        OutsideTemp = 92,
+        SmartHouseDeviceHumidity = 93,
+        SmartHouseDeviceIlluminance = 94,
+        SmartHouseDeviceTemperature = 95,
+        SmartHouseDeviceWaterLevel = 96,
+        SoilHumiditySensor = 97,
+        ST_ThermostatTemperatureSensor = 98,
+        TemperatureExternalSensor = 99,
+        TemperatureInternalSensor = 100,
     }
 
     /// <summary>
@@ -560,6 +878,20 @@ namespace PelmeRia
         GasLevel = 0x23,
         Level = 0x24,
         Light = 0x25,
+        AmbientHumidity = 38,
+        AmbientTemperatureExternal = 39,
+        AmbientTemperatureInternal = 40,
+        HUMIDITY = Humidity,
+        PlantHumidity = 41,
+        POWER = 42,
+        POWER_L1 = 43,
+        SAMPLE_AIR_QUALITY = 44,
+        SAMPLE_AIR_TEMPERATURE = 45,
+        SAMPLE_CO2 = 46,
+        SAMPLE_HUMIDITY = 47,
+        SmartHouseIlluminance = 48,
+        SmartHouseWaterLevel = 49,
+        TEMPERATURE = Temperature,
     }
 
     /// <summary>
@@ -575,6 +907,9 @@ namespace PelmeRia
         Alarm = 10,
         Fire = 15,
         EnableDisable = 11,
+        AlarmDevice = 16,
+        AlarmDisabler = 17,
+        FireAlarmDevice = 18,
     }
 
     public enum ScreenKeypadOrientation
@@ -605,7 +940,8 @@ namespace PelmeRia
     {
         Lags = 0x00,
         Overtakes = 0x02,
-        Accurate = 0xFF
+        Accurate = 0xFF,
+        Unknown = 256,
     }
 
     public enum ScreenKeypadModels
@@ -616,6 +952,7 @@ namespace PelmeRia
         Model3 = 3,
         Model4 = 4,
         Custom = 9,
+        JHWS_USER = 10,
     }
 
     public enum ScreenKeypadModels_Gumbi
@@ -626,6 +963,8 @@ namespace PelmeRia
         Status = 3,
         CardHolder = 4,
         Custom = 9,
+        Gumbi = 10,
+        TimeAttendance = 11,
     }
 
     public enum ScreenKeypadModels_Default
@@ -633,6 +972,7 @@ namespace PelmeRia
         Horizontal = 0,
         Vertical = 1,
         Custom = 9,
+        Default = 10,
     }
 
     public enum ProtocolCardError
@@ -740,20 +1080,30 @@ namespace PelmeRia
         B38400 = 38400,
         B57600 = 57600,
         B115200 = 115200,
-        B230400 = 230400
+        B230400 = 230400,
+        FENTEVO_BR_19200 = 230401,
+        JCP_COM_BRATE_19200 = 230402,
     }
 
     public enum SupportedParity
     {
         None = 0,
         Odd = 1,
-        Even = 2
+        Even = 2,
+        JCP_COM_PARITY_E = 3,
+        JCP_COM_PARITY_N = 4,
+        JCP_COM_PARITY_O = 5,
+        PAR_EVEN = 6,
+        PAR_NONE = 7,
+        PAR_ODD = 8,
     }
 
     public enum SupportedStopBits
     {
         One = 1,
-        Two = 2
+        Two = 2,
+        JCP_COM_STOP_BITS_1 = 3,
+        JCP_COM_STOP_BITS_2 = 4,
     }
 
     public enum ControllerDeviceType
@@ -774,7 +1124,24 @@ namespace PelmeRia
         Switch = 0x0d,
         Thermostat = 0x0e,
         Info = 0x0f,
-        Alarm = 0x10
+        Alarm = 0x10,
+        DVP96Logger = 17,
+        EC10Slave = 18,
+        EC10TwoDoorWireLess = 19,
+        FingerReader = 20,
+        Online = 21,
+        OSDP_CP = 22,
+        Purse = 23,
+        PurseValue = 24,
+        RFIDCardReader = 25,
+        Wieg_uni4 = 26,
+        Wieg_uni5 = 27,
+        Wieg_uni6 = 28,
+        Wieg72 = 29,
+        Wiegand = 30,
+        WiegandKeyCodesAfterEnter = 31,
+        WiegandSingleKeyOnly = 32,
+        WiegandUni3 = 33,
     }
 
     public enum ControllerDeviceSubType_WiegandKeysAfterEnter
@@ -889,12 +1256,170 @@ namespace PelmeRia
         Ares                    = 0x34,
         SmartHouseMain          = 0x35,
         SmartHouseExtender      = 0x36,
+        A1 = 55,
+        A2 = 56,
+        Barrier = 57,
+        C1000 = 58,
+        CID11 = 59,
+        CID21 = 60,
+        CID31 = 61,
+        CID31_P = 62,
+        CID35_BM = 63,
+        CN354 = 64,
+        CNT1_FAMILY = 65,
+        CNT2_FAMILY = 66,
+        CNT23_2 = 67,
+        CNT4_FAMILY = 68,
+        CNT6_FAMILY = 69,
+        Codex = 70,
+        Controller5030 = 71,
+        CSAEM11 = 72,
+        CSAEM11E = 73,
+        CSAM121 = 74,
+        CSAM141 = 75,
+        CSAM141E = 76,
+        CT_INPUT_N_CONTROLLER = 77,
+        CT_LMV_1 = 78,
+        CTR_v37 = 79,
+        Ctr2P_v48 = 80,
+        CtrFingerReader_v22 = 81,
+        CtrScreenFingerReader_v49 = 82,
+        CtrScreenRfidReader_v50 = 83,
+        DotNetFTE = 84,
+        EC10 = 85,
+        ELBOR2 = 86,
+        EncodaDesktop = 87,
+        EncoderV7 = 88,
+        Enigma = 89,
+        EnigmaPro = 90,
+        EvmSmartMaster = 91,
+        FACTORY_CPU3 = 92,
+        FE5555 = 93,
+        FEMAS300 = 94,
+        FEMAS300_2 = 95,
+        FEMAS3000 = 96,
+        FEMAS4500 = 97,
+        Fentevo2000_v19 = 98,
+        Fentevo2000_v28 = 99,
+        Fentevo2000_v36 = 100,
+        FentevoV8 = 101,
+        FENVIROEmbedded = 102,
+        FENVIROSingle = 103,
+        FOCUS = Focus,
+        FOCUS_LUNCH = Focus_Lunch,
+        FocusLunch = Focus_Lunch,
+        GeneralV7 = 104,
+        Generic = 105,
+        Generic_RS232 = 106,
+        HNetwork600 = 107,
+        iClock2960 = 108,
+        iClock990 = 109,
+        INTELIGENTIS1 = 110,
+        IO = IO_Module,
+        IO_MODULE = IO_Module,
+        IOCompact = 111,
+        JACU141R1000 = 112,
+        JACUAE10 = 113,
+        JACUAE12 = 114,
+        JACUCM4 = 115,
+        JACUCMRS1 = 116,
+        JACUCMUSB1 = 117,
+        JACUCMUSB2 = 118,
+        JACUD2 = 119,
+        JACUD2S = 120,
+        JACUD2W = 121,
+        JACUD3 = 122,
+        JACUD3E = 123,
+        JACUIO1410 = 124,
+        JACUIO14100 = 125,
+        JACUIO1412 = 126,
+        JACUIO14120 = 127,
+        JACUIO14200 = 128,
+        JACUIO1430 = 129,
+        JACUIO14300 = 130,
+        JACUIO14400 = 131,
+        JACUIO288 = 132,
+        JACUIO888 = 133,
+        JACUIOFP14200 = 134,
+        JACUIOFP14400 = 135,
+        JACUSC1 = 136,
+        JACUXLU10 = 137,
+        JANTARBC = 138,
+        JANTARGATE = 139,
+        JCPM = 140,
+        K50 = 141,
+        K90 = 142,
+        KEY_MANAGER = KeyManager,
+        KEY_MANAGER_12_READERS = 143,
+        KEY_MANAGER_32_READERS_A = 144,
+        KEY_MANAGER_V9 = KeyManagerV9,
+        KeyCabinet = 145,
+        KeymanagerV9_KeymanagerV6 = KeyManagerV9,
+        Legacy = 146,
+        MOBILIS = Mobilis,
+        Modus = 147,
+        None = 148,
+        OSDP_master_V1 = 149,
+        OSDP_slave_V1 = 150,
+        ParkingStation = 151,
+        Populus = 152,
+        POPULUS_A = PopulusA,
+        POPULUS_V9 = PopulusV9,
+        POPULUS1 = Populus1,
+        POPULUS2 = Populus2,
+        Populus25 = 153,
+        Populus3 = 154,
+        POPULUS4 = Populus4,
+        Populus4R = 155,
+        PP350 = 156,
+        Rebecca = 157,
+        REGIS = Regis,
+        REGIS_LUNCH = Regis_Lunch,
+        REGIS_NT = Regis_NT,
+        REGIS_NT_LUNCH = Regis_NT_Lunch,
+        REGISH = RegisH,
+        RegisLunch = Regis_Lunch,
+        RegisNT = Regis_NT,
+        RegisNTLunch = Regis_NT_Lunch,
+        REGISR = RegisR,
+        REGIST = RegisT,
+        RegisToliet = 158,
+        RegisTouch = Regis_Touch,
+        RegisU = 159,
+        RegisUI7 = 160,
+        RegisV9 = 161,
+        RegisVS200 = 162,
+        REX = Rex,
+        REX_V9 = RexV9,
+        RexP = 163,
+        SIMPLEX = Simplex,
+        SingleReader3PRO = 164,
+        Smart = 165,
+        SmartExtenderV5 = 166,
+        SOFT = 167,
+        SP235KSM = 168,
+        SWEETCHIP = 169,
+        TCOO = 170,
+        ThirdPartyAssemblySubmition = 171,
+        ThirdPartyHardware = 172,
+        Toncek32Tag = 173,
+        Undefined = UndefinedController,
+        UNDEFINED = UndefinedController,
+        UNKNOWN = UndefinedController,
+        V8 = 174,
+        V9Populus = PopulusV9,
+        Vin = 175,
+        VirtalCloud = 176,
+        Warmon = 177,
+        ZK_SOLO4C_ONLINE = 178,
     }
 
     public enum ControllerKind
     {
         Spider = 0x00,
-        Terminal = 0x01
+        Terminal = 0x01,
+        SmartController = 2,
+        Space = 3,
     }
 
     public enum FingerImageColorDepth
@@ -919,6 +1444,15 @@ namespace PelmeRia
         FPC = 1,
         Suprema = 2,
         ZKv10 = 3,
+        AnsiISO19794_2_2005 = 4,
+        BioMini = 5,
+        Codex = 6,
+        HandKeyII = 7,
+        ISO19794_2 = 8,
+        ISO19794_5V1 = 9,
+        Nitgen = 10,
+        REX_F = 11,
+        Unknown = 12,
     }
 
     public enum FentevoHardwarIOStatus
@@ -1000,7 +1534,10 @@ namespace PelmeRia
         /// <summary>
         /// Anti-Pass-back disabled.
         /// </summary>
-        None = 3
+        None = 3,
+        CardEnteringArea = 4,
+        CardLeavingArea = 5,
+        CardWaitingAction = 6,
     }
 
     /// <summary>
@@ -1019,7 +1556,17 @@ namespace PelmeRia
         /// <summary>
         /// Unlimited length.
         /// </summary>
-        Unlimited = 255
+        Unlimited = 255,
+        _4bytes = 256,
+        ApiString = 257,
+        Bits_24 = 258,
+        Bits_32 = 259,
+        CARD_NUMBER_LEGTH_3 = 260,
+        CardNumberLength5 = 261,
+        FourBytes = 262,
+        L3 = 263,
+        L4 = 264,
+        ThreeBytes = 265,
     }
 
     public enum SmartHouseCameraTypes
@@ -1027,6 +1574,7 @@ namespace PelmeRia
         Undefined = 0,
         HikVision = 1,
         Reolink = 2,
+        HIKVISION = HikVision,
     }
 
     public enum AnprCameraTypes
@@ -1035,5 +1583,6 @@ namespace PelmeRia
         Axis = 1,
         Dahua = 2,
         HicVision = 3,
+        Unknown = 4,
     }
 }

@@ -15,7 +15,7 @@ namespace PelmeRia.Manager
     [DataContract]
     public class FentevoDeviceStatus : EventArgs
     {
-        public enum Statuses { INIT, OK, ERROR, FAILED };
+        public enum Statuses { INIT, OK, ERROR, FAILED, Busy };
 
         /// <summary>
         /// Controller address
