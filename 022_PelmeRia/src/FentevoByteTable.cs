@@ -60,6 +60,11 @@ namespace PelmeRia
         {
         }
 
+        public FentevoByteTableItem(int pAddress, string pType, int pLength)
+            : this(pAddress, pType, pLength, (byte)255)
+        {
+        }
+
         /// <summary>
         /// The mask is given as a binary string, e.g. "00001111" gives 15; a non-binary string
         /// makes Convert.ToByte throw FormatException.

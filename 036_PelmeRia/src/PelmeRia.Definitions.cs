@@ -260,6 +260,15 @@ namespace PelmeRia
             this.controllerFirmwareVersion = controllerFirmwareVersion;
         }
 
+        public DeviceDescriptor(ControllerType controllerType, ControllerKind controllerKind, ControllerSounds controllerSounds, ScreenResoluton screenResoluton, ReaderType readerType, int maxReaders, int maxInputs, int maxOutputs, bool v7Legacy = false, bool v9Network = false, bool v10Kind = false, string fpName = null, string fpName2 = null)
+            : this(controllerType, controllerKind, controllerSounds, screenResoluton, readerType, maxReaders, maxInputs, maxOutputs, v7Legacy, v9Network, fpName, fpName2)
+        {
+            this.v10Kind = v10Kind;
+        }
+
+        [XmlAttribute("v10kind")]
+        public bool v10Kind { get; set; }
+
         public DeviceDescriptor Clone()
         {
             // Shallow copy: the clone shares the same CommercialNameDescriptor instance with the
