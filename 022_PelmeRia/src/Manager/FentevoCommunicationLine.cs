@@ -3,52 +3,78 @@ using System.Collections.Generic;
 using PelmeRia.Definitions;
 using System.Collections.Concurrent;
 using Fentevo.FentevoLib.Logger;
+using Fentevo.FentevoLib.Utils;
+using PelmeRia.Controllers.StandaloneReader;
 
 namespace PelmeRia.Manager
 {
     /// <summary>
-    /// Line for the older protocol. All controllers share the one stream opened by the first
-    /// controller added.
+    /// Line for the older protocol. The line keeps a stream of its own for scanning; controllers
+    /// open theirs on the same transport (socket streams share one pooled connection per host and
+    /// port).
     /// </summary>
     class FentevoCommunicationLine : FentevoCommunicationLineBase, IFentevoCommunicationLine
     {
+        public event EventHandler<FentevoDeviceStatus> OnStatusChanged;
         IFentevoCommunicationStream CommunicationStream;
         IMessageLog logger = null;
 
-        public FentevoCommunicationLine(FentevoData parameters) : base(parameters)
+        public FentevoCommunicationLine(int id, FentevoData parameters) : base(id, parameters)
         {
             logger = MessageLogFactory.GetMessageLogger();
-            Protocol = CommunicationProtocol.OLD_PROTOCOL;
+            Update(parameters);
+        }
+
+        public void Update(FentevoData parameters)
+        {
+            base.Update(parameters);
+            Protocol = parameters.Get("Protocol", CommunicationProtocol.OLD_PROTOCOL);
+            CommunicationStream?.Close();
             switch (Type)
             {
                 case CommType.SERIAL:
-                    ComPort = parameters.Get("ComPort");
+                    CommunicationStream = new FentevoSerialPortCommunicationStream(parameters);
                     break;
                 case CommType.SOCKET:
-                    IPAddress = parameters.Get("Host");
-                    SocketPort = parameters.Get("Port", SocketPort);
+                    CommunicationStream = new FentevoSocketCommunicationStream(parameters);
                     break;
                 case CommType.USB:
-                    USBSerialNumber = parameters.Get("USBSerialNumber");
+                    CommunicationStream = new FentevoUSBCommunicationStream(parameters);
                     break;
             }
         }
 
-        public void Add(ControllerContainer c)
+        public IFentevoController AddController(int id, FentevoData parameters)
         {
-            c.CommunicationLine = this;
-            this.Controllers.TryAdd(c.Controller.GetId(), c);
-            // The first controller connects and supplies the stream. Later controllers reuse it
-            // rather than opening their own.
-            if (CommunicationStream != null)
+            IFentevoController controller;
+            switch (Protocol)
             {
-                c.Controller.SetCommunicationStream(CommunicationStream);
+                case CommunicationProtocol.StandaloneReader:
+                    controller = new FentevoStandaloneReaderController(id);
+                    break;
+                default:
+                    // The V7 controller class is not in the tree.
+                    throw new FentevoException("Controller " + id + ": protocol " + Protocol + " has no controller class.");
             }
-            else
-            {
-                c.Controller.Connect();
-                CommunicationStream = c.Controller.GetCommunicationStream();
-            }
+            controller.Add(parameters);
+            controller.Connect();
+            if (!Controllers.TryAdd(id, controller))
+                throw new FentevoException("Failed to add controller " + controller + ".");
+            return controller;
+        }
+
+        /// <summary>
+        /// Scans every bus address with the find request and returns the addresses that answer.
+        /// </summary>
+        public byte[] Ping(TaskProgress progress = null)
+        {
+            return CommunicationStream.Scan(1, 254, progress);
+        }
+
+        public byte[] PingProtocolReaders(byte controllerAddress, TaskProgress progress = null)
+        {
+            progress?.Fail(null);
+            throw new NotSupportedException("PingProtocolReaders not supported!");
         }
 
         public void Close()
@@ -60,13 +86,8 @@ namespace PelmeRia.Manager
 
 		public new void Dispose()
 		{
-			logger.LogMessage(MessageFGA.DEBUG, "Disposing communicatin line IN", CommLineId.ToString(), "Dispose", null, 10);
+			logger.LogMessage(Message.DISPOSE_COMMUNICATION_LINE, "Disposing communicatin line IN", Id.ToString(), "Dispose", null, 10);
             base.Dispose();
-            foreach (ControllerContainer c in this.Controllers.Values)
-			{
-				c.Dispose();
-			}
-			this.Controllers.Clear();
 			Close();
 		}
     }
