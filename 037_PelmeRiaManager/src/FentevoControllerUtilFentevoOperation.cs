@@ -96,7 +96,7 @@ namespace PelmeRia.Manager
                 });
                 // The flag change is committed straight away, so it takes effect within this same
                 // operation.
-                controller.Commit();
+                controller.Commit(true);
             }
 
             return "Initialized controller";
@@ -237,13 +237,15 @@ namespace PelmeRia.Manager
         private readonly int FunctionAttributes;
         private readonly int ReaderNumber;
         private readonly byte[] Data;
+        private readonly int AdminId;
 
         /// <summary>
         /// All four values pass unchanged to the controller; this class neither checks ranges nor
         /// copies the data array.
         /// </summary>
-        public FentevoOperationExecuteFunction(int functionNumber, int functionAttributes, int readerNumber, byte[] data)
+        public FentevoOperationExecuteFunction(int functionNumber, int functionAttributes, int readerNumber, byte[] data, int adminId = 0)
         {
+            AdminId = adminId;
             FunctionNumber = functionNumber;
             FunctionAttributes = functionAttributes;
             ReaderNumber = readerNumber;
@@ -252,7 +254,7 @@ namespace PelmeRia.Manager
 
         public override object Do(IFentevoController controller)
         {
-            controller.ExecuteFunction( FunctionNumber, FunctionAttributes, ReaderNumber, Data);
+            controller.ExecuteFunction( FunctionNumber, FunctionAttributes, ReaderNumber, Data, AdminId);
             return "Function executed!";
         }
     }

@@ -8,6 +8,7 @@ using Fentevo.FentevoLib.PortServices;
 using Fentevo.FentevoLib.Utils;
 using PelmeRia.Controllers.ZK;
 using System.Net.Http;
+using PelmeRia.Definitions;
 
 namespace PelmeRia.Manager
 {

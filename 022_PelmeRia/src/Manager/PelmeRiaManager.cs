@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using HW = Fentevo.FentevoLib.hw;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Utils;
 using PelmeRia.Controllers;

@@ -42,5 +42,7 @@ namespace PelmeRia.Manager
     public List<FentevoOperationBase> StartOperationProcessing();
 
     public List<FentevoOperationBase> StopOperationProcessing();
+
+    public void AddOperation(FentevoOperationBase operation);
   }
 }

@@ -12,8 +12,7 @@ using Fentevo.FentevoLib.Logger;
 using Fentevo.Models;
 using System.Net.NetworkInformation;
 using System.Data;
-using Fentevo.SDK.Tables.RI;
-using EvtMinorType = Fentevo.SDK.V9.EvtMinorType;
+using Fentevo.SDK.V9.Tables;
 
 namespace PelmeRia.Controllers.StandaloneReader
 {
@@ -76,9 +75,9 @@ namespace PelmeRia.Controllers.StandaloneReader
                     throw new FentevoException("Communication type " + settings.Get<CommType>("Transport", CommType.RS485) + " not supported.");
             }
 
-            if (settings.Get("ControllerType", throwIfMissing: true) != null)
+            if (settings.Get("ControllerType", ignoreMissing: true) != null)
             {
-                string s = settings.Get("ControllerType", throwIfMissing: true);
+                string s = settings.Get("ControllerType", ignoreMissing: true);
                 if (Enum.IsDefined(typeof(ControllerType), s))
                 {
                     ControllerType = (ControllerType)Enum.Parse(typeof(ControllerType), s, ignoreCase: true);
@@ -237,7 +236,7 @@ namespace PelmeRia.Controllers.StandaloneReader
 
         public void WriteTexts(List<string> texts) { }
         public void DisplayText(FentevoDisplayText displayData) { }
-        public void ExecuteFunction(int functionNumber, int attributes, int readerNumber, byte[] data) { }
+        public void ExecuteFunction(int functionNumber, int attributes, int readerNumber, byte[] data, int adminId) { }
         public int ExecuteMacro2(int Macro2Id)
         {
             throw new FentevoException("Macro2 is not supported on this device");

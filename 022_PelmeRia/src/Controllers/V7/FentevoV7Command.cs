@@ -200,14 +200,14 @@ namespace PelmeRia.Controllers.V7
             if (badBCC)
             {
                 Console.WriteLine("BAD BCC calc = " + calcBCC.ToString() + ", got " + retBCC.ToString() );
-                throw new Definitions.FentevoExceptionBadData("BAD BCC calc = " + calcBCC.ToString() + ", got " + retBCC.ToString());
+                throw new FentevoExceptionBadData("BAD BCC calc = " + calcBCC.ToString() + ", got " + retBCC.ToString());
             }
 
             byte[] ret = (byte[])rt.GetValue(_Reply, "Data", dataLen);
 
             if (ret.Length < dataLen)
             {
-                throw new Definitions.FentevoExceptionBadData("Reply is too short. Got " + ret.Length.ToString() + " bytes instead of " + dataLen.ToString());
+                throw new FentevoExceptionBadData("Reply is too short. Got " + ret.Length.ToString() + " bytes instead of " + dataLen.ToString());
             }
             
             return ret;
@@ -277,7 +277,7 @@ namespace PelmeRia.Controllers.V7
                 {
                     Thread.Sleep(200);
                     stream.Clear();
-                    throw new Definitions.FentevoExceptionCommunication("BAD Reply counter. Got " + sCounter.ToString() + " instead of " + _Counter.ToString());
+                    throw new FentevoExceptionCommunication("BAD Reply counter. Got " + sCounter.ToString() + " instead of " + _Counter.ToString());
                 }
 
                 int dataLenrt = 0;
@@ -443,7 +443,7 @@ namespace PelmeRia.Controllers.V7
                 if (dataLen < 0 || dataLen > _Buffer.Length - _CmdLen)
                 {
                     stream.Clear();
-                    throw new Definitions.FentevoExceptionBadData("Command data length " + dataLen.ToString() + " exceeds buffer size of " + _Buffer.Length.ToString() + " bytes");
+                    throw new FentevoExceptionBadData("Command data length " + dataLen.ToString() + " exceeds buffer size of " + _Buffer.Length.ToString() + " bytes");
                 }
                 _CmdLen += stream.Read(ref _Buffer, _CmdLen, dataLen);
             }
