@@ -1557,16 +1557,16 @@ namespace PelmeRia
         /// Unlimited length.
         /// </summary>
         Unlimited = 255,
-        _4bytes = 256,
+        _4bytes = B4,
         ApiString = 257,
-        Bits_24 = 258,
-        Bits_32 = 259,
-        CARD_NUMBER_LEGTH_3 = 260,
-        CardNumberLength5 = 261,
-        FourBytes = 262,
-        L3 = 263,
-        L4 = 264,
-        ThreeBytes = 265,
+        Bits_24 = B3,
+        Bits_32 = B4,
+        CARD_NUMBER_LEGTH_3 = B3,
+        CardNumberLength5 = 5,
+        FourBytes = B4,
+        L3 = B3,
+        L4 = B4,
+        ThreeBytes = B3,
     }
 
     public enum SmartHouseCameraTypes
