@@ -96,8 +96,8 @@ public class ProtocolTests
         Assert.Equal(0x80UL, one.CardNumber);
         Assert.False(FentevoStandaloneReaderCardNumber.TryParse("\u00020000", out _));
 
-        // '4' frame: command, address, card, header, XOR checksum
-        byte[] data = { 0x40, 0x05, 0x12, 0x34, 0x01 };
+        // '4' frame: command, address, card bytes, one unused byte, header, XOR checksum
+        byte[] data = { 0x40, 0x05, 0x12, 0x34, 0x00, 0x01 };
         byte xor = data.Aggregate((a, b) => (byte)(a ^ b));
         string hex = string.Concat(data.Append(xor).Select(b => b.ToString("X2")));
         Assert.True(FentevoStandaloneReaderCardNumber.TryParse(hex, out var four));
