@@ -184,6 +184,15 @@ namespace PelmeRia
         }
 
         /// <summary>
+        /// Serial ports of this machine, each with the USB serial number of its adapter; the port
+        /// list does not tell that number, so it stays null.
+        /// </summary>
+        public static Dictionary<string, string> Enumerate()
+        {
+            return SerialPort.GetPortNames().Distinct().ToDictionary(p => p, p => (string)null);
+        }
+
+        /// <summary>
         /// Call this function to discover (Scan) all meters and returns their addreses.
         /// </summary>
         /// <param name="start">

@@ -1,3 +1,4 @@
+using PelmeRia.Definitions;
 using PelmeRia;
 using System.Collections.Generic;
 

@@ -38,9 +38,6 @@ namespace PelmeRia.Manager
                 case CommType.SOCKET:
                     CommunicationStream = new FentevoSocketCommunicationStream(parameters);
                     break;
-                case CommType.USB:
-                    CommunicationStream = new FentevoUSBCommunicationStream(parameters);
-                    break;
             }
         }
 

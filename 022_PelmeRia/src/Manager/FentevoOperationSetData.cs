@@ -25,7 +25,7 @@ namespace PelmeRia.Manager
 
         public override object Do(IFentevoController controller)
         {
-            controller.UpdateSettings(Settings, Change3ProKeyOnCard);
+            controller.UpdateSettings(Settings);
             return "Updated settings";
         }
     }
@@ -40,10 +40,29 @@ namespace PelmeRia.Manager
         public FentevoOperationSetData()
             : base()
         {
-            // The parameterless constructor turns Retry off; the full constructor leaves Retry as
-            // the base class sets it.
-            Retry = false;
         }
+
+        /// <summary>
+        /// The options carry everything the controller writes in one SetData call; the lists are
+        /// also kept in the fields that reports read.
+        /// </summary>
+        public FentevoOperationSetData(ControllerSetDataOptions options)
+            : base()
+        {
+            Options = options;
+            SystemId = options.SystemId;
+            Reset = options.Reset;
+            Users = options.Users;
+            OfflineCommands = options.OfflineCommands;
+            Intervals = options.Intervals;
+            AutomaticFunctions = options.AutomaticFunctions;
+            Holidays = options.Holidays;
+            Macros = options.Macros;
+            EventMacros = options.EventMacros;
+            Texts = options.Texts;
+        }
+
+        public ControllerSetDataOptions Options;
             
         /// <summary>
         /// The default colours are plain integers passed through as given: 8421472 is 0x808060,
@@ -125,50 +144,15 @@ namespace PelmeRia.Manager
         /// </summary>
         public override object Do(IFentevoController controller)
         {
-            TaskProgress   screensKeypadProgress = null;
-            // The child progress has to be attached before the first Report, because keypad upload
-            // reports through it later; without SendKeypads it stays null and is never used.
-            if (SendKeypads)
-                screensKeypadProgress = this.Progress.AttachChildProgress(10);
-            this.Progress.Report(0, "mm_users");
-            // OfflineCommands goes to SetData here and is sent again through SetOfflineCommands at
-            // 60 %; both calls are part of the sequence.
-            controller.SetData(Users, Intervals, AutomaticFunctions, OfflineCommands, Reset);
-
-            this.Progress.Report(50, "SetHolidays");
-            controller.SetHolidays(Holidays);
-
-            this.Progress.Report(55, "ClearMasters");
-            // Masters are cleared after holidays and before offline commands; moving this step
-            // changes what the commit contains.
-            controller.ClearMasters();
-
-            // A null message updates only the percentage and keeps the previous label.
-            this.Progress.Report(60, null);
-            controller.SetOfflineCommands(SystemId, OfflineCommands);
-
-            this.Progress.Report(65, "mm_macros");
-            controller.SetMacros(Macros);
-
-            this.Progress.Report(70, "csm_events_macros");
-            controller.SetEventMacros(EventMacros);
-            this.Progress.Report(75, "csm_writte_text_on_controller");
-            controller.WriteTexts(Texts);
-            if (SendKeypads)
+            // The controller writes users, intervals, holidays, masters, offline commands, macros,
+            // texts, keypad and key types and commits them in one call.
+            Options ??= new ControllerSetDataOptions
             {
-                this.Progress.Report(80, "mm_screen_keypads");
-                controller.SetScrKeypad(KeypadResolution, KeypadButtons, ImageFiles, SoundFiles, StreamIPAddresses, StreamPortNumber, HighlightColor, StatusColor, PassiveColor, Transparent, screensKeypadProgress);
-
-            }
-
-            this.Progress.Report(85, "SetKeyTypes");
-            controller.SetKeyTypes();
-
-            this.Progress.Report(90, "csm_commit");
-            // Commit comes last so nothing written earlier applies before the whole set has been
-            // sent.
-            controller.Commit(Reset);
-
+                Now = DateTime.Now, SystemId = SystemId, Reset = Reset, Users = Users, OfflineCommands = OfflineCommands,
+                Intervals = Intervals, AutomaticFunctions = AutomaticFunctions, Holidays = Holidays, Macros = Macros,
+                EventMacros = EventMacros, Texts = Texts,
+            };
+            controller.SetData(Options, Progress);
             return "Users sent!";
         }
     }
@@ -184,19 +168,7 @@ namespace PelmeRia.Manager
 
         public override object Do(IFentevoController controller)
         {
-            var templateType = controller.GetFingerTemplateType();
-            // The count is checked against the template type's limit before anything is written,
-            // so an oversize list fails without a partial upload.
-            if (!FentevoDevices.CheckMaxFingerTemplates(templateType, Templates.Count))
-                throw new FentevoExceptionBadData("Too many finger templates (" + Templates.Count + ") for " + templateType.ToString() + " on controller " + controller.GetId() + "!");
-
-            for (int i = 0; i < Templates.Count; i++)
-            {
-                var t = Templates[i];
-                controller.SaveFingerTemplate(t.TemplatePosition, t.Template);
-                // Integer progress, for example 3 templates report 33, 66 and 100.
-                Progress.Report(100 * (i + 1) / Templates.Count, null);
-            }
+            controller.SaveFingerTemplates(Templates, Progress);
 
             this.Progress.Complete(null);
             return "Save finger templates";
