@@ -59,6 +59,14 @@ namespace PelmeRia.Manager
         }
 
         /// <summary>
+        /// Values of <see cref="Status"/>.
+        /// </summary>
+        public const string STATUS_PENDING = "PENDING";
+        public const string STATUS_ACTIVE = "ACTIVE";
+        public const string STATUS_OK = "OK";
+        public const string STATUS_ERROR = "ERROR";
+
+        /// <summary>
         /// Operation status
         /// </summary>
         [XmlAttribute("status")]
