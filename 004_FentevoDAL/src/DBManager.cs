@@ -6,7 +6,6 @@ using System.Xml;
 using Fentevo.DomainMapper;
 using Fentevo.DomainMapper.ModelData;
 using System.Data.Common;
-using Fentevo.FentevoLib.Exceptions;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.DAL.DbHelper;
 using System.Linq;

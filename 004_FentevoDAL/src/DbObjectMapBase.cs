@@ -1,4 +1,3 @@
-using Fentevo.FentevoLib.Exceptions;
 using Fentevo.FentevoLib.Logger;
 using System.Data.Common;
 

@@ -86,11 +86,11 @@ namespace Fentevo.CodeksServiceManager.Utils
             }
             catch (System.ServiceProcess.TimeoutException tEx)
             {
-                log.LogMessage(Message.WARNING, "Timeout stopping Codeks service ", sEx: tEx);
+                log.LogMessage(Message.WARNING, "Timeout stopping Codeks service ", ex: tEx);
             }
             catch(Exception ex)
             {
-                log.LogMessage(Message.WARNING, "Error stopping Codeks service ", sEx: ex);
+                log.LogMessage(Message.WARNING, "Error stopping Codeks service ", ex: ex);
             }
 
             return false;
@@ -131,11 +131,11 @@ namespace Fentevo.CodeksServiceManager.Utils
             }
             catch (System.ServiceProcess.TimeoutException tEx)
             {
-                log.LogMessage(Message.WARNING, "Timeout starting Codeks service ", sEx: tEx);
+                log.LogMessage(Message.WARNING, "Timeout starting Codeks service ", ex: tEx);
             }
             catch(Exception ex)
             {
-                log.LogMessage(Message.WARNING, "Error starting Codeks service ", sEx: ex);
+                log.LogMessage(Message.WARNING, "Error starting Codeks service ", ex: ex);
             }
         }
 

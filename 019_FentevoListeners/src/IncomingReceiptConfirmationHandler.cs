@@ -61,10 +61,10 @@ namespace Fentevo.Listeners
             {
                 switch (this.logLevel)
                 {
-                    case LogLevels.Info:
+                    case LoggingLevels.Info:
                         Serilog.Log.Information(errorMessage);
                         break;
-                    case LogLevels.Debug:
+                    case LoggingLevels.Debug:
                         Serilog.Log.Debug(errorMessage);
                         break;
                     default:
@@ -97,7 +97,7 @@ namespace Fentevo.Listeners
                 var msg = "Unable to process request, bad request";
 
                 // Seri log
-                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, LogLevels.Debug, msg);
+                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, LoggingLevels.Debug, msg);
 
                 log.LogMessage(Message.PARSING_SCAN_DATA_FAILED, msg, "", nameof(ProcessMessageAsync));
                 return false;
@@ -111,7 +111,7 @@ namespace Fentevo.Listeners
                 string msg = $"Unexpected message type: {request.MessageType.ToString()}, bad request";
 
                 // Seri log
-                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, LogLevels.Debug, msg);
+                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, LoggingLevels.Debug, msg);
                 
                 log.LogMessage(Message.PARSING_SCAN_DATA_FAILED, msg, "", nameof(ProcessMessageAsync));
                 return false;
@@ -125,7 +125,7 @@ namespace Fentevo.Listeners
                 string msg = "Missing confirmation info, bad request";
 
                 // Seri log
-                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, LogLevels.Debug, msg);
+                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, LoggingLevels.Debug, msg);
                 
                 log.LogMessage(Message.PARSING_SCAN_DATA_FAILED, msg, "", nameof(ProcessMessageAsync));
                 return false;
@@ -140,7 +140,7 @@ namespace Fentevo.Listeners
                     string msg = "Unable to remove confirmed waiting message from queue";
 
                     // Seri log
-                    SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, LogLevels.Debug, msg);
+                    SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, LoggingLevels.Debug, msg);
 
                     log.LogMessage(Message.PARSING_SCAN_DATA_FAILED, msg, "", nameof(ProcessMessageAsync));
                 }
@@ -150,7 +150,7 @@ namespace Fentevo.Listeners
                 TimeSpan rtt = DateTime.Now - sentTime;
 
                 // Seri log
-                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, LogLevels.Info, "Receipt confirmation of message: " + confirmationInfo.ReceivedMessageId + " in " + rtt.TotalMilliseconds.ToString("F0") + " ms");
+                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, LoggingLevels.Info, "Receipt confirmation of message: " + confirmationInfo.ReceivedMessageId + " in " + rtt.TotalMilliseconds.ToString("F0") + " ms");
             }
             else
             {
@@ -159,7 +159,7 @@ namespace Fentevo.Listeners
                 string msg = "Receipt confirmation of unexpected message: " + confirmationInfo.ReceivedMessageId;
 
                 // Seri log
-                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, LogLevels.Debug, msg);
+                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, LoggingLevels.Debug, msg);
 
                 log.LogMessage(Message.PARSING_SCAN_DATA_FAILED, msg, "", nameof(ProcessMessageAsync));
             }
@@ -181,7 +181,7 @@ namespace Fentevo.Listeners
                 log.LogMessage(Message.MAINTENANCE_FAILED, msg, "", nameof(LogPublishedMessage));
 
                 // Seri log
-                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, LogLevels.Debug, msg);
+                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, LoggingLevels.Debug, msg);
             }
         }
 

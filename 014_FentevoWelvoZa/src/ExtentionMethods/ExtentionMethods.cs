@@ -1,11 +1,10 @@
 using System;
 using System.ComponentModel;
-using Fentevo.FentevoLib.Utils;
 
 namespace Fentevo.FentevoLib.ExtentionMethods
 {
     /// <summary>
-    /// Extension forms of string and date helpers; the date ones hand on to DateTimeUtils.
+    /// Extension forms of string helpers.
     /// </summary>
     public static class ExtentionMethods
     {
@@ -33,21 +32,5 @@ namespace Fentevo.FentevoLib.ExtentionMethods
                 return defaultValue;
             }
         }
-
-        /// <summary>
-        /// The same minute with seconds and milliseconds set to zero.
-        /// </summary>
-        public static DateTime CutOffSecsAndMsecs(this DateTime date)
-        {
-            return new DateTime(date.Year, date.Month, date.Day, date.Hour, date.Minute, 0, date.Kind);
-        }
-
-        public static DateTime RoundTimeToSeconds(this DateTime date) => DateTimeUtils.RoundTimeToSeconds(date);
-
-        public static DateTime GetFirstDayOfWeek(this DateTime date) => DateTimeUtils.GetFirstDayOfWeek(date);
-
-        public static DateTime GetFirstDayOfMonth(this DateTime date) => DateTimeUtils.GetFirstDayOfMonth(date);
-
-        public static DateTime GetLastDayOfMonth(this DateTime date) => DateTimeUtils.GetLastDayOfMonth(date);
     }
 }

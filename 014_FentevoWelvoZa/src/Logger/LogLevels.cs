@@ -16,5 +16,4 @@ public enum LogLevels
     Fatal = FATAL,
     Info = INFO,
     Warning = WARNING,
-    Debug = DEBUG,
 }

@@ -58,7 +58,7 @@ namespace Fentevo.FentevoLib.Utils
             return values.Max();
         }
 
-        public static DateTime GetFirstDayOfWeek(DateTime date)
+        public static DateTime GetFirstDayOfWeek(this DateTime date)
         {
             int index = GetISODayOfWeek(date);
             return date.AddDays(-index);
@@ -75,14 +75,14 @@ namespace Fentevo.FentevoLib.Utils
             return (int)((date.Ticks / 864000000000L) % 7L);
         }
 
-        public static DateTime GetLastDayOfMonth(DateTime date)
+        public static DateTime GetLastDayOfMonth(this DateTime date)
         {
             DateTime firstDayOfNextMonth = new DateTime(date.Year, date.Month, 1);
             firstDayOfNextMonth = firstDayOfNextMonth.AddMonths(1);
             return firstDayOfNextMonth.AddDays(-1);
         }
 
-        public static DateTime GetFirstDayOfMonth(DateTime date)
+        public static DateTime GetFirstDayOfMonth(this DateTime date)
         {
             return new DateTime(date.Year, date.Month, 1);
         }
@@ -94,7 +94,7 @@ namespace Fentevo.FentevoLib.Utils
             return firstDayOfNextYear.AddDays(-1);
         }
 
-        public static DateTime GetFirstDayOfYear(DateTime date)
+        public static DateTime GetFirstDayOfYear(this DateTime date)
         {
             return new DateTime(date.Year, 1, 1);
         }
@@ -156,6 +156,14 @@ namespace Fentevo.FentevoLib.Utils
             return hours;
         }
 
+        /// <summary>
+        /// The largest value, or the type's default when there is none.
+        /// </summary>
+        public static T MaxOrDefault<T>(this IEnumerable<T> values)
+        {
+            return values.Any() ? values.Max() : default;
+        }
+
         public static DateTime RoundTimeToSeconds(DateTime date)
         {
             return new DateTime(date.Year, date.Month, date.Day, date.Hour, date.Minute, date.Second);
@@ -200,7 +208,7 @@ namespace Fentevo.FentevoLib.Utils
             return false;
         }
 
-        public static DateTime CutOffSecsAndMsecs(DateTime date)
+        public static DateTime CutOffSecsAndMsecs(this DateTime date)
         {
             DateTime dat = date.AddSeconds((date.Second * -1));
             dat = dat.AddMilliseconds((dat.Millisecond * -1));
