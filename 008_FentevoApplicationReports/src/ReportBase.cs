@@ -14,7 +14,7 @@ namespace Fentevo.Application.Reports
     /// Shared base for generated reports. The constructor creates the workbook and the row styles,
     /// and the named-report constructor adds the sheet that the rest of the members write to.
     /// </summary>
-    public class ReportBase
+    public partial class ReportBase
     {
         /// <summary>
         /// Set once for all reports through InitialSettings, so reports created before that call
@@ -25,29 +25,10 @@ namespace Fentevo.Application.Reports
         // dohvacam default encoding. GemBox upisuje csv u UTF8 i pita me zanaje li ga ucitati
         private static Encoding exportEncoding = JUtils.GetEncoding("windows-1250");
 
-        /// <summary>
-        /// Only WriteData, the page break methods and MergeCells take spreadsheetUpdateLocker; the
-        /// style, header and width methods do not.
-        /// </summary>
-        IMessageLog log = MessageLogFactory.GetMessageLogger();
-        object spreadsheetUpdateLocker = new object();
-
-        public enum LunchPricingType
-        {
-            SelectedMenu = 0,
-            FirstMenu = 1,
-            LastMenu = 2,
-            CheapMenu = 3,
-            ExpensiveMenu = 4,
-            Special = 5
-        }
-
         private static String codeksImagePath = "";
 
         public const String reportAuthor = "Fentevo Codeks";
 
-        protected ExcelFile spreadsheetDoc;
-        protected ExcelWorksheet workSheet;
         protected Style tableHeaderStyle;
         protected Style tableDataStyleEven;
         protected Style tableDataStyleOdd;
@@ -55,7 +36,6 @@ namespace Fentevo.Application.Reports
         ReportCreatorInfo creatorInfo;
         private StreamReader streamToPrint;
 
-        public string reportLang = "en";
         private int PageNumber;
 
         /// <summary>
@@ -64,13 +44,6 @@ namespace Fentevo.Application.Reports
         /// </summary>
         private String reportId;
 
-        protected const int TITLE_FONT_SIZE = 28;
-        protected const int TABLE_HEADER_FONT_SIZE = 200;
-        protected const int TABLE_DATA_FONT_SIZE = 180;
-        protected const int TABLE_HEDAER_COLOR = 8200481;
-        protected const int COLOR_RED = 0xFF0000;
-        protected const int COLOR_ORANGE = 0xFC9804;
-        protected const int COLOR_GREEN = 0x33CC33;
 
         /// <summary>
         /// Osnovni parametri suvovezni za sve izvjestaje u base report-u
@@ -92,7 +65,7 @@ namespace Fentevo.Application.Reports
             // The id appears in every Log message, so the lines of one report can be grouped in
             // the log.
             this.reportId = rnd.Next(10000, 99999).ToString();
-            this.log.LogMessage(
+            log.LogMessage(
                 Message.INFO,
                 "Create report Id: " + this.reportId + " for " + this.creatorInfo.LastAndFirstName,
                 "",
@@ -134,18 +107,6 @@ namespace Fentevo.Application.Reports
             this.tableHeaderStyle.Borders.SetBorders(MultipleBorders.Horizontal, SpreadsheetColor.FromArgb(0, 0, 0), LineStyle.Thin);
         }
 
-        protected void Log(Message t, String reportName, String msg, Exception ex = null)
-        {
-            String message = "Report Id: " + this.reportId + " " + reportName + ": " + msg;
-            if (ex == null) log.LogMessage(t, message, ""); else log.LogMessage(t, message, ex);
-        }
-
-        #region Write Data
-        protected void WriteData(Object data, Int32 nRowIndex, Int32 nCellIndex, Int32 nMergeAcross, String cStyle)
-        {
-            WriteData(data, nRowIndex, nCellIndex, nMergeAcross, cStyle, workSheet);
-        }
-
         protected void WriteData(Object data, Int32 nRowIndex, Int32 nCellIndex, Int32 nMergeAcross, String cStyle, ExcelWorksheet wsheet)
         {
             lock (spreadsheetUpdateLocker)
@@ -168,73 +129,8 @@ namespace Fentevo.Application.Reports
         }
         #endregion
 
-        #region Sheet Manipulation
-        protected void AddPageBreak(Int32 row)
-        {
-            lock (spreadsheetUpdateLocker)
-            {
-                workSheet.HorizontalPageBreaks.Add(row);
-            }
-        }
-
-        protected void RemovePageBreak(Int32 index)
-        {
-            lock (spreadsheetUpdateLocker)
-            {
-                workSheet.HorizontalPageBreaks.RemoveAt(index);
-            }
-        }
-
-        public void Save(string fileName, FileFormat OutputFormat )
-        {
-            string path = JDirectory.GetFullPath(this.creatorInfo, generatedReportsDirectory, fileName);
-            SaveFullPath(path, OutputFormat);
-        }
-
-        public void SaveFullPath(string path, FileFormat OutputFormat ) 
-        {
-            try
-            {
-                // CSV uses ';' as the separator and the configured exportEncoding; every other
-                // format is saved by the library from the path alone.
-                if (OutputFormat.Equals(FileFormat.CSV))
-                {
-                    var saveOps = new CsvSaveOptions(';');
-                    saveOps.Encoding = ReportBase.exportEncoding;
-                    spreadsheetDoc.Save(path, saveOps);
-                }
-                else
-                {
-                    spreadsheetDoc.Save(path);
-                }
-            }
-            catch (Exception)
-            {
-                throw;
-            }
-        }
-
-        #endregion
 
         #region Formate
-        protected void SetTableHeaderStyle(ExcelRow row, int columns)
-        {
-            // The columns argument is a count, not an index: 4 styles cells 0 to 3. It must be at
-            // least 1.
-            var sheetPart = workSheet.Cells.GetSubrangeAbsolute(row.Index, 0, row.Index, columns - 1);
-
-            sheetPart.Style.Font.Size = TABLE_HEADER_FONT_SIZE;
-            sheetPart.Style.Font.Color = SpreadsheetColor.FromArgb(255, 255, 255);
-            sheetPart.Style.VerticalAlignment = VerticalAlignmentStyle.Center;
-            sheetPart.Style.HorizontalAlignment = HorizontalAlignmentStyle.Center;
-            sheetPart.Style.FillPattern.SetSolid(SpreadsheetColor.FromArgb(178, 52, 52));
-            sheetPart.Style.Borders.SetBorders(MultipleBorders.Vertical, SpreadsheetColor.FromArgb(TABLE_HEDAER_COLOR), LineStyle.Dotted);
-            sheetPart.Style.Borders.SetBorders(MultipleBorders.Horizontal, SpreadsheetColor.FromArgb(0, 0, 0), LineStyle.Thin);
-            // This clears the outer left and right borders so that only the inner dotted
-            // separators remain on the header row.
-            row.Cells[0].Style.Borders.SetBorders(MultipleBorders.Left, SpreadsheetColor.FromArgb(0, 0, 0), LineStyle.None);
-            row.Cells[columns - 1].Style.Borders.SetBorders(MultipleBorders.Right, SpreadsheetColor.FromArgb(0, 0, 0), LineStyle.None);
-        }
 
         /// <summary>
         /// Shading alternates on the parity of colorIndex: even values get grey (230,230,230) and
@@ -261,25 +157,6 @@ namespace Fentevo.Application.Reports
             SetRowDataStyle(row, lastColumnIndex, row.Index);
         }
 
-        protected void SetTableDataStyle(ExcelRow row, int colorIndex)
-        {
-            if (colorIndex % 2 == 0)
-            {
-                row.Style.FillPattern.SetSolid(SpreadsheetColor.FromArgb(230, 230, 230));
-            }
-            else
-            {
-                row.Style.FillPattern.SetSolid(SpreadsheetColor.FromArgb(255, 255, 255));
-            }
-            
-            row.Style.Font.Size = TABLE_DATA_FONT_SIZE;
-            row.Style.VerticalAlignment = VerticalAlignmentStyle.Center;
-        }
-
-        protected void SetTableDataStyle(ExcelRow row)
-        {
-            SetTableDataStyle(row, row.Index);
-        }
 
         #endregion
 
@@ -374,26 +251,6 @@ namespace Fentevo.Application.Reports
 
         #region Navigation
 
-        /// <summary>
-        /// Spaja celije
-        /// </summary>
-        /// <param name="nRowIndex"></param>
-        /// <param name="nCellIndex"></param>
-        /// <param name="nMergeVertical"></param>
-        /// <param name="nMergeHorizontal"></param>
-        protected void MergeCells(Int32 nRowIndex, Int32 nCellIndex, Int32 nMergeVertical, Int32 nMergeHorizontal)
-        {
-            lock (spreadsheetUpdateLocker)
-            {
-                // The counts are turned into inclusive offsets: vertical 2 and horizontal 3 give a
-                // 2x3 block. Zero and one both leave that dimension at a single cell.
-                if (nMergeVertical > 0)  nMergeVertical--;
-                if (nMergeHorizontal > 0) nMergeHorizontal--;
-
-                CellRange r1 = this.workSheet.Cells.GetSubrangeAbsolute(nRowIndex, nCellIndex, nRowIndex + nMergeVertical, nCellIndex + nMergeHorizontal);
-                r1.Merged = true;
-            }
-        }
         #endregion
 
         /// <summary>

@@ -21,6 +21,12 @@ namespace GemBox.Spreadsheet
         public string FontName;
         public SpreadsheetColor? FontColor;
         public SpreadsheetColor? Fill;
+        public int? Indent;
+        public int? Rotation;
+        public bool? IsTextVertical;
+        public bool? Locked;
+        public bool? FormulaHidden;
+        public bool? QuotePrefix;
         public Dictionary<MultipleBorders, KeyValuePair<SpreadsheetColor, LineStyle>> Borders = new Dictionary<MultipleBorders, KeyValuePair<SpreadsheetColor, LineStyle>>();
 
         public StyleValues Clone()
@@ -45,6 +51,12 @@ namespace GemBox.Spreadsheet
             FontName = over.FontName ?? FontName;
             FontColor = over.FontColor ?? FontColor;
             Fill = over.Fill ?? Fill;
+            Indent = over.Indent ?? Indent;
+            Rotation = over.Rotation ?? Rotation;
+            IsTextVertical = over.IsTextVertical ?? IsTextVertical;
+            Locked = over.Locked ?? Locked;
+            FormulaHidden = over.FormulaHidden ?? FormulaHidden;
+            QuotePrefix = over.QuotePrefix ?? QuotePrefix;
             foreach (var b in over.Borders) Borders[b.Key] = b.Value;
         }
     }
@@ -54,10 +66,12 @@ namespace GemBox.Spreadsheet
         internal StyleValues values = new StyleValues();
         // For a range: the styles that a change goes to (null for a style of its own).
         private readonly Func<IEnumerable<CellStyle>> targets;
+        // For a range: the range itself (its inside borders need the cells' positions).
+        internal readonly CellRange range;
 
         public CellStyle() { }
 
-        internal CellStyle(Func<IEnumerable<CellStyle>> targets) { this.targets = targets; }
+        internal CellStyle(Func<IEnumerable<CellStyle>> targets, CellRange range) { this.targets = targets; this.range = range; }
 
         public string Name { get; set; }
 
@@ -100,11 +114,39 @@ namespace GemBox.Spreadsheet
 
         public string NumberFormat { get => Get(v => v.NumberFormat ?? ""); set => Set(v => v.NumberFormat = value); }
 
-        public ExcelFont Font => new ExcelFont(this);
+        public int Indent { get => Get(v => v.Indent ?? 0); set => Set(v => v.Indent = value); }
 
-        public CellBorders Borders => new CellBorders(this);
+        /// <summary>Text rotation in degrees (-90 to 90).</summary>
+        public int Rotation { get => Get(v => v.Rotation ?? 0); set => Set(v => v.Rotation = value); }
 
-        public CellFill FillPattern => new CellFill(this);
+        public bool IsTextVertical { get => Get(v => v.IsTextVertical ?? false); set => Set(v => v.IsTextVertical = value); }
+
+        public bool Locked { get => Get(v => v.Locked ?? true); set => Set(v => v.Locked = value); }
+
+        public bool FormulaHidden { get => Get(v => v.FormulaHidden ?? false); set => Set(v => v.FormulaHidden = value); }
+
+        public bool QuotePrefix { get => Get(v => v.QuotePrefix ?? false); set => Set(v => v.QuotePrefix = value); }
+
+        /// <summary>Setting it takes over the font values of another style.</summary>
+        public ExcelFont Font
+        {
+            get => new ExcelFont(this);
+            set { var from = value.Values; Set(v => { v.FontSize = from.FontSize; v.FontWeight = from.FontWeight; v.FontItalic = from.FontItalic; v.FontName = from.FontName; v.FontColor = from.FontColor; }); }
+        }
+
+        /// <summary>Setting it takes over the borders of another style.</summary>
+        public CellBorders Borders
+        {
+            get => new CellBorders(this);
+            set { var from = value.Values; Set(v => v.Borders = new Dictionary<MultipleBorders, KeyValuePair<SpreadsheetColor, LineStyle>>(from.Borders)); }
+        }
+
+        /// <summary>Setting it takes over the fill of another style.</summary>
+        public CellFill FillPattern
+        {
+            get => new CellFill(this);
+            set { var from = value.Values; Set(v => v.Fill = from.Fill); }
+        }
     }
 
     /// <summary>A named style of the workbook's style collection.</summary>
@@ -122,6 +164,7 @@ namespace GemBox.Spreadsheet
 
         private readonly CellStyle style;
         internal ExcelFont(CellStyle style) { this.style = style; }
+        internal StyleValues Values => style.Get(v => v.Clone());
 
         /// <summary>Size in twentieths of a point (200 = 10 pt).</summary>
         public double Size { get => style.Get(v => v.FontSize ?? 220); set => style.Set(v => v.FontSize = value); }
@@ -135,10 +178,26 @@ namespace GemBox.Spreadsheet
     {
         private readonly CellStyle style;
         internal CellBorders(CellStyle style) { this.style = style; }
+        internal StyleValues Values => style.Get(v => v.Clone());
 
-        /// <summary>Sets each of the named sides; LineStyle.None removes them.</summary>
+        /// <summary>Sets each of the named sides of every cell; LineStyle.None removes them. The
+        /// inside borders of a range go between its rows or columns.</summary>
         public void SetBorders(MultipleBorders borders, SpreadsheetColor color, LineStyle lineStyle)
         {
+            var range = style.range;
+            if (range != null && (borders & MultipleBorders.Inside) != 0)
+            {
+                var line = new KeyValuePair<SpreadsheetColor, LineStyle>(color, lineStyle);
+                for (int r = range.FirstRowIndex; r <= range.LastRowIndex; r++)
+                    for (int c = range.FirstColumnIndex; c <= range.LastColumnIndex; c++)
+                    {
+                        var cell = range.Parent.Cell(r, c).style.values;
+                        if ((borders & MultipleBorders.InsideHorizontal) != 0 && r < range.LastRowIndex) cell.Borders[MultipleBorders.Bottom] = line;
+                        if ((borders & MultipleBorders.InsideHorizontal) != 0 && r > range.FirstRowIndex) cell.Borders[MultipleBorders.Top] = line;
+                        if ((borders & MultipleBorders.InsideVertical) != 0 && c < range.LastColumnIndex) cell.Borders[MultipleBorders.Right] = line;
+                        if ((borders & MultipleBorders.InsideVertical) != 0 && c > range.FirstColumnIndex) cell.Borders[MultipleBorders.Left] = line;
+                    }
+            }
             style.Set(v =>
             {
                 foreach (MultipleBorders side in new[] { MultipleBorders.Top, MultipleBorders.Bottom, MultipleBorders.Left, MultipleBorders.Right, MultipleBorders.DiagonalUp, MultipleBorders.DiagonalDown })
@@ -154,6 +213,7 @@ namespace GemBox.Spreadsheet
     {
         private readonly CellStyle style;
         internal CellFill(CellStyle style) { this.style = style; }
+        internal StyleValues Values => style.Get(v => v.Clone());
 
         public void SetSolid(SpreadsheetColor color) => style.Set(v => v.Fill = color);
     }

@@ -14,6 +14,11 @@ namespace GemBox.Spreadsheet
         Right = 8,
         DiagonalUp = 16,
         DiagonalDown = 32,
+        /// <summary>Between the rows of a range.</summary>
+        InsideHorizontal = 64,
+        /// <summary>Between the columns of a range.</summary>
+        InsideVertical = 128,
+        Inside = InsideHorizontal | InsideVertical,
         Horizontal = Top | Bottom,
         Vertical = Left | Right,
         Outside = Top | Bottom | Left | Right,
@@ -31,7 +36,7 @@ namespace GemBox.Spreadsheet
 
     public enum BuiltInDocumentProperties { Title, Subject, Author, Keywords, Comments, Template, LastAuthor, RevisionNumber, Application, Category, Manager, Company }
 
-    public enum HeaderFooterFieldType { PageNumber, NumberOfPages, Date, Time, FilePath, FileName, SheetName, PageNumberField = PageNumber, TotalPagesCountField = NumberOfPages }
+    public enum HeaderFooterFieldType { PageNumber, NumberOfPages, Date, Time, FilePath, FileName, SheetName, PageNumberField = PageNumber, TotalPagesCountField = NumberOfPages, PageCount = NumberOfPages }
 
     public enum PaperType { Letter = 1, A3 = 8, A4 = 9, A5 = 11 }
 

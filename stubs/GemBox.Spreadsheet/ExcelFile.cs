@@ -22,6 +22,9 @@ namespace GemBox.Spreadsheet
         public CellStyleCollection Styles { get; }
         public DocumentProperties DocumentProperties { get; }
 
+        /// <summary>Works out every formula of the workbook (through ClosedXML) and puts the results in the cells' values.</summary>
+        public void Calculate() => Writers.Calculate(this);
+
         public void Save(string path) => Save(path, SaveOptionsFor(path));
 
         public void Save(string path, SaveOptions options)
@@ -104,7 +107,7 @@ namespace GemBox.Spreadsheet
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
-    public class CellStyleCollection
+    public class CellStyleCollection : IEnumerable<Style>
     {
         private readonly Dictionary<string, Style> styles = new Dictionary<string, Style>();
 
@@ -123,6 +126,9 @@ namespace GemBox.Spreadsheet
         }
 
         public bool Contains(string name) => styles.ContainsKey(name);
+
+        public IEnumerator<Style> GetEnumerator() => styles.Values.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public abstract class SaveOptions { }

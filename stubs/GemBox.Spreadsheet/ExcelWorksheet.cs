@@ -64,19 +64,19 @@ namespace GemBox.Spreadsheet
             return column;
         }
 
-        internal int UsedRowCount => Math.Max(cells.Count == 0 ? 0 : cells.Values.Max(c => c.Row) + 1, rows.Count == 0 ? 0 : rows.Keys.Max() + 1);
+        internal int UsedRowCount => Math.Max(cells.Count == 0 ? 0 : cells.Values.Max(c => c.RowIndex) + 1, rows.Count == 0 ? 0 : rows.Keys.Max() + 1);
 
-        internal int UsedColumnCount => Math.Max(cells.Count == 0 ? 0 : cells.Values.Max(c => c.Column) + 1, columns.Count == 0 ? 0 : columns.Keys.Max() + 1);
+        internal int UsedColumnCount => Math.Max(cells.Count == 0 ? 0 : cells.Values.Max(c => c.ColumnIndex) + 1, columns.Count == 0 ? 0 : columns.Keys.Max() + 1);
 
         /// <summary>The number of columns that hold a value or a style, counted from column A.</summary>
-        public int CalculateMaxUsedColumns() => cells.Count == 0 ? 0 : cells.Values.Max(c => c.Column) + 1;
+        public int CalculateMaxUsedColumns() => cells.Count == 0 ? 0 : cells.Values.Max(c => c.ColumnIndex) + 1;
 
         /// <summary>The smallest range that holds all used cells (from A1 when <paramref name="fromA1"/> is set).</summary>
         public CellRange GetUsedCellRange(bool fromA1)
         {
             if (cells.Count == 0) return new CellRange(this, 0, 0, 0, 0);
             var used = cells.Values;
-            return new CellRange(this, fromA1 ? 0 : used.Min(c => c.Row), fromA1 ? 0 : used.Min(c => c.Column), used.Max(c => c.Row), used.Max(c => c.Column));
+            return new CellRange(this, fromA1 ? 0 : used.Min(c => c.RowIndex), fromA1 ? 0 : used.Min(c => c.ColumnIndex), used.Max(c => c.RowIndex), used.Max(c => c.ColumnIndex));
         }
 
         /// <summary>The style that a cell shows: sheet, column, row and cell values laid over the workbook's Normal style.</summary>
@@ -97,10 +97,10 @@ namespace GemBox.Spreadsheet
             cells.Clear();
             foreach (var c in moved)
             {
-                int index = vertical ? c.Row : c.Column;
+                int index = vertical ? c.RowIndex : c.ColumnIndex;
                 if (by < 0 && index >= from && index < from - by) continue;
-                if (index >= from) { if (vertical) c.Row += by; else c.Column += by; }
-                cells[Key(c.Row, c.Column)] = c;
+                if (index >= from) { if (vertical) c.RowIndex += by; else c.ColumnIndex += by; }
+                cells[Key(c.RowIndex, c.ColumnIndex)] = c;
             }
             if (vertical)
             {
@@ -141,19 +141,49 @@ namespace GemBox.Spreadsheet
         internal ExcelCell(ExcelWorksheet sheet, int row, int column)
         {
             this.sheet = sheet;
-            Row = row;
-            Column = column;
+            RowIndex = row;
+            ColumnIndex = column;
         }
 
-        internal int Row;
-        internal int Column;
+        internal int RowIndex;
+        internal int ColumnIndex;
+        // Parts of the text with a font of their own (see GetCharacters).
+        internal readonly List<KeyValuePair<int, FormattedCharacterRange>> runs = new List<KeyValuePair<int, FormattedCharacterRange>>();
+
+        internal ExcelWorksheet Sheet => sheet;
+        public ExcelRow Row => sheet.Row(RowIndex);
+        public ExcelColumn Column => sheet.Column(ColumnIndex);
+
+        /// <summary>A formula such as "=SUM(A1:A3)"; ExcelFile.Calculate puts its result in Value.</summary>
+        public string Formula { get; set; }
+        public ExcelComment Comment { get; set; }
+        public SpreadsheetHyperlink Hyperlink { get; set; }
+
+        /// <summary>The merged region that holds this cell, or null.</summary>
+        public CellRange MergedRange => sheet.merged.FirstOrDefault(m => m.FirstRowIndex <= RowIndex && RowIndex <= m.LastRowIndex && m.FirstColumnIndex <= ColumnIndex && ColumnIndex <= m.LastColumnIndex);
+
+        public static implicit operator CellRange(ExcelCell cell) => new CellRange(cell.sheet, cell.RowIndex, cell.ColumnIndex, cell.RowIndex, cell.ColumnIndex);
+
+        /// <summary>Replaces text in a text value.</summary>
+        public void ReplaceText(string oldText, string newText)
+        {
+            if (Value is string s) Value = s.Replace(oldText, newText);
+        }
+
+        /// <summary>Characters of the text that get a font of their own.</summary>
+        public FormattedCharacterRange GetCharacters(int start, int length)
+        {
+            var range = new FormattedCharacterRange(start, length);
+            runs.Add(new KeyValuePair<int, FormattedCharacterRange>(start, range));
+            return range;
+        }
 
         public object Value { get; set; }
 
         public CellStyle Style { get => style; set => style.CopyFrom(value); }
 
         /// <summary>The cell's address, e.g. "B3".</summary>
-        public string Name => CellRange.ColumnName(Column) + (Row + 1);
+        public string Name => CellRange.ColumnName(ColumnIndex) + (RowIndex + 1);
 
         public string StringValue => Value == null ? "" : Convert.ToString(Value, System.Globalization.CultureInfo.CurrentCulture);
 
@@ -179,7 +209,7 @@ namespace GemBox.Spreadsheet
 
         public void Clear(ClearOptions options)
         {
-            if ((options & ClearOptions.Content) != 0) Value = null;
+            if ((options & ClearOptions.Content) != 0) { Value = null; Formula = null; runs.Clear(); }
             if ((options & ClearOptions.Format) != 0) style = new CellStyle();
         }
     }
@@ -195,6 +225,8 @@ namespace GemBox.Spreadsheet
         public CellRange Cells => new CellRange(sheet, Index, 0, Index, ExcelWorksheet.MaxColumns - 1);
         public CellStyle Style { get => style; set => style.CopyFrom(value); }
         public bool Hidden { get; set; }
+        public bool Collapsed { get; set; }
+        public int OutlineLevel { get; set; }
 
         /// <summary>Height in twentieths of a point (-1: from the contents).</summary>
         public int Height { get; set; } = -1;
@@ -216,6 +248,8 @@ namespace GemBox.Spreadsheet
         public CellRange Cells => new CellRange(sheet, 0, Index, ExcelWorksheet.MaxRows - 1, Index);
         public CellStyle Style { get => style; set => style.CopyFrom(value); }
         public bool Hidden { get; set; }
+        public bool Collapsed { get; set; }
+        public int OutlineLevel { get; set; }
 
         /// <summary>Width in 256ths of the zero-character width (-1: the sheet's default).</summary>
         public int Width { get; set; } = -1;
@@ -227,7 +261,7 @@ namespace GemBox.Spreadsheet
         /// <summary>Sizes the column to its longest text (about one zero-character width a character).</summary>
         public void AutoFit()
         {
-            var longest = sheet.cells.Values.Where(c => c.Column == Index && c.Value != null).Select(c => c.StringValue.Length).DefaultIfEmpty(8).Max();
+            var longest = sheet.cells.Values.Where(c => c.ColumnIndex == Index && c.Value != null).Select(c => c.StringValue.Length).DefaultIfEmpty(8).Max();
             Width = (int)Math.Min(255 * 256, (longest + 1.5) * 256);
         }
     }
@@ -278,6 +312,31 @@ namespace GemBox.Spreadsheet
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
+    public class ExcelComment
+    {
+        public string Text { get; set; }
+    }
+
+    public class SpreadsheetHyperlink
+    {
+        /// <summary>An address such as "https://…" or a cell such as "Sheet1!A1".</summary>
+        public string Location { get; set; }
+        public bool IsExternal { get; set; }
+    }
+
+    /// <summary>Part of a cell's text with a font of its own.</summary>
+    public class FormattedCharacterRange
+    {
+        internal readonly CellStyle style = new CellStyle();
+
+        internal FormattedCharacterRange(int start, int length) { Start = start; Length = length; }
+
+        internal int Start;
+        internal int Length;
+
+        public ExcelFont Font => style.Font;
+    }
+
     /// <summary>A rectangle of cells; indexes of the indexer are relative to its first cell.</summary>
     public class CellRange : IEnumerable<ExcelCell>
     {
@@ -296,6 +355,12 @@ namespace GemBox.Spreadsheet
         public int Width => LastColumnIndex - FirstColumnIndex + 1;
         public int Height => LastRowIndex - FirstRowIndex + 1;
         public ExcelWorksheet Parent => sheet;
+        /// <summary>The address of the range, e.g. "A1:C4" (one cell: "A1").</summary>
+        public string Name => Width == 1 && Height == 1 ? StartPosition : StartPosition + ":" + EndPosition;
+
+        /// <summary>The address of a cell, e.g. (2, 1) → "B3".</summary>
+        public static string RowColumnToPosition(int row, int column) => ColumnName(column) + (row + 1);
+
         public string StartPosition => CellRange.ColumnName(FirstColumnIndex) + (FirstRowIndex + 1);
         public string EndPosition => CellRange.ColumnName(LastColumnIndex) + (LastRowIndex + 1);
 
@@ -317,9 +382,9 @@ namespace GemBox.Spreadsheet
         {
             if (WholeSheet) return new[] { sheet.sheetStyle };
             if (WholeRows) return Enumerable.Range(FirstRowIndex, Height).Select(r => sheet.Row(r).style)
-                .Concat(sheet.cells.Values.Where(c => c.Row >= FirstRowIndex && c.Row <= LastRowIndex).Select(c => c.style)).ToList();
+                .Concat(sheet.cells.Values.Where(c => c.RowIndex >= FirstRowIndex && c.RowIndex <= LastRowIndex).Select(c => c.style)).ToList();
             if (WholeColumns) return Enumerable.Range(FirstColumnIndex, Width).Select(c => sheet.Column(c).style)
-                .Concat(sheet.cells.Values.Where(c => c.Column >= FirstColumnIndex && c.Column <= LastColumnIndex).Select(c => c.style)).ToList();
+                .Concat(sheet.cells.Values.Where(c => c.ColumnIndex >= FirstColumnIndex && c.ColumnIndex <= LastColumnIndex).Select(c => c.style)).ToList();
             return AllCells().Select(c => c.style).ToList();
         }
 
@@ -332,8 +397,8 @@ namespace GemBox.Spreadsheet
 
         public CellStyle Style
         {
-            get => new CellStyle(StyleTargets);
-            set => new CellStyle(StyleTargets).CopyFrom(value);
+            get => new CellStyle(StyleTargets, this);
+            set => new CellStyle(StyleTargets, this).CopyFrom(value);
         }
 
         /// <summary>The first cell's value; setting it writes the first cell of a merged range, else every cell.</summary>
@@ -371,6 +436,16 @@ namespace GemBox.Spreadsheet
             return new CellRange(sheet, a.Key, a.Value, b.Key, b.Value);
         }
 
+        /// <summary>A range by its address, e.g. "A1:C4" or "B2".</summary>
+        public CellRange GetSubrange(string name)
+        {
+            var parts = name.Split(':');
+            return GetSubrange(parts[0], parts[parts.Length - 1]);
+        }
+
+        /// <summary>Characters of the first cell's text that get a font of their own.</summary>
+        public FormattedCharacterRange GetCharacters(int start, int length) => this[0, 0].GetCharacters(start, length);
+
         /// <summary>Finds the first used cell (row by row) whose text holds <paramref name="text"/>.</summary>
         public bool FindText(string text, bool matchCase, bool matchEntireCellContents, out int row, out int column)
         {
@@ -381,7 +456,7 @@ namespace GemBox.Spreadsheet
                 var s = c.StringValue;
                 if (matchEntireCellContents ? string.Equals(s, text, comparison) : s.IndexOf(text, comparison) >= 0)
                 {
-                    row = c.Row; column = c.Column;
+                    row = c.RowIndex; column = c.ColumnIndex;
                     return true;
                 }
             }
@@ -405,8 +480,9 @@ namespace GemBox.Spreadsheet
             foreach (var c in this.ToList())
             {
                 if (options.SkipBlanks && c.Value == null) continue;
-                var target = destination.Cell(row + c.Row - FirstRowIndex, column + c.Column - FirstColumnIndex);
+                var target = destination.Cell(row + c.RowIndex - FirstRowIndex, column + c.ColumnIndex - FirstColumnIndex);
                 target.Value = c.Value;
+                target.Formula = c.Formula;
                 target.style.values = c.style.values.Clone();
             }
             if (WholeRows)
@@ -422,7 +498,7 @@ namespace GemBox.Spreadsheet
         {
             var from = ExcelWorksheet.Key(FirstRowIndex, 0);
             var to = ExcelWorksheet.Key(LastRowIndex, ExcelWorksheet.MaxColumns - 1);
-            return sheet.cells.Where(kv => kv.Key >= from && kv.Key <= to && kv.Value.Column >= FirstColumnIndex && kv.Value.Column <= LastColumnIndex)
+            return sheet.cells.Where(kv => kv.Key >= from && kv.Key <= to && kv.Value.ColumnIndex >= FirstColumnIndex && kv.Value.ColumnIndex <= LastColumnIndex)
                 .Select(kv => kv.Value).ToList().GetEnumerator();
         }
 

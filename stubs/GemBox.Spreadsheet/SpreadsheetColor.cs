@@ -47,6 +47,9 @@ namespace GemBox.Spreadsheet
             }
         }
 
+        /// <summary>0xFFRRGGBB, as System.Drawing.Color.ToArgb gives it.</summary>
+        public int ToArgb() => unchecked((int)0xFF000000) | (R << 16) | (G << 8) | B;
+
         /// <summary>"RRGGBB" in upper-case hex, as the writers need it.</summary>
         internal string ToHex() => R.ToString("X2") + G.ToString("X2") + B.ToString("X2");
 

@@ -19,8 +19,8 @@ namespace GemBox.Spreadsheet
 {
     internal static class Writers
     {
-        private static int LastRow(ExcelWorksheet sheet) => sheet.cells.Count == 0 ? -1 : sheet.cells.Values.Max(c => c.Row);
-        private static int LastColumn(ExcelWorksheet sheet) => sheet.cells.Count == 0 ? -1 : sheet.cells.Values.Max(c => c.Column);
+        private static int LastRow(ExcelWorksheet sheet) => sheet.cells.Count == 0 ? -1 : sheet.cells.Values.Max(c => c.RowIndex);
+        private static int LastColumn(ExcelWorksheet sheet) => sheet.cells.Count == 0 ? -1 : sheet.cells.Values.Max(c => c.ColumnIndex);
 
         private static string Text(ExcelCell cell)
         {
@@ -141,15 +141,19 @@ namespace GemBox.Spreadsheet
             {
                 if (column.Width >= 0) ws.Column(column.Index + 1).Width = column.Width / 256.0;
                 if (column.Hidden) ws.Column(column.Index + 1).Hide();
+                if (column.OutlineLevel > 0) ws.Column(column.Index + 1).OutlineLevel = column.OutlineLevel;
+                if (column.Collapsed) ws.Column(column.Index + 1).Collapse();
             }
             foreach (var row in sheet.rows.Values)
             {
                 if (row.Height >= 0) ws.Row(row.Index + 1).Height = row.Height / 20.0;
                 if (row.Hidden) ws.Row(row.Index + 1).Hide();
+                if (row.OutlineLevel > 0) ws.Row(row.Index + 1).OutlineLevel = row.OutlineLevel;
+                if (row.Collapsed) ws.Row(row.Index + 1).Collapse();
             }
             foreach (var cell in sheet.cells.Values)
             {
-                var xl = ws.Cell(cell.Row + 1, cell.Column + 1);
+                var xl = ws.Cell(cell.RowIndex + 1, cell.ColumnIndex + 1);
                 switch (cell.Value)
                 {
                     case null: break;
@@ -161,7 +165,12 @@ namespace GemBox.Spreadsheet
                         xl.Value = Convert.ToDouble(cell.Value, CultureInfo.InvariantCulture); break;
                     default: xl.Value = Convert.ToString(cell.Value, CultureInfo.CurrentCulture); break;
                 }
-                ApplyStyle(xl.Style, sheet.EffectiveStyle(cell.Row, cell.Column));
+                if (!string.IsNullOrEmpty(cell.Formula)) xl.FormulaA1 = cell.Formula.TrimStart('=');
+                ApplyStyle(xl.Style, sheet.EffectiveStyle(cell.RowIndex, cell.ColumnIndex));
+                if (cell.Comment != null) xl.GetComment().AddText(cell.Comment.Text ?? "");
+                if (cell.Hyperlink != null && !string.IsNullOrEmpty(cell.Hyperlink.Location))
+                    xl.SetHyperlink(cell.Hyperlink.IsExternal ? new XLHyperlink(new Uri(cell.Hyperlink.Location)) : new XLHyperlink(cell.Hyperlink.Location));
+                if (cell.runs.Count > 0 && cell.Value is string text) WriteRuns(xl, text, cell);
             }
             foreach (var m in sheet.merged)
                 ws.Range(m.FirstRowIndex + 1, m.FirstColumnIndex + 1, m.LastRowIndex + 1, m.LastColumnIndex + 1).Merge();
@@ -197,6 +206,55 @@ namespace GemBox.Spreadsheet
                 var xp = ws.AddPicture(picture.PictureStream).MoveTo(ws.Cell(pos.Row + 1, pos.Column + 1), (int)LengthUnitConverter.Convert(pos.Left, LengthUnit.Point, LengthUnit.Pixel), (int)LengthUnitConverter.Convert(pos.Top, LengthUnit.Point, LengthUnit.Pixel));
                 if (pos.WidthPoints > 0) xp.WithSize((int)LengthUnitConverter.Convert(pos.WidthPoints, LengthUnit.Point, LengthUnit.Pixel), (int)LengthUnitConverter.Convert(pos.HeightPoints, LengthUnit.Point, LengthUnit.Pixel));
                 else if (pos.To != null) xp.MoveTo(ws.Cell(pos.From.Row.Index + 1, pos.From.Column.Index + 1), ws.Cell(pos.To.Row.Index + 1, pos.To.Column.Index + 1));
+            }
+        }
+
+        // Text whose parts have fonts of their own (ExcelCell.GetCharacters) becomes rich text.
+        private static void WriteRuns(IXLCell xl, string text, ExcelCell cell)
+        {
+            var rich = xl.GetRichText();
+            rich.ClearText();
+            var bounds = new SortedSet<int> { 0, text.Length };
+            foreach (var run in cell.runs) { bounds.Add(Math.Max(0, Math.Min(text.Length, run.Value.Start))); bounds.Add(Math.Max(0, Math.Min(text.Length, run.Value.Start + run.Value.Length))); }
+            var cuts = bounds.ToList();
+            var baseStyle = cell.Sheet.EffectiveStyle(cell.RowIndex, cell.ColumnIndex);
+            for (int i = 0; i + 1 < cuts.Count; i++)
+            {
+                if (cuts[i + 1] <= cuts[i]) continue;
+                var part = rich.AddText(text.Substring(cuts[i], cuts[i + 1] - cuts[i]));
+                var v = baseStyle.Clone();
+                foreach (var run in cell.runs.Where(r => r.Value.Start <= cuts[i] && cuts[i] < r.Value.Start + r.Value.Length)) v.Overlay(run.Value.style.values);
+                if (v.FontSize.HasValue) part.FontSize = v.FontSize.Value / 20;
+                if (v.FontWeight.HasValue) part.Bold = v.FontWeight.Value >= ExcelFont.BoldWeight;
+                if (v.FontItalic.HasValue) part.Italic = v.FontItalic.Value;
+                if (v.FontName != null) part.FontName = v.FontName;
+                if (v.FontColor.HasValue) part.FontColor = Color(v.FontColor.Value);
+            }
+        }
+
+        /// <summary>Lets ClosedXML work out the formulas and copies their results into the cells.</summary>
+        public static void Calculate(ExcelFile file)
+        {
+            var withFormulas = file.Worksheets.SelectMany(s => s.cells.Values).Where(c => !string.IsNullOrEmpty(c.Formula)).ToList();
+            if (withFormulas.Count == 0) return;
+            using (var stream = new MemoryStream())
+            {
+                WriteXlsx(file, stream);
+                stream.Position = 0;
+                using (var book = new XLWorkbook(stream))
+                {
+                    book.RecalculateAllFormulas();
+                    int index = 0;
+                    foreach (var sheet in file.Worksheets)
+                    {
+                        var ws = book.Worksheet(++index);
+                        foreach (var cell in sheet.cells.Values.Where(c => !string.IsNullOrEmpty(c.Formula)))
+                        {
+                            var value = ws.Cell(cell.RowIndex + 1, cell.ColumnIndex + 1).Value;
+                            cell.Value = value.IsNumber ? value.GetNumber() : value.IsBoolean ? value.GetBoolean() : value.IsDateTime ? value.GetDateTime() : value.IsText ? value.GetText() : (object)null;
+                        }
+                    }
+                }
             }
         }
 
@@ -239,6 +297,12 @@ namespace GemBox.Spreadsheet
             if (v.WrapText.HasValue) xl.Alignment.WrapText = v.WrapText.Value;
             if (v.ShrinkToFit.HasValue) xl.Alignment.ShrinkToFit = v.ShrinkToFit.Value;
             if (!string.IsNullOrEmpty(v.NumberFormat)) xl.NumberFormat.Format = v.NumberFormat;
+            if (v.Indent.HasValue) xl.Alignment.Indent = v.Indent.Value;
+            if (v.Rotation.HasValue) xl.Alignment.TextRotation = v.Rotation.Value;
+            if (v.IsTextVertical == true) xl.Alignment.TopToBottom = true;
+            if (v.Locked.HasValue) xl.Protection.Locked = v.Locked.Value;
+            if (v.FormulaHidden.HasValue) xl.Protection.Hidden = v.FormulaHidden.Value;
+            if (v.QuotePrefix == true) xl.IncludeQuotePrefix = true;
             if (v.HorizontalAlignment.HasValue)
                 xl.Alignment.Horizontal = (XLAlignmentHorizontalValues)Enum.Parse(typeof(XLAlignmentHorizontalValues), v.HorizontalAlignment.Value.ToString());
             if (v.VerticalAlignment.HasValue)

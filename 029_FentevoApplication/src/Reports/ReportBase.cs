@@ -23,6 +23,7 @@ using System.Windows.Threading;
 using Siberix.Graphics;
 using Fentevo.FentevoLib.Translations;
 using FileFormat = Fentevo.FentevoLib.Definitions.FileFormat;
+using Style = Siberix.Report.Text.Style;
 
 namespace Fentevo.Application.Reports
 {
@@ -30,7 +31,7 @@ namespace Fentevo.Application.Reports
     /// Fentevo custom Report writer class
     /// uses ReportWriter library as a base
     /// </summary>
-    public class ReportBase
+    public partial class ReportBase
     {
         
         protected ExcelFile spreadsheetDoc;
