@@ -113,7 +113,7 @@ namespace Fentevo.Application.Reports
             grid.Borders.Bottom = new Siberix.Report.Border(Siberix.Graphics.Pens.Black);
 
             // Create header for the new gridController
-            IHeader header = CreateHeader(grid);
+            Siberix.Report.Grid.IHeader header = CreateHeader(grid);
 
             // Create row in header
             IRow row = header.AddRow();

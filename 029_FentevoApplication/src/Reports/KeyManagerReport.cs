@@ -225,7 +225,7 @@ namespace Fentevo.Application.Reports
 
 		private void CreateHeader(ISection section, DateTime eventTime)
 		{
-			IHeader header = section.AddHeader();
+			Siberix.Report.Section.IHeader header = section.AddHeader();
 			header.Repeat = false;
 
 			Image image = new Image("Assets/codeks.png");

@@ -82,7 +82,7 @@ namespace Fentevo.Application.Reports
 
         private void CreateHeader(ISection section, string companyName)
         {
-            IHeader header = section.AddHeader();
+            Siberix.Report.Section.IHeader header = section.AddHeader();
             header.Repeat = false;
 
             // Relative path, so the image resolves against the process's current working
@@ -203,7 +203,7 @@ namespace Fentevo.Application.Reports
             grd.Borders.Corners.TopRight = new Siberix.Report.Corner(Siberix.Graphics.Pens.Black, 5);
             grd.Borders.Bottom = new Siberix.Report.Border(Siberix.Graphics.Pens.Black);
 
-            IHeader header = ReportBase.CreateHeader(grd);
+            Siberix.Report.Grid.IHeader header = ReportBase.CreateHeader(grd);
             row = header.AddRow();
 
             ReportBase.AddCellToHeader(row, TranslationManager.Translate("mm_card", "Card", this.reportLang));

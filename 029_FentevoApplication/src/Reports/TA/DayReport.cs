@@ -83,7 +83,7 @@ namespace Fentevo.Application.Reports.TA
             grid.Borders.Bottom = new Siberix.Report.Border(Pens.Black);
 
             // заголовок таблицы с данными
-            IHeader gridHeader = CreateHeader(grid);
+            Siberix.Report.Grid.IHeader gridHeader = CreateHeader(grid);
             IRow headerRow = gridHeader.AddRow();
             AddCellToHeader(headerRow, TranslationManager.Translate("mm_user", "User", reportLang));
             AddCellToHeader(headerRow, TranslationManager.Translate("mm_department", "Department", reportLang));

@@ -167,7 +167,7 @@ namespace Fentevo.Application.Reports.TA
 			}
 
 			// header
-			IHeader header = mainGrid.AddHeader();
+			Siberix.Report.Grid.IHeader header = mainGrid.AddHeader();
 			header.Repeat = true;
 			IRow headerrow = header.AddRow();
 
