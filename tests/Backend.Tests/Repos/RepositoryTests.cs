@@ -1,0 +1,155 @@
+using Fentevo.Application.Exports;
+using Fentevo.Application.Managers;
+using Fentevo.Application.Reports;
+using Fentevo.Application.Repositories;
+using Fentevo.Domain;
+using Fentevo.DomainMapper;
+using Fentevo.DomainMaps;
+using Fentevo.FentevoLib.Definitions;
+using Xunit;
+
+namespace Backend.Tests.Repos;
+
+/// <summary>
+/// Repositories, one report and one export over a fresh SQLite database, opened by DomainInitializer
+/// as the programs open it. DBManager and the collections keep their state in statics, so these
+/// tests share the "Database" collection with the data layer's.
+/// </summary>
+[Collection("Database")]
+public class RepositoryTests
+{
+    private static void OpenDatabase()
+    {
+        string folder = Directory.CreateTempSubdirectory("backend-repos-").FullName;
+        string config = Path.Combine(folder, "Database.config");
+        File.WriteAllText(config, $"""
+            <?xml version="1.0" encoding="utf-8"?>
+            <configuration>
+              <activerecord>
+                <config>
+                  <add key="dialect" value="NHibernate.Dialect.SQLiteDialect" />
+                  <add key="connection.connection_string" value="Data Source={Path.Combine(folder, "Codeks.db")}" />
+                </config>
+              </activerecord>
+            </configuration>
+            """);
+        // DBManager loads the helper assembly from the working directory, where the programs keep it.
+        Environment.CurrentDirectory = AppContext.BaseDirectory;
+        new DomainInitializer(config, null, "en", false, null);
+    }
+
+    private static User AddUser(string first, string last, string card)
+    {
+        var user = new User { Firstname = first, Lastname = last, Card = card };
+        user.Id = UsersRepository.Add(user);
+        return user;
+    }
+
+    [Fact]
+    public void UsersPlacesAccessGroupsAndTAEventsRoundTrip()
+    {
+        OpenDatabase();
+
+        var user = AddUser("Ana", "Novak", "100200");
+        Assert.Equal("Novak", UserMap.Select(user.Id).Lastname);
+        Assert.Equal("100200", UsersRepository.GetUser(user.Id).Card);
+
+        var place = new Place { Name = "Main entrance", isTimeAttendance = true };
+        PlacesRepository.UpdatePlace(place);
+        Assert.True(place.Id > 0);
+        Assert.Equal("Main entrance", PlacesRepository.GetPlace(place.Id).Name);
+
+        var group = AccessGroupsRepository.Add("Office staff", AccessCollectionType.Advanced, 0, 0);
+        Assert.Equal("Office staff", AccessGroupsRepository.Get(group.Id).Name);
+        Assert.Equal("Office staff", AccessesCollectionMap.Select(group.Id).Name);
+
+        var arrival = new HardwareEvent { UserId = user.Id, PlaceId = place.Id, EventId = EventNumbers.TAEvents.First(), EventTime = new DateTime(2026, 3, 2, 7, 55, 0) };
+        HardwareEventMap.Insert(arrival);
+        var later = new HardwareEvent { UserId = user.Id, PlaceId = place.Id, EventId = EventNumbers.TAEvents.First(), EventTime = new DateTime(2026, 3, 2, 16, 5, 0) };
+        HardwareEventMap.Insert(later);
+
+        // the newest TA event at or before the asked time
+        var found = HardwareEventsRepository.GetLastTAEvent(user.Id, new DateTime(2026, 3, 2, 12, 0, 0));
+        Assert.Equal(arrival.Id, found.Id);
+        Assert.Equal(place.Id, found.PlaceId);
+    }
+
+    [Fact]
+    public void DepartmentTreeGivesFullNamesSubDepartmentsAndRoot()
+    {
+        OpenDatabase();
+
+        int top = DepartmentsRepository.Add("Production", "P", 0, 0, 0, DepartmentType.ORGANIZATION_UNIT, 0, false, false, 0);
+        int middle = DepartmentsRepository.Add("Assembly", "PA", 0, 0, 0, DepartmentType.ORGANIZATION_UNIT, top, false, false, 0);
+        int bottom = DepartmentsRepository.Add("Line 1", "PA1", 0, 0, 0, DepartmentType.ORGANIZATION_UNIT, middle, false, false, 0);
+
+        Assert.Equal("Production\\Assembly\\Line 1", DepartmentMap.Select(bottom).FullName);
+        Assert.Equal(bottom, DepartmentsRepository.GetDepartmentByFullName("production\\assembly\\line 1").Id);
+        Assert.Equal(new[] { top, middle, bottom }, DepartmentsRepository.GetAllSubDepartments(top).Select(d => d.Id).OrderBy(i => i));
+        Assert.Equal(top, DepartmentsRepository.GetDepartmentRootNode(bottom).Id);
+
+        // a department with sub-departments stays
+        Assert.False(DepartmentsRepository.Delete(middle));
+
+        // renaming the top one renames the paths below it
+        var production = DepartmentsRepository.Get(top);
+        production.Name = "Manufacturing";
+        DepartmentsRepository.Update(production, true);
+        Assert.Equal("Manufacturing\\Assembly\\Line 1", DepartmentMap.Select(bottom).FullName);
+    }
+
+    [Fact]
+    public void AdministratorLogsInWithPlainAndWithEncryptedPassword()
+    {
+        OpenDatabase();
+
+        var admin = new Administrator { Name = "Iva", Lastname = "Kos", Username = "ikos", Password = "secret" };
+        int id = AdminsRepository.Add(admin);
+        string stored = AdministratorMap.Select(id).Password;
+        Assert.NotEqual("secret", stored);
+
+        Assert.Equal(id, AdminsRepository.Login("IKOS", "secret", null, null)?.Id);
+        Assert.Null(AdminsRepository.Login("ikos", "wrong", null, null));
+
+        // encrypted path: the client sends SHA-256(clientId + serverId + stored hash)
+        string sent = Fentevo.FentevoLib.Utils.Hashing.SHA256Hash("client-1" + "server-1" + stored);
+        Assert.Equal(id, AdminsRepository.Login("ikos", sent, "client-1", "server-1")?.Id);
+        Assert.Null(AdminsRepository.Login("ikos", "secret", "client-1", "server-1"));
+
+        // an edit that sends the masked password keeps the stored hash
+        var edited = AdminsRepository.Get(id);
+        edited.Password = "******";
+        AdminsRepository.CheckPassword(ref edited);
+        Assert.Equal(stored, edited.Password);
+    }
+
+    [Fact]
+    public void CardsIssueReportWritesTheUsersIntoTheSpreadsheet()
+    {
+        OpenDatabase();
+        var users = new List<User> { AddUser("Ana", "Novak", "100200"), AddUser("Ivo", "Horvat", "300400") };
+        Directory.CreateDirectory(CodeksConfigManager.GeneratedReportsDirectory);
+
+        string fileName = new CardsIssueReport(new ReportCreatorInfo("en")).GenerateReport(users, 0, FileFormat.xlsx);
+
+        var sheet = GemBox.Spreadsheet.ExcelFile.Load(Path.Combine(CodeksConfigManager.GeneratedReportsDirectory, fileName)).Worksheets[0];
+        var texts = sheet.Cells.Select(c => c.StringValue).ToList();
+        Assert.Contains(texts, t => t.Contains("Novak"));
+        Assert.Contains(texts, t => t.Contains("Horvat"));
+        Assert.Contains("300400", texts);
+    }
+
+    [Fact]
+    public void TableExportWritesTheUsersTable()
+    {
+        OpenDatabase();
+        AddUser("Ana", "Novak", "100200");
+        Directory.CreateDirectory(CodeksConfigManager.GeneratedExportsDirectory);
+
+        string fileName = new TableExport().Generate(new List<string> { "Users" });
+
+        string xml = File.ReadAllText(Path.Combine(CodeksConfigManager.GeneratedExportsDirectory, fileName));
+        Assert.Contains("Novak", xml);
+        Assert.Contains("100200", xml);
+    }
+}
