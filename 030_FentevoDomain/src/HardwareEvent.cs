@@ -38,7 +38,7 @@ namespace Fentevo.Domain
     [DataMember]
     public int EventId { get; set; }
 
-    [XmlIgnore]
+    [XmlIgnoreElement]
     [JsonIgnore]
     public bool IsTimeAttendance => EventNumbers.TAEvents.Contains( EventId );
 
@@ -50,7 +50,7 @@ namespace Fentevo.Domain
       // contract are dropped and recomputed from EventId.
       get
       {
-        return EventType.GetOneByPropertyIfSet( "Code", EventId );
+        return FentevoObjectCollection<EventType>.GetOneByPropertyIfSet( "Code", EventId );
       }
       set
       {
@@ -65,7 +65,7 @@ namespace Fentevo.Domain
       {
         EventType eventObj;
         // An EventId with no matching EventType shows as its number.
-        if( (eventObj = EventType.GetOneByPropertyIfSet( "Code", EventId )) == null )
+        if( (eventObj = FentevoObjectCollection<EventType>.GetOneByPropertyIfSet( "Code", EventId )) == null )
         {
           return EventId.ToString();
         }
@@ -100,7 +100,7 @@ namespace Fentevo.Domain
       {
         var name = "";
         EventType eventObj;
-        if( (eventObj = EventType.GetOneByPropertyIfSet( "Code", EventId )) == null )
+        if( (eventObj = FentevoObjectCollection<EventType>.GetOneByPropertyIfSet( "Code", EventId )) == null )
         {
           name = EventId.ToString();
         }
@@ -140,7 +140,7 @@ namespace Fentevo.Domain
         // its number.
         if( this.Button == 0 ) return string.Empty;
 
-        var button = KeypadButton.GetOneByPropertyIfSet( "KeyCode", this.Button );
+        var button = FentevoObjectCollection<KeypadButton>.GetOneByPropertyIfSet( "KeyCode", this.Button );
 
         if( button == null )
         {
@@ -186,7 +186,7 @@ namespace Fentevo.Domain
     [JsonIgnore]
     public string UserToken { get; set; }
 
-    [XmlIgnore]
+    [XmlIgnoreElement]
     [JsonIgnore]
     public User TokenUser { get; set; }
 
@@ -276,7 +276,7 @@ namespace Fentevo.Domain
       set => UserId = value;
     }
 
-    [XmlIgnore]
+    [XmlIgnoreElement]
     [Property( Index = "IX_HardwareEvents_UserId" )]
     [JsonIgnore]
     public int UserId { get; set; }
@@ -284,9 +284,9 @@ namespace Fentevo.Domain
     /// <summary>
     /// Each read does a new lookup. Callers checking User more than once repeat it.
     /// </summary>
-    [XmlIgnore]
+    [XmlIgnoreElement]
     [JsonIgnore]
-    public User User => User.GetIfSet( UserId );
+    public User User => FentevoObjectCollection<User>.GetIfSet( UserId );
 
     [XmlAttribute( "userpicturesource" )]
     [DataMember]
@@ -518,7 +518,7 @@ namespace Fentevo.Domain
     [DataMember]
     public int IOPin { get; set; }
 
-    [XmlIgnore]
+    [XmlIgnoreElement]
     [Property]
     [JsonIgnore]
     public DateTime FetchedTimestampUtc { get; set; }
@@ -528,7 +528,7 @@ namespace Fentevo.Domain
     [DataMember]
     public int AlarmNewState { get; set; }
 
-    [XmlIgnoreAttribute]
+    [XmlIgnoreAttributeAttribute]
     [Property( ForeignKey = typeof( OvertimeAnnounce ) )]
     [DataMember]
     public int? OvertimeAnnounceId { get; set; }
@@ -567,25 +567,25 @@ namespace Fentevo.Domain
     /// UTCOffset and DSTDelta are in minutes. Example: EventTime 10:00 with UTCOffset 60 and
     /// DSTDelta 60 gives 08:00 UTC.
     /// </summary>
-    [XmlIgnore]
+    [XmlIgnoreElement]
     [JsonIgnore]
     public DateTime UtcEventTime => EventTime.AddMinutes( -UTCOffset - DSTDelta );
 
     /// <summary>
     /// Duration in milliseconds after the event registration in which the event is considered "live"
     /// </summary>
-    [XmlIgnore]
+    [XmlIgnoreElement]
     [JsonIgnore]
     public const int LiveEventTimeout = 10000;
 
     /// <summary>
     /// This is negative when the event time lies ahead of the current UTC time.
     /// </summary>
-    [XmlIgnore]
+    [XmlIgnoreElement]
     [JsonIgnore]
     double LiveEventOffset => DateTime.UtcNow.Subtract( UtcEventTime ).TotalMilliseconds;
 
-    [XmlIgnore]
+    [XmlIgnoreElement]
     [JsonIgnore]
     public bool IsLiveEvent => LiveEventOffset < HardwareEvent.LiveEventTimeout;
 
