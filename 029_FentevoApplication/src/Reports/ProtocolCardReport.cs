@@ -7,7 +7,6 @@ using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.ReportBase;
 using System;
 using System.Text;
 
@@ -17,7 +16,7 @@ namespace Fentevo.Application.Reports
     /// Writes one worksheet: a translated header row, then one row per card status, saved as a
     /// spreadsheet or PDF.
     /// </summary>
-    public class ProtocolCardReport : ReportBase.ReportBase
+    public class ProtocolCardReport : ReportBase
     {
         private const string reportName = "ProtocolCardReport";
         private IMessageLog log = MessageLogFactory.GetMessageLogger();

@@ -116,7 +116,7 @@ namespace Fentevo.Application.Reports
             /// <param name="nCellIndex"></param>
             /// <param name="nMergeAcross">Number of cells in the row to merge, starting at the written cell</param>
             /// <param name="cStyle"></param>
-            protected void WriteData(object data, int nRowIndex, int nCellIndex, int nMergeAcross, string cStyle)
+            protected void WriteData(object data, int nRowIndex, int nCellIndex, int nMergeAcross = 1, string cStyle = null)
             {
                 // START LOCK 
                 lock (spreadsheetUpdateLocker)

@@ -6,11 +6,10 @@ using Fentevo.FentevoLib.Utils;
 using Fentevo.Domain;
 using System;
 using System.Collections.Generic;
-using Fentevo.ReportBase;
 
 namespace Fentevo.Application.Reports
 {
-    public class SQLReportGenerator : ReportBase.ReportBase
+    public class SQLReportGenerator : ReportBase
     {
         IMessageLog lm = MessageLogFactory.GetMessageLogger();
 

@@ -6,7 +6,6 @@ using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.ReportBase;
 using Fentevo.Application.Managers;
 using System;
 using System.Collections.Generic;
@@ -14,7 +13,7 @@ using System.Linq;
 
 namespace Fentevo.Application.Reports
 {
-    public class SystemEventReport : ReportBase.ReportBase
+    public class SystemEventReport : ReportBase
     {
         private const string reportName = "SystemEventReport";
         private IMessageLog log = MessageLogFactory.GetMessageLogger();

@@ -11,7 +11,7 @@ using Siberix.Report.Text;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.Services;
 using Fentevo.DomainMapper;
-using FentevoReportBase;
+using Fentevo.Application.Reports;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.Domain.Extensions;

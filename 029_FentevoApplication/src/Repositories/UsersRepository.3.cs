@@ -10,7 +10,7 @@ using Fentevo.FentevoLib.Objects;
 using Fentevo.Models;
 using Fentevo.Models.Requests.UserInterface;
 using Fentevo.Models.Responses.Websockets;
-using Fentevo.ReportBase;
+using Fentevo.Application.Reports;
 using MimeKit;
 using System;
 using System.Collections.Generic;

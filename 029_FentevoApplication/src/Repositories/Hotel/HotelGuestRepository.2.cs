@@ -7,7 +7,7 @@ using Fentevo.DomainMaps;
 using Fentevo.DomainMapper;
 using Fentevo.eVem.Managers;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.ReportBase;
+using Fentevo.Application.Reports;
 using Fentevo.Rest.Managers;
 using MimeKit;
 using ScaleManager.DomainLib.ScaleModels;

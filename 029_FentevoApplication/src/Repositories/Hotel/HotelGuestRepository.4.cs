@@ -17,7 +17,7 @@ using Fentevo.FENVIRO;
 using Fentevo.JSF;
 using Fentevo.Models;
 using Fentevo.Models.Shared;
-using Fentevo.ReportBase;
+using Fentevo.Application.Reports;
 using PelmeRia;
 using System.Data.Common;
 using Fentevo.FentevoLib.Mobile;

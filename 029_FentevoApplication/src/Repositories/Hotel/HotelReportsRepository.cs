@@ -29,7 +29,7 @@ using Fentevo.FENVIRO.Entities.JuicerBox;
 using Fentevo.FENVIRO.Entities.JuicerBox.Feeders;
 using Fentevo.JSF.Keyboard;
 using Fentevo.Models.Shared;
-using Fentevo.ReportBase;
+using Fentevo.Application.Reports;
 using MailBE;
 using MailBE.Constants;
 using System.Web;
