@@ -28,7 +28,6 @@ using PelmeRia.Definitions;
 using PelmeRia.IO;
 using PelmeRia.Manager;
 using LanneNex;
-using Microsoft.Azure.NotificationHubs;
 using Fentevo.HardCodedValues;
 using Microsoft.Extensions.Configuration;
 using fentevo.hardware.data;

@@ -22,8 +22,6 @@ using PelmeRia.Logger;
 using FentevoSDK.Iface.FentevoLibApiMixed;
 using FentevoSDK.Iface.FentevoLibApiMixed.Model;
 using Fentevo.DomainMapper.DataTypes.TA;
-using Microsoft.Azure.NotificationHubs;
-using Microsoft.Azure.NotificationHubs.Messaging;
 using QRCoder;
 using System;
 using System.Collections.Concurrent;

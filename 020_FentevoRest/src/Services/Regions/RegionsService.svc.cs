@@ -15,7 +15,6 @@ using MailKit.Net.Smtp;
 using MailKit.Security;
 using Google.Apis.Auth.OAuth2;
 using Google.Apis.Services;
-using Google.Apis.Gmail.v1;
 using Fentevo.DAL.DataTypes;
 using ReportMailer;
 

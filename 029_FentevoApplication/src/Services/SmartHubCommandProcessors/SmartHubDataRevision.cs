@@ -13,8 +13,6 @@ using Fentevo.Application.Properties;
 using Fentevo.Listeners;
 using Fentevo.Rest.Services;
 using Fentevo.Rest.Shared.Hardware;
-using Microsoft.Azure.NotificationHubs;
-using Microsoft.Azure.NotificationHubs.Messaging;
 using Fentevo.Application.Managers;
 using Fentevo.Domain.Shared;
 using System.Threading.Channels;

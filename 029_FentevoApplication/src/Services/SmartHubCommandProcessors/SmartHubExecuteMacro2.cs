@@ -15,8 +15,6 @@ using Fentevo.Application.Properties;
 using Fentevo.Rest.Services;
 using Fentevo.Rest.Shared.Hardware;
 using Fentevo.Rest.Shared.Settings;
-using Microsoft.Azure.NotificationHubs;
-using Microsoft.Azure.NotificationHubs.Messaging;
 using Fentevo.Application.Managers;
 using Fentevo.Domain.Shared;
 using Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors;
