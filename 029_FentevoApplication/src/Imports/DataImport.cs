@@ -10,7 +10,6 @@ using Fentevo.Application.Repositories.TA;
 using Fentevo.Domain;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
-using Fentevo.FentevoLib.Managers;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Utils;
 

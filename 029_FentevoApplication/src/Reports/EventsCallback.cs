@@ -16,11 +16,8 @@ using Siberix.Graphics.Fonts;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.Domain;
 using Fentevo.Application.Repositories;
-using Fentevo.FentevoLib.Network;
-using Fentevo.FentevoLib.Reports;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.FentevoLib.Translations;
-using Fentevo.FentevoLib.Extensions;
 
 namespace Fentevo.Application.Reports
 {

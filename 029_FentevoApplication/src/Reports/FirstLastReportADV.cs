@@ -10,11 +10,8 @@ using System.Security.AccessControl;
 using Fentevo;
 using Fentevo.Domain;
 using Fentevo.Application.Repositories;
-using Fentevo.Application.Core;
-using Fentevo.Application.Exceptions;
 using Fentevo.FentevoLib;
 using Fentevo.FentevoLib.Logger;
-using Fentevo.FentevoLib.Management;
 using Fentevo.FentevoLib.Translations;
 
 namespace Fentevo.Application.Reports

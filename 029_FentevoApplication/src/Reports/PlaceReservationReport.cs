@@ -10,12 +10,8 @@ using Fentevo.FentevoLib.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DbAccess = Fentevo.DAL.AccessControl.DAL;
 using Message = Fentevo.FentevoLib.Logger.Message;
-using Util = Fentevo.DAL.Access.AccessUtils;
 using Domain = Fentevo.Domain;
-using Fentevo.DAL.Access;
-using Fentevo.DAL.AccessControl;
 
 
 namespace Fentevo.Application.Reports

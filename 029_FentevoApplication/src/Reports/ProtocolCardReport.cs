@@ -2,7 +2,6 @@ using GemBox.Spreadsheet;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Domain;
-using Fentevo.Domain.Constants;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Translations;

@@ -1,6 +1,5 @@
 using Fentevo.Application.Managers;
 using Fentevo.Domain;
-using Fentevo.Utilities;
 using Siberix.Report;
 using System;
 using System.Collections.Generic;
@@ -14,7 +13,6 @@ using Fentevo.DomainMapper;
 using Fentevo.Application.Reports;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.FentevoLib.Translations;
-using Fentevo.Domain.Extensions;
 using PelmeRia.Manager;
 
 namespace Fentevo.Application.Reports

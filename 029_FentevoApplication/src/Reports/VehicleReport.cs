@@ -4,7 +4,6 @@ using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.Models.DTO;
-using Fentevo.Models.Language;
 using Fentevo.Application.Repositories;
 
 using System;

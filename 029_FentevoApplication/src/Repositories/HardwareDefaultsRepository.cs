@@ -5,7 +5,6 @@ using PelmeRia;
 using System.Xml;
 using Fentevo.Domain;
 using Fentevo.DomainMapper;
-using Microsoft.Extensions.Configuration;
 using Fentevo.Application.Managers;
 using Fentevo.FentevoLib.Translations;
 

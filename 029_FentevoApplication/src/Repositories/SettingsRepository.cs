@@ -7,8 +7,6 @@ using System.Text;
 using System.Reflection;
 using System.Xml.Serialization;
 using System.Collections.Generic;
-using Fentevo.FentevoLib.Validator;
-using Fentevo.Rest.Shared.Common;
 using PelmeRia;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Utils;
@@ -21,10 +19,7 @@ using Fentevo.Domain.TA;
 using System.Security.Cryptography.X509Certificates;
 using System.Linq;
 using PelmeRia.FENVIRO;
-using PelmeRia.Hardware;
 using PelmeRia.Definitions;
-using PelmeRia.FENVIRO.Definitions;
-using Fentevo.Rest.Shared.Response.Hardware;
 
 namespace Fentevo.Application.Repositories
 {

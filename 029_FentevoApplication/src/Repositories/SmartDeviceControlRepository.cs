@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net.Mail;
 using Fentevo.FentevoLib;
 using Fentevo.FentevoLib.Logger;
-using Fentevo.FentevoLib.Extensions;
 using Fentevo.DomainMapper;
 using Fentevo.Domain;
 using Fentevo.Domain.Shared;
@@ -16,7 +15,6 @@ using System.Data.Common;
 using Fentevo.FentevoLib.Translations;
 
 using Fentevo.Application.Managers;
-using Fentevo.Rest.Shared.SendMail;
 using SkiaSharp;
 using static System.Net.Mime.MediaTypeNames;
 using System.Data;

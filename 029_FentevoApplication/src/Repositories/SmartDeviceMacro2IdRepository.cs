@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Fentevo.FentevoLib;
 using Fentevo.FentevoLib.Logger;
-using Fentevo.FentevoLib.Extensions;
 using Fentevo.DomainMapper;
 using Fentevo.Domain;
 using Fentevo.Domain.Shared;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Fentevo.FentevoLib;
-using Fentevo.FentevoLib.Extensions;
 using Fentevo.DomainMapper;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.Domain;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Data.Common;
 using Fentevo.FentevoLib;
 using Fentevo.FentevoLib.Logger;
-using Fentevo.FentevoLib.Extensions;
 using Fentevo.DomainMapper;
 using Fentevo.Domain;
 using Fentevo.Domain.Shared;
@@ -11,7 +10,6 @@ using PelmeRia;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.DAL;
 
-using Fentevo.Domain.Shared.DTO;
 
 namespace Fentevo.Application.Repositories
 {

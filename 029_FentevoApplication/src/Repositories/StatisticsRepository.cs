@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using Fentevo.Application.Repositories.TA;
 using Fentevo.Domain;
-using Fentevo.Domain.BN;
 using Fentevo.Domain.TA;
 using Fentevo.DomainMapper;
 using Fentevo.FentevoLib.Logger;
 using System.Linq;
-using Fentevo.Domain.Query;
 
 namespace Fentevo.Application.Repositories
 {

@@ -10,7 +10,6 @@ using Fentevo.Domain.TA;
 using Fentevo.DomainMapper;
 using Fentevo.DomainMaps;
 using Fentevo.FentevoLib.Definitions;
-using Fentevo.FentevoLib.Managers.DALManager.FentevoSqlExpressions;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.Models.Cloud;
 using Fentevo.Models.DTO;

@@ -1,12 +1,8 @@
 using System.Data;
 using eVem.CloudUserManagement.UserManagement.DTO;
-using Fentevo.Application.Connections;
-using Fentevo.Application.DataModel.MD;
-using Fentevo.Application.Models;
 using Fentevo.DAL;
 using Fentevo.DomainMapper;
 using Fentevo.FentevoLib;
-using Fentevo.Models.Enums;
 
 namespace Fentevo.Application.Repositories;
 

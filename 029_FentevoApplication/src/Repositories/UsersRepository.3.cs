@@ -5,19 +5,13 @@ using Fentevo.Domain;
 using Fentevo.DomainMapper;
 using Fentevo.FentevoLib;
 using Fentevo.FentevoLib.Definitions;
-using Fentevo.FentevoLib.Models;
-using Fentevo.FentevoLib.Objects;
 using Fentevo.Models;
-using Fentevo.Models.Requests.UserInterface;
-using Fentevo.Models.Responses.Websockets;
 using Fentevo.Application.Reports;
 using MimeKit;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
-using Fentevo.Models.Requests.TimeAndAttendance;
-using Fentevo.Models.Requests.Users;
 
 namespace Fentevo.Application.Repositories
 {

@@ -10,7 +10,12 @@ namespace Fentevo.FentevoLib.Definitions
         Arriving,
         Transitioning,
         CleaningRequired,
-        Error
+        Error,
+        Reserved = 7,
+        OccupiedDepartingToday = 8,
+        OverlappingReservation = 9,
+        CleanReady = 10,
+        DepartingAndArriving = 11,
     }
 
     public enum HotelReportType

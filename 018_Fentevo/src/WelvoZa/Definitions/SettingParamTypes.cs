@@ -20,6 +20,19 @@ namespace Fentevo.FentevoLib.Definitions
         multidropdown,
         timespan,
         textarea,
-        timelist
+        timelist,
+        Text = input,
+        Number = numeric,
+        SelectBox = select,
+        CheckBox = checkbox,
+        Password = password,
+        Email = mailinput,
+        Time = time,
+        Function = button,
+        TextContainer = textarea,
+        TimeList = timelist,
+        OrderedList = 15,
+        Hours = 16,
+        List = 17,
     }
 }

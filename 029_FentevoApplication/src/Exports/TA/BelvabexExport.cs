@@ -10,20 +10,11 @@ using Fentevo.Application.Repositories.TA;
 using Fentevo.Application.TA;
 using Fentevo.Application.TA.DataTypes;
 using Fentevo.Domain;
-using Fentevo.Domain.ExportProfile;
-using Fentevo.Domain.Location;
 using Fentevo.Domain.TA;
 using Fentevo.DomainMapper;
 using Fentevo.FentevoLib;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.FentevoLib.Utils.CustomExtentions;
-using Fentevo.FentevoLib33;
-using Fentevo.FentevoLib33.Ext;
-using Fentevo.FentevoLib33.Report;
-using Fentevo.FentevoLib33.XMLScheme.Wrappers;
 using Pretvornik;
-using Fentevo.FentevoLib.Model;
-using Fentevo.Rest.Shared.TA;
 
 namespace Fentevo.Application.Exports.TA
 {

@@ -1,11 +1,7 @@
-using Fentevo.Application.Utils;
 using System;
-using Fentevo.Exceptions;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.FentevoLib.Data;
 using eVem;
 using Fentevo.Domain;
-using Fentevo.Interface;
 
 namespace Fentevo.Application.Exports.TA
 {

@@ -10,7 +10,6 @@ using Fentevo.Utils;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.Application.TA.DataTypes;
 using Fentevo.FentevoLib.Translations;
-using Fentevo.FentevoLib.Exceptions;
 using System.Linq.Expressions;
 using Fentevo.Domain;
 using Fentevo.Domain.TA;
@@ -18,7 +17,6 @@ using Fentevo.Domain.Timetable;
 using Fentevo.DomainMapper;
 using Fentevo.Application.Reports.TA;
 using Fentevo.Application.Reports.Lunch;
-using Fentevo.FentevoLibEX;
 using System.IO;
 using Fentevo.eVem.DTO;
 

@@ -7,7 +7,6 @@ using Fentevo.DomainMapper;
 using Fentevo.eVem;
 using Fentevo.eVem.DTO;
 using Fentevo.eVem.Sifranti;
-using Fentevo.FentevoLib.Utils.CustomExtentions;
 using Fentevo.FentevoLib.Utils;
 using Pretvornik;
 using System;

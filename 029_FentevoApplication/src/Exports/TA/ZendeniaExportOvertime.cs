@@ -12,8 +12,6 @@ using Fentevo.Domain.TA;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.FentevoLib;
 using Fentevo.FentevoLib.ExtentionMethods;
-using Fentevo.FentevoLib.Utils.CustomExtentions;
-using Fentevo.FentevoLib33.Ext;
 using System.Globalization;
 
 namespace Fentevo.Application.Exports.TA

@@ -11,9 +11,6 @@ using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Utils;
 using System.Linq;
 using Fentevo.FentevoLib.Definitions;
-using Fentevo.FentevoLibEX.Definitions;
-using Fentevo.FentevoLibEX.Translations;
-using Fentevo.FentevoLibEX.Utils;
 
 namespace Fentevo.Application.Reports.Hotel
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using GemBox.Spreadsheet;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
-using Fentevo.Application.Repositories.Definitions;
 using Fentevo.Application.Repositories.Lunch;
 using Fentevo.Domain;
 using Fentevo.Domain.Lunch;

@@ -4,7 +4,6 @@ using Fentevo.Application.Repositories;
 using Fentevo.Application.Repositories.TA;
 using Fentevo.Domain;
 using Fentevo.Domain.TA;
-using Fentevo.FentevoLib.Configuration;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Translations;

@@ -24,7 +24,6 @@ using System.Xml.XPath;
 using System.Xml.Xsl;
 using TimeZone = Fentevo.Domain.TimeZone;
 using Fentevo.Domain.TA;
-using Fentevo.Domain.Hardware;
 using Nini.Ini;
 using Fentevo.Application.Reports.Lunch;
 using Fentevo.Application.Repositories.Lunch;

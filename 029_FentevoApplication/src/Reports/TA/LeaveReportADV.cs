@@ -11,8 +11,6 @@ using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.FentevoLib.Utils.UtilClasses;
-using Fentevo.Rest.Shared.Reports;
 using System.Data;
 using System.Runtime.InteropServices;
 using System.Text;

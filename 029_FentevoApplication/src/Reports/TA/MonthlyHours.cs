@@ -9,7 +9,6 @@ using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.Rest.Shared.Reports;
 
 namespace Fentevo.Application.Reports.TA
 {

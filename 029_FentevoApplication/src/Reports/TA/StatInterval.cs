@@ -1,7 +1,6 @@
 using Fentevo.Application.Repositories;
 using Fentevo.Domain;
 using Fentevo.DomainMapper;
-using Fentevo.FentevoLibEX.DAL;
 using System;
 using System.Diagnostics.CodeAnalysis;
 

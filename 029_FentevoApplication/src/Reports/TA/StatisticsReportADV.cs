@@ -2,8 +2,6 @@ using GemBox.Spreadsheet;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.TA.DataTypes;
-using Fentevo.Application.TA.Managers;
-using Fentevo.DAL.TA.DbQueryManagers;
 using Fentevo.Domain;
 using Fentevo.Domain.TA;
 using Fentevo.FentevoLib;

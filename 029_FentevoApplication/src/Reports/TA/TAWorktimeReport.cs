@@ -9,7 +9,6 @@ using Fentevo.Application.Repositories.TA;
 using Fentevo.Domain;
 using Fentevo.Domain.TA;
 using Fentevo.FentevoLib.Definitions;
-using Fentevo.FentevoLib.FrameworkHelpers;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Utils;

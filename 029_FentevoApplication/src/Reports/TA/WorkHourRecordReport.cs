@@ -9,10 +9,8 @@ using Fentevo.FentevoLib.Utils;
 using GemBox.Spreadsheet;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.Managers;
-using Fentevo.DAL.Hydrator;
 using Fentevo.Application.TA;
 using Fentevo.Domain.TA;
-using Fentevo.DomainMapper.Map;
 using Fentevo.Application.Repositories.TA;
 using Fentevo.FentevoLib;
 

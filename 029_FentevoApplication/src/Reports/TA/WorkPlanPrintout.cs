@@ -2,28 +2,20 @@ using System;
 using System.Collections.Generic;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.TA.DataTypes;
-using Fentevo.Core.ReportLogger;
-using Fentevo.Core.Utils;
 using Fentevo.DomainMapper;
 using System.Data;
 using DAL;
-using Fentevo.DAL.DbHelperBase;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.FentevoLib.Utils.ReportCreators;
 using System.Text.RegularExpressions;
-using Fentevo.Domain.RE;
 using GemBox.Spreadsheet;
 using Fentevo.Application.Repositories.TA;
-using Fentevo.Domain.Settings;
 using Fentevo.Domain.TA;
 using Fentevo.Domain;
-using Fentevo.Application.Grains.Domain.Filtering;
 using System.Globalization;
 using System.Linq;
-using Fentevo.Core.Reporting.Helpers;
 
 namespace Fentevo.Application.Reports.TA
 {

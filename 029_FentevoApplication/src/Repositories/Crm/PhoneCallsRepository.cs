@@ -4,9 +4,7 @@ using Fentevo.Domain.Crm;
 using Fentevo.DomainMaps;
 using Fentevo.Domain;
 using System;
-using Fentevo.Domain.People;
 using Fentevo.FentevoLib.Definitions;
-using Fentevo.FentevoLibEX;
 using System.Linq;
 
 namespace Fentevo.Application.Repositories.Crm

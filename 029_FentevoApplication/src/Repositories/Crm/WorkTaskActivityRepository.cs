@@ -10,7 +10,6 @@ using Fentevo.DomainMaps;
 using Fentevo.Domain;
 using Fentevo.Domain.Mail;
 using System.Data.Common;
-using Fentevo.Domain.PhoneCall;
 
 namespace Fentevo.Application.Repositories.Crm;
 

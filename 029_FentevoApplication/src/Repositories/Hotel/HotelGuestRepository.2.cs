@@ -1,14 +1,11 @@
 using Fentevo.Application.Managers;
 using Fentevo.DAL;
 using Fentevo.Domain;
-using Fentevo.Domain.Reports;
 using Fentevo.Domain.Shared;
 using Fentevo.DomainMaps;
 using Fentevo.DomainMapper;
-using Fentevo.eVem.Managers;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.Application.Reports;
-using Fentevo.Rest.Managers;
 using MimeKit;
 using ScaleManager.DomainLib.ScaleModels;
 using SkiaSharp;
@@ -22,8 +19,6 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
-using static Fentevo.FentevoLib.Utils.Printing;
-using static PelmeRia.FENVIRO.Commands;
 
 namespace Fentevo.Application.Repositories.Hotel
 {

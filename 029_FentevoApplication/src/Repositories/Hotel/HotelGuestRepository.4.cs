@@ -3,28 +3,12 @@ using Fentevo.DAL;
 using Fentevo.Domain;
 using Fentevo.Domain.Shared;
 using Fentevo.FentevoLib;
-using Fentevo.FentevoLib.Addon.ModuleB.Cloud;
-using Fentevo.FentevoLib.Addon.ModuleB.Rest;
-using Fentevo.FentevoLib.Addon.ModuleB.Rest.Responses;
 using Fentevo.FentevoLib.Definitions;
-using Fentevo.FentevoLib.Exceptions;
-using Fentevo.FentevoLib.Pool;
-using Fentevo.FentevoLib.Security;
-using Fentevo.FentevoLib.Definitions.Messaging;
 using Fentevo.FentevoLib.Translations;
-using Fentevo.FentevoLib.Validators.EntityValidators;
-using Fentevo.FENVIRO;
-using Fentevo.JSF;
 using Fentevo.Models;
-using Fentevo.Models.Shared;
 using Fentevo.Application.Reports;
 using PelmeRia;
 using System.Data.Common;
-using Fentevo.FentevoLib.Mobile;
-using static Fentevo.FentevoLib.Addon.ModuleO.Data;
-using DayOfWeek = Fentevo.FentevoLib.Definitions.DayOfWeek;
-using EntityObjectProperties = Fentevo.DAL.Entities.EntityObjectProperties;
-using Fentevo.FentevoLib.Shared;
 
 namespace Fentevo.Application.Repositories.Hotel;
 

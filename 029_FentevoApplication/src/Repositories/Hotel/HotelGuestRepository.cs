@@ -6,12 +6,10 @@ using Fentevo.Domain;
 using Fentevo.DomainMapper;
 using Fentevo.FentevoLib;
 using Fentevo.Application.Managers;
-using Fentevo.Application.Libraries;
 using Fentevo.Listeners;
 using Microsoft.Win32;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Translations;
-using Fentevo.V9Platform.Helpers;
 
 namespace Fentevo.Application.Repositories.Hotel;
 

@@ -3,7 +3,6 @@ using Fentevo.Domain;
 using Fentevo.DomainMaps;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
-using Fentevo.FentevoLibEX;
 using System.Data;
 using System.Linq;
 

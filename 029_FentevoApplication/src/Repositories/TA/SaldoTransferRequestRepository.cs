@@ -7,7 +7,6 @@ using Fentevo.DomainMaps;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.FentevoLibEX.Generic;
 using Fentevo.Models;
 using System;
 using System.Collections.Generic;

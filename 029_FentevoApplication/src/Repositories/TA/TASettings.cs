@@ -1,12 +1,10 @@
 using Fentevo.Application.Managers;
 using Fentevo.Domain;
 using Fentevo.FentevoLib.Logger;
-using Fentevo.Repositories.Shared;
 using System;
 using System.Collections.Generic;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.Domain.TA.UserSaldo;
-using Fentevo.Domain.Holidays;
 
 using Fentevo.Domain.Timetable;
 using Fentevo.FentevoLib.Utils;

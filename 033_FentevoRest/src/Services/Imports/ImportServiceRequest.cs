@@ -3,11 +3,9 @@ namespace Fentevo.Rest.Services.Imports
     using System.Collections.Generic;
 
     using Fentevo.FentevoLib.Definitions;
-    using Fentevo.Rest.Shared.Protocols;
 
     using System.Xml.Serialization;
 
-    using Fentevo.Rest.Shared.Sessions;
 
     /// <summary>
     /// Message describes API request for time and attendance import

@@ -2,9 +2,7 @@ namespace Fentevo.Rest.Services.Imports
 {
     using System.Xml.Serialization;
 
-    using Fentevo.Rest.Shared.Protocols;
     using Fentevo.Rest.Shared.Responses;
-    using Fentevo.Rest.Shared.Sessions;
 
     /// <summary>
     /// Message describes API answer for import

@@ -5,7 +5,6 @@ namespace Fentevo.Rest.Services.Macros
     using System.Xml.Serialization;
 
     using Fentevo.Domain;
-    using Fentevo.Rest.Shared.Protocols;
     using Fentevo.Rest.Shared.Responses;
 
     /// <summary>

@@ -5,7 +5,6 @@ namespace Fentevo.Rest.Services.Monitor
     using Fentevo.Rest.Shared.Responses;
 
     using Fentevo.Domain;
-    using Fentevo.Rest.Shared.Sessions;
 
     /// <summary>
     /// Message describes API answer for GetMonitorEvents

@@ -6,9 +6,7 @@ namespace Fentevo.Rest.Services.Monitor
     using System.Xml.Serialization;
 
     using Fentevo.Domain;
-    using Fentevo.Rest.Shared.Protocols;
     using Fentevo.Rest.Shared.Responses;
-    using Fentevo.Rest.Shared.Sessions;
 
     /// <summary>
     /// Message describes API request for MonitorServiceClient

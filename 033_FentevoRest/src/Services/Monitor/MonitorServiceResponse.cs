@@ -10,9 +10,7 @@ namespace Fentevo.Rest.Services.Monitor
     using Fentevo.Application.Repositories;
     using Fentevo.Domain;
     using Fentevo.Models;
-    using Fentevo.Rest.Shared.Protocols;
     using Fentevo.Rest.Shared.Responses;
-    using Fentevo.Rest.Shared.Sessions;
     using System.Runtime.Serialization;
 
     /// <summary>

@@ -3,9 +3,7 @@ namespace Fentevo.Rest.Services.Places
     using System.Runtime.Serialization;
     using System.Xml.Serialization;
 
-    using Fentevo.Rest.Shared.Protocols;
     using Fentevo.Rest.Shared.Responses;
-    using Fentevo.Rest.Shared.Sessions;
 
     /// <summary>
     /// Request message for Fentevo.LCD, for confirm alarm log without keypad in

@@ -2,7 +2,6 @@ namespace Fentevo.Rest.Services.Places
 {
     using System.Xml.Serialization;
 
-    using Fentevo.Rest.Shared.Protocols;
     using Fentevo.Rest.Shared.Responses;
 
     /// <summary>

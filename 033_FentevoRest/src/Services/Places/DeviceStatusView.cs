@@ -4,9 +4,7 @@ namespace Fentevo.Rest.Services.Places
     using System.Runtime.Serialization;
 
     using Fentevo.Domain;
-    using Fentevo.Rest.Shared.Protocols;
     using Fentevo.Rest.Shared.Responses;
-    using Fentevo.Rest.Shared.Sessions;
 
     /// <summary>
     /// Message describes API request for device status view.

@@ -2,9 +2,7 @@ using System.Runtime.Serialization;
 using System.Xml.Serialization;
 
 using Fentevo.Domain;
-using Fentevo.Rest.Shared.Protocols;
 using Fentevo.Rest.Shared.Responses;
-using Fentevo.Rest.Shared.Sessions;
 
 namespace Fentevo.Rest.Services.Places
 {

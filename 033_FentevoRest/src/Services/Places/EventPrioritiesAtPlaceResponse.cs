@@ -4,7 +4,6 @@ namespace Fentevo.Rest.Services.Places
     using System.Xml.Serialization;
 
     using Fentevo.Domain;
-    using Fentevo.Rest.Shared.Protocols;
     using Fentevo.Rest.Shared.Responses;
 
     /// <summary>

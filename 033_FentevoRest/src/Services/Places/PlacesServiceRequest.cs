@@ -6,9 +6,7 @@ namespace Fentevo.Rest.Services.Places
 
     using Fentevo.Domain;
     using Fentevo.Domain.Lunch;
-    using Fentevo.Rest.Shared.Protocols;
     using Fentevo.Rest.Shared.Responses;
-    using Fentevo.Rest.Shared.Sessions;
 
     /// <summary>
     /// Message describes API request for GetPlaces and SavePlace

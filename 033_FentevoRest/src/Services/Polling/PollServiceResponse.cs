@@ -7,7 +7,6 @@ namespace Fentevo.Rest.Services.Polling
 
     using Fentevo.Domain;
     using Fentevo.Models;
-    using Fentevo.Rest.Shared.Protocols;
     using Fentevo.Rest.Shared.Responses;
 
     using PelmeRia.Manager;

@@ -2,7 +2,6 @@ using System.Xml.Serialization;
 using Fentevo.Domain;
 using Fentevo.Domain.TA;
 using Fentevo.Rest.Shared.Responses;
-using Fentevo.DomainMapper.Common;
 
 namespace Fentevo.Rest.Services.Statistics
 {

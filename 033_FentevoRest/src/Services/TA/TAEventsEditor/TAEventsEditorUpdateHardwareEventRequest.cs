@@ -7,7 +7,6 @@ using PelmeRia;
 using System;
 using System.Xml.Serialization;
 using Fentevo.Application.TA.DataTypes;
-using Fentevo.Domain.Hardware;
 using Fentevo.Rest.Services.TA;
 
 namespace Fentevo.Rest.Services.TA.TAEventsEditor;
