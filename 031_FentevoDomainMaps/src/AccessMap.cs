@@ -237,7 +237,7 @@ namespace Fentevo.DomainMaps
     /// e.g. 'where a.Id = @Id and Title = @Title'</param>
     /// <param name="dbParams">The list of parameters passed to the query and used by the where clause.
     /// Pass null when not in use.</param>                                        
-    public static List<Domain.Access> SelectAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+    public static List<Domain.Access> SelectAllWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
     {
       // Limit 0 and offset 0 mean the whole result, with no paging.
       return SlicedSelectAllWhere(sqlWhere, dbParams, 0, 0);
@@ -450,7 +450,7 @@ namespace Fentevo.DomainMaps
     /// <param name="dbParams">The list of parameters passed to the query and used by the where clause.
     /// Pass null when not in use.</param>
     /// <returns>The number of rows affected.</returns>
-    public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+    public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
     {
       sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
       // The row is removed physically, so an empty filter clause applies the delete to every row

@@ -205,7 +205,7 @@ namespace Fentevo.DomainMaps
         /// </summary>
         /// <param name="sqlWhere">The WHERE parameter of the sql statement we want to execute.</param>
         /// <returns>An collection of AccessesCollection instances.</returns>
-        public static List<AccessesCollection> SelectAllWhere(string sqlWhere,List<DbMapParameter> dbParams)
+        public static List<AccessesCollection> SelectAllWhere(string sqlWhere,List<DbMapParameter> dbParams = null)
         {
             // Passes 0 for both limit and offset, the same pair the other unsliced wrappers use.
             return SlicedSelectAllWhere(sqlWhere,dbParams,0, 0);
@@ -317,7 +317,7 @@ namespace Fentevo.DomainMaps
         /// </summary>
         /// <param name="sqlWhere">Where parameters of sql statement that we want to execute.</param>
         /// <returns></returns>
-        public static int Count(string sqlWhere, List<DbMapParameter> dbParams)
+        public static int Count(string sqlWhere, List<DbMapParameter> dbParams = null)
         {
             sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
             // Counts every matching row, including soft-deleted ones, unless the caller's clause

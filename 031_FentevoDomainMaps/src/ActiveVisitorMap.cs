@@ -171,7 +171,7 @@ namespace Fentevo.DomainMaps
 			}
         }
 
-		public static List<ActiveVisitor> SelectAllWhere(string sqlWhere, List<DbMapParameter>? dbParams)
+		public static List<ActiveVisitor> SelectAllWhere(string sqlWhere, List<DbMapParameter>? dbParams = null)
 		{
 			// Passes 0 for both limit and offset. What that pair produces is decided by
 			// AddOffsetLimitClauses.
@@ -261,7 +261,7 @@ namespace Fentevo.DomainMaps
 			}
 		}
 
-		public static ActiveVisitor? SelectOneWhere(string sqlWhere, List<DbMapParameter>? dbParams)
+		public static ActiveVisitor? SelectOneWhere(string sqlWhere, List<DbMapParameter>? dbParams = null)
 		{
 			// Asks for a slice of limit 1 at offset 0. Which row comes back depends on any
 			// ordering in sqlWhere.
@@ -276,7 +276,7 @@ namespace Fentevo.DomainMaps
 		/// Counts rows matching the same where clause form the select methods accept. An empty
 		/// clause counts the whole table.
 		/// </summary>
-		public static int Count(string sqlWhere, List<DbMapParameter>? dbParams)
+		public static int Count(string sqlWhere, List<DbMapParameter>? dbParams = null)
 		{
 			sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
 

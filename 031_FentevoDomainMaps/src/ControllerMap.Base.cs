@@ -271,7 +271,7 @@ namespace Fentevo.DomainMaps
             else return null;
         }
 
-        public static int Count(string sqlWhere, List<DbMapParameter>? dbParams)
+        public static int Count(string sqlWhere, List<DbMapParameter>? dbParams = null)
         {
             sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
 

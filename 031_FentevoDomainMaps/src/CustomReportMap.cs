@@ -263,7 +263,7 @@ namespace Fentevo.DomainMaps
 			else return null;
 		}
 
-		public static int Count(string sqlWhere, List<DbMapParameter> dbParams)
+		public static int Count(string sqlWhere, List<DbMapParameter> dbParams = null)
 		{
 			sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
 			string sql = "SELECT count(*) FROM " + DBManager.IQC + TableName + DBManager.IQC + " " + sqlWhere;

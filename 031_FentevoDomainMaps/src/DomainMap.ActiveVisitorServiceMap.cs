@@ -197,7 +197,7 @@ namespace Fentevo.DomainMaps
 		/// <param name="sqlWhere"></param>
 		/// <param name="dbParams"></param>
 		/// <returns></returns>
-		public static List<ActiveVisitorService> SelectAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+		public static List<ActiveVisitorService> SelectAllWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
 		{
 			return SlicedSelectAllWhere(sqlWhere, dbParams, 0, 0);
 		}

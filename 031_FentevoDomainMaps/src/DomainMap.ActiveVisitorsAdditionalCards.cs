@@ -220,7 +220,7 @@ namespace Fentevo.DomainMaps
         /// <param name="sqlWhere"></param>
         /// <param name="dbParams"></param>
         /// <returns></returns>
-        public static List<ActiveVisitorsAdditionalCards> SelectAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+        public static List<ActiveVisitorsAdditionalCards> SelectAllWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
         {
             // Limit and offset of 0 are passed on to AddOffsetLimitClauses; every row is expected
             // back for them.

@@ -278,7 +278,7 @@ namespace Fentevo.DomainMaps
                 return null;
         }
 
-        public static int Count(string sqlWhere, List<DbMapParameter> dbParams)
+        public static int Count(string sqlWhere, List<DbMapParameter> dbParams = null)
         {
             sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
 

@@ -326,7 +326,7 @@ public class Macro2Map
     }
 
 
-    public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+    public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
     {
         // The where clause is prepared the same way as in Count and the select methods, so the
         // same clause and parameters delete exactly the rows they would count.

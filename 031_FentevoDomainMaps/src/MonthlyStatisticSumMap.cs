@@ -202,7 +202,7 @@ namespace Fentevo.DomainMaps
 		/// Selects from the DB and parses it to a domain class.
 		/// </summary>
 		/// <returns>List of MonthlyStatisticSum objects</returns>
-		public static List<MonthlyStatisticSum> SelectAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+		public static List<MonthlyStatisticSum> SelectAllWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
 		{
 			// A limit and offset of 0 go to AddOffsetLimitClauses, which handles what 0 means
 			// there.
@@ -298,7 +298,7 @@ namespace Fentevo.DomainMaps
 		/// Selects from the DB and parses it to a domain class.
 		/// </summary>
 		/// <returns>MonthlyStatisticSum</returns>
-		public static MonthlyStatisticSum SelectOneWhere(string sqlWhere, List<DbMapParameter> dbParams)
+		public static MonthlyStatisticSum SelectOneWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
 		{
 			// A limit of 1 at offset 0 returns the first matching row. Which row that is depends
 			// on any ORDER BY in sqlWhere.

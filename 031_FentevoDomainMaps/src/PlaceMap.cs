@@ -210,7 +210,7 @@ namespace Fentevo.DomainMaps
         /// <summary>
         /// Unpaged form of SlicedSelectAllWhere. It passes 0 for both limit and offset.
         /// </summary>
-        public static List<Place> SelectAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+        public static List<Place> SelectAllWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
         {
             return SlicedSelectAllWhere(sqlWhere, dbParams, 0, 0);
         }

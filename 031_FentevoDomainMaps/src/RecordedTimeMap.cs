@@ -198,7 +198,7 @@ public class RecordedTimeMap
     /// </summary>
     /// <param name="sqlWhere">Query used to filter the results.</param><param name="dbParams">Parameters for above query. Can be null for no parameters</param>
     /// <returns>A list with instances of the <see cref="RecordedTime">RecordedTime</see> class</returns>
-    public static List<RecordedTime> SelectAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+    public static List<RecordedTime> SelectAllWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
     {
         return SlicedSelectAllWhere(sqlWhere, dbParams, 0, 0);
     }

@@ -179,7 +179,7 @@ namespace Fentevo.DomainMaps
         /// <param name="sqlWhere">SQL WHERE clause contains all clauses after the "FROM xxx WHERE", e.g PK_id = @id</param>
         /// <param name="dbParams">Parameters for the where clause, in in the above example - [new DbMapParameter("id", System.Data.DbType.Int32, 355)]</param>
         /// <returns></returns>
-        public static List<Domain.TA.Shift> SelectAllWhere(string sqlWhere, List<DbMapParameter>? dbParams)
+        public static List<Domain.TA.Shift> SelectAllWhere(string sqlWhere, List<DbMapParameter>? dbParams = null)
         {
             return SlicedSelectAllWhere(sqlWhere, dbParams);
         }
@@ -326,7 +326,7 @@ namespace Fentevo.DomainMaps
         /// <param name="sqlWhere">SQL WHERE clause contains all clauses after the "FROM xxx WHERE", e.g PK_id = @id</param>
         /// <param name="dbParams">Parameters for the where clause, in in the above example - [new DbMapParameter("id", System.Data.DbType.Int32, 355)]</param>
         /// <returns></returns>
-        public static int Count(string sqlWhere, List<DbMapParameter>? dbParams)
+        public static int Count(string sqlWhere, List<DbMapParameter>? dbParams = null)
         {
             sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
 
@@ -390,7 +390,7 @@ namespace Fentevo.DomainMaps
         /// <param name="sqlWhere">SQL WHERE clause contains all clauses after the "FROM xxx WHERE", e.g PK_id = @id</param>
         /// <param name="dbParams">Parameters for the where clause, in in the above example - [new DbMapParameter("id", System.Data.DbType.Int32, 355)]</param>
         /// <returns></returns>
-        public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter>? dbParams)
+        public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter>? dbParams = null)
         {
             // An empty clause leaves the DELETE without a condition, which removes every shift.
             sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);

@@ -170,7 +170,7 @@ public class ShiftScheduleMap
         }
     }
 
-    public static List<ShiftSchedule> SelectAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+    public static List<ShiftSchedule> SelectAllWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
     {
         return SlicedSelectAllWhere(sqlWhere, dbParams, 0, 0);
     }
@@ -279,7 +279,7 @@ public class ShiftScheduleMap
     }
 
 
-    public static int Count(string sqlWhere, List<DbMapParameter> dbParams)
+    public static int Count(string sqlWhere, List<DbMapParameter> dbParams = null)
     {
         sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
 
@@ -331,7 +331,7 @@ public class ShiftScheduleMap
     /// An empty or null filter may become no WHERE clause at all, depending on PrepareWhereClause,
     /// and then every row in the table is deleted.
     /// </summary>
-    public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+    public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
     {
         sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
 

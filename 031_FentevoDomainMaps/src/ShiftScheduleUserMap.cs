@@ -156,7 +156,7 @@ public class ShiftScheduleUserMap
         }
     }
 
-    public static List<ShiftScheduleUser> SelectAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+    public static List<ShiftScheduleUser> SelectAllWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
     {
         return SlicedSelectAllWhere(sqlWhere, dbParams, 0, 0);
     }
@@ -314,7 +314,7 @@ public class ShiftScheduleUserMap
     /// <summary>
     /// Whether an empty filter deletes every row depends on how PrepareWhereClause handles it.
     /// </summary>
-    public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+    public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
     {
         sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
 

@@ -237,7 +237,7 @@ namespace Fentevo.DomainMaps
         /// Asks for one row through the paged path, then returns the first result or null when
         /// nothing matches.
         /// </summary>
-        public static StatisticConfirmationData SelectOneWhere(string sqlWhere, List<DbMapParameter> dbParams)
+        public static StatisticConfirmationData SelectOneWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
         {
             List<StatisticConfirmationData> objs = SlicedSelectAllWhere(sqlWhere, dbParams, 1, 0);
             if (objs != null && objs.Count > 0)
@@ -298,7 +298,7 @@ namespace Fentevo.DomainMaps
         /// <summary>
         /// A clause that reduces to nothing after preparation deletes every row in the table.
         /// </summary>
-        public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+        public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
         {
             sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
 

@@ -316,7 +316,7 @@ namespace Fentevo.DomainMaps
         /// row in the table. The return value is the number of rows affected as reported by the
         /// provider.
         /// </summary>
-        public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+        public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
         {
             sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
             string sql =

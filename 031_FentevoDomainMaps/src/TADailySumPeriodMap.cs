@@ -315,7 +315,7 @@ namespace Fentevo.DomainMaps
         /// <summary>
         /// An empty where clause after preparation would delete every row in the table.
         /// </summary>
-        public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+        public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
         {
             sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
             string sql = "DELETE FROM " + DBManager.IQC + TableName + DBManager.IQC + " " + sqlWhere;

@@ -324,7 +324,7 @@ public class TaCorrectionDetailMap
 	/// </summary>
 	/// <param name="sqlWhere"></param>
 	/// <param name="dbParams"></param>
-	public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+	public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
 	{
 		sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
 		// An empty filter deletes every row in the table. The return value is the number of

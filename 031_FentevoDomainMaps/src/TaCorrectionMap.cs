@@ -343,7 +343,7 @@ namespace Fentevo.DomainMaps
         }
 
         // Deletes every row matched by the prepared clause and returns how many were removed.
-        public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+        public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
         {
             sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
             string sql =

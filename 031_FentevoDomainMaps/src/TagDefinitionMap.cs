@@ -217,7 +217,7 @@ namespace Fentevo.DomainMaps
 		/// </summary>
 		/// <param name="where">Where clause without 'where'. Can contains offset and limit clauses (use <c>DBManager.dbHelper.AddOffsetLimitClauses(sql, limit, offset);</c> or sliced version).</param>
 		/// <param name="dbParams">Parameters for query. Can use with DBManager.dbHelper.PrepareWhereClause(sqlWhere);.</param>
-		public static List<TagDefinition> SelectAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+		public static List<TagDefinition> SelectAllWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
 		{
 			return SlicedSelectAllWhere(sqlWhere, dbParams, 0, 0);
 		}

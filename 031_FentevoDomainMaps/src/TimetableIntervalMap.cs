@@ -205,7 +205,7 @@ namespace Fentevo.DomainMaps
         /// </summary>
         /// <param name="sqlWhere">The WHERE parameter of the sql statement we want to execute.</param>
         /// <returns>An collection of TimetableInterval instances.</returns>
-        public static List<TimetableInterval> SelectAllWhere(string sqlWhere,List<DbMapParameter> dbParams)
+        public static List<TimetableInterval> SelectAllWhere(string sqlWhere,List<DbMapParameter> dbParams = null)
         {
             // Passes 0 for both limit and offset, the same pair the other unsliced wrappers use.
             return SlicedSelectAllWhere(sqlWhere,dbParams,0, 0);
@@ -374,7 +374,7 @@ namespace Fentevo.DomainMaps
         /// </summary>
         /// <param name="sqlWhere">The WHERE parameter of the sql statement we want to execute.</param>
         /// <returns>The number of affected rows.</returns>
-        public static int DeleteAllWhere(string sqlWhere,List<DbMapParameter> dbParams)
+        public static int DeleteAllWhere(string sqlWhere,List<DbMapParameter> dbParams = null)
         {
             // Physically removes every matching row, including rows already flagged Deleted.
             sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);

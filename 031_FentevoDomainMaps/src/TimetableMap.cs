@@ -338,7 +338,7 @@ namespace Fentevo.DomainMaps
 		/// Returns recrods count specified by sqlWhere
 		/// </summary>
 		/// <returns>number of Timetable records matching search criteria</returns>
-		public static int Count(string sqlWhere,List<DbMapParameter>? dbParams)
+		public static int Count(string sqlWhere,List<DbMapParameter>? dbParams = null)
 		{
 			sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
 

@@ -348,7 +348,7 @@ namespace Fentevo.DomainMaps
         /// Every row that matches sqlWhere is removed, and the result is the number of affected
         /// rows. If the prepared clause selects everything, this empties the whole table.
         /// </summary>
-        public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+        public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
         {
             sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
 

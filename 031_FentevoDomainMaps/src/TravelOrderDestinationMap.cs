@@ -338,7 +338,7 @@ namespace Fentevo.DomainMaps
         /// Returns the number of rows removed. The WHERE text goes through PrepareWhereClause
         /// first, so the same clause format as Count and SlicedSelectAllWhere applies.
         /// </summary>
-        public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+        public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
         {
             sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
 

@@ -319,7 +319,7 @@ namespace Fentevo.DomainMaps
             }
         }
 
-        public static Int32 DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+        public static Int32 DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
         {
             // The clause is prepared the same way as in queries. An empty clause leaves no filter,
             // and every row of the table is deleted.

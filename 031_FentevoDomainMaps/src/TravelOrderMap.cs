@@ -198,7 +198,7 @@ namespace Fentevo.DomainMaps
         /// </summary>
         /// <param name="sqlWhere">The sql where clause</param>
         /// <param name="dbParams">The database parameters.</param>
-        public static List<TravelOrder> SelectAllWhere(string sqlWhere, List<DAL.DbMapParameter> dbParams)
+        public static List<TravelOrder> SelectAllWhere(string sqlWhere, List<DAL.DbMapParameter> dbParams = null)
             {
             // Limit and offset of 0 are handed to AddOffsetLimitClauses. What the query returns
             // for 0 depends on that helper.
@@ -382,7 +382,7 @@ namespace Fentevo.DomainMaps
         /// </summary>
         /// <param name="sqlWhere">The sql where clause</param>
         /// <param name="dbParams">The database parameters.</param>
-        public static int DeleteAllWhere(string sqlWhere, List<DAL.DbMapParameter> dbParams)
+        public static int DeleteAllWhere(string sqlWhere, List<DAL.DbMapParameter> dbParams = null)
             {
             // The helper's result is used as given. Whether an empty sqlWhere reaches the DELETE
             // unchanged, and so matches every row, depends on PrepareWhereClause.

@@ -168,7 +168,7 @@ namespace Fentevo.DomainMaps
             }
         }
 
-        public static List<UserAccessGroup> SelectAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+        public static List<UserAccessGroup> SelectAllWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
         {
             return SlicedSelectAllWhere(sqlWhere, dbParams, 0, 0);
         }
@@ -319,7 +319,7 @@ namespace Fentevo.DomainMaps
         /// An empty sqlWhere means no condition, so every link row may be removed unless
         /// PrepareWhereClause adds one.
         /// </summary>
-        public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+        public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
         {
             sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
             string sql =

@@ -287,7 +287,7 @@ namespace Fentevo.DomainMaps
         /// Counts soft-deleted rows too unless sqlWhere excludes them. Convert.ToInt32 absorbs
         /// providers that return count(*) as a 64-bit or decimal value.
         /// </summary>
-        public static Int32 Count(String sqlWhere, List<DbMapParameter> dbParams)
+        public static Int32 Count(String sqlWhere, List<DbMapParameter> dbParams = null)
         {
             sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
             var commandString = "SELECT count(*) FROM " + DBManager.IQC + TableName + DBManager.IQC + " " + sqlWhere;

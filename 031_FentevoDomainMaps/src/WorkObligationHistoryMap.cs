@@ -157,7 +157,7 @@ namespace Fentevo.DomainMaps
             }
         }
 
-        public static List<WorkObligationHistory> SelectAllWhere(String sqlWhere, List<DbMapParameter> dbParams)
+        public static List<WorkObligationHistory> SelectAllWhere(String sqlWhere, List<DbMapParameter> dbParams = null)
         {
             return SlicedSelectAllWhere(sqlWhere, dbParams, 0, 0);
         }
@@ -304,7 +304,7 @@ namespace Fentevo.DomainMaps
         /// <summary>
         /// Deletes every row when the prepared clause imposes no condition.
         /// </summary>
-        public static int DeleteAllWhere(String sqlWhere, List<DbMapParameter> dbParams)
+        public static int DeleteAllWhere(String sqlWhere, List<DbMapParameter> dbParams = null)
         {
             sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
             var commandString = "DELETE FROM " + DBManager.IQC + TableName + DBManager.IQC + " " + sqlWhere;

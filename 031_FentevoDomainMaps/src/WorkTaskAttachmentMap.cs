@@ -162,7 +162,7 @@ namespace Fentevo.DomainMaps
             return objWorkTaskAttachmentList;
         }
 
-        public static List<WorkTaskAttachment> SelectAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+        public static List<WorkTaskAttachment> SelectAllWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
         {
             // A limit and offset of 0 are passed here, and this method treats that as "no paging".
             return WorkTaskAttachmentMap.SlicedSelectAllWhere(sqlWhere, dbParams, 0, 0);
@@ -313,7 +313,7 @@ namespace Fentevo.DomainMaps
             return affectedRows;
         }
 
-        public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+        public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
         {
             // The fragment is not checked for emptiness, so an empty where clause deletes every
             // row in the table.

@@ -289,7 +289,7 @@ public class WorkTaskMap
             return null;
     }
 
-    public static int Count(string sqlWhere, List<DbMapParameter>? dbParams)
+    public static int Count(string sqlWhere, List<DbMapParameter>? dbParams = null)
     {
         sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
 

@@ -170,7 +170,7 @@ namespace Fentevo.DomainMaps
             }
         }
 
-        public static List<WorkTaskParticipant> SelectAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+        public static List<WorkTaskParticipant> SelectAllWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
         {
             return SlicedSelectAllWhere(sqlWhere, dbParams, 0, 0);
         }
@@ -315,7 +315,7 @@ namespace Fentevo.DomainMaps
         /// Removes every matching row and returns the number removed. The where text is taken from
         /// the caller, so this method does not limit how many rows it affects.
         /// </summary>
-        public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+        public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
         {
             sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
             

@@ -160,7 +160,7 @@ namespace Fentevo.DomainMaps
             }
         }
 
-        public static List<WorkTaskPartner> SelectAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+        public static List<WorkTaskPartner> SelectAllWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
         {
             return SlicedSelectAllWhere(sqlWhere, dbParams, 0, 0);
         }
@@ -299,7 +299,7 @@ namespace Fentevo.DomainMaps
         /// <summary>
         /// Deletes every row the caller's clause matches and returns the count.
         /// </summary>
-        public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+        public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
         {
             sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
             

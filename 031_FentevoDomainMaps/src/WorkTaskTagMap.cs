@@ -146,7 +146,7 @@ public partial class WorkTaskTagMap
         }
     }
 
-    public static List<WorkTaskTag> SelectAllWhere(string sqlWhere, List<Fentevo.DAL.DbMapParameter> dbParams)
+    public static List<WorkTaskTag> SelectAllWhere(string sqlWhere, List<Fentevo.DAL.DbMapParameter> dbParams = null)
     {
         // 0, 0 is the value pair used for the unsliced form of the query.
         return SlicedSelectAllWhere(sqlWhere, dbParams, 0, 0);
@@ -285,7 +285,7 @@ public partial class WorkTaskTagMap
         }
     }
 
-    public static int DeleteAllWhere(string sqlWhere, List<Fentevo.DAL.DbMapParameter> dbParams)
+    public static int DeleteAllWhere(string sqlWhere, List<Fentevo.DAL.DbMapParameter> dbParams = null)
     {
         sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
 

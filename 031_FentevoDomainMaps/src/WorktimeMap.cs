@@ -381,7 +381,7 @@ namespace Fentevo.DomainMaps
         /// Deletes every row matching the prepared sqlWhere and returns the number of rows removed.
         /// The number of rows affected depends entirely on the clause PrepareWhereClause returns.
         /// </summary>
-        public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+        public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
         {
             sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
             string prepCmd = "DELETE FROM " + DBManager.IQC + TableName + DBManager.IQC + " " + sqlWhere;

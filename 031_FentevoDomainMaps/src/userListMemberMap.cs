@@ -346,7 +346,7 @@ namespace Fentevo.DomainMaps
 		/// </summary>
 		/// <param name="sqlWhere">where clause</param>
 		/// <param name="DbParameter">SqlParameter parameter collection for the statement provided</param>
-		public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+		public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
 		{
 			sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
 
