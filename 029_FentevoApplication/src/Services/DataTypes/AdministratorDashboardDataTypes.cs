@@ -11,7 +11,7 @@ namespace Fentevo.Application.Services.DataTypes
     /// Name is derived from the enum member name when built from a type.
     /// </summary>
     [DataContract()]
-    public class AdminDashboardItem
+    public partial class AdminDashboardItem
     {
         public AdminDashboardItem() { }
         public AdminDashboardItem(AdminDashboardItemType type)
@@ -27,7 +27,7 @@ namespace Fentevo.Application.Services.DataTypes
     }
 
     [DataContract()]
-    public class AdminDashboardLicenseData
+    public partial class AdminDashboardLicenseData
     {
         [IgnoreDataMember]
         public DateTime ExpirationDate { get; set; }
@@ -58,7 +58,7 @@ namespace Fentevo.Application.Services.DataTypes
     /// The XML and data contract outputs therefore hold disjoint sets of fields.
     /// </summary>
     [DataContract()]
-    public class LicenseDataItem
+    public partial class LicenseDataItem
     {
         [DataMember()]
         [XmlIgnore]

@@ -12,7 +12,7 @@ namespace Fentevo.Application.TA.DataTypes
     /// and TADailySumSettings stay null until assigned, so check them before iterating.
     /// </summary>
     [XmlRoot("userattendancedata")]
-    public class UserAttendanceData
+    public partial class UserAttendanceData
     {
 
         /// <summary>

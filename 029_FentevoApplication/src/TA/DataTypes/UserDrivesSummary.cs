@@ -8,7 +8,7 @@ namespace Fentevo.Application.TA.DataTypes
     /// Drive routes are grouped by passage place. Count and Distance accumulate per place.
     /// </summary>
     [XmlRoot]
-    public class UserDrivesSummary
+    public partial class UserDrivesSummary
     {
         public UserDrivesSummary()
         {
@@ -61,7 +61,7 @@ namespace Fentevo.Application.TA.DataTypes
 
 
     [XmlRoot]
-    public class UserDriveRouteSummary
+    public partial class UserDriveRouteSummary
     {
         [XmlAttribute]
         public int PlaceId { get; set; }

@@ -9,7 +9,7 @@ namespace Fentevo.Application.TA.DataTypes
     /// Leave balances, saldo and transfer limits of one user for one Year.
     /// </summary>
     [XmlRoot("useryeardata")]
-    public class UserYearData
+    public partial class UserYearData
     {
         /// <summary>
         /// These explicit values match the defaults the type would get anyway. Fields not listed,

@@ -8,126 +8,23 @@ namespace Fentevo.Application.Services.DataTypes
     /// <summary>
     /// Only members marked DataMember take part in data-contract serialization.
     /// </summary>
-    [DataContract]
-    public class AdminDashboardItem
+    public partial class AdminDashboardItem
     {
-        public AdminDashboardItem()
-        {
-        }
-
-        /// <summary>
-        /// Name is taken from the enum member name, so renaming a member changes the name sent out.
-        /// </summary>
-        public AdminDashboardItem(AdminDashboardItemType type)
-        {
-            Type = type;
-            Name = type.ToString();
-        }
-
-        [DataMember]
-        public AdminDashboardItemType Type { get; set; }
-
-        [DataMember]
-        public string Name { get; set; }
     }
 
     /// <summary>
     /// ExpirationDate carries no DataMember, so it is not sent with this data contract.
     /// </summary>
-    [DataContract]
-    public class AdminDashboardLicenseData
+    public partial class AdminDashboardLicenseData
     {
-        /// <summary>
-        /// Used to calc How long limit is ValiId.
-        /// </summary>
-        public System.DateTime ExpirationDate { get; set; }
-
-        /// <summary>
-        /// If available upgrade is valid.
-        /// True if there is active license with left valid time of limit of upgrade. E.g Fentevo Plus is allovavle to 31-12-2025, then limit9 of free upgarde is VALID.
-        /// <br/>
-        /// True if there is license of core version without limit. Fentevo Core always give acces to free limit upgrde
-        /// </summary>
-        [DataMember]
-        public bool UpgradeValid { get; set; }
-
-
-        /// <summary>
-        /// List of items based on distinct aNums from licenses, e.g all license going to add 1024 items => ANum=1009 => after ReadLicense it is one
-        /// license item
-        /// </summary>
-        [DataMember]
-        public List<LicenseDataItem> LicenseItem { get; set; }
-
-        /// <summary>
-        /// LicenseItem is left null here, so readers must handle a missing list.
-        /// </summary>
-        public AdminDashboardLicenseData()
-        {
-        }
     }
 
 
     /// <summary>
     /// License data that is based on ANum, items are summed and license are added to items.
     /// </summary>
-    [DataContract]
-    public class LicenseDataItem
+    public partial class LicenseDataItem
     {
-        /// <summary>
-        /// XmlIgnore keeps this out of XML while DataMember keeps it in the data contract.
-        /// </summary>
-        [DataMember]
-        [XmlIgnore]
-        public string Name { get; set; }
-
-        /// <summary>
-        /// Data-contract only, like Name.
-        /// </summary>
-        [DataMember]
-        [XmlIgnore]
-        public bool Activated { get; set; }
-
-
-        /// <summary>
-        /// All licenses that have same ANum/Application (e.g all licenses that add 1024 items are located in one LicenseDataItem)
-        /// Max(ValidTo)
-        /// </summary>
-        [XmlIgnore]
-        public System.DateTime LicenseExpiration { get; set; }
-
-
-        #region Base members
-
-        /// <summary>
-        ///     Application Number
-        /// </summary>
-        [XmlElement("aNum")]
-        public int ANum { get; set; }
-
-        /// <summary>
-        ///     Application name.
-        /// </summary>
-        [XmlElement("appName")]
-        public string AppName { get; set; }
-
-        /// <summary>
-        ///     Version of the licfile
-        /// </summary>
-        [XmlElement("appType")]
-        public FentevoLicenseType AppType { get; set; }
-
-        /// <summary>
-        ///     License server url
-        /// </summary>
-        [XmlElement("url")]
-        public string Url { get; set; }
-
-        /// <summary>
-        ///     Number of items that wer added
-        /// </summary>
-        [XmlElement("itemsLimit")]
-        public int ItemsLimit { get; set; }
 
         #endregion Base members
     }
