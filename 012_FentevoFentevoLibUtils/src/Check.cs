@@ -12,6 +12,12 @@ namespace Fentevo.FentevoLib.Utils
 {
     public class Check
     {
+        /// <summary>
+        /// Base address of the licence server that online activations are posted to; the
+        /// "LicenseServerUrl" setting replaces it (CodeksConfigManager.Configure).
+        /// </summary>
+        public static string LicenseServerUrl { get; set; } = "http://csg.example:9091/codeksserialgen/licenses/";
+
         IMessageLog log;
 
         SettingsIO sIO;
@@ -260,9 +266,9 @@ namespace Fentevo.FentevoLib.Utils
             string stRes = "";
             try
             {
-                string url = "http://csg.example:9091/codeksserialgen/licenses/activatelicense";
+                string url = LicenseServerUrl + "activatelicense";
                 if (activationType == ActivationStatus.checkActivation)
-                    url = "http://csg.example:9091/codeksserialgen/licenses/checkactivatione";
+                    url = LicenseServerUrl + "checkactivatione";
                 HttpWebRequest httpWebRequest;
                 httpWebRequest = (HttpWebRequest)WebRequest.Create(new Uri(url));
                 httpWebRequest.Method = "POST";

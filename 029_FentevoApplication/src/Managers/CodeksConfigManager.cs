@@ -262,6 +262,7 @@ namespace Fentevo.Application.Managers
         {
             log.LogMessage(Message.Info, "Configure", isService.ToString(), "Configure");
 
+            Check.LicenseServerUrl = SettingsRepository.GetValue("LicenseServerUrl", Check.LicenseServerUrl);
             LoadLicenses();
 
             codeksDefaultLanguage = SettingsRepository.GetValue("DefaultLanguage", "en");
