@@ -1,3 +1,4 @@
+using FunctionType = Fentevo.Application.Managers.FunctionIds;
 using PelmeRia;
 using Fentevo.Application.Managers;
 using Fentevo.Application.MO.Transfer;

@@ -1,3 +1,4 @@
+using FunctionTypes = Fentevo.Application.Managers.FunctionIds;
 using Fentevo.Application.Repositories;
 using Fentevo.Domain;
 using Fentevo.FentevoLib.Logger;

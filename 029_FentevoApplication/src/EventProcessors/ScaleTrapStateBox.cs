@@ -1,3 +1,4 @@
+using Function = Fentevo.Application.Managers.FENVIROFunction;
 namespace Fentevo.Application.EventProcessors
 {
     using System;
