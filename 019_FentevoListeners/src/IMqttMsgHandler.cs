@@ -1,3 +1,4 @@
+using SessionStatus = Fentevo.Application.Managers.SessionStatus;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.Models.Cloud;
 

@@ -61,10 +61,10 @@ namespace Fentevo.Listeners
             {
                 switch (this.logLevel)
                 {
-                    case LogLevels.Info:
+                    case (int)LogLevels.Info:
                         Serilog.Log.Information(errorMessage);
                         break;
-                    case LogLevels.Debug:
+                    case (int)LogLevels.Debug:
                         Serilog.Log.Debug(errorMessage);
                         break;
                     default:
@@ -79,7 +79,7 @@ namespace Fentevo.Listeners
         /// </summary>
         /// <param name="messageInfo"></param>
         /// <returns>true if processed successfully</returns>
-        public async Task<bool> ProcessMessageAsync(MqttApplicationMessageReceivedEventArgs messageInfo)
+        public async Task<bool> ProcessMessageAsync(MqttMsgHandlerParameters messageInfo)
         {
             // The status callback runs on the thread pool before any parsing, so the hub is shown
             // as active even when the message turns out to be bad.
@@ -89,15 +89,14 @@ namespace Fentevo.Listeners
                 ShowSmartHubState?.Invoke(true);
             });
 
-            // Malformed JSON makes Deserialize throw rather than return null. Null comes back only
-            // for a literal JSON null payload.
-            CloudRequest? request = JsonSerializer.Deserialize<CloudRequest>(messageInfo.ApplicationMessage.ConvertPayloadToString());
+            // The listener has already read the payload as a CloudRequest.
+            CloudRequest? request = messageInfo.Request;
             if (request == null)
             {
                 var msg = "Unable to process request, bad request";
 
                 // Seri log
-                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, LogLevels.Debug, msg);
+                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, (int)LogLevels.Debug, msg);
 
                 log.LogMessage(Message.PARSING_SCAN_DATA_FAILED, msg, "", nameof(ProcessMessageAsync));
                 return false;
@@ -111,7 +110,7 @@ namespace Fentevo.Listeners
                 string msg = $"Unexpected message type: {request.MessageType.ToString()}, bad request";
 
                 // Seri log
-                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, LogLevels.Debug, msg);
+                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, (int)LogLevels.Debug, msg);
                 
                 log.LogMessage(Message.PARSING_SCAN_DATA_FAILED, msg, "", nameof(ProcessMessageAsync));
                 return false;
@@ -125,7 +124,7 @@ namespace Fentevo.Listeners
                 string msg = "Missing confirmation info, bad request";
 
                 // Seri log
-                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, LogLevels.Debug, msg);
+                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, (int)LogLevels.Debug, msg);
                 
                 log.LogMessage(Message.PARSING_SCAN_DATA_FAILED, msg, "", nameof(ProcessMessageAsync));
                 return false;
@@ -140,7 +139,7 @@ namespace Fentevo.Listeners
                     string msg = "Unable to remove confirmed waiting message from queue";
 
                     // Seri log
-                    SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, LogLevels.Debug, msg);
+                    SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, (int)LogLevels.Debug, msg);
 
                     log.LogMessage(Message.PARSING_SCAN_DATA_FAILED, msg, "", nameof(ProcessMessageAsync));
                 }
@@ -150,7 +149,7 @@ namespace Fentevo.Listeners
                 TimeSpan rtt = DateTime.Now - sentTime;
 
                 // Seri log
-                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, LogLevels.Info, "Receipt confirmation of message: " + confirmationInfo.ReceivedMessageId + " in " + rtt.TotalMilliseconds.ToString("F0") + " ms");
+                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, (int)LogLevels.Info, "Receipt confirmation of message: " + confirmationInfo.ReceivedMessageId + " in " + rtt.TotalMilliseconds.ToString("F0") + " ms");
             }
             else
             {
@@ -159,7 +158,7 @@ namespace Fentevo.Listeners
                 string msg = "Receipt confirmation of unexpected message: " + confirmationInfo.ReceivedMessageId;
 
                 // Seri log
-                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, LogLevels.Debug, msg);
+                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, (int)LogLevels.Debug, msg);
 
                 log.LogMessage(Message.PARSING_SCAN_DATA_FAILED, msg, "", nameof(ProcessMessageAsync));
             }
@@ -181,7 +180,7 @@ namespace Fentevo.Listeners
                 log.LogMessage(Message.MAINTENANCE_FAILED, msg, "", nameof(LogPublishedMessage));
 
                 // Seri log
-                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, LogLevels.Debug, msg);
+                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, (int)LogLevels.Debug, msg);
             }
         }
 

@@ -1,3 +1,4 @@
+using Fentevo.Application.Managers;
 using Fentevo.Domain;
 using Fentevo.FentevoLib.Logger;
 using System.Collections.Generic;

@@ -306,6 +306,9 @@ namespace Fentevo.Application.Managers
             isADFallbackEnabled = SettingsRepository.GetValue("ad_fallback_authentication", true);
             ADDomain = SettingsRepository.GetValue("codeks_service_domain", string.Empty);
             MandatoryEncryptionLogin = SettingsRepository.GetValue("MandatoryEncryptionLogin", false);
+            TwoFactorAuthenticationManager._2FAEnabledUsers = SettingsRepository.GetValue("2fa_login_enabled_users", false);
+            TwoFactorAuthenticationManager._2FAEnabledAdmins = SettingsRepository.GetValue("2fa_login_enabled_admins", false);
+            TwoFactorAuthenticationManager.setProviderType(SettingsRepository.GetValue("2fa_login_provider", (int)TwoFactorAuthenticationManager.ProviderType.Email));
             if (double.TryParse(SettingsRepository.GetValue("ClientSessionInactivityTimeout"), NumberStyles.Float, CultureInfo.InvariantCulture, out double timeoutMinutes) && timeoutMinutes > 0)
                 ClientSessionInactivityTimeout = TimeSpan.FromMinutes(timeoutMinutes);
 
@@ -470,7 +473,7 @@ namespace Fentevo.Application.Managers
         /// </summary>
         public static string MqttBrokerAddress = "mqtt.broker.example";
         public static int MqttBrokerPort = 8883;
-        public static string MqttPartnerId = string.Empty;
+        public static string MqttPartnerId = Constants.mqttPartnerId_Fentevo;
         public static string MqttTennantId = string.Empty;
         public static string MqttSystemId = string.Empty;
         public static string MqttClientId = string.Empty;
@@ -485,7 +488,7 @@ namespace Fentevo.Application.Managers
             isMqttListenerEnabled = SettingsRepository.GetValue("MqttListenerEnabled", false);
             MqttBrokerAddress = SettingsRepository.GetValue("MqttBrokerAddress", "mqtt.broker.example");
             MqttBrokerPort = SettingsRepository.GetValue("MqttBrokerPort", 8883);
-            MqttPartnerId = SettingsRepository.GetValue("MqttPartnerId", string.Empty);
+            MqttPartnerId = SettingsRepository.GetValue("MqttPartnerId", Constants.mqttPartnerId_Fentevo);
             MqttTennantId = SettingsRepository.GetValue("MqttTennantId", string.Empty);
             MqttSystemId = SettingsRepository.GetValue("MqttSystemId", SystemGUID);
             MqttClientId = SettingsRepository.GetValue("MqttClientId", string.Empty);

@@ -59,7 +59,7 @@ namespace Fentevo.Application.Managers
                 EventTime = now,
                 Notes = description,
                 ConfirmedByAdminId = adminId,
-                EventSource = EventSource.WebAppEditor,
+                EventSource = EventSource.CodeksService,
                 HasTZOffset = true,
                 UTCOffset = FentevoEvent.GetUTCOffset(CodeksConfigManager.DefaultTimeZone, now),
                 DSTDelta = FentevoEvent.GetDSTDelta(CodeksConfigManager.DefaultTimeZone, now),
@@ -105,7 +105,7 @@ namespace Fentevo.Application.Managers
                 HwEventType = fentevoEvent.HwEventType,
                 Notes = fentevoEvent.Description,
                 ConfirmedByAdminId = fentevoEvent.AdminId,
-                EventSource = EventSource.Controller,
+                EventSource = EventSource.Hardware,
             };
             hardwareEvent.OriginalControllerId = hardwareEvent.ControllerId;
             hardwareEvent.OriginalReader = hardwareEvent.Reader;
@@ -234,13 +234,13 @@ namespace Fentevo.Application.Managers
             DateTime from = hardwareEvent.EventTime.Date.AddDays(-2);
             DateTime to = hardwareEvent.EventTime.Date.AddDays(2);
             List<Permit> permits = PermitsRepository.GetPermits(new List<int> { user.Id }, from, to, false).FindAll(p => !p.IgnoreInTA && !p.Used);
-            List<OvertimeAnnounce> overtimeAnnounces = OvertimeAnnouncesRepository.GetOvertimeAnnounces(new List<int> { user.Id }, from, to, false).FindAll(oa => !oa.IgnoreInTA && !oa.Used);
+            List<OvertimeAnnounce> overtimeAnnounces = OvertimeAnnouncesRepository.GetOvertimeAnnounces(user.Id, from, to, false).FindAll(oa => !oa.IgnoreInTA);
 
             bool isTimeAttendance = user.IsTimeAttendance && place != null && place.isTimeAttendance && hardwareEvent.IsTimeAttendance;
             if (!isTimeAttendance)
                 return new EventContext(hardwareEvent, user, null, null, permits, overtimeAnnounces, 0, false, true, null, null, place);
 
-            TAUserStatus userStatus = TAUserStatusRepository.GetForUser(user.Id);
+            TAUserStatus userStatus = TAUserStatusRepository.GetForUser(user.Id, false);
             DateTime startDay = userStatus.StartDay > DateTime.MinValue ? userStatus.StartDay.Date : hardwareEvent.EventTime.Date;
             TAWorktimesNavigator navigator = new TAWorktimesNavigator(user.Id, startDay.AddDays(-1), hardwareEvent.EventTime.Date);
             int daySum = navigator.GetDayInterval(startDay).PresentSumTime;
@@ -362,7 +362,7 @@ namespace Fentevo.Application.Managers
                 ControllerId = controllerId,
                 EventId = eventId,
                 EventTime = now,
-                EventSource = EventSource.Controller,
+                EventSource = EventSource.CodeksService,
                 HasTZOffset = true,
                 UTCOffset = FentevoEvent.GetUTCOffset(CodeksConfigManager.DefaultTimeZone, now),
                 DSTDelta = FentevoEvent.GetDSTDelta(CodeksConfigManager.DefaultTimeZone, now),
