@@ -416,4 +416,15 @@ public enum Message
     DbHelperMSSQL_Table_Definition_Not_Match = DataError,
     DbHelperMSSQL_Column_Definition_Not_Match = DataWarn,
     DbHelperMSSQL_Table_Missing_Column = DataInfo,
+    // application core (029): codes its files name
+    OPERATION_FAILED = 500002,
+    INTERNAL_ERROR = 501002,
+    INTERNAL_WARNING = 502003,
+    OPERATION_INFO = 503004,
+    PROTOCOLAR_DISCONNECTION = 504003,
+    DEBUG3 = 505006,
+    FentevoManagerMessage = 506004,
+    CustomOrUnknownInfoMessage = 507004,
+    InvalidConfig = 508002,
+    InvalidArgument = 509002,
 }

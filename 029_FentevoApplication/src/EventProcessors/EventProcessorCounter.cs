@@ -5,7 +5,6 @@ using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Domain;
 using PelmeRia;
-using PelmeRia.FENVIRO.FENVIRO;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Definitions;

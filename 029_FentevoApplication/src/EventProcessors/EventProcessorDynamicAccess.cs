@@ -2,7 +2,6 @@ using System;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Domain;
-using PelmeRia.FENVIRO.FENVIRO;
 
 namespace Fentevo.Application.EventProcessors
 {

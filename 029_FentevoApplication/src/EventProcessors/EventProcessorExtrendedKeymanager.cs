@@ -1,17 +1,14 @@
 using FunctionType = Fentevo.Application.Managers.FunctionIds;
 using PelmeRia;
 using Fentevo.Application.Managers;
-using Fentevo.Application.MO.Transfer;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Logger;
-using Fentevo.Models.Plc.Fifo;
 using PelmeRia.Definitions;
 using Fentevo.Application.Repositories;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PelmeRia.ScreenKeypad;
 using Fentevo.Domain;
 using Fentevo.Models;
 using Fentevo.Models.Fifo;

@@ -4,7 +4,6 @@ using System.Collections.Concurrent;
 using System.Linq;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
-using Fentevo.Application.Repositories.Automatic;
 using Fentevo.Application.Repositories.TA;
 using PelmeRia;
 using Fentevo.Domain;

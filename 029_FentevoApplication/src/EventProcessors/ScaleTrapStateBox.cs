@@ -8,7 +8,6 @@ namespace Fentevo.Application.EventProcessors
     using System.Threading;
 
     using Fentevo.Application.Managers;
-    using Fentevo.Application.Management;
     using Fentevo.Application.Repositories;
     using Fentevo.Domain;
     using Fentevo.Domain.Shared;
@@ -71,7 +70,7 @@ namespace Fentevo.Application.EventProcessors
             if (freeGroup != null)
                 freePassageGroupName = freeGroup.Name;
             else
-                log.LogMessage(Message.EC.OPERATION_FAILED, "Unable to find free passage group as defined in settings. ScaleTrapFreepassGroup = " + freePassageGroupId.ToString());
+                log.LogMessage(Message.OPERATION_FAILED, "Unable to find free passage group as defined in settings. ScaleTrapFreepassGroup = " + freePassageGroupId.ToString());
 
 
             if (scaleTrapConfig.ContainsKey("ScaleTrapErrorMailRecipients"))
@@ -96,7 +95,7 @@ namespace Fentevo.Application.EventProcessors
 
             ResetTrapState();
 
-            log.LogMessage(Message.EC.GENERAL_INFORMATION, "Configure trap " + name, "", "ScaleTrapStateBox", null, 10);
+            log.LogMessage(Message.GENERAL_INFORMATION, "Configure trap " + name, "", "ScaleTrapStateBox", null, 10);
         }
 
         ~ScaleTrapStateBox()
@@ -113,7 +112,7 @@ namespace Fentevo.Application.EventProcessors
 
         internal bool ResetTrapState()
         {
-            log.LogMessage(Message.EC.GENERAL_INFORMATION, "Resetting trap: " + name, "", "ResetTrapState", null, 3);
+            log.LogMessage(Message.GENERAL_INFORMATION, "Resetting trap: " + name, "", "ResetTrapState", null, 3);
             SetTrapState(ScaleTrapStates.Waiting);
             SystemTraceRepository.SaveTraceMessage(SystemTraceAction.ScaleTrapReset, "", TrapId);
 
@@ -130,7 +129,7 @@ namespace Fentevo.Application.EventProcessors
 
         private void OnTrapStateTimeout(object? stateInfo)
         {
-            log.LogMessage(Message.EC.PROTOCOLAR_DISCONNECTION, "Trap timeout while " + this.state.ToString() + ". Timer info: " + stateInfo?.ToString(), "", "OnTrapStateTimeout");
+            log.LogMessage(Message.PROTOCOLAR_DISCONNECTION, "Trap timeout while " + this.state.ToString() + ". Timer info: " + stateInfo?.ToString(), "", "OnTrapStateTimeout");
 
             SystemTraceRepository.SaveTraceMessage(SystemTraceAction.ScaleTrapError, this.state.ToString(), TrapId);
 
@@ -156,24 +155,24 @@ namespace Fentevo.Application.EventProcessors
             {
                 if (lastOpenedPassage > 0)
                 {
-                    log.LogMessage(Message.EC.OPERATION_FAILED, "Error response from scale, system doesn't know if user is in. Open last used door to avoid leaving user in trap.", "", "OnErrorStateEntered");
+                    log.LogMessage(Message.OPERATION_FAILED, "Error response from scale, system doesn't know if user is in. Open last used door to avoid leaving user in trap.", "", "OnErrorStateEntered");
                     HardwareManager.Instance.ExecuteFunction(Function.UnlockPassage, this.lastOpenedPassage, 0, 0, 0);
                     SetTrapState(ScaleTrapStates.WaitOpenDoorInErrorHandling);
                 } else
                 {
-                    log.LogMessage(Message.EC.INTERNAL_ERROR, "Unknown last passage, scale communication error, unable to resolv");
+                    log.LogMessage(Message.INTERNAL_ERROR, "Unknown last passage, scale communication error, unable to resolv");
                 }
             }
             else if (weightResponse.Gross > 0.0m)
             {
                 if (lastOpenedPassage > 0)
                 {
-                    log.LogMessage(Message.EC.OPERATION_FAILED, "User present in trap: " + weightResponse.Gross.ToString() + "kg. Open last used door, for user to exit trap", "", "OnErrorStateEntered");
+                    log.LogMessage(Message.OPERATION_FAILED, "User present in trap: " + weightResponse.Gross.ToString() + "kg. Open last used door, for user to exit trap", "", "OnErrorStateEntered");
                     SetTrapState(ScaleTrapStates.WaitOpenDoorInErrorHandling);
                     HardwareManager.Instance.ExecuteFunction(Function.UnlockPassage, this.lastOpenedPassage, 0, 0, 0);
                 } else
                 {
-                    log.LogMessage(Message.EC.INTERNAL_ERROR, "User present in trap: " + weightResponse.Gross.ToString() + "kg.Unknown last passage, open all doors to release traped user");
+                    log.LogMessage(Message.INTERNAL_ERROR, "User present in trap: " + weightResponse.Gross.ToString() + "kg.Unknown last passage, open all doors to release traped user");
                     HardwareManager.Instance.ExecuteFunction(Function.UnlockPassage, this.innerPassageId, 0, 0, 0);
                     HardwareManager.Instance.ExecuteFunction(Function.UnlockPassage, this.publicPassageId, 0, 0, 0);
                 }
@@ -194,7 +193,7 @@ namespace Fentevo.Application.EventProcessors
 
         internal void ProcessEvent(EventContext eventContext)
         {
-            log.LogMessage(Message.EC.GENERAL_INFORMATION, "IN " + this.name + ", [" + eventContext.Event.EventId + "] " + eventContext.Event.EventName + " on " + eventContext.Event.PlaceName, "", "ProcessEvent", null, 10);
+            log.LogMessage(Message.GENERAL_INFORMATION, "IN " + this.name + ", [" + eventContext.Event.EventId + "] " + eventContext.Event.EventName + " on " + eventContext.Event.PlaceName, "", "ProcessEvent", null, 10);
             currentEventContext = eventContext;
 
             switch (state)
@@ -262,14 +261,14 @@ namespace Fentevo.Application.EventProcessors
             if ((newState == ScaleTrapStates.ErrorOccured) && (TrapErrorStates.Contains(state)))
             {
                 /* trap already in error or error recovery, don't set error state again */
-                log.LogMessage(Message.EC.GENERAL_INFORMATION, "Trap " + this.name + " already handling error. Requested: " + newState.ToString(), "", "SetTrapState", null, 3);
+                log.LogMessage(Message.GENERAL_INFORMATION, "Trap " + this.name + " already handling error. Requested: " + newState.ToString(), "", "SetTrapState", null, 3);
                 SetStateTimeoutTimer();
                 return;
             }
 
             ScaleTrapStates oldState = state;
             state = newState;
-            log.LogMessage(Message.EC.GENERAL_INFORMATION, "Trap state on: " + this.name + " set to " + newState.ToString() + " from " + oldState.ToString(), "", "SetTrapState", null, 3);
+            log.LogMessage(Message.GENERAL_INFORMATION, "Trap state on: " + this.name + " set to " + newState.ToString() + " from " + oldState.ToString(), "", "SetTrapState", null, 3);
             SystemTraceRepository.SaveTraceMessage(SystemTraceAction.ScaleTrapStateSetTo, newState.ToString(), TrapId);
 
 
@@ -293,14 +292,14 @@ namespace Fentevo.Application.EventProcessors
             {
                 if (this.stateTimeoutTimer != null)
                 {
-                    log.LogMessage(Message.EC.PROTOCOLAR_DISCONNECTION, "Clear state timer", "", "StopStateTimeoutTimer", null, 10);
+                    log.LogMessage(Message.PROTOCOLAR_DISCONNECTION, "Clear state timer", "", "StopStateTimeoutTimer", null, 10);
                     stateTimeoutTimer.Change(-1, -1);
                     stateTimeoutTimer.Dispose();
                 }
             }
             catch (ObjectDisposedException)
             {
-                log.LogMessage(Message.EC.PROTOCOLAR_DISCONNECTION, "State timer already disposed", "", "StopStateTimeoutTimer", null, 10);
+                log.LogMessage(Message.PROTOCOLAR_DISCONNECTION, "State timer already disposed", "", "StopStateTimeoutTimer", null, 10);
             }
             timerMutex.ReleaseMutex();
         }
@@ -314,7 +313,7 @@ namespace Fentevo.Application.EventProcessors
             {
                 string timerData = "Timer started: " + DateTime.Now.ToString("HH:mm:ss.fff");
                 this.stateTimeoutTimer = new Timer(OnTrapStateTimeout, timerData, stateTimeout, System.Threading.Timeout.Infinite);
-                log.LogMessage(Message.EC.PROTOCOLAR_DISCONNECTION, "Set state timer after " + stateTimeout.ToString(), "", "SetStateTimeoutTimer", null, 10);
+                log.LogMessage(Message.PROTOCOLAR_DISCONNECTION, "Set state timer after " + stateTimeout.ToString(), "", "SetStateTimeoutTimer", null, 10);
             }
             timerMutex.ReleaseMutex();
         }
@@ -327,16 +326,16 @@ namespace Fentevo.Application.EventProcessors
             {
                 /* something wrong with controllers state - user can be inside */
                 comment += ", possible user in trap";
-                log.LogMessage(Message.EC.OPERATION_FAILED, comment, "", "ProcessEventWhileInError");
+                log.LogMessage(Message.OPERATION_FAILED, comment, "", "ProcessEventWhileInError");
 
                 if (this.lastOpenedPassage > 0)
                 {
-                    log.LogMessage(Message.EC.OPERATION_FAILED, "Open last used door, for user to exit trap", "", "ProcessEventWhileInError");
+                    log.LogMessage(Message.OPERATION_FAILED, "Open last used door, for user to exit trap", "", "ProcessEventWhileInError");
                     HardwareManager.Instance.ExecuteFunction(Function.UnlockPassage, this.lastOpenedPassage, 0, 0, 0);
                 }
                 else
                 {
-                    log.LogMessage(Message.EC.INTERNAL_ERROR, "Unknown last passage, openning all doors");
+                    log.LogMessage(Message.INTERNAL_ERROR, "Unknown last passage, openning all doors");
                     HardwareManager.Instance.ExecuteFunction(Function.UnlockPassage, this.innerPassageId, 0, 0, 0);
                     HardwareManager.Instance.ExecuteFunction(Function.UnlockPassage, this.publicPassageId, 0, 0, 0);
                 }
@@ -345,7 +344,7 @@ namespace Fentevo.Application.EventProcessors
             }
 
             comment += ", ignoring event";
-            log.LogMessage(Message.EC.OPERATION_FAILED, comment);
+            log.LogMessage(Message.OPERATION_FAILED, comment);
             eventContext.Event.Notes = comment;
         }
 
@@ -359,7 +358,7 @@ namespace Fentevo.Application.EventProcessors
                     if (eventContext.Event.PlaceId != this.publicPassageId)
                     {
                         comment = "Unexpected " + eventId.ToString() + " place. Expected on " + this.publicPassageName;
-                        log.LogMessage(Message.EC.OPERATION_FAILED, comment);
+                        log.LogMessage(Message.OPERATION_FAILED, comment);
                         SetTrapState(ScaleTrapStates.ErrorOccured);
                         eventContext.Event.EventId = (int)PelmeRia.EventId.OperationFailed;
                         eventContext.Event.Notes = comment;
@@ -375,7 +374,7 @@ namespace Fentevo.Application.EventProcessors
                     if (eventContext.Event.PlaceId != this.securePassageId)
                     {
                         comment = "Unexpected " + eventId.ToString() + " place. Expected on " + this.securePassageName;
-                        log.LogMessage(Message.EC.OPERATION_FAILED, comment);
+                        log.LogMessage(Message.OPERATION_FAILED, comment);
                         SetTrapState(ScaleTrapStates.ErrorOccured);
                         eventContext.Event.EventId = (int)PelmeRia.EventId.OperationFailed;
                         eventContext.Event.Notes = comment;
@@ -393,14 +392,14 @@ namespace Fentevo.Application.EventProcessors
 
                         comment = "Unexpected event " + eventId.ToString() + ", somebody in trap, open public door";
                         eventContext.Event.Notes = comment;
-                        log.LogMessage(Message.EC.INTERNAL_ERROR, comment);
+                        log.LogMessage(Message.INTERNAL_ERROR, comment);
                         HardwareManager.Instance.ExecuteFunction(Function.UnlockPassage, this.publicPassageId, 0, 0, 0);
                         SetTrapState(ScaleTrapStates.WaitOpenDoorInErrorHandling);
                     } else
                     {
                         comment = "Unexpected event " + eventId.ToString() + ", wrong trap configuration. Ignoring event.";
                         eventContext.Event.Notes = comment;
-                        log.LogMessage(Message.EC.INTERNAL_ERROR, comment);
+                        log.LogMessage(Message.INTERNAL_ERROR, comment);
                     }
                     break;
                 case PelmeRia.EventId.CardRegistering:
@@ -408,18 +407,18 @@ namespace Fentevo.Application.EventProcessors
                     if (eventContext.Event.PlaceId != this.innerPassageId)
                     {
                         comment += ", resetting trap";
-                        log.LogMessage(Message.EC.OPERATION_FAILED, comment);
+                        log.LogMessage(Message.OPERATION_FAILED, comment);
                         ResetTrapState();
                     }else
                     {
                         if (this.lastOpenedPassage > 0)
                         {
-                            log.LogMessage(Message.EC.OPERATION_FAILED, "Open last used door, for user to exit trap", "", "ProcesEventWhileWaiting");
+                            log.LogMessage(Message.OPERATION_FAILED, "Open last used door, for user to exit trap", "", "ProcesEventWhileWaiting");
                             HardwareManager.Instance.ExecuteFunction(Function.UnlockPassage, this.lastOpenedPassage, 0, 0, 0);
                         }
                         else
                         {
-                            log.LogMessage(Message.EC.INTERNAL_ERROR, "Unknown last passage, openning all doors");
+                            log.LogMessage(Message.INTERNAL_ERROR, "Unknown last passage, openning all doors");
                             HardwareManager.Instance.ExecuteFunction(Function.UnlockPassage, this.innerPassageId, 0, 0, 0);
                             HardwareManager.Instance.ExecuteFunction(Function.UnlockPassage, this.publicPassageId, 0, 0, 0);
                         }
@@ -428,7 +427,7 @@ namespace Fentevo.Application.EventProcessors
                     }
                     break;
                 default:
-                    log.LogMessage(Message.EC.OPERATION_FAILED, "Unexpected event " + eventId.ToString(), "", "ProcesEventWhileWaiting");
+                    log.LogMessage(Message.OPERATION_FAILED, "Unexpected event " + eventId.ToString(), "", "ProcesEventWhileWaiting");
                     SetTrapState(ScaleTrapStates.ErrorOccured);
                     break;
             }
@@ -442,12 +441,12 @@ namespace Fentevo.Application.EventProcessors
                 case PelmeRia.EventId.DoorOpen: /* too early card register case */
                 case PelmeRia.EventId.DoorClose: /* too early card register case */
                 case PelmeRia.EventId.CardRegistering: /* too early card register case */
-                    log.LogMessage(Message.EC.OPERATION_FAILED, "Unexpected event " + eventId.ToString() + ", assume too early card register - ignore event.");
+                    log.LogMessage(Message.OPERATION_FAILED, "Unexpected event " + eventId.ToString() + ", assume too early card register - ignore event.");
                     break;
                 case PelmeRia.EventId.DoorSwitchOn:
                     if (eventContext.Event.PlaceId != this.publicPassageId){
                         string comment = "Unexpected " + eventId.ToString() + " place. Expected on " + this.publicPassageName;
-                        log.LogMessage(Message.EC.OPERATION_FAILED, comment);
+                        log.LogMessage(Message.OPERATION_FAILED, comment);
                         SetTrapState(ScaleTrapStates.ErrorOccured);
                         eventContext.Event.EventId = (int)PelmeRia.EventId.OperationFailed;
                         eventContext.Event.Notes = comment;
@@ -459,7 +458,7 @@ namespace Fentevo.Application.EventProcessors
                     }
                     break;
                 default:
-                    log.LogMessage(Message.EC.OPERATION_FAILED, "Unexpected event " + eventId.ToString());
+                    log.LogMessage(Message.OPERATION_FAILED, "Unexpected event " + eventId.ToString());
                     SetTrapState(ScaleTrapStates.ErrorOccured);
                     break;
             }
@@ -472,13 +471,13 @@ namespace Fentevo.Application.EventProcessors
             {
                 case PelmeRia.EventId.DoorOpenTooLong:
                     /* Door was closed to late...event logger may not work correctly for this sequence */
-                    log.LogMessage(Message.EC.OPERATION_FAILED, "Unexpected event " + eventId.ToString() + ", door closed to late - ignore event and wait for DoorSwitchOff");
+                    log.LogMessage(Message.OPERATION_FAILED, "Unexpected event " + eventId.ToString() + ", door closed to late - ignore event and wait for DoorSwitchOff");
                     break;
                 case PelmeRia.EventId.DoorSwitchOff:
                     if (eventContext.Event.PlaceId != this.publicPassageId)
                     {
                         string comment = "Unexpected " + eventId.ToString() + " place. Expected on " + this.publicPassageName;
-                        log.LogMessage(Message.EC.OPERATION_FAILED, comment);
+                        log.LogMessage(Message.OPERATION_FAILED, comment);
                         SetTrapState(ScaleTrapStates.ErrorOccured);
                         eventContext.Event.EventId = (int)PelmeRia.EventId.OperationFailed;
                         eventContext.Event.Notes = comment;
@@ -487,7 +486,7 @@ namespace Fentevo.Application.EventProcessors
                         /* Check if user of current trap traversing is a free pass through member. If yes pass her through trap without weight check */
                         if (this.freePassageGroupId > 0 && AccessGroupsRepository.IsUserMemberOfAccessGroup(this.passingUser.Id, this.freePassageGroupId, DateTime.Today))
                         {
-                            log.LogMessage(Message.EC.OPERATION_INFO, this.freePassageGroupName + " group member, open secure door without middle register");
+                            log.LogMessage(Message.OPERATION_INFO, this.freePassageGroupName + " group member, open secure door without middle register");
                             ScaleResponseReadWeight weightResponse = scaleManager.GetWeight();
                             eventContext.Event.Notes = freePassageGroupName + " group member, direct pass through trap. User weight: " + weightResponse.Gross.ToString();
                             HardwareManager.Instance.ExecuteFunction(Function.UnlockPassage, this.securePassageId, 0, eventContext.Event.ControllerId, 0);
@@ -502,10 +501,10 @@ namespace Fentevo.Application.EventProcessors
                     }
                     break;
                 case PelmeRia.EventId.CardRegistering: /* too early card register case */
-                    log.LogMessage(Message.EC.OPERATION_FAILED, "Unexpected event " + eventId.ToString() + ", assume too early card register inside trap - ignore event.");
+                    log.LogMessage(Message.OPERATION_FAILED, "Unexpected event " + eventId.ToString() + ", assume too early card register inside trap - ignore event.");
                     break;
                 default:
-                    log.LogMessage(Message.EC.OPERATION_FAILED, "Unexpected event " + eventId.ToString());
+                    log.LogMessage(Message.OPERATION_FAILED, "Unexpected event " + eventId.ToString());
                     SetTrapState(ScaleTrapStates.ErrorOccured);
                     break;
             }
@@ -529,7 +528,7 @@ namespace Fentevo.Application.EventProcessors
                     if (eventContext.Event.PlaceId != this.innerPassageId)
                     {
                         string comment = "Unexpected " + eventId.ToString() + " place. Expected on " + this.innerPassageName;
-                        log.LogMessage(Message.EC.OPERATION_FAILED, comment);
+                        log.LogMessage(Message.OPERATION_FAILED, comment);
                         SetTrapState(ScaleTrapStates.ErrorOccured);
                         eventContext.Event.EventId = (int)PelmeRia.EventId.OperationFailed;
                         eventContext.Event.Notes = comment;
@@ -540,7 +539,7 @@ namespace Fentevo.Application.EventProcessors
 
                     if (passingUser.Id != eventContext.User.Id)
                     {
-                        log.LogMessage(Message.EC.OPERATION_FAILED, "User on scale not the same as on trap public entry.");
+                        log.LogMessage(Message.OPERATION_FAILED, "User on scale not the same as on trap public entry.");
                         eventContext.Event.EventId = (int)PelmeRia.EventId.ScaleWeighingError;
                         eventContext.Event.Notes = "User on scale not the same as on trap public entry.";
                         HardwareManager.Instance.ExecuteFunction(Function.UnlockPassage, this.publicPassageId, 0, eventContext.Event.ControllerId, 0);
@@ -556,7 +555,7 @@ namespace Fentevo.Application.EventProcessors
 
                     if (detail == null || expectedWeight == 0.0m)
                     {
-                        log.LogMessage(Message.EC.OPERATION_FAILED, "Missing Users weight data");
+                        log.LogMessage(Message.OPERATION_FAILED, "Missing Users weight data");
                         eventContext.Event.EventId = (int)PelmeRia.EventId.ScaleWeighingError;
                         eventContext.Event.Notes = "Missing Users weight information";
                         HardwareManager.Instance.ExecuteFunction(Function.UnlockPassage, this.publicPassageId, 0, eventContext.Event.ControllerId, 0);
@@ -570,7 +569,7 @@ namespace Fentevo.Application.EventProcessors
                     ScaleResponseReadWeight scaleResponse = scaleManager.GetWeight();
                     if (!scaleResponse.IsSuccessfull)
                     {
-                        log.LogMessage(Message.EC.OPERATION_FAILED, "Unable to communicate with scale");
+                        log.LogMessage(Message.OPERATION_FAILED, "Unable to communicate with scale");
                         eventContext.Event.Notes = "Unable to communicate with scale";
                         passDespiteScaleError = (eventContext.Event.UserToken == lastUsedCard);
                     }
@@ -580,7 +579,7 @@ namespace Fentevo.Application.EventProcessors
 
                     if (!passDespiteScaleError && outOfTolerance)
                     {
-                        log.LogMessage(Message.EC.OPERATION_FAILED, "Users weight not in tolerance, got " + measuredWeight.ToString() + " expected " + expectedWeight.ToString());
+                        log.LogMessage(Message.OPERATION_FAILED, "Users weight not in tolerance, got " + measuredWeight.ToString() + " expected " + expectedWeight.ToString());
                         eventContext.Event.EventId = (int)PelmeRia.EventId.ScaleWeighingError;
                         eventContext.Event.Notes += " " + measuredWeight.ToString() + " kg";
                         HardwareManager.Instance.ExecuteFunction(Function.UnlockPassage, this.publicPassageId, 0, eventContext.Event.ControllerId, 0);
@@ -590,9 +589,9 @@ namespace Fentevo.Application.EventProcessors
                     }
 
                     if (passDespiteScaleError)
-                        log.LogMessage(Message.EC.INTERNAL_ERROR, "Failed to get weight from scale, allowed pass to secure anyway", "", "ProcesEventWhileEnteredForEntry", null, 3);
+                        log.LogMessage(Message.INTERNAL_ERROR, "Failed to get weight from scale, allowed pass to secure anyway", "", "ProcesEventWhileEnteredForEntry", null, 3);
                     else
-                        log.LogMessage(Message.EC.GENERAL_INFORMATION, "Users weight in tolerance, allowed pass to secure.");
+                        log.LogMessage(Message.GENERAL_INFORMATION, "Users weight in tolerance, allowed pass to secure.");
 
                     eventContext.Event.EventId = (int)PelmeRia.EventId.CardAllowingPass;
                     if (CodeksConfigManager.DebugLevel == 10)
@@ -606,10 +605,10 @@ namespace Fentevo.Application.EventProcessors
                         SendMailOnAllowedPassAfterScaleError();
                     break;
                 case PelmeRia.EventId.CardRegistering: /* too early card register case */
-                    log.LogMessage(Message.EC.OPERATION_FAILED, "Unexpected event " + eventId.ToString() + ", assume too early card register inside trap - ignore event.");
+                    log.LogMessage(Message.OPERATION_FAILED, "Unexpected event " + eventId.ToString() + ", assume too early card register inside trap - ignore event.");
                     break;
                 default:
-                    log.LogMessage(Message.EC.OPERATION_FAILED, "Unexpected event " + eventId.ToString());
+                    log.LogMessage(Message.OPERATION_FAILED, "Unexpected event " + eventId.ToString());
                     SetTrapState(ScaleTrapStates.ErrorOccured);
                     break;
             }
@@ -618,7 +617,7 @@ namespace Fentevo.Application.EventProcessors
         private void ProcesEventWhileWeightingForEntry(EventContext eventContext)
         {
             PelmeRia.EventId eventId = (PelmeRia.EventId)eventContext.Event.EventId;
-            log.LogMessage(Message.EC.OPERATION_FAILED, "Unexpected event " + eventId.ToString());
+            log.LogMessage(Message.OPERATION_FAILED, "Unexpected event " + eventId.ToString());
             SetTrapState(ScaleTrapStates.ErrorOccured);
         }
 
@@ -633,7 +632,7 @@ namespace Fentevo.Application.EventProcessors
                     if (eventContext.Event.PlaceId != this.securePassageId)
                     {
                         string comment = "Unexpected " + eventId.ToString() + " place. Expected on " + this.securePassageName;
-                        log.LogMessage(Message.EC.OPERATION_FAILED, comment);
+                        log.LogMessage(Message.OPERATION_FAILED, comment);
                         SetTrapState(ScaleTrapStates.ErrorOccured);
                         eventContext.Event.EventId = (int)PelmeRia.EventId.OperationFailed;
                         eventContext.Event.Notes = comment;
@@ -645,7 +644,7 @@ namespace Fentevo.Application.EventProcessors
                     }
                     break;
                 default:
-                    log.LogMessage(Message.EC.OPERATION_FAILED, "Unexpected event " + eventId.ToString());
+                    log.LogMessage(Message.OPERATION_FAILED, "Unexpected event " + eventId.ToString());
                     SetTrapState(ScaleTrapStates.ErrorOccured);
                     break;
             }
@@ -659,13 +658,13 @@ namespace Fentevo.Application.EventProcessors
             {
                 case PelmeRia.EventId.DoorOpenTooLong:
                     /* Door was closed to late...event logger may not work correctly for this sequence */
-                    log.LogMessage(Message.EC.OPERATION_FAILED, "Unexpected event " + eventId.ToString() + ", door closed to late - ignore event and wait for DoorSwitchOff");
+                    log.LogMessage(Message.OPERATION_FAILED, "Unexpected event " + eventId.ToString() + ", door closed to late - ignore event and wait for DoorSwitchOff");
                     break;
                 case PelmeRia.EventId.DoorSwitchOff:
                     if (eventContext.Event.PlaceId != this.securePassageId)
                     {
                         string comment = "Unexpected " + eventId.ToString() + " place. Expected on " + this.securePassageName;
-                        log.LogMessage(Message.EC.OPERATION_FAILED, comment);
+                        log.LogMessage(Message.OPERATION_FAILED, comment);
                         SetTrapState(ScaleTrapStates.ErrorOccured);
                         eventContext.Event.EventId = (int)PelmeRia.EventId.OperationFailed;
                         eventContext.Event.Notes = comment;
@@ -675,17 +674,17 @@ namespace Fentevo.Application.EventProcessors
                         ScaleResponseReadWeight weightResponse = scaleManager.GetWeight();
                         if (!weightResponse.IsSuccessfull)
                         {
-                            log.LogMessage(Message.EC.OPERATION_FAILED, "Unable to communicate with scale");
-                            log.LogMessage(Message.EC.OPERATION_FAILED, "Unable to check if trap is empty");
+                            log.LogMessage(Message.OPERATION_FAILED, "Unable to communicate with scale");
+                            log.LogMessage(Message.OPERATION_FAILED, "Unable to check if trap is empty");
                             eventContext.Event.Notes = "Unable to communicate with scale, can't check if trap is empty";
                         } else
                         {
                             decimal weight = weightResponse.Gross;
                             if (weight > 0.0m && weight <= this.userWeightTolerance)
-                                log.LogMessage(Message.EC.INTERNAL_WARNING, "Scale not empty after door close, but below tollerance. Expected empty scale.");
+                                log.LogMessage(Message.INTERNAL_WARNING, "Scale not empty after door close, but below tollerance. Expected empty scale.");
                             else if (weight > 0.0m && weight > this.userWeightTolerance)
                             {
-                                log.LogMessage(Message.EC.OPERATION_FAILED, "Scale not empty after door close. Reopen door to secure.");
+                                log.LogMessage(Message.OPERATION_FAILED, "Scale not empty after door close. Reopen door to secure.");
                                 HardwareManager.Instance.ExecuteFunction(Function.UnlockPassage, this.securePassageId, 0, eventContext.Event.ControllerId, 0);
                                 lastOpenedPassage = this.securePassageId;
                                 SetTrapState(ScaleTrapStates.WaitOpenSecureDoorForEntry);
@@ -696,10 +695,10 @@ namespace Fentevo.Application.EventProcessors
                     }
                     break;
                 case PelmeRia.EventId.CardRegistering: /* too early card register case */
-                    log.LogMessage(Message.EC.OPERATION_FAILED, "Unexpected event " + eventId.ToString() + ", assume too early card register - ignore event.");
+                    log.LogMessage(Message.OPERATION_FAILED, "Unexpected event " + eventId.ToString() + ", assume too early card register - ignore event.");
                     break;
                 default:
-                    log.LogMessage(Message.EC.OPERATION_FAILED, "Unexpected event " + eventId.ToString());
+                    log.LogMessage(Message.OPERATION_FAILED, "Unexpected event " + eventId.ToString());
                     SetTrapState(ScaleTrapStates.ErrorOccured);
                     break;
             }
@@ -712,7 +711,7 @@ namespace Fentevo.Application.EventProcessors
             switch (eventId)
             {
                 default:
-                    log.LogMessage(Message.EC.OPERATION_FAILED, "Unexpected event " + eventId.ToString() + ", ignore event...");
+                    log.LogMessage(Message.OPERATION_FAILED, "Unexpected event " + eventId.ToString() + ", ignore event...");
                     break;
             }
         }
@@ -725,13 +724,13 @@ namespace Fentevo.Application.EventProcessors
                 case PelmeRia.EventId.DoorOpen: /* too early card register case */
                 case PelmeRia.EventId.DoorClose: /* too early card register case */
                 case PelmeRia.EventId.CardRegistering: /* too early card register case */
-                    log.LogMessage(Message.EC.OPERATION_FAILED, "Unexpected event " + eventId.ToString() + ", assume too early card register - ignore event.");
+                    log.LogMessage(Message.OPERATION_FAILED, "Unexpected event " + eventId.ToString() + ", assume too early card register - ignore event.");
                     break;
                 case PelmeRia.EventId.DoorSwitchOn:
                     if (eventContext.Event.PlaceId != this.securePassageId)
                     {
                         string comment = "Unexpected " + eventId.ToString() + " place. Expected on " + this.securePassageName;
-                        log.LogMessage(Message.EC.OPERATION_FAILED, comment);
+                        log.LogMessage(Message.OPERATION_FAILED, comment);
                         SetTrapState(ScaleTrapStates.ErrorOccured);
                         eventContext.Event.EventId = (int)PelmeRia.EventId.OperationFailed;
                         eventContext.Event.Notes = comment;
@@ -744,7 +743,7 @@ namespace Fentevo.Application.EventProcessors
                     }
                     break;
                 default:
-                    log.LogMessage(Message.EC.OPERATION_FAILED, "Unexpected event " + eventId.ToString());
+                    log.LogMessage(Message.OPERATION_FAILED, "Unexpected event " + eventId.ToString());
                     SetTrapState(ScaleTrapStates.ErrorOccured);
                     break;
             }
@@ -759,7 +758,7 @@ namespace Fentevo.Application.EventProcessors
                     if (eventContext.Event.PlaceId != this.securePassageId)
                     {
                         string comment = "Unexpected " + eventId.ToString() + " place. Expected on " + this.securePassageName;
-                        log.LogMessage(Message.EC.OPERATION_FAILED, comment);
+                        log.LogMessage(Message.OPERATION_FAILED, comment);
                         SetTrapState(ScaleTrapStates.ErrorOccured);
                         eventContext.Event.EventId = (int)PelmeRia.EventId.OperationFailed;
                         eventContext.Event.Notes = comment;
@@ -768,7 +767,7 @@ namespace Fentevo.Application.EventProcessors
                         /* Check if user of current trap traversing is a free pass through member. If yes pass her through trap without weight check */
                         if (this.freePassageGroupId > 0 && AccessGroupsRepository.IsUserMemberOfAccessGroup(this.passingUser.Id, this.freePassageGroupId, DateTime.Today))
                         {
-                            log.LogMessage(Message.EC.OPERATION_INFO, this.freePassageGroupName + " group member, open secure door without middle register");
+                            log.LogMessage(Message.OPERATION_INFO, this.freePassageGroupName + " group member, open secure door without middle register");
                             ScaleResponseReadWeight weightResponse = scaleManager.GetWeight();
                             eventContext.Event.Notes = freePassageGroupName + " group member, direct pass through trap. User weight: " + weightResponse.Gross.ToString();
                             HardwareManager.Instance.ExecuteFunction(Function.UnlockPassage, this.publicPassageId, 0, eventContext.Event.ControllerId, 0);
@@ -783,10 +782,10 @@ namespace Fentevo.Application.EventProcessors
                     }
                     break;
                 case PelmeRia.EventId.CardRegistering: /* too early card register case */
-                    log.LogMessage(Message.EC.OPERATION_FAILED, "Unexpected event " + eventId.ToString() + ", assume too early card register inside trap - ignore event.");
+                    log.LogMessage(Message.OPERATION_FAILED, "Unexpected event " + eventId.ToString() + ", assume too early card register inside trap - ignore event.");
                     break;
                 default:
-                    log.LogMessage(Message.EC.OPERATION_FAILED, "Unexpected event " + eventId.ToString());
+                    log.LogMessage(Message.OPERATION_FAILED, "Unexpected event " + eventId.ToString());
                     SetTrapState(ScaleTrapStates.ErrorOccured);
                     break;
             }
@@ -810,7 +809,7 @@ namespace Fentevo.Application.EventProcessors
                     if (eventContext.Event.PlaceId != this.innerPassageId)
                     {
                         string comment = "Unexpected " + eventId.ToString() + " place. Expected on " + this.innerPassageName + ". Ignoring event.";
-                        log.LogMessage(Message.EC.OPERATION_FAILED, comment);
+                        log.LogMessage(Message.OPERATION_FAILED, comment);
                         eventContext.Event.EventId = (int)PelmeRia.EventId.OperationFailed;
                         eventContext.Event.Notes = comment;
                     }else
@@ -819,7 +818,7 @@ namespace Fentevo.Application.EventProcessors
 
                         if (passingUser.Id != eventContext.User.Id)
                         {
-                            log.LogMessage(Message.EC.OPERATION_FAILED, "User on scale not the same as on trap secure entry.");
+                            log.LogMessage(Message.OPERATION_FAILED, "User on scale not the same as on trap secure entry.");
                             eventContext.Event.EventId = (int)PelmeRia.EventId.ScaleWeighingError;
                             eventContext.Event.Notes = "User on scale not the same as on trap secure entry.";
                             HardwareManager.Instance.ExecuteFunction(Function.UnlockPassage, this.securePassageId, 0, eventContext.Event.ControllerId, 0);
@@ -839,7 +838,7 @@ namespace Fentevo.Application.EventProcessors
 
                             if (u == null || userWeight == 0.0m)
                             {
-                                log.LogMessage(Message.EC.OPERATION_FAILED, "Missing Users weight data");
+                                log.LogMessage(Message.OPERATION_FAILED, "Missing Users weight data");
                                 eventContext.Event.EventId = (int)PelmeRia.EventId.ScaleWeighingError;
                                 eventContext.Event.Notes = "Missing users weight information.";
                                 HardwareManager.Instance.ExecuteFunction(Function.UnlockPassage, this.securePassageId, 0, eventContext.Event.ControllerId, 0);
@@ -852,7 +851,7 @@ namespace Fentevo.Application.EventProcessors
                                 ScaleResponseReadWeight weightResponse = scaleManager.GetWeight();
                                 if (!weightResponse.IsSuccessfull)
                                 {
-                                    log.LogMessage(Message.EC.OPERATION_FAILED, "Unable to communicate with scale");
+                                    log.LogMessage(Message.OPERATION_FAILED, "Unable to communicate with scale");
                                     eventContext.Event.Notes = "Unable to communicate with scale";
                                     if (eventContext.Event.UserToken == lastUsedCard)
                                     {
@@ -863,7 +862,7 @@ namespace Fentevo.Application.EventProcessors
                                 decimal weight = weightResponse.Gross;
                                 if ( !isLastCardUse && ((weight == 0.0m) || (weight < (userWeight - this.userWeightTolerance)) || (weight > (userWeight + this.userWeightTolerance))))
                                 {
-                                    log.LogMessage(Message.EC.OPERATION_FAILED, "Users weight not in tolerance, got " + weight.ToString() + " expected " + userWeight.ToString());
+                                    log.LogMessage(Message.OPERATION_FAILED, "Users weight not in tolerance, got " + weight.ToString() + " expected " + userWeight.ToString());
                                     eventContext.Event.EventId = (int)PelmeRia.EventId.ScaleWeighingError;
                                     if (!isLastCardUse)
                                     {
@@ -876,10 +875,10 @@ namespace Fentevo.Application.EventProcessors
                                 {
                                     if (!isLastCardUse)
                                     {
-                                        log.LogMessage(Message.EC.GENERAL_INFORMATION, "Users weight in tolerance, allowed pass to public.");
+                                        log.LogMessage(Message.GENERAL_INFORMATION, "Users weight in tolerance, allowed pass to public.");
                                     }else
                                     {
-                                        log.LogMessage(Message.EC.INTERNAL_ERROR, "Failed to get weight from scale, allowed pass to public anyway", "", "ProcesEventWhileEnteredForExit", null, 3);
+                                        log.LogMessage(Message.INTERNAL_ERROR, "Failed to get weight from scale, allowed pass to public anyway", "", "ProcesEventWhileEnteredForExit", null, 3);
                                     }
 
                                     eventContext.Event.EventId = (int)PelmeRia.EventId.CardAllowingPass;
@@ -900,10 +899,10 @@ namespace Fentevo.Application.EventProcessors
                     }
                     break;
                 case PelmeRia.EventId.CardRegistering: /* too early card register case */
-                    log.LogMessage(Message.EC.OPERATION_FAILED, "Unexpected event " + eventId.ToString() + ", assume too early card register - ignore event.");
+                    log.LogMessage(Message.OPERATION_FAILED, "Unexpected event " + eventId.ToString() + ", assume too early card register - ignore event.");
                     break;
                 default:
-                    log.LogMessage(Message.EC.OPERATION_FAILED, "Unexpected event " + eventId.ToString());
+                    log.LogMessage(Message.OPERATION_FAILED, "Unexpected event " + eventId.ToString());
                     SetTrapState(ScaleTrapStates.ErrorOccured);
                     break;
             }
@@ -915,7 +914,7 @@ namespace Fentevo.Application.EventProcessors
             switch (eventId)
             {
                 default:
-                    log.LogMessage(Message.EC.OPERATION_FAILED, "Unexpected event " + eventId.ToString());
+                    log.LogMessage(Message.OPERATION_FAILED, "Unexpected event " + eventId.ToString());
                     SetTrapState(ScaleTrapStates.ErrorOccured);
                     break;
             }
@@ -930,7 +929,7 @@ namespace Fentevo.Application.EventProcessors
                     if (eventContext.Event.PlaceId != this.publicPassageId)
                     {
                         string comment = "Unexpected " + eventId.ToString() + " place. Expected on " + this.publicPassageName;
-                        log.LogMessage(Message.EC.OPERATION_FAILED, comment);
+                        log.LogMessage(Message.OPERATION_FAILED, comment);
                         SetTrapState(ScaleTrapStates.ErrorOccured);
                         eventContext.Event.EventId = (int)PelmeRia.EventId.OperationFailed;
                         eventContext.Event.Notes = comment;
@@ -941,7 +940,7 @@ namespace Fentevo.Application.EventProcessors
                     }
                     break;
                 default:
-                    log.LogMessage(Message.EC.OPERATION_FAILED, "Unexpected event " + eventId.ToString());
+                    log.LogMessage(Message.OPERATION_FAILED, "Unexpected event " + eventId.ToString());
                     SetTrapState(ScaleTrapStates.ErrorOccured);
                     break;
             }
@@ -956,7 +955,7 @@ namespace Fentevo.Application.EventProcessors
                     if (eventContext.Event.PlaceId != this.publicPassageId)
                     {
                         string comment = "Unexpected " + eventId.ToString() + " place. Expected on " + this.publicPassageName;
-                        log.LogMessage(Message.EC.OPERATION_FAILED, comment);
+                        log.LogMessage(Message.OPERATION_FAILED, comment);
                         SetTrapState(ScaleTrapStates.ErrorOccured);
                         eventContext.Event.EventId = (int)PelmeRia.EventId.OperationFailed;
                         eventContext.Event.Notes = comment;
@@ -967,8 +966,8 @@ namespace Fentevo.Application.EventProcessors
                         ScaleResponseReadWeight weightResponse = scaleManager.GetWeight();
                         if (!weightResponse.IsSuccessfull)
                         {
-                            log.LogMessage(Message.EC.OPERATION_FAILED, "Unable to communicate with scale");
-                            log.LogMessage(Message.EC.OPERATION_FAILED, "Unable to check if trap is empty");
+                            log.LogMessage(Message.OPERATION_FAILED, "Unable to communicate with scale");
+                            log.LogMessage(Message.OPERATION_FAILED, "Unable to check if trap is empty");
                             eventContext.Event.Notes = "Unable to communicate with scale, can't check if trap is empty";
                         } else
                         {
@@ -977,13 +976,13 @@ namespace Fentevo.Application.EventProcessors
                             if (weight > 0.0m && weight <= this.userWeightTolerance)
                             {
                                 comment = "Scale not empty after public door close, but below tollerance. Presumed empty scale.";
-                                log.LogMessage(Message.EC.INTERNAL_WARNING, comment);
+                                log.LogMessage(Message.INTERNAL_WARNING, comment);
                                 eventContext.Event.Notes = comment;
                             }
                             else if (weight > 0.0m && weight > this.userWeightTolerance)
                             {
                                 comment = "Scale not empty after public door close. Reopen door to public.";
-                                log.LogMessage(Message.EC.OPERATION_FAILED, comment);
+                                log.LogMessage(Message.OPERATION_FAILED, comment);
                                 eventContext.Event.Notes = comment;
                                 HardwareManager.Instance.ExecuteFunction(Function.UnlockPassage, this.publicPassageId, 0, eventContext.Event.ControllerId, 0);
                                 lastOpenedPassage = this.publicPassageId;
@@ -997,13 +996,13 @@ namespace Fentevo.Application.EventProcessors
                     break;
                 case PelmeRia.EventId.DoorOpenTooLong:
                     /* Door was closed to late...event logger may not work correctly for this sequence */
-                    log.LogMessage(Message.EC.OPERATION_FAILED, "Unexpected event " + eventId.ToString() + ", door closed to late - ignore event and wait for DoorSwitchOff");
+                    log.LogMessage(Message.OPERATION_FAILED, "Unexpected event " + eventId.ToString() + ", door closed to late - ignore event and wait for DoorSwitchOff");
                     break;
                 case PelmeRia.EventId.CardRegistering: /* too early card register case */
-                    log.LogMessage(Message.EC.OPERATION_FAILED, "Unexpected event " + eventId.ToString() + ", assume too early card register - ignore event.");
+                    log.LogMessage(Message.OPERATION_FAILED, "Unexpected event " + eventId.ToString() + ", assume too early card register - ignore event.");
                     break;
                 default:
-                    log.LogMessage(Message.EC.OPERATION_FAILED, "Unexpected event " + eventId.ToString());
+                    log.LogMessage(Message.OPERATION_FAILED, "Unexpected event " + eventId.ToString());
                     SetTrapState(ScaleTrapStates.ErrorOccured);
                     break;
             }
@@ -1015,7 +1014,7 @@ namespace Fentevo.Application.EventProcessors
             switch (eventId)
             {
                 default:
-                    log.LogMessage(Message.EC.OPERATION_FAILED, "Unexpected event " + eventId.ToString());
+                    log.LogMessage(Message.OPERATION_FAILED, "Unexpected event " + eventId.ToString());
                     SetTrapState(ScaleTrapStates.ErrorOccured);
                     break;
             }
@@ -1031,7 +1030,7 @@ namespace Fentevo.Application.EventProcessors
                     HardwareManager.Instance.ExecuteFunction(Function.DisableCreditRegistration, this.innerPassageId, 0, eventContext.Event.ControllerId, 0);
                     break;
                 default:
-                    log.LogMessage(Message.EC.OPERATION_FAILED, "Unexpected event " + eventId.ToString() + ", ignoring event...");
+                    log.LogMessage(Message.OPERATION_FAILED, "Unexpected event " + eventId.ToString() + ", ignoring event...");
                     break;
             }
         }
@@ -1046,16 +1045,16 @@ namespace Fentevo.Application.EventProcessors
                     ScaleResponseReadWeight weightResponse = scaleManager.GetWeight();
                     if (weightResponse.CommunicationError || weightResponse.ScaleErrorCode != ScaleErrorCodes.OK)
                     {
-                        log.LogMessage(Message.EC.OPERATION_FAILED, "Unable to communicate with scale");
+                        log.LogMessage(Message.OPERATION_FAILED, "Unable to communicate with scale");
                         eventContext.Event.Notes = "Unable to communicate with scale";
                     } else
                     {
                         decimal weight = weightResponse.Gross;
                         if (weight > 0.0m && weight <= this.userWeightTolerance)
-                            log.LogMessage(Message.EC.INTERNAL_WARNING, "Scale not empty after public door close, but below tollerance. Expected empty scale.");
+                            log.LogMessage(Message.INTERNAL_WARNING, "Scale not empty after public door close, but below tollerance. Expected empty scale.");
                         else if (weight > 0.0m && weight > this.userWeightTolerance)
                         {
-                            log.LogMessage(Message.EC.OPERATION_FAILED, "Scale not empty after public door close. Reopen last door.");
+                            log.LogMessage(Message.OPERATION_FAILED, "Scale not empty after public door close. Reopen last door.");
                             HardwareManager.Instance.ExecuteFunction(Function.UnlockPassage, this.lastOpenedPassage, 0, 0, 0);
                             SetTrapState(ScaleTrapStates.WaitOpenDoorInErrorHandling);
                             break;
@@ -1064,7 +1063,7 @@ namespace Fentevo.Application.EventProcessors
                     }
                     break;
                 default:
-                    log.LogMessage(Message.EC.OPERATION_FAILED, "Unexpected event " + eventId.ToString() + ", ignoring event...");
+                    log.LogMessage(Message.OPERATION_FAILED, "Unexpected event " + eventId.ToString() + ", ignoring event...");
                     break;
             }
         }

@@ -1,4 +1,3 @@
-using eVem;
 using Fentevo.FentevoLib.Utils;
 using System;
 using System.Collections.Generic;

@@ -4,17 +4,13 @@ using Siberix.Report;
 
 using Fentevo.Domain;
 
-using Fentevo.DomainMaps.DbObjects;
 
 using Fentevo.FentevoLib;
 using Fentevo.FentevoLib.Utils.DB_Utils;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.FentevoLib.Jobs;
 
-using DAL;
 
-using Fentevo.Exceptions;
-using Fentevo.Application.Utils;
 using Fentevo.Application.Reports;
 
 namespace Fentevo.Application.Managers

@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using Fentevo.Domain;
-using Fentevo.Service;
 
 namespace Fentevo.Application.Managers
 {

@@ -9,19 +9,14 @@ using System.Collections.Generic;
 using PelmeRia.Manager;
 using PelmeRia.Definitions;
 using CloudUsersManagement.DTO;
-using CloudUsersManagement.Client;
 
 using Fentevo.Domain;
 using Fentevo.Domain.AddonReservations;
 using Fentevo.DomainMapper;
-using Fentevo.FentevoLibEX.Logger;
-using Fentevo.Rest.Shared.CloudRest;
-using Fentevo.Rest.Shared.RestData;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.CustomCryptoKeys;
 using Fentevo.Application.Repositories;
-using Fentevo.Application.Definitions;
 using Fentevo.Application.Services;
 using LogMessage = Fentevo.FentevoLib.Logger.Message;
 
@@ -38,7 +33,7 @@ public sealed partial class HardwareManager
         if (keyV9Current == null)
         {
             EncryptionKey = string.Empty;
-            log.LogMessage(LogMessage.ErrorCode.InvalidConfig, "Custom V9 communication key not defined", "");
+            log.LogMessage(LogMessage.InvalidConfig, "Custom V9 communication key not defined", "");
             return string.Empty;
 
         }
@@ -115,7 +110,7 @@ public sealed partial class HardwareManager
         catch (Exception ex)
         {
             EncryptionKey = string.Empty;
-            log.LogMessage(LogMessage.ErrorCode.InvalidArgument, "Failed to prepare V9 Communication Key", ex);
+            log.LogMessage(LogMessage.InvalidArgument, "Failed to prepare V9 Communication Key", ex);
         }
 
         return string.Empty;
@@ -128,7 +123,7 @@ public sealed partial class HardwareManager
         using (LockManager.Locker.WriteLock())
         {
             var jos = (FentevoOperationSetData)job;
-            log.LogMessage(LogMessage.InfoCode.CustomOrUnknownInfoMessage, $"FentevoOperationSetData finished with status: {job.Status}", "", nameof(SetDataOperationDone));
+            log.LogMessage(LogMessage.CustomOrUnknownInfoMessage, $"FentevoOperationSetData finished with status: {job.Status}", "", nameof(SetDataOperationDone));
             // Can only handle completed ones
             if(!jos.IsCompleted) return;
 
@@ -199,7 +194,7 @@ public sealed partial class HardwareManager
             .ToDictionary(g => g.Key, g => new HashSet<string>(g.Select(c => c.CardNumber)));
         #endregion
 
-        log.LogMessage(LogMessage.InfoCode.FentevoManagerMessage, "Generating offline commands for offline controllers...", string.Empty);
+        log.LogMessage(LogMessage.FentevoManagerMessage, "Generating offline commands for offline controllers...", string.Empty);
         #region Add and remove users
         // Ordering by Id keeps the order in which commands are generated the same on every run.
         foreach (var controller in setup.Users.Keys.OrderBy(c => c.Id))
@@ -257,7 +252,7 @@ public sealed partial class HardwareManager
     {
         List<PelmeRiaOfflineCommand> jtc = [];
 
-        log.LogMessage(LogMessage.InfoCode.FentevoManagerMessage, "Preparing offline commands for controller", c.Name);
+        log.LogMessage(LogMessage.FentevoManagerMessage, "Preparing offline commands for controller", c.Name);
 
         // Commands must only be made for existing users
         HashSet<string> controllerCardNumbers = new HashSet<string>(users.Select(u => u.CardID));
@@ -305,7 +300,7 @@ public sealed partial class HardwareManager
                         // intervals is shared by the caller, so TryAdd keeps the first interval
                         // for each key, and later commands only reference it.
                         if (intervals.TryAdd(timetableIntervalKey, jhti))
-                            log.LogMessage(LogMessage.InfoCode.CustomOrUnknownInfoMessage, "Adding interval to the interval list - " + interval.Name, "");
+                            log.LogMessage(LogMessage.CustomOrUnknownInfoMessage, "Adding interval to the interval list - " + interval.Name, "");
 
                     }
                 }

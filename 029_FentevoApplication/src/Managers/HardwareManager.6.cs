@@ -1,15 +1,10 @@
-using Fentevo.Application.Mappers;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.Services;
 using Fentevo.CustomCryptoKeys;
-using Fentevo.CustomCryptoKeys.Base;
 using Fentevo.Domain;
 using Fentevo.Domain.AddonReservations;
 using Fentevo.Domain.Shared;
-using Fentevo.Domain.Transports.Codeks;
-using Fentevo.Domain.Use;
 using Fentevo.FentevoLib.Definitions;
-using Fentevo.Sdk.Local.FentevoTypePermissions;
 using PelmeRia;
 using PelmeRia.Definitions;
 using PelmeRia.Manager;

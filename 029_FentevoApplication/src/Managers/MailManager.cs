@@ -216,7 +216,7 @@ namespace Fentevo.Application.Managers
             }
         }
 
-        public static void Send(string fromName, IEnumerable<string> to, string subject, string body, bool isHtml, params string[] attachments)
+        public static void Send(string fromName, IEnumerable<string> to, string subject, string body, bool isHtml = false, params string[] attachments)
         {
             var mailResources = attachments.Select(file => new MailResource(file)).ToList();
             Send(fromName, to, subject, body, isHtml, mailResources);

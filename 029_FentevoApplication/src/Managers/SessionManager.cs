@@ -131,7 +131,7 @@ namespace Fentevo.Application.Managers
         public static MqttLoginResponse MqttLogin(User user, UserCard mqttCard, RSAHelper usersRsa)
         {
             string encodedToken = string.Empty;
-            log.LogMessage(Message.MessageType.DEBUG, "IN");
+            log.LogMessage(Message.DEBUG, "IN");
             if (user == null)
             {
                 throw new ArgumentNullException(nameof(user));
@@ -158,7 +158,7 @@ namespace Fentevo.Application.Managers
                 { "exp", jwtExpireTimestamp }
             };
             encodedToken = JWT.Encode(payload, CodeksConfigManager.ServerJwkKey, JwsAlgorithm.RS256, null, null);
-            log.LogMessage(Message.MessageType.DEBUG3, "Generated jwt token");
+            log.LogMessage(Message.DEBUG3, "Generated jwt token");
 
             var loginResponse = new MqttLoginResponse() { SessionToken = encodedToken };
             // UserRoles lists only these four object types, and only those the user can Read.
@@ -178,7 +178,7 @@ namespace Fentevo.Application.Managers
             {
                 loginResponse.UserRoles.Add(AdminRight.ObjectTypeEnum.CloudUserManagementPage);
             }
-            log.LogMessage(Message.MessageType.DEBUG3, "Successfull MQTT login");
+            log.LogMessage(Message.DEBUG3, "Successfull MQTT login");
             return loginResponse;
         }
 
@@ -192,7 +192,7 @@ namespace Fentevo.Application.Managers
                 string jsonContent = JWT.Verify(token, CodeksConfigManager.ServerJwkKey, JwsAlgorithm.RS256);
                 if (string.IsNullOrEmpty(jsonContent))
                 {
-                    log.LogMessage(Message.MessageType.DEBUG3, $"JWT verification failed");
+                    log.LogMessage(Message.DEBUG3, $"JWT verification failed");
                     return SessionStatus.NOK;
                 }
                 string jwtB64EncodedClaim = string.Empty;
@@ -205,13 +205,13 @@ namespace Fentevo.Application.Managers
                 }
                 if (string.IsNullOrEmpty(jwtB64EncodedClaim))
                 {
-                    log.LogMessage(Message.MessageType.DEBUG3, $"Can't get encrypted claim from JWT token");
+                    log.LogMessage(Message.DEBUG3, $"Can't get encrypted claim from JWT token");
                     return SessionStatus.NOK;
                 }
                 byte[] encryptedClaim = Convert.FromBase64String(jwtB64EncodedClaim);
                 if (encryptedClaim == null || encryptedClaim.Length == 0)
                 {
-                    log.LogMessage(Message.MessageType.DEBUG3, $"Can't convert encrypted claim from Base64");
+                    log.LogMessage(Message.DEBUG3, $"Can't convert encrypted claim from Base64");
                     return SessionStatus.NOK;
                 }
                 byte[] claimBytes = CodeksConfigManager.SessionInfoPrivateKey.Decrypt(encryptedClaim);
@@ -221,7 +221,7 @@ namespace Fentevo.Application.Managers
                 DateTime claimTimestampUTC = DateTimeOffset.FromUnixTimeSeconds(claim.timestamp).UtcDateTime;
                 if (claimTimestampUTC.Add(CodeksConfigManager.ClientSessionInactivityTimeout) < DateTime.UtcNow)
                 {
-                    log.LogMessage(Message.MessageType.DEBUG3, $"Jwt token session expired");
+                    log.LogMessage(Message.DEBUG3, $"Jwt token session expired");
                     return SessionStatus.NOK;
                 }
                 // This checks only that the session is still in activeSessions. It neither tests
@@ -236,7 +236,7 @@ namespace Fentevo.Application.Managers
             }
             catch (Exception ex)
             {
-                log.LogMessage(Message.MessageType.DEBUG3, $"JWT verification failed", ex);
+                log.LogMessage(Message.DEBUG3, $"JWT verification failed", ex);
                 return SessionStatus.NOK;
             }
         }

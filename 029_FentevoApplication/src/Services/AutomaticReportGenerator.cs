@@ -1,6 +1,5 @@
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
-using Fentevo.Application.Repositories.Automatic;
 using Fentevo.Application.Repositories.Lunch;
 using Fentevo.Application.Repositories.TA;
 using Fentevo.Application.Reports.Lunch;

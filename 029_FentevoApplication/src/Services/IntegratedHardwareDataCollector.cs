@@ -5,10 +5,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Fentevo.Domain;
-using Fentevo.Domain.Repositories;
 using Fentevo.DomainMaps;
 using Fentevo.DAL;
-using FentevoLib;
 
 namespace Fentevo.Application.Services {
     public class ControllerData {

@@ -18,7 +18,6 @@ using PelmeRia;
 using PelmeRia.Controllers.V9;
 using PelmeRia.FENVIRO.Operations;
 using PelmeRia.Manager;
-using PelmeRia.Res;
 using Fentevo.Application.Repositories;
 using Fentevo.DomainMapper;
 

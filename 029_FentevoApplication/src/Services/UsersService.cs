@@ -8,7 +8,6 @@ using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.Repositories.TA;
 using Fentevo.Domain;
-using Fentevo.Rest.Services.Permissions;
 
 namespace Fentevo.Application.Services
 {

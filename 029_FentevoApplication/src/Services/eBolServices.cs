@@ -4,22 +4,17 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Fentevo.Domain;
-using Fentevo.DTO;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Managers;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.Models.Aggregates;
 using Fentevo.DomainMapper;
 using Fentevo.Rest.Shared;
-using Fentevo.Rest.Shared.Models;
 using Fentevo.DAL;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.Managers;
 using Fentevo.Application.TA.DataTypes;
 using Fentevo.Application.TA;
-using Fentevo.Application.Security;
-using Fentevo.Application.TA.Models;
 using Fentevo.eVem.DTO;
 
 namespace Fentevo.Application.Services

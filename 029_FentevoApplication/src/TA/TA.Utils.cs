@@ -1,15 +1,10 @@
 using GemBox.Spreadsheet;
 using Fentevo.Application.Managers;
-using Fentevo.Application.Managers.ScanBrowsers;
-using Fentevo.Application.Managers.TAStatistic;
-using Fentevo.Application.Mappers;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.Repositories.TA;
 using Fentevo.Application.TA.DataTypes;
 using Fentevo.Domain;
-using Fentevo.Domain.Exceptions;
 using Fentevo.Domain.TA;
-using Fentevo.Domain.TAStatistics;
 using Fentevo.DomainMapper;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;

@@ -10,7 +10,6 @@ using Fentevo.FentevoLib.Messages;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.Models;
-using Fentevo.Models.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;

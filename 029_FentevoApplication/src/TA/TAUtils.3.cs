@@ -2,18 +2,14 @@ using System;
 using System.Collections.Generic;
 using Fentevo.DAL;
 using Fentevo.Domain.TA;
-using Fentevo.Domain.TA.RequestValidators;
 using System.Linq;
 using Fentevo.Application.Repositories.TA;
 using Fentevo.Domain;
-using Fentevo.Domain.Mem;
 using Fentevo.DomainMaps;
 using Fentevo.Application.TA.DataTypes;
 using Fentevo.Application.Repositories;
-using Fentevo.Application.Repositories.TA.SaldoChanges;
 using Fentevo.FentevoLib.Logger;
 using Message = Fentevo.FentevoLib.Logger.Message;
-using Fentevo.Domain.Lib;
 using Fentevo.FentevoLib;
 using Fentevo.FentevoLib.Utils;
 

@@ -7,11 +7,8 @@ using Fentevo.Application.Managers;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.Repositories.TA;
-using Fentevo.Domain.TAProfiler;
 using Fentevo.Application.TA.DataTypes;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.Application.Repositories.TAProfiler;
-using Fentevo.Domain.Communication;
 using PelmeRia;
 
 namespace Fentevo.Application.TA

@@ -6,13 +6,10 @@ using Fentevo.Domain;
 using Fentevo.Domain.TA;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.Repositories.TA;
-using Fentevo.Application.Repositories.Timetables;
 using Fentevo.FentevoLib.Utils;
 using System.Runtime.CompilerServices;
 using Fentevo.FentevoLib;
-using Fentevo.Application.TA.Caches;
 using System.Dynamic;
-using Fentevo.Application.TA.RecalculationOrders;
 using static Fentevo.Domain.Timetable;
 
 namespace Fentevo.Application.TA

@@ -1,7 +1,6 @@
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.Repositories.TA;
-using Fentevo.Application.Settings;
 using Fentevo.DAL;
 using Fentevo.Domain;
 using Fentevo.Domain.TA;
@@ -9,8 +8,6 @@ using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Models;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.Models.Converters;
-using Fentevo.Rest.Shared.Models;
 using HardwareEvent = Fentevo.Rest.Shared.Models.HardwareEvent;
 using System.Data;
 using Fentevo.DomainMaps;

@@ -4,7 +4,6 @@ using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.Listeners;
 using Fentevo.Models.Cloud;
-using Fentevo.Models.Utils;
 using Fentevo.SmartHub.Services.SmartHubCommandProcessors;
 using System;
 using System.Text;

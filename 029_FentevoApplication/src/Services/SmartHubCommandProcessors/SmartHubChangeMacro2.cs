@@ -8,11 +8,7 @@ using Fentevo.FentevoLib;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Params;
-using Fentevo.PKCS.Repositories;
 using Fentevo.SmartHub.Services.SmartHubCommandProcessors;
-using Fentevo.WatchDog.Services;
-using Fentevo.WatchDog.Tasks;
-using PelmeRia.Communication.Udp;
 using Fentevo.Models.Cloud;
 
 

@@ -1,7 +1,6 @@
 #pragma warning disable CA1062
 
 using Fentevo.Application.Managers;
-using Fentevo.Application.TA.Processors;
 using Fentevo.Domain;
 using Fentevo.Models;
 using System;

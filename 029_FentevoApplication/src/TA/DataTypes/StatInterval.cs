@@ -1,7 +1,5 @@
 using Fentevo.Application.Repositories;
-using Fentevo.Application.TA.Constants;
 using Fentevo.DomainMapper;
-using Fentevo.eVem.Definitions;
 using Fentevo.eVem.DTO;
 using Fentevo.Domain;
 using System;

@@ -1,7 +1,6 @@
 using Fentevo.Domain;
 using System;
 using Fentevo.Application.Repositories;
-using Fentevo.Application.User;
 using Fentevo.Application.Services;
 using Fentevo.Application.Managers;
 

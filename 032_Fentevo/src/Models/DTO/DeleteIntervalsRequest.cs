@@ -1,4 +1,3 @@
-using Fentevo.Models.Timetables;
 using System.Collections.Generic;
 
 namespace Fentevo.Models.DTO

@@ -1,6 +1,5 @@
 using Fentevo.Application.TA.DataTypes;
 using Fentevo.FentevoLib.Definitions;
-using Fentevo.TA;
 using System;
 
 namespace Fentevo.Models.DTO

@@ -2,8 +2,6 @@ using System;
 using System.Xml.Serialization;
 using System.IO;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.Domain.Interfaces;
-using Fentevo.Domain.Models.Evem;
 
 namespace Fentevo.eVem.DTO
 {

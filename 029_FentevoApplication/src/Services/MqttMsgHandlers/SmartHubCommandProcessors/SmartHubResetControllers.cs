@@ -1,8 +1,6 @@
 using Fentevo.Application.Managers;
 using Fentevo.Application.Services.MqttMsgHandlers;
 using Fentevo.Domain;
-using PrimeDB;
-using Fentevo.DAL.Repositories;
 using Fentevo.Listeners;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
@@ -10,7 +8,6 @@ using Fentevo.FentevoLib.Utils;
 using Fentevo.Models;
 using Fentevo.Models.Cloud;
 using Fentevo.Models.Cloud.SmartHouse;
-using Fentevo.Models._4DSystem;
 using Fentevo.SmartHub.Services.SmartHubCommandProcessors;
 using PelmeRia;
 using System;

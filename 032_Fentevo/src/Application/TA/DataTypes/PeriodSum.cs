@@ -1,5 +1,4 @@
 using Fentevo.Domain;
-using Fentevo.TA;
 using PelmeRia;
 using System;
 using System.Xml.Serialization;

@@ -1,4 +1,3 @@
-using Fentevo.Application.Managers.Authentication;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.Services.Cloud;
 using Fentevo.Cloud.CloudUsersManagement.DTO;

@@ -1,4 +1,3 @@
-using Fentevo.Domain.SmartDevices;
 using Fentevo.FentevoLib.Enums;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Utils;
@@ -6,7 +5,6 @@ using Fentevo.Listeners;
 using Fentevo.Models.Cloud;
 using Fentevo.Models.DTO;
 using Fentevo.SmartHub.Services.SmartHubCommandProcessors;
-using Fentevo.SmartHub.Services.SmartHubCommandProcessors.Utils;
 using PelmeRia;
 using System;
 using System.Net;

@@ -1,6 +1,4 @@
 using AngleSharp.Text;
-using PelmeRia.FENVIRO.Definitions.Schedules;
-using Fentevo.Application.Domain.RequestProcessing;
 using Fentevo.Application.Exports;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;

@@ -1,5 +1,4 @@
 using AngleSharp.Text;
-using Fentevo.Application.Domain.RequestProcessing;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.DAL;

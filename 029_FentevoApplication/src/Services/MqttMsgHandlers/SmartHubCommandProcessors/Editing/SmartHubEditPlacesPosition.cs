@@ -1,4 +1,3 @@
-using Fentevo.Application.Domain.RequestProcessing;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.DAL;

@@ -1,8 +1,6 @@
 using Fentevo.Application.Managers;
-using Fentevo.Application.Models;
 using Fentevo.Application.Repositories;
 using Fentevo.DAL;
-using Fentevo.Definitions.Helpers;
 using Fentevo.Domain.Shared;
 using Fentevo.DomainMapper;
 using Fentevo.DomainMaps;

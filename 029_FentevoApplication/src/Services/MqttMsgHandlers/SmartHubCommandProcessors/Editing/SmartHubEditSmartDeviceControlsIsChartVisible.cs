@@ -1,4 +1,3 @@
-using Fentevo.Definitions.Helpers;
 using Fentevo.DAL;
 using Fentevo.DomainMapper;
 using Fentevo.FentevoLib.Logger;
