@@ -807,6 +807,16 @@ namespace Fentevo.Domain
         VisitorsReport = 202,
         WorkHourRecord = 203,
         WorkHoursRecordsReport = 204,
+        AssemblyPointPresentUsers = AssemblyPointPresence,
+        CardsIssueReport = CardsIssue,
+        FirstLastReport = FirstLast,
+        HoursRealisationReport = HoursRealisation,
+        IssuedEBolDocumentsReport = IssuedEBolDocuments,
+        KeyManagerReport = KeyManager,
+        MonthlySaldoReport = MonthlySaldo,
+        PlaceAccessesReport = 205,
+        UsersNotApprovedAdministratorReport = 206,
+        VehicleReport = 207,
     }
 
     /// <summary>

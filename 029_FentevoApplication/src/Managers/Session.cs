@@ -1,3 +1,4 @@
+using XmlIgnoreAttribute = System.Xml.Serialization.XmlIgnoreAttribute;
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Serialization;

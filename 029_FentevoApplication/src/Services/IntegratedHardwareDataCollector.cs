@@ -1,6 +1,7 @@
 using Fentevo.Application.Repositories;
 using Fentevo.DomainMapper;
 using PelmeRia;
+using PelmeRia.Definitions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,3 +1,4 @@
+using ReportType = Fentevo.Domain.ReportTypes;
 using PelmeRia;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
@@ -49,7 +50,7 @@ namespace Fentevo.Application.Services
             List<int> placeIdsAll = [];
             ReportCreatorInfo reportCreator = generatorContext.ReportCreator;
 
-            switch (request.ReportType)
+            switch ((ReportType)request.ReportType)
             {
                 case ReportType.UsersReport: //- UsersReport
 

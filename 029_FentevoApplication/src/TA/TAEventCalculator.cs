@@ -1,3 +1,5 @@
+using IntervalDuration = Fentevo.Application.TA.DataTypes.IntervalDuration;
+using IntervalAggregate = Fentevo.Application.TA.DataTypes.IntervalAggregate;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.Repositories.TA;

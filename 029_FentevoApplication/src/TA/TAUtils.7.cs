@@ -1,3 +1,5 @@
+using IntervalDuration = Fentevo.Application.TA.DataTypes.IntervalDuration;
+using IntervalAggregate = Fentevo.Application.TA.DataTypes.IntervalAggregate;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,3 +1,5 @@
+using IntervalDuration = Fentevo.Application.TA.DataTypes.IntervalDuration;
+using IntervalAggregate = Fentevo.Application.TA.DataTypes.IntervalAggregate;
 using System.Collections.Generic;
 using Fentevo.Application.TA.DataTypes;
 using Fentevo.Application.Repositories;

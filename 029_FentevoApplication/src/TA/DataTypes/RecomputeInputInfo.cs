@@ -1,3 +1,4 @@
+using XmlIgnoreAttribute = System.Xml.Serialization.XmlIgnoreAttribute;
 #pragma warning disable CA1062
 
 using Fentevo.Application.Managers;
