@@ -19,7 +19,7 @@ namespace Fentevo.Application.TA
 {
     public partial class TAUtils
     {
-        public static UserAttendanceData ComputeWorkHours(TAWorktimesNavigator navigator, DateTime fromDate, DateTime toDate, bool predictWorktime, List<int> passageIds, bool sendMail, int[] sendMailStatIds = null, bool eBolStatGrouping = false)
+        public static UserAttendanceData ComputeWorkHours(TAWorktimesNavigator navigator, DateTime fromDate, DateTime toDate, bool predictWorktime = false, List<int> passageIds = null, bool sendMail = false, int[] sendMailStatIds = null, bool eBolStatGrouping = false)
         {
             log.LogMessage(Message.TASumComputing, "ComputeWorkHours IN", "UserId=" + navigator.User.Id + " fromDate=" + fromDate + " toDate=" + toDate + " navigatorLoadedStart=" + navigator.LoadedStart + " navigatorLoadedEnd=" + navigator.LoadedEnd);
 

@@ -116,7 +116,7 @@ namespace Fentevo.Application.TA
             return duration;
         }
 
-        public static bool SetUserStatusNEWDAY(TAUserStatus userStatus, TAWorktimesNavigator worktimesNavigator, DateTime closingTime, DateTime eventTime, int dayOffset, bool isRealTime)
+        public static bool SetUserStatusNEWDAY(TAUserStatus userStatus, TAWorktimesNavigator worktimesNavigator, DateTime closingTime, DateTime eventTime, int dayOffset, bool isRealTime = false)
         {
             log.LogMessage(Message.TADebug, "SetUserStatusNEWDAY_ref for user with Id: " + userStatus.userId.ToString() + " IN", "", "", null, 10);
             CloseAutoExitInterval(userStatus, worktimesNavigator, eventTime, isRealTime);

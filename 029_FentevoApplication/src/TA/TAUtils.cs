@@ -34,7 +34,7 @@ namespace Fentevo.Application.TA
         /// <param name="us"></param>
         /// <param name="infoExitTime"></param>
         /// <returns>in minutes. If zero, this indicates an error or an empty day. If greater than the maximum, the maximum is used</returns>
-        public static int ComputeSumDuration(TAUserStatus us, DateTime infoExitTime)
+        public static int ComputeSumDuration(TAUserStatus us, DateTime infoExitTime = default)
         {
             int SumTime = 0;
 

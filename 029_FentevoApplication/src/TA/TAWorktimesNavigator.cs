@@ -8,7 +8,6 @@ using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Models;
 using Fentevo.FentevoLib.Utils;
-using HardwareEvent = Fentevo.Rest.Shared.Models.HardwareEvent;
 using System.Data;
 using Fentevo.DomainMaps;
 using Fentevo.eVem.DTO;
@@ -1079,7 +1078,7 @@ namespace Fentevo.Application.TA
             return timetable;
         }
 
-        public Timetable GetTimetable(int placeId, DateTime revisionDate, string cardNumber)
+        public Timetable GetTimetable(int placeId, DateTime revisionDate, string cardNumber = null)
         {
             var timetable = GetTimetable(placeId, revisionDate, cardNumber, false);
             return timetable;
@@ -1245,7 +1244,7 @@ namespace Fentevo.Application.TA
             return 0;
         }
 
-        public int GetRegionId(int placeId, DateTime revisionDate, string cardNumber)
+        public int GetRegionId(int placeId, DateTime revisionDate, string cardNumber = null)
         {
             var rk = new AccessRevisionKey(0, revisionDate);
             if (!AccessRevisions.TryGetValue(rk, out var revision))
@@ -1314,7 +1313,7 @@ namespace Fentevo.Application.TA
         /// The effective shift under id 0 from LoadShifts takes precedence over shifts assigned
         /// through revisions.
         /// </summary>
-        public int GetShiftId(int placeId, DateTime revisionDate, string cardNumber)
+        public int GetShiftId(int placeId, DateTime revisionDate, string cardNumber = null)
         {
             var k = new ShiftScheduleKey(0, revisionDate);
             if (ShiftSchedules.TryGetValue(k, out var schedule))
@@ -1372,7 +1371,7 @@ namespace Fentevo.Application.TA
             return new List<Interval>();
         }
 
-        public int GetWorkObligation(int placeId, DateTime revisionDate, string cardNumber)
+        public int GetWorkObligation(int placeId, DateTime revisionDate, string cardNumber = null)
         {
             if (this.WorkScheduleWorkObligations.TryGetValue(revisionDate, out var workSchedule))
             {
@@ -1426,7 +1425,7 @@ namespace Fentevo.Application.TA
             }
         }
 
-        public Statistic GetStatistic(int placeId, DateTime revisionDate, string cardNumber)
+        public Statistic GetStatistic(int placeId, DateTime revisionDate, string cardNumber = null)
         {
             return GetStatistic(placeId, revisionDate, cardNumber, out var dataSource);
         }
@@ -1544,7 +1543,7 @@ namespace Fentevo.Application.TA
             return stat;
         }
 
-        public Statistic GetDefaultStatistic(int placeId, DateTime revisionDate, string cardNumber)
+        public Statistic GetDefaultStatistic(int placeId, DateTime revisionDate, string cardNumber = null)
         {
             var timetable = GetTimetable(placeId, revisionDate, cardNumber, out var workObligation, out int regionId);
             Statistic stat = GetDefaultStatistic(placeId, revisionDate, cardNumber, timetable, workObligation, regionId);
@@ -1613,7 +1612,7 @@ namespace Fentevo.Application.TA
             return wds.Count(w => IsWorkday(w.EventInPlaceId, w.startDay, null));
         }
 
-        public bool IsWorkday(int placeId, DateTime revisionDate, string cardNumber)
+        public bool IsWorkday(int placeId, DateTime revisionDate, string cardNumber = null)
         {
             return !IsHoliday(placeId, revisionDate, cardNumber) && !IsRestday(placeId, revisionDate, cardNumber);
         }
@@ -1641,7 +1640,7 @@ namespace Fentevo.Application.TA
             return HolidayRepository.IsHoliday(revisionDate, regionId);
         }
 
-        public bool IsRestday(int placeId, DateTime revisionDate, string cardNumber)
+        public bool IsRestday(int placeId, DateTime revisionDate, string cardNumber = null)
         {
             int workObligation = GetWorkObligation(placeId, revisionDate, cardNumber);
             return workObligation == 0;
