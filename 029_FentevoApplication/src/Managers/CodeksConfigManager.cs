@@ -103,6 +103,12 @@ namespace Fentevo.Application.Managers
         /// </summary>
         public static List<LicenseDataItem> LicenseDataItems = new List<LicenseDataItem>();
 
+        /// <summary>
+        /// One eBOL client per company the eBOL licences allow: the first for the company itself,
+        /// the others for the "eBolCompanyRegnum&lt;n&gt;" settings.
+        /// </summary>
+        public static List<Fentevo.eVem.eBolClient> eBolClients = new List<Fentevo.eVem.eBolClient>();
+
         public const int RequiredCodeksVersion = (int)FentevoCodeksVersion.V10;
         public static readonly Version RequiredV7ExportVersion = new Version(1, 0);
 
@@ -339,6 +345,10 @@ namespace Fentevo.Application.Managers
             presentBonusStatId = SettingsRepository.GetValue("presentBonusStatId", 0);
             presentBonusUserListId = SettingsRepository.GetValue("presentBonusUserListId", 0);
             presentBonusDecrease = SettingsRepository.GetValue("presentBonusDecrease", 1);
+
+            eBolClients = Enumerable.Range(0, maxEBolCompanies)
+                .Select(i => new Fentevo.eVem.eBolClient(i == 0 ? CompanyRegistrationNumber : SettingsRepository.GetValue("eBolCompanyRegnum" + i, string.Empty)))
+                .ToList();
 
             string logLevel = "INFO";
             int logLevels = 0;

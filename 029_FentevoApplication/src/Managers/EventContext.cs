@@ -37,35 +37,35 @@ namespace Fentevo.Application.Managers
         /// </summary>
         public bool IsRealTime { get; }
 
-        public Place Place { get; }
-        public Controller Controller { get; }
-        public Reader Reader { get; }
-        public Access Access { get; }
-        public Timetable Timetable { get; }
+        public Place Place { get; private set; }
+        public Controller Controller { get; private set; }
+        public Reader Reader { get; private set; }
+        public Access Access { get; private set; }
+        public Timetable Timetable { get; private set; }
 
         /// <summary>
         /// The TA day the event belongs to: the day the user's open stay began, else the event's
         /// day (an event before the NewDay time belongs to the day before).
         /// </summary>
-        public DateTime StartDay { get; }
-        public bool IsHoliday { get; }
-        public bool IsRestday { get; }
-        public bool IsHolidayStart { get; }
-        public bool IsRestdayStart { get; }
-        public int WorkObligation { get; }
+        public DateTime StartDay { get; private set; }
+        public bool IsHoliday { get; private set; }
+        public bool IsRestday { get; private set; }
+        public bool IsHolidayStart { get; private set; }
+        public bool IsRestdayStart { get; private set; }
+        public int WorkObligation { get; private set; }
         /// <summary>
         /// How the event changes the number of people inside: an entry increments, an exit
         /// decrements.
         /// </summary>
-        public PlaceCounterAction IsInHouseChange { get; }
+        public PlaceCounterAction IsInHouseChange { get; private set; }
 
         /// <summary>
         /// The timetable interval the event fits (TASettings.IntervalSysError when none does).
         /// </summary>
-        public Interval Interval { get; }
-        public Permit Permit { get; }
-        public OvertimeAnnounce OvertimeAnnounce { get; }
-        public WorkSchedule WorkSchedule { get; }
+        public Interval Interval { get; private set; }
+        public Permit Permit { get; private set; }
+        public OvertimeAnnounce OvertimeAnnounce { get; private set; }
+        public WorkSchedule WorkSchedule { get; private set; }
 
         public EventContext(HardwareEvent hardwareEvent, User user, TAWorktimesNavigator navigator, TAUserStatus userStatus,
             List<Permit> permits, List<OvertimeAnnounce> overtimeAnnounces, int daySum, bool isTimeAttendance,
@@ -80,6 +80,35 @@ namespace Fentevo.Application.Managers
             DaySum = daySum;
             IsTimeAttendance = isTimeAttendance;
             IsRealTime = isRealTime;
+            givenTimetable = timetable;
+            givenReader = reader;
+            givenPlace = place;
+            givenAccess = access;
+            Initialize();
+        }
+
+        private readonly Timetable givenTimetable;
+        private readonly Reader givenReader;
+        private readonly Place givenPlace;
+        private readonly Access givenAccess;
+
+        /// <summary>
+        /// Works out the event's place, controller, reader, access, timetable, TA day and fitting
+        /// interval from the current data; called again when the data changed (e.g. shifts were
+        /// reloaded).
+        /// </summary>
+        public void Initialize()
+        {
+            HardwareEvent hardwareEvent = Event;
+            User user = User;
+            TAUserStatus userStatus = UserStatus;
+            TAWorktimesNavigator navigator = TANavigator;
+            Timetable timetable = givenTimetable;
+            Reader reader = givenReader;
+            Place place = givenPlace;
+            Access access = givenAccess;
+            int daySum = DaySum;
+            bool isTimeAttendance = IsTimeAttendance;
 
             Place = place ?? (hardwareEvent.PlaceId > 0 ? PlacesRepository.GetPlace(hardwareEvent.PlaceId) : null) ?? new Place();
             Controller = (hardwareEvent.ControllerId > 0 ? HardwareRepository.GetController(hardwareEvent.ControllerId) : null) ?? new Controller();

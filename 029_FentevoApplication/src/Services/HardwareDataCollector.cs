@@ -78,7 +78,7 @@ namespace Fentevo.Application.Services
             {
                 return false;
             }
-            else if (CodeksConfigManager.IntervalSendMode == CodeksConfigManager.IntervalSendModes.OnlyAccess)
+            else if (CodeksConfigManager.IntervalSendMode == IntervalSendMode.OnlyAccessControlIntervals)
             {
                 return false;
             }

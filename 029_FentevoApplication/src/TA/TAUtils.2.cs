@@ -630,7 +630,7 @@ namespace Fentevo.Application.TA
                     case TADailySumType.Statistic:
                         if (setting.StatisticId != null)
                         {
-                            IEnumerable<TADailySum> sumsInRange = userAttendance.TADailySums.Where(k => k.Day >= fromDate && k.Day <= toDate);
+                            IEnumerable<TADailySum> sumsInRange = userAttendance.TADailySums.Where(k => k.startDay >= fromDate && k.startDay <= toDate);
                             foreach (TADailySum s in sumsInRange)
                             {
                                 Statistic statistic = StatisticsRepository.GetById((int)setting.StatisticId);

@@ -406,7 +406,7 @@ namespace Fentevo.Application.TA
             var timetable = worktimesNavigator.GetTimetable(dayMaster.EventInPlaceId, dayMaster.startDay, null, out int required_only, out int required_break);
 
             // Periods ending soonest are tried first.
-            foreach (var period in worktimesNavigator.DailySumPeriods.Where(p => p.PeriodStart <= dayMaster.startDay && p.PeriodEnd >= dayMaster.startDay).OrderBy(p => p.PeriodEnd))
+            foreach (var period in worktimesNavigator.DailySumPeriods.Where(p => p.DateFrom <= dayMaster.startDay && p.DateTo >= dayMaster.startDay).OrderBy(p => p.DateTo))
             {
                 var setting = TADailySumRepository.GetSetting(period.TADailySumSettingId);
                 if (setting == null)
@@ -422,7 +422,7 @@ namespace Fentevo.Application.TA
 
                 if (!totalDailySums.TryGetValue(period.Id, out TADailySum sum))
                 {
-                    var dsLast = worktimesNavigator.DailySums.Where(ds => ds.PeriodId == period.Id).MaxBy(ds => ds.DayDate);
+                    var dsLast = worktimesNavigator.DailySums.Where(ds => ds.TADailySumPeriodId == period.Id).MaxBy(ds => ds.startDay);
                     // A period with no daily sum has no starting balance and is passed over.
                     if (dsLast is null) continue;
                     sum = new TADailySum(period.UserId, period.TADailySumSettingId, period.Id, setting.GetStartDay(period))

@@ -2309,6 +2309,17 @@ namespace Fentevo.Application.TA
         /// of a range 1..5, days 2, 3 and 5 are added. A second record on the same day leaves an
         /// empty gap, which adds nothing.
         /// </summary>
+        /// <summary>
+        /// After a recompute, makes sure the day records from startDay up to today (within the
+        /// loaded range) exist again, so days without events still have their day record.
+        /// </summary>
+        public void RecomputeUserStatus(DateTime startDay, DateTime now)
+        {
+            DateTime to = now.Date < LoadedEnd ? now.Date : LoadedEnd;
+            if (startDay.Date <= to)
+                CheckMissingDays(startDay.Date, to);
+        }
+
         public void CheckMissingDays(DateTime dateFrom, DateTime dateTo)
         {
             var d = dateFrom;
