@@ -61,10 +61,10 @@ namespace Fentevo.Listeners
             {
                 switch (this.logLevel)
                 {
-                    case (int)LogLevels.Info:
+                    case LoggingLevels.Info:
                         Serilog.Log.Information(errorMessage);
                         break;
-                    case (int)LogLevels.Debug:
+                    case LoggingLevels.Debug:
                         Serilog.Log.Debug(errorMessage);
                         break;
                     default:
@@ -96,7 +96,7 @@ namespace Fentevo.Listeners
                 var msg = "Unable to process request, bad request";
 
                 // Seri log
-                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, (int)LogLevels.Debug, msg);
+                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, LoggingLevels.Debug, msg);
 
                 log.LogMessage(Message.PARSING_SCAN_DATA_FAILED, msg, "", nameof(ProcessMessageAsync));
                 return false;
@@ -110,7 +110,7 @@ namespace Fentevo.Listeners
                 string msg = $"Unexpected message type: {request.MessageType.ToString()}, bad request";
 
                 // Seri log
-                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, (int)LogLevels.Debug, msg);
+                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, LoggingLevels.Debug, msg);
                 
                 log.LogMessage(Message.PARSING_SCAN_DATA_FAILED, msg, "", nameof(ProcessMessageAsync));
                 return false;
@@ -124,7 +124,7 @@ namespace Fentevo.Listeners
                 string msg = "Missing confirmation info, bad request";
 
                 // Seri log
-                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, (int)LogLevels.Debug, msg);
+                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, LoggingLevels.Debug, msg);
                 
                 log.LogMessage(Message.PARSING_SCAN_DATA_FAILED, msg, "", nameof(ProcessMessageAsync));
                 return false;
@@ -139,7 +139,7 @@ namespace Fentevo.Listeners
                     string msg = "Unable to remove confirmed waiting message from queue";
 
                     // Seri log
-                    SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, (int)LogLevels.Debug, msg);
+                    SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, LoggingLevels.Debug, msg);
 
                     log.LogMessage(Message.PARSING_SCAN_DATA_FAILED, msg, "", nameof(ProcessMessageAsync));
                 }
@@ -149,7 +149,7 @@ namespace Fentevo.Listeners
                 TimeSpan rtt = DateTime.Now - sentTime;
 
                 // Seri log
-                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, (int)LogLevels.Info, "Receipt confirmation of message: " + confirmationInfo.ReceivedMessageId + " in " + rtt.TotalMilliseconds.ToString("F0") + " ms");
+                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, LoggingLevels.Info, "Receipt confirmation of message: " + confirmationInfo.ReceivedMessageId + " in " + rtt.TotalMilliseconds.ToString("F0") + " ms");
             }
             else
             {
@@ -158,7 +158,7 @@ namespace Fentevo.Listeners
                 string msg = "Receipt confirmation of unexpected message: " + confirmationInfo.ReceivedMessageId;
 
                 // Seri log
-                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, (int)LogLevels.Debug, msg);
+                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, LoggingLevels.Debug, msg);
 
                 log.LogMessage(Message.PARSING_SCAN_DATA_FAILED, msg, "", nameof(ProcessMessageAsync));
             }
@@ -180,7 +180,7 @@ namespace Fentevo.Listeners
                 log.LogMessage(Message.MAINTENANCE_FAILED, msg, "", nameof(LogPublishedMessage));
 
                 // Seri log
-                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, (int)LogLevels.Debug, msg);
+                SeriLog(typeof(IncomingReceiptConfirmationHandler), Environment.CurrentManagedThreadId, LoggingLevels.Debug, msg);
             }
         }
 

@@ -23,6 +23,7 @@ using System.Windows.Threading;
 using Siberix.Graphics;
 using Fentevo.FentevoLib.Translations;
 using FileFormat = Fentevo.FentevoLib.Definitions.FileFormat;
+using Style = Siberix.Report.Text.Style;
 
 namespace Fentevo.Application.Reports
 {
@@ -30,7 +31,7 @@ namespace Fentevo.Application.Reports
     /// Fentevo custom Report writer class
     /// uses ReportWriter library as a base
     /// </summary>
-    public class ReportBase
+    public partial class ReportBase
     {
         
         protected ExcelFile spreadsheetDoc;
@@ -115,7 +116,7 @@ namespace Fentevo.Application.Reports
             /// <param name="nCellIndex"></param>
             /// <param name="nMergeAcross">Number of cells in the row to merge, starting at the written cell</param>
             /// <param name="cStyle"></param>
-            protected void WriteData(object data, int nRowIndex, int nCellIndex, int nMergeAcross, string cStyle)
+            protected void WriteData(object data, int nRowIndex, int nCellIndex, int nMergeAcross = 1, string cStyle = null)
             {
                 // START LOCK 
                 lock (spreadsheetUpdateLocker)
