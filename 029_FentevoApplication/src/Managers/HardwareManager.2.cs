@@ -18,7 +18,6 @@ using PelmeRia;
 using PelmeRia.Definitions;
 using PelmeRia.Manager;
 using LanneNex;
-using Microsoft.Azure.NotificationHubs;
 using Microsoft.Extensions.Configuration;
 using Fentevo.Models;
 

@@ -13,8 +13,6 @@ using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Utils;
 using PelmeRia.Definitions;
 using PelmeRia.FENVIRO;
-using Microsoft.Azure.NotificationHubs;
-using Microsoft.Azure.NotificationHubs.Messaging;
 using QRCoder;
 using System;
 using System.Collections.Concurrent;

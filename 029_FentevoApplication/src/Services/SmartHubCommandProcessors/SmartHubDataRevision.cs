@@ -10,8 +10,6 @@ using Fentevo.FentevoLib.Utils;
 using Fentevo.SmartHub.Services.SmartHubCommandProcessors;
 using Fentevo.Listeners;
 using Fentevo.Rest.Services;
-using Microsoft.Azure.NotificationHubs;
-using Microsoft.Azure.NotificationHubs.Messaging;
 using Fentevo.Application.Managers;
 using Fentevo.Domain.Shared;
 using System.Threading.Channels;

@@ -11,8 +11,6 @@ using Fentevo.Application.Repositories;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.SmartHub.Services.SmartHubCommandProcessors;
 using Fentevo.Rest.Services;
-using Microsoft.Azure.NotificationHubs;
-using Microsoft.Azure.NotificationHubs.Messaging;
 using Fentevo.Application.Managers;
 using Fentevo.Domain.Shared;
 using Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors;
