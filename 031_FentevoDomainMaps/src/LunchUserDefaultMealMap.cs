@@ -1,6 +1,5 @@
 using Fentevo.DAL;
 using Fentevo.Domain.Lunch;
-using Fentevo.FentevoLibEX.Models.HWConfig;
 using Fentevo.Models;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using Fentevo.DAL;
 using Fentevo.Domain.Shared;
-using Utils = Fentevo.FentevoLib.Utils;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -8,6 +7,7 @@ using System.Data.Common;
 
 namespace Fentevo.DomainMaps
 {
+    using Utils = Fentevo.FentevoLib.Utils;
 	/// <summary>
 	/// All SQL fragments and the table name are static fields, so every caller shares them. They
 	/// stay empty until SetSQLs runs, and any query built before then has no columns and no table.

@@ -157,11 +157,11 @@ namespace Fentevo.FentevoLib.Utils
         }
 
         /// <summary>
-        /// The largest value, or the type's default when there is none.
+        /// The latest of the dates that are set, or DateTime.MinValue when none is.
         /// </summary>
-        public static T MaxOrDefault<T>(this IEnumerable<T> values)
+        public static DateTime MaxOrDefault(this IEnumerable<DateTime?> values)
         {
-            return values.Any() ? values.Max() : default;
+            return values.Where(v => v.HasValue).Select(v => v.Value).DefaultIfEmpty().Max();
         }
 
         public static DateTime RoundTimeToSeconds(DateTime date)

@@ -7,7 +7,6 @@ using Fentevo.DomainMapper;
 using Fentevo.DomainMaps;
 using Fentevo.eVem;
 using Fentevo.FentevoLib.Definitions;
-using Fentevo.Models.DataTypes;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Utils;
