@@ -1,3 +1,4 @@
+using XmlIgnoreAttribute = System.Xml.Serialization.XmlIgnoreAttribute;
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
@@ -12,7 +13,7 @@ namespace Fentevo.Application.TA.DataTypes
     /// and TADailySumSettings stay null until assigned, so check them before iterating.
     /// </summary>
     [XmlRoot("userattendancedata")]
-    public class UserAttendanceData
+    public partial class UserAttendanceData
     {
 
         /// <summary>
