@@ -208,10 +208,10 @@ namespace Fentevo.Domain
     {
         Basic,
         Parking,
-        CT_PARKING_COUNTER = 2,
+        CT_PARKING_COUNTER = Parking,
         Passage = 3,
         Permanent = 4,
-        Standard = 5,
+        Standard = Basic,
     }
 
     public enum DailyAllowanceType
