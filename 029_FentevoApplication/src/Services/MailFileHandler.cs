@@ -83,7 +83,7 @@ namespace Fentevo.Application.Services
             Path.Combine(MailFileHandler.GetStoragePath(mail), $"{PadifyId(mail.Id)}.eml");
 
         public static string GetStoragePath(MailBase mail) =>
-            Path.Combine(CodeksConfigManager.AssetsDirectory, mail.MailType + "s", mail.TransferredOn.ToString("yyyy_MM"), mail.TransferredOn.ToString("dd"), PadifyId(mail.Id));
+            !string.IsNullOrEmpty(mail.MailStoragePath) ? mail.MailStoragePath : Path.Combine(CodeksConfigManager.AssetsDirectory, mail.MailType + "s", mail.TransferredOn.ToString("yyyy_MM"), mail.TransferredOn.ToString("dd"), PadifyId(mail.Id));
 
         public static string GetMailHtmlContent(MailBase mail)
         {
