@@ -3,6 +3,7 @@ namespace Fentevo.Rest.Services.Monitor
     using System;
     using System.Collections.Generic;
     using System.Xml.Serialization;
+    using XmlIgnoreAttribute = System.Xml.Serialization.XmlIgnoreAttribute;
 
     using PelmeRia;
 

@@ -11,7 +11,7 @@ namespace Fentevo.Rest.Services.UserList
         public int Id { get; set; }
 
         [XmlElement("userlist")]
-        public UserList UserList { get; set; }
+        public Domain.UserList UserList { get; set; }
 
         /// <summary>
         /// Each id is written as its own changedusers element.

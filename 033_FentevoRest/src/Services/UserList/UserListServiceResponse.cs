@@ -12,6 +12,6 @@ namespace Fentevo.Rest.Services.UserList
     public class UserListServiceResponse : ServiceResponseBase
     {
         [XmlElement("userlist")]
-        public List<UserList> UserListList { get; set; }
+        public List<Domain.UserList> UserListList { get; set; }
     }
 }

@@ -54,7 +54,7 @@ namespace Fentevo.Rest.Services.Users
 
         [DataMember]
         [XmlElement("access")]
-        public List<Access> Accesses { get; set; }
+        public List<Domain.Access> Accesses { get; set; }
 
         [DataMember]
         [XmlElement]
