@@ -107,6 +107,7 @@ namespace Fentevo.Application.Reports
             this.tableHeaderStyle.Borders.SetBorders(MultipleBorders.Horizontal, SpreadsheetColor.FromArgb(0, 0, 0), LineStyle.Thin);
         }
 
+        #region Write Data
         protected void WriteData(Object data, Int32 nRowIndex, Int32 nCellIndex, Int32 nMergeAcross, String cStyle, ExcelWorksheet wsheet)
         {
             lock (spreadsheetUpdateLocker)
