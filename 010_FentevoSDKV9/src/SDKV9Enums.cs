@@ -92,7 +92,7 @@ namespace Fentevo.SDK.V9
     /// </summary>
     public enum SDKV9Table
     {
-        TABLE_USERS = 1,,                 /* users                            */
+        TABLE_USERS = 1,                 /* users                            */
         TABLE_TIME_INTERVALS = 2,        /* time intervals                   */
         TABLE_STRUCTURES = 3,            /* structures                       */
         TABLE_TIME_RECORDS = 4,          /* access plans                     */
@@ -134,7 +134,7 @@ namespace Fentevo.SDK.V9
         TABLE_DEVICES = 46,              /* system state - devices           */
         TABLE_FIRMWARE = 99,             /* firmware of the devices          */
         TABLE_SOUNDS = 128,              /* sounds                           */
-        TABLE_PICTURES = 160             /* images                           */
+        TABLE_PICTURES = 160,            /* images                           */
         Application = TABLE_APPLICATION,
         AutoStructuresTable = TABLE_AUTO_STRUCTURE,
         DateTime = TABLE_DATE_TIME,
