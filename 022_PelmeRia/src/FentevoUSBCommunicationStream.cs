@@ -1,5 +1,6 @@
 using FTD2XX_NET;
 using Fentevo.FentevoLib.Logger;
+using Fentevo.FentevoLib.Utils;
 using PelmeRia.Definitions;
 using PelmeRia.Controllers.V7;
 using System;
@@ -155,12 +156,12 @@ namespace PelmeRia
         /// </summary>
         /// <param name="start">first addres to scan</param>
         /// <param name="stop">last address to scan</param>
-        /// <param name="callback">callback function to return scanning status</param>
+        /// <param name="progress">progress to return scanning status</param>
         /// <returns></returns>
-        public byte[] Scan(byte start, byte stop, Action<byte> callback = null)
+        public byte[] Scan(byte start, byte stop, TaskProgress progress = null)
         {
             OpenIfClosed();
-            return _Command.Scan(this, start, stop, callback);
+            return _Command.Scan(this, start, stop, progress);
         }
 
         /// <summary>
@@ -186,7 +187,7 @@ namespace PelmeRia
             {
                 // Errors are only logged, not rethrown. The stored values have already changed, so
                 // they take effect on the next open.
-                logger.LogMessage(MessageFTD.USB_ERROR, "USB port SetReadTimeout error ", ex);
+                logger.LogMessage(Message.SerialCommunicationError, "USB port SetReadTimeout error ", ex);
                 Thread.Sleep(150);
             }
 
@@ -237,7 +238,7 @@ namespace PelmeRia
             }
             catch (Exception ex)
             {
-                logger.LogMessage(MessageFTD.USB_ERROR, "Serial port write error ", ex);
+                logger.LogMessage(Message.SerialCommunicationError, "Serial port write error ", ex);
                 if (retry == 0) wr = true;
                 // Dropping the handle forces OpenIfClosed() to reopen the device on the retry.
                 Close();
@@ -247,13 +248,20 @@ namespace PelmeRia
 
         }
 
+        int IFentevoCommunicationStream.Write(byte[] buffer, int offset, int size)
+        {
+            Write(offset == 0 ? buffer : buffer.Skip(offset).ToArray(), size);
+            return size;
+        }
+
         /// <summary>
         /// Reads data from the communication stream.
         /// </summary>
         /// <param name="data">buffer for returned data</param>
         /// <param name="offset">offset in the buffer where data is to be written</param>
+        /// <param name="size">maximum length of the data</param>
         /// <returns>length of the data</returns>
-        public int Read(ref byte[] data, int offset)
+        public int Read(ref byte[] data, int offset, int size)
         {
             OpenIfClosed();
 
@@ -293,7 +301,7 @@ namespace PelmeRia
             }
 
             UInt32 read = 0;
-            int ready = (int)bytesToRead;
+            int ready = Math.Min((int)bytesToRead, size);
             int toRead = 0;
 
             // The caller's buffer must have room for offset plus all available bytes. No bounds
@@ -323,7 +331,7 @@ namespace PelmeRia
         /// <summary>
         /// Clears buffer in the communication stream
         /// </summary>
-        public void Clear()
+        public int Clear()
         {
             OpenIfClosed();
             uint bytesToRead = 0;
@@ -337,6 +345,7 @@ namespace PelmeRia
             {
                 Device.Purge(FTDI.FT_PURGE.FT_PURGE_RX);
             }
+            return (int)bytesToRead;
         }
 
         /// <summary>
@@ -350,7 +359,7 @@ namespace PelmeRia
             }
             catch (Exception e)
             {
-                logger.LogMessage(MessageFGE.EXCEPTION, "Error closing USB stream", "", "Close", e, 6);
+                logger.LogMessage(Message.EXCEPTION, "Error closing USB stream", "", "Close", e, 6);
             }
             // Set even if Close threw, so the next use always starts with a fresh open.
             Device = null;

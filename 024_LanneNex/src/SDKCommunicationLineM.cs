@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
+using Fentevo.SDK.V9;
 namespace LanneNex
 {
     /// <summary>

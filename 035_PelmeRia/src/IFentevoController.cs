@@ -174,6 +174,11 @@ namespace PelmeRia
 
         public void UploadFile(byte[] data, byte table, TaskProgress? progress = null);
 
+        /// <summary>
+        /// Writes the data into the controller memory from the given address.
+        /// </summary>
+        public void WriteData(byte[] data, int address, TaskProgress? progress = null);
+
         public void SetAntiPassbackStatus(List<string> cards, AntiPassbackStatus status);
 
         public void SetAlternativeActionState(List<string> cards, bool isAlternativeActionActive);

@@ -1,4 +1,3 @@
-using FentevoLib;
 using System;
 using System.Collections.Generic;
 using System.Linq;

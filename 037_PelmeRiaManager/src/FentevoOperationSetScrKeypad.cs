@@ -46,15 +46,15 @@ namespace PelmeRia.Manager
         /// </summary>
         public override object Do(IFentevoController controller)
         {
-            controller.SetScrKeypad(KeypadResolution,
-                                       KeypadButtons,
-                                       ImageFiles,
-                                       SoundFiles,
-                                       StreamIPAddresses,
-                                       StreamPortNumber,
-                                       HighlightColor,
+            controller.SetScrKeypad(new PelmeRiaScrKeypad { Resolution = KeypadResolution,
+                                       Buttons = KeypadButtons,
+                                       ImageFiles = ImageFiles,
+                                       SoundFiles = SoundFiles,
+                                       StreamIPAddresses = StreamIPAddresses,
+                                       StreamPortNumber = StreamPortNumber,
+                                       HighlightColor = HighlightColor,
 
-                                       StatusColor, PassiveColor, Transparent, Progress);
+                                       StatusColor = StatusColor, PassiveColor = PassiveColor, Transparent = Transparent }, Progress);
             return "Screen keypad sent!";
         }
 

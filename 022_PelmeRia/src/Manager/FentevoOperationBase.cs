@@ -1,4 +1,3 @@
-using Fentevo.FentevoLib.Files;
 using System.Xml.Serialization;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Utils;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
-using Fentevo.FentevoLib.PortServices;
 using Fentevo.FentevoLib.Utils;
 using PelmeRia.Controllers.ZK;
 using System.Net.Http;

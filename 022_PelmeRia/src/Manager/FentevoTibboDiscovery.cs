@@ -1,5 +1,3 @@
-using Fentevo.FentevoLib.Files;
-using Fentevo.FentevoLib.Structures;
 using Fentevo.FentevoLib.Utils;
 using System.Collections.Generic;
 using System.Net;

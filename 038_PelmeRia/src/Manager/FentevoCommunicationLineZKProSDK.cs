@@ -1,4 +1,3 @@
-using Fentevo.FentevoLib.Data;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Utils;
 

@@ -11,7 +11,6 @@ using Fentevo.FentevoLib.Definitions;
 using System.Web;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.Models;
-using Fentevo.SDK.Tables.RI;
 using Fentevo.SDK.V9;
 
 namespace PelmeRia.Controllers.FaceAPI

@@ -214,6 +214,11 @@ namespace PelmeRia.Controllers.StandaloneReader
         public void MemoryWrite(int address, byte[] memory)
         { }
 
+        public void WriteData(byte[] data, int address, TaskProgress progress = null)
+        {
+            MemoryWrite(address, data);
+        }
+
         private byte[] MemoryPacketRead(int address, int length) // RexF_MemoryPacketRead not used in readers
         {
             return null;

@@ -1,4 +1,3 @@
-using Fentevo.FentevoLib.Firmware;
 using Fentevo.FentevoLib.Utils;
 using System;
 using System.Collections.Generic;

@@ -4,6 +4,7 @@ using Fentevo.Models;
 using Fentevo.SDK.V9;
 using PelmeRia.Controllers;
 using PelmeRia.Controllers.V9;
+using PelmeRia.Definitions;
 using PelmeRia.Manager;
 using System.Collections.Generic;
 
@@ -29,9 +30,9 @@ namespace PelmeRia.FENVIRO.Operations
         /// </summary>
         public override object Do(IFentevoController controller)
         {
-            log.LogMessage(Message.IN, "");
+            log.LogMessage(Fentevo.FentevoLib.Logger.Message.IN, "");
             // SliderValue goes to the controller unchanged; any range check is the controller's.
-            controller.ChangeMacro2(Macro2Id, SliderValue, FieldToChange);
+            controller.ChangeMacro2(new ChangeMacro2Options { Macro2Id = Macro2Id, SliderValue = SliderValue, fieldToChange = FieldToChange });
 
             return "Changed Macro2";
         }
@@ -82,7 +83,7 @@ namespace PelmeRia.FENVIRO.Operations
         }
         public override object Do(IFentevoController controller)
         {
-            log.LogMessage(Message.IN, "");
+            log.LogMessage(Fentevo.FentevoLib.Logger.Message.IN, "");
             controller.ExecuteMacro2(Macro2Id);
             return "Executed Macro2";
         }
