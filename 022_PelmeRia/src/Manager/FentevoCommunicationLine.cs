@@ -5,13 +5,14 @@ using System.Collections.Concurrent;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Utils;
 using PelmeRia.Controllers.StandaloneReader;
+using PelmeRia.Controllers.V7;
 
 namespace PelmeRia.Manager
 {
     /// <summary>
-    /// Line for the older protocol. The line keeps a stream of its own for scanning; controllers
-    /// open theirs on the same transport (socket streams share one pooled connection per host and
-    /// port).
+    /// Line for the older protocol. All V7 controllers share the line's stream; a standalone reader
+    /// opens its own on the same transport (socket streams share one pooled connection per host
+    /// and port).
     /// </summary>
     class FentevoCommunicationLine : FentevoCommunicationLineBase, IFentevoCommunicationLine
     {
@@ -30,6 +31,10 @@ namespace PelmeRia.Manager
             base.Update(parameters);
             Protocol = parameters.Get("Protocol", CommunicationProtocol.OLD_PROTOCOL);
             CommunicationStream?.Close();
+            // Controllers are added again after an update, on the new stream.
+            foreach (var controller in Controllers.Values)
+                controller.Dispose();
+            Controllers.Clear();
             switch (Type)
             {
                 case CommType.SERIAL:
@@ -37,6 +42,11 @@ namespace PelmeRia.Manager
                     break;
                 case CommType.SOCKET:
                     CommunicationStream = new FentevoSocketCommunicationStream(parameters);
+                    break;
+                case CommType.USB:
+                    var usbStream = new FentevoUSBCommunicationStream();
+                    usbStream.Open(parameters);
+                    CommunicationStream = usbStream;
                     break;
             }
         }
@@ -46,12 +56,15 @@ namespace PelmeRia.Manager
             IFentevoController controller;
             switch (Protocol)
             {
+                case CommunicationProtocol.V7:
+                    controller = new FentevoV7Controller(id, OnStatusChanged);
+                    controller.SetCommunicationStream(CommunicationStream);
+                    break;
                 case CommunicationProtocol.StandaloneReader:
                     controller = new FentevoStandaloneReaderController(id);
                     break;
                 default:
-                    // The V7 controller class is not in the tree.
-                    throw new FentevoException("Controller " + id + ": protocol " + Protocol + " has no controller class.");
+                    throw new FentevoException("AddController:  Controller " + id + " has invalid communication type " + Protocol + ".");
             }
             controller.Add(parameters);
             controller.Connect();

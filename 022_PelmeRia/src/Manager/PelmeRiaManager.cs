@@ -244,33 +244,87 @@ namespace PelmeRia.Manager
             return result;
         }
 
-        /// <summary>
-        /// Scans the line's addresses with the V7 find request; each answering address is a found
-        /// controller.
-        /// </summary>
         public List<PelmeRiaDiscoveryController> FindControllersV7(PelmeRiaDiscoveryCommunicationLine commLine
             , bool searchOnlyTerminals = false, TaskProgress progress = null)
         {
+            List<PelmeRiaDiscoveryController> discovery = new List<PelmeRiaDiscoveryController>();
+            using var fentevoController = new FentevoV7Controller(1);
+
             var commLineParameters = new FentevoData();
             commLineParameters.Add("Transport", commLine.Transport.ToString());
+            // Discovery addresses the line itself with address 0. Only the fields that match the
+            // transport are set.
             commLineParameters.Add("Address", "0");
             if (commLine.Transport == CommType.Net) {
                 commLineParameters.Add("Host", commLine.IP);
                 commLineParameters.Add("Port", commLine.Port.ToString());
-            } else {
+            } else if (commLine.Transport == CommType.Serial) {
                 commLineParameters.Add("ComPort", commLine.ComPort);
                 commLineParameters.Add("SerialBaud", ((UInt32)commLine.BaudRate).ToString());
                 commLineParameters.Add("SerialParity", ((Byte)commLine.Parity).ToString());
                 commLineParameters.Add("SerialStop", ((Byte)commLine.StopBits).ToString());
+            } else {
+                commLineParameters.Add("USBSerialNumber", commLine.UsbSerial);
+                commLineParameters.Add("SerialBaud", ((UInt32)commLine.BaudRate).ToString());
+                commLineParameters.Add("SerialParity", ((Byte)commLine.Parity).ToString());
+                commLineParameters.Add("SerialStop", ((Byte)commLine.StopBits).ToString());
+            }
+            fentevoController.Add(commLineParameters);
+
+            //Если на интерфейсе уже есть работающий контроллер то отключим его, а после найдем опять
+            foreach (var cl in CommLines)
+            {
+                if (BelongsTo(cl.Value, commLine))
+                {
+                    (cl.Value as FentevoCommunicationLine)?.Close();
+                }
             }
 
-            using IFentevoCommunicationStream stream = commLine.Transport == CommType.Net
-                ? new FentevoSocketCommunicationStream(commLineParameters)
-                : new FentevoSerialPortCommunicationStream(commLineParameters);
-            var discovery = new List<PelmeRiaDiscoveryController>();
-            foreach (var address in stream.Scan(1, 254, progress))
-                discovery.Add(new PelmeRiaDiscoveryController { Address = address, CommLine = commLine });
+            List<PelmeRiaDiscoveryController> found = null;
+            if (searchOnlyTerminals)
+            {
+                found = fentevoController.FindControllers(new ControllerKind[] { ControllerKind.Terminal }, progress);
+            }
+            else
+            {
+                found = fentevoController.FindControllers(null, progress);
+            }
+            
+            foreach (var d in found)
+            {
+                d.CommLine = commLine;
+                discovery.Add(d);
+            }
+
+            //Если на интерфейсе уже есть работающий контроллер то отключим его, а после найдем опять
+            foreach (var cl in CommLines)
+            {
+                if (BelongsTo(cl.Value, commLine))
+                {
+                    (cl.Value as FentevoCommunicationLine)?.Close();
+                }
+            }
+
             return discovery;
+        }
+
+        /// <summary>
+        /// True when the line talks on the discovered line's port (host and port, COM port or USB
+        /// serial number).
+        /// </summary>
+        private static bool BelongsTo(IFentevoCommunicationLine line, PelmeRiaDiscoveryCommunicationLine commLine)
+        {
+            if (line.Type != commLine.Transport)
+                return false;
+            switch (line.Type)
+            {
+                case CommType.Net:
+                    return line.Hostname == commLine.IP && line.SocketPort == commLine.Port;
+                case CommType.Serial:
+                    return line.ComPort == commLine.ComPort;
+                default:
+                    return line.USBSerialNumber == commLine.UsbSerial;
+            }
         }
 
         public List<PelmeRiaDiscoveryController> FindControllersV9(PelmeRiaDiscoveryCommunicationLine commLine
@@ -341,7 +395,7 @@ namespace PelmeRia.Manager
                     commParameters.Add("SerialStop", ((Byte)cl.StopBits).ToString());
                 }
                 //ищем линию
-                foreach (var ln in CommLines.Values.Where(l => l.Type == cl.Transport && (l.Hostname == cl.IP || l.ComPort == cl.ComPort)))
+                foreach (var ln in CommLines.Values.Where(l => BelongsTo(l, cl)))
                 {
                     cl.Protocol = ln.Protocol;
                 }
