@@ -64,7 +64,12 @@ public class TCPConnection
                 binaryWriter.Write(1);
                 binaryWriter.Write(60000);
                 binaryWriter.Write(Timeout);
-                Socket.IOControl(IOControlCode.KeepAliveValues, memoryStream.ToArray(), null);
+                // The keep-alive control code is Windows' own; elsewhere keep-alive is switched on
+                // with the system's timing.
+                if (OperatingSystem.IsWindows())
+                    Socket.IOControl(IOControlCode.KeepAliveValues, memoryStream.ToArray(), null);
+                else
+                    Socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive, true);
             }
         }
     }

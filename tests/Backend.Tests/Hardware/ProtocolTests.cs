@@ -2,6 +2,7 @@ using PelmeRia;
 using PelmeRia.Controllers.StandaloneReader;
 using PelmeRia.Controllers.V7;
 using PelmeRia.Manager;
+using PelmeRia.Definitions;
 using Fentevo.FentevoLib.Utils;
 using Xunit;
 
@@ -84,6 +85,58 @@ public class ProtocolTests
         command.Build(4, new byte[] { 0x01 });
         command.SendAndReceive(new ScriptedStream(0xE2, 4, 0xFC));
         Assert.Empty(command.GetReplyData());
+    }
+
+    static FentevoV7Controller V7Controller(IFentevoCommunicationStream stream, string maximumPayloadSize = "128")
+    {
+        var controller = new FentevoV7Controller(7);
+        controller.SetCommunicationStream(stream);
+        controller.Add(new FentevoData { { "Transport", "TcpIp" }, { "Address", "4" }, { "MaximumPayloadSize", maximumPayloadSize } });
+        return controller;
+    }
+
+    static byte[] EventRecord(DateTime time, byte reader, byte eventByte, uint card)
+    {
+        var record = new byte[8];
+        FentevoByteTable.SetBits(ref record, 0, 1, time.Year);
+        FentevoByteTable.SetBits(ref record, 4, 4, time.Month);
+        FentevoByteTable.SetBits(ref record, 8, 5, time.Day);
+        FentevoByteTable.SetBits(ref record, 13, 5, time.Hour);
+        FentevoByteTable.SetBits(ref record, 18, 6, time.Minute);
+        FentevoByteTable.SetBits(ref record, 24, 6, time.Second);
+        record[3] |= reader;
+        record[4] = eventByte;
+        BitConverter.GetBytes(card).AsSpan(0, 3).CopyTo(record.AsSpan(5));
+        return record;
+    }
+
+    [Fact]
+    public void EventRecordsAreDecodedAsTheControllerPacksThem()
+    {
+        // The controller keeps only the last bit of the year: an odd bit in an even year is last year.
+        var lastYear = new DateTime(DateTime.Now.Year - 1, 12, 31, 23, 59, 0);
+        var thisYear = new DateTime(DateTime.Now.Year, 1, 2, 3, 4, 0);
+        var status = new byte[7];
+        var reply = status.Concat(EventRecord(lastYear, 1, 5, 0xABCDEF)).Concat(EventRecord(thisYear, 3, 0x80 | 0x18 | 0x02, 42)).ToArray();
+        var stream = new ScriptedStream(Reply(2, 4, reply));
+
+        var events = V7Controller(stream).GetNewEvents();
+
+        Assert.Equal(new byte[] { 0x02, 0x00 }, stream.Written.Skip(6).ToArray());   // status and events request
+        Assert.Equal((lastYear, 1, 5, 0, "11259375"), (events[0].Time, events[0].Reader, events[0].EventId, events[0].Key, events[0].UserToken));
+        // a key event carries the key and its own event number
+        Assert.Equal((thisYear, 3, 2, 0x18, "42"), (events[1].Time, events[1].Reader, events[1].EventId, events[1].Key, events[1].UserToken));
+    }
+
+    [Fact]
+    public void MemoryIsReadInPacketsOfTheMaximumPayload()
+    {
+        var memory = Enumerable.Range(0, 150).Select(i => (byte)i).ToArray();
+        var stream = new ScriptedStream(Reply(2, 4, memory[..100]).Concat(Reply(3, 4, memory[100..])).ToArray());
+
+        Assert.Equal(memory, V7Controller(stream, "100").MemoryRead(131072, 150));
+        // memory read 6, 24-bit address, 16-bit length: 131072 + 100 = 0x020064, 50 bytes
+        Assert.Equal(new byte[] { 0x06, 0x02, 0x00, 0x64, 0x00, 0x32 }, stream.Written.Skip(12 + 6).Take(6).ToArray());
     }
 
     [Fact]

@@ -7,7 +7,6 @@ using System.Threading;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.Models;
 using Fentevo.SDK.V9;
 using PelmeRia.Definitions;
 using PelmeRia.Manager;
