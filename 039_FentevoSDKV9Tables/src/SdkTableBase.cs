@@ -102,7 +102,7 @@ namespace Fentevo.SDK.V9.Tables
 
     }
 
-    public void LoadData(byte[] _data, int _tableOffset)
+    public void LoadData(byte[] _data, int _tableOffset = 0)
     {
       data = _data;
       tableOffset = _tableOffset;

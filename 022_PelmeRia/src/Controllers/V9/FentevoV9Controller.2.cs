@@ -8,7 +8,6 @@ using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.Models;
 
-using PelmeRia.Settings;
 using System.Text.Json;
 
 namespace PelmeRia.Controllers.V9

@@ -2,19 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Fentevo.Utils;
 using Fentevo.SDK.V9;
 
 using PelmeRia.Definitions;
-using PelmeRia.Controllers.V9.Data;
 using System.IO.Ports;
-using Fentevo.FentevoLib.NetDevices;
-using PelmeRia.Controllers.Events;
 using Fentevo.Models;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Enums;
 using System.CodeDom;
-using Fentevo.FentevoLib.NetDevices.Definitions;
 using System.Runtime.CompilerServices;
 using Fentevo;
 using Fentevo.FentevoLib;
