@@ -143,15 +143,50 @@ namespace PelmeRia.Manager
         /// </summary>
         public override object Do(IFentevoController controller)
         {
-            // The controller writes users, intervals, holidays, masters, offline commands, macros,
-            // texts, keypad and key types and commits them in one call.
-            Options ??= new ControllerSetDataOptions
+            TaskProgress   screensKeypadProgress = null;
+            // The child progress has to be attached before the first Report, because keypad upload
+            // reports through it later; without SendKeypads it stays null and is never used.
+            if (SendKeypads)
+                screensKeypadProgress = this.Progress.AttachChildProgress(10);
+            this.Progress.Report(0, "mm_users");
+            // OfflineCommands goes to SetData here and is sent again through SetOfflineCommands at
+            // 60 %; both calls are part of the sequence.
+            controller.SetData(Options ?? new ControllerSetDataOptions { Now = DateTime.Now, SystemId = SystemId, Users = Users, Intervals = Intervals, AutomaticFunctions = AutomaticFunctions, OfflineCommands = OfflineCommands, Reset = Reset });
+
+            this.Progress.Report(50, "SetHolidays");
+            controller.SetHolidays(Holidays);
+
+            this.Progress.Report(55, "ClearMasters");
+            // Masters are cleared after holidays and before offline commands; moving this step
+            // changes what the commit contains.
+            controller.ClearMasters();
+
+            // A null message updates only the percentage and keeps the previous label.
+            this.Progress.Report(60, null);
+            controller.SetOfflineCommands(SystemId, OfflineCommands);
+
+            this.Progress.Report(65, "mm_macros");
+            controller.SetMacros(Macros);
+
+            this.Progress.Report(70, "csm_events_macros");
+            controller.SetEventMacros(EventMacros);
+            this.Progress.Report(75, "csm_writte_text_on_controller");
+            controller.WriteTexts(Texts);
+            if (SendKeypads)
             {
-                Now = DateTime.Now, SystemId = SystemId, Reset = Reset, Users = Users, OfflineCommands = OfflineCommands,
-                Intervals = Intervals, AutomaticFunctions = AutomaticFunctions, Holidays = Holidays, Macros = Macros,
-                EventMacros = EventMacros, Texts = Texts,
-            };
-            controller.SetData(Options, Progress);
+                this.Progress.Report(80, "mm_screen_keypads");
+                controller.SetScrKeypad(new PelmeRiaScrKeypad { Resolution = KeypadResolution, Buttons = KeypadButtons, ImageFiles = ImageFiles, SoundFiles = SoundFiles, StreamIPAddresses = StreamIPAddresses, StreamPortNumber = StreamPortNumber, HighlightColor = HighlightColor, StatusColor = StatusColor, PassiveColor = PassiveColor, Transparent = Transparent }, screensKeypadProgress);
+
+            }
+
+            this.Progress.Report(85, "SetKeyTypes");
+            controller.SetKeyTypes(Options?.Settings);
+
+            this.Progress.Report(90, "csm_commit");
+            // Commit comes last so nothing written earlier applies before the whole set has been
+            // sent.
+            controller.Commit(Reset);
+
             return "Users sent!";
         }
     }
