@@ -631,6 +631,8 @@ namespace PelmeRia
         IOSensorChange = 0x4c,
         Alarm = 0x4d,
         AlarmStateChanged = 0x4e,
+        AlarmStateChangedByCoreApp = AlarmStateChanged,
+        IoSensor = IOSensorChange,
         DoorNotOpened = 0x4F,
         Temperature = 0x50,
         Voltage = 0x51,
