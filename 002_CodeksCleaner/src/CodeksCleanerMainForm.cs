@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Forms;
-using CodeksServiceManager.Utils;
+using Fentevo.CodeksServiceManager.Utils;
 
 namespace CodeksCleaner
 {

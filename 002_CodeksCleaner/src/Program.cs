@@ -1,8 +1,9 @@
 using System.Security.Permissions;
 using CodeksCleaner;
-using CodeksServiceManager.Utils;
+using Fentevo.CodeksServiceManager.Utils;
 using Fentevo.FentevoLib.Logger;
 using log4net.Config;
+using Application = System.Windows.Forms.Application;
 namespace CodeksCleaner;
 static class Program
 {
@@ -26,7 +27,9 @@ static class Program
         if (withGui)
         {
             Application.EnableVisualStyles();
-            Application.SetHighDpiMode(HighDpiMode.SystemAware);
+#if NET
+            Application.SetHighDpiMode(System.Windows.Forms.HighDpiMode.SystemAware);
+#endif
             Application.SetCompatibleTextRenderingDefault(false);
             Application.Run(new CodeksCleanerMainForm());
         }

@@ -1,7 +1,6 @@
 using System.Configuration;
 using System.Security.Permissions;
 using System.Xml;
-using DAL;
 
 namespace CodeksCleaner
 {

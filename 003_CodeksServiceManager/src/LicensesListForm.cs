@@ -1086,7 +1086,7 @@ public class LicensesListForm : Form
     this.lstLicenses.Size = new Size(590, 255);
     this.lstLicenses.TabIndex = 3;
     this.lstLicenses.UseCompatibleStateImageBehavior = false;
-    this.lstLicenses.View = View.Details;
+    this.lstLicenses.View = System.Windows.Forms.View.Details;
     this.lstLicenses.MouseClick += new MouseEventHandler(this.lstLicenses_MouseClick);
     this.lstLicenses.MouseDoubleClick += new MouseEventHandler(this.lstLicenses_MouseDoubleClick);
     this.colLicense.Text = "License";

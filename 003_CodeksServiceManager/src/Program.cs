@@ -37,7 +37,9 @@ namespace CodeksServiceManager
 
                 System.Windows.Forms.Application.EnableVisualStyles();
                 // This must run before any window is created.
+#if NET
                 System.Windows.Forms.Application.SetHighDpiMode(HighDpiMode.SystemAware);
+#endif
                 System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);
                 System.Windows.Forms.Application.Run(new fCodeksServiceManager(args));
             }

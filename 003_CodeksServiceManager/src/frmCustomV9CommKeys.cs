@@ -479,7 +479,7 @@ namespace CodeksServiceManager
             if (ofd.ShowDialog() == DialogResult.OK)
             {
                 FentevoCryptoKey importedKey = new FentevoCryptoKey();
-                if (KeysHandling.LoadKey(ofd.FileName, keyType, out importedKey))
+                if (KeysHandling.LoadKey(ofd.FileName, keyType, ref importedKey))
                 {
                     // LoadKey can succeed yet return no key; the list is then reloaded without
                     // saving or tracing.

@@ -11,7 +11,6 @@ using Fentevo.DAL;
 using Fentevo.Domain;
 using Fentevo.FentevoLib;
 using Fentevo.FentevoLib.Translations;
-using Fentevo.Application.Auth.Security;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.TA;
@@ -967,7 +966,7 @@ namespace Fentevo.Import
 		{
 			listViewCsvData.Enabled = settingsEnabled;
 			listViewCsvData.Visible = settingsEnabled;
-			listViewCsvData.View = View.Details;
+			listViewCsvData.View = System.Windows.Forms.View.Details;
 		}
 
 		private void modeChanged()

@@ -12,7 +12,8 @@ namespace CodeksServiceManager.SimpleHardwareEditor
         {
             Ready,
             Initializing, //Loading stuff in process
-            UpdatingEdits //Updating the editors will case the data grid's colors to toggle and then un-toggle from updating events and cause very spurious problems, so we ignore any change events while updaring the editors
+            UpdatingEdits, //Updating the editors will case the data grid's colors to toggle and then un-toggle from updating events and cause very spurious problems, so we ignore any change events while updaring the editors
+            None // before the editor is first loaded
         }
 
         /// <summary>

@@ -11,26 +11,20 @@ using Fentevo.DomainMapper;
 using Fentevo.DAL;
 using Fentevo.FentevoLib;
 using Fentevo.FentevoLib.Definitions;
-using Fentevo.FentevoLib.Exceptions;
-using Fentevo.FentevoLib.Windows;
 using Fentevo.FentevoLib.Utils;
 using PelmeRia.Manager;
 using System.Net.Sockets;
 using PelmeRia;
-using Fentevo.Config;
 using Fentevo.Application.TA;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.Managers;
 using Fentevo.Application;
 using Fentevo.Utils;
-using Fentevo.Security.Permissions;
-using Fentevo.Application.NFC;
 using CodeksServiceManager.SimpleHardwareEditor;
-using static SimpleEditorDefinitions;
+using static CodeksServiceManager.SimpleHardwareEditor.SimpleEditorDefinitions;
 using Fentevo.CustomComponents.InputMessageBox;
 using log4net.Config;
 using log4net;
-using Fentevo.FentevoLibEX;
 using Domain = Fentevo.Domain;
 
 namespace CodeksServiceManager.SimpleHardwareEditor {

@@ -1,0 +1,18 @@
+// 002's Properties.Settings (its Properties folder is missing from the tree): the cleaner keeps no settings of
+// its own here; Util reloads it after it writes CodeksCleanerSettings.xml.
+namespace CodeksCleaner.Properties
+{
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "15.9.0.0")]
+    internal sealed partial class Settings : global::System.Configuration.ApplicationSettingsBase
+    {
+        private static Settings defaultInstance = ((Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));
+
+        public static Settings Default
+        {
+            get
+            {
+                return defaultInstance;
+            }
+        }
+    }
+}
