@@ -6,13 +6,10 @@ using Fentevo.Domain;
 using Fentevo.Domain.TA;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.Repositories.TA;
-using Fentevo.Application.Repositories.Timetables;
 using Fentevo.FentevoLib.Utils;
 using System.Runtime.CompilerServices;
 using Fentevo.FentevoLib;
-using Fentevo.Application.TA.Caches;
 using System.Dynamic;
-using Fentevo.Application.TA.RecalculationOrders;
 using static Fentevo.Domain.Timetable;
 
 namespace Fentevo.Application.TA
@@ -37,7 +34,7 @@ namespace Fentevo.Application.TA
         /// <param name="us"></param>
         /// <param name="infoExitTime"></param>
         /// <returns>in minutes. If zero, this indicates an error or an empty day. If greater than the maximum, the maximum is used</returns>
-        public static int ComputeSumDuration(TAUserStatus us, DateTime infoExitTime)
+        public static int ComputeSumDuration(TAUserStatus us, DateTime infoExitTime = default)
         {
             int SumTime = 0;
 
