@@ -427,4 +427,11 @@ public enum Message
     CustomOrUnknownInfoMessage = 507004,
     InvalidConfig = 508002,
     InvalidArgument = 509002,
+    // reports and exports (029): codes their files name
+    MethodEntered = ServerTrace,
+    MethodEnteredWithData = ServerTrace,
+    MethodExited = ServerTrace,
+    UnexpectedError = Error_Unexpected,
+    CRITICAL = Critical,
+    WARN = Warning,
 }

@@ -80,7 +80,7 @@ namespace Fentevo.Application.Exports.TA
 
         public string Generate(Session callerSessionData, ExportFormat format, List<int> UserIds, DateTime FromDate, DateTime ToDate)
         {
-            log.LogMessage(MessageLogBase.INFO, "IN", "", "Generate", null, 10);
+            log.LogMessage(Message.INFO, "IN", "", "Generate", null, 10);
             // Without the license nothing is written and the caller gets null instead of a file
             // name.
             if (!CodeksConfigManager.haveLicense(7, 7))
@@ -117,10 +117,10 @@ namespace Fentevo.Application.Exports.TA
                     // Users without an ExportId get no lines at all, only an error log entry.
                     if (string.IsNullOrWhiteSpace(currentUser.ExportId))
                     {
-                        log.LogMessage(MessageLogBase.ERROR, "Unable to export user data, user " + currentUser.LastAndFirstName + " has no ExportId", "", "Generate", null, -1);
+                        log.LogMessage(Message.ERROR, "Unable to export user data, user " + currentUser.LastAndFirstName + " has no ExportId", "", "Generate", null, -1);
                         continue;
                     }
-                    log.LogMessage(MessageLogBase.INFO, "Exporting user Id = " + id.ToString() + ", ExportId = " + currentUser.ExportId, "", "Generate", null, 10);
+                    log.LogMessage(Message.INFO, "Exporting user Id = " + id.ToString() + ", ExportId = " + currentUser.ExportId, "", "Generate", null, 10);
 
                     SE.userData = currentUser;
 
@@ -359,7 +359,7 @@ namespace Fentevo.Application.Exports.TA
             {
                 // Any error stops the whole export; the file written so far is still closed or
                 // saved, and its name is returned.
-                log.LogMessage(MessageLogBase.CRITICAL, "Unexpected error", "", "Generate", e, -1);
+                log.LogMessage(Message.CRITICAL, "Unexpected error", "", "Generate", e, -1);
             }
             finally
             {
@@ -447,7 +447,7 @@ namespace Fentevo.Application.Exports.TA
             if(!excelInfoTypeFormats.ContainsKey(infotypeFormatKey))
             {
                 // A line with no template for its key is dropped after this warning.
-                log.LogMessage(MessageLogBase.WARN, "Missing export line definition for " + infotypeFormatKey, "", "WriteStatLineExcel", null, -1);
+                log.LogMessage(Message.WARN, "Missing export line definition for " + infotypeFormatKey, "", "WriteStatLineExcel", null, -1);
                 return; 
             }
 

@@ -5,6 +5,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
+using Fentevo.Application.Repositories.TA;
 using Fentevo.Application.TA;
 using Fentevo.Domain;
 using Fentevo.Domain.TA;
@@ -35,12 +36,12 @@ public class TAStatisticsExport
         var wrapper = new FentevoImportWrapper();
         if (exportAll)
         {
-            wrapper.IntervalsWrapper.listIntervals = IntervalsRepository.GetAll();
-            wrapper.TimetablesWrapper.listTimetables = TimetablesRepository.GetAll();
-            wrapper.TimetableIntervalsWrapper.listTimetableIntervals = TimetableIntervalsRepository.GetAll();
-            wrapper.TADailySumSettingsWrapper.listTADailySumSettings = TADailySumSettingsRepository.GetAll();
+            wrapper.IntervalsWrapper.listIntervals = TimetablesRepository.GetAllIntervals();
+            wrapper.TimetablesWrapper.listTimetables = TimetablesRepository.All();
+            wrapper.TimetableIntervalsWrapper.listTimetableIntervals = Fentevo.DomainMapper.FentevoObjectCollection<TimetableInterval>.GetAll();
+            wrapper.TADailySumSettingsWrapper.listTADailySumSettings = TADailySumRepository.GetSettings();
             wrapper.TimetableTADailySumSettingsWrapper.listTimetableTADailySumSettings =
-                TimetableTADailySumSettingsRepository.GetAll();
+                TADailySumRepository.GetTimetableSettings();
             wrapper.CustomReportWrapper.listCustomReports = CustomReportsRepository.GetAll();
 
             // This name ends in the millisecond of the current second, 0 to 999. FileMode.Create
@@ -52,7 +53,7 @@ public class TAStatisticsExport
             JDirectory.GetFullPath(callerSessionData?.ReportCreator, CodeksConfigManager.GeneratedExportsDirectory,
                 fileName);
 
-        wrapper.statiGroupsWrapper.listStatGroups = StatisticsGroupRepository.GetAll();
+        wrapper.statiGroupsWrapper.listStatGroups = StatisticsRepository.GetStatisticsGroups();
         wrapper.statisticsWrapper.listStatistics = StatisticsRepository.GetAll();
 
         // Each distinct icon is read once; icons that can't be read are left out of the file.
@@ -99,7 +100,7 @@ public class TAStatisticsExport
         }
         catch (Exception e)
         {
-            log.LogMessage(MessageLogBase.WARNING, "Missing icon: " + filePath, e);
+            log.LogMessage(Message.WARNING, "Missing icon: " + filePath, e);
             base64String = null;
         }
         return base64String;

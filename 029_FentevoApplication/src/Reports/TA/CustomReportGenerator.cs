@@ -259,7 +259,7 @@ namespace Fentevo.Application.Reports.TA
         /// <returns></returns>
         public string GenerateReport(int reportId, List<User> users, DateTime start, DateTime stop, bool pPredictWorktime, string pDepartmentCode)
         {
-            log.LogMessage(MessageDescription.MethodExited, "IN", "", "GenerateReport");
+            log.LogMessage(Message.MethodExited, "IN", "", "GenerateReport");
 
             periodStart = start;
             periodEnd = stop;
@@ -368,7 +368,7 @@ namespace Fentevo.Application.Reports.TA
             }
             catch (Exception e)
             {
-                log.LogMessage(MessageDescription.UnexpectedError, "Unexpected error generating report", "", "GenerateReport", e, (int)EventLogEntryType.Error);
+                log.LogMessage(Message.UnexpectedError, "Unexpected error generating report", "", "GenerateReport", e, (int)EventLogEntryType.Error);
                 // An empty return value signals failure; the error itself is only logged.
                 reportFile = String.Empty;
             }
@@ -380,14 +380,14 @@ namespace Fentevo.Application.Reports.TA
                     reportFileStream.Close();
                 }
             }
-            log.LogMessage(MessageDescription.MethodExited, "OUT", "", "GenerateReport");
+            log.LogMessage(Message.MethodExited, "OUT", "", "GenerateReport");
 
             return reportFile;
         }
         #region reportheaderconfig
         private void LoadReportConfig(int reportId)
         {
-            log.LogMessage(MessageDescription.MethodExited, "IN", "", "LoadReportConfig");
+            log.LogMessage(Message.MethodExited, "IN", "", "LoadReportConfig");
 
             Domain.TA.CustomReport rInfo = CustomReportsRepository.Get(reportId);
 
@@ -656,7 +656,7 @@ namespace Fentevo.Application.Reports.TA
                 using (MemoryStream w = new MemoryStream(rInfo.TemplateFile))
                 {
                     userSpreadsheetTemplate = ExcelFile.Load(w, loadOptions);
-                    log.LogMessage(MessageDescription.MethodExited, "Loaded SpreadsheetTemplate; Rows: " + userSpreadsheetTemplate.Worksheets[0].Rows.Count.ToString() + ", Columns: " + userSpreadsheetTemplate.Worksheets[0].Columns.Count.ToString(), "", "LoadReportConfig");
+                    log.LogMessage(Message.MethodExited, "Loaded SpreadsheetTemplate; Rows: " + userSpreadsheetTemplate.Worksheets[0].Rows.Count.ToString() + ", Columns: " + userSpreadsheetTemplate.Worksheets[0].Columns.Count.ToString(), "", "LoadReportConfig");
                 }
             }
             else
@@ -677,7 +677,7 @@ namespace Fentevo.Application.Reports.TA
                 templateHeight = userSpreadsheetTemplate.Worksheets[0].GetUsedCellRange(true).LastRowIndex + 1;
                 templateCells = userSpreadsheetTemplate.Worksheets[0].Cells.GetSubrangeAbsolute(0, 0, templateHeight - 1, templateWidth - 1);
 
-                log.LogMessage(MessageDescription.MethodExited, "SpreadsheetTemplate; Template Rows: " + templateHeight.ToString() + ", Template Columns: " + templateWidth.ToString(), "", "LoadReportConfig");
+                log.LogMessage(Message.MethodExited, "SpreadsheetTemplate; Template Rows: " + templateHeight.ToString() + ", Template Columns: " + templateWidth.ToString(), "", "LoadReportConfig");
 
                 int templateDatarowRow, templateDatarowColumn;
                 // Several rows may carry %%DATAROW. Each marker row is parsed into one column
@@ -698,7 +698,7 @@ namespace Fentevo.Application.Reports.TA
                     dataRowCount = lastFoundDataRowIndex - firstFoundDataRowIndex + 1;
 
                     templateDataRowCells = userSpreadsheetTemplate.Worksheets[0].Cells.GetSubrangeAbsolute(firstFoundDataRowIndex, 0, lastFoundDataRowIndex, templateWidth - 1);
-                    log.LogMessage(MessageDescription.MethodExited, "SpreadsheetTemplate; Template DATAROWS: " + firstFoundDataRowIndex.ToString() + " to " + lastFoundDataRowIndex.ToString(), "", "LoadReportConfig");
+                    log.LogMessage(Message.MethodExited, "SpreadsheetTemplate; Template DATAROWS: " + firstFoundDataRowIndex.ToString() + " to " + lastFoundDataRowIndex.ToString(), "", "LoadReportConfig");
                     templateDataRow = userSpreadsheetTemplate.Worksheets[0].Rows[templateDatarowRow];
                     templateDataRowOffset = templateDatarowRow;
                     templateDataColOffset = templateDatarowColumn;
@@ -842,7 +842,7 @@ namespace Fentevo.Application.Reports.TA
         /// </summary>
         private void ParseTemplateDatarow(int idxRow, int idxCol)
         {
-            log.LogMessage(MessageDescription.MethodEntered, "IN", "", "ParseTemplateDatarow " + idxRow.ToString() + ", " + idxCol.ToString());
+            log.LogMessage(Message.MethodEntered, "IN", "", "ParseTemplateDatarow " + idxRow.ToString() + ", " + idxCol.ToString());
             // The marker is removed first, so the rest of the cell reads as a line format.
             templateCells[idxRow, idxCol].ReplaceText(cmdDataRow, "");
             List<string> parsedTemplateDataRowColumnNames = new List<string>();
@@ -1152,7 +1152,7 @@ namespace Fentevo.Application.Reports.TA
         /// <returns></returns>
         private void AddUserDataToReport(User userData, bool predictWorktime)
         {
-            log.LogMessage(MessageDescription.MethodExited, "IN for user " + userData.LastAndFirstName, "", "AddUserDataToReport");
+            log.LogMessage(Message.MethodExited, "IN for user " + userData.LastAndFirstName, "", "AddUserDataToReport");
 
 
             bool separateLine = false;
@@ -1728,7 +1728,7 @@ namespace Fentevo.Application.Reports.TA
             if (this.reportMode == ReportModeType.Day)
                 AddPageBreak();
 
-            log.LogMessage(MessageDescription.MethodExited, "OUT user " + userData.LastAndFirstName, "", "AddUserDataToReport");
+            log.LogMessage(Message.MethodExited, "OUT user " + userData.LastAndFirstName, "", "AddUserDataToReport");
         }
 
         private void WriteClosedStatIntervals(int userId, DateTime day, bool addNewLine)
@@ -1947,7 +1947,7 @@ namespace Fentevo.Application.Reports.TA
         {
             if (!this.ExportColumnHeaders) return;
 
-            log.LogMessage(MessageDescription.MethodEnteredWithData, "XMLRowCount: " + XMLRowCount.ToString() + " current row:" + currentRow.ToString(), "WriteColumnHeaders");
+            log.LogMessage(Message.MethodEnteredWithData, "XMLRowCount: " + XMLRowCount.ToString() + " current row:" + currentRow.ToString(), "WriteColumnHeaders");
 
             string tmpHeader = string.Empty;
             int cellIndex = xmlColumnOffset;
@@ -2262,7 +2262,7 @@ namespace Fentevo.Application.Reports.TA
         #region spreadsheet
         private void WriteSpreadsheetReportHeaders()
         {
-            log.LogMessage(MessageDescription.MethodExited, "IN", "", "WriteSpreadsheetReportHeaders");
+            log.LogMessage(Message.MethodExited, "IN", "", "WriteSpreadsheetReportHeaders");
 
             currentRow = 0;
             currentCol = 0;
@@ -2402,7 +2402,7 @@ namespace Fentevo.Application.Reports.TA
 
         private void InsertTemplate()
         {
-            log.LogMessage(MessageDescription.MethodExited, "IN", "", "InsertTemplate");
+            log.LogMessage(Message.MethodExited, "IN", "", "InsertTemplate");
             // Each later block starts below the previous one by whichever is larger: the template
             // height or the rows the previous user used. A height of 20 with 25 used rows moves it
             // by 25.
