@@ -87,7 +87,7 @@ namespace Fentevo.Application.Reports
         /// <param name="reportName"></param>
         /// <param name="msg"></param>
         /// <param name="ex"></param>
-        protected static void Log(Message t, string reportName, string msg, Exception ex = null)
+        protected void Log(Message t, string reportName, string msg, Exception ex = null)
         {
             // The logger is fetched again if the static field is still null when this runs.
             if (log == null) log = MessageLogFactory.GetMessageLogger();
@@ -200,7 +200,7 @@ namespace Fentevo.Application.Reports
             /// </summary>
             /// <param name="row"></param>
             /// <param name="columns"></param>
-            protected static void SetTableHeaderStyle(GemBox.Spreadsheet.ExcelRow row, int columns)
+            protected void SetTableHeaderStyle(GemBox.Spreadsheet.ExcelRow row, int columns)
             {
                 for (int i = 0; i < columns; i++)
                 {
@@ -223,7 +223,7 @@ namespace Fentevo.Application.Reports
             /// Sets the default table data style for the specific row.
             /// </summary>
             /// <param name="row"></param>
-            protected static void SetTableDataStyle(GemBox.Spreadsheet.ExcelRow row, int colorIndex)
+            protected void SetTableDataStyle(GemBox.Spreadsheet.ExcelRow row, int colorIndex)
             {
                 // Even indexes get a light grey fill and odd ones white, giving alternating row
                 // bands.
@@ -240,7 +240,7 @@ namespace Fentevo.Application.Reports
             /// Sets the default table data style for the specific row.
             /// </summary>
             /// <param name="row"></param>
-            protected static void SetTableDataStyle(GemBox.Spreadsheet.ExcelRow row)
+            protected void SetTableDataStyle(GemBox.Spreadsheet.ExcelRow row)
             {
                 // Shading follows the absolute row index, so even worksheet rows are grey wherever
                 // the table starts.
@@ -504,6 +504,10 @@ namespace Fentevo.Application.Reports
 
             return path;
         }
+
+        /// <summary>A cell spanning <paramref name="colSpan"/> columns (the form the PDF headers call).</summary>
+        protected static void CreateCell(IRow row, string data, HorizontalAlignment alignment, Siberix.Report.Text.Style style, Siberix.Graphics.Brush background, int colSpan)
+            => CreateCell(row, data, alignment, style, background, 0, colSpan);
 
         protected static void CreateCell(IRow row, string data, HorizontalAlignment alignment, Siberix.Report.Text.Style style, Siberix.Graphics.Brush background, int offset, int colSpan, 
             Borders borders = null, Paddings paddings = null, TextAlignment textAlignment = TextAlignment.Left)

@@ -681,7 +681,7 @@ namespace Fentevo.Application.Repositories
                 else if (!string.IsNullOrEmpty(user.Username) 
                             && user.Card != null 
                             && !string.IsNullOrEmpty(user.Card)
-                            && SettingsRepository.GetValue<bool>("ta_enable_user_card_login", false)
+                            && SettingsRepository.GetValue("ta_enable_user_card_login", false)
                             && allowUserCardLogin)
                 {
                     if (user.Card == username)

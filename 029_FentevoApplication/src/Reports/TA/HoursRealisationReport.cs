@@ -210,12 +210,12 @@ namespace Fentevo.Application.Reports.TA
             {
                 UserAttendanceData data = TAUtils.GetUserAttendanceData(userData, startDate, stopDate, false, attendanceData);
 
-                WriteData(DateTimeUtils.GetMonthName(startDate.Month, reportLang), currentWsRow, wsCol + 1, elementStyleName: leftAlignStyle.Name);
-                WriteData(DateTimeUtils.MinutesToExcelTime(data.selectedPeriodWorkObligation), currentWsRow, wsCol + 3, elementStyleName: elapsedTimeStyle.Name);
-                WriteData(DateTimeUtils.MinutesToExcelTime(data.periodSum), currentWsRow, wsCol + 4, elementStyleName: elapsedTimeStyle.Name);
+                WriteData(DateTimeUtils.GetMonthName(startDate.Month, reportLang), currentWsRow, wsCol + 1, cStyle: leftAlignStyle.Name);
+                WriteData(DateTimeUtils.MinutesToExcelTime(data.selectedPeriodWorkObligation), currentWsRow, wsCol + 3, cStyle: elapsedTimeStyle.Name);
+                WriteData(DateTimeUtils.MinutesToExcelTime(data.periodSum), currentWsRow, wsCol + 4, cStyle: elapsedTimeStyle.Name);
                 // Realised minus planned. For example, 9,000 minutes worked against 9,600 planned
                 // gives −600 minutes, which is −10 hours.
-                WriteData(DateTimeUtils.MinutesToExcelTime(data.periodSum - data.selectedPeriodWorkObligation), currentWsRow, wsCol + 5, elementStyleName: elapsedTimeStyle.Name);
+                WriteData(DateTimeUtils.MinutesToExcelTime(data.periodSum - data.selectedPeriodWorkObligation), currentWsRow, wsCol + 5, cStyle: elapsedTimeStyle.Name);
 
                 // Totals are summed in minutes from the same monthly values, so the total
                 // difference equals the sum of the monthly differences.
@@ -264,13 +264,13 @@ namespace Fentevo.Application.Reports.TA
                 currentWsRow++;
             }
 
-            WriteData(TranslationManager.Translate("ta_planned", "Planned", reportLang), currentWsRow, wsCol + 3, elementStyleName: greyBkgLeftStyle.Name); ;
+            WriteData(TranslationManager.Translate("ta_planned", "Planned", reportLang), currentWsRow, wsCol + 3, cStyle: greyBkgLeftStyle.Name); ;
             // The three time columns get a fixed 20 mm. PDF output later overrides every column
             // with its percentage width.
             workSheet.Columns[wsCol + 3].SetWidth(defaultColWidth, LengthUnit.Millimeter);
-            WriteData(TranslationManager.Translate("ta_realisation", "Realisation", reportLang), currentWsRow, wsCol + 4, elementStyleName: greyBkgLeftStyle.Name); ;
+            WriteData(TranslationManager.Translate("ta_realisation", "Realisation", reportLang), currentWsRow, wsCol + 4, cStyle: greyBkgLeftStyle.Name); ;
             workSheet.Columns[wsCol + 4].SetWidth(defaultColWidth, LengthUnit.Millimeter);
-            WriteData(TranslationManager.Translate("ta_difference", "Difference", reportLang), currentWsRow, wsCol + 5, elementStyleName: greyBkgLeftStyle.Name); ;
+            WriteData(TranslationManager.Translate("ta_difference", "Difference", reportLang), currentWsRow, wsCol + 5, cStyle: greyBkgLeftStyle.Name); ;
             workSheet.Columns[wsCol + 5].SetWidth(defaultColWidth, LengthUnit.Millimeter);
 
             currentWsRow++;

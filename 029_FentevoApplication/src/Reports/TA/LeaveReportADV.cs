@@ -68,7 +68,7 @@ namespace Fentevo.Application.Reports.TA
                 List<(int, int)> leaveTypes = TADailySumRepository.GetLeaveSettingsAndYears(dateFrom, dateTo);
                 Dictionary<(int, int), TADailySum> leaveTypeSums = new Dictionary<(int, int), TADailySum>();
 
-                printPersonalId = !SettingsRepository.GetValue("NoPersonalIdOnReport");
+                printPersonalId = !SettingsRepository.GetValue("NoPersonalIdOnReport", false);
 
                 //init column width percentages
                 List<double> columnsWidth;

@@ -55,7 +55,7 @@ namespace Fentevo.Application.Reports.TA
             // personal-id column in front.
             columnPercentage = new double[] { 0.2, 0.3, 0.1, 0.3, 0.1 };
 
-            if (!SettingsRepository.GetValue("NoPersonalIdOnReport"))
+            if (!SettingsRepository.GetValue("NoPersonalIdOnReport", false))
             {
                 printPersonalId = true;
                 columnPercentage = [0.1, 0.15, 0.25, 0.10, 0.30, 0.10];
@@ -144,14 +144,14 @@ namespace Fentevo.Application.Reports.TA
             // PersonalID
             if (printPersonalId)
             {
-                WriteData(userData.PersonalId, currentWsRow, col++, styleName: leftAlignStyle.Name);
+                WriteData(userData.PersonalId, currentWsRow, col++, cStyle: leftAlignStyle.Name);
             }
 
             // firstname
-            WriteData(userData.Firstname, currentWsRow, col, styleName: leftAlignStyle.Name);
+            WriteData(userData.Firstname, currentWsRow, col, cStyle: leftAlignStyle.Name);
 
             // lastname
-            WriteData(userData.Lastname, currentWsRow, col + 1, styleName: leftAlignStyle.Name);
+            WriteData(userData.Lastname, currentWsRow, col + 1, cStyle: leftAlignStyle.Name);
 
 
             // Remembers the user's first row, which gets the outside border at the end.
@@ -164,23 +164,23 @@ namespace Fentevo.Application.Reports.TA
                 if (dbStatistic == null || dbStatistic.Print != 1)
                     continue;
 
-                WriteData(sum.Name, currentWsRow, col + 2, styleName: leftAlignStyle.Name); // code
-                WriteData(sum.Description, currentWsRow, col + 3, styleName: leftAlignStyle.Name); // name
-                WriteData(DateTimeUtils.FormatTime(sum.StatSum), currentWsRow, col + 4, styleName: rightAlignStyle.Name); // time
-                WriteData(sum.StatCount, currentWsRow, col + 5, styleName: rightAlignStyle.Name); // count
+                WriteData(sum.Name, currentWsRow, col + 2, cStyle: leftAlignStyle.Name); // code
+                WriteData(sum.Description, currentWsRow, col + 3, cStyle: leftAlignStyle.Name); // name
+                WriteData(DateTimeUtils.FormatTime(sum.StatSum), currentWsRow, col + 4, cStyle: rightAlignStyle.Name); // time
+                WriteData(sum.StatCount, currentWsRow, col + 5, cStyle: rightAlignStyle.Name); // count
                 // colorIndex keeps counting across users and does not restart for each user.
                 if (isPDF) SetTableDataStyle(workSheet.Rows[currentWsRow], colorIndex++);
                 currentWsRow++;
             }
 
             // The lunch and drive rows are always added, even when no statistic was printed.
-            WriteData(TranslationManager.Translate("am_stat_lunchcount", "Lunch count", reportLang), currentWsRow, col + 3, styleName: leftAlignStyle.Name);
-            WriteData(result.LunchCount, currentWsRow, col + 5, styleName: rightAlignStyle.Name);
+            WriteData(TranslationManager.Translate("am_stat_lunchcount", "Lunch count", reportLang), currentWsRow, col + 3, cStyle: leftAlignStyle.Name);
+            WriteData(result.LunchCount, currentWsRow, col + 5, cStyle: rightAlignStyle.Name);
             if (isPDF) SetTableDataStyle(workSheet.Rows[currentWsRow], colorIndex++);
             currentWsRow++;
 
-            WriteData(TranslationManager.Translate("am_stat_drivecount", "Drive count", reportLang), currentWsRow, col + 3, styleName: leftAlignStyle.Name);
-            WriteData(result.DriveCount, currentWsRow, col + 5, styleName: rightAlignStyle.Name);
+            WriteData(TranslationManager.Translate("am_stat_drivecount", "Drive count", reportLang), currentWsRow, col + 3, cStyle: leftAlignStyle.Name);
+            WriteData(result.DriveCount, currentWsRow, col + 5, cStyle: rightAlignStyle.Name);
             if (isPDF) SetTableDataStyle(workSheet.Rows[currentWsRow], colorIndex++);
             currentWsRow++;
 

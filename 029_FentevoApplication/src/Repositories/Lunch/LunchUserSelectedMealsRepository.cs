@@ -572,11 +572,11 @@ namespace Fentevo.Application.Repositories.Lunch
 					// missed-lunch value. A meal that has both ids gets 0.
 					if (meal.ActualMenuId == 0)
 					{
-						mealPrice = SettingsRepository.GetValue<decimal>("valueOfMissedSpecialLunch", 0.00M);
+						mealPrice = SettingsRepository.GetValue("valueOfMissedSpecialLunch", 0.00M);
 					}
 					else if (meal.OrderedMenuId == 0)
 					{
-						mealPrice = SettingsRepository.GetValue<decimal>("valueOfUnorderedSpecialLunch", 0.00M);
+						mealPrice = SettingsRepository.GetValue("valueOfUnorderedSpecialLunch", 0.00M);
 					}
 					break;
 			}

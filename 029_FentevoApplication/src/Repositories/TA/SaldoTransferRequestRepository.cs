@@ -303,13 +303,13 @@ namespace Fentevo.Application.Repositories.TA
             if (isProcessed)
             {
                 objectType = ObjectTypeEnum.SaldoTransferRequestProcessNotification;
-                if (!SettingsRepository.GetValue<bool>("mail_send_on_approval_or_rejection", true))
+                if (!SettingsRepository.GetValue("mail_send_on_approval_or_rejection", true))
                     return true;
             }
             else
             {
                 objectType = ObjectTypeEnum.SaldoTransferRequestsSentNotification;
-                if (!SettingsRepository.GetValue<bool>("mail_send_on_request", true))
+                if (!SettingsRepository.GetValue("mail_send_on_request", true))
                     return true;
             }
 
@@ -397,7 +397,7 @@ namespace Fentevo.Application.Repositories.TA
 
             // The processing link goes only with new-request mails, not outcome mails, and is left
             // out when mail_do_not_send_links is set.
-            if (!SettingsRepository.GetValue<bool>("mail_do_not_send_links", false))
+            if (!SettingsRepository.GetValue("mail_do_not_send_links", false))
                 if (!isProcessed)
                     sb.Append("<a href=\"" + TASettings.ServerURL + "/modules/saldotransferrequests/strshow.html\">" +
                         TranslationManager.Translate("ta_process_str", "Process saldo transfer requests", language) +

@@ -338,7 +338,7 @@ namespace Fentevo.Application.Repositories.TA
             EnableCustomReportFilter = SettingsRepository.GetValue("taEnableCustomReportFilter", false);
 
             // Remote help defaults to on when the key is missing, unlike most flags here.
-            EnableRemoteHelp = SettingsRepository.GetValue<bool>("enable_remote_help",true);
+            EnableRemoteHelp = SettingsRepository.GetValue("enable_remote_help",true);
             
             SaldoCalculationMode = SettingsRepository.GetValue<SaldoCalculationType>("taSaldoCalculateMode", defaultSaldoCalculationMode);
             EBolLimitToWorkObligation = SettingsRepository.GetValue("eBolLimitToWorkObligation", false);
@@ -376,8 +376,8 @@ namespace Fentevo.Application.Repositories.TA
             IntervalsStrictMode = SettingsRepository.GetValue("taIntervalsStrictMode", defaultIntervalsStrictMode);
 
             // TA user TA history limit
-            TaLimitUserTAHistory = SettingsRepository.GetValue<int>("taLimitUserTAHistory", defaultTaLimitUserTAHistory);
-            TaLimitAnnounceHistory = SettingsRepository.GetValue<int>("taLimitAnnounceHistory", defaultTaLimitAnnounceHistory);
+            TaLimitUserTAHistory = SettingsRepository.GetValue("taLimitUserTAHistory", defaultTaLimitUserTAHistory);
+            TaLimitAnnounceHistory = SettingsRepository.GetValue("taLimitAnnounceHistory", defaultTaLimitAnnounceHistory);
 
             // Leave announces
             LeaveAnnouncesDaysInAdvance = SettingsRepository.GetValue("leave_announces_days_in_advance", defaultLeaveAnnouncesDaysInAdvance);
