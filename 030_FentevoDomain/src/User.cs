@@ -527,6 +527,18 @@ namespace Fentevo.Domain
         }
         }
 
+        /// <summary>
+        /// The name of the user's department (empty when it has none); for reports. The setter
+        /// ignores its value, as LastAndFirstName's does.
+        /// </summary>
+        [XmlIgnoreElement]
+        [JsonIgnore]
+        public string DepartmentName
+        {
+            get { return FentevoObjectCollection<Department>.GetIfSet(DepartmentId)?.Name ?? String.Empty; }
+            set { }
+        }
+
 
         /// <summary>
         /// The personal id is appended in parentheses only when it is present, for example "Doe
