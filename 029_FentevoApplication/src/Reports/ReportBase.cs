@@ -56,7 +56,18 @@ namespace Fentevo.Application.Reports
             LastMenu,
             CheapMenu,
             ExpensiveMenu,
-            Special
+            Special,
+            // the names the lunch settings and the lunch price rules give these values
+            DesignatedMenu = SelectedMenu,
+            CheapestMenu = CheapMenu,
+            MostExpensiveMenu = ExpensiveMenu,
+            SpecialMenuPrice = Special,
+            MIN_PREPARED_PRICE = SelectedMenu,
+            LOWEST_CHEAPEST_PRICE = FirstMenu,
+            LAST_CHEAPEST_PRICE = LastMenu,
+            LOWEST_EXPENSIVE_PRICE = CheapMenu,
+            LAST_EXPENSIVE_PRICE = ExpensiveMenu,
+            SPECIAL_DEFAULT_PRICES = Special,
         }
 
         public ReportBase()

@@ -2981,12 +2981,12 @@ namespace Fentevo.Application.Repositories
             setitng = GetSetting("priceOfUnorderedLunch", 0.ToString());
             param = new SettingParam(SettingParamTypes.SelectBox, setitng.Key, "lunch_unordered_meal_price", setitng.Value, "");
             param.SelectItems = new List<SettingParamSelectValue>();
-            param.SelectItems.Add(new SettingParamSelectValue("lunch_chosen_menu", ((int)LunchSettings.MealPrice.DesignatedMenu).ToString()));
-            param.SelectItems.Add(new SettingParamSelectValue("lunch_first_menu", ((int)LunchSettings.MealPrice.FirstMenu).ToString()));
-            param.SelectItems.Add(new SettingParamSelectValue("lunch_last_menu", ((int)LunchSettings.MealPrice.LastMenu).ToString()));
-            param.SelectItems.Add(new SettingParamSelectValue("lunch_cheapest_menu", ((int)LunchSettings.MealPrice.CheapestMenu).ToString()));
-            param.SelectItems.Add(new SettingParamSelectValue("lunch_most_expensive_menu", ((int)LunchSettings.MealPrice.MostExpensiveMenu).ToString()));
-            param.SelectItems.Add(new SettingParamSelectValue("lunch_special_menu_price", ((int)LunchSettings.MealPrice.SpecialMenuPrice).ToString()));
+            param.SelectItems.Add(new SettingParamSelectValue("lunch_chosen_menu", ((int)Reports.ReportBase.LunchPricingType.DesignatedMenu).ToString()));
+            param.SelectItems.Add(new SettingParamSelectValue("lunch_first_menu", ((int)Reports.ReportBase.LunchPricingType.FirstMenu).ToString()));
+            param.SelectItems.Add(new SettingParamSelectValue("lunch_last_menu", ((int)Reports.ReportBase.LunchPricingType.LastMenu).ToString()));
+            param.SelectItems.Add(new SettingParamSelectValue("lunch_cheapest_menu", ((int)Reports.ReportBase.LunchPricingType.CheapestMenu).ToString()));
+            param.SelectItems.Add(new SettingParamSelectValue("lunch_most_expensive_menu", ((int)Reports.ReportBase.LunchPricingType.MostExpensiveMenu).ToString()));
+            param.SelectItems.Add(new SettingParamSelectValue("lunch_special_menu_price", ((int)Reports.ReportBase.LunchPricingType.SpecialMenuPrice).ToString()));
             lunchSettingsGrid.SettingParams.Add(param);
 
             setitng = GetSetting("valueOfUnorderedSpecialLunch", "0.00");
@@ -2996,12 +2996,12 @@ namespace Fentevo.Application.Repositories
             setitng = GetSetting("priceOfMissedLunch", 0.ToString());
             param = new SettingParam(SettingParamTypes.SelectBox, setitng.Key, "lunch_missed_meal_price", setitng.Value, "");
             param.SelectItems = new List<SettingParamSelectValue>();
-            param.SelectItems.Add(new SettingParamSelectValue("lunch_chosen_menu", ((int)LunchSettings.MealPrice.DesignatedMenu).ToString()));
-            param.SelectItems.Add(new SettingParamSelectValue("lunch_first_menu", ((int)LunchSettings.MealPrice.FirstMenu).ToString()));
-            param.SelectItems.Add(new SettingParamSelectValue("lunch_last_menu", ((int)LunchSettings.MealPrice.LastMenu).ToString()));
-            param.SelectItems.Add(new SettingParamSelectValue("lunch_cheapest_menu", ((int)LunchSettings.MealPrice.CheapestMenu).ToString()));
-            param.SelectItems.Add(new SettingParamSelectValue("lunch_most_expensive_menu", ((int)LunchSettings.MealPrice.MostExpensiveMenu).ToString()));
-            param.SelectItems.Add(new SettingParamSelectValue("lunch_special_menu_price", ((int)LunchSettings.MealPrice.SpecialMenuPrice).ToString()));
+            param.SelectItems.Add(new SettingParamSelectValue("lunch_chosen_menu", ((int)Reports.ReportBase.LunchPricingType.DesignatedMenu).ToString()));
+            param.SelectItems.Add(new SettingParamSelectValue("lunch_first_menu", ((int)Reports.ReportBase.LunchPricingType.FirstMenu).ToString()));
+            param.SelectItems.Add(new SettingParamSelectValue("lunch_last_menu", ((int)Reports.ReportBase.LunchPricingType.LastMenu).ToString()));
+            param.SelectItems.Add(new SettingParamSelectValue("lunch_cheapest_menu", ((int)Reports.ReportBase.LunchPricingType.CheapestMenu).ToString()));
+            param.SelectItems.Add(new SettingParamSelectValue("lunch_most_expensive_menu", ((int)Reports.ReportBase.LunchPricingType.MostExpensiveMenu).ToString()));
+            param.SelectItems.Add(new SettingParamSelectValue("lunch_special_menu_price", ((int)Reports.ReportBase.LunchPricingType.SpecialMenuPrice).ToString()));
             lunchSettingsGrid.SettingParams.Add(param);
 
             setitng = GetSetting("valueOfMissedSpecialLunch", "0.00");

@@ -13,7 +13,7 @@ using Fentevo.FentevoLib.Translations;
 using System.Linq.Expressions;
 using Fentevo.Domain;
 using Fentevo.Domain.TA;
-using Fentevo.Domain.Timetable;
+using static Fentevo.Domain.Timetable;
 using Fentevo.DomainMapper;
 using Fentevo.Application.Reports.TA;
 using Fentevo.Application.Reports.Lunch;

@@ -4,9 +4,9 @@ using Fentevo.FentevoLib.Logger;
 using System;
 using System.Collections.Generic;
 using Fentevo.FentevoLib.Definitions;
-using Fentevo.Domain.TA.UserSaldo;
+using static Fentevo.Domain.TA.UserSaldo;
 
-using Fentevo.Domain.Timetable;
+using static Fentevo.Domain.Timetable;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.Application.TA.DataTypes;
 
