@@ -78,15 +78,16 @@ namespace Fentevo.Domain
         DayGuestForFree = 3,
         DB = 4,
         Employee = 5,
-        HOTEL = 6,
+        HOTEL = HotelGuest,
         Master = 7,
         regular = 8,
-        Replacement = 9,
+        Replacement = ReplacmentCardUser,
         UnknownPerson = 10,
         unregulated = 11,
         VisitProcessVisitor = 12,
         WithAccess = 13,
         WithoutAccess = 14,
+        FrontDeskGuestReplacement = ReplacmentCardUser,
     }
 
     public enum AddressStatuses

@@ -434,4 +434,6 @@ public enum Message
     UnexpectedError = Error_Unexpected,
     CRITICAL = Critical,
     WARN = Warning,
+    GenericError = ServerError,
+    QueryExecuted = ServerDebug,
 }

@@ -28,7 +28,7 @@ namespace Fentevo.Application.Repositories
         /// </summary>
         public static AccessesCollection Add(string name, AccessCollectionType accessType = AccessCollectionType.standard, int keypadId = 0, int timetableId = 0)
         {
-            log.LogMessage(Message.LOG_IN);
+            log.LogMessage(Message.LOG_IN, "");
 
             var accessesCollection = new AccessesCollection();
             accessesCollection.Name = name.Trim();

@@ -70,7 +70,7 @@ namespace Fentevo.Application.Repositories
                     "LEFT JOIN Users replacement_user ON replacement_user.Id = av.VisitorId",
                     "LEFT JOIN UserCards uc ON av.Card = uc.Card AND uc.Deleted = 0",
                     "LEFT JOIN Users card_user ON card_user.Card = av.Card AND card_user.Deleted = 0",
-                    "LEFT JOIN Departments d ON (CASE WHEN reservation_user.Id IS NOT NULL THEN reservation_user.DepartmentId WHEN av.VisitorType = " + (int)ActiveVisitor.VisitorType.FrontDeskGuestReplacement + " THEN replacement_user.DepartmentId ELSE card_user.DepartmentId END) = d.Id"
+                    "LEFT JOIN Departments d ON (CASE WHEN reservation_user.Id IS NOT NULL THEN reservation_user.DepartmentId WHEN av.VisitorType = " + (int)ActiveVisitorType.FrontDeskGuestReplacement + " THEN replacement_user.DepartmentId ELSE card_user.DepartmentId END) = d.Id"
                 });
             }
 
@@ -730,7 +730,7 @@ namespace Fentevo.Application.Repositories
             User u = UsersRepository.GetUserIfSet(hr.ForUserId);
             if (u == null)
             {
-                log.LogMessage(Fentevo.FentevoLib.Logger.Message.CommonLogMessage.GenericError, "AddonFrontDeskService.buildAndSendMail: User [" + hr.ForUserId + "] does not exist. VisitorAnnounceId=" + hr.Id);
+                log.LogMessage(Fentevo.FentevoLib.Logger.Message.GenericError, "AddonFrontDeskService.buildAndSendMail: User [" + hr.ForUserId + "] does not exist. VisitorAnnounceId=" + hr.Id);
                 return true;
             }
 
@@ -762,7 +762,7 @@ namespace Fentevo.Application.Repositories
             }
             if (recipientsUsers.Count == 0)
             {
-                log.LogMessage(Fentevo.FentevoLib.Logger.Message.CommonLogMessage.GenericError, "AddonFrontDeskService.buildAndSendMail: No email recipients for " + u.LastAndFirstName + " [" + u.Id + "]. VisitorAnnounce=" + hr.Id);
+                log.LogMessage(Fentevo.FentevoLib.Logger.Message.GenericError, "AddonFrontDeskService.buildAndSendMail: No email recipients for " + u.LastAndFirstName + " [" + u.Id + "]. VisitorAnnounce=" + hr.Id);
                 return true;
             }
 
@@ -846,7 +846,7 @@ namespace Fentevo.Application.Repositories
                 part = TranslationManager.Translate("csm_this_is_an_automated_message", "This is an automated message, please do not reply to it.", languageCode);
                 body.Append(part);
 
-                log.LogMessage(Fentevo.FentevoLib.Logger.Message.CommonLogMessage.GenericError, "AddonFrontDeskService.buildAndSendMail: Sending email for " + u.LastAndFirstName + " [" + u.Id + "]. AnnounceId=" + hr.Id);
+                log.LogMessage(Fentevo.FentevoLib.Logger.Message.GenericError, "AddonFrontDeskService.buildAndSendMail: Sending email for " + u.LastAndFirstName + " [" + u.Id + "]. AnnounceId=" + hr.Id);
                 // The sender name is configured per language; with no setting an empty name is
                 // passed.
                 var senderName = SettingsRepository.GetValue("FrontDeskMailSenderName_" + languageCode, string.Empty);
@@ -912,7 +912,7 @@ namespace Fentevo.Application.Repositories
                         
                         foreach (var department in columnDepartments)
                         {
-                            departments.AddRange(department.GetAllSubDepartments().Select(d => d.Id));
+                            departments.AddRange(DepartmentsRepository.GetAllSubDepartments(department).Select(d => d.Id));
                         }
 
                         allowedDepartments = allowedDepartments.Intersect(departments).ToList();
@@ -1032,7 +1032,7 @@ namespace Fentevo.Application.Repositories
                             });
                     }
                 }
-                log.LogMessage(Fentevo.FentevoLib.Logger.Message.CommonLogMessage.QueryExecuted, "query executed", "", "PagedGetUsers", null, 10);
+                log.LogMessage(Fentevo.FentevoLib.Logger.Message.QueryExecuted, "query executed", "", "PagedGetUsers", null, 10);
 
                 // The count reuses the same FROM, WHERE and bound parameters on the same command,
                 // so it counts exactly the rows the filters match.
@@ -1041,7 +1041,7 @@ namespace Fentevo.Application.Repositories
                 {
                     if (reader.HasRows && reader.Read()) filteredCount = reader.GetInt32(0);
                 }
-                log.LogMessage(Fentevo.FentevoLib.Logger.Message.CommonLogMessage.QueryExecuted, "count executed", "", "PagedGetUsers", null, 10);
+                log.LogMessage(Fentevo.FentevoLib.Logger.Message.QueryExecuted, "count executed", "", "PagedGetUsers", null, 10);
             }
 
             // All matching rows are read and paging is done in memory. Limit therefore only trims

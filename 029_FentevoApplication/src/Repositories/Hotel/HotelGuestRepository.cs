@@ -17,8 +17,8 @@ public partial class HotelGuestRepository
 {
     public static List<ActiveVisitor> GetAllActiveGuests()
     {
-        var sqlWhere = $"WHERE PresentStatus = {(int)SqlTruthyness.True}";
-        sqlWhere += $" AND VisitorType = {(int)VisitorType.HotelGuest}";
+        var sqlWhere = $"WHERE PresentStatus = 1";
+        sqlWhere += $" AND VisitorType = {(int)ActiveVisitorType.HotelGuest}";
         sqlWhere += " ORDER BY Lastname ASC, Firstname ASC";
 
         var result = ActiveVisitorMap.SelectAllWhere(sqlWhere);
@@ -98,7 +98,7 @@ public partial class HotelGuestRepository
 
     public static ActiveVisitor? GetActiveHotelGuestById(int activeVisitorId)
     {
-        var sqlWhere = $"WHERE Id = {activeVisitorId} AND VisitorType = {(int)VisitorType.HotelGuest} ORDER BY Id DESC";
+        var sqlWhere = $"WHERE Id = {activeVisitorId} AND VisitorType = {(int)ActiveVisitorType.HotelGuest} ORDER BY Id DESC";
 
         var result = ActiveVisitorMap.SelectOneWhere(sqlWhere);
         if (result != null)
@@ -114,7 +114,7 @@ public partial class HotelGuestRepository
 
     public static List<ActiveVisitor> GetHotelUsersForGroupReservationId(int groupReservationId)
     {
-        var sqlWhere = $"WHERE GuestGroupResevationId = {groupReservationId} AND VisitorType = {(int)VisitorType.HotelGuest}";
+        var sqlWhere = $"WHERE GuestGroupResevationId = {groupReservationId} AND VisitorType = {(int)ActiveVisitorType.HotelGuest}";
 
         var result = ActiveVisitorMap.SelectAllWhere(sqlWhere);
 
