@@ -138,7 +138,7 @@ namespace Fentevo.Application.Reports
 
                 //-->visitor events
 
-                foreach (HardwareEvent evt in AddonFrontDeskRepository.GetVisitorEvents(visitor.Id))
+                foreach (HardwareEvent evt in HardwareEventsRepository.GetVisitorEvents(visitor.Id))
                 {
                     row = grd.AddRow();
 
