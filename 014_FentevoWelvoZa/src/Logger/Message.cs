@@ -436,4 +436,8 @@ public enum Message
     WARN = Warning,
     GenericError = ServerError,
     QueryExecuted = ServerDebug,
+    UIGeneratingReport = UserInfo,
+    UIAppError = UserError,
+    UH_OH = Warning,
+    EXCLAMATION = Error,
 }

@@ -8,6 +8,7 @@ using Fentevo.FentevoLib.Definitions;
 using Fentevo.Application.Repositories;
 using Fentevo.DomainMapper;
 using Fentevo.FentevoLib.Translations;
+using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Utils;
 
 namespace Fentevo.Application.Reports {
@@ -56,7 +57,7 @@ namespace Fentevo.Application.Reports {
 		/// <returns>File name with extension or null</returns>
 		public string GenerateReport(List<User> Users, int FilterByListId, FileFormat OutputFormat) {
 
-			Log(Logger.Message.UIGeneratingReport, reportName, "Generate start", null);
+			Log(Message.UIGeneratingReport, reportName, "Generate start", null);
 			string outputFileName = string.Empty;
 
 			try {
@@ -108,16 +109,16 @@ namespace Fentevo.Application.Reports {
 				// failures return null.
 				try {
 					this.Save(outputFileName, OutputFormat);
-					this.Log(Logger.Message.UIGeneratingReport, reportName, "Generation successfully finished", null);
+					this.Log(Message.UIGeneratingReport, reportName, "Generation successfully finished", null);
 				} catch (Exception e) {
-					this.Log(Logger.Message.UIAppError, reportName, "Error saving report: " + e.Message, e);
+					this.Log(Message.UIAppError, reportName, "Error saving report: " + e.Message, e);
 				}
 			} catch (Exception e) {
-				this.Log(Logger.Message.UIAppError, reportName, e.Message, e);
+				this.Log(Message.UIAppError, reportName, e.Message, e);
 				return null;
 			}
 
-			Log(Logger.Message.UIGeneratingReport, reportName, "Generate finished", null);
+			Log(Message.UIGeneratingReport, reportName, "Generate finished", null);
 			return outputFileName;
 		}
 

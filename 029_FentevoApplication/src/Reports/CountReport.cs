@@ -88,7 +88,7 @@ namespace Fentevo.Application.Reports {
 			hasTAKit = CodeksConfigManager.haveLicense(6, 0);
 			hasAC = CodeksConfigManager.haveLicense(4, 0);
 
-			Log(Logger.Message.UIGeneratingReport, reportName, "Generate start", null);
+			Log(Message.UIGeneratingReport, reportName, "Generate start", null);
 
 			this.exportFormat = OutputFormat; //set this.exportFormat
 
@@ -143,14 +143,14 @@ namespace Fentevo.Application.Reports {
 				outputFileName = "CountReport" + "_" + DateTime.Now.Year + "_" + DateTime.Now.Month + "_" + DateTimeUtils.GetUTCTimeInMiliseconds() + "." + OutputFormat.ToString();
 				try {
 					this.Save(outputFileName, OutputFormat);
-					this.Log(Logger.Message.UIGeneratingReport, reportName, "Generation successfully finished", null);
+					this.Log(Message.UIGeneratingReport, reportName, "Generation successfully finished", null);
 				}
 				catch (Exception e) {
-					this.Log(Logger.Message.UIAppError, reportName, "Error saving report: " + e.Message, e);
+					this.Log(Message.UIAppError, reportName, "Error saving report: " + e.Message, e);
 				}
 			}
 			catch (Exception e) {
-				this.Log(Logger.Message.UIAppError, reportName, e.Message, e);
+				this.Log(Message.UIAppError, reportName, e.Message, e);
 				return null;
 			}
 

@@ -269,7 +269,7 @@ namespace Fentevo.Application.Reports
                 }
                 catch (Exception)
                 {
-                    Log(LoggerMessageTypes.UH_OH, workSheet.Name, "Codex icon missing!");
+                    Log(Message.UH_OH, workSheet.Name, "Codex icon missing!");
                 }
 
                 // "&" plus a number is the header code for font size. The title is read from the
@@ -496,7 +496,7 @@ namespace Fentevo.Application.Reports
         /// </summary>
         /// <param name="report"></param>
         /// <returns></returns>
-        protected static string PublishReport(Report report, string reportName)
+        protected string PublishReport(Report report, string reportName)
         {
             // The file name holds the year, month and current millisecond, e.g.
             // "Absences_<year>_3_517.pdf". It is relative to the generated reports directory.
@@ -508,7 +508,7 @@ namespace Fentevo.Application.Reports
             }
             catch (Exception ex)
             {
-                Log(LoggerMessageTypes.EXCLAMATION, reportName, ex.Message, ex);
+                Log(Message.EXCLAMATION, reportName, ex.Message, ex);
             }
 
 

@@ -86,7 +86,7 @@ namespace Fentevo.Application.Reports.TA
             hasAC = CodeksConfigManager.haveLicense((int)LicenseTypesEnum.EntranceControl);
 
 
-            Base.Log(Message.ActionFromService, reportName, "Generate start");
+            base.Log(Message.ActionFromService, reportName, "Generate start");
             //setup
             exportFormat = OutputFormat;
             string reportFilename = string.Empty;
@@ -189,11 +189,11 @@ namespace Fentevo.Application.Reports.TA
  
 
                     Save(reportFilename, OutputFormat);
-                    Base.Log(Message.ActionFromService, reportName, "Generation successfully finished");
+                    base.Log(Message.ActionFromService, reportName, "Generation successfully finished");
                 }
                 catch (Exception ex)
                 {
-                    Base.Log(Message.ErrorFromService, reportName, "Error saving report: " + ex.Message, ex);
+                    base.Log(Message.ErrorFromService, reportName, "Error saving report: " + ex.Message, ex);
 
                 }
 
@@ -201,7 +201,7 @@ namespace Fentevo.Application.Reports.TA
             }
             catch (Exception ex)
             {
-                Base.Log(Message.ErrorFromService, reportName, ex.Message, ex);
+                base.Log(Message.ErrorFromService, reportName, ex.Message, ex);
                 // Any other failure ends the report with null, and the orientation reset below is
                 // skipped.
                 return null;

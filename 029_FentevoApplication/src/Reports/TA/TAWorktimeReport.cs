@@ -76,7 +76,7 @@ namespace Fentevo.Application.Reports.TA
         /// <returns>File name</returns>
         public string GenerateReport(List<User> users, DateTime start, DateTime stop, FileFormat OutputFormat, bool showSubIntervals, bool showEventtimes, bool showDailySums)
         {
-            Base.Log(Message.ActionFromService, reportName, "Generate start");
+            base.Log(Message.ActionFromService, reportName, "Generate start");
             //setup
             exportFormat = OutputFormat;
             ShowSubIntervals = showSubIntervals;
@@ -154,11 +154,11 @@ namespace Fentevo.Application.Reports.TA
                 {
                     // A failed save is only logged, and the file name is still returned.
                     Save(reportFilename, OutputFormat);
-                    Base.Log(Message.ActionFromService, reportName, "Generation successfully finished");
+                    base.Log(Message.ActionFromService, reportName, "Generation successfully finished");
                 }
                 catch (Exception ex)
                 {
-                    Base.Log(Message.ErrorFromService, reportName, "Error saving report: " + ex.Message, ex);
+                    base.Log(Message.ErrorFromService, reportName, "Error saving report: " + ex.Message, ex);
 
                 }
 
@@ -166,7 +166,7 @@ namespace Fentevo.Application.Reports.TA
             }
             catch (Exception ex)
             {
-                Base.Log(Message.ErrorFromService, reportName, ex.Message, ex);
+                base.Log(Message.ErrorFromService, reportName, ex.Message, ex);
                 // Any failure before saving returns null instead of a file name.
                 return null;
             }

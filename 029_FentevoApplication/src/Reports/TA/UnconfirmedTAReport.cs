@@ -63,7 +63,7 @@ namespace Fentevo.Application.Reports.TA
         /// <returns></returns>
         public string GenerateReport(DateTime dateFrom, DateTime dateTo, FileFormat OutputFormat, int executingUser, List<int> allowedDepartments)
         {
-            Base.Log(Message.ActionFromService, reportName, "Generate start");
+            base.Log(Message.ActionFromService, reportName, "Generate start");
             //setup
             exportFormat = OutputFormat;
             string reportFilename = string.Empty;
@@ -144,18 +144,18 @@ namespace Fentevo.Application.Reports.TA
                 try
                 {
                     Save(reportFilename, OutputFormat);
-                    Base.Log(Message.ActionFromService, reportName, "Report generated");
+                    base.Log(Message.ActionFromService, reportName, "Report generated");
                 }
                 catch (Exception ex)
                 {
-                    Base.Log(Message.ErrorFromService, reportName, "Error saving report: " + ex.Message, ex);
+                    base.Log(Message.ErrorFromService, reportName, "Error saving report: " + ex.Message, ex);
                 }
 
 
             }
             catch (Exception ex)
             {
-                Base.Log(Message.ErrorFromService, reportName, ex.Message, ex);
+                base.Log(Message.ErrorFromService, reportName, ex.Message, ex);
 
 
                 return null;
