@@ -38,6 +38,11 @@ namespace GemBox.Spreadsheet
         public PageBreakCollection HorizontalPageBreaks { get; } = new PageBreakCollection();
         public PageBreakCollection VerticalPageBreaks { get; } = new PageBreakCollection();
         public ExcelPictureCollection Pictures { get; } = new ExcelPictureCollection();
+        /// <summary>Height in points of the rows that set none (not positive: from the contents).</summary>
+        public double DefaultRowHeight { get; set; } = -1;
+
+        /// <summary>Works out the formulas' values (of the whole workbook, as the formulas may refer to other sheets).</summary>
+        public void Calculate() => Writers.Calculate(Parent);
 
         /// <summary>Rows repeated at the top of each printed page (set through NamedRanges.SetPrintTitles).</summary>
         internal int PrintTitleRows;

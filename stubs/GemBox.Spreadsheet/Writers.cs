@@ -137,6 +137,7 @@ namespace GemBox.Spreadsheet
 
         private static void WriteSheet(IXLWorksheet ws, ExcelWorksheet sheet)
         {
+            if (sheet.DefaultRowHeight > 0) ws.RowHeight = sheet.DefaultRowHeight;
             foreach (var column in sheet.columns.Values)
             {
                 if (column.Width >= 0) ws.Column(column.Index + 1).Width = column.Width / 256.0;
@@ -366,6 +367,7 @@ namespace GemBox.Spreadsheet
                 var row = table.AddRow();
                 if (r < sheet.PrintTitleRows) row.HeadingFormat = true;
                 if (sheet.rows.TryGetValue(r, out var sheetRow) && sheetRow.Height >= 0) row.Height = Unit.FromPoint(sheetRow.Height / 20.0);
+                else if (sheet.DefaultRowHeight > 0) row.Height = Unit.FromPoint(sheet.DefaultRowHeight);
                 for (int c = 0; c <= lastColumn; c++)
                 {
                     if (covered.Contains(ExcelWorksheet.Key(r, c))) continue;

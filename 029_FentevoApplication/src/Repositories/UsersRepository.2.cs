@@ -1,5 +1,4 @@
 using System.Data;
-using eVem.CloudUserManagement.UserManagement.DTO;
 using Fentevo.DAL;
 using Fentevo.DomainMapper;
 using Fentevo.FentevoLib;

@@ -1,5 +1,3 @@
-using DAL.Tables;
-using DAL.Views;
 using Fentevo.Application.Managers;
 using Fentevo.Domain;
 using Fentevo.DomainMapper;

@@ -14,7 +14,6 @@ using Fentevo.Domain.TA;
 using Fentevo.DomainMapper;
 using Fentevo.FentevoLib;
 using Fentevo.FentevoLib.Utils;
-using Pretvornik;
 
 namespace Fentevo.Application.Exports.TA
 {

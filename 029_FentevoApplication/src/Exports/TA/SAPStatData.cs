@@ -1,6 +1,5 @@
 using System;
 using Fentevo.FentevoLib.Utils;
-using eVem;
 using Fentevo.Domain;
 
 namespace Fentevo.Application.Exports.TA

@@ -8,7 +8,6 @@ using Fentevo.eVem;
 using Fentevo.eVem.DTO;
 using static Fentevo.eVem.Sifranti;
 using Fentevo.FentevoLib.Utils;
-using Pretvornik;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

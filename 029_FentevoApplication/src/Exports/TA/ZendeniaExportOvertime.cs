@@ -1,5 +1,4 @@
 using Fentevo.Application.TA;
-using Pretvornik;
 using System;
 using System.Collections.Generic;
 using System.IO;

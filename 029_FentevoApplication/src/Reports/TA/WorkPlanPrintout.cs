@@ -4,7 +4,6 @@ using Fentevo.Application.Repositories;
 using Fentevo.Application.TA.DataTypes;
 using Fentevo.DomainMapper;
 using System.Data;
-using DAL;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Translations;

@@ -7,7 +7,6 @@ using Fentevo.DomainMapper;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.Application.Reports;
 using MimeKit;
-using ScaleManager.DomainLib.ScaleModels;
 using SkiaSharp;
 using System;
 using System.Collections.Generic;
@@ -25,6 +24,13 @@ namespace Fentevo.Application.Repositories.Hotel
     public partial class HotelGuestRepository
     {
         #region Generate Hotel key file
+
+        /// <summary>AES key and IV of the access files, held as BackgroundTaskPelmeRiaOperation holds its own.</summary>
+        private static byte[] AesKey = new byte[32];
+        private static byte[] AesIV = new byte[16];
+
+        /// <summary>The picture an access file carries: the Codeks logo the report headers print, or none when it is missing.</summary>
+        private static string base64ImageFixed => File.Exists("Assets/codeks.png") ? Convert.ToBase64String(File.ReadAllBytes("Assets/codeks.png")) : null;
 
         /// <summary>
         /// Generates hotel access file

@@ -7,10 +7,7 @@ using Fentevo.FentevoLib.Translations;
 using Fentevo.Models;
 using System.Text;
 using Fentevo.Application.Reports;
-using MailBE;
-using MailBE.Constants;
 using System.Web;
-using DAL;
 using System.Data.Common;
 using giof = Fentevo.FentevoLib.Translations.TranslationManager.CommonTranslations;
 
@@ -330,7 +327,7 @@ public static class HotelReportsRepository
 			cmd.AddParameter("maxDateTo", DBManager.DbDateType, filters.DateTo?.Date.AddDays(1));
 
 			// Used as RoomName for rows with no matching room.
-			string untranslatedUnknownRoom = TranslationManager.Translate("mm_error");
+			string untranslatedUnknownRoom = TranslationManager.Translate("mm_error", Fentevo.Application.Managers.CodeksConfigManager.codeksDefaultLanguage);
 
 		    using (DbDataReader r = cmd.ExecuteReader())
 		    {

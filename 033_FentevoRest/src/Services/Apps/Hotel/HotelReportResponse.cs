@@ -1,6 +1,7 @@
 using Fentevo.Domain;
 using Fentevo.FentevoLib;
 using Fentevo.Models;
+using Fentevo.Application.Repositories.Hotel;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using Fentevo.Rest.Shared.Responses;
