@@ -1,6 +1,6 @@
 using Fentevo.Domain;
 
-namespace Fentevo.Application.Managers
+namespace Fentevo.Application.EventProcessors
 {
     /// <summary>
     /// Names the event processors give to the event numbers of EventNumbers.
@@ -44,7 +44,10 @@ namespace Fentevo.Application.Managers
             controller_restored = EventNumbers.CommunicationWithControllerReestablished,
         }
     }
+}
 
+namespace Fentevo.Application.Managers
+{
     /// <summary>
     /// Functions a controller runs (the numbers of the terminals' function table). A macro runs
     /// as function 64 plus its number on the controller.
