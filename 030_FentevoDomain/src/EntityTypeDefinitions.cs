@@ -576,10 +576,11 @@ namespace Fentevo.Domain
         EXECUTE = 8,
         Executing = 9,
         FAIL = 10,
-        Finished = 11,
+        // the offline command processor's names for what a controller reports (events 70 and 71)
+        Finished = Dequeued,
         NONEXISTENT = 12,
         PROGRESS = 13,
-        Sent = 14,
+        Sent = Executed,
         SUCCESS = 15,
         TIMEOUT = 16,
     }

@@ -1,0 +1,194 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Text.Json;
+using Fentevo.Application.Managers;
+using Fentevo.Application.Repositories;
+using Fentevo.Application.Repositories.TA;
+using Fentevo.Domain;
+using Fentevo.FentevoLib.Utils;
+using Fentevo.Listeners;
+using Fentevo.Models.Cloud;
+using Fentevo.Utils;
+using MailKit.Security;
+using MQTTnet;
+using MQTTnet.Server;
+using netDumbster.smtp;
+using Xunit;
+
+namespace Backend.Tests.AppCore;
+
+/// <summary>
+/// The application core as the servers start it: a SQLite database made by DomainInitializer,
+/// CodeksConfigManager.Configure, the timers' minute tick, the hardware event queue with its
+/// processors, the MQTT listener on a local broker and the mail manager with a local SMTP server.
+/// The database and the managers live in statics, so these tests share one database and run one
+/// after the other.
+/// </summary>
+[Collection("Database")]
+public class ApplicationCoreTests
+{
+    private static readonly object setupLock = new object();
+    private static bool initialized;
+
+    private static void InitializeDatabase()
+    {
+        lock (setupLock)
+        {
+            if (initialized)
+                return;
+            // DBManager loads the database helper from the working directory, as the programs do.
+            Environment.CurrentDirectory = AppContext.BaseDirectory;
+            string folder = Directory.CreateTempSubdirectory("backend-appcore-").FullName;
+            string config = Path.Combine(folder, "Database.config");
+            File.WriteAllText(config, $"""
+                <?xml version="1.0" encoding="utf-8"?>
+                <configuration>
+                  <activerecord>
+                    <config>
+                      <add key="dialect" value="NHibernate.Dialect.SQLiteDialect" />
+                      <add key="connection.connection_string" value="Data Source={Path.Combine(folder, "Codeks.db")}" />
+                    </config>
+                  </activerecord>
+                </configuration>
+                """);
+            new DomainInitializer(config, null, "en", false, null);
+            initialized = true;
+        }
+    }
+
+    [Fact]
+    public void ConfigureReadsTheSettingsAndTheLicenceCheckRefuses()
+    {
+        InitializeDatabase();
+        SettingsRepository.SetValue("DefaultLanguage", "sl");
+        SettingsRepository.SetValue("company_name", "Test d.o.o.");
+        SettingsRepository.SetValue("ClientSessionInactivityTimeout", "45");
+        // A licence as the licence manager stores it: the seven entries of one serial.
+        for (int i = 1; i <= 7; i++)
+            SettingsRepository.SetValue($"SETT1NK{i}TESTSERIAL", "ABCDEFGHIJKLMNOPQRSTUVWXYZ");
+
+        CodeksConfigManager.Configure(false);
+
+        Assert.Equal("sl", CodeksConfigManager.codeksDefaultLanguage);
+        Assert.Equal("Test d.o.o.", CodeksConfigManager.CompanyName);
+        Assert.Equal(TimeSpan.FromMinutes(45), CodeksConfigManager.ClientSessionInactivityTimeout);
+        // The licence verifier refuses every serial, so no licence is held and the servers stop.
+        Assert.Empty(CodeksConfigManager.allLicenses);
+        Assert.False(CodeksConfigManager.hasValidCoreProductLicense);
+        Assert.False(CodeksConfigManager.haveLicense(FentevoApplicationNumber.CodeksAC));
+    }
+
+    [Fact]
+    public async Task MinuteTickRunsTheNewDayJob()
+    {
+        InitializeDatabase();
+        CodeksConfigManager.Configure(false);
+        DateTime now = DateTime.Today.AddHours(13);
+        SettingsRepository.SetValue("LastNightWorkNewDay", now.AddDays(-1));
+        TASettings.Load();
+
+        await TimerManager.MinuteTickAsync(now);
+
+        // After the night-work new-day time (12:00) the day is rolled over and stamped.
+        Assert.Equal(now.Date, SettingsRepository.GetValue("LastNightWorkNewDay", DateTime.MinValue).Date);
+    }
+
+    [Fact]
+    public async Task HardwareEventPassesThroughTheProcessorsIntoTheDatabase()
+    {
+        InitializeDatabase();
+        CodeksConfigManager.Configure(false);
+        OfflineCommand command = OfflineCommandsRepository.ExecuteFunction(1, 1, 5);
+        DateTime now = DateTime.Now;
+        HardwareEvent hardwareEvent = new HardwareEvent(now)
+        {
+            EventId = EventNumbers.OfflineCommandDequeued,
+            EventTime = now,
+            OfflineCommandId = command.CommandId,
+        };
+
+        Task<bool> processed = hardwareEvent.WaitProcessing();
+        HardwareManager.Instance.AddHardwareEvent(hardwareEvent);
+
+        Assert.True(await processed);
+        Assert.NotNull(HardwareEventsRepository.Select(hardwareEvent.Id));
+        // The offline command processor marked the command the controller reported on.
+        Assert.Equal(OfflineCommandStatus.Finished, OfflineCommandsRepository.GetByCommandId(command.CommandId).Status);
+    }
+
+    [Fact]
+    public async Task MessagePublishedToALocalBrokerReachesItsHandler()
+    {
+        int port = FreePort();
+        MqttServer broker = new MqttServerFactory().CreateMqttServer(new MqttServerOptionsBuilder()
+            .WithDefaultEndpoint()
+            .WithDefaultEndpointBoundIPAddress(IPAddress.Loopback)
+            .WithDefaultEndpointPort(port)
+            .Build());
+        await broker.StartAsync();
+        try
+        {
+            TaskCompletionSource<bool> received = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+            IncomingReceiptConfirmationHandler handler = new IncomingReceiptConfirmationHandler("/rc", state => received.TrySetResult(state), 0);
+            await MqttListener.Instance.ConnectToBrokerAsync(new MqttListenerConnectionParameters
+            {
+                BrokerAddress = "127.0.0.1",
+                BrokerPort = port,
+                PartnerId = "01",
+                TennantId = "test",
+                MqttClientId = "codeks-test",
+            });
+            await MqttListener.Instance.SubscribeAsync("/rc", handler);
+
+            IMqttClient app = new MqttClientFactory().CreateMqttClient();
+            await app.ConnectAsync(new MqttClientOptionsBuilder().WithTcpServer("127.0.0.1", port).WithClientId("app").Build());
+            CloudRequest confirmation = new CloudRequest
+            {
+                MessageType = CloudMessageTypes.TxReceiptConfirmation,
+                Payload = JsonSerializer.Serialize(new ReceiptConfirmation("7")),
+            };
+            await app.PublishAsync(new MqttApplicationMessageBuilder()
+                .WithTopic(MqttListener.Instance.GetBrokerTopic("/rc"))
+                .WithPayload(JsonSerializer.Serialize(confirmation))
+                .Build());
+
+            Assert.True(await received.Task.WaitAsync(TimeSpan.FromSeconds(10)));
+            await app.DisconnectAsync();
+        }
+        finally
+        {
+            await MqttListener.Instance.DisconnectAsync();
+            await broker.StopAsync();
+        }
+    }
+
+    [Fact]
+    public async Task MailIsSentToALocalSmtpServer()
+    {
+        InitializeDatabase();
+        int port = FreePort();
+        using SimpleSmtpServer smtp = SimpleSmtpServer.Start(port);
+        SettingsRepository.SetValue("mail_host", "127.0.0.1");
+        SettingsRepository.SetValue("mail_port", port);
+        SettingsRepository.SetValue("mail_options", (int)SecureSocketOptions.None);
+        SettingsRepository.SetValue("mail_sender", "codeks@test.local");
+        SettingsRepository.SetValue("mail_name", "Codeks");
+        CodeksConfigManager.ConfigureMailManager();
+
+        // Send only queues the mail; the timers' SyncSent sends it.
+        MailManager.Send("Codeks", new[] { "user@test.local" }, "Daily report", "Report attached");
+        await MailManager.SyncSent();
+
+        Assert.Equal(1, smtp.ReceivedEmailCount);
+        Assert.Equal("Daily report", smtp.ReceivedEmail[0].Subject);
+    }
+
+    private static int FreePort()
+    {
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+}
