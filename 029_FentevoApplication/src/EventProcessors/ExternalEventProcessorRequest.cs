@@ -1,5 +1,5 @@
 using Fentevo.FentevoLib.Logger;
-using System.Web.Script.Serialization;
+using System.Text.Json;
 
 namespace Fentevo.Application.EventProcessors
 {
@@ -8,13 +8,14 @@ namespace Fentevo.Application.EventProcessors
   /// </summary>
   internal class ExternalEventProcessorRequest
   {
-    internal ExternalEventProcessorRequest(string clientId, string placeId, string eventTime, int eventButton,
+    internal ExternalEventProcessorRequest(string clientId, string placeId, string eventTime, int eventButton, int eventId,
       string cardId, int cardType, string userId)
     {
       ClientId = clientId;
       PlaceId = placeId;
       EventTime = eventTime;
       EventButton = eventButton;
+      EventId = eventId;
       CardId = cardId;
       CardType = cardType;
       UserId = userId;
@@ -30,6 +31,7 @@ namespace Fentevo.Application.EventProcessors
     /// </summary>
     public string EventTime { get; set; }
     public int EventButton { get; set; }
+    public int EventId { get; set; }
     public string CardId { get; set; }
     public int CardType { get; set; }
     public string UserId { get; set; }
@@ -38,8 +40,28 @@ namespace Fentevo.Application.EventProcessors
     internal string Serialize()
     {
       // JSON keys are the property names exactly, e.g. ClientId and EventButton.
-      return new JavaScriptSerializer().Serialize(this);
+      return JsonSerializer.Serialize(this);
     }
 
+  }
+}
+
+namespace Fentevo.Application.EventProcessors
+{
+  /// <summary>
+  /// The external event processor's settings.
+  /// </summary>
+  internal static class EventProcessorExternalService
+  {
+    internal static string apiClientId => Fentevo.Application.Repositories.SettingsRepository.GetValue("ExternalEventProcessorClientId", string.Empty);
+  }
+
+  /// <summary>
+  /// State of an alarm device as an alarm event reports it.
+  /// </summary>
+  public enum AlarmStates
+  {
+    Disarmed = 0,
+    Armed = 1,
   }
 }

@@ -19,6 +19,17 @@ namespace Fentevo.Application.EventProcessors
     using PelmeRia;
     class ScaleTrapStateBox
     {
+        /// <summary>
+        /// The "Direction" parameter of a trap's readers: the entry, the exit and the pass into
+        /// the secured side.
+        /// </summary>
+        public enum DirectionTypes
+        {
+            Entry = 1,
+            Exit = 2,
+            Ok = 3,
+        }
+
         private IMessageLog log = MessageLogFactory.GetMessageLogger(typeof(ScaleTrapStateBox), "");
 
         internal string Name => this.name;
