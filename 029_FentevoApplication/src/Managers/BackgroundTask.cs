@@ -257,9 +257,9 @@ namespace Fentevo.Application.Managers
         /// <param name="action">The action delegate for the child task.</param>
         /// <param name="state">State object for the child task.</param>
         /// <param name="name">Name of the child task.</param>
-        /// <param name="weight">Progress weight of the child task.</param>
+        /// <param name="weight">Progress weight of the child task (none by default: a child that only reports a failure).</param>
         /// <returns>The newly attached child.</returns>
-        public BackgroundTask AttachChildTask(Func<BackgroundTask, Task> action, object state, string name, double weight)
+        public BackgroundTask AttachChildTask(Func<BackgroundTask, Task> action, object state, string name, double weight = 0)
         {
             // The child shares the parent's CancellationTokenSource, so cancelling any child also
             // cancels the parent and every sibling. Its progress feeds the parent's with the given

@@ -36,6 +36,38 @@ namespace Fentevo.Application.Managers
     }
 
     /// <summary>
+    /// Licensed modules the report jobs check by name (CodeksConfigManager.haveLicense).
+    /// </summary>
+    public enum LicenseModuleFlags
+    {
+        TimeAttendance,
+        Lunch,
+    }
+
+    /// <summary>
+    /// Application (subsystem) and addon numbers of a licence, as haveLicense takes them.
+    /// </summary>
+    public enum SubsystemCodes
+    {
+        Payroll = FentevoApplicationNumber.CodeksAddons,
+    }
+
+    public enum LicenseModuleCodes
+    {
+        DriveRoutes = 14,
+    }
+
+    public static class LicenseTypes
+    {
+        public const int ta = FentevoApplicationNumber.CodeksTA;
+    }
+
+    public enum CodeksAvailableServices
+    {
+        CodeksAddonHours = FentevoApplicationNumber.CodeksAddons,
+    }
+
+    /// <summary>
     /// The server's configuration, read from the Settings table, the licences held, the folders
     /// below the web root and the keys the server signs with. Every program calls Configure once
     /// the domain is initialised (DomainInitializer); the REST layer calls it again after settings
@@ -176,6 +208,16 @@ namespace Fentevo.Application.Managers
                     return true;
             }
             return false;
+        }
+
+        public static bool haveLicense(LicenseModuleFlags module)
+        {
+            return module switch
+            {
+                LicenseModuleFlags.TimeAttendance => haveLicense(FentevoApplicationNumber.CodeksTA),
+                LicenseModuleFlags.Lunch => haveLicense(FentevoApplicationNumber.CodeksApps, FentevoAppsNumber.CodeksLunch),
+                _ => false,
+            };
         }
 
         #endregion

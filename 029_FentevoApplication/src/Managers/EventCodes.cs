@@ -75,4 +75,23 @@ namespace Fentevo.Application.Managers
         FifoSlotActionStart = OpenKeyManagerSlot,
         FifoSlotActionInsert = BlinkKeyManagerSlot,
     }
+
+    /// <summary>
+    /// Functions of the controllers' automatic (time-driven) structures: AF_INTERVAL runs at the
+    /// intervals of an auto-open timetable, whose interval function says what is done; AF_NONE
+    /// also stands for "no reader" (the timed anti-passback structure).
+    /// </summary>
+    public enum AutomaticFunctions
+    {
+        AF_NONE = 0,
+        AF_INTERVAL = 1,
+    }
+
+    /// <summary>
+    /// Actions of an interval (Interval.Action); AFI_NONE is an interval with no action.
+    /// </summary>
+    public enum IntervalAFunctions
+    {
+        AFI_NONE = 0,
+    }
 }

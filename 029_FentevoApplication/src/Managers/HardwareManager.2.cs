@@ -18,7 +18,6 @@ using PelmeRia;
 using PelmeRia.Definitions;
 using PelmeRia.Manager;
 using LanneNex;
-using Microsoft.Extensions.Configuration;
 using Fentevo.Models;
 
 namespace Fentevo.Application.Managers

@@ -22,6 +22,14 @@ namespace Fentevo.Application.Managers
 		public bool							Inline					{ get; private set; }
 
 		/// <summary>
+		/// A file on disk, attached under its own name.
+		/// </summary>
+		public MailResource(string fileName)
+		{
+			FileName				= fileName;
+		}
+
+		/// <summary>
 		/// This constructor leaves all three content members null, so only name, id, type and flags
 		/// are set.
 		/// </summary>
@@ -34,17 +42,17 @@ namespace Fentevo.Application.Managers
 			Inline					= inline;
 		}
 
-		public MailResource(string fileName, string contentId, ContentType contentType, MemoryStream contentStream, bool linked, bool inline) : this(fileName, contentId, contentType, linked, inline)
+		public MailResource(string fileName, string contentId, ContentType contentType, MemoryStream contentStream, bool linked = false, bool inline = false) : this(fileName, contentId, contentType, linked, inline)
 		{
 			ContentStream			= contentStream;
 		}
 
-		public MailResource(string fileName, string contentId, ContentType contentType, byte[] contentBytes, bool linked, bool inline) : this(fileName, contentId, contentType, linked, inline)
+		public MailResource(string fileName, string contentId, ContentType contentType, byte[] contentBytes, bool linked = false, bool inline = false) : this(fileName, contentId, contentType, linked, inline)
 		{
 			ContentBytes			= contentBytes;
 		}
 
-		public MailResource(string fileName, string contentId, ContentType contentType, MimeEntity contentEntity, bool linked, bool inline) : this(fileName, contentId, contentType, linked, inline)
+		public MailResource(string fileName, string contentId, ContentType contentType, MimeEntity contentEntity, bool linked = false, bool inline = false) : this(fileName, contentId, contentType, linked, inline)
 		{
 			ContentEntity			= contentEntity;
 		}

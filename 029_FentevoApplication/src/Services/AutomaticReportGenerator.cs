@@ -10,6 +10,7 @@ using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Utils;
+using Fentevo.Application.TA.DataTypes;
 using Fentevo.Models;
 using Fentevo.Rest.Services.Reports;
 using System;

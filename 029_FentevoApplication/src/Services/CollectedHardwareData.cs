@@ -504,7 +504,7 @@ namespace Fentevo.Application.Services
                         StartMin = 0,
                         StopMin = 0,
                         IntervalTypeId = (int)IntervalTypes.userInterval,
-                        Action = (int)PlanedActions.grant_access
+                        Action = (int)FENVIROFunction.OpenDoor
                     };
 
                     intervalList.Add(hotelInterval);

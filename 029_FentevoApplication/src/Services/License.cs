@@ -20,13 +20,13 @@ namespace Fentevo.Application.Services
             List<pair> authenticationSettings;
 
             Check check = new Check();
-            _ = SettingsRepository.settingListToPairList(settingEntities, out authenticationSettings);
+            SettingsRepository.settingListToPairList(settingEntities, out authenticationSettings);
             allLicenses = check.GetAllSerials(authenticationSettings, false);
             check.ClearBadActivations(ref authenticationSettings);
-            _ = SettingsRepository.pairListToSettingList(authenticationSettings, out settingEntities);
+            SettingsRepository.pairListToSettingList(authenticationSettings, out settingEntities);
             using (LockManager.Locker.WriteLock())
             {
-                _ = SettingsRepository.SaveSettings(settingEntities);
+                SettingsRepository.SaveSettings(settingEntities);
             }
         }
 
@@ -37,14 +37,14 @@ namespace Fentevo.Application.Services
             {
                 settingEntities = SettingsRepository.All();
             }
-            _ = SettingsRepository.settingListToPairList(settingEntities, out List<pair> authenticationSettings);
+            SettingsRepository.settingListToPairList(settingEntities, out List<pair> authenticationSettings);
 
             Check check = new ();
-            _ = check.CheckAllActivations(ref authenticationSettings, "company", "contact", "country");
-            _ = SettingsRepository.pairListToSettingList(authenticationSettings, out settingEntities);
+            check.CheckAllActivations(ref authenticationSettings, "company", "contact", "country");
+            SettingsRepository.pairListToSettingList(authenticationSettings, out settingEntities);
             using (LockManager.Locker.WriteLock())
             {
-                _ = SettingsRepository.SaveSettings(settingEntities);
+                SettingsRepository.SaveSettings(settingEntities);
             }
         }
         

@@ -143,7 +143,7 @@ namespace Fentevo.Application.Services
                                     .Replace("%s2", state.DateTo.ToString("d"))
                                     .Replace("%s3", table);
 
-                            MailManager.Send(to: new string[] { user.Email }, subject: subject, body: body, isBodyHtml: true);
+                            MailManager.Send(null, new string[] { user.Email }, subject, body, true);
 
                             transaction.Commit();
                         }

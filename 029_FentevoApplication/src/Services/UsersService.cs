@@ -50,7 +50,7 @@ namespace Fentevo.Application.Services
 					{
 						User user = UsersRepository.GetUser(request.User.Id);
 						if (user == null) {
-							response.Status = (int)StatusCodes.UnknownUser;
+							response.Status = (int)UsersServiceResponseStatus.UnknownUser;
 							response.Message = "UnknownUser";
 							return response;
 						}

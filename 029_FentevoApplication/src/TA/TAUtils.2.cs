@@ -123,7 +123,7 @@ namespace Fentevo.Application.TA
                 // The document id is part of the grouping key at 414. A non-zero value therefore
                 // gives a separate statistic sum per document.
                 int eBolDocumentId = 0;
-                if (eBolStatGrouping && w.UserDocumentId > 0 && navigator.EBolDocuments.Exists(k => k.Id == w.UserDocumentId))
+                if (eBolStatGrouping && w.UserDocumentId > 0 && navigator.EBolDocuments.Exists(k => k.GetUserDocumentId() == w.UserDocumentId))
                     eBolDocumentId = w.UserDocumentId;
 
                 switch (w.master)
@@ -559,7 +559,7 @@ namespace Fentevo.Application.TA
                         string mapKey = UserStatisticSum.MakeKey(statistic.Id, userDocumentId);
                         if (!userStatisticMap.ContainsKey(mapKey))
                         {
-                            userStatisticMap[mapKey] = new UserStatisticSum(statistic, userDocumentId, navigator.EBolDocuments.FirstOrDefault(k => k.Id == userDocumentId));
+                            userStatisticMap[mapKey] = new UserStatisticSum(statistic, userDocumentId, navigator.EBolDocuments.FirstOrDefault(k => k.GetUserDocumentId() == userDocumentId));
                         }
                         userStatisticMap[mapKey].StatSum += sum;
                         userStatisticMap[mapKey].StatCount += count;

@@ -1,4 +1,5 @@
 using Fentevo.Application.Exports;
+using Fentevo.Application.Managers;
 using Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors;
 using Fentevo.DAL;
 using Fentevo.FentevoLib.Logger;

@@ -53,6 +53,8 @@ namespace Fentevo.Application.TA.DataTypes
             OrderReport = 0,
             UserReport = 1,
             OrdersByArrivalReport = 3,
+            Order = OrderReport,
+            Usage = UserReport,
         }
         public enum UserSelector
         {

@@ -43,13 +43,13 @@ namespace Fentevo.Application.TA.DataTypes
                     existing = new UserDriveRouteSummary
                     {
                         PlaceId = driveRouteData.FromPassageId,
-                        PlaceName = driveRouteData._fromName
+                        PlaceName = driveRouteData.FromName
                     };
                 if (driveRouteData.DestinationPassageId > 0)
                     existing = new UserDriveRouteSummary
                     {
                         PlaceId = driveRouteData.DestinationPassageId,
-                        PlaceName = driveRouteData._destinationName
+                        PlaceName = driveRouteData.DestinationName
                     };
                 Routes.Add(existing);
             }

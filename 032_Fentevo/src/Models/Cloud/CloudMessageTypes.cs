@@ -110,8 +110,8 @@ namespace Fentevo.Models.Cloud
         /// <summary>
         /// Last member; keep new members after it.
         /// </summary>
-        ParyTimeChange
-        #endregion Export Smarthub,
+        ParyTimeChange,
+        #endregion Export Smarthub
         ALARM_ACTIVE = 87,
         ALARM_DISABLER_STATE = 88,
         ALARM_STATUS = 89,

@@ -41,7 +41,7 @@ public class CloudRequest
 	/// <param name="senderSignature"></param>
 	/// <param name="requireReeiptConfirmation"></param>
 	public CloudRequest(CloudMessageTypes messageType, string messageThreadId, int messageSequence, string payload,
-		byte[] senderSignature, bool requireReeiptConfirmation)
+		byte[] senderSignature = null, bool requireReeiptConfirmation = false)
 		: this()
 	{
 		MessageType = messageType;

@@ -30,7 +30,7 @@ namespace Fentevo.eVem.DTO
         /// <summary>
         /// Any deserialization failure gives false and a null result instead of throwing.
         /// </summary>
-        public static bool TryDeserialize(Stream stream, out StornoPotrdilaODarovanjuKrvi result)
+        public static bool TryDeserialize(Stream stream, ref StornoPotrdilaODarovanjuKrvi result)
         {
             try
             {

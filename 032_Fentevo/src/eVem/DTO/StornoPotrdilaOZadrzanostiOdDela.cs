@@ -29,7 +29,7 @@ namespace Fentevo.eVem.DTO
         /// <summary>
         /// Returns false with a null result on any parse error; the exception is discarded.
         /// </summary>
-        public static bool TryDeserialize(Stream stream, out StornoPotrdilaOZadrzanostiOdDela result)
+        public static bool TryDeserialize(Stream stream, ref StornoPotrdilaOZadrzanostiOdDela result)
         {
             try
             {

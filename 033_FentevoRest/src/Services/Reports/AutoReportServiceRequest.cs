@@ -1,5 +1,6 @@
 using System.Xml.Serialization;
 using Fentevo.Domain;
+using Fentevo.Application.TA.DataTypes;
 using Fentevo.Models;
 
 

@@ -10,6 +10,7 @@ namespace Fentevo.Application.Services.Authentication.LDAP
 	internal static class LdapAuthErrorMapper
 	{
 		private const int LdapServerDown = 81;
+		private const int LdapInvalidCredentials = 49;
 
 		public static (AuthenticationFailureReason Reason, string Detail) Map(LdapException ex)
 		{
@@ -21,7 +22,7 @@ namespace Fentevo.Application.Services.Authentication.LDAP
 
 			// An invalid-credentials result covers many account states, so the data code picks the
 			// reason; an unrecognised or missing code gives Unknown.
-			if (ex.ErrorCode == (int)ResultCode.InvalidCredentials)
+			if (ex.ErrorCode == LdapInvalidCredentials)
 			{
 				return data switch
 				{

@@ -14,6 +14,7 @@ using Fentevo.FentevoLib.Utils;
 using Fentevo.Models;
 using Fentevo.Models.Cloud;
 using Fentevo.SmartHub.Services.SmartHubCommandProcessors;
+using PelmeRia;
 
 namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
 {

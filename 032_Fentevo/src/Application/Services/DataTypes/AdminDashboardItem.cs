@@ -26,7 +26,6 @@ namespace Fentevo.Application.Services.DataTypes
     public partial class LicenseDataItem
     {
 
-        #endregion Base members
     }
 
     /// <summary>

@@ -102,6 +102,5 @@ namespace Fentevo.Application.TA.DataTypes
         [XmlAttribute]
         public bool EnableSaldoTransferCut { get; set; }
 
-        #endregion Properties
     }
 }

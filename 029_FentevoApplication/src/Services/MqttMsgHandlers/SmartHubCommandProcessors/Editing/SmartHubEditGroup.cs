@@ -51,7 +51,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
                         // The number is read from the key after "SmartHouseGroupsName-". For
                         // example, "SmartHouseGroupsName-3" gives 3, which passes both checks
                         // below.
-                        var groupId = groupRequest.Setting.Key.Replace("SmartHouseGroupsName-", "").ToString().ToInteger();
+                        var groupId = groupRequest.Setting.Key.Replace("SmartHouseGroupsName-", "").ToString().ToInteger(0);
                         // Only numbers above 4 and exactly 1 are rejected. Either case throws and
                         // ends as a fatal error with a rollback.
                         if (groupId > 4)

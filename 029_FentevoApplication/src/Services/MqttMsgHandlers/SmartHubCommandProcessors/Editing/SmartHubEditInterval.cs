@@ -10,7 +10,6 @@ using Fentevo.FentevoLib.Utils;
 using Fentevo.Models;
 using Fentevo.Models.Cloud;
 using Fentevo.SmartHub.Services.SmartHubCommandProcessors;
-using CodeksAccessToken = Fentevo.Domain.CodeksAccessToken;
 using System;
 using System.IO;
 using System.Security.Cryptography;

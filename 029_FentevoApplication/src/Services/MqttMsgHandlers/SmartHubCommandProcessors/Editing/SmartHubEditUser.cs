@@ -2,6 +2,7 @@ using System.Text.Json;
 using System.Threading.Tasks;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Utils;
+using Fentevo.Models.Cloud;
 using Fentevo.Models.Cloud.SmartHouse;
 using Fentevo.SmartHub.Services.SmartHubCommandProcessors;
 using System.Collections.Generic;
