@@ -105,7 +105,7 @@ namespace Fentevo.Tools.DbMaintenanceConsole
             log.LogMessage(Message.TaException, "Current directory: " + Directory.GetCurrentDirectory());
             log.LogMessage(Message.Unspecified, "Connecting database with dbConfig = " + databaseConfig + ", cryptoKeysFile = " + cryptoKeysFile);
 
-            DomainInitializer initializer = new DomainInitializer(databaseConfig, cryptoKeysFile: cryptoKeysFile, recalculateDailySums: TAUtils.RecalculateDailySums);
+            DomainInitializer initializer = new DomainInitializer(databaseConfig, encryptionFilename: cryptoKeysFile, initLanguage: null, isMobile: false, recalculateDailySums: TAUtils.RecalculateDailySums);
 
             // A missing license is only reported; execution continues and the requested services
             // still run.

@@ -41,7 +41,7 @@ namespace Fentevo.Application.Services.Cloud
         public CloudRegistrationManager()
         {
             registrationHelper =
-            new RegistrationHelper(Constants.mqttUserManagementUri, CodeksConfigManager.ServerRsaKey);
+            new RegistrationHelper(new Uri(SettingsRepository.GetValue("MqttUserManagementUrl", Constants.mqttUserManagementUri.ToString())), CodeksConfigManager.ServerRsaKey);
         }
 
         public async Task<UserRegistrationRequestResult> SendRegistrationRequestAsync(

@@ -31,7 +31,7 @@ public enum Responses
     InvalidResponse = 20,
     InvalidStepUserInformatin = 21,
     NotConnected = 22,
-    OK = 23,
+    OK = Success,
     OperationFailed = 24,
     ParsingError = 25,
     UnexpectedError = 26,
