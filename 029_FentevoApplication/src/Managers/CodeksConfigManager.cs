@@ -357,9 +357,10 @@ namespace Fentevo.Application.Managers
 
             LoadMqttSettings();
 
+            // the tools too: DbMaintenanceConsole's cloud registration sends its public half
+            ServerRsaKey = new RSAHelper(FentevoApplications.FentevoWebAPI);
             if (isService)
             {
-                ServerRsaKey = new RSAHelper(FentevoApplications.FentevoWebAPI);
                 SessionInfoPrivateKey = new RSAHelper(FentevoApplications.SessionUniqueKey);
                 ServerJwkKey = ServerRsaKey._rsa;
 
