@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using Fentevo.Domain;
+using Fentevo.FentevoLib.Utils;
 
 namespace Fentevo.Application.Managers
 {
@@ -45,6 +46,30 @@ namespace Fentevo.Application.Managers
             // The caller gets its own list; changing it leaves the registry untouched.
             var list = Tasks.Values.ToList();
             return list;
+        }
+
+        /// <summary>
+        /// The current tasks as reports (the form the desktop tools read): a pending task is
+        /// Waiting and an active one Working.
+        /// </summary>
+        public static List<BackgroundTaskReport> GetTaskReports()
+        {
+            return GetTasks().Select(t => new BackgroundTaskReport
+            {
+                Id = t.Id,
+                User = t.OwnerName,
+                Name = t.Name,
+                Message = t.Message,
+                TypeName = t.TypeName,
+                TaskStatus = t.Status switch
+                {
+                    TaskProgressStatus.Pending => BackgroundTaskReport.Status.Waiting,
+                    TaskProgressStatus.Active => BackgroundTaskReport.Status.Working,
+                    TaskProgressStatus.Completed => BackgroundTaskReport.Status.Completed,
+                    TaskProgressStatus.Canceled => BackgroundTaskReport.Status.Canceled,
+                    _ => BackgroundTaskReport.Status.Failed,
+                },
+            }).ToList();
         }
 
         /// <summary>

@@ -16,6 +16,24 @@ namespace Fentevo.Application.TA
     public partial class TAUtils
     {
         /// <summary>
+        /// The day statistic of a user at a place (0 for the user's own) on a day: the one the
+        /// user's timetable, calendar, leave and presence announces give it.
+        /// </summary>
+        public static Statistic GetDayStatistic(int userId, int placeId, DateTime day)
+        {
+            var navigator = new TAWorktimesNavigator(userId, day.Date);
+            return navigator.GetStatistic(placeId, day.Date);
+        }
+
+        /// <summary>
+        /// Minutes of one leave day under the timetable; the default work obligation without one.
+        /// </summary>
+        public static int GetLeaveDaysHours(Timetable timetable)
+        {
+            return timetable?.LeaveDayHours ?? Timetable.DefaultAverageWorkObligation;
+        }
+
+        /// <summary>
         /// Recomputes the day records of startDay..endDay (both inclusive) from their worked time
         /// and statistic, then the daily sums of the range. With checkMonthLocking, locked days
         /// are left as they are; deleteManual also recomputes daily sums that were edited by hand.
