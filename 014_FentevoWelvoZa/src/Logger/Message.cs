@@ -73,7 +73,6 @@ public enum Message
     CodeksEmailSent = 26004,
     CODES_MODULE_NO_EMAIL_RECIPIENTS = 27004,
     CODES_MODULE_SENDING_EMAIL = 28004,
-    CommonLogMessage = 29004,
     CommunicationCleared = 30004,
     CommunicationClosed = 31004,
     CommunicationFailedWrite = 32002,
@@ -427,4 +426,6 @@ public enum Message
     CustomOrUnknownInfoMessage = 507004,
     InvalidConfig = 508002,
     InvalidArgument = 509002,
+    GenericError = 7002,
+    QueryExecuted = 14004,
 }

@@ -15,6 +15,41 @@ namespace Fentevo.FentevoLib.Translations
     /// </summary>
     public static class TranslatedStrings
     {
+        /// <summary>
+        /// Keywords of the timetable report, by the screen they come from; each keyword is its own name.
+        /// </summary>
+        public static class Timetable
+        {
+            public const string LabelNightWorkEnd = "LabelNightWorkEnd";
+            public const string LabelNightWorkStart = "LabelNightWorkStart";
+        }
+
+        public static class TimetableEditor
+        {
+            public const string FridayName = "FridayName";
+            public const string HolidayName = "HolidayName";
+            public const string LetterFriday = "LetterFriday";
+            public const string LetterHoliday = "LetterHoliday";
+            public const string LetterMonday = "LetterMonday";
+            public const string LetterPlusday = "LetterPlusday";
+            public const string LetterRestday = "LetterRestday";
+            public const string LetterSaturday = "LetterSaturday";
+            public const string LetterSplitTime = "LetterSplitTime";
+            public const string LetterSunday = "LetterSunday";
+            public const string LetterThursday = "LetterThursday";
+            public const string LetterTuesday = "LetterTuesday";
+            public const string LetterWednesday = "LetterWednesday";
+            public const string MondayName = "MondayName";
+            public const string SaturdayName = "SaturdayName";
+            public const string StartAt = "StartAt";
+            public const string StopAt = "StopAt";
+            public const string SundayName = "SundayName";
+            public const string ThursdayName = "ThursdayName";
+            public const string TuesdayName = "TuesdayName";
+            public const string WednesdayName = "WednesdayName";
+            public const string btnButton = "btnButton";
+        }
+
         public static List<TranslationKeyword> AllKeywords = new List<TranslationKeyword>();
 
         public static TranslationKeyword ErrorEntryExit = new TranslationKeyword();

@@ -176,9 +176,9 @@ namespace Fentevo.FentevoLib.Translations
             return Translate(tk.keyword, tk.englishText, toLanguage);
         }
 
-        public static string Translate(string keyword, string toLanguage)
+        public static string Translate(string keyword, string language)
         {
-            return Translate(keyword, keyword, toLanguage);
+            return Translate(keyword, keyword, language);
         }
 
         /// <summary>

@@ -64,7 +64,7 @@ namespace Fentevo.FentevoLib.Utils
             return date.AddDays(-index);
         }
 
-         public static DateTime GetLastDayOfWeek(DateTime date)
+         public static DateTime GetLastDayOfWeek(this DateTime date)
         {
             int index = GetISODayOfWeek(date);
             return date.AddDays(6 - index);
@@ -87,7 +87,7 @@ namespace Fentevo.FentevoLib.Utils
             return new DateTime(date.Year, date.Month, 1);
         }
 
-        public static DateTime GetLastDayOfYear(DateTime date)
+        public static DateTime GetLastDayOfYear(this DateTime date)
         {
             DateTime firstDayOfNextYear = new DateTime(date.Year, 1, 1);
             firstDayOfNextYear = firstDayOfNextYear.AddYears(1);
@@ -120,7 +120,7 @@ namespace Fentevo.FentevoLib.Utils
             return TranslationManager.Translate(monthStr, monthStr, language);
         }
 
-        public static string FormatTime(DateTime time)
+        public static string FormatTime(this DateTime time)
         {
             return string.Format("{0:00}:{1:00}", time.Hour, time.Minute);
         }
@@ -199,7 +199,7 @@ namespace Fentevo.FentevoLib.Utils
             return (dt.Minute == 0 && dt.Hour == 0 && dt.Second == 0 && dt.Millisecond == 0);
         }
 
-        public static bool IsWeekend(DateTime date)
+        public static bool IsWeekend(this DateTime date)
         {
             if (date.DayOfWeek == DayOfWeek.Saturday || date.DayOfWeek == DayOfWeek.Sunday)
             {
@@ -231,7 +231,7 @@ namespace Fentevo.FentevoLib.Utils
             return minutes;
         }
 
-        public static string GetDayOfWeekTranslated(DateTime date, string language)
+        public static string GetDayOfWeekTranslated(this DateTime date, string language)
         {
             string swd = "";
             switch (date.DayOfWeek)

@@ -217,7 +217,7 @@ namespace Fentevo.Application.Managers
 
                         if (!int.TryParse(slaveController.GetParameterValue("Address"), out var extenderAddress))
                         {
-                            log.LogMessage(Message.M4002, "Unable to parse extender address", source: nameof(GetControllerSettings));
+                            log.LogMessage(Message.M4002, "Unable to parse extender address", "", nameof(GetControllerSettings));
                             throw new ArgumentException("Unable to parse address of extender: " + slaveController.Name);
                         }
 

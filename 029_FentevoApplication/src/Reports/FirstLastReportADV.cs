@@ -11,7 +11,6 @@ using Fentevo;
 using Fentevo.Domain;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.Core;
-using Fentevo.Application.Exceptions;
 using Fentevo.FentevoLib;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Management;

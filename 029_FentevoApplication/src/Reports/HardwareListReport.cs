@@ -4,7 +4,6 @@ using Fentevo.Application.Repositories;
 using Fentevo.DomainMapper;
 using Fentevo.FentevoLib;
 using Fentevo.FentevoLib.Definitions;
-using Fentevo.FentevoLib.Exceptions;
 using Fentevo.FentevoLib.Managers;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.Models.Hardware;

@@ -733,7 +733,7 @@ namespace Fentevo.Application.Repositories
             User u = UsersRepository.GetUserIfSet(hr.ForUserId);
             if (u == null)
             {
-                log.LogMessage(Fentevo.FentevoLib.Logger.Message.CommonLogMessage.GenericError, "AddonFrontDeskService.buildAndSendMail: User [" + hr.ForUserId + "] does not exist. VisitorAnnounceId=" + hr.Id);
+                log.LogMessage(Fentevo.FentevoLib.Logger.Message.GenericError, "AddonFrontDeskService.buildAndSendMail: User [" + hr.ForUserId + "] does not exist. VisitorAnnounceId=" + hr.Id);
                 return true;
             }
 
@@ -765,7 +765,7 @@ namespace Fentevo.Application.Repositories
             }
             if (recipientsUsers.Count == 0)
             {
-                log.LogMessage(Fentevo.FentevoLib.Logger.Message.CommonLogMessage.GenericError, "AddonFrontDeskService.buildAndSendMail: No email recipients for " + u.LastAndFirstName + " [" + u.Id + "]. VisitorAnnounce=" + hr.Id);
+                log.LogMessage(Fentevo.FentevoLib.Logger.Message.GenericError, "AddonFrontDeskService.buildAndSendMail: No email recipients for " + u.LastAndFirstName + " [" + u.Id + "]. VisitorAnnounce=" + hr.Id);
                 return true;
             }
 
@@ -849,7 +849,7 @@ namespace Fentevo.Application.Repositories
                 part = TranslationManager.Translate("csm_this_is_an_automated_message", "This is an automated message, please do not reply to it.", languageCode);
                 body.Append(part);
 
-                log.LogMessage(Fentevo.FentevoLib.Logger.Message.CommonLogMessage.GenericError, "AddonFrontDeskService.buildAndSendMail: Sending email for " + u.LastAndFirstName + " [" + u.Id + "]. AnnounceId=" + hr.Id);
+                log.LogMessage(Fentevo.FentevoLib.Logger.Message.GenericError, "AddonFrontDeskService.buildAndSendMail: Sending email for " + u.LastAndFirstName + " [" + u.Id + "]. AnnounceId=" + hr.Id);
                 // The sender name is configured per language; with no setting an empty name is
                 // passed.
                 var senderName = SettingsRepository.GetValue("FrontDeskMailSenderName_" + languageCode, string.Empty);
@@ -1035,7 +1035,7 @@ namespace Fentevo.Application.Repositories
                             });
                     }
                 }
-                log.LogMessage(Fentevo.FentevoLib.Logger.Message.CommonLogMessage.QueryExecuted, "query executed", "", "PagedGetUsers", null, 10);
+                log.LogMessage(Fentevo.FentevoLib.Logger.Message.QueryExecuted, "query executed", "", "PagedGetUsers", null, 10);
 
                 // The count reuses the same FROM, WHERE and bound parameters on the same command,
                 // so it counts exactly the rows the filters match.
@@ -1044,7 +1044,7 @@ namespace Fentevo.Application.Repositories
                 {
                     if (reader.HasRows && reader.Read()) filteredCount = reader.GetInt32(0);
                 }
-                log.LogMessage(Fentevo.FentevoLib.Logger.Message.CommonLogMessage.QueryExecuted, "count executed", "", "PagedGetUsers", null, 10);
+                log.LogMessage(Fentevo.FentevoLib.Logger.Message.QueryExecuted, "count executed", "", "PagedGetUsers", null, 10);
             }
 
             // All matching rows are read and paging is done in memory. Limit therefore only trims

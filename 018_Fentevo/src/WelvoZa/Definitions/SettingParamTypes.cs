@@ -20,6 +20,19 @@ namespace Fentevo.FentevoLib.Definitions
         multidropdown,
         timespan,
         textarea,
-        timelist
+        timelist,
+        CheckBox = checkbox,
+        Email = mailinput,
+        Function = button,
+        Hours = timespan,
+        List = multidropdown,
+        Number = numeric,
+        OrderedList = multiselect,
+        Password = password,
+        SelectBox = select,
+        Text = input,
+        TextContainer = textarea,
+        Time = time,
+        TimeList = timelist,
     }
 }

@@ -1,5 +1,5 @@
 using Fentevo.Domain;
-using Fentevo.Domain.Timetable;
+using static Fentevo.Domain.Timetable;
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;

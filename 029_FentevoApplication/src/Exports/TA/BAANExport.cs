@@ -15,7 +15,7 @@ using Fentevo.FentevoLib.Utils;
 
 using Fentevo.eVem;
 using Fentevo.eVem.DTO;
-using Fentevo.eVem.Sifranti;
+using static Fentevo.eVem.Sifranti;
 
 namespace Fentevo.Application.Exports.TA
 {

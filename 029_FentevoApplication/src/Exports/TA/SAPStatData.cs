@@ -1,6 +1,5 @@
 using Fentevo.Application.Utils;
 using System;
-using Fentevo.Exceptions;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.FentevoLib.Data;
 using eVem;

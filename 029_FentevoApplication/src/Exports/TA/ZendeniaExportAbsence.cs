@@ -6,7 +6,7 @@ using Fentevo.Application.TA.DataTypes;
 using Fentevo.DomainMapper;
 using Fentevo.eVem;
 using Fentevo.eVem.DTO;
-using Fentevo.eVem.Sifranti;
+using static Fentevo.eVem.Sifranti;
 using Fentevo.FentevoLib.Utils.CustomExtentions;
 using Fentevo.FentevoLib.Utils;
 using Pretvornik;

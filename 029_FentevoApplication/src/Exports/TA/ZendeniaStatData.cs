@@ -1,5 +1,4 @@
 using System;
-using Fentevo.Application.Exports.Exceptions;
 using Fentevo.Application.Exports.TA.Requests;
 using Fentevo.Application.TA.Request;
 using Fentevo.Domain.TA;

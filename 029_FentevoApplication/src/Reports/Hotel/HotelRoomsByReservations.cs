@@ -1,12 +1,10 @@
 namespace Fentevo.Application.Reports.Hotel;
 
-using Fentevo.Application.Exceptions;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories.Hotel;
 using Fentevo.Application.Repositories.Settings;
 using Fentevo.Domain;
 using Fentevo.FentevoLib.Definitions;
-using Fentevo.FentevoLib.Exceptions;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Resources;
 using Fentevo.FentevoLib.Translations;

@@ -8,7 +8,7 @@ using Fentevo.Application.Repositories.Definitions;
 using Fentevo.Application.Repositories.Lunch;
 using Fentevo.Domain;
 using Fentevo.Domain.Lunch;
-using Fentevo.Domain.Lunch.LunchUserSelectedMeal;
+using static Fentevo.Domain.Lunch.LunchUserSelectedMeal;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Translations;

@@ -7,7 +7,6 @@ using Fentevo.FentevoLib.Addon.ModuleB.Cloud;
 using Fentevo.FentevoLib.Addon.ModuleB.Rest;
 using Fentevo.FentevoLib.Addon.ModuleB.Rest.Responses;
 using Fentevo.FentevoLib.Definitions;
-using Fentevo.FentevoLib.Exceptions;
 using Fentevo.FentevoLib.Pool;
 using Fentevo.FentevoLib.Security;
 using Fentevo.FentevoLib.Definitions.Messaging;

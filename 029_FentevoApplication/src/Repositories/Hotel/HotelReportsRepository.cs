@@ -15,7 +15,6 @@ using Fentevo.FentevoLib.Addon.ModuleB.Cloud;
 using Fentevo.FentevoLib.Addon.ModuleB.Rest;
 using Fentevo.FentevoLib.Addon.ModuleB.Rest.Responses;
 using Fentevo.FentevoLib.Addon.ModuleY.Repository;
-using Fentevo.FentevoLib.Exceptions;
 using Fentevo.FentevoLib.Legacy.DataStructuresLegacy;
 using Fentevo.FentevoLib.Legacy.DllInteraction;
 using Fentevo.FentevoLib.Pool;

@@ -1,4 +1,5 @@
 using Fentevo.Domain;
+using Fentevo.FentevoLib.Definitions;
 using System.Xml.Serialization;
 
 namespace Fentevo.Application.Repositories.Hotel

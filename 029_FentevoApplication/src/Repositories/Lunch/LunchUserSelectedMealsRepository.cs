@@ -12,7 +12,7 @@ using Fentevo.FentevoLib.Definitions;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Reports.Lunch;
 using Fentevo.FentevoLib.Translations;
-using Fentevo.Application.Reports.ReportBase;
+using static Fentevo.Application.Reports.ReportBase;
 
 namespace Fentevo.Application.Repositories.Lunch
 {

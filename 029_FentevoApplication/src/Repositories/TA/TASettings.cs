@@ -5,10 +5,10 @@ using Fentevo.Repositories.Shared;
 using System;
 using System.Collections.Generic;
 using Fentevo.FentevoLib.Definitions;
-using Fentevo.Domain.TA.UserSaldo;
+using static Fentevo.Domain.TA.UserSaldo;
 using Fentevo.Domain.Holidays;
 
-using Fentevo.Domain.Timetable;
+using static Fentevo.Domain.Timetable;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.Application.TA.DataTypes;
 

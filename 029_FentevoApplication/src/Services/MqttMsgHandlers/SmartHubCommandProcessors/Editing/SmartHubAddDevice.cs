@@ -28,7 +28,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
         public async Task ProcessCommandAsync(MqttMsgHandlerParameters handlerParams, RSAHelper usersPublicKey)
         {
             Init(handlerParams, usersPublicKey);
-            log.LogMessage(Message.enDEBUG9001, LibResourceString.IN, method: "ProcessCommandAsync");
+            log.LogMessage(Message.enDEBUG9001, LibResourceString.IN, "", "ProcessCommandAsync");
             PublishProgress(TaskProgressStatus.STARTED, 10, "Smart Hub: Add device operation started");
 
             try
@@ -194,7 +194,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
                 await HardwareManager.Instance.InitCommunication(map.Value);
             }
 
-            log.LogMessage(Message.enINFO3004, LibResourceString.OUT, method: "ProcessCommandAsync");
+            log.LogMessage(Message.enINFO3004, LibResourceString.OUT, "", "ProcessCommandAsync");
         }
     }
 }

@@ -16,7 +16,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
         public async Task ProcessCommandAsync(MqttMsgHandlerParameters message, RSAHelper usersPublicKey)
         {
             Init(message, usersPublicKey);
-            log.LogMessage(Message.enDEBUG9001, LibResourceString.IN, method: "ProcessCommandAsync");
+            log.LogMessage(Message.enDEBUG9001, LibResourceString.IN, "", "ProcessCommandAsync");
             PublishProgress(TaskProgressStatus.ERROR, 100, "Smart Hub: Adding group is not allowed");
         }
     }

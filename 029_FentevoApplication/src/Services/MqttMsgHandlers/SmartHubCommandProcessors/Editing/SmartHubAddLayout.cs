@@ -25,7 +25,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
         public async Task ProcessCommandAsync(MqttMsgHandlerParameters handlerParams, RSAHelper usersPublicKey)
         {
             Init(handlerParams, usersPublicKey);
-            log.LogMessage(Message.enDEBUG9001, LibResourceString.IN, method: "ProcessCommandAsync");
+            log.LogMessage(Message.enDEBUG9001, LibResourceString.IN, "", "ProcessCommandAsync");
             PublishProgress(TaskProgressStatus.STARTED, 10, "Smart Hub: Add layout operation started");
 
             var stream = new MemoryStream();

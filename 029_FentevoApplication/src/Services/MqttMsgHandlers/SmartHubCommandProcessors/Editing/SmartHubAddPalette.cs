@@ -25,7 +25,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
         public async Task ProcessCommandAsync(MqttMsgHandlerParameters message, RSAHelper usersPublicKey)
         {
             Init(message, usersPublicKey);
-            log.LogMessage(Message.enDEBUG9001, LibResourceString.IN, method: "ProcessCommandAsync");
+            log.LogMessage(Message.enDEBUG9001, LibResourceString.IN, "", "ProcessCommandAsync");
             PublishProgress(TaskProgressStatus.STARTED, 10, "Smart Hub: Add color operation started");
 
             var stream = new MemoryStream();

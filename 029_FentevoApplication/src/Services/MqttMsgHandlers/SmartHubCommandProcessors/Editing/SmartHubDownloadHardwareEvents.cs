@@ -74,7 +74,7 @@ public class SmartHubDownloadHardwareEvents : SmartHubCommandProcessorBase, ISma
         {
             // Failures are logged, reported as an error status and then the method returns, so the
             // success status is never sent after an error.
-            log.LogMessage(Message.BeginFunctionInvoke, "Failed to download notifications: " + e.Message, "", nameof(ProcessCommandAsync), null, logListLevel: 1);
+            log.LogMessage(Message.BeginFunctionInvoke, "Failed to download notifications: " + e.Message, "", nameof(ProcessCommandAsync), null, msgDebugLevel: 1);
             PublishProgress(TaskProgressStatus.Error, 100, "Smart Hub: unable to download notifications");
             return;
         }

@@ -37,7 +37,7 @@ public class SmartHubResetGroups : SmartHubCommandProcessorBase, ISmartHubComman
         }
         catch (Exception e) 
         {
-            log.LogMessage(Message.BeginFunctionInvoke, "Failed to reset groups: " + e.Message, "", nameof(ProcessCommandAsync), null, logListLevel: 1);
+            log.LogMessage(Message.BeginFunctionInvoke, "Failed to reset groups: " + e.Message, "", nameof(ProcessCommandAsync), null, msgDebugLevel: 1);
             PublishProgress(TaskProgressStatus.Error, 100, "Smart Hub: unable to reset groups");
             return;
         }
