@@ -1,6 +1,6 @@
 using Fentevo.Domain;
 
-namespace Fentevo.Application.Managers
+namespace Fentevo.Application.EventProcessors
 {
     /// <summary>
     /// Names the event processors give to the event numbers of EventNumbers.
@@ -44,7 +44,10 @@ namespace Fentevo.Application.Managers
             controller_restored = EventNumbers.CommunicationWithControllerReestablished,
         }
     }
+}
 
+namespace Fentevo.Application.Managers
+{
     /// <summary>
     /// Functions a controller runs (the numbers of the terminals' function table). A macro runs
     /// as function 64 plus its number on the controller.
@@ -71,5 +74,24 @@ namespace Fentevo.Application.Managers
         FIFO_KEYMANAGER_SLOT_BLINK = BlinkKeyManagerSlot,
         FifoSlotActionStart = OpenKeyManagerSlot,
         FifoSlotActionInsert = BlinkKeyManagerSlot,
+    }
+
+    /// <summary>
+    /// Functions of the controllers' automatic (time-driven) structures: AF_INTERVAL runs at the
+    /// intervals of an auto-open timetable, whose interval function says what is done; AF_NONE
+    /// also stands for "no reader" (the timed anti-passback structure).
+    /// </summary>
+    public enum AutomaticFunctions
+    {
+        AF_NONE = 0,
+        AF_INTERVAL = 1,
+    }
+
+    /// <summary>
+    /// Actions of an interval (Interval.Action); AFI_NONE is an interval with no action.
+    /// </summary>
+    public enum IntervalAFunctions
+    {
+        AFI_NONE = 0,
     }
 }
