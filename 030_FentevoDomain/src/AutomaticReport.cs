@@ -97,6 +97,13 @@ namespace Fentevo.Domain
 		[Property]
 		public bool CheckRecipientsPermissions { get; set; }		
 
+		/// <summary>
+		/// Gets or sets id of user list for specified report.
+		/// </summary>
+		[XmlAttribute]
+		[Property]
+		public int UserListId { get; set; }
+
 
 		/// <summary>
 		/// Gets or sets xml setting of user list for specified report.
@@ -120,13 +127,6 @@ namespace Fentevo.Domain
 		public int ReportTimeSchedule { get; set; }
 
 		/// <summary>
-		/// Gets or sets flag indicating state of enabled report mails sending.
-		/// </summary>
-		[XmlAttribute]
-		[Property(Default = "1")]
-		public bool IsActive { get; set; } = true;
-
-		/// <summary>
 		/// Gets or sets starting month corrector from actual month.
 		/// Also used for weeks (in yearly report selection).
 		/// </summary>
@@ -143,17 +143,17 @@ namespace Fentevo.Domain
         public int StartWeekCorrector { get; set; }
 
 		/// <summary>
+		/// Gets or sets flag indicating state of enabled report mails sending.
+		/// </summary>
+		[XmlAttribute]
+		[Property(Default = "1")]
+		public bool IsActive { get; set; } = true;
+
+		/// <summary>
 		/// Gets or sets values for selected report period. Values are Year, Month and Week in report.
 		/// </summary>
 		[XmlElement]
 		[Property(ColumnType = DBTypes.StringClob, Length = 8192)]
 		public String ReportValues { get; set; }
-
-		/// <summary>
-		/// Gets or sets id of user list for specified report.
-		/// </summary>
-		[XmlAttribute]
-		[Property]
-		public int UserListId { get; set; }
 	}
 }

@@ -20,7 +20,7 @@ namespace Fentevo.Domain
         public string Description { get; set; }
 
         [XmlAttribute]
-        [Property]
+        [Property(Column = "StatCalcModeId")]
         public StatCalcType StatCalcMode { get; set; }
 
         [XmlAttribute]
@@ -296,7 +296,7 @@ namespace Fentevo.Domain
         public bool CountInDayStatistic { get; set; }
 
         [XmlAttribute]
-        [Property]
+        [Property(Column = "InterrupWorkdayStreak")]
         public bool InterruptWorkdayStreak { get; set; }
 
         [XmlAttribute]

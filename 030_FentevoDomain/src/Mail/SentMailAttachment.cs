@@ -15,9 +15,6 @@ namespace Fentevo.Domain.Mail
         [Property(BelongsTo = "Fentevo.Domain.Mail.SentMail", Index = "IX_SMailAttachment_MailId")]
         public int SentMailId { get; set; }
 
-        [Property(ColumnType = "BinaryBlob")]
-        public byte[] Content { get; set; }
-
         [Property]
         public string ContentId { get; set; }
 
@@ -26,6 +23,9 @@ namespace Fentevo.Domain.Mail
 
         [Property]
         public string MimeType { get; set; }
+
+        [Property(ColumnType = "BinaryBlob")]
+        public byte[] Content { get; set; }
 
         public SentMailAttachment() { }
     }
