@@ -88,7 +88,7 @@ namespace Fentevo.DomainMaps
         }
 
         /// <summary>The rows that the WHERE clause (with its parameters) selects; it may end with an ORDER BY.</summary>
-        public static List<HotelReservationGuest> SelectAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+        public static List<HotelReservationGuest> SelectAllWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
         {
             sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
             string sqlCommand = "SELECT " + SelectProperties + " FROM " + DBManager.IQC + TableName + DBManager.IQC + " " + sqlWhere;

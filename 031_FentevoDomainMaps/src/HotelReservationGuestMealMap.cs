@@ -44,7 +44,7 @@ namespace Fentevo.DomainMaps
         }
 
         /// <summary>The rows that the WHERE clause (with its parameters) selects; it may end with an ORDER BY.</summary>
-        public static List<HotelReservationGuestMeal> SelectAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+        public static List<HotelReservationGuestMeal> SelectAllWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
         {
             sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
             string sqlCommand = "SELECT " + SelectProperties + " FROM " + DBManager.IQC + TableName + DBManager.IQC + " " + sqlWhere;
@@ -63,7 +63,7 @@ namespace Fentevo.DomainMaps
         }
 
         /// <summary>Deletes the rows that the WHERE clause selects; returns how many.</summary>
-        public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams)
+        public static int DeleteAllWhere(string sqlWhere, List<DbMapParameter> dbParams = null)
         {
             sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
             string sqlCommand = "DELETE FROM " + DBManager.IQC + TableName + DBManager.IQC + " " + sqlWhere;

@@ -68,7 +68,8 @@ namespace Fentevo.Application.Repositories
         /// </summary>
         public static void CheckPassword(ref Administrator admin)
         {
-            var stored = admin.Id > 0 ? Get(admin.Id) : null;
+            // from the table, not the cache: the admin being edited may be the cached object itself
+            var stored = admin.Id > 0 ? AdministratorMap.Select(admin.Id) : null;
             if (string.IsNullOrEmpty(admin.Password) || admin.Password.Trim('*').Length == 0)
                 admin.Password = stored?.Password;
             else if (stored == null || admin.Password != stored.Password)

@@ -227,7 +227,7 @@ namespace Fentevo.Application.Repositories
 
             var columnDictionary = ReceivedMailMap.SelectProperties.Split(',').Select(c => c.Trim()).Distinct().ToDictionary(c => c, c => c);
             var parameters = BaseParameters();
-            string conditions = baseConditions + DBManager.GetWhereStringFromDatatablesRequest(columns, search, new List<string> { "Sender", "MailTo", "Subject", "TextContent" }, columnDictionary, parameters);
+            string conditions = baseConditions + DBManager.GetWhereStringFromDatatablesRequest(columns, search, new List<string> { "COALESCE(Sender, '')", "COALESCE(MailTo, '')", "COALESCE(Subject, '')", "COALESCE(TextContent, '')" }, columnDictionary, parameters);
 
             string select = ReceivedMailMap.SelectProperties;
             string orderBy = order == null || order.Length == 0

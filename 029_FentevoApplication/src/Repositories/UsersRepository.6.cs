@@ -164,7 +164,7 @@ namespace Fentevo.Application.Repositories
                     RegionId = 0,
                     ShiftId = 0,
                     RevisionDate = AccessRevision.InitialRevisionDate,
-                    RevisionMessage = "ac_initial_revision".Translate("Initial revision", CodeksConfigManager.codeksDefaultLanguage)
+                    RevisionMessage = TranslationManager.Translate("ac_initial_revision", "Initial revision", CodeksConfigManager.codeksDefaultLanguage)
                 };
 
                 AccessRevisionsRepository.Save(existing);

@@ -18,7 +18,7 @@ namespace Backend.Tests.Repos;
 [Collection("Database")]
 public class RepositoryTests
 {
-    private static void OpenDatabase()
+    internal static void OpenDatabase()
     {
         string folder = Directory.CreateTempSubdirectory("backend-repos-").FullName;
         string config = Path.Combine(folder, "Database.config");
@@ -63,9 +63,13 @@ public class RepositoryTests
         Assert.Equal("Office staff", AccessGroupsRepository.Get(group.Id).Name);
         Assert.Equal("Office staff", AccessesCollectionMap.Select(group.Id).Name);
 
-        var arrival = new HardwareEvent { UserId = user.Id, PlaceId = place.Id, EventId = EventNumbers.TAEvents.First(), EventTime = new DateTime(2026, 3, 2, 7, 55, 0) };
+        // the entry event counts for time attendance, as an administrator marks it
+        var entry = FentevoObjectCollection<EventType>.GetAll().Single(e => e.Code == EventNumbers.Entry);
+        EventTypesRepository.Update(entry.Id, entry.Name, entry.Code, entry.ShowOnMap, entry.ShowNotification, entry.MacroId, entry.FuncGroupId, entry.RecordLevel, entry.Sound, entry.EmailRecipients, true, entry.ShowInMonitor);
+
+        var arrival = new HardwareEvent { UserId = user.Id, PlaceId = place.Id, EventId = EventNumbers.Entry, EventTime = new DateTime(2026, 3, 2, 7, 55, 0) };
         HardwareEventMap.Insert(arrival);
-        var later = new HardwareEvent { UserId = user.Id, PlaceId = place.Id, EventId = EventNumbers.TAEvents.First(), EventTime = new DateTime(2026, 3, 2, 16, 5, 0) };
+        var later = new HardwareEvent { UserId = user.Id, PlaceId = place.Id, EventId = EventNumbers.Entry, EventTime = new DateTime(2026, 3, 2, 16, 5, 0) };
         HardwareEventMap.Insert(later);
 
         // the newest TA event at or before the asked time

@@ -89,13 +89,13 @@ namespace Fentevo.Application.Repositories.Crm
                 {
                     string name = "taskSearch_" + i;
                     parameters.Add(Param(name, DbType.String, search.Exact ? words[i] : "%" + words[i].ToLower() + "%"));
-                    var alternatives = new List<string> { "lower(" + DBManager.dbHelper.CreateConcat(searchableColumns.ToArray()) + ") LIKE " + P(name) };
+                    var alternatives = new List<string> { "lower(" + DBManager.dbHelper.CreateConcat(searchableColumns.Select(Text).ToArray()) + ") LIKE " + P(name) };
                     if (tables.Contains("WorkTaskMessages", StringComparer.OrdinalIgnoreCase))
                         alternatives.Add("EXISTS (SELECT 1 FROM " + Table(typeof(WorkTaskMessage)) + " m WHERE m.WorkTaskId = " + Table(typeof(WorkTask)) + ".Id AND lower("
-                            + DBManager.dbHelper.CreateConcat("m.EmailSubject", "m.Content") + ") LIKE " + P(name) + ")");
+                            + DBManager.dbHelper.CreateConcat(Text("m.EmailSubject"), Text("m.Content")) + ") LIKE " + P(name) + ")");
                     if (tables.Contains("Partners", StringComparer.OrdinalIgnoreCase))
                         alternatives.Add("EXISTS (SELECT 1 FROM " + Table(typeof(WorkTaskPartner)) + " wp JOIN " + Table(typeof(Partner)) + " p ON p.Id = wp.PartnerId WHERE wp.WorkTaskId = "
-                            + Table(typeof(WorkTask)) + ".Id AND lower(" + DBManager.dbHelper.CreateConcat("p.FullName", "p.ShortName") + ") LIKE " + P(name) + ")");
+                            + Table(typeof(WorkTask)) + ".Id AND lower(" + DBManager.dbHelper.CreateConcat(Text("p.FullName"), Text("p.ShortName")) + ") LIKE " + P(name) + ")");
                     conditions += "\nAND (" + string.Join(" OR ", alternatives) + ")";
                 }
             }
@@ -109,6 +109,9 @@ namespace Fentevo.Application.Repositories.Crm
             filteredCount = WorkTaskMap.Count(conditions, parameters);
             return WorkTaskMap.SlicedSelectAllWhere(conditions + orderBy, parameters, length, start);
         }
+
+        /// <summary>A text column that joins others as empty when it is NULL (a NULL would empty the whole joined text).</summary>
+        private static string Text(string column) => "COALESCE(" + column + ", '')";
 
         private static string Table(Type type)
         {

@@ -1,0 +1,199 @@
+using Fentevo.Application.Repositories;
+using Fentevo.Application.Repositories.Crm;
+using Fentevo.Application.Repositories.Hotel;
+using Fentevo.Application.Repositories.TA;
+using Fentevo.Domain;
+using Fentevo.Domain.Crm;
+using Fentevo.Domain.Mail;
+using Fentevo.Domain.TA;
+using Fentevo.DomainMapper;
+using Fentevo.DomainMaps;
+using Fentevo.FentevoLib.Definitions;
+using MimeKit;
+using Xunit;
+
+namespace Backend.Tests.Repos;
+
+/// <summary>
+/// The repositories written from their callers: each job through the repository over a fresh SQLite
+/// database, then the rules the jobs rest on.
+/// </summary>
+[Collection("Database")]
+public class RepositoryJobsTests
+{
+    private static User AddUser(string first, string last)
+    {
+        var user = new User { Firstname = first, Lastname = last, Card = Random.Shared.Next(100000, 999999).ToString(), IsTimeAttendance = true, TAStartDate = new DateTime(2025, 1, 1) };
+        user.Id = UsersRepository.Add(user);
+        return user;
+    }
+
+    [Fact]
+    public void HotelReservationHoldsItsRoomsAndGuestsAndFollowsTheCheckIns()
+    {
+        RepositoryTests.OpenDatabase();
+        var reservation = new HotelReservation { Firstname = "Group A", TimeIn = new DateTime(2026, 5, 4, 14, 0, 0), TimeOut = new DateTime(2026, 5, 6, 10, 0, 0), NumberOfRooms = 1 };
+        HotelReservationMap.Insert(reservation);
+        HotelReservationRoomMap.Insert(new HotelReservationRoom { ReservationId = reservation.Id, RoomId = 7 });
+        var ana = new HotelReservationGuest { ReservationId = reservation.Id, Firstname = "Ana", Lastname = "Novak", TimeIn = reservation.TimeIn, TimeOut = reservation.TimeOut };
+        var ivo = new HotelReservationGuest { ReservationId = reservation.Id, Firstname = "Ivo", Lastname = "Horvat", TimeIn = reservation.TimeIn, TimeOut = reservation.TimeOut };
+        HotelReservationRepository.SaveHotelReservationGuest(ana);
+        HotelReservationRepository.SaveHotelReservationGuest(ivo);
+        HotelReservationRepository.AddHotelReservationGuestCard(new HotelReservationGuestCards { HotelReservationGuestId = ana.Id, Card = "5551", CardType = GuestCardTypes.Card });
+
+        var read = HotelReservationRepository.GetHotelReservationById(reservation.Id);
+        Assert.Equal(7, Assert.Single(read.ReservedRooms).RoomId);
+        Assert.Equal("5551", Assert.Single(read.ReservationGuest.Single(g => g.Id == ana.Id).GuestCards).Card);
+        // the room is taken for an overlapping stay, free after the departure
+        Assert.Single(HotelReservationRepository.GetReservationsOnRoom(7, new DateTime(2026, 5, 5), new DateTime(2026, 5, 7)));
+        Assert.Empty(HotelReservationRepository.GetReservationsOnRoom(7, new DateTime(2026, 5, 6, 10, 0, 0), new DateTime(2026, 5, 8)));
+
+        Assert.Equal(ReservationStatus.Pending, HotelReservationRepository.GetHotelReservationStatus(reservation.Id));
+        var anaIn = new ActiveVisitor { Firstname = "Ana", Lastname = "Novak", ReservationId = reservation.Id, PresentStatus = true, TimeIn = reservation.TimeIn, TimeOut = reservation.TimeOut };
+        ActiveVisitorMap.Insert(anaIn);
+        Assert.Equal(ReservationStatus.CheckingIn, HotelReservationRepository.GetHotelReservationStatus(reservation.Id));
+        var ivoIn = new ActiveVisitor { Firstname = "Ivo", Lastname = "Horvat", ReservationId = reservation.Id, PresentStatus = true, TimeIn = reservation.TimeIn, TimeOut = reservation.TimeOut };
+        ActiveVisitorMap.Insert(ivoIn);
+        Assert.Equal(ReservationStatus.CheckedIn, HotelReservationRepository.GetHotelReservationStatus(reservation.Id));
+        anaIn.PresentStatus = false;
+        ActiveVisitorMap.Update(anaIn);
+        Assert.Equal(ReservationStatus.CheckingOut, HotelReservationRepository.GetHotelReservationStatus(reservation.Id));
+        ivoIn.PresentStatus = false;
+        ActiveVisitorMap.Update(ivoIn);
+        Assert.Equal(ReservationStatus.Done, HotelReservationRepository.GetHotelReservationStatus(reservation.Id));
+    }
+
+    [Fact]
+    public void ImportedLeaveOpensTheYearAndAChangedOpeningMovesTheCalculatedDays()
+    {
+        RepositoryTests.OpenDatabase();
+        var user = AddUser("Ana", "Novak");
+        var setting = new TADailySumSetting { SumType = TADailySumType.StandardLeave, PeriodType = TADailySumPeriodType.Yearly, PeriodTypeToMonths = 12, PeriodTypeToDays = -1 };
+        TADailySumRepository.SaveSetting(setting);
+        var saldo = UserSaldoRepository.GetUserSaldoForMonth(user.Id, 2026, 0);
+        saldo.Leave = 25 * 480 + 120;
+        UserSaldoRepository.Update(saldo);
+
+        TADailySumRepository.ImportLeave(saldo, new DateTime(2026, 1, 1));
+
+        var period = Assert.Single(TADailySumRepository.GetPeriods(user.Id, new DateTime(2026, 3, 1), new DateTime(2026, 3, 1)));
+        Assert.Equal(new DateTime(2026, 12, 31), period.DateTo);
+        var opening = Assert.Single(TADailySumRepository.GetAllWithPrevious(user.Id, new DateTime(2026, 1, 1), new DateTime(2026, 1, 1), DateTime.Now));
+        Assert.Equal((25, 120), (opening.ClosingCount, opening.ClosingMinutes));
+
+        // two calculated days after it, then a hand-set day, then another calculated one
+        var days = new[] { 10, 11, 20, 21 }.Select(d => new TADailySum(user.Id, setting.Id, period.Id, new DateTime(2026, 3, d))
+        {
+            RecordType = d == 20 ? TADailySumRecordType.Manual : TADailySumRecordType.Daily,
+            InitialCount = 25, ClosingCount = 24,
+        }).ToList();
+        days.ForEach(ds => TADailySumRepository.Save(ds));
+
+        TADailySumRepository.SetPeriodInitialValues(user, setting, period, 27, 0, 27, 0, DateTime.Now);
+
+        var after = TADailySumRepository.GetAllWithPrevious(user.Id, new DateTime(2026, 3, 1), new DateTime(2026, 3, 31), DateTime.Now).ToDictionary(ds => ds.startDay.Day);
+        Assert.Equal(26, after[10].ClosingCount);
+        Assert.Equal(26, after[11].ClosingCount);
+        // the hand-set day keeps its closing and only takes the new opening; the walk stops there
+        Assert.Equal((27, 24), (after[20].InitialCount, after[20].ClosingCount));
+        Assert.Equal(24, after[21].ClosingCount);
+    }
+
+    [Fact]
+    public void ReceivedMailKeepsItsPartsAndIsFoundByContentIdAndInThePagedList()
+    {
+        RepositoryTests.OpenDatabase();
+        var builder = new BodyBuilder { TextBody = "Order 42 attached", HtmlBody = "<p>Order 42</p><img src=\"cid:logo1\">" };
+        var logo = builder.LinkedResources.Add("logo.png", new byte[] { 1, 2, 3 });
+        logo.ContentId = "logo1";
+        builder.Attachments.Add("order.txt", System.Text.Encoding.UTF8.GetBytes("42 pieces"));
+        var message = new MimeMessage { Subject = "New order", Body = builder.ToMessageBody() };
+        message.From.Add(new MailboxAddress("Shop", "shop@example.org"));
+        message.To.Add(new MailboxAddress("Desk", "desk@example.org"));
+
+        var mail = MailRepository.CreateFromMimeMessage<ReceivedMail>(message);
+        int id = MailRepository.SaveReceived(mail);
+        foreach (var attachment in mail.Attachments)
+        {
+            attachment.ReceivedMailId = id;
+            ReceivedMailAttachmentMap.Insert(attachment);
+        }
+
+        Assert.Equal(2, mail.AttachmentCount);
+        Assert.Equal("New order", MailRepository.GetReceived(id).Subject);
+        using (var stream = MailRepository.GetReceivedMailAttachment(id, "cid:logo1", false))
+            Assert.Equal(new byte[] { 1, 2, 3 }, ((MemoryStream)stream).ToArray());
+        var orderFile = MailRepository.GetReceivedMailAttachments(id).Single(a => a.FileName == "order.txt");
+        Assert.Equal("42 pieces", System.Text.Encoding.UTF8.GetString(MailRepository.GetReceivedMailAttachmentById(orderFile.Id).Content));
+
+        int total = 0, shown = 0;
+        Assert.Single(MailRepository.GetReceivedPaged(0, 10, null, null, new DataTablesSearch { Value = "order" }, ref total, ref shown, false));
+        Assert.Empty(MailRepository.GetReceivedPaged(0, 10, null, null, new DataTablesSearch { Value = "invoice" }, ref total, ref shown, false));
+    }
+
+    [Fact]
+    public void PermitsHoldWhenApprovedAndPendingOnesAreAskedFor()
+    {
+        RepositoryTests.OpenDatabase();
+        var user = AddUser("Ana", "Novak");
+        var approved = new Permit { UserId = user.Id, fromTime = new DateTime(2026, 4, 2, 10, 0, 0), toTime = new DateTime(2026, 4, 2, 11, 0, 0), Status = AnnounceStatus.Approved, KeyCode = 3, DateRequested = new DateTime(2026, 4, 1) };
+        var pending = new Permit { UserId = user.Id, fromTime = new DateTime(2026, 4, 3, 10, 0, 0), toTime = new DateTime(2026, 4, 3, 11, 0, 0), Status = AnnounceStatus.Pending, KeyCode = 3, DateRequested = new DateTime(2026, 4, 1) };
+        PermitsRepository.Insert(approved);
+        PermitsRepository.Insert(pending);
+
+        Assert.Equal(approved.Id, Assert.Single(PermitsRepository.GetPermitInfos(user.Id, new DateTime(2026, 4, 1), new DateTime(2026, 4, 30))).PermitId);
+        Assert.Equal(2, PermitsRepository.GetPermits(new List<int> { user.Id }, new DateTime(2026, 4, 1), new DateTime(2026, 4, 30), true).Count);
+        // a permit of another day is not in the day's list
+        Assert.Empty(PermitsRepository.GetPermits(user.Id, new DateTime(2026, 4, 4), new DateTime(2026, 4, 4), true));
+
+        // the user's own permits in the processing list
+        var own = PermitsRepository.GetPendingPermits(user.Id, null, null, null, null, null, null, null, null, null, null, null, null, null, new List<AnnounceStatus> { AnnounceStatus.Pending });
+        Assert.Equal(pending.Id, Assert.Single(own).Id);
+        Assert.Equal("Novak", own[0].Lastname);
+    }
+
+    [Fact]
+    public void CountersKeepTheirRangeAndParkingCountersFollowTheLocation()
+    {
+        RepositoryTests.OpenDatabase();
+        var plain = new Counter { Name = "Hall", MinValue = 0, MaxValue = 10 };
+        CountersRepository.Create(plain);
+        Assert.Equal(10, CountersRepository.SetValue(plain, 12));
+        Assert.Equal(0, CountersRepository.SetValue(plain, -3));
+        var wrapping = new Counter { Name = "Ticket", MinValue = 1, MaxValue = 99, Wrap = true };
+        CountersRepository.Create(wrapping);
+        Assert.Equal(1, CountersRepository.SetValue(wrapping, 100));
+
+        var master = new Counter { MaxValue = 50, IsMaster = true };
+        var child = new Counter { MaxValue = 20 };
+        CountersRepository.UpdateParkingCounters(ParkingCounterType.Department, 4, new List<Counter> { child, master }, "en");
+        var atLocation = CountersRepository.GetAll().Where(c => c.Type == CounterType.Parking && c.CounterLocationId == 4).ToList();
+        Assert.Equal(2, atLocation.Count);
+        Assert.Equal(master.Id, atLocation.Single(c => !c.IsMaster).ParentId);
+
+        // a counter no longer given is removed
+        CountersRepository.UpdateParkingCounters(ParkingCounterType.Department, 4, new List<Counter> { master }, "en");
+        Assert.Null(CountersRepository.Get(child.Id));
+        Assert.NotNull(CountersRepository.Get(master.Id));
+    }
+
+    [Fact]
+    public void WorkTasksAreSavedAndTheDeletedOnesLeaveThePagedSearch()
+    {
+        RepositoryTests.OpenDatabase();
+        var roof = new WorkTask { Name = "Repair the roof", Description = "leak over the hall", CreatedOn = DateTime.Now };
+        var fence = new WorkTask { Name = "Paint the fence", CreatedOn = DateTime.Now };
+        WorkTasksRepository.Save(roof);
+        WorkTasksRepository.Save(fence);
+        Assert.Equal("Repair the roof", WorkTasksRepository.Get(roof.Id).Name);
+
+        var found = WorkTasksRepository.GetPaged(0, 10, null, null, new DataTablesSearch { Value = "leak" }, null, out int total, out int filtered);
+        Assert.Equal(roof.Id, Assert.Single(found).Id);
+        Assert.Equal((2, 1), (total, filtered));
+
+        fence.DeletedOn = DateTime.Now;
+        WorkTasksRepository.Save(fence);
+        WorkTasksRepository.GetPaged(0, 10, null, null, null, null, out total, out filtered);
+        Assert.Equal(1, total);
+    }
+}
