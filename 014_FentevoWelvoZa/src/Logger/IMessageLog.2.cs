@@ -23,5 +23,8 @@ public interface IMessageLog
 
     void LogMessage(Message messageType, string? messageKeyword, Exception ex);
 
+    // the function's name, without parameters, then the exception and the debug level
+    void LogMessage(Message messageType, string? messageKeyword, string? function, Exception? ex, int msgDebugLevel);
+
     int GetXMLLogLevel();
 }

@@ -50,6 +50,11 @@ public class MessageLogger : IMessageLog
         LogMessage(messageType, messageKeyword, null, null, ex);
     }
 
+    public void LogMessage(Message messageType, string? messageKeyword, string? function, Exception? ex, int msgDebugLevel)
+    {
+        LogMessage(messageType, messageKeyword, null, function, ex, msgDebugLevel);
+    }
+
     public void LogMessage(Message messageType, string? messageKeyword, string? parameters, string? function, Exception? ex, int msgDebugLevel = -1)
     {
         var level = (LogLevels)((int)messageType % 1000);
