@@ -8,8 +8,8 @@ namespace Fentevo.FentevoLib.Logger;
 /// </summary>
 public interface IMessageLog
 {
-    // parameters may be left out: the database helpers log a message with its text alone
-    void LogMessage(Message messageType, string? messageKeyword, string? parameters = null);
+    // keyword and parameters may be left out: some callers log the message code alone
+    void LogMessage(Message messageType, string? messageKeyword = null, string? parameters = null);
 
     void LogMessage(Message messageType, string? messageKeyword, string? parameters, string? function);
 

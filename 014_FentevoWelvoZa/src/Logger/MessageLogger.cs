@@ -35,7 +35,7 @@ public class MessageLogger : IMessageLog
             XmlConfigurator.Configure(repository, new FileInfo(configFile));
     }
 
-    public void LogMessage(Message messageType, string? messageKeyword, string? parameters)
+    public void LogMessage(Message messageType, string? messageKeyword = null, string? parameters = null)
     {
         LogMessage(messageType, messageKeyword, parameters, null, null);
     }

@@ -454,9 +454,9 @@ namespace Fentevo.Application.Managers
             }
 
             if(thirdPartyHardwareLicences <= CodeksConfigManager.thirdPartyHardwareLicences)
-                log.LogMessage(Message.Information, "Number of ThirdPartyHardware licenses " + thirdPartyHardwareLicences + " / " + CodeksConfigManager.thirdPartyHardwareLicences, null);
+                log.LogMessage(Message.Information, "Number of ThirdPartyHardware licenses " + thirdPartyHardwareLicences + " / " + CodeksConfigManager.thirdPartyHardwareLicences, "");
             else
-                log.LogMessage(Message.Error, "Number of ThirdPartyHardware licenses " + thirdPartyHardwareLicences + " / " + CodeksConfigManager.thirdPartyHardwareLicences, null);
+                log.LogMessage(Message.Error, "Number of ThirdPartyHardware licenses " + thirdPartyHardwareLicences + " / " + CodeksConfigManager.thirdPartyHardwareLicences, "");
 
             var tasks = new List<Task>();
             var operations = new ConcurrentBag<FentevoOperationInitializeController>();
