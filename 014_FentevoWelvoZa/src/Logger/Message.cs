@@ -428,4 +428,15 @@ public enum Message
     InvalidArgument = 509002,
     GenericError = 7002,
     QueryExecuted = 14004,
+    // reports and exports (029): codes their files name
+    MethodEntered = ServerTrace,
+    MethodEnteredWithData = ServerTrace,
+    MethodExited = ServerTrace,
+    UnexpectedError = Error_Unexpected,
+    CRITICAL = Critical,
+    WARN = Warning,
+    UIGeneratingReport = UserInfo,
+    UIAppError = UserError,
+    UH_OH = Warning,
+    EXCLAMATION = Error,
 }

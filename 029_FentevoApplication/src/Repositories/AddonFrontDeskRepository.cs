@@ -10,10 +10,7 @@ using Fentevo.Domain;
 using Fentevo.Application.Managers;
 using Fentevo.DomainMapper;
 using Fentevo.DomainMaps;
-using Fentevo.Application.Repositories.EM;
 using Fentevo.Application.Repositories.Hotel;
-using Fentevo.Domain.PersonalData;
-using Fentevo.Domain.ReportObjects;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.Application.Repositories.TA;
@@ -73,7 +70,7 @@ namespace Fentevo.Application.Repositories
                     "LEFT JOIN Users replacement_user ON replacement_user.Id = av.VisitorId",
                     "LEFT JOIN UserCards uc ON av.Card = uc.Card AND uc.Deleted = 0",
                     "LEFT JOIN Users card_user ON card_user.Card = av.Card AND card_user.Deleted = 0",
-                    "LEFT JOIN Departments d ON (CASE WHEN reservation_user.Id IS NOT NULL THEN reservation_user.DepartmentId WHEN av.VisitorType = " + (int)ActiveVisitor.VisitorType.FrontDeskGuestReplacement + " THEN replacement_user.DepartmentId ELSE card_user.DepartmentId END) = d.Id"
+                    "LEFT JOIN Departments d ON (CASE WHEN reservation_user.Id IS NOT NULL THEN reservation_user.DepartmentId WHEN av.VisitorType = " + (int)ActiveVisitorType.FrontDeskGuestReplacement + " THEN replacement_user.DepartmentId ELSE card_user.DepartmentId END) = d.Id"
                 });
             }
 
@@ -915,7 +912,7 @@ namespace Fentevo.Application.Repositories
                         
                         foreach (var department in columnDepartments)
                         {
-                            departments.AddRange(department.GetAllSubDepartments().Select(d => d.Id));
+                            departments.AddRange(DepartmentsRepository.GetAllSubDepartments(department).Select(d => d.Id));
                         }
 
                         allowedDepartments = allowedDepartments.Intersect(departments).ToList();

@@ -1,10 +1,6 @@
-using Fentevo.Application.Utils;
 using System;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.FentevoLib.Data;
-using eVem;
 using Fentevo.Domain;
-using Fentevo.Interface;
 
 namespace Fentevo.Application.Exports.TA
 {

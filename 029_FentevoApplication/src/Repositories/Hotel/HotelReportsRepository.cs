@@ -2,37 +2,12 @@ using System.Text.Json;
 using Fentevo.DAL;
 using Fentevo.Domain;
 using Fentevo.DomainMapper;
-using Fentevo.FentevoLib.Cache;
 using Fentevo.FentevoLib.Definitions;
-using Fentevo.FentevoLib.Extensions;
 using Fentevo.FentevoLib.Translations;
-using Fentevo.JSF;
 using Fentevo.Models;
-using static Fentevo.JSF.InputType;
-using Fentevo.FentevoLib.Shared;
 using System.Text;
-using Fentevo.FentevoLib.Addon.ModuleB.Cloud;
-using Fentevo.FentevoLib.Addon.ModuleB.Rest;
-using Fentevo.FentevoLib.Addon.ModuleB.Rest.Responses;
-using Fentevo.FentevoLib.Addon.ModuleY.Repository;
-using Fentevo.FentevoLib.Legacy.DataStructuresLegacy;
-using Fentevo.FentevoLib.Legacy.DllInteraction;
-using Fentevo.FentevoLib.Pool;
-using Fentevo.FentevoLib.Printing;
-using Fentevo.FentevoLib.Security;
-using Fentevo.FentevoLib.Definitions.Messaging;
-using Fentevo.FentevoLib.Mobile;
-using Fentevo.FentevoLib.Validators.EntityValidators;
-using Fentevo.FENVIRO.Devices;
-using Fentevo.FENVIRO.Entities.JuicerBox;
-using Fentevo.FENVIRO.Entities.JuicerBox.Feeders;
-using Fentevo.JSF.Keyboard;
-using Fentevo.Models.Shared;
 using Fentevo.Application.Reports;
-using MailBE;
-using MailBE.Constants;
 using System.Web;
-using DAL;
 using System.Data.Common;
 using giof = Fentevo.FentevoLib.Translations.TranslationManager.CommonTranslations;
 
@@ -352,7 +327,7 @@ public static class HotelReportsRepository
 			cmd.AddParameter("maxDateTo", DBManager.DbDateType, filters.DateTo?.Date.AddDays(1));
 
 			// Used as RoomName for rows with no matching room.
-			string untranslatedUnknownRoom = TranslationManager.Translate("mm_error");
+			string untranslatedUnknownRoom = TranslationManager.Translate("mm_error", Fentevo.Application.Managers.CodeksConfigManager.codeksDefaultLanguage);
 
 		    using (DbDataReader r = cmd.ExecuteReader())
 		    {
