@@ -185,6 +185,7 @@ namespace PelmeRia
         Wifi = 137,
         WIRE_NO_LED_NO_CURRENT = 138,
         wOSDP = 139,
+        Undefined = 140,
     }
 
     public enum ReaderDirection
@@ -1414,6 +1415,7 @@ namespace PelmeRia
         VirtalCloud = 176,
         Warmon = 177,
         ZK_SOLO4C_ONLINE = 178,
+        Virtual_v51 = VirtualController,
     }
 
     public enum ControllerKind
