@@ -109,6 +109,7 @@ namespace Fentevo.Domain
 							ViewArchive = 80,
 							WRITE = Write,
 							write = Write,
+							ALL = All,
 };
 
 		public enum ObjectTypeEnum { Place, Communication,Controller,Menu,User,AccessesCollection,Holiday, Macro, FuncGroup, 
@@ -298,6 +299,8 @@ namespace Fentevo.Domain
                         UserTimeAttendance = 235,
                         UserYearDataPart = 236,
                         WorkplaceReservation = 237,
+                        SaldoTransferRequestProcessNotification = SaldoTransferProcessNotification,
+                        SaldoTransferRequestsSentNotification = SaldoTransferRequestNotification,
 };
 
 

@@ -1275,6 +1275,8 @@ namespace Fentevo.Domain
         Error,
         VALID = 5,
         Valid = VALID,
+        PendingUpdate = Pending,
+        Updated = Changed,
     }
 
     public enum UserCardStatus

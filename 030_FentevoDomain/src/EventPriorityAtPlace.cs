@@ -10,7 +10,9 @@ namespace Fentevo.Domain
     {
         Active = 0,
         Deleted = 1,
-        Inactive = 2
+        Inactive = 2,
+        Enabled = Active,
+        Disabled = Inactive
     }
 
     /// <summary>

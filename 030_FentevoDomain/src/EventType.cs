@@ -89,6 +89,8 @@ namespace Fentevo.Domain
         public const int KMKeyOutPLC = 55;
         public const int KMStatusKeyIn = 56;
         public const int KMStatusKeyOut = 57;
+        public const int Key_Available = KMKeyInserted;
+        public const int Key_Unavailable = KMKeyOut;
         public const int DoorSwitchOn = 58;
         public const int DoorSwitchOff = 59;
         public const int NoExitReg = 60;
@@ -141,6 +143,7 @@ namespace Fentevo.Domain
         public const int Manual_disable = 107;
         public const int Manual_unblock = 108;
         public const int Manual_reset_counters = 109;
+        public const int Counters_Were_Reset = Manual_reset_counters;
 
         public static List<int> IgnoredInMonitor = new List<int>();
 

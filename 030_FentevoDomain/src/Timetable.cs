@@ -136,6 +136,7 @@ namespace Fentevo.Domain
             SecondLunchSheduled = 18,
             TIMEINTERVALYES = 19,
             WITHOUTSECOND = 20,
+            StandardCounting = Standard,
         }
 
         [XmlAttribute("lunchcountmode"), Property(Default = "0")]
@@ -157,6 +158,7 @@ namespace Fentevo.Domain
             NEVER = 6,
             ONCE = 7,
             TWICE = 8,
+            StandardCounting = Standard,
         }
 
         [XmlAttribute("drivecountmode"), Property(Default = "0")]

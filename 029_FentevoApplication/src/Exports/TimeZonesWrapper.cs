@@ -1,6 +1,7 @@
 using Fentevo.Domain;
 using System.Collections.Generic;
 using System.Xml.Serialization;
+using TimeZone = Fentevo.Domain.TimeZone;
 
 namespace Fentevo.Application.Exports
 {

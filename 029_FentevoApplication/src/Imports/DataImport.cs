@@ -99,11 +99,11 @@ namespace Fentevo.Application.Imports
                             // The identifier type is read again for every row and defaults to the
                             // tax number. An unknown type matches no case, so the user stays null
                             // and the row is logged and skipped.
-                            int.TryParse(SettingsRepository.GetSetting("taImportOvertimeIdentifierType", ((int)PreferencedUserEXTIdentifier.TAX_NUMBER).ToString())?.Value ?? string.Empty, out IdentifierType);
+                            int.TryParse(SettingsRepository.GetSetting("taImportOvertimeIdentifierType", ((int)SettingsRepository.UserDataColumns.PersonalID).ToString())?.Value ?? string.Empty, out IdentifierType);
 
                             switch (IdentifierType)
                             {
-                                case (int)(PreferencedUserEXTIdentifier.TAX_NUMBER):
+                                case (int)(SettingsRepository.UserDataColumns.PersonalID):
                                     {
                                         // If several users share the identifier, only the first
                                         // match is updated.
@@ -111,13 +111,13 @@ namespace Fentevo.Application.Imports
                                         break;
                                     }
 
-                                case (int)(PreferencedUserEXTIdentifier.EXT_ID):
+                                case (int)(SettingsRepository.UserDataColumns.ExternalID):
                                     {
                                         user = UsersRepository.GetAllUsers().FirstOrDefault(usr => usr.ExternalId == Identifier);
                                         break;
                                     }
 
-                                case (int)(PreferencedUserEXTIdentifier.EXPORT_ID):
+                                case (int)(SettingsRepository.UserDataColumns.ExportID):
                                     {
                                         user = UsersRepository.GetAllUsers().FirstOrDefault(usr => usr.ExportId == Identifier);
                                         break;
@@ -258,23 +258,23 @@ namespace Fentevo.Application.Imports
                             int identifierType = 0;
                             // This uses its own identifier-type setting, separate from the
                             // overtime import. It also defaults to the tax number.
-                            int.TryParse(SettingsRepository.GetSetting("taImportLeaveIdentifierType", ((int)PreferencedUserEXTIdentifier.TAX_NUMBER).ToString())?.Value ?? string.Empty, out identifierType);
+                            int.TryParse(SettingsRepository.GetSetting("taImportLeaveIdentifierType", ((int)SettingsRepository.UserDataColumns.PersonalID).ToString())?.Value ?? string.Empty, out identifierType);
 
                             switch (identifierType)
                             {
-                                case (int)(PreferencedUserEXTIdentifier.TAX_NUMBER):
+                                case (int)(SettingsRepository.UserDataColumns.PersonalID):
                                     {
                                         user = UsersRepository.GetAllUsers().FirstOrDefault(usr => usr.PersonalId == Identifier);
                                         break;
                                     }
 
-                                case (int)(PreferencedUserEXTIdentifier.EXT_ID):
+                                case (int)(SettingsRepository.UserDataColumns.ExternalID):
                                     {
                                         user = UsersRepository.GetAllUsers().FirstOrDefault(usr => usr.ExternalId == Identifier);
                                         break;
                                     }
 
-                                case (int)(PreferencedUserEXTIdentifier.EXPORT_ID):
+                                case (int)(SettingsRepository.UserDataColumns.ExportID):
                                     {
                                         user = UsersRepository.GetAllUsers().FirstOrDefault(usr => usr.ExportId == Identifier);
                                         break;

@@ -82,7 +82,7 @@ namespace Fentevo.Application.Reports
             IGrid grid = prepareGrid(section);
             foreach (int adminId in adminsIds)
             {
-                Administrator admin = Administrator.GetIfSet(adminId);
+                Administrator admin = DomainMapper.FentevoObjectCollection<Administrator>.GetIfSet(adminId);
 
                 if (admin != null)
                 {

@@ -244,7 +244,7 @@ namespace Fentevo.Application.Reports
                             DateTime tod = DateTime.Now;
                             // Only the 24 hours before now are searched, across all places under
                             // the point's parent. An older event of that type yields no section.
-                            var grantEvents = HardwareEventsRepository.FindEvents(tod.AddDays(-1), tod, relatedPlacesIds, new List<int> { ET.Code }, null, null, null, out count, 0, 1440, true, null, false, 0, 500000, null, "", reportLang);
+                            var grantEvents = HardwareEventsRepository.FindEvents(tod.AddDays(-1), tod, relatedPlacesIds, new List<int> { ET.Code }, null, null, null, ref count, 0, 1440, true, null, false, 0, 500000, null, "", reportLang);
                             if (count > 0)
                             {
                                 lastGrant = grantEvents.OrderByDescending(ape => ape.EventTime).FirstOrDefault()?.EventTime ?? DateTime.MinValue;
@@ -258,7 +258,7 @@ namespace Fentevo.Application.Reports
                 {
                     int recCount = 0;
                     // Exit passages are taken from the event time up to one day later.
-                    List<HardwareEvent> allEvents = HardwareEventsRepository.FindEvents(lastGrant, lastGrant.AddDays(1), allPlaceExits, null, null, null, null, out recCount, 0, 1440, true, null, false, 0, 500000, null, "", reportLang);
+                    List<HardwareEvent> allEvents = HardwareEventsRepository.FindEvents(lastGrant, lastGrant.AddDays(1), allPlaceExits, null, null, null, null, ref recCount, 0, 1440, true, null, false, 0, 500000, null, "", reportLang);
 
                     if (allEvents.Count > 0)
                     {

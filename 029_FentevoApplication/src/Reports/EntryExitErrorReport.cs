@@ -266,12 +266,12 @@ namespace Fentevo.Application.Reports
 
                     // Only IN and OUT events are paired, in time order. Every other event type is
                     // ignored.
-                    foreach (var upe in finalEvents.Where(upe => upe.EventId == CodeksConstants.Events.IN ||
-                           upe.EventId == CodeksConstants.Events.OUT).OrderBy(upe => upe.EventTime))
+                    foreach (var upe in finalEvents.Where(upe => upe.EventId == EventNumbers.Entry ||
+                           upe.EventId == EventNumbers.Exit).OrderBy(upe => upe.EventTime))
                     {
                         switch (upe.EventId)
                         {
-                            case CodeksConstants.Events.IN:
+                            case EventNumbers.Entry:
 
                                 // An IN while an entry is still pending is reported as an entry
                                 // without an exit, using this IN's time. The new IN then becomes
@@ -303,7 +303,7 @@ namespace Fentevo.Application.Reports
                                 locationsList[location.Key].Exit = DateTime.MinValue;
                                 break;
 
-                            case CodeksConstants.Events.OUT:
+                            case EventNumbers.Exit:
 
                                 // An OUT with no pending entry, or after an exit is already
                                 // recorded, is reported as an exit without an entry, and both

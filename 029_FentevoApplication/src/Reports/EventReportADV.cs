@@ -172,7 +172,7 @@ namespace Fentevo.Application.Reports
             {
                 col = 0;
                 string userInfo = "";
-                userInfo = Utils.FormatEventUsername(he);
+                userInfo = (string.IsNullOrEmpty(he.UserLastname) ? "" : he.UserLastname + " ") + he.Username;
 
                 if (he.ConfirmedByAdminId > 0)
                 {

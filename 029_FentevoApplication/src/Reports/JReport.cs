@@ -38,6 +38,14 @@ namespace Fentevo.Application.Reports
 		#endregion
 		#region main methods
 
+		/// <summary>
+		/// The directory reports are published to, the one Generate uses when no path is given.
+		/// </summary>
+		public static string GetReportPath()
+		{
+			return CodeksConfigManager.GeneratedReportsDirectory;
+		}
+
 		public string Generate(string templatePath,
 			Siberix.Report.ICallback callback,
 			string filename,

@@ -91,6 +91,10 @@ namespace Fentevo.Application.Reports
             this.workSheet = this.spreadsheetDoc.Worksheets.Add(reportName);            
         }
 
+        // Log codes some reports pass under these names.
+        protected const Message translationID_RPT_GenerationStarted = Message.ReportGenerationStarted;
+        protected const Message translationID_RPT_Error = Message.ReportGenerationError;
+
         /// <summary>
         /// Writes messages to message log adding the report name to message
         /// </summary>
@@ -121,7 +125,7 @@ namespace Fentevo.Application.Reports
             /// <param name="nCellIndex"></param>
             /// <param name="nMergeAcross">Number of cells in the row to merge, starting at the written cell</param>
             /// <param name="cStyle"></param>
-            protected void WriteData(object data, int nRowIndex, int nCellIndex, int nMergeAcross = 1, string cStyle = null)
+            protected void WriteData(object data, int nRowIndex, int nCellIndex = 0, int nMergeAcross = 1, string cStyle = null)
             {
                 // START LOCK 
                 lock (spreadsheetUpdateLocker)

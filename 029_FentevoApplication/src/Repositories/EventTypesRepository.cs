@@ -62,6 +62,18 @@ namespace Fentevo.Application.Repositories
         }
 
         /// <summary>
+        /// The name of the event type with this code, as HardwareEvent.EventName shows it when
+        /// translate is set (keyword translation plus Append); null for an unknown code.
+        /// </summary>
+        public static string GetEventNameFromCode(int code, bool translate)
+        {
+            Domain.EventType et = GetByCode(code);
+            if (et == null) return null;
+            if (!translate || string.IsNullOrEmpty(et.TranslationKeyword)) return et.Name;
+            return Fentevo.FentevoLib.Translations.TranslationManager.Translate(et.TranslationKeyword, et.Name) + et.Append;
+        }
+
+        /// <summary>
         /// New records always start with Id 0 and empty strings. The code must be positive and not
         /// already in the lookup.
         /// </summary>

@@ -183,6 +183,24 @@ namespace Fentevo.Application.Repositories
         }
 
         /// <summary>
+        /// 0 when no statistic has the alias.
+        /// </summary>
+        public static int FindStatisticIdByAlias(StatAliasType sat)
+        {
+            return FindStatisticByAlias(sat)?.Id ?? 0;
+        }
+
+        /// <summary>
+        /// The statistic's icon from the statistics icons directory as a report image; null when
+        /// the file is missing.
+        /// </summary>
+        public static Siberix.Graphics.Image GetIconImage(string iconName)
+        {
+            string iconPath = FentevoLib.Utils.JDirectory.SafePathCombine(Managers.CodeksConfigManager.StatisticsIconsDirectory, iconName);
+            return System.IO.File.Exists(iconPath) ? new Siberix.Graphics.Image(iconPath) : null;
+        }
+
+        /// <summary>
         /// Gives the first exact, case-sensitive name match, or null.
         /// </summary>
         public static Statistic FindStatisticByName(string statName)

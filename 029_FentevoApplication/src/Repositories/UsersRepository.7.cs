@@ -125,27 +125,27 @@ namespace Fentevo.Application.Repositories
             // which SQL does not accept.
             if (showUndefined)
             {
-                statusList.Add((int)Card3ProKeyStatus.Undefined);
+                statusList.Add((int)UserCardKeyStatus.Undefined);
             }
 
             if (showPending)
             {
-                statusList.Add((int)Card3ProKeyStatus.PendingUpdate);
+                statusList.Add((int)UserCardKeyStatus.PendingUpdate);
             }
 
             if (showChanged)
             {
-                statusList.Add((int)Card3ProKeyStatus.Updated);
+                statusList.Add((int)UserCardKeyStatus.Updated);
             }
 
             if (showCanceled)
             {
-                statusList.Add((int)Card3ProKeyStatus.Canceled);
+                statusList.Add((int)UserCardKeyStatus.Canceled);
             }
 
             if (showError)
             {
-                statusList.Add((int)Card3ProKeyStatus.Error);
+                statusList.Add((int)UserCardKeyStatus.Error);
             }
 
             // The first branch takes each user's main card, skipping popup-only card types. The

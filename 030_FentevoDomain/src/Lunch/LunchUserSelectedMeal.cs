@@ -124,6 +124,8 @@ namespace Fentevo.Domain.Lunch
             Recurring = 14,
             Served = 15,
             STATUS_ORDERED = 16,
+            SignOff = Canceled,
+            Pending = 17,
         }
 
         public enum LunchUserChangeType
@@ -148,6 +150,8 @@ namespace Fentevo.Domain.Lunch
             OnlyEmployers = 4,
             OnlyNonEmployeers = 5,
             PAY_ONLY = 6,
+            OnlyFreeLunch = OnlyNormal,
+            OnlyPayLunch = OnlySelfPayed,
         }
 
         /// <summary>
@@ -164,6 +168,7 @@ namespace Fentevo.Domain.Lunch
             User = 6,
             VISITOR = Visitor,
             VisitorUser = 7,
+            Internal = Codeks,
         }
     }
 }

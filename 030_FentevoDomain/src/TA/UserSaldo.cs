@@ -17,6 +17,7 @@ namespace Fentevo.Domain.TA
 			ONLY_POSITIVE = 3,
 			OVERTIME_STIMULATION_PLUS = 4,
 			STIMULATION_OVERTIME_PLUS = 5,
+			OneYear = 6,
 		}
 
 		/// <summary>

@@ -63,8 +63,8 @@ public class RepositoryTests
         Assert.Equal("Office staff", AccessGroupsRepository.Get(group.Id).Name);
         Assert.Equal("Office staff", AccessesCollectionMap.Select(group.Id).Name);
 
-        // the entry event counts for time attendance, as an administrator marks it
-        var entry = FentevoObjectCollection<EventType>.GetAll().Single(e => e.Code == EventNumbers.Entry);
+        // the entry event counts for time attendance, as an administrator marks it in the event-type list
+        var entry = EventTypesRepository.GetAll().Single(e => e.Code == EventNumbers.Entry);
         EventTypesRepository.Update(entry.Id, entry.Name, entry.Code, entry.ShowOnMap, entry.ShowNotification, entry.MacroId, entry.FuncGroupId, entry.RecordLevel, entry.Sound, entry.EmailRecipients, true, entry.ShowInMonitor);
 
         var arrival = new HardwareEvent { UserId = user.Id, PlaceId = place.Id, EventId = EventNumbers.Entry, EventTime = new DateTime(2026, 3, 2, 7, 55, 0) };

@@ -171,7 +171,18 @@ namespace Fentevo.FentevoLib.Definitions
         MarkedForMaintenance,
         TakenToMaintenance,
         MarkedForCleaning,
-        TakenToCleaning
+        TakenToCleaning,
+        STATUS_UNDEFINED = NotConnected,
+        KEY_HOLDER_IN = KeyIn,
+        KEY_HOLDER_OUT = KeyOut,
+        BREAK_IN = UnauthorizedPullOut,
+        KEY_UNDEFINED = Undefined,
+        KEY_AVAILABLE = Available,
+        KEY_ISSUED = Issued,
+        KEY_MARKED_FOR_MAINTENANCE = MarkedForMaintenance,
+        KEY_TAKEN_TO_MAINTENANCE = TakenToMaintenance,
+        KEY_MARKED_FOR_CLEANING = MarkedForCleaning,
+        KEY_TAKEN_TO_CLEANING = TakenToCleaning
     }
 
     public enum FifoSlotStatuses

@@ -58,7 +58,7 @@ namespace Fentevo.Application.Exports.TA
                 }
                 foreach (UserStatisticSum sum in attendance.StatisticSums)
                 {
-                    Statistic statistic = StatisticsRepository.GetIfSet(sum.StatisticId);
+                    Statistic statistic = StatisticsRepository.GetById(sum.StatisticId);
                     // Sums whose statistic is missing or not marked for export are left out.
                     if (statistic != null && statistic.Export)
                     {

@@ -98,7 +98,7 @@ namespace Fentevo.Application.Exports.TA
                 // The documents, the attendance data and the statistic sums are all read under the
                 // user's write lock. The lock is released when the using block ends, even if a
                 // call throws.
-                using (MutexLock userWriteLock = currUser.Locker.ObjectWriteLock())
+                using (IDisposable userWriteLock = currUser.Locker.ObjectWriteLock())
                 {
                     eBolDocuments = UserDocumentsRepository.GetDeserializedEBolDocumentsForUser(userId, FromDate, ToDate, new List<UserDocumentStatus> { UserDocumentStatus.Approved }, new List<UserDocumentProcessingStatus> { UserDocumentProcessingStatus.Accepted, UserDocumentProcessingStatus.Sent, UserDocumentProcessingStatus.SentSuccessful });
 

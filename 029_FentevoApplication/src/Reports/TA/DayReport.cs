@@ -98,7 +98,7 @@ namespace Fentevo.Application.Reports.TA
             int rowCounter = 0;
             foreach (var userId in userIds)
             {
-                User user = User.GetIfSet(userId);
+                User user = DomainMapper.FentevoObjectCollection<User>.GetIfSet(userId);
                 // The navigator is created before the user check, so it is built even for users
                 // that are skipped.
                 TAWorktimesNavigator navigator = new TAWorktimesNavigator(userId, start);
@@ -172,12 +172,12 @@ namespace Fentevo.Application.Reports.TA
 
             // суммарное время
             if (isDayMaster)
-                AddCellToRow(row, i, workTime.DayTotal.FormatTime(), HorizontalAlignment.Left, VerticalAlignment.Center, null);
+                AddCellToRow(row, i, DateTimeUtils.FormatTime(workTime.DayTotal), HorizontalAlignment.Left, VerticalAlignment.Center, null);
             else
-                AddCellToRow(row, i, workTime.sumtime.FormatTime(), HorizontalAlignment.Left, VerticalAlignment.Center, null);
+                AddCellToRow(row, i, DateTimeUtils.FormatTime(workTime.sumtime), HorizontalAlignment.Left, VerticalAlignment.Center, null);
 
             // статистика
-            Statistic stat = Statistic.GetIfSet(workTime.StatId);
+            Statistic stat = DomainMapper.FentevoObjectCollection<Statistic>.GetIfSet(workTime.StatId);
             // A single space fills the cell when there is no statistic, so the row keeps all six
             // columns.
             if (stat != null)

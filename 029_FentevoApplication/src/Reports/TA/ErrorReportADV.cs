@@ -122,7 +122,7 @@ namespace Fentevo.Application.Reports.TA
 
         public string GenerateReport(List<Domain.User> users, DateTime fromTime, DateTime toTime, ReportErrorFilters errorFilters, FileFormat OutputFormat, bool breakPageAfterUser)
         {
-            Log(MessageTags.Info, reportName, "Generate start");
+            Log(Message.Info, reportName, "Generate start");
 
             this.exportFormat = OutputFormat;
             string fileName = string.Empty;
@@ -200,16 +200,16 @@ namespace Fentevo.Application.Reports.TA
                     // A save failure is only logged, and the file name is still returned to the
                     // caller.
                     Save(fileName, OutputFormat);
-                    Log(MessageTags.Info, reportName, "Generation successfully finished");
+                    Log(Message.Info, reportName, "Generation successfully finished");
                 }
                 catch (Exception ex)
                 {
-                    Log(MessageTags.Error, reportName, "Error saving report: " + ex.Message, ex);
+                    Log(Message.Error, reportName, "Error saving report: " + ex.Message, ex);
                 }
             }
             catch (Exception ex)
             {
-                Log(MessageTags.Error, reportName, ex.Message, ex);
+                Log(Message.Error, reportName, ex.Message, ex);
                 return null;
             }
 
@@ -907,7 +907,7 @@ namespace Fentevo.Application.Reports.TA
                 // Nothing is reported from before the user's time-and-attendance start date.
                 DateTime errorReportStartDate = DateTimeUtils.MaxOrDefault(fromTime, user.TAStartDate);
 
-                Log(MessageTags.Debug, reportName, "Processing user " + (i + 1).ToString() + " of " + users.Count.ToString());
+                Log(Message.Debug, reportName, "Processing user " + (i + 1).ToString() + " of " + users.Count.ToString());
                 AddUserDataToReport(user, errorReportStartDate, toTime, errorFilters, currentWsRow, currentWsColumn);
                 // The break goes after the last row this user added, since rows are numbered as
                 // lines are created.

@@ -1,6 +1,7 @@
 using GemBox.Spreadsheet;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
+using Fentevo.Application.TA;
 using Fentevo.Application.TA.DataTypes;
 using Fentevo.Domain;
 using Fentevo.Domain.TA;
@@ -183,6 +184,57 @@ namespace Fentevo.Application.Reports.TA {
 			var addLast = maxRowTopOffset - position;
 			maxRowTopOffset += pageHeight;
 			maxRowTopOffset -= addLast;
+		}
+
+		/// <summary>
+		/// One row for the user and period, in the columns of CreateTableHeader: personal ID, name,
+		/// department, (month), saldo, worked total, then per day the statistics of that day's work
+		/// intervals (only the selected ones when a selection is given), with the day's time under
+		/// them when daily sums are asked for. Statistic sums follow in a row of their own.
+		/// </summary>
+		private void CreateUserEntry(User user, List<Statistic> allStats, DateTime start, DateTime stop, bool predictWorktime) {
+			UserAttendanceData data = TAUtils.GetUserAttendanceData(user, start, stop, predictWorktime, null, null, true);
+			double rowHeight = LengthUnitConverter.Convert(dataRowHeight, LengthUnit.Millimeter, LengthUnit.Pixel);
+			if (isPDF && lastAddedRowTopOffset + rowHeight > maxRowTopOffset) {
+				AddPageBreak(currentWsRow, start, stop, lastAddedRowTopOffset);
+			}
+			colOffset = 0;
+			WriteData(user.PersonalId, currentWsRow, colOffset++, 0);
+			WriteData(user.Lastname + " " + user.Firstname, currentWsRow, colOffset++, 0);
+			WriteData(DepartmentsRepository.GetName(user.DepartmentId), currentWsRow, colOffset++, 0);
+			if (!isMonthReport) {
+				WriteData(start.ToString("MM/yyyy"), currentWsRow, colOffset++, 0);
+			}
+			string saldo = DateTimeUtils.FormatTime(data.periodSaldo);
+			if (isMonthReport && data.UserYearData != null) saldo += " / " + DateTimeUtils.FormatTime(data.UserYearData.TotalSaldo);
+			WriteData(saldo, currentWsRow, colOffset++, 0);
+			WriteData(DateTimeUtils.FormatTime(data.periodSum), currentWsRow, colOffset++, 0);
+
+			var statisticSums = new Dictionary<int, int>();
+			for (DateTime day = start.Date; day <= stop.Date; day = day.AddDays(1)) {
+				var dayIntervals = data.WorkIntervals.Where(w => w.startDay.Date == day && w.StatId > 0 &&
+					(w.master == WorktimesRecordType.Worktime || w.master == WorktimesRecordType.Worktime2) &&
+					(selectedStatIds.Count == 0 || selectedStatIds.Contains(w.StatId))).ToList();
+				foreach (var w in dayIntervals) {
+					statisticSums[w.StatId] = (statisticSums.TryGetValue(w.StatId, out int sum) ? sum : 0) + w.DayTotal;
+				}
+				string text = string.Join(" ", dayIntervals.Select(w => w.StatId).Distinct()
+					.Select(id => allStats.FirstOrDefault(st => st.Id == id)).Where(st => st != null).Select(st => "[" + st.Name + "]"));
+				if (showDailyStatSums && dayIntervals.Count > 0) text += Environment.NewLine + DateTimeUtils.FormatTime(dayIntervals.Sum(w => w.DayTotal));
+				int dayColumn = colOffset + (isMonthReport ? (day - start.Date).Days : day.Day - 1);
+				if (isPDF) workSheet.Cells[currentWsRow, dayColumn].Style.HorizontalAlignment = HorizontalAlignmentStyle.Center;
+				WriteData(text, currentWsRow, dayColumn, 0);
+			}
+			lastAddedRowTopOffset += rowHeight;
+			currentWsRow++;
+
+			if (showStatisticSums && statisticSums.Count > 0) {
+				string sums = string.Join("   ", statisticSums.Select(kv => new { stat = allStats.FirstOrDefault(st => st.Id == kv.Key), kv.Value })
+					.Where(x => x.stat != null).Select(x => "[" + x.stat.Name + "] " + DateTimeUtils.FormatTime(x.Value)));
+				WriteData(sums, currentWsRow, 1, periodDataCols + dayDataCols - 1);
+				lastAddedRowTopOffset += rowHeight;
+				currentWsRow++;
+			}
 		}
 
 		private void CreateTableHeader(DateTime start, DateTime stop) {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Fentevo.Application.Repositories;
+using Fentevo.Application.TA;
 using Fentevo.Application.TA.DataTypes;
 using Fentevo.DomainMapper;
 using System.Data;

@@ -33,7 +33,7 @@ namespace Fentevo.Application.Repositories.TA
         /// <param name="dateTo">data końcowa do której wyszukiwać (włącznie)</param>
         /// <param name="includePending">filtr wyszukiwania - uwzględnij zgłoszone</param>
         /// <param name="includeIgnored">filtr wyszukiwania - uwzględnij nieuwzględniane w rozliczeniach</param>
-        public static List<LeaveAnnounceInfo> GetLeaveAnnounceInfos(List<int> userIds, DateTime dateFrom, DateTime dateTo, bool includePending, bool includeIgnored)
+        public static List<LeaveAnnounceInfo> GetLeaveAnnounceInfos(List<int> userIds, DateTime dateFrom, DateTime dateTo, bool includePending, bool includeIgnored = true)
         {
             List<LeaveAnnounceInfo> infoLeaveAnnounces = GetLeaveAnnounces(userIds, dateFrom, dateTo, includePending, includeIgnored)
                 .Select(a => new LeaveAnnounceInfo(a)).ToList();

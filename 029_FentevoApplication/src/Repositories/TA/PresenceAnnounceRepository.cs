@@ -26,7 +26,7 @@ namespace Fentevo.Application.Repositories.TA
 			return list;
 		}
 
-		public static List<PresenceAnnounceInfo> GetPresenceAnnounceInfos(List<int> userIds, DateTime dateFrom, DateTime dateTo, bool includePending, bool includeIgnored)
+		public static List<PresenceAnnounceInfo> GetPresenceAnnounceInfos(List<int> userIds, DateTime dateFrom, DateTime dateTo, bool includePending, bool includeIgnored = true)
 		{
 			List<PresenceAnnounceInfo> list = GetPresenceAnnounces(userIds, dateFrom, dateTo, includePending, includeIgnored)
 				.Select(a => new PresenceAnnounceInfo(a)).ToList();
