@@ -301,6 +301,8 @@ namespace Fentevo.Domain
                         WorkplaceReservation = 237,
                         SaldoTransferRequestProcessNotification = SaldoTransferProcessNotification,
                         SaldoTransferRequestsSentNotification = SaldoTransferRequestNotification,
+                        ShiftScheduleUnscheduledArrival = ShiftUnscheduledArrivalNotification,
+                        ShiftScheduleMissedEvent = ShiftUnscheduledAbsenceNotification,
 };
 
 

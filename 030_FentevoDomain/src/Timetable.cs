@@ -177,6 +177,16 @@ namespace Fentevo.Domain
 		
 		#region Timetable type
 
+        /// <summary>
+        /// The worktime approval periods the settings page offers (taWorktimeApprovalType), stored
+        /// as the PeriodModes values TASettings reads the setting as.
+        /// </summary>
+        public enum PeriodType
+        {
+            Month = (int)FentevoLib.Definitions.PeriodModes.month,
+            Period = (int)FentevoLib.Definitions.PeriodModes.Periodic,
+        }
+
         public enum TimetableType
         {
             Unknown			= 0,

@@ -539,6 +539,17 @@ namespace Fentevo.Domain
             set { }
         }
 
+        /// <summary>
+        /// The name of the user's subunit (empty when it has none); for reports, like DepartmentName.
+        /// </summary>
+        [XmlIgnoreElement]
+        [JsonIgnore]
+        public string SubunitName
+        {
+            get { return FentevoObjectCollection<Subunit>.GetIfSet(SubunitId)?.Name ?? String.Empty; }
+            set { }
+        }
+
 
         /// <summary>
         /// The personal id is appended in parentheses only when it is present, for example "Doe

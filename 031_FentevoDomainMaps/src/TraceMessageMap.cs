@@ -165,7 +165,7 @@ namespace Fentevo.DomainMaps
             return SlicedSelectAllWhere(sqlWhere, dbParams, 0, 0);
         }
 
-        public static List<TraceMessage> SlicedSelectAllWhere(string sqlWhere, List<DbMapParameter> dbParams, int limit, int offset)
+        public static List<TraceMessage> SlicedSelectAllWhere(string sqlWhere, List<DbMapParameter> dbParams, int limit, int offset = 0)
         {
             // The where text is normalized by PrepareWhereClause before it is concatenated; its
             // parameter names must match the Name values in dbParams.

@@ -153,6 +153,8 @@ namespace GemBox.Spreadsheet
         public HtmlType HtmlType { get; set; } = HtmlType.Html;
         public SelectionType SelectionType { get; set; } = SelectionType.ActiveSheet;
         public System.Text.Encoding Encoding { get; set; } = new System.Text.UTF8Encoding(false);
+        /// <summary>Each cell carries its address (A1, B2, ...) as its id.</summary>
+        public bool WriteCellAddress { get; set; }
     }
 
     public abstract class LoadOptions { }

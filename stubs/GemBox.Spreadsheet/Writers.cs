@@ -83,6 +83,7 @@ namespace GemBox.Spreadsheet
                                 for (int mc = merge.FirstColumnIndex; mc <= merge.LastColumnIndex; mc++) covered.Add(ExcelWorksheet.Key(mr, mc));
                             html.Append(" colspan=\"").Append(merge.Width).Append("\" rowspan=\"").Append(merge.Height).Append('"');
                         }
+                        if (options.WriteCellAddress) html.Append(" id=\"").Append(CellRange.ColumnName(c)).Append(r + 1).Append('"');
                         if (options.HtmlType != HtmlType.Simple) html.Append(" style=\"").Append(Css(sheet.EffectiveStyle(r, c))).Append('"');
                         html.Append('>').Append(WebUtility.HtmlEncode(Text(cell))).Append("</td>");
                     }

@@ -16,6 +16,7 @@ using Siberix.Graphics.Fonts;
 using System.Drawing;
 using System.IO;
 using Fentevo.Application.Managers;
+using IntervalTypesCollection = Fentevo.Application.Repositories.IntervalTypesCollection;
 
 namespace Fentevo.Application.Reports
 {

@@ -7,6 +7,7 @@ using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Utils;
 using System;
+using IntervalTypesCollection = Fentevo.Application.Repositories.IntervalTypesCollection;
 
 namespace Fentevo.Application.Reports
 {

@@ -266,8 +266,8 @@ public class TravelOrderReport : ReportBase
         
         // The title spans columns 0–7 and the company block 8–11, together covering all 12
         // columns.
-        MergeCells(firstRow: _row, firstColumn: 0, rowsCount: 1, columnsCount: 8);
-        MergeCells(firstRow: _row, firstColumn: 8, rowsCount: 1, columnsCount: 4);
+        MergeCells(_row, 0, 1, 8);
+        MergeCells(_row, 8, 1, 4);
         SetStyle(_row, 0, _row, 7, Styles.HeaderLargeFont);
         SetStyle(_row, 8, _row, 11, Styles.HeaderNormalFontAlignRight);
         
@@ -734,7 +734,7 @@ public class TravelOrderReport : ReportBase
     /// </summary>
     private void WriteCell(int r, int c, int mergeAcross, string value)
     {
-        WriteData(value: value ?? string.Empty, r: r, c: c, mergeAcross: mergeAcross);
+        WriteData(value ?? string.Empty, r, c, mergeAcross);
         if (mergeAcross > 1)
             workSheet.Cells[r, c].Style.HorizontalAlignment = HorizontalAlignmentStyle.Left;
     }

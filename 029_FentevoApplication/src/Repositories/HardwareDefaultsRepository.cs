@@ -459,7 +459,7 @@ namespace Fentevo.Application.Repositories
         /// <summary>
         /// Defines the List of default Controller Parameters for exact controller type
         /// </summary>
-        public static List<ControllerParameter> GetDefaultControllerParameters(int ctrlId, ControllerType tip, bool basic)
+        public static List<ControllerParameter> GetDefaultControllerParameters(int ctrlId, ControllerType tip, bool basic = false)
         {
             List<ControllerParameter> parameters = new List<ControllerParameter>();
 

@@ -17,6 +17,7 @@ using Fentevo.FentevoLib.ExtentionMethods;
 using System.Xml.Serialization;
 using System.IO;
 using System.Threading.Tasks;
+using Region = Fentevo.Domain.Region;
 
 namespace Fentevo.Application.Repositories
 {

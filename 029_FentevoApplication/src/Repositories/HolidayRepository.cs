@@ -18,7 +18,7 @@ namespace Fentevo.Application.Repositories
         /// region is resolved as in GetForRegion, so 0 means the default region when regions are
         /// enabled.
         /// </summary>
-        public static bool IsHoliday(DateTime d, int regionId)
+        public static bool IsHoliday(DateTime d, int regionId = 0)
         {
             var res = GetForRegion(regionId).Any(h => h.IsValid(d));
             return res;

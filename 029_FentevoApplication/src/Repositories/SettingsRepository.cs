@@ -1128,7 +1128,7 @@ namespace Fentevo.Application.Repositories
                 grid.SettingParams.Add(param);
 
                 // Default Region
-                setting = GetSetting(nameof(HardwareSettings.DefaultRegionId), "0");
+                setting = GetSetting(nameof(CodeksConfigManager.DefaultRegionId), "0");
                 // "0" comes first and turns regions off. The other options are region ids whose
                 // labels read "Country / Region", or just the region name when the country is not
                 // found.

@@ -1,4 +1,5 @@
 using Fentevo.DAL;
+using Fentevo.Domain;
 using Fentevo.Domain.TA;
 using Fentevo.DomainMaps;
 using System;

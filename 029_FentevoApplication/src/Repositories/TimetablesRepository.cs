@@ -498,7 +498,7 @@ namespace Fentevo.Application.Repositories
             // the interval.
             if (!HardwareDataCollector.CheckIntervalType(interval.Type))
             {
-                interval.Action = (int)IntervalActions.Disable;
+                interval.Action = (int)IntervalAFunctions.AFI_NONE;
                 interval.MacroId = 0;
                 interval.Permit = false;
                 interval.OvertimeAnnounce = false;
@@ -573,7 +573,7 @@ namespace Fentevo.Application.Repositories
 
             if (!HardwareDataCollector.CheckIntervalType(interval.Type))
             {
-                interval.Action = (int)IntervalActions.Disable;
+                interval.Action = (int)IntervalAFunctions.AFI_NONE;
                 interval.MacroId = 0;
                 interval.Permit = false;
                 interval.OvertimeAnnounce = false;

@@ -6,6 +6,7 @@ using Fentevo.DomainMaps;
 using Fentevo.DAL;
 using Fentevo.Rest.Shared.TravelOrders;
 using Fentevo.Application.Managers;
+using Fentevo.Models.DTO;
 
 namespace Fentevo.Application.Repositories;
 
@@ -69,6 +70,41 @@ public static class TravelOrdersRepository
         }
 
         return travelOrders;
+    }
+
+    /// <summary>
+    /// One line for each travel order made with the vehicle whose destinations meet the period:
+    /// number, vehicle, employee, mileages, the first start and the last end of its destinations.
+    /// Orders without destinations are left out.
+    /// </summary>
+    public static List<VehicleReportLine> GetTravelOrdersForVehicleReport(int vehicleId, DateTime fromTime, DateTime toTime)
+    {
+        var parameters = new List<DbMapParameter> { DBManager.MakeDbMapParameter("vehicleId", System.Data.DbType.Int32, vehicleId) };
+        var travelOrders = TravelOrderMap.SelectAllWhere($"WHERE VehicleId = {DBManager.DbParamChar}vehicleId ORDER BY TravelOrderNumber", parameters);
+        Vehicle vehicle = FentevoObjectCollection<Vehicle>.GetIfSet(vehicleId);
+
+        var lines = new List<VehicleReportLine>();
+        foreach (var travelOrder in travelOrders)
+        {
+            var destinations = GetTravelOrderDestinationsForId(travelOrder.Id);
+            if (destinations == null || destinations.Count == 0) continue;
+            DateTime dateBegin = destinations.Min(d => d.DateBegin);
+            DateTime dateEnd = destinations.Max(d => d.DateEnd);
+            if (dateBegin > toTime || dateEnd < fromTime) continue;
+
+            lines.Add(new VehicleReportLine
+            {
+                TravelOrderNumber = travelOrder.TravelOrderNumber ?? 0,
+                VehicleName = vehicle?.Name ?? travelOrder.Vehicle,
+                VehicleRegistrationPlate = vehicle?.RegistrationPlate,
+                LastAndFirstName = UsersRepository.GetUser(travelOrder.UserId)?.LastAndFirstName,
+                InitialMileage = travelOrder.InitialMileage ?? 0,
+                FinalMileage = travelOrder.FinalMileage ?? 0,
+                DateBegin = dateBegin,
+                DateEnd = dateEnd,
+            });
+        }
+        return lines;
     }
 
     private static string TranslateTravelOrderState(string stateName, string language)

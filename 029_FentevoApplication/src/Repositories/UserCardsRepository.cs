@@ -46,9 +46,7 @@ namespace Fentevo.Application.Repositories
         public static UserCard FindByVehicleRegistrationPlate(string plate)
         {
             if (string.IsNullOrWhiteSpace(plate)) return null;
-            string Normal(string s) => new string((s ?? "").Where(char.IsLetterOrDigit).ToArray()).ToUpperInvariant();
-            var wanted = Normal(plate);
-            return All().FirstOrDefault(c => IsActive(c) && Normal(c.VehicleRegistrationPlate) == wanted);
+            return All().FirstOrDefault(c => IsActive(c) && c.VehicleRegistrationPlate != null && c.VehicleRegistrationPlate.EqualsLicencePlate(plate));
         }
 
         /// <summary>A card number that no card and no user has yet: one above the highest numeric one.</summary>
@@ -81,6 +79,18 @@ namespace Fentevo.Application.Repositories
         public static void DeleteByUserId(int userId)
         {
             foreach (var card in GetByUserId(userId)) FentevoObjectCollection<UserCard>.Delete(card);
+        }
+    }
+
+    /// <summary>
+    /// Licence plates match whatever their spacing, dashes and letter case ("LJ 12-345" is "lj12345").
+    /// </summary>
+    public static class LicencePlateExtensions
+    {
+        public static bool EqualsLicencePlate(this string plate, string other)
+        {
+            static string Normal(string s) => new string((s ?? "").Where(char.IsLetterOrDigit).ToArray()).ToUpperInvariant();
+            return Normal(plate) == Normal(other);
         }
     }
 }

@@ -528,7 +528,7 @@ namespace Fentevo.Application.Repositories
             return GetDocuments(from, to, userId, ((int)documentType).ToString());
         }
 
-        public static List<UserDocument> GetEBolDocuments(DateTime from, DateTime to, int userId)
+        public static List<UserDocument> GetEBolDocuments(DateTime from, DateTime to, int userId = 0)
         {
             return GetDocuments(from, to, userId, eBolDcumentTypeIdsString);
         }

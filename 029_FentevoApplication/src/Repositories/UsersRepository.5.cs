@@ -150,7 +150,7 @@ $@"UPDATE ActiveVisitors
                 command.AddParameter("Comments", DbType.String, String.Empty);
                 // Touches only ActiveVisitors rows of replacement-card type whose VisitorId is
                 // this user's id.
-                command.AddParameter("VisitorType", DbType.Int32, (int)CardType.ReplacementCard);
+                command.AddParameter("VisitorType", DbType.Int32, (int)ActiveVisitorType.ReplacmentCardUser);
                 command.AddParameter("VisitorId", DbType.Int32, user.Id);
 
                 command.ExecuteNonQuery();

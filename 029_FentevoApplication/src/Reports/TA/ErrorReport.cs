@@ -547,7 +547,7 @@ namespace Fentevo.Application.Reports.TA
                 {
                     // The user's lock is held in write mode for the whole day scan, so the
                     // navigator reads a stable set of worktimes.
-                    using( RWLSExtensionObject.ObjectWriteLock( userIfSet.Locker ) )
+                    using( userIfSet.Locker.ObjectWriteLock() )
                     {
                         TAWorktimesNavigator navigator = new TAWorktimesNavigator( userId, fromTime, toTime );
                         

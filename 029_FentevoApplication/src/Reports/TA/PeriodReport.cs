@@ -339,7 +339,7 @@ namespace Fentevo.Application.Reports.TA
 				}
 				catch (Exception ex)
 				{
-					Log(Message.Type.ERROR, "PeriodReport", ex.Message);
+					Log(Message.ERROR, "PeriodReport", ex.Message);
 				}
 
 				UserAttendanceData uad2 = TAUtils.GetUserAttendanceData(u, Start, Stop, predictWorktime, null, null, true);

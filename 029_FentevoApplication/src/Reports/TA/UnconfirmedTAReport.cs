@@ -8,6 +8,7 @@ using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.Repositories.TA;
 using Fentevo.Domain;
+using Fentevo.Domain.TA;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Translations;

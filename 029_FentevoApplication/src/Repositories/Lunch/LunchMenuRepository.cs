@@ -141,7 +141,7 @@ namespace Fentevo.Application.Repositories.Lunch
             // the first seven days that ShowLunchDay accepts, so the span can exceed a week. The
             // loop ends only after seven days are accepted, so the location's intervals must
             // enable at least one weekday.
-            log.LogMessage(MessageList.IN, "IN startDate = " + startDate.ToString("s"));
+            log.LogMessage(Message.IN, "IN startDate = " + startDate.ToString("s"));
             List<DateTime> result = new List<DateTime>();
             DateTime tempDate = startDate;
             if (placeId == 0)
@@ -169,7 +169,7 @@ namespace Fentevo.Application.Repositories.Lunch
 
                 }
 
-                log.LogMessage(MessageList.IN, "Showing date = " + tempDate.ToString("s"));
+                log.LogMessage(Message.IN, "Showing date = " + tempDate.ToString("s"));
                 tempDate = tempDate.AddDays(1);
             }
 
