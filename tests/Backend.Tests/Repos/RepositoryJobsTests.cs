@@ -196,4 +196,23 @@ public class RepositoryJobsTests
         WorkTasksRepository.GetPaged(0, 10, null, null, null, null, out total, out filtered);
         Assert.Equal(1, total);
     }
+
+    [Fact]
+    public void NotificationsForAdministratorsAreListedCountedAndConfirmed()
+    {
+        RepositoryTests.OpenDatabase();
+        int before = NotificationsRepository.CountUnConfirmedForAdmin(5);
+        // addressed as the start-up checks address theirs: to every administrator
+        var notification = new Notification { RecipientType = ServiceCallerTypes.Administrator, TimeGenerated = DateTime.Now, MessageCode = default };
+        NotificationMap.Insert(notification);
+
+        Assert.Contains(NotificationsRepository.GetForAdmin(5, true), n => n.Id == notification.Id);
+        Assert.DoesNotContain(NotificationsRepository.GetForUser(5, true), n => n.Id == notification.Id);
+        Assert.Equal(before + 1, NotificationsRepository.CountUnConfirmedForAdmin(5));
+
+        NotificationsRepository.ConfirmNotification(NotificationsRepository.Get(notification.Id), 5);
+        Assert.Equal(before, NotificationsRepository.CountUnConfirmedForAdmin(5));
+        Assert.Equal(5, NotificationsRepository.Get(notification.Id).ConfirmedById);
+        Assert.Contains(NotificationsRepository.GetForAdmin(5, false), n => n.Id == notification.Id);
+    }
 }
