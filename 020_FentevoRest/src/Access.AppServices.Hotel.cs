@@ -1,7 +1,5 @@
 using Fentevo.Rest.Services.Apps.Hotel;
 using System.Threading.Tasks;
-using Fentevo.Application.Hotel.DataTypes;
-using Fentevo.Rest.Dispatch;
 
 namespace Fentevo.Rest
 {

@@ -14,7 +14,6 @@ using Fentevo.Rest.Services.Users;
 using Fentevo.Rest.Services;
 using Fentevo.Rest.Services.Monitor;
 using Fentevo.Rest.Services.Hardware;
-using Fentevo.Rest.Services.Financial;
 using Fentevo.Rest.Services.AddonModules.FrontDesk;
 using Fentevo.Rest.Services.AddonModules.Reservations;
 

@@ -3,17 +3,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using Fentevo.Rest;
 using Fentevo.DomainMaps;
-using Fentevo.Application.Workflow;
 using Fentevo.Application.Managers;
 using Fentevo.Domain;
-using Fentevo.Domain.Query;
-using Fentevo.Domain.Evaluator;
-using Fentevo.Domain.QueryParameter;
-using Fentevo.Domain.PropertyFormatter;
-using Fentevo.Repository.SqlRepository.SqlQueryCacheLoader;
 using log4net;
-using Fentevo.FentevoLib.CriticalResource;
-using Fentevo.FentevoLib.Canonic;
 using Fentevo.FentevoLib.Logger;
 
 namespace TorlaTia
@@ -34,7 +26,7 @@ namespace TorlaTia
                 if (arg == "-printUpdatesInfo") requestPrintUpdatesExpiryDate = true;
             }
             
-            DomainInitializer dinit = new DomainInitializer(null, null, CodeksConfigManager.GetCryptoKeyFileLocation());
+            DomainInitializer dinit = new DomainInitializer(null, CodeksConfigManager.GetCryptoKeyFileLocation(), null, false, Fentevo.Application.TA.TAUtils.RecalculateDailySums);
             
             CodeksConfigManager.Configure(true);
             // This switch returns before the licence check, so the info file can be written

@@ -13,8 +13,6 @@ using System.Net;
 using System.Web;
 using Fentevo.Domain;
 using Fentevo.Rest.Shared.Responses;
-using Fentevo.Rest.Shared.Entities;
-using Fentevo.DAL.DbHelperBase;
 using System.ServiceModel;
 
 namespace Fentevo.Rest.Services

@@ -1,6 +1,5 @@
 using System.Runtime.CompilerServices;
 
-using Fentevo.Utils.CryptoProviders.Generic;
 using Fentevo.Utils;
 
 namespace Fentevo.CustomCryptoKeys

@@ -7,13 +7,10 @@ using Fentevo.DAL;
 using Fentevo.Domain;
 using Fentevo.DomainMapper;
 using PelmeRia;
-using FentevoLib;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Fentevo.Rest.Shared.Responses;
-using Fentevo.Rest.Shared.Definitions;
-using Fentevo.Rest.Helpers;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Definitions;
 

@@ -16,35 +16,6 @@ using System.IO;
 
 namespace Fentevo.Rest.Services.AdminDashboard
 {
-    [DataContract]
-    public class AdminDashboardRequest
-    {
-        [DataMember]
-        public int Id { get; set; }
-    }
-
-    /// <summary>
-    /// Status codes here are specific to the dashboard and do not match the numbering used by the
-    /// CRM services.
-    /// </summary>
-    [DataContract]
-    public class AdminDashboardResponse : ServiceResponseBase
-    {
-        // Status codes
-        public const int StatusInvalidSession = -1;
-        public const int StatusInsufficientRights = -2;
-        public const int StatusInvalidConfiguration = -3;
-        public const int StatusOperationFailed = -4;
-        public const int StatusLicenseNotActivated = -5;
-
-        // Dashboard items
-        [DataMember]
-        public List<AdminDashboardItem> DashboardItems { get; set; }
-
-        [DataMember]
-        public AdminDashboardLicenseData LicenseData { get; set; }
-
-    }
 
     class AdminDashboardService : ServiceBase, IAdminDashboardService
     {

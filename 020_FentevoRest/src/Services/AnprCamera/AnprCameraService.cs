@@ -13,23 +13,11 @@ using Fentevo.Domain;
 using Fentevo.DomainMapper;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.DAL;
-using Fentevo.FentevoLibEX.Util;
-using Fentevo.Application.Repositories.Works;
-using Fentevo.FentevoLib.Media;
-using Fentevo.FentevoLibEX.Media;
-using Fentevo.FentevoLib.PhoneIntegration;
-using Fentevo.FentevoLib.Originator;
-using Fentevo.Domain.Sms;
 using Fentevo.Application.Repositories.Crm;
 using Fentevo.Domain.Crm;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.Domain.Works;
-using Fentevo.FentevoLib.Utils.Mail;
-using Fentevo.Application.Services.Works;
 using Fentevo.FentevoLib.Logger;
-using Fentevo.Application.Services.Media;
-using Fentevo.FentevoLib.Configurator;
 
 namespace Fentevo.Rest.Services.AnprCamera
 {

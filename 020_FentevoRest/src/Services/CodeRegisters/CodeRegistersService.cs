@@ -6,7 +6,6 @@ using Fentevo.Domain;
 using Fentevo.Rest.Shared.Responses;
 using Fentevo.DomainMapper;
 using Fentevo.DomainMaps;
-using Fentevo.Application.Services.CodeRegisters;
 using Fentevo.Domain.CodeRegisters;
 using System.ServiceModel.Activation;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Fentevo.DAL;
 using Fentevo.Application.Repositories.CodeRegisters;
 using Fentevo.Application.Managers;
-using Fentevo.Rest.Services.Shared;
 using Fentevo.Domain.CodeRegisters;
 using Fentevo.Rest.Shared.Responses;
 using Fentevo.FentevoLib.Definitions;

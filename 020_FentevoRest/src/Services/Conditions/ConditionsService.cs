@@ -103,32 +103,4 @@ namespace Fentevo.Rest.Services.Conditions
             r.Translated = true;
         }
     }
-
-    [XmlRoot("conditions_request")]
-    public class ConditionsServiceRequest
-    {
-        [XmlAttribute("id")]
-        public int ConditionId { get; set; }
-
-        [XmlElement("item")]
-        public Condition Condition { get; set; }
-    }
-
-    [XmlRoot]
-    public class ConditionsServiceResponse : ServiceResponseBase, IServiceResponse
-    {
-        public const int InsufficientRights = -1;
-
-        public ConditionsServiceResponse()
-        {
-            this.Status = 0;
-            this.Message = "Success";
-        }
-
-        [XmlElement("id")]
-        public int Id { get; set; }
-
-        [XmlElement("item")]
-        public List<Condition> Conditions { get; set; }
-    }
 }

@@ -1,7 +1,4 @@
-using Fentevo.Application.Services.Conditions;
-using Fentevo.Application.Services.CounterActions;
 using Fentevo.Domain;
-using Fentevo.Rest.Services.CounterActions;
 using Fentevo.Rest.Shared.Responses;
 
 namespace Fentevo.Rest.Services.Conditions

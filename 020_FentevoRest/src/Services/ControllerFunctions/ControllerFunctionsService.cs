@@ -40,29 +40,4 @@ namespace Fentevo.Rest.Services.ControllerFunctions
             return response;
         }
     }
-
-    [XmlRoot]
-    public class ControllerFunctionsServiceRequest
-    {
-        public ControllerFunctionsServiceRequest()
-        {
-
-        }
-        [XmlAttribute]
-        public bool AddSetCounter { get; set; }
-    }
-
-    [XmlRoot]
-    public class ControllerFunctionsServiceResponse : ServiceResponseBase, IServiceResponse
-    {
-        public ControllerFunctionsServiceResponse()
-        {
-            this.Status = 0;
-            this.Message = "Success";
-            this.items = new List<ControllerFunction>();
-        }
-
-        [XmlElement("item")]
-        public List<ControllerFunction> items { get; set; }
-    }
 }

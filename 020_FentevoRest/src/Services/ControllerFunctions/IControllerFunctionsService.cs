@@ -1,4 +1,3 @@
-using Fentevo.Application.Services.ControllerFunctions;
 using Fentevo.Domain;
 using Fentevo.Rest.Shared.Responses;
 

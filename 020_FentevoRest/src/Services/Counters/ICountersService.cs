@@ -1,16 +1,7 @@
 using Fentevo.Application.Services;
 using Fentevo.Domain;
-using Fentevo.Globalization;
 using Fentevo.Rest.Shared.Responses;
 using Fentevo.Rest.Shared.Requests;
-using Fentevo.Domain.CounterActions;
-using Fentevo.Application.Services.Apps.CounterActionLogs;
-using Fentevo.Rest.Services.Apps.CounterActionLogs;
-using Fentevo.Application.Services.Apps.Statistics;
-using Fentevo.Domain.Statistics;
-using Fentevo.Rest.Shared.Communication.LISGateway;
-using Fentevo.Rest.Shared.Communication.LISGateway.Requests;
-using Fentevo.Application.Services.Conditions;
 
 namespace Fentevo.Rest.Services.Counters
 {

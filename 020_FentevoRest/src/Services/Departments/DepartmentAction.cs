@@ -1,4 +1,3 @@
-using Fentevo.Application.Services.Departments;
 using Fentevo.Domain;
 using Fentevo.Rest.Shared.Responses;
 using System.Web;

@@ -1,6 +1,5 @@
 using System;
 using System.ServiceModel;
-using Fentevo.Application.Exceptions;
 using Fentevo.Rest.Shared.Responses;
 
 namespace Fentevo.Rest.Services.Exports

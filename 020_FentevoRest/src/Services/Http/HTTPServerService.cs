@@ -13,8 +13,6 @@ using Fentevo.Application.Repositories;
 using MenuActions = Fentevo.Domain.AdminRight.MenuActions;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.Application.Managers;
-using Fentevo.FentevoLib.Exceptions;
-using Fentevo.Rest.Jct;
 using Fentevo.FentevoLib.Definitions;
 using System.Web;
 using System.Collections.Generic;

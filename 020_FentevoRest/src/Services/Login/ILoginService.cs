@@ -2,15 +2,9 @@ using System.ServiceModel;
 using System.ServiceModel.Web;
 using System.Threading.Tasks;
 using Fentevo.Application.Services;
-using Fentevo.Application.Services.HardwareManagement;
-using Fentevo.DomainMapper.Constants;
 using Fentevo.Models;
-using Fentevo.Models.Customization.Hotel;
-using Fentevo.Models.Hardware;
 using Fentevo.Rest.Shared.Requests;
 using Fentevo.Rest.Shared.Responses;
-using BusinessLayer;
-using Fentevo.Application.Constants;
 
 namespace Fentevo.Rest.Services.Login
 {

@@ -52,12 +52,4 @@ namespace Fentevo.Rest.Services.Notifications
             return r;
         }
     }
-    public class NotificationsServiceResponse : ServiceResponseBase
-    {
-        public NotificationsServiceResponse() : base()
-        {
-            this.Notifications = new List<Notification>();
-        }
-        public List<Notification> Notifications { get; set; }
-    }
 }

@@ -11,12 +11,7 @@ using Fentevo.Rest.Shared.Responses;
 using Fentevo.DAL;
 using Fentevo.Application.Repositories.Lunch;
 using Fentevo.Application.Managers;
-using Fentevo.Rest.AccessGroups.Requests;
-using Jantard.Shared.Services.Lunch.Request;
-using Jantard.Shared.Services.Lunch.Response;
-using Fentevo.Application.Managers.DeviceSDK.Request;
 using Fentevo.Domain.Lunch;
-using Fentevo.Rest.Places.Requests;
 using Fentevo.DomainMapper;
 
 namespace Fentevo.Rest.Services.Places

@@ -2,21 +2,14 @@ using System.ServiceModel;
 using System.ServiceModel.Activation;
 using System.ServiceModel.Web;
 using Fentevo.Application.Services;
-using Fentevo.Application.Requests;
-using Fentevo.Domain.Model;
 using System;
 using System.Runtime.Serialization.Json;
 using System.Web;
-using Fentevo.Application.Responses;
-using Fentevo.Domain.DataTypes;
-using AddOnsReports;
 using MimeKit;
 using MailKit.Net.Smtp;
 using MailKit.Security;
 using Google.Apis.Auth.OAuth2;
 using Google.Apis.Services;
-using Fentevo.DAL.DataTypes;
-using ReportMailer;
 
 #pragma warning disable cs8603
 

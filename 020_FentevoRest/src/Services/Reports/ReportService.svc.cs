@@ -6,19 +6,9 @@ using System.Runtime.Serialization.Json;
 using System.Threading.Tasks;
 using System.ServiceModel;
 using System.ServiceModel.Web;
-using Fentevo.Application.Security;
 using Fentevo.FentevoLib;
 using Fentevo.FentevoLibEX;
-using Fentevo.Reporting;
-using AddOnsReports;
 using Fentevo.Models;
-using Fentevo.QueryDesigner;
-using Fentevo.QueryDesigner.Models;
-using Fentevo.QueryDesigner.DataConnector;
-using Fentevo.Domain.Classes;
-using Fentevo.FentevoLib.DataTypes;
-using FentevoEvolution.DataAccess.DataAccess;
-using ReportMailer;
 
 namespace Fentevo.Rest.Services.Reports
 {

@@ -2,16 +2,7 @@ using System;
 using System.ServiceModel;
 using System.ServiceModel.Web;
 using Fentevo.Application.Services;
-using Fentevo.Application.Requests;
-using Fentevo.Application.Responses;
-using Fentevo.Application.Security;
 using Fentevo.FentevoLibEX;
-using Fentevo.DAL.DataTypes;
-using Fentevo.DAL.DBAccess;
-using Fentevo.Domain.DataTypes;
-using Fentevo.Domain.Model;
-using Fentevo.Domain.MessageBus;
-using Fentevo.DomainMapper.DomainMapper;
 
 namespace Fentevo.Rest.Services.SaldoTransferRequests
 {

@@ -4,15 +4,7 @@ using System.ServiceModel.Activation;
 using System.ServiceModel.Web;
 using System.Xml.Xsl;
 using Fentevo.Application.Services;
-using Fentevo.Application.Requests;
-using Fentevo.Domain.Model;
-using Fentevo.Domain.DataTypes;
-using Fentevo.DomainMapper.DomainMapper;
-using Fentevo.DAL.DataTypes;
-using Fentevo.DAL.DBAccess;
 using System.Web;
-using Fentevo.Domain.MessageBus;
-using Fentevo.Domain.Classes;
 #pragma warning disable cs8603
 #pragma warning disable cs8604
 

@@ -1,7 +1,5 @@
 using System.ServiceModel;
 using System.ServiceModel.Web;
-using Fentevo.Application.Requests;
-using Fentevo.Application.Responses;
 
 namespace Fentevo.Rest.Services.Statistics
 {

@@ -1,4 +1,3 @@
-using Fentevo.Domain.Helpers.GlobalResources;
 using System;
 using System.ServiceModel;
 using System.ServiceModel.Activation;
@@ -44,15 +43,6 @@ namespace Fentevo.Rest.Services.Trace
         [OperationContract(Action = "POST")]
         [WebInvoke(UriTemplate = "/Access/Trace/GetTrace", ResponseFormat = WebMessageFormat.Json)]
         DatatablesJsonResponse GetTrace(TraceServiceRequest request);
-    }
-
-    /// <summary>
-    /// Numeric values are fixed, so callers that send 0 or 1 depend on them staying unchanged.
-    /// </summary>
-    public enum TraceType
-    {
-        UserTrace = 0,
-        UserChanges = 1
     }
 
 }

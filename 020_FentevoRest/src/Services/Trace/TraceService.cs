@@ -1,16 +1,11 @@
 using Fentevo.Application.Managers;
-using Fentevo.Application.Objects;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.Services;
 using Fentevo.Application.Services.DataTypes;
 using Fentevo.DAL;
-using Fentevo.DAL.DbHelperBase;
-using Fentevo.DAL.NHibernate;
 using Fentevo.Domain;
-using Fentevo.Domain.ACL;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.Rest.Shared.Responses;
-using Fentevo.Rest.Tools;
 using System;
 using System.Collections.Generic;
 using System.Linq;

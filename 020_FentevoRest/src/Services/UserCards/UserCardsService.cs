@@ -13,9 +13,6 @@ using Fentevo.FentevoLib.Logger;
 using Fentevo.Rest.Shared.Responses;
 using Fentevo.Utils;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.FentevoLibEX.MobileCard;
-using Fentevo.FentevoLibEX.Admin;
-using Fentevo.Domain.MobileCards;
 
 namespace Fentevo.Rest.Services.UserCards
 {

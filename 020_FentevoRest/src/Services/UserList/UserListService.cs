@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using FentevoLib = Fentevo.FentevoLibEX.FentevoLibEXStrings;
 using Fentevo.Rest.Services;
-using Fentevo.Application.Services.UserList;
 using System.Xml.Serialization;
 using Fentevo.DomainMapper;
 

@@ -1,4 +1,3 @@
-using Fentevo.Domain.Helpers.GlobalResources;
 using Fentevo.Rest.Services.Users;
 using System;
 using System.ServiceModel;

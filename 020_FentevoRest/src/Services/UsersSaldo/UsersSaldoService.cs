@@ -7,7 +7,6 @@ using Fentevo.Application.Repositories.TA;
 using Fentevo.Application.TA;
 using Fentevo.Application.TA.DataTypes;
 using Fentevo.DAL;
-using Fentevo.DAL.ExceptionHandling;
 using static Fentevo.Domain.AdminRight;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;

@@ -8,11 +8,9 @@ using Fentevo.Application.Repositories.TA;
 using Fentevo.Application.Services;
 using Fentevo.Application.Services.ChangedControllerMarkers;
 using Fentevo.Domain;
-using Fentevo.FentevoLib.DBFieldInfos;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.Rest.Services.Places;
 using Fentevo.Rest.Services.Timetables;
-using FentevoShared.Host;
 
 #endregion
 

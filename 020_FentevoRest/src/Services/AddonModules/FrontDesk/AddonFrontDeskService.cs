@@ -10,7 +10,6 @@ using Fentevo.Rest.Shared.Responses;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.Repositories.Hotel;
 using Fentevo.Application.Repositories.Lunch;
-using Fentevo.Rest.Shared.Definitions.ErrorCodes;
 using Fentevo.Rest.Shared.Requests;
 using Fentevo.DAL;
 using PelmeRia;

@@ -12,8 +12,6 @@ using Fentevo.FentevoLib.ExtentionMethods;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.Rest.Models.DataTypes;
-using Fentevo.Rest.Services.DataTypes.Responses;
 using Fentevo.Rest.Shared.Responses;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;

@@ -14,29 +14,19 @@ using System.Linq;
 using Fentevo.Models;
 using Fentevo.Domain.TA;
 using Fentevo.Application;
-using Fentevo.Domain.TA.ServiceModels;
-using Fentevo.Rest.Services.AdminModules.Worktimes;
-using Fentevo.Rest.Shared.Utils;
-using Fentevo.Rest.Services.Shared;
 using System.Linq.Expressions;
-using Fentevo.Rest.Shared.Common;
 using Fentevo.Rest.Shared.Responses;
 using Fentevo.Application.Repositories.TA;
 using System.Xml.Serialization;
-using Fentevo.Application.AppsManagement;
 using Fentevo.FentevoLib.Utils;
 using AttendanceEventToAttendance = Fentevo.Rest.Services.AdminModules.Worktimes.AttendanceEventToAttendance;
 using System.ComponentModel;
 using System.Globalization;
 using static Fentevo.Domain.AdminRight;
 using System.ServiceModel;
-using Fentevo.Domain.Mails;
-using Fentevo.Rest.Services.UserModules.PermitService;
 using System.IO;
 using Fentevo.Application.Services;
 using Fentevo.CustomCryptoKeys;
-using Fentevo.Rest.Services.Shared.Responses.Builders;
-using Fentevo.LanguageSupport;
 
 namespace Fentevo.Rest.Services.AddonModules.UsersLogin
 {

@@ -1,6 +1,5 @@
 using System.ServiceModel;
 using System.ServiceModel.Web;
-using Fentevo.Application.Users;
 
 namespace Fentevo.Rest.Services.AddonModules.UsersLogin
 {

@@ -1,7 +1,6 @@
 using System.ServiceModel;
 using System.ServiceModel.Web;
 using Fentevo.FentevoLib.Definitions;
-using Fentevo.Rest.Shared.Filters;
 
 namespace Fentevo.Rest.Services.AddonModules.UsersLogin
 {

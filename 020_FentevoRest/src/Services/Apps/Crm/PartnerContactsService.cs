@@ -8,10 +8,8 @@ using System.ServiceModel;
 using Fentevo.Application.Managers;
 using Fentevo.DAL;
 using Fentevo.Application.Repositories.Crm;
-using DAL.DBManager;
 using static Fentevo.Domain.AdminRight;
 using Fentevo.Domain.Crm;
-using Fentevo.Application.Logger;
 using Fentevo.FentevoLib.Logger;
 
 namespace Fentevo.Rest.Services.Apps.Crm

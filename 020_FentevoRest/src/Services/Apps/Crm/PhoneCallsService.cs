@@ -9,11 +9,9 @@ using System.ServiceModel;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories.Crm;
 using Fentevo.DAL;
-using DAL.DBManager;
 using Fentevo.Domain.Crm;
 using static Fentevo.Domain.AdminRight;
 using Fentevo.FentevoLib.Logger;
-using Fentevo.Application.Logger;
 
 namespace Fentevo.Rest.Services.Apps.Crm
 {

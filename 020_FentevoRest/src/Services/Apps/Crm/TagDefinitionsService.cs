@@ -7,8 +7,6 @@ using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.Rest.Shared.Requests;
 using Fentevo.Rest.Shared.Responses;
-using Fentevo.Rest.Shared.ServiceContracts;
-using Fentevo.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;

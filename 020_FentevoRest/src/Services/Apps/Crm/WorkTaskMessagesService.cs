@@ -1,5 +1,4 @@
 using Fentevo.Rest.Shared.Responses;
-using Fentevo.Rest.Shared.Services;
 using Fentevo.DAL;
 using Fentevo.FentevoLib.Definitions;
 using System;
@@ -12,7 +11,6 @@ using Fentevo.FentevoLib.Utils;
 using MimeKit.Utils;
 using System.Linq;
 using Fentevo.Domain.Crm;
-using Fentevo.Rest.Shared.Repositories;
 using System.ServiceModel.Web;
 using System.IO;
 using Fentevo.Application.Repositories.Crm;

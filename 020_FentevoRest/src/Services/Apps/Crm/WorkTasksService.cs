@@ -11,21 +11,13 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
 using Fentevo.Utils;
-using Fentevo.PelmeRia;
 using Fentevo.Application;
-using Fentevo.Rest.Parameters;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.Repositories.Crm;
-using Fentevo.FentevoLib.Parameters;
-using PelmeRia.Logger;
-using Fentevo.Application.Repositories.Reports;
-using Fentevo.Domain.TranslationParameters;
 using Fentevo.Domain.Mail;
 using Fentevo.DAL;
 using Fentevo.DomainMaps;
 using Fentevo.Domain.Crm;
-using Fentevo.FentevoLib.Filters;
-using Fentevo.FentevoLib.Definitions.Crm;
 
 namespace Fentevo.Rest.Services.Apps.Crm
 {

@@ -5,7 +5,6 @@ using Fentevo.Application.Exports;
 using Fentevo.Application.Managers;
 using Fentevo.Domain;
 using Fentevo.FentevoLib.Definitions;
-using Fentevo.Rest.Services.Shared;
 using Fentevo.Rest.Shared.Responses;
 using PelmeRia;
 using PelmeRia.Manager;

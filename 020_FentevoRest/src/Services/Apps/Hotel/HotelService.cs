@@ -1,15 +1,11 @@
-using Fentevo.Application.Helpers;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.Repositories.Hotel;
 using Fentevo.Application.Services.ChangedControllerMarkers;
-using Fentevo.Application.Utils;
 using Fentevo.Domain;
 using Fentevo.DomainMapper;
 using Fentevo.DomainMaps;
 using Fentevo.FentevoLib.Definitions;
-using Fentevo.FentevoLib.Models;
-using Fentevo.FentevoLib.ReportCreators;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.Rest.Services.Users;
 using Fentevo.Rest.Shared.Responses;

@@ -1,19 +1,14 @@
 using System;
 using System.Linq;
 using System.Web;
-using Fentevo.Application.Services.Shared;
 using Fentevo.DAL;
 using Fentevo.Domain;
-using Fentevo.Globalization;
 using Fentevo.Models;
 using Fentevo.Rest.Shared.Responses;
 using PelmeRia;
 using System.ServiceModel.Activation;
 using Fentevo.Application.Services;
 using Fentevo.Rest.Services.Timetables;
-using Fentevo.Domain.Timetables;
-using Fentevo.Application.Services.Apps.Lunch;
-using Fentevo.Application.Services.Apps.Lunch.Handlers;
 
 namespace Fentevo.Rest.Services.Apps.Lunch
 {
@@ -271,17 +266,5 @@ namespace Fentevo.Rest.Services.Apps.Lunch
         [System.ServiceModel.Web.WebInvoke(UriTemplate = "/Apps/Lunch/GetVisitorSelectedMeals",
             ResponseFormat = System.ServiceModel.Web.WebMessageFormat.Json)]
         LunchUserSelectedMealsResponse GetVisitorSelectedMeals(LunchUserSelectedMealsRequest request);
-    }
-
-    #endregion
-
-    public enum LunchUserDefaultMealResponseStatus
-    {
-        /// <summary>
-        /// Negative on purpose so that it can never collide with a user id, a meal id or a count. A
-        /// client that tests for "less than zero" will also treat any future negative member as a
-        /// failure.
-        /// </summary>
-        UserNotFound = -1
     }
 }

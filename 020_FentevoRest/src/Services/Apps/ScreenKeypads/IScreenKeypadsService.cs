@@ -1,4 +1,3 @@
-using Fentevo.Application.Services.Apps.ScreenKeypads;
 using Fentevo.Rest.Shared.Responses;
 using Fentevo.Domain;
 

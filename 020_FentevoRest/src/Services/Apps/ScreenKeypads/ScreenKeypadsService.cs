@@ -13,7 +13,6 @@ using Fentevo.FentevoLib.Translations;
 using Fentevo.Rest.Shared.Responses;
 using Session = Fentevo.Application.Managers.Session;
 using System.IO;
-using Fentevo.Application.Managers.Exceptions;
 
 namespace Fentevo.Rest.Services.Apps.ScreenKeypads
 {

@@ -1,4 +1,3 @@
-using Fentevo.Application.Services.Apps.TAPresentMonitor;
 using Fentevo.Rest.Shared.Responses;
 using Fentevo.Rest.Shared.Requests;
 using Fentevo.FentevoLib;
@@ -8,8 +7,6 @@ using Fentevo.DAL;
 using Fentevo.DomainMapper;
 using Fentevo.Models;
 using Fentevo.Domain;
-using Fentevo.Shared.Responses;
-using Fentevo.Shared.Requests;
 using Fentevo.FentevoLibEX;
 using Fentevo.DomainMaps;
 using System.ServiceModel.Activation;

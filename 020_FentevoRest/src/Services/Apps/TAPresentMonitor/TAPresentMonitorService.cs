@@ -16,22 +16,16 @@ using Fentevo.Application.TA.DataTypes;
 using Fentevo.Application.TA;
 using Fentevo.DAL;
 using Fentevo.Domain;
-using Fentevo.Models.TA.DataTypes;
 using Fentevo.Models;
-using Fentevo.Application.TA.Abstractions;
 using Fentevo.DomainMapper;
 using Fentevo.Application.Repositories.TA;
-using Fentevo.Models.TA.Errors;
-using Fentevo.Domain.TA.DataTypes;
 
 using Fentevo.Rest.Services.Apps.TAPresentMonitor;
 using Fentevo.Rest.Services;
-using Fentevo.Application.Managers.TA;
 
 using static Fentevo.Application.Managers.RWLSExtension;
 using static Fentevo.Domain.AdminRight;
 using static Fentevo.DomainMapper.RWLSExtensionObject;
-using Fentevo.Application.Managers.Forest;
 
 namespace Fentevo.Rest.Services.Apps.TAPresentMonitor
 {

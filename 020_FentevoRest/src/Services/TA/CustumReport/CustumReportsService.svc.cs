@@ -2,10 +2,6 @@ using System;
 using System.IO;
 using System.ServiceModel;
 using System.ServiceModel.Web;
-using Fentevo.Application.Requests;
-using Fentevo.Application.Responses;
-using Fentevo.DAL.DBAccess;
-using AddOnsReports;
 using System.Runtime.Serialization.Json;
 using System.Web;
 

@@ -4,12 +4,7 @@ using System.Runtime.Serialization.Json;
 using System.ServiceModel;
 using System.ServiceModel.Web;
 using System.Web;
-using DomainMaps;
 
-using Fentevo.DAL.DataTypes;
-using Fentevo.DAL.DBAccess;
-using Fentevo.Domain.DataTypes;
-using Fentevo.Domain.Model;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLibEX;
 using Fentevo.Rest.Shared.Requests;

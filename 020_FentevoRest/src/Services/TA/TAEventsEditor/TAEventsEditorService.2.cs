@@ -13,7 +13,6 @@ using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.DAL;
 using Fentevo.Models;
-using Fentevo.Rest.Managers;
 using Fentevo.Rest.Shared.Responses;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.Managers;

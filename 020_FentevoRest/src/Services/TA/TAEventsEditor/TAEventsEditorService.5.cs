@@ -1,27 +1,15 @@
-using Fentevo.Rest.OperatorService;
 using Fentevo.Application;
 using System.Collections.Generic;
 
 using Fentevo.Domain.TA;
-using Fentevo.Application.TA.Definitions.Cache;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.Application.TA.DataTypes;
-using Fentevo.FentevoLib.Result;
 using Fentevo.Domain;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.Application.TA;
 using Fentevo.Models;
-using Fentevo.Application.Helper;
-using Fentevo.FentevoLib.Implementation.HardwareMiddleware;
-using Fentevo.Application.Lunch;
-using Fentevo.Models.Filters;
-using Fentevo.Domain.TA.Definitions;
-using Fentevo.FentevoLib.Implementation.NotificationSender;
 using Fentevo.Application.Repositories;
-using Fentevo.Application.TA.DataTypes.Request;
-using Fentevo.Application.TA.DataTypes.Response.Data.InPlace;
 using PelmeRia;
-using Fentevo.Definitions.RESTJsonTypes;
 
 namespace Fentevo.Rest.Services.TA.TAEventsEditor
 {

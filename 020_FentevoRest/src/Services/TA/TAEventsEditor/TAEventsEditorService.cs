@@ -16,13 +16,8 @@ using Fentevo.Domain.TA;
 using Fentevo.Application.TA;
 using Fentevo.Application.TA.DataTypes;
 using Fentevo.Rest.Services.Places;
-using Fentevo.Application.Safety.Views;
-using Fentevo.Application.TA.Errors;
-using Fentevo.Domain.TA.Views;
 using Fentevo.Domain;
 using Fentevo.DomainMapper;
-using Fentevo.Application.Outputs;
-using Fentevo.Application.Utils;
 using Fentevo.FentevoLib.Definitions;
 
 

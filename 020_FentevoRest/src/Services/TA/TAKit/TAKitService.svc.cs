@@ -9,7 +9,6 @@ using Fentevo.Domain.TA;
 using Fentevo.DomainMapper;
 using System.Xml.Serialization;
 using Fentevo.Rest.Services.Users;
-using Fentevo.Rest.Services.StatusMessages;
 using Fentevo.Application.Managers;
 using Fentevo.FentevoLib.Translations;
 using static Fentevo.Application.Managers.LockManager;

@@ -5,7 +5,6 @@ using Fentevo.Domain.TA;
 using Fentevo.DomainMapper;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Translations;
-using Fentevo.Rest.Shared.UserSession;
 using System;
 using System.Collections.Generic;
 using System.ServiceModel;

@@ -42,45 +42,6 @@ namespace Fentevo.Rest.Services.TA.WOHistory
     }
 
 
-    [XmlRoot(ElementName = "ta_wohistory_request")]
-    public class WOHistoryRequest
-    {
-        [XmlElement("userid")]
-        public int UserId;
-
-        public WOHistoryRequest()
-        {
-            DeleteAllWOHistoryForUser = false;
-        }
-
-        [XmlElement("deleteallwoHistoryforuser")]
-        public bool DeleteAllWOHistoryForUser { get; set; }
-
-        [XmlElement("wohistory")]
-        public List<WorkObligationHistory> WorkObligationHistories { get; set; }
-    }
-
-
-    [XmlRoot(ElementName = "ta_wohistory_response")]
-    public class WOHistoryResponse : ServiceResponseBase, IServiceResponse
-    {
-        public const int StatusSuccess = 0;
-        public const int StatusInvalidSession = -1;
-        public const int InvalidLicense = -7;
-        public const int UserDoNotHaveRight = -8;
-        public const int MonthAlreadyLocked = -18;
-
-        public WOHistoryResponse()
-        {
-            Status = StatusSuccess;
-            Message = "Success";
-        }
-
-        [XmlElement("wohistory")]
-        public List<WorkObligationHistory> WorkObligationHistories { get; set; }
-    }
-
-
     public class WOHistoryService : ServiceBase, IWOHistoryService
     {
         public WOHistoryResponse GetWOHistoryForUser(WOHistoryRequest request)
