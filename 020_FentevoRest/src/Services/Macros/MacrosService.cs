@@ -11,29 +11,6 @@ using Fentevo.Rest.Shared.Responses;
 
 namespace Fentevo.Rest.Services.Macros
 {
-    [ServiceContract(Namespace = ServiceUtilsMethods.FentevoRestNamespace)]
-    interface IMacrosService
-    {
-        //Macro Rest interface methods
-        [OperationContract]
-        [WebInvoke(Method = "POST", RequestFormat = WebMessageFormat.JsonFormat, ResponseFormat = WebMessageFormat.JsonFormat, BodyStyle = WebMessageBodyStyle.WrappedRequest)]
-        MacrosServiceResponse GetMacros();
-        [OperationContract]
-        [WebInvoke(Method = "POST", RequestFormat = WebMessageFormat.JsonFormat, ResponseFormat = WebMessageFormat.JsonFormat, BodyStyle = WebMessageBodyStyle.WrappedRequest)]
-        MacrosServiceResponse AddMacro(MacrosServiceRequest request);
-        [OperationContract]
-        [WebInvoke(Method = "POST", RequestFormat = WebMessageFormat.JsonFormat, ResponseFormat = WebMessageFormat.JsonFormat, BodyStyle = WebMessageBodyStyle.WrappedRequest)]
-        MacrosServiceResponse UpdateMacro(MacrosServiceRequest request);
-        [OperationContract]
-        [WebInvoke(Method = "POST", RequestFormat = WebMessageFormat.JsonFormat, ResponseFormat = WebMessageFormat.JsonFormat, BodyStyle = WebMessageBodyStyle.WrappedRequest)]
-        MacrosServiceResponse DeleteMacro(MacrosServiceRequest request); 
-        [OperationContract]
-        [WebInvoke(Method = "POST", RequestFormat = WebMessageFormat.JsonFormat, ResponseFormat = WebMessageFormat.JsonFormat, BodyStyle = WebMessageBodyStyle.WrappedRequest)]
-        MacrosServiceResponse AddMacroToController(MacrosServiceRequest request);
-        [OperationContract]
-        [WebInvoke(Method = "POST", RequestFormat = WebMessageFormat.JsonFormat, ResponseFormat = WebMessageFormat.JsonFormat, BodyStyle = WebMessageBodyStyle.WrappedRequest)]
-        MacrosServiceResponse RemoveMacroFromController(MacrosServiceRequest request);
-    }
 
     /// <summary>
     /// Every operation holds the shared LockManager lock for its whole body: an upgradable read

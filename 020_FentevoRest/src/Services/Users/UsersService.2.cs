@@ -15,10 +15,8 @@ using User = Fentevo.Domain.User;
 
 namespace Fentevo.Rest.Services.Users
 {
-    public class UsersService : ServiceBase, IUsersService
+    public partial class UsersService : ServiceBase, IUsersService
     {
-        private IMessageLog log;
-
         /// <summary>
         /// Replaces each user's access groups with the requested list. It works in two calls: the
         /// first with Confirm returns a question, and the second applies the change.

@@ -19,7 +19,7 @@ using Fentevo.Application.Repositories.TA;
 namespace Fentevo.Rest.Services.Users
 {
     [AspNetCompatibilityRequirements(RequirementsMode = AspNetCompatibilityRequirementsMode.Required)]
-    public class UsersService : ServiceBase, IUsersService
+    public partial class UsersService : ServiceBase, IUsersService
     {
         private IMessageLog log;
 
