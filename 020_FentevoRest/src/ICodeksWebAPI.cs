@@ -15,7 +15,6 @@ using Fentevo.Rest.Services.Apps.TAPresentMonitor;
 using Fentevo.Rest.Services.Access;
 using Fentevo.Rest.Services.Access.Revisions;
 using Fentevo.Rest.Services.Hardware;
-using FentevoHWM = Fentevo.Rest.Services.Hardware.FENVIRO;
 using Fentevo.Rest.Services.Login;
 using Fentevo.Rest.Services.Monitor;
 using Fentevo.Rest.Services.Places;
@@ -24,8 +23,6 @@ using Fentevo.Rest.Services.TA;
 using Fentevo.Rest.Services.TA.Shifts;
 using Fentevo.Rest.Services.Timetables;
 using Fentevo.Rest.Services.Users;
-using Graffiti = Fentevo.Rest.Services.Graffiti;
-using Artificial = Fentevo.Rest.Services.Artificial;
 
 using Fentevo.FentevoLib.Definitions;
 

@@ -129,7 +129,7 @@ namespace Fentevo.Rest.Services
         public bool ValidateSession(IServiceResponse response)
         {
 
-            if (SessionManager.CheckAnySessionStatus(GetSessionId()) != ServiceResponseStatus.OK)
+            if (SessionManager.CheckAnySessionStatus(GetSessionId()) != Application.Managers.SessionStatus.OK)
             {
                 response.Message = "InvalidSession";
                 response.Status = (Int32)ServiceResponseStatus.InvalidSession;
@@ -466,10 +466,10 @@ namespace Fentevo.Rest.Services
             {
                 // With neither an admin nor a user session, only a language is passed.
                 if (CurrentSessionType == SessionTypes.ADMIN)
-                    return new ReportCreatorInfo(sessionData.Admin.Language, sessionData.Admin.Name, sessionData.Admin.Lastname, CodeksConfigManager.ShowCreatorOnReports);
+                    return sessionData.ReportCreator;
                 else
                     if (CurrentSessionType == SessionTypes.USER)
-                    return new ReportCreatorInfo(sessionData.User.Language, sessionData.User.Firstname, sessionData.User.Lastname, CodeksConfigManager.ShowCreatorOnReports);
+                    return sessionData.ReportCreator;
                 else
                     return new ReportCreatorInfo(GetUsersLanguage()); // error in this session - default language
             }

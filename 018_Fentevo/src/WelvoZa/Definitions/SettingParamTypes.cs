@@ -6,6 +6,13 @@ namespace Fentevo.FentevoLib.Definitions
     /// </summary>
     public enum SettingParamTypes
     {
+        // the names the WCF login service (020) gives the settings parameters
+        TEXT = input,
+        PASSWORD = password,
+        SELECT = select,
+        CHECKBOX = checkbox,
+        TRIGGER_PERIOD = timespan,
+        FIXED_TIMES = timelist,
         input = 0,
         ipinput = 1,
         numeric,

@@ -23,13 +23,13 @@ namespace Fentevo.Rest.Services.AdminDashboard
 
         [OperationContract(Action = "POST")]
         [WebInvoke(UriTemplate = "/AdminDashboard/GetDalsanorLicenseData", ResponseFormat = WebMessageFormat.Json)]
-        AdminDashboardResponse GetDalsanorLicenseData();
+        AdminDashboardResponse GetCodeksLicenseData();
 
         /// <summary>
         /// Returns a raw stream with no JSON format, so the content is passed through as produced.
         /// </summary>
         [OperationContract(Action = "POST")]
         [WebInvoke(UriTemplate = "/AdminDashboard/GetDalsanorUpgradeRequest")]
-        Stream GetDalsanorUpgradeRequest();
+        Stream GetCodeksUpgradeRequest();
     }
 }

@@ -146,7 +146,7 @@ namespace Fentevo.Rest.Services.Login
                 else
                 {
                     response.LicenseData = new List<string>();
-                    response.SerialData = new List<LicenseData>();
+                    response.SerialData = new List<Application.Services.DataTypes.LicenseDataObject>();
                 }
 
                 transaction.Commit();
@@ -995,7 +995,7 @@ namespace Fentevo.Rest.Services.Login
                     SettingParam settingParam = new SettingParam(SettingParamTypes.TEXT, "admin_username", "mm_username", sessionData.Admin.Username);
                     adminData.SettingParams.Add(settingParam);
                     
-                    settingParam = new SettingParam(SettingParamTypes.PASSWORD, "admin_password", "mm_password", Administrator.PASSWORD_REPLACEMENT);
+                    settingParam = new SettingParam(SettingParamTypes.PASSWORD, "admin_password", "mm_password", Constants.PasswordReplacement);
                     adminData.SettingParams.Add(settingParam);
 
                     settingParam = new SettingParam(SettingParamTypes.TEXT, "admin_name", "mm_name", sessionData.Admin.Name);
@@ -1034,7 +1034,7 @@ namespace Fentevo.Rest.Services.Login
                     SettingParam settingParam = new SettingParam(SettingParamTypes.TEXT, "admin_username", "mm_username", sessionData.Admin.Username);
                     adminData.SettingParams.Add(settingParam);
                     
-                    settingParam = new SettingParam(SettingParamTypes.PASSWORD, "admin_password", "mm_password", Administrator.PASSWORD_REPLACEMENT);
+                    settingParam = new SettingParam(SettingParamTypes.PASSWORD, "admin_password", "mm_password", Constants.PasswordReplacement);
                     adminData.SettingParams.Add(settingParam);
 
                     settingParam = new SettingParam(SettingParamTypes.TEXT, "admin_name", "mm_name", sessionData.Admin.Name);

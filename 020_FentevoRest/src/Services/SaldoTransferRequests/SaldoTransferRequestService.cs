@@ -286,7 +286,7 @@ namespace Fentevo.Rest.Services.SaldoTransferRequests
             {
                 var saldoTransferRequest = SaldoTransferRequestRepository.Get(request.Id);
                 var user = UsersRepository.GetUser(saldoTransferRequest?.UserId ?? 0) ?? new Domain.User();
-                using (Fentevo.DomainMapper.RWLSExtensionObject.ObjectWriteLock(user.Locker))
+                using (user.Locker.ObjectWriteLock())
                 {
                     using (Fentevo.DAL.DBManager.dbHelper.GetConnection())
                     {

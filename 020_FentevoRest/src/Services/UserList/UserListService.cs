@@ -4,7 +4,6 @@ using Fentevo.Domain;
 using Fentevo.Rest.Shared.Responses;
 using System.Collections.Generic;
 using System.Linq;
-using FentevoLib = Fentevo.FentevoLibEX.FentevoLibEXStrings;
 using Fentevo.Rest.Services;
 using System.Xml.Serialization;
 using Fentevo.DomainMapper;

@@ -115,7 +115,7 @@ namespace Fentevo.Rest.Services.Users
 
                             // The per-user lock keeps other saldo and recompute work for this user
                             // out while attendance is rebuilt from TAStartDate up to now.
-                            using (RWLSExtensionObject.ObjectWriteLock(request.User.Locker))
+                            using (request.User.Locker.ObjectWriteLock())
                             {
                                 UserSaldo currentUserSaldo = UserSaldoRepository.GetUserSaldoForMonth(request.User.Id, dtmNow.Year, 0, false, false);
 
@@ -259,7 +259,7 @@ namespace Fentevo.Rest.Services.Users
                 // card check returns at once, keeping deletions already committed for earlier ids.
                 foreach (int userId in GetUserIds(request))
                 {
-                    User user = UsersRepository.Get(userId);
+                    User user = UsersRepository.GetUser(userId);
 
                     #region Security check
 
@@ -319,7 +319,7 @@ namespace Fentevo.Rest.Services.Users
                                 if (CodeksConfigManager.haveLicense((int)ServiceIds.Ta, 0) || CodeksConfigManager.haveLicense((int)ServiceIds.Access, 0))
                                     UserCardsRepository.DeleteByUserId(userId);
 
-                                if (CodeksConfigManager.haveLicense((int)ServiceIds.TaccPlus, (int)TAFunctions.DriveRoute))
+                                if (CodeksConfigManager.haveLicense(FentevoLib.Utils.FentevoApplicationNumber.CodeksAddons, (int)TAFunctions.DriveRoute))
                                     DriveRoutesRepository.DeleteAllUsersDriveRoutes(userId);
 
                                 CodeksConfigManager.UpdateFrontDeskSettings();
@@ -375,10 +375,10 @@ namespace Fentevo.Rest.Services.Users
                     List<string> nonExpungedRoutes = null;
                     AccessRevision accessRevision = null;
 
-                    User user = UsersRepository.Get(request.User.Id);
+                    User user = UsersRepository.GetUser(request.User.Id);
                     // The user's own lock is taken before the connection and transaction and is
                     // held across the whole update, including the recompute.
-                    using (RWLSExtensionObject.ObjectWriteLock(user.Locker))
+                    using (user.Locker.ObjectWriteLock())
                     {
                         using (DBManager.dbHelper.GetConnection())
                         {
@@ -425,7 +425,7 @@ namespace Fentevo.Rest.Services.Users
                                 if (!CheckNewRights(ref response, request))
                                     return response;
 
-                                if (UsersRepository.CheckUsersNewDepartmentRights(request.User, request.NewRights, ref nonExpungedRoutes))
+                                if (UsersRepository.CheckUsersNewDepartmentRights(request.User, request.NewRights, out nonExpungedRoutes))
                                 {
 
                                     // A user without a username or password gets an empty
@@ -629,7 +629,7 @@ namespace Fentevo.Rest.Services.Users
         {
             // With no licence or no route, success is returned and nothing is saved; callers treat
             // false as a stop and return the response.
-            if (!CodeksConfigManager.haveLicense((int)ServiceIds.TaccPlus, (int)TAFunctions.DriveRoute))
+            if (!CodeksConfigManager.haveLicense(FentevoLib.Utils.FentevoApplicationNumber.CodeksAddons, (int)TAFunctions.DriveRoute))
                 return response.SetMessageSuccess();
 
             if (request.DriveRoute == null)

@@ -193,7 +193,7 @@ namespace Fentevo.Rest.Services.Users
                             AccessRevisionsRepository.Save(newRev);
 
                             var placeIds = ACL.FilterList(AdminRight.ObjectTypeEnum.Place, AdminRight.ActionsEnum.Read, PlacesRepository.All()).Select(p => p.Id).Distinct().ToList();
-                            AccessRevisionsRepository.Copy(currentRevision.Id, newRev.Id, placeIds);
+                            AccessRevisionsRepository.Copy(currentRevision.Id, newRev.Id);
 
                             currentRevision = newRev;
                         }
@@ -266,7 +266,7 @@ namespace Fentevo.Rest.Services.Users
 
                             u.IsTimeAttendance = request.IsTimeAttendance;
                             u.TAStartDate = request.TAStartDate;
-                            UsersRepository.Save(u);
+                            UsersRepository.Update(u);
 
                             if (request.IsTimeAttendance && (!oldIsTimeAttendance || oldTAStartDate != request.TAStartDate))
                             {
@@ -317,7 +317,7 @@ namespace Fentevo.Rest.Services.Users
                     return response;
                 }
 
-                User user = UsersRepository.Get(request.UserId);
+                User user = UsersRepository.GetUser(request.UserId);
                 if (user == null)
                 {
                     response.Status = 7; //UnknownUser
@@ -471,7 +471,7 @@ namespace Fentevo.Rest.Services.Users
                                 string passwordHashed = Hashing.SHA256Hash(CodeksConfigManager.SystemGUID + user.Username + request.newpassword);
 
                                 user.Password = passwordHashed;
-                                UsersRepository.Save(user);
+                                UsersRepository.Update(user);
                             }
                             else
                             {

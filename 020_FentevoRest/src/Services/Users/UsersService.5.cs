@@ -314,7 +314,7 @@ namespace Fentevo.Rest.Services.Users
         {
             r.Status = 17;
             string userMsg = "User does not have required right " + action.ToString() + " on object " + type.ToString() + " [" + id + "]";
-            log.LogMessage(Message.INSUFFICIENT_RIGHTS, userMsg, "", "", null, LogLevel.TRACE);
+            log.LogMessage(Message.INSUFFICIENT_RIGHTS, userMsg, "", "", null, (int)LogLevels.TRACE);
             r.Message = userMsg;
             r.Translated = true;
         }
@@ -323,7 +323,7 @@ namespace Fentevo.Rest.Services.Users
         {
             r.Status = 17;
             string userMsg = "User does not have required right " + action.ToString() + " on object " + type.ToString() + " [" + id + "]";
-            log.LogMessage(Message.INSUFFICIENT_RIGHTS, userMsg, "", "", null, LogLevel.TRACE);
+            log.LogMessage(Message.INSUFFICIENT_RIGHTS, userMsg, "", "", null, (int)LogLevels.TRACE);
             r.Message = userMsg;
             r.Translated = true;
         }
@@ -332,7 +332,7 @@ namespace Fentevo.Rest.Services.Users
         {
             r.Status = 17;
             string userMsg = "User does not have required right " + action.ToString() + " on object " + type.ToString() + " [" + id + "]";
-            log.LogMessage(Message.INSUFFICIENT_RIGHTS, userMsg, "", "", null, LogLevel.TRACE);
+            log.LogMessage(Message.INSUFFICIENT_RIGHTS, userMsg, "", "", null, (int)LogLevels.TRACE);
             r.Message = userMsg;
             r.Translated = true;
         }

@@ -159,7 +159,7 @@ namespace Fentevo.Rest.Services.Users
                 {
                     if (card.CardMediaType == UserIDType.VehicleRegistrationPlate)
                     {
-                        User userSameVRPlate = UsersRepository.FindByVehicleRegistrationPLate(card.VehicleRegistrationPlate);
+                        User userSameVRPlate = UsersRepository.FindByVehicleRegistrationPlate(card.VehicleRegistrationPlate);
                         if (userSameVRPlate != null && userSameVRPlate.Id != request.User.Id)
                             cardDuplicates.Add(card.VehicleRegistrationPlate);
                         else if (userSameVRPlate != null && userSameVRPlate.Id == request.User.Id)
@@ -188,7 +188,7 @@ namespace Fentevo.Rest.Services.Users
 
                 if (request.User.CardType == UserCardType.Vehicle && !string.IsNullOrWhiteSpace(request.User.VehicleRegistrationPlate))
                 {
-                    User userSameVRPlate = UsersRepository.FindByVehicleRegistrationPLate(request.User.VehicleRegistrationPlate);
+                    User userSameVRPlate = UsersRepository.FindByVehicleRegistrationPlate(request.User.VehicleRegistrationPlate);
                     if (userSameVRPlate != null && userSameVRPlate.Id != request.User.Id)
                         cardDuplicates.Add(request.User.VehicleRegistrationPlate);
                 }
@@ -224,7 +224,7 @@ namespace Fentevo.Rest.Services.Users
 
                     r.ClientMessage = new List<MessageToTranslate>();
                     r.AddMessagePart(new MessageToTranslate("mm_user_card"));
-                    r.AddMessagePart(new MessageToTranslate(String.Join(", ", cardDuplicates.Distinct()), true, MessageToTranslate.Highlight));
+                    r.AddMessagePart(new MessageToTranslate(String.Join(", ", cardDuplicates.Distinct()), true));
                     r.AddMessagePart(new MessageToTranslate("csm_already_exist"));
                     return false;
                 }
@@ -240,7 +240,7 @@ namespace Fentevo.Rest.Services.Users
                         r.Status = ServiceStatus.PersonalIdExists;
                         r.ClientMessage = new List<MessageToTranslate>();
                         r.AddMessagePart(new MessageToTranslate("mm_personal_ID"));
-                        r.AddMessagePart(new MessageToTranslate(userPersonalId.PersonalId.ToString(), true, MessageToTranslate.Highlight));
+                        r.AddMessagePart(new MessageToTranslate(userPersonalId.PersonalId.ToString(), true));
                         r.AddMessagePart(new MessageToTranslate("csm_already_exist"));
                         return false;
                     }
@@ -275,9 +275,9 @@ namespace Fentevo.Rest.Services.Users
                                 r.Status = ServiceStatus.UsernameExists;
                                 if (r.ClientMessage == null) r.ClientMessage = new List<MessageToTranslate>();
                                 r.AddMessagePart(new MessageToTranslate("trace_username"));
-                                r.AddMessagePart(new MessageToTranslate(firstName, true, MessageToTranslate.Highlight));
+                                r.AddMessagePart(new MessageToTranslate(firstName, true));
                                 r.AddMessagePart(new MessageToTranslate("csm_already_exist"));
-                                r.AddMessagePart(new MessageToTranslate(" [" + userUsername.LastAndFirstName + "] ", true, MessageToTranslate.Bold));
+                                r.AddMessagePart(new MessageToTranslate(" [" + userUsername.LastAndFirstName + "] ", true));
                                 return false;
                             }
                         }

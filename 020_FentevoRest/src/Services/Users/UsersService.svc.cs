@@ -313,7 +313,7 @@ namespace Fentevo.Rest.Services.Users
                             // iTotalDisplayRecords.
                             int dummy = 0;
 
-                            UsersRepository.PagedGetUsers(iDisplayStart, iDisplayLength, iSortingCols, sSearch, bRegex, queryParams, allowedDepartments, aw_did, out order, out dummy);
+                            UsersRepository.PagedGetUsers(iDisplayStart, iDisplayLength, iSortingCols, sSearch, bRegex, queryParams, allowedDepartments, aw_did, out order, ref dummy);
 
                             response.iTotalDisplayRecords = dummy;
                             response.aaData = order;

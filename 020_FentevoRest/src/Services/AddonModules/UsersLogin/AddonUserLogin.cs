@@ -19,7 +19,6 @@ using Fentevo.Rest.Shared.Responses;
 using Fentevo.Application.Repositories.TA;
 using System.Xml.Serialization;
 using Fentevo.FentevoLib.Utils;
-using AttendanceEventToAttendance = Fentevo.Rest.Services.AdminModules.Worktimes.AttendanceEventToAttendance;
 using System.ComponentModel;
 using System.Globalization;
 using static Fentevo.Domain.AdminRight;

@@ -25,7 +25,6 @@ using Fentevo.Rest.Services;
 
 using static Fentevo.Application.Managers.RWLSExtension;
 using static Fentevo.Domain.AdminRight;
-using static Fentevo.DomainMapper.RWLSExtensionObject;
 
 namespace Fentevo.Rest.Services.Apps.TAPresentMonitor
 {
@@ -77,7 +76,7 @@ namespace Fentevo.Rest.Services.Apps.TAPresentMonitor
 
                             if (stat == null)
                             {
-                                using (RWLSExtensionObject.ObjectWriteLock(un.Locker))
+                                using (un.Locker.ObjectWriteLock())
                                 {
                                     TAWorktimesNavigator viewNavigator = new TAWorktimesNavigator(un.Id, today);
                                     Worktime dayStateInterval = viewNavigator.GetLastDayInterval(today);

@@ -303,7 +303,7 @@ namespace Fentevo.Rest.Services.TA.WorkPlanning
                         response.WorkPlanRealisation = new List<UserStatisticSum>();
 
                         UserAttendanceData userAttendanceData;
-                        using (user.Locker.RWLSExtensionObject().ObjectWriteLock())
+                        using (user.Locker.ObjectWriteLock())
                         {
                             userAttendanceData = TAUtils.GetUserAttendanceData(user, plan.StartDate, plan.EndDate);
                         }
@@ -400,7 +400,7 @@ namespace Fentevo.Rest.Services.TA.WorkPlanning
                                     AdminRight.ActionsEnum.Edit,
                                     user.DepartmentId.ToString()))
                 {
-                    using (user.Locker.RWLSExtensionObject().ObjectWriteLock())
+                    using (user.Locker.ObjectWriteLock())
                     {
                         response.UsersWorkRealization[user.Id] = new List<UserStatisticSum>();
                         UserAttendanceData userAttendanceData =
