@@ -23,6 +23,8 @@ namespace Fentevo.Domain
 		/// </summary>
 		public enum ActionsEnum { Create, Write, Read, Delete, Execute, All, CreateTravelOrder,DisplayFrequentDestinations ,ConfirmOwn, Confirm, CreateForOthers,
 							ReceiveAddNotifications,ReceiveChangeNotifications, GetCompleted,
+							// used by the WCF services (020)
+							ActExecuteCommands = Execute, AddEdit = Edit,
 							A_CREATE = 14,
 							A_READ = 15,
 							ACCESS = 16,
@@ -123,6 +125,15 @@ namespace Fentevo.Domain
 						, TaCorrectionRequestNotification, TaCorrectionProcessNotification, OvertimeAnnounceAssign, OvertimeAnnounceView, OvertimeAnnounceRequestNotification
 												, OvertimeAnnounceProcessNotification, AbsenceMiddleAddressee, SmartHouseAdmin, SmartHouseUser, WorktimeLimitNotification,
                         TravelOrder,FlexibleWorkingHoursLocation,SmartHouseGroup1,SmartHouseGroup2,SmartHouseGroup3,SmartHouseLayout,WorktimeApprove,
+                        // used by the WCF services (020)
+                        USER = User, Transfer = User, Codpac = TimeAttendance, BasicSchedule = TimeAttendance, DriveRoutes = UserDriveRoutes,
+                        Lunch = LunchEditUserSelectedMeals, LunchOnBehalf = LunchViewUserSelectedMeals, TA_WORKTIMES = Worktime, TA_ATTENDANCE = otkTSAttributeList,
+                        Department_management = UserTimeAttendance, TA_approval = TaCorrectionProcess, TA_corrections = TaCorrectionProcess,
+                        TA_request_notification = TaCorrectionRequestNotification, TA_processed_notification = TaCorrectionProcessNotification,
+                        ProcessAbsence = PermitRequestNotification, AnnounceAbsence = PermitThirdAddressee, ProcessAbsenceCancellation = PermitProcessNotification, ProcessOwnPermits = PermitProcess,
+                        TAAddonPresenceAnnouncesCreate = PresenceAnnounceRequestNotification, TAAddonPresenceAnnouncesCreateForOthers = PresenceAnnounceRequest,
+                        TAAddonPresenceAnnouncesCreateThird = PresenceAnnounceThirdAddresee, TAAddonPresenceAnnouncesManage = PresenceAnnounceProcess,
+                        TAAddonPresenceAnnouncesManagePending = PresenceAnnounceProcessNotification,
                         Access = 73,
                         AcktAnyDepartment = 74,
                         AcktUserAllowCreditTransfer = 75,
@@ -307,6 +318,8 @@ namespace Fentevo.Domain
 					     Reports, Timetables, Users, Groups, Calendars, Statistics, Macros, Counters, FunctionGroups, Events,
 					     Holidays, CompanyOrganization, Layouts, None, MonitorPresent, Sensors, Lunch, FrontDesk, EPurse, ScreenKeypadEditor, ZENDENIA
 					     , AdminDashboard, UserPersonalDetails, eBol, ProtocolCards, DeviceStatuses, TravelOrders,
+					     // used by the WCF services (020)
+					     AtTablicaKierownika = TAShiftSchedule, WORK_OBLIGATION_EDIT = TAWOEditorMenu,
 					     A_MENU_ACCESS_GROUP_USERS_ADD = 35,
 					     A_MENU_ACCESS_USER_READ = 36,
 					     A_MENU_ACCESS_ZONE_READ = 37,

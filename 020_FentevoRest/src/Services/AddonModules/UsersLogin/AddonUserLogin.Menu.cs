@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using System.Linq;
+using Fentevo.Application.Managers;
+using Fentevo.FentevoLib.Utils;
+
+namespace Fentevo.Rest.Services.AddonModules.UsersLogin
+{
+    partial class AddonUserLogin
+    {
+        /// <summary>
+        /// The employee's menu: the add-ons and apps that open from the users' login page, each enabled when its
+        /// licence is held.
+        /// </summary>
+        private List<UserMenuItem> fillUserMenuItem(Domain.User user)
+        {
+            var menu = new List<UserMenuItem>();
+            int position = 1;
+
+            foreach (FentevoAddonsItem addon in FentevoAddonsNumber.AddonsList.Where(a => a.AddonNumber > 0 && !string.IsNullOrEmpty(a.StartUrl)))
+            {
+                menu.Add(new UserMenuItem
+                {
+                    Name = addon.Name,
+                    Position = position++,
+                    Url = addon.StartUrl,
+                    Type = UserMenuItem.UserMenuItemType.addon.ToString(),
+                    Disabled = !CodeksConfigManager.haveLicense(FentevoApplicationNumber.CodeksAddons, addon.AddonNumber),
+                });
+            }
+
+            foreach (FentevoAppsItem app in FentevoAppsNumber.AppsList.Where(a => a.AppNumber > 0 && !string.IsNullOrEmpty(a.StartUrl)))
+            {
+                menu.Add(new UserMenuItem
+                {
+                    Name = app.Name,
+                    Position = position++,
+                    Url = app.StartUrl,
+                    Type = UserMenuItem.UserMenuItemType.app.ToString(),
+                    Disabled = !CodeksConfigManager.haveLicense(FentevoApplicationNumber.CodeksApps, app.AppNumber),
+                });
+            }
+
+            return menu;
+        }
+    }
+}
