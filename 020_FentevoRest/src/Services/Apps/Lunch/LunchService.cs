@@ -18,6 +18,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Fentevo.Rest.Shared.Responses;
 using Fentevo.Rest.Services.Timetables;
+using static Fentevo.Application.Managers.LockManager;
 
 namespace Fentevo.Rest.Services.Apps.Lunch
 {
