@@ -123,6 +123,4 @@ namespace Fentevo.Rest.Services.Exports
                }
           }
      }
-
-     #endregion
 }

@@ -83,4 +83,6 @@ namespace Fentevo.Rest.Services.Exports
 
           public const int StatusGenerateFailed = -1;
      }
+
+     #endregion
 }

@@ -12,9 +12,6 @@ using Fentevo.Rest.Services.Timetables;
 
 namespace Fentevo.Rest.Services.Apps.Lunch
 {
-
-    #endregion
-
     public enum LunchUserDefaultMealResponseStatus
     {
         /// <summary>

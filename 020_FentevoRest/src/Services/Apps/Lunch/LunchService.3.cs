@@ -267,4 +267,6 @@ namespace Fentevo.Rest.Services.Apps.Lunch
             ResponseFormat = System.ServiceModel.Web.WebMessageFormat.Json)]
         LunchUserSelectedMealsResponse GetVisitorSelectedMeals(LunchUserSelectedMealsRequest request);
     }
+
+    #endregion
 }
