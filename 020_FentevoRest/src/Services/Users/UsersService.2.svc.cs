@@ -105,7 +105,7 @@ namespace Fentevo.Rest.Services.Users
                         // Attendance is recomputed only when the user is flagged for it and either
                         // the Ta or Tacc licence is present; otherwise the user is saved without a
                         // recompute.
-                        if (request.User.IsTimeAttendance && (CodeksConfigManager.haveLicense((int)ServiceIds.Ta, 0) || CodeksConfigManager.haveLicense((int)ServiceIds.Tacc, 0)))
+                        if (request.User.IsTimeAttendance && (CodeksConfigManager.haveLicense(FentevoLib.Utils.FentevoApplicationNumber.CodeksTA, 0) || CodeksConfigManager.haveLicense(FentevoLib.Utils.FentevoApplicationNumber.CodeksTAKit, 0)))
                         {
                             #region Time attendance is licensed
 
@@ -316,7 +316,7 @@ namespace Fentevo.Rest.Services.Users
                                 UserDetailsRepository.DeleteForUser(userId);
                                 // Cards are removed only with the Ta or Access licence, and drive
                                 // routes only with the TaccPlus drive-route function.
-                                if (CodeksConfigManager.haveLicense((int)ServiceIds.Ta, 0) || CodeksConfigManager.haveLicense((int)ServiceIds.Access, 0))
+                                if (CodeksConfigManager.haveLicense(FentevoLib.Utils.FentevoApplicationNumber.CodeksTA, 0) || CodeksConfigManager.haveLicense(FentevoLib.Utils.FentevoApplicationNumber.CodeksAC, 0))
                                     UserCardsRepository.DeleteByUserId(userId);
 
                                 if (CodeksConfigManager.haveLicense(FentevoLib.Utils.FentevoApplicationNumber.CodeksAddons, (int)TAFunctions.DriveRoute))

@@ -1,0 +1,182 @@
+using System.Linq;
+using System.Net.Http;
+using System.Xml.Linq;
+using Xunit;
+using static Wcf.Tests.WcfHost;
+
+namespace Wcf.Tests
+{
+    /// <summary>
+    /// The jobs only the WCF layer offers, through the services TorlaTia opens: places, access groups and the users'
+    /// records, cards, passwords and details, and the finger template upload.
+    /// </summary>
+    [Collection("wcf")]
+    public class WcfServicesTests
+    {
+        private readonly WcfHost host;
+
+        public WcfServicesTests(WcfHost host)
+        {
+            this.host = host;
+        }
+
+        [Fact]
+        public void PlaceIsCreatedRenamedAndRemoved()
+        {
+            HttpClient client = host.AdminClient();
+
+            XElement created = PostXml(client, "/access/places/create", new XElement("places_request",
+                new XElement("name", "Wcf building"), new XElement("type", "Building"), new XElement("parentid", 0)));
+            Assert.Equal("0", (string)created.Element("status"));
+            int id = (int)created.Element("id");
+            Assert.True(id > 0);
+
+            XElement updated = PostXml(client, "/access/places/update", new XElement("places_request",
+                new XElement("id", id), new XElement("name", "Wcf hall"), new XElement("type", "Building")));
+            Assert.Equal("0", (string)updated.Element("status"));
+            XElement read = PostXml(client, "/access/places/read", new XElement("places_request"));
+            Assert.Contains(read.Elements("item"), p => (int)p.Attribute("id") == id && (string)p.Attribute("name") == "Wcf hall");
+
+            XElement removed = PostXml(client, "/access/places/remove", new XElement("places_request", new XElement("id", id)));
+            Assert.Equal("0", (string)removed.Element("status"));
+            read = PostXml(client, "/access/places/read", new XElement("places_request"));
+            Assert.DoesNotContain(read.Elements("item"), p => (int)p.Attribute("id") == id);
+        }
+
+        [Fact]
+        public void AccessGroupIsCreatedOnceUnderItsNameAndDeleted()
+        {
+            HttpClient client = host.AdminClient();
+            XElement group = new XElement("access_request", new XElement("name", "Wcf group"), new XElement("accesscollectiontype", "AccessControl"));
+
+            XElement created = PostXml(client, "/access/access/creategroup", group);
+            Assert.Equal("0", (string)created.Element("status"));
+            int id = (int)created.Element("id");
+            XElement groups = PostXml(client, "/access/access/readgroups", new XElement("access_request"));
+            Assert.Contains(groups.Elements("accessgroup"), g => (string)g.Attribute("name") == "Wcf group");
+
+            // a second group of the same name is refused (AccessService: GroupAlreadyExists)
+            XElement again = PostXml(client, "/access/access/creategroup", group);
+            Assert.Equal("2", (string)again.Element("status"));
+
+            XElement deleted = PostXml(client, "/access/access/deletegroup", new XElement("access_request", new XElement("id", id)));
+            Assert.Equal("0", (string)deleted.Element("status"));
+            groups = PostXml(client, "/access/access/readgroups", new XElement("access_request"));
+            Assert.DoesNotContain(groups.Elements("accessgroup"), g => (string)g.Attribute("name") == "Wcf group");
+        }
+
+        [Fact]
+        public void UserIsAddedReadUpdatedAndDeleted()
+        {
+            HttpClient client = host.AdminClient();
+
+            XElement added = PostXml(client, "/access/users/add", UserRequest(new XElement("user",
+                new XAttribute("name", "Ana"), new XAttribute("lastname", "Novak"), new XAttribute("cardtype", "Card"))));
+            Assert.Equal("0", (string)added.Element("status"));
+            int id = (int)added.Element("id");
+
+            XElement updated = PostXml(client, "/access/users/update", UserRequest(new XElement("user",
+                new XAttribute("id", id), new XAttribute("name", "Ana"), new XAttribute("lastname", "Kovač"), new XAttribute("cardtype", "Card"))));
+            Assert.Equal("0", (string)updated.Element("status"));
+            XElement read = PostXml(client, "/access/users/get", new XElement("UsersServiceRequest", new XAttribute("id", id)));
+            Assert.Equal("Kovač", (string)read.Elements("item").Single().Attribute("lastname"));
+
+            XElement deleted = PostXml(client, "/access/users/delete", new XElement("UsersServiceRequest", new XAttribute("id", id)));
+            Assert.Equal("0", (string)deleted.Element("status"));
+            read = PostXml(client, "/access/users/get", new XElement("UsersServiceRequest", new XAttribute("id", id)));
+            Assert.Empty(read.Elements("item"));
+        }
+
+        [Fact]
+        public void UserWithoutFirstNameIsRefused()
+        {
+            HttpClient client = host.AdminClient();
+
+            XElement added = PostXml(client, "/access/users/add", UserRequest(new XElement("user",
+                new XAttribute("name", ""), new XAttribute("lastname", "Novak"), new XAttribute("cardtype", "Card"))));
+
+            // UsersServiceResponseStatus.FirstNameIsEmpty
+            Assert.Equal("6", (string)added.Element("status"));
+        }
+
+        [Fact]
+        public void UserCardIsAddedAndPasswordChangedByTheUser()
+        {
+            HttpClient admin = host.AdminClient();
+            XElement added = PostXml(admin, "/access/users/add", UserRequest(new XElement("user",
+                new XAttribute("name", "Eva"), new XAttribute("lastname", "Horvat"), new XAttribute("cardtype", "Card"),
+                new XAttribute("username", "eva"), new XAttribute("password", "first"))));
+            Assert.Equal("0", (string)added.Element("status"));
+            int id = (int)added.Element("id");
+
+            XElement card = PostXml(admin, "/access/users/addusercard", new XElement("UsersServiceRequest", new XAttribute("id", id),
+                new XElement("usercard", new XAttribute("userid", id), new XAttribute("card", "12345"))));
+            Assert.Equal("0", (string)card.Element("status"));
+            XElement cards = PostXml(admin, "/access/users/getallusercards", new XElement("UsersServiceRequest", new XAttribute("id", id)));
+            Assert.Contains(cards.Elements("UserCards"), c => (string)c.Attribute("card") == "12345");
+
+            // the employee logs in with the password the administrator gave and sets another one
+            HttpClient user = new HttpClient { BaseAddress = admin.BaseAddress };
+            XElement login = PostXml(user, "/addons/userlogin", new XElement("jam_user_login_request", new XElement("username", "eva"), new XElement("password", "first")));
+            Assert.Equal("0", (string)login.Element("status"));
+            user.DefaultRequestHeaders.Add("sessionid", (string)login.Element("sessionid"));
+            XElement changed = PostXml(user, "/access/users/setuserpassword", new XElement("UsersServiceRequest",
+                new XAttribute("currentpassword", "first"), new XAttribute("newpassword", "second")));
+            Assert.Equal("0", (string)changed.Element("status"));
+
+            XElement oldLogin = PostXml(new HttpClient { BaseAddress = admin.BaseAddress }, "/addons/userlogin",
+                new XElement("jam_user_login_request", new XElement("username", "eva"), new XElement("password", "first")));
+            Assert.NotEqual("0", (string)oldLogin.Element("status"));
+            XElement newLogin = PostXml(new HttpClient { BaseAddress = admin.BaseAddress }, "/addons/userlogin",
+                new XElement("jam_user_login_request", new XElement("username", "eva"), new XElement("password", "second")));
+            Assert.Equal("0", (string)newLogin.Element("status"));
+        }
+
+        [Fact]
+        public void UserDetailsAreSavedAndRead()
+        {
+            HttpClient client = host.AdminClient();
+            XElement added = PostXml(client, "/access/users/add", UserRequest(new XElement("user",
+                new XAttribute("name", "Iva"), new XAttribute("lastname", "Zupan"), new XAttribute("cardtype", "Card"))));
+            int id = (int)added.Element("id");
+
+            string saved = Post(client, "/Access/Users/SaveUserDetails",
+                "{\"UserId\":" + id + ",\"UserDetails\":{\"UserId\":" + id + ",\"Address\":\"Glavna 1\"}}", "application/json").Content.ReadAsStringAsync().Result;
+            Assert.Contains("\"Status\":0", saved);
+            string details = Post(client, "/Access/Users/GetUserDetails", "{\"UserId\":" + id + "}", "application/json").Content.ReadAsStringAsync().Result;
+            Assert.Contains("Glavna 1", details);
+        }
+
+        [Fact]
+        public void FingerTemplateIsUploadedOncePerFinger()
+        {
+            HttpClient client = host.AdminClient();
+            XElement added = PostXml(client, "/access/users/add", UserRequest(new XElement("user",
+                new XAttribute("name", "Tim"), new XAttribute("lastname", "Kos"), new XAttribute("cardtype", "Card"))));
+            int id = (int)added.Element("id");
+            string upload = "{\"userId\":" + id + ",\"template\":\"AAECAwQF\",\"fingerName\":1,\"templateType\":1}";
+
+            string first = Post(client, "/json/UploadFingerTemplate", upload, "application/json").Content.ReadAsStringAsync().Result;
+            Assert.Contains("\"Status\":0", first);
+            string second = Post(client, "/json/UploadFingerTemplate", upload, "application/json").Content.ReadAsStringAsync().Result;
+            Assert.DoesNotContain("\"Status\":0", second);
+
+            string unknown = Post(client, "/json/UploadFingerTemplate", upload.Replace("\"userId\":" + id, "\"userId\":999999"), "application/json").Content.ReadAsStringAsync().Result;
+            Assert.Contains("\"Status\":-5", unknown);
+        }
+
+        [Fact]
+        public void CallWithoutSessionIsRefused()
+        {
+            HttpResponseMessage response = Post(new HttpClient { BaseAddress = new System.Uri(BaseAddress) }, "/access/places/read", "<places_request/>", "application/xml");
+
+            Assert.False(response.IsSuccessStatusCode);
+            Assert.Contains("Invalid session", response.Content.ReadAsStringAsync().Result);
+        }
+
+        private static XElement UserRequest(XElement user)
+        {
+            return new XElement("UsersServiceRequest", user);
+        }
+    }
+}
