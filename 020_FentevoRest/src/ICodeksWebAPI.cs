@@ -40,7 +40,7 @@ namespace Fentevo.Rest
     /// IAddonReservationsService, so renaming an inherited operation changes this service as well.
     /// </summary>
     [ServiceContract]
-    interface ICodeksWebAPI : Services.AddonModules.Reservations.IAddonReservationsService
+    interface ICodeksWebAPI
         : IAddonReservationsService
 	{
         /// <summary>
