@@ -53,7 +53,6 @@ using Fentevo.Rest.Services.AdminDashboard;
 using Fentevo.Rest.Services.Imports;
 using Fentevo.Rest.Services.Login;
 using Fentevo.Rest.Shared.Responses;
-using Hardware = Fentevo.Rest.Services.Hardware.Hardware;
 using System.Threading.Tasks;
 
 namespace Fentevo.Rest

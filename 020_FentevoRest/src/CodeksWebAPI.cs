@@ -36,7 +36,7 @@ namespace Fentevo.Rest
         public UsersServiceJsonPagedResponse PagedUsersGet(int iDisplayStart, int iDisplayLength, int iColumns,
             string sSearch, bool bRegex, int sEcho, int iSortingCols, bool bSearchable_0, string parameters)
         {
-            var us = new UsersService();
+            var us = new Services.Users.UsersService();
             return us.PagedUsersGet(iDisplayStart, iDisplayLength, iColumns, sSearch, bRegex, sEcho, iSortingCols, bSearchable_0, parameters);
         }
 
@@ -47,7 +47,7 @@ namespace Fentevo.Rest
         public DatatablesJsonResponse PagedUsersGetCustomizable(int iDisplayStart, int iDisplayLength, int iColumns,
         string sSearch, bool bRegex, int sEcho, int iSortingCols, bool bSearchable_0, string parameters)
         {
-            var us = new UsersService();
+            var us = new Services.Users.UsersService();
             return us.PagedUsersGetCustomizable(iDisplayStart, iDisplayLength, iColumns, sSearch, bRegex, sEcho, iSortingCols, bSearchable_0, parameters);
         }
 

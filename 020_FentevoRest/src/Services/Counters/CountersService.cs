@@ -319,8 +319,8 @@ namespace Fentevo.Rest.Services.Counters
             pe.EventTime = DateTimeUtils.RoundTimeToSeconds(DateTime.Now);
             pe.EventSource = EventSource.Manual;
             pe.HasTZOffset = true;
-            pe.UTCOffset = CommonControllerBase.GetUTCOffset(CodeksConfigManager.DefaultTimeZone, pe.EventTime);
-            pe.DSTDelta = CommonControllerBase.GetDSTDelta(CodeksConfigManager.DefaultTimeZone, pe.EventTime);
+            pe.UTCOffset = PelmeRia.Definitions.FentevoEvent.GetUTCOffset(CodeksConfigManager.DefaultTimeZone, pe.EventTime);
+            pe.DSTDelta = PelmeRia.Definitions.FentevoEvent.GetDSTDelta(CodeksConfigManager.DefaultTimeZone, pe.EventTime);
 			pe.PlaceName = pe.EventSource.ToString(); // Место события в <EventSource (PlaceName)>
             pe.IPAddress = endpointProperty.Address;
             pe.RequireConfirmation = true;

@@ -497,7 +497,7 @@ namespace Fentevo.Rest.Services.Monitor
                 SetAllowedObjetIds(request.PlaceIds, request.UserIds);
 
                 int count = 0;
-                r.Events = HardwareEventsRepository.FindEvents(request.FromTime, request.ToTime, allowedPlaceIds, request.EventTypes, allowedUserIds, request.ReaderIds, request.ControllerIds, out count, request.BetweenFromTime, request.BetweenEndTime, true, null, false, request.Offset, request.Limit, null, "", "");
+                r.Events = HardwareEventsRepository.FindEvents(request.FromTime, request.ToTime, allowedPlaceIds, request.EventTypes, allowedUserIds, request.ReaderIds, request.ControllerIds, ref count, request.BetweenFromTime, request.BetweenEndTime, true, null, false, request.Offset, request.Limit, null, "", "");
 
                 SaveTraceMessage(ServiceIds.GET_EVENTS, TraceAction.TraceGET, typeof(HardwareEvent));
                 return r;
@@ -550,7 +550,7 @@ namespace Fentevo.Rest.Services.Monitor
                 }
                 int count = 0;
 
-                var events = HardwareEventsRepository.FindEvents(fromtime, totime, allowedPlaceIds, EventTypes, allowedUserIds, ReaderIds, ControllerIds, out count, betweenfromtime, betweenEndTime, true, null, false, iDisplayStart, iDisplayLength, null, parameters, sessionData.Language);
+                var events = HardwareEventsRepository.FindEvents(fromtime, totime, allowedPlaceIds, EventTypes, allowedUserIds, ReaderIds, ControllerIds, ref count, betweenfromtime, betweenEndTime, true, null, false, iDisplayStart, iDisplayLength, null, parameters, sessionData.Language);
                 r.aaData = events.ToArray();
                 r.iTotalDisplayRecords = count;
                 r.iTotalRecords = count;

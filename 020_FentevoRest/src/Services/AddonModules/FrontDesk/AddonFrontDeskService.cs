@@ -322,7 +322,7 @@ namespace Fentevo.Rest.Services.AddonModules.FrontDesk
 
                 AddonFrontDeskRepository.FindActiveVisitors(iDisplayStart, iDisplayLength, iSortingCols,
                     sSearch, bRegex, parametersDict,
-                    out out_list, out out_records);
+                    out out_list, ref out_records);
 
                 SaveTraceMessage(ServiceIds.AddonFrontDeskPagedGetActiveVisitors, TraceAction.View, typeof(Visitor));
 
@@ -755,7 +755,7 @@ namespace Fentevo.Rest.Services.AddonModules.FrontDesk
                     return r;
                 }
 
-                if (VisitorAnnounce.ForUserId != sessionData.User.Id && !sessionData.HasDepartmentRight(user.DepartmentId.ToString()))
+                if (VisitorAnnounce.ForUserId != sessionData.User.Id && !sessionData.HasDepartmentRight(user))
                 {
                     r.Status = -4;
                     r.Message = "User is not department manager.";
@@ -1364,14 +1364,14 @@ namespace Fentevo.Rest.Services.AddonModules.FrontDesk
                     }
                     catch (Exception e)
                     {
-                        log.LogMessage(Message.Levels.LOW, "AddGroupVisitor transaction exception. Trying rollback.", e);
+                        log.LogMessage(Message.Levels, "AddGroupVisitor transaction exception. Trying rollback.", e);
                         try
                         {
                             transaction.Rollback();
                         }
                         catch (Exception re)
                         {
-                            log.LogMessage(Message.Levels.LOW, "AddGroupVisitor rollback exception", re);
+                            log.LogMessage(Message.Levels, "AddGroupVisitor rollback exception", re);
                             throw;
                         }
                     }
@@ -1477,7 +1477,7 @@ namespace Fentevo.Rest.Services.AddonModules.FrontDesk
 
                 AddonFrontDeskRepository.GetAccompanyingUsers(iDisplayStart, iDisplayLength, iSortingCols, sSearch, bRegex, allowedDepartmentIds,
                     parametersDict,
-                    out out_list, out out_records);
+                    out out_list, ref out_records);
 
                 r.aaData = out_list;
                 r.iTotalDisplayRecords = out_records;

@@ -21,7 +21,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
 using static Fentevo.FentevoLib.Definitions.Constants;
-using static Fentevo.FentevoLib.Definitions.RESTServices;
 
 namespace Fentevo.Rest.Services.AddonModules.Permits
 {
@@ -99,7 +98,7 @@ namespace Fentevo.Rest.Services.AddonModules.Permits
                     return response;
                 }
 
-                DateTime currentTime = DateTime.Now.RoundTimeToSeconds();
+                DateTime currentTime = DateTimeUtils.RoundTimeToSeconds(DateTime.Now);
                 DateTime currentDate = currentTime.Date;
 
                 // The period must start at least PermitsDaysInAdvance days ahead and less than a

@@ -42,7 +42,7 @@ namespace Fentevo.Rest.Services.AddonModules.Reservations
                 }
                 else
                 {
-                    using(DAL.DBManager.GetCurrentDbConnection())
+                    using(DAL.DBManager.dbHelper.GetConnection())
                     {
                         response.reservationPlaces = PR.PlacesRepository.GetReservationLocationsForUser(sessionData.User.Id).ToArray();
 
@@ -82,7 +82,7 @@ namespace Fentevo.Rest.Services.AddonModules.Reservations
             {
                 using(LockManager.Locker.WriteLock())
                 {
-                    using(DAL.DBManager.GetCurrentDbConnection())
+                    using(DAL.DBManager.dbHelper.GetConnection())
                     {
                         var allowedLocations = PR.PlacesRepository.GetReservationLocationsForUser(sessionData.User.Id).Select(p => p.Id);
                         if(!allowedLocations.Contains(locationId))
@@ -114,9 +114,9 @@ namespace Fentevo.Rest.Services.AddonModules.Reservations
                                 }
                                 catch(Exception e)
                                 {
-                                    log.LogMessage(1002, "Exception initializing TAWorktimesNavigator. Trying rollback.", e);
+                                    log.LogMessage(Message.ServerError, "Exception initializing TAWorktimesNavigator. Trying rollback.", e);
                                     try { transaction.Rollback(); }
-                                    catch(Exception e1) { log.LogMessage(1002, "Initializing TAWorktimesNavigator rollback exception", e1); }
+                                    catch(Exception e1) { log.LogMessage(Message.ServerError, "Initializing TAWorktimesNavigator rollback exception", e1); }
                                 }
                             }
                         }
@@ -186,7 +186,7 @@ namespace Fentevo.Rest.Services.AddonModules.Reservations
                     return response;
                 }
 
-                using(DAL.DBManager.GetCurrentDbConnection())
+                using(DAL.DBManager.dbHelper.GetConnection())
                 {
                     response.reservations = PR.AddonReservationsRepository.GetReservations(locationId, reservationStart, reservationEnd);
 
@@ -308,7 +308,7 @@ namespace Fentevo.Rest.Services.AddonModules.Reservations
                     return response;
                 }
 
-                using(DAL.DBManager.GetCurrentDbConnection())
+                using(DAL.DBManager.dbHelper.GetConnection())
                 {
                     int locationId = placeReservation.locationId;
                     DateTime reservationStart = placeReservation.reservationStart;
@@ -411,9 +411,9 @@ namespace Fentevo.Rest.Services.AddonModules.Reservations
                             }
                             catch(Exception e)
                             {
-                                log.LogMessage(1002, "Exception adding place reservation. Trying rollback.", e);
+                                log.LogMessage(Message.ServerError, "Exception adding place reservation. Trying rollback.", e);
                                 try { transaction.Rollback(); }
-                                catch(Exception e1) { log.LogMessage(1002, "Adding place reservation rollback exception", e1); }
+                                catch(Exception e1) { log.LogMessage(Message.ServerError, "Adding place reservation rollback exception", e1); }
 
                                 response.Status = -8;
                                 response.Message = "There was a problem processing your request. Please refresh the page and try again.";
@@ -451,7 +451,7 @@ namespace Fentevo.Rest.Services.AddonModules.Reservations
                     return response;
                 }
 
-                using(DAL.DBManager.GetCurrentDbConnection())
+                using(DAL.DBManager.dbHelper.GetConnection())
                 {
                     using(FentevoTransaction transaction = DAL.DBManager.dbHelper.BeginTransaction())
                     {
@@ -495,9 +495,9 @@ namespace Fentevo.Rest.Services.AddonModules.Reservations
                         }
                         catch(Exception e)
                         {
-                            log.LogMessage(1002, "Exception canceling place reservation. Trying rollback.", e);
+                            log.LogMessage(Message.ServerError, "Exception canceling place reservation. Trying rollback.", e);
                             try { transaction.Rollback(); }
-                            catch(Exception e1) { log.LogMessage(1002, "Canceling place reservation rollback exception", e1); }
+                            catch(Exception e1) { log.LogMessage(Message.ServerError, "Canceling place reservation rollback exception", e1); }
 
                             response.Status = -8;
                             response.Message = "There was a problem processing your request. Please refresh the page and try again.";
@@ -856,9 +856,9 @@ namespace Fentevo.Rest.Services.AddonModules.Reservations
                             }
                             catch(Exception e)
                             {
-                                log.LogMessage(1002, "Exception " + (placeReservation.Id > 0 ? "editing" : "adding") + " reservation for period. Trying rollback.", e);
+                                log.LogMessage(Message.ServerError, "Exception " + (placeReservation.Id > 0 ? "editing" : "adding") + " reservation for period. Trying rollback.", e);
                                 try { transaction.Rollback(); }
-                                catch(Exception e1) { log.LogMessage(1002, (placeReservation.Id > 0 ? "Editing" : "Adding") + " reservation for period rollback exception.", e1); }
+                                catch(Exception e1) { log.LogMessage(Message.ServerError, (placeReservation.Id > 0 ? "Editing" : "Adding") + " reservation for period rollback exception.", e1); }
                             }
                         }
                     }

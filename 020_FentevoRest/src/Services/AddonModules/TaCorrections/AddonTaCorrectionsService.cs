@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
 using System.ServiceModel.Web;
-using Fentevo.DAL.DBManager;
+using static Fentevo.DAL.DBManager;
 using Fentevo.Domain;
 using static Fentevo.Domain.AdminRight;
 using Fentevo.Domain.TA;
@@ -273,7 +273,7 @@ namespace Fentevo.Rest.Services.AddonModules.TaCorrections
                         case TaCorrectionDetailAction.Modify:
                             if (taCorrectionDetail.OldHardwareEventId == null)
                             {
-                                response.SetMessageArgumentOutOfRange((int)ClockServiceStatus.OUT_OF_RANGE, nameof(taCorrectionDetail.OldHardwareEventId));
+                                response.SetMessageArgumentOutOfRange((int)ClockServiceStatus.OUT_OF_RANGE, nameof(taCorrectionDetail.OldHardwareEventId), taCorrectionDetail.OldHardwareEventId);
                                 return response;
                             }
                             // For Modify, the place, card and time are copied from the stored
@@ -305,7 +305,7 @@ namespace Fentevo.Rest.Services.AddonModules.TaCorrections
                         case TaCorrectionDetailAction.Delete:
                             if (taCorrectionDetail.OldHardwareEventId == null)
                             {
-                                response.SetMessageArgumentOutOfRange((int)ClockServiceStatus.OUT_OF_RANGE, nameof(taCorrectionDetail.OldHardwareEventId));
+                                response.SetMessageArgumentOutOfRange((int)ClockServiceStatus.OUT_OF_RANGE, nameof(taCorrectionDetail.OldHardwareEventId), taCorrectionDetail.OldHardwareEventId);
                                 return response;
                             }
                             // For Delete, only the reference to the old event matters, so the
@@ -600,7 +600,7 @@ namespace Fentevo.Rest.Services.AddonModules.TaCorrections
         private bool CheckLicenseAndSession(out AddonTaCorrectionsResponse response, out DateTime now, params SessionTypes[] sessionTypes)
         {
             response = new AddonTaCorrectionsResponse();
-            now = DateTime.Now.RoundTimeToSeconds();
+            now = DateTimeUtils.RoundTimeToSeconds(DateTime.Now);
 
             // The license check comes before the session check, so an unlicensed install reports
             // the license error whatever the session.

@@ -492,7 +492,7 @@ namespace Fentevo.Rest.Services.AddonModules.eVem
                 // A null user yields a null disposable, which the using statement allows.
                 using (documentUser?.Locker.ObjectWriteLock())
                 using (forUser?.Locker.ObjectWriteLock())
-                using (DBManager.GetCurrentDbConnection())
+                using (DBManager.dbHelper.GetConnection())
                 using (FentevoTransaction tr = DBManager.dbHelper.BeginTransaction())
                 {
                     try

@@ -1,7 +1,8 @@
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories.Crm;
 using Fentevo.DAL;
-using Fentevo.DAL.DBManager;
+using static Fentevo.DAL.DBManager;
+using Fentevo.Domain;
 using Fentevo.Domain.Crm;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;

@@ -129,8 +129,8 @@ namespace Fentevo.Rest.Services.Apps.Lunch
                                     PlaceName = p.GetFullName(),
 
                                     HasTZOffset = true,
-                                    UTCOffset = CommonControllerBase.GetUTCOffset(tz, served.TimeServed),
-                                    DSTDelta = CommonControllerBase.GetDSTDelta(tz, served.TimeServed),
+                                    UTCOffset = PelmeRia.Definitions.FentevoEvent.GetUTCOffset(tz, served.TimeServed),
+                                    DSTDelta = PelmeRia.Definitions.FentevoEvent.GetDSTDelta(tz, served.TimeServed),
 
                                     EventId = (int)TimetablesEvent.LunchLocationEntrance,
                                     EventTime = DateTimeUtils.RoundTimeToSeconds(served.TimeServed),

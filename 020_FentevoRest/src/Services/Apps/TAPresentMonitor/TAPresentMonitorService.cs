@@ -151,7 +151,7 @@ namespace Fentevo.Rest.Services.Apps.TAPresentMonitor
                     int total = 0;
 
                     UsersRepository.PagedGetUsers(iDisplayStart, iDisplayLength, iSortingCols, sSearch, bRegex,
-                                   pagingParams, allowedDepartments, userId, out users, out total, true);
+                                   pagingParams, allowedDepartments, userId, out users, ref total, true);
 
                     List<TAPresentMonitorItem> presentMonitorList = new List<TAPresentMonitorItem>();
 

@@ -87,7 +87,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                 // Lock order is global lock, then user lock, then connection and transaction, the
                 // same order as in ChangeStatPeriod.
                 using (user.Locker.ObjectWriteLock())
-                using (DBManager.GetCurrentDbConnection()) // needs to be connected to database because of bulk delete in Worktimes manager
+                using (DBManager.dbHelper.GetConnection()) // needs to be connected to database because of bulk delete in Worktimes manager
                 using (var t = DBManager.dbHelper.BeginTransaction())
                 {
 

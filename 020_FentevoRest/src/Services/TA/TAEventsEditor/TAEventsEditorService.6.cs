@@ -519,8 +519,8 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
 					// The offset and DST delta are taken at the event time in the place's zone, so
 					// an event falling in a different DST period from now gets its own offset.
 					ev.HasTZOffset = true;
-					ev.UTCOffset = PelmeRia.Controllers.CommonControllerBase.GetUTCOffset(timeZoneInfo, localServerTime);
-					ev.DSTDelta = PelmeRia.Controllers.CommonControllerBase.GetDSTDelta(timeZoneInfo, localServerTime);
+					ev.UTCOffset = PelmeRia.Definitions.FentevoEvent.GetUTCOffset(timeZoneInfo, localServerTime);
+					ev.DSTDelta = PelmeRia.Definitions.FentevoEvent.GetDSTDelta(timeZoneInfo, localServerTime);
 					ev.IPAddress = GetRemoteIP();
 					ev.LocationTag = request.LocationTag;
 					ev.GeoLatitude = request.GeoLatitude;

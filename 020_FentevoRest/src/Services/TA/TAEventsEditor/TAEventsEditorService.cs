@@ -54,7 +54,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
 
                     int count = 0;
                     List<int> placeIds = PlacesRepository.GetTAPlaceIds();
-                    response.Events = HardwareEventsRepository.FindEvents(request.FromTime.Date, request.FromTime, placeIds, EventNumbers.TAEvents, request.UserIds, null, null, ref count);
+                    response.Events = HardwareEventsRepository.FindEvents(request.FromTime.Date, request.FromTime, placeIds, EventNumbers.TAEvents, request.UserIds, null, null, ref count, 0, 0);
                 }
                 SaveTraceMessage(ServiceIds.TimeAttendanceGetMonitorEvents, TraceAction.Read, typeof(HardwareEvent));
                 return response;

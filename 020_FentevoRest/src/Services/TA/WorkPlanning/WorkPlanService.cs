@@ -214,7 +214,7 @@ namespace Fentevo.Rest.Services.TA.WorkPlanning
 
             using (LockManager.Locker.WriteLock())
             {
-                using (DBConnection conn = DBManager.GetCurrentDbConnection())
+                using (var conn = DBManager.dbHelper.GetConnection())
                 using (FentevoTransaction t = DBManager.dbHelper.BeginTransaction())
                 {
                     Application.Repositories.TA.WorkPlanRepository.RecalculateWorkplansWithTemplate(request.TemplateId);
@@ -497,7 +497,7 @@ namespace Fentevo.Rest.Services.TA.WorkPlanning
         public WorkPlanResponse UpdateWorkPlan(WorkPlanRequest request)
         {
             using (LockManager.Locker.WriteLock())
-            using (DBConnection conn = DBManager.GetCurrentDbConnection())
+            using (var conn = DBManager.dbHelper.GetConnection())
             using (FentevoTransaction t = DBManager.dbHelper.BeginTransaction())
             {
                 WorkPlanResponse response = new WorkPlanResponse();
