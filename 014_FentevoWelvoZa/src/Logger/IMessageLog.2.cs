@@ -8,8 +8,8 @@ namespace Fentevo.FentevoLib.Logger;
 /// </summary>
 public interface IMessageLog
 {
-    // parameters may be left out: the database helpers log a message with its text alone
-    void LogMessage(Message messageType, string? messageKeyword, string? parameters = null);
+    // keyword and parameters may be left out: some callers log the message code alone
+    void LogMessage(Message messageType, string? messageKeyword = null, string? parameters = null);
 
     void LogMessage(Message messageType, string? messageKeyword, string? parameters, string? function);
 
@@ -22,6 +22,9 @@ public interface IMessageLog
         int msgDebugLevel = -1);
 
     void LogMessage(Message messageType, string? messageKeyword, Exception ex);
+
+    // the function's name, without parameters, then the exception and the debug level
+    void LogMessage(Message messageType, string? messageKeyword, string? function, Exception? ex, int msgDebugLevel);
 
     int GetXMLLogLevel();
 }

@@ -10,7 +10,12 @@ namespace Fentevo.FentevoLib.Definitions
         Arriving,
         Transitioning,
         CleaningRequired,
-        Error
+        Error,
+        Reserved = 7,
+        OccupiedDepartingToday = 8,
+        OverlappingReservation = 9,
+        CleanReady = 10,
+        DepartingAndArriving = 11,
     }
 
     public enum HotelReportType
@@ -394,8 +399,8 @@ namespace Fentevo.FentevoLib.Definitions
         Group,
         AccessGroup = 4,
         None = 5,
-        OrgLocation = 6,
-        PCT_Department = 7,
+        OrgLocation = Department,
+        PCT_Department = Department,
         PCT_TotalUsersInLocation = 8,
         PCT_VisitorList = 9,
         VisitorLog = 10,

@@ -11,8 +11,6 @@ using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.FentevoLib.Utils.UtilClasses;
-using Fentevo.Rest.Shared.Reports;
 using System.Data;
 using System.Runtime.InteropServices;
 using System.Text;
@@ -70,7 +68,7 @@ namespace Fentevo.Application.Reports.TA
                 List<(int, int)> leaveTypes = TADailySumRepository.GetLeaveSettingsAndYears(dateFrom, dateTo);
                 Dictionary<(int, int), TADailySum> leaveTypeSums = new Dictionary<(int, int), TADailySum>();
 
-                printPersonalId = !SettingsRepository.GetValue("NoPersonalIdOnReport");
+                printPersonalId = !SettingsRepository.GetValue("NoPersonalIdOnReport", false);
 
                 //init column width percentages
                 List<double> columnsWidth;

@@ -3,6 +3,7 @@ namespace Fentevo.Rest.Services.Monitor
     using System;
     using System.Collections.Generic;
     using System.Xml.Serialization;
+    using XmlIgnoreAttribute = System.Xml.Serialization.XmlIgnoreAttribute;
 
     using PelmeRia;
 
@@ -10,9 +11,7 @@ namespace Fentevo.Rest.Services.Monitor
     using Fentevo.Application.Repositories;
     using Fentevo.Domain;
     using Fentevo.Models;
-    using Fentevo.Rest.Shared.Protocols;
     using Fentevo.Rest.Shared.Responses;
-    using Fentevo.Rest.Shared.Sessions;
     using System.Runtime.Serialization;
 
     /// <summary>
