@@ -283,7 +283,7 @@ namespace Fentevo.Rest.Services.Admins
                             // method then returns Success without making a change.
                             if (adminId != 0)
                             {
-                                Administrator admin = Administrator.GetIfSet(adminId);
+                                Administrator admin = AdminsRepository.Get(adminId);
                                 
                                 // Both hashes are computed before any check, with the same
                                 // SystemGUID + Username + password formula that CreateAdmin uses.
@@ -297,7 +297,7 @@ namespace Fentevo.Rest.Services.Admins
                                     if (!String.IsNullOrEmpty(request.NewPassword))
                                     {
                                         admin.Password = encodedPass;
-                                        Administrator.Save(admin);
+                                        AdminsRepository.Update(admin);
                                         SaveTraceMessage(ServiceIds.SetAdminPassword, TraceAction.Update, typeof(Administrator), admin.Id, "Changed password for admininistrator with id: " + admin.Id.ToString());
                                     }
                                     else

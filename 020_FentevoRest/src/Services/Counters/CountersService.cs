@@ -319,8 +319,8 @@ namespace Fentevo.Rest.Services.Counters
             pe.EventTime = DateTimeUtils.RoundTimeToSeconds(DateTime.Now);
             pe.EventSource = EventSource.Manual;
             pe.HasTZOffset = true;
-            pe.UTCOffset = PelmeRia.Definitions.FentevoEvent.GetUTCOffset(CodeksConfigManager.DefaultTimeZone, pe.EventTime);
-            pe.DSTDelta = PelmeRia.Definitions.FentevoEvent.GetDSTDelta(CodeksConfigManager.DefaultTimeZone, pe.EventTime);
+            pe.UTCOffset = PelmeRia.FentevoEvent.GetUTCOffset(CodeksConfigManager.DefaultTimeZone, pe.EventTime);
+            pe.DSTDelta = PelmeRia.FentevoEvent.GetDSTDelta(CodeksConfigManager.DefaultTimeZone, pe.EventTime);
 			pe.PlaceName = pe.EventSource.ToString(); // Место события в <EventSource (PlaceName)>
             pe.IPAddress = endpointProperty.Address;
             pe.RequireConfirmation = true;
@@ -339,7 +339,7 @@ namespace Fentevo.Rest.Services.Counters
         public CountersServiceResponse ResetParkingCounters(CountersServiceRequest request)
         {
             CountersServiceResponse response = new CountersServiceResponse();
-            if (CodeksConfigManager.haveLicense((int)MainMenuProducts.Parking, (int)ParkingManagementMenu.LocationCounters))
+            if (CodeksConfigManager.haveLicense(7, 12) /* parking: location counters */)
             {
                 using (LockManager.Locker.WriteLock())
                 {
@@ -380,7 +380,7 @@ namespace Fentevo.Rest.Services.Counters
                                     }
                                     else if (count.CounterSubtype == ParkingCounterType.UserList)
                                     {
-                                        SaveTraceMessage(ServiceIds.ResetParkingCounters, TraceAction.Update, typeof(UserList), count.ObjectId, "Reset parking counters", ServiceTraceTypes.Diffs);
+                                        SaveTraceMessage(ServiceIds.ResetParkingCounters, TraceAction.Update, typeof(Domain.UserList), count.ObjectId, "Reset parking counters", ServiceTraceTypes.Diffs);
                                     }
                                     break;
                             }

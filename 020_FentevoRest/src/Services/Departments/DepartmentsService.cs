@@ -77,7 +77,7 @@ namespace Fentevo.Rest.Services.Departments
                         if (checkDepartmentData(request, DepartmentAction.AddDepartment, ref r))
                         {
                             r.Id = DepartmentsRepository.Add(request.Name, request.Code, request.DefaultPassageId, request.DepartmentHeadId,
-                                request.DepartmentHeadDeputyId, request.Type, request.ParentId, request.LAReplacementRequired, 0);
+                                request.DepartmentHeadDeputyId, request.Type, request.ParentId, request.LAReplacementRequired, request.LAMiddleAddresseeRequired, 0);
 
                             if (CodeksConfigManager.haveLicense(7, 12))
                             {

@@ -64,40 +64,19 @@ namespace Fentevo.Rest.Services.Exports
 
                          Type sourceObject;
 
-                         // If the request is for extracting users
-                         if (request.ExportType == DataExport.ExportType.UsersAttend
-                         || request.ExportType == DataExport.ExportType.UsersCardAccess
-                         || request.ExportType == DataExport.ExportType.UsersOrgChart
-                         || request.ExportType == DataExport.ExportType.UsersRFIDTimeout
-                         || request.ExportType == DataExport.ExportType.UsersRFIDNoTimeout
-                         || request.ExportType == DataExport.ExportType.UsersRFIDExpiring
-                         || request.ExportType == DataExport.ExportType.UsersBiometricsExpiring
-                         || request.ExportType == DataExport.ExportType.UsersUserRights)
-                         {
-                              filename = dataExport.Generate(
-                                   request.ExportType,
-                                   request.ExportFormat,
-                                   request.UserIds,
-                                   request.FromDate,
-                                   request.ToDate,
-                                   request.PredictWorktime,
-                                   language,
-                                   request.UserExportType,
-                                   out sourceObject);
-                         } else // If request is for extracting attendances
-                         {
-
-                              filename = dataExport.GenerateAttendances(
-                                   request.ExportType,
-                                   request.ExportFormat,
-                                   request.UserIds,
-                                   request.FromDate,
-                                   request.ToDate,
-                                   request.PredictWorktime,
-                                   language,
-                                   request.UserExportType,
-                                   out sourceObject);
-                         }
+                         // DataExport.Generate produces every export type the library has (statistics,
+                         // users, ZENDENIA, BELVABEX, SAP, BAAN); the user list exports of the older
+                         // version are not among them (their types give an empty file name)
+                         filename = dataExport.Generate(
+                              request.ExportType,
+                              request.ExportFormat,
+                              request.UserIds,
+                              request.FromDate,
+                              request.ToDate,
+                              request.PredictWorktime,
+                              language,
+                              request.UserExportType,
+                              out sourceObject);
 
                          r.Filename = filename;
 

@@ -377,7 +377,7 @@ namespace Fentevo.Rest.Services.Http
                                 }
                             }
 
-                            sessionData.ACL.RequireAnyRight(ma);
+                            if (!sessionData.ACL.HasAnyRight(ma)) throw new CodeksACLException("Administrator does not have any right on " + ma);
                             break;
                         }
                         else if (sessionData.SessionType == SessionTypes.User)
@@ -706,7 +706,8 @@ namespace Fentevo.Rest.Services.Http
 
                         if(width * height > 0)
                         {
-                            JUtils.ResizeImage(filename, filename, width, height, false);
+                            using (var bitmap = SkiaSharp.SKBitmap.Decode(filename))
+                                JUtils.ResizeImage(bitmap, filename, Path.GetExtension(filename) == ".png" ? SkiaSharp.SKEncodedImageFormat.Png : SkiaSharp.SKEncodedImageFormat.Jpeg, width, height, false);
                         }
                     }
                 }

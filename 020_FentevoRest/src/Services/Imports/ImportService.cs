@@ -3,6 +3,8 @@ using Fentevo.Domain;
 using Fentevo.FentevoLib.Logger;
 using System;
 using System.IO;
+using System.Collections.Generic;
+using Fentevo.FentevoLib.Utils;
 
 namespace Fentevo.Rest.Services.Imports
 {
@@ -46,7 +48,16 @@ namespace Fentevo.Rest.Services.Imports
 
                 Application.Imports.DataImport dataImport = new Application.Imports.DataImport();
 
-                response.Message = dataImport.Generate(request.ImportType, request.ImportFormat, request.ImportFiles);
+                // ZENDENIA is the one import type; the named files are read from the server's temporary folder
+                List<string> messages = new List<string>();
+                foreach (string importFile in request.ImportFiles ?? new List<string>())
+                {
+                    using (Stream s = File.OpenRead(JDirectory.SafePathCombine(CodeksConfigManager.TempDirectory, importFile)))
+                    {
+                        messages.Add(dataImport.ImportZENDENIADocument(out _, s));
+                    }
+                }
+                response.Message = string.Join(Environment.NewLine, messages);
 
                 return response;
             }
@@ -57,7 +68,7 @@ namespace Fentevo.Rest.Services.Imports
             ImportServiceResponse response = new ImportServiceResponse();
 
             Application.Imports.DataImport dataImport = new Application.Imports.DataImport();
-            dataImport.ImportTADocument(stream, forDate, this.sessionData.CheckMonthLocking);
+            dataImport.ImportTADataDocument(stream, forDate, this.sessionData.CheckMonthLocking);
 
             return response;
         }
@@ -67,7 +78,7 @@ namespace Fentevo.Rest.Services.Imports
             ImportServiceResponse response = new ImportServiceResponse();
 
             Application.Imports.DataImport dataImport = new Application.Imports.DataImport();
-            dataImport.ImportLeaveDocument(stream, forDate);
+            dataImport.ImportTALeaveDocument(stream, forDate);
 
             return response;
         }

@@ -197,7 +197,7 @@ namespace Fentevo.Rest.Services.Monitor
         /// <summary>
         /// Trap states are left out of XML output and sent only through the data contract.
         /// </summary>
-        [XmlIgnore]
+        [System.Xml.Serialization.XmlIgnore]
         [DataMember]
         public List<ScaleTrapInfo> TrapStates { get; set; }
     }

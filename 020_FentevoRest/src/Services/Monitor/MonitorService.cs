@@ -5,7 +5,6 @@ using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.ExtentionMethods;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.Rest.Authorization;
 using Fentevo.Rest.Services.Monitor;
 using Fentevo.Rest.Shared.Requests;
 using PelmeRia;
@@ -58,7 +57,7 @@ namespace Fentevo.Rest.Services.Monitor
             req.Reset = reset;
             req.SendAll = true;
             req.ControllerIds = new List<int>();
-            if (CodeksConfigManager.haveLicense(LicenseLeaf.Detectors))
+            if (CodeksConfigManager.haveLicense(6, 0) /* detectors */)
             {
                 var controllers = Fentevo.Application.Repositories.HardwareRepository.GetActiveControllers();
                 req.ControllerIds.AddRange(controllers.Select(c => c.Id));
@@ -87,7 +86,7 @@ namespace Fentevo.Rest.Services.Monitor
                     request.ControllerIds = HardwareRepository.GetControllers().Where(c => c.IsInUse).Select(c => c.Id).ToList();
 
 
-                request.ControllerIds = ACL.FilterList(AdminRight.ObjectTypeEnum.Controller, AdminRight.ActionsEnum.Set, request.ControllerIds);
+                request.ControllerIds = ACL.GetObjectFilterFromRights<Controller>(AdminRight.ObjectTypeEnum.Controller, AdminRight.ActionsEnum.Set, request.ControllerIds);
                 request.ControllerIds = request.ControllerIds.Distinct().ToList();
 
                 hm.StartTask_SendUsersForPlaces(request.Reset, request.Silent, request.SendKeypads, request.SendAll, request.ControllerIds, sessionData.Owner);
@@ -332,7 +331,7 @@ namespace Fentevo.Rest.Services.Monitor
                 }
                 var placeIds = request.PlaceIds ?? PlacesRepository.All().Where(p => p.Parent == 0).Select(p => p.Id).ToList();
 
-                var presencePlaceIds = PlacesRepository.GetPresenceConfigured(placeIds);
+                var presencePlaceIds = placeIds.Where(id => PlacesRepository.CheckPresenceConfigured(PlacesRepository.GetPlace(id))).ToList();
                 if (placeIds.Except(presencePlaceIds).Any())
                 {
                     r.Status = -2;
@@ -820,7 +819,7 @@ namespace Fentevo.Rest.Services.Monitor
                 foreach (PelmeRiaOfflineCommand command in op.OfflineCommands)
                 {
 
-                    OfflineCommandsRepository.SetCommandStatus(command.Id, OfflineCommandStatus.Executing, opTime);
+                    OfflineCommandsRepository.SetCommandStatus(command.Id, OfflineCommandStatus.Executing, opTime, 0);
 
                 }
         }
@@ -1075,7 +1074,7 @@ namespace Fentevo.Rest.Services.Monitor
                         controllerStatuses.Add(controllerStatus);
                     }
 
-                    var readerStatus = new ReaderStatus { ControllerId = controller.Id, ReaderId = reader.Id, ReaderNumber = reader.ReaderNumber, PlaceName = place.Name };
+                    var readerStatus = new PelmeRia.ReaderStatus { ControllerId = controller.Id, ReaderId = reader.Id, ReaderNumber = reader.ReaderNumber, PlaceName = place.Name };
                     controllerStatus.ReaderStatus.Add(readerStatus);
 
                     for (var i = 1; i <= 16; i++)

@@ -25,7 +25,7 @@ namespace Fentevo.Rest.Services.Polling
 
             var session = sessionData;
 
-            if (session == null || session.SessionType != SessionTypeEnum.STS_SYNC)
+            if (session == null || session.SessionType != FentevoLib.Definitions.SessionTypes.Server /* the server-to-server (sync) session */)
                 return response;
 
             if (request.NumberOfEvents > 1000)
@@ -72,7 +72,7 @@ namespace Fentevo.Rest.Services.Polling
             var response = new PollServiceResponse();
             var session = sessionData;
 
-            if (session == null || session.SessionType != SessionTypeEnum.STS_SYNC)
+            if (session == null || session.SessionType != FentevoLib.Definitions.SessionTypes.Server /* the server-to-server (sync) session */)
                 return response;
 
             var time = Math.Min(Math.Max(request.PollTime, 1 * 1000), 60 * 1000);
@@ -104,7 +104,7 @@ namespace Fentevo.Rest.Services.Polling
             var response = new PollServiceResponse();
             var session = SessionManager.GetSessionObject(GetSessionId());
 
-            if (session == null || session.SessionType != SessionTypeEnum.STS_SYNC)
+            if (session == null || session.SessionType != FentevoLib.Definitions.SessionTypes.Server /* the server-to-server (sync) session */)
                 return response;
 
             var time = Math.Min(Math.Max(request.PollTime, 1 * 1000), 60 * 1000);

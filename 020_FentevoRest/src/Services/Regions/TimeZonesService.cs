@@ -3,6 +3,7 @@ using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Domain;
 using Fentevo.FentevoLib.Definitions;
+using TimeZone = Fentevo.Domain.TimeZone;
 
 namespace Fentevo.Rest.Services.Regions
 {

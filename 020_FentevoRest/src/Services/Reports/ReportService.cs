@@ -216,7 +216,7 @@ namespace Fentevo.Rest.Services.Reports
                         var requestPlaceIds = request.PlaceIds;
                         if (requestPlaceIds == null) requestPlaceIds = PlacesRepository.All().Where(p => p.Parent == 0).Select(p => p.Id).ToList();
 
-                        var placeIds = PlacesRepository.GetPresenceConfigured(requestPlaceIds);
+                        var placeIds = requestPlaceIds.Where(id => PlacesRepository.CheckPresenceConfigured(PlacesRepository.GetPlace(id))).ToList();
                         if (requestPlaceIds.Except(placeIds).Any())
                         {
                             response.Status = -1;
@@ -232,7 +232,7 @@ namespace Fentevo.Rest.Services.Reports
                             toTime = toTime.AddDays(1);
 
                         var presentUserReport = new PresentUsersReport(ReportCreator);
-                        tmp = presentUserReport.GenerateReport(fromTime, toTime, placeIds, request.OutputFormat, false);
+                        tmp = presentUserReport.GenerateReport(fromTime, toTime, placeIds, request.OutputFormat, false, request.ReportType);
                         reportType = typeof(PresentUsersReport);
                         break;
 
@@ -283,7 +283,7 @@ namespace Fentevo.Rest.Services.Reports
                         break;
                     case ReportTypes.FullPeriodReport:   //101
                         var fullRep = new FullPeriodReport(ReportCreator);
-                        tmp = fullRep.GenerateReport(users, request.FromTime, request.ToTime, request.ShowUserData, request.ShowPeriodSum, request.ShowDays, request.ReportSubintervals, request.ShowTimeCuts, request.ShowEventTimes, request.ShowStatisticSums, request.ShowTimecutSums, request.ShowHourFundSums, request.PredictWorktime, request.ShowLegend, request.ShowActualWork, request.BreakPageAfterUser, request.OutputFormat);
+                        tmp = fullRep.GenerateReport(sessionData, users, request.FromTime, request.ToTime, request.ShowUserData, request.ShowPeriodSum, request.ShowDays, request.ReportSubintervals, request.ShowTimeCuts, request.ShowEventTimes, request.ShowStatisticSums, request.ShowTimecutSums, request.ShowHourFundSums, request.PredictWorktime, request.ShowLegend, request.ShowActualWork, request.BreakPageAfterUser, request.OutputFormat);
                         reportType = typeof(FullPeriodReport);
                         break;
 
@@ -301,7 +301,7 @@ namespace Fentevo.Rest.Services.Reports
 
                     case ReportTypes.ErrorReport:        //104
                         var errorRep = new ErrorReportADV(ReportCreator);
-                        tmp = errorRep.GenerateReport(users, request.FromTime, request.ToTime, request.ErrorFilters, request.OutputFormat);
+                        tmp = errorRep.GenerateReport(users, request.FromTime, request.ToTime, request.ErrorFilters, request.OutputFormat, request.BreakPageAfterUser);
                         reportType = typeof(ErrorReportADV);
                         break;
 
@@ -580,7 +580,7 @@ namespace Fentevo.Rest.Services.Reports
                     var result = -1;
                     List<object[]> rows = null;
                     if (SQLReportsRepository.isSQLAllowed(sqly))
-                        rows = SQLReportsRepository.ExecuteSQLStatment(report, ref message, ref result, reportLang);
+                        rows = SQLReportsRepository.ExecuteSQLStatment(report, out message, out result, reportLang);
                     else result = -2;
 
                     switch (result)

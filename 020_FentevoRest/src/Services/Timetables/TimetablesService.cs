@@ -8,6 +8,8 @@ using Fentevo.Domain.TA;
 using Fentevo.DomainMapper;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Translations;
+using IntervalTypesCollection = Fentevo.Application.Repositories.IntervalTypesCollection;
+using IntervalModifierCollection = Fentevo.Application.Repositories.IntervalModifierCollection;
 using Fentevo.Rest.Shared.Responses;
 using System;
 using System.Collections.Generic;
@@ -505,7 +507,7 @@ namespace Fentevo.Rest.Services.Timetables
             Timetable.TimetableType type;
             using (RWLSExtension.ReadLock(LockManager.Locker)) // needs explicit locking
             {
-              type = TimetablesRepository.GetTimetableType(request.Id);
+              type = TimetablesRepository.Get(request.Id).Type;
             }
             string message = TranslationManager.Translate("takit_timetable_contains_interval_cannot_change",
                                                            "This timetable contains interval %s1 of type %s2, so its type cannot be changed from %s3 to %s4",
@@ -560,8 +562,8 @@ namespace Fentevo.Rest.Services.Timetables
         groupIds.Add(revision.GroupId);
         userIds.Add(revision.UserId);
       }
-      List<Access> accesses = AccessGroupsRepository.GetAccessesByTimetableId(request.Id);
-      foreach (Access access in accesses)
+      List<Domain.Access> accesses = AccessGroupsRepository.GetAccessesByTimetableId(request.Id);
+      foreach (Domain.Access access in accesses)
       {
         groupIds.Add(access.AccessGroup);
         userIds.Add(access.UserId);
@@ -1245,7 +1247,7 @@ namespace Fentevo.Rest.Services.Timetables
         Timetable t = new Timetable();
         TimetablesControllerMarker controllerMarker = new TimetablesControllerMarker(timetables.Select(item => item.Id).Distinct().ToList(), DateTime.Today);
 
-        TimetablesRepository.UpdateInterval(request.ParentId, interval, t);
+        TimetablesRepository.UpdateInterval(request.ParentId, interval);
         response.Id = 0;
         SaveTraceMessage(ServiceIds.Timetables_UpdateInterval, TraceAction.WRITE, typeof(Interval), request.Id, "Updated interval with id: " + request.Id.ToString());
         controllerMarker?.MarkAffectedControllers();
@@ -1859,7 +1861,7 @@ namespace Fentevo.Rest.Services.Timetables
         }
         if (request.TADailySumSetting.StatisticId != 0)
         {
-          Statistic statistic = StatisticsRepository.GetById(request.TADailySumSetting.StatisticId);
+          Statistic statistic = StatisticsRepository.GetById(request.TADailySumSetting.StatisticId ?? 0);
           if (statistic == null)
           {
             response.Status = -10;
@@ -2107,7 +2109,7 @@ namespace Fentevo.Rest.Services.Timetables
         return false;
       }
 
-      if (sessionData == null || sessionData.SessionType != SessionData.eSessionType.ADMIN)
+      if (sessionData == null || sessionData.SessionType != SessionTypes.ADMIN)
       {
         response.Status = -2;
         response.Message = "Invalid session";
@@ -2127,7 +2129,7 @@ namespace Fentevo.Rest.Services.Timetables
         return false;
       }
 
-      if (sessionData == null || sessionData.SessionType != SessionData.eSessionType.ADMIN)
+      if (sessionData == null || sessionData.SessionType != SessionTypes.ADMIN)
       {
         response.Status = -2;
         response.Message = "Invalid session";

@@ -30,7 +30,7 @@ namespace Fentevo.Rest.Services.UserCards
 		{
 			using (LockManager.Locker.UpgradableReadLock())
 			{
-				GetLogger().LogMessage((Message)FentevoLibEX.Messages.SetUserMobileCardStart, "SetUserMobileCard IN", "");
+				GetLogger().LogMessage(Message.SystemDiagnosticMessage, "SetUserMobileCard IN", "");
 
 				UserCardsServiceResponse response = new UserCardsServiceResponse();
 

@@ -42,7 +42,7 @@ namespace Fentevo.Rest.Services.UsersSaldo
           Log("TAEventsEditorService.SaveUsersLeave: UserId=" + USaldo.UserId + ", Year=" + USaldo.ForYear + ", Month=" + USaldo.Month, "");
 
 					var user = UsersRepository.GetUser(USaldo.UserId);
-					using(user.ObjectWriteLock())
+					using(user.Locker.ObjectWriteLock())
 					using (var transaction = DBManager.dbHelper.BeginTransaction())
 					{
 						var userSaldo = UserSaldoRepository.GetUserSaldoForMonth(user.Id, USaldo.ForYear, 0, false, false);
@@ -98,7 +98,7 @@ namespace Fentevo.Rest.Services.UsersSaldo
             continue;
           }
 
-          using (user.ObjectWriteLock())
+          using (user.Locker.ObjectWriteLock())
           using (var transaction = DBManager.dbHelper.BeginTransaction())
           {
             Log("TAEventsEditorService.SaveUsersOvertimePlus: UserId=" + uSaldo.UserId + ", Year=" + uSaldo.ForYear + ", Month=" + uSaldo.Month, "");
@@ -135,12 +135,12 @@ namespace Fentevo.Rest.Services.UsersSaldo
             continue;
           }
 
-          using (user.ObjectWriteLock())
+          using (user.Locker.ObjectWriteLock())
           using (var transaction = DBManager.dbHelper.BeginTransaction())
           {
             Log("TAEventsEditorService.ResetUsersSaldo: UserId=" + userId + ", Year=" + request.ForYear + ", Month=" + request.Month, "");
 
-            UserSaldoRepository.ResetUsersSaldo(user, request.ForYear, request.Month, request.SaldoPropertyNames, sessionData.CheckMonthLocking);
+            UserSaldoRepository.ResetUsersSaldo(user, request.ForYear, request.Month, request.SaldoPropertyNames, sessionData.CheckMonthLocking, DateTime.Now);
 						
 						SaveTraceMessage(ServiceIds.ResetUsersSaldo, TraceAction.Edit, typeof(Domain.User), userId, "Reset saldo for month: " + request.Month + ", year: " + request.ForYear);
 						transaction.Commit();
@@ -159,7 +159,7 @@ namespace Fentevo.Rest.Services.UsersSaldo
       var user = UsersRepository.GetUser(request.ForUser);
       if (user == null)
       {
-        response.Status = UsersSaldoServiceResponse.UserNotFound;
+        response.Status = UsersSaldoServiceResponse.UnknownUser;
         response.Message = "Unknown user. Id=" + request.ForUser;
         return response;
       }
@@ -170,7 +170,7 @@ namespace Fentevo.Rest.Services.UsersSaldo
       using (LockManager.Locker.WriteLock())
       using (DBManager.dbHelper.GetConnection())
       {
-        using (user.ObjectWriteLock())
+        using (user.Locker.ObjectWriteLock())
         {
           var sum = MonthlyStatisticSumRepository.GetMonthlyStatisticSumById(request.FondId);
           if (sum != null)
@@ -210,7 +210,7 @@ namespace Fentevo.Rest.Services.UsersSaldo
 			DateTime forDate;
 			if (user == null)
 			{
-				response.Status = UsersSaldoServiceResponse.UserNotFound;
+				response.Status = UsersSaldoServiceResponse.UnknownUser;
 				response.Message = "Unknown user. Id=" + request.ForUser;
 				return response;
 			}
@@ -224,7 +224,7 @@ namespace Fentevo.Rest.Services.UsersSaldo
 
       using (LockManager.Locker.WriteLock())
       using (DBManager.dbHelper.GetConnection())
-      using (user.ObjectWriteLock())
+      using (user.Locker.ObjectWriteLock())
       {
         foreach (var stat in request.StatisticSums)
         {
@@ -274,16 +274,16 @@ namespace Fentevo.Rest.Services.UsersSaldo
 
     private bool checkLicenseAndSession(ref UsersSaldoServiceResponse response)
     {
-			bool haveLicense = CodeksConfigManager.haveLicense((int)Fentevo.FentevoLib.Definitions.LicFeaturesEnum.modulEditorUdalosti, 0) || CodeksConfigManager.haveLicense((int)Fentevo.FentevoLib.Definitions.LicFeaturesEnum.modulSeznamSaldo, 0);
+			bool haveLicense = CodeksConfigManager.haveLicense(5, 0) || CodeksConfigManager.haveLicense(6, 0); // T&A or T&A kit
 			if (!haveLicense)
       {
-        response.Status = UsersSaldoServiceResponse.NoLicense;
+        response.Status = UsersSaldoServiceResponse.InvalidLicense;
         response.Message = "Invalid license";
         return false;
       }
-      if (SessionManager.CheckAnySessionStatus(GetSessionId()) != Fentevo.Application.Managers.Session.Status.ErrorNone)
+      if (SessionManager.CheckAnySessionStatus(GetSessionId()) != Fentevo.Application.Managers.SessionStatus.OK)
       {
-        response.Status = UsersSaldoServiceResponse.InvalidSession;
+        response.Status = UsersSaldoServiceResponse.StatusInvalidSession;
         response.Message = "Invalid session";
         return false;
       }
@@ -302,7 +302,7 @@ namespace Fentevo.Rest.Services.UsersSaldo
         var user = UsersRepository.GetUser(userId);
         if (user == null)
         {
-          response.Status = UsersSaldoServiceResponse.UserNotFound;
+          response.Status = UsersSaldoServiceResponse.UnknownUser;
           response.Message = "Unknown user. Id=" + userId;
           return false;
         }
@@ -310,13 +310,13 @@ namespace Fentevo.Rest.Services.UsersSaldo
         bool crationMonthEditingIsLocked = sessionData.CheckMonthLocking && TAUtils.IsEditingLocked(user.Id, requestDate);
         if (crationMonthEditingIsLocked)
         {
-          response.Status = UsersSaldoServiceResponse.CreationMonthEditingLocked;
+          response.Status = UsersSaldoServiceResponse.MonthAlreadyLocked;
           response.Message = "csm_editing_already_locked";
           response.Translated = false;
           return false;
         }
 
-        if (!sessionData.HasTimeAttendanceRight(user, ActionsEnum.Edit, checkYearData))
+        if (!sessionData.HasTimeAttendanceRight(user, ActionsEnum.Edit, checkYearData, false))
         {
           response.Status = UsersSaldoServiceResponse.UserDoNotHaveRight;
           response.AddMessagePart(new MessageToTranslate("mm_user", false));

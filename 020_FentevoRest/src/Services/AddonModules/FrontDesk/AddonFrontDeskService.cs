@@ -298,7 +298,7 @@ namespace Fentevo.Rest.Services.AddonModules.FrontDesk
                     cards = cards.Distinct().ToList();
 
                     // get active visitors
-                    r.ActiveVisitors = AddonFrontDeskRepository.GetActiveVisitors(cards, true, sessionData.Language);
+                    r.ActiveVisitors = AddonFrontDeskRepository.GetActiveVisitors(cards, loadCardUserAndDepartment: true, language: sessionData.Language);
                     SaveTraceMessage(ServiceIds.AddonFrontDeskGetActiveVisitors, TraceAction.View, typeof(Visitor));
                 }
             }
@@ -463,7 +463,7 @@ namespace Fentevo.Rest.Services.AddonModules.FrontDesk
                         return r;
                     }
 
-                    r.VisitorAccesses = AddonFrontDeskRepository.GetAccessesByType(AccessCollectionType.VisitorAccess);
+                    r.VisitorAccesses = AccessGroupsRepository.GetAccessCollectionsByType(AccessCollectionType.VisitorAccess);
                     SaveTraceMessage(ServiceIds.AddonFrontDeskGetVisitorAccesses, TraceAction.View, typeof(Visitor));
                 }
                 else

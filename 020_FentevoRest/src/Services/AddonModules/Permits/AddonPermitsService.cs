@@ -69,7 +69,7 @@ namespace Fentevo.Rest.Services.AddonModules.Permits
                 Session userSession = sessionData;
 
                 // The caller may only file permits for users they manage as department manager.
-                if (!UsersRepository.GetUsersForDepartmentManager(userSession.User.Id).Any(u => u.Id == request.ForUserId))
+                if (!UsersRepository.GetUsersForDepartmentManager(userSession.User.Id, false, AdminRight.ObjectTypeEnum.TAPERMITENTERY).Any(u => u.Id == request.ForUserId))
                 {
                     response.Status = -2;
                     response.Message = "User is not department manager.";
@@ -387,7 +387,7 @@ namespace Fentevo.Rest.Services.AddonModules.Permits
                 Session userSession = sessionData;
 
                 response.Permits = PermitsRepository.GetUsersPermits(userSession.User);
-                response.PermitUsers = UsersRepository.GetUsersForDepartmentManager(userSession.User.Id).Select(u => new PermitUser(u.Id, u.Firstname, u.Lastname, u.IsTimeAttendance)).ToList();
+                response.PermitUsers = UsersRepository.GetUsersForDepartmentManager(userSession.User.Id, false, AdminRight.ObjectTypeEnum.TAPERMITENTERY).Select(u => new PermitUser(u.Id, u.Firstname, u.Lastname, u.IsTimeAttendance)).ToList();
                 response.PermitAddressees = UsersRepository.GetUsersWithDepartmentRight(ObjectTypeEnum.AnnounceAbsence, userSession.User.DepartmentId).Where(u => u.Id != userSession.User.Id).Select(u => new PermitAddressee(u.Id, u.Firstname, u.Lastname)).ToList();
 
                 int userId = userSession.User.Id;
@@ -434,7 +434,7 @@ namespace Fentevo.Rest.Services.AddonModules.Permits
                 // FilterDateRequested is passed twice, as both ends of the requested-date range.
                 response.Permits = PermitsRepository.GetPendingPermits(userSession.User.Id, request.FilterId, request.FilterUser, request.FilterDateRequested, request.FilterDateRequested, request.FilterDateFrom, request.FilterDateTo, request.FilterTimeFrom, request.FilterTimeTo, request.FilterType, request.FilterComment, request.FilterNotes, request.FilterPUser, request.FilterRecipients, request.FilterActions);
 
-                response.PermitUsers = UsersRepository.GetUsersForDepartmentManager(userSession.User.Id, true).Select(u => new PermitUser(u.Id, u.Firstname, u.Lastname, u.IsTimeAttendance)).ToList();
+                response.PermitUsers = UsersRepository.GetUsersForDepartmentManager(userSession.User.Id, true, AdminRight.ObjectTypeEnum.TAPERMITENTERY).Select(u => new PermitUser(u.Id, u.Firstname, u.Lastname, u.IsTimeAttendance)).ToList();
                 response.PermitAddressees = UsersRepository.GetUsersWithDepartmentRight(ObjectTypeEnum.AnnounceAbsence, userSession.User.DepartmentId).Where(u => u.Id != userSession.User.Id).Select(u => new PermitAddressee(u.Id, u.Firstname, u.Lastname)).ToList();
 
                 int userId = userSession.User.Id;

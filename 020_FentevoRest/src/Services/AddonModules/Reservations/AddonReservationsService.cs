@@ -256,7 +256,7 @@ namespace Fentevo.Rest.Services.AddonModules.Reservations
             DateTime now = DateTime.Now;
             List<int> userGroups = PR.AccessGroupsRepository.GetUserAccessGroupsByUserId(userId, now).Select(g => g.Aid).ToList();
 
-            foreach(var access in PR.AccessGroupsRepository.GetAccesses(now, locationId))
+            foreach(var access in PR.AccessGroupsRepository.GetAccesses(now, locationId, false))
             {
                 if(access.AccessGroup > 0)
                 {

@@ -248,7 +248,7 @@ namespace Fentevo.Rest.Services.AddonModules.TaCorrections
 
                     if (!string.IsNullOrEmpty(taCorrectionDetail.CardNumber))
                     {
-                        var userCards = UsersRepository.GetCardsForUser(user, request.StartDay, includeHistory: true);
+                        var userCards = UsersRepository.GetCardsForUser(user, request.StartDay, false);
                         if (!userCards.Any(uc => uc.Card == taCorrectionDetail.CardNumber))
                         {
                             response.SetMessageArgumentOutOfRange((int)ClockServiceStatus.OUT_OF_RANGE, nameof(taCorrectionDetail.CardNumber), taCorrectionDetail.CardNumber);

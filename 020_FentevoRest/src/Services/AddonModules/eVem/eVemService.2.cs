@@ -187,8 +187,9 @@ namespace Fentevo.Rest.Services.AddonModules.eVem
             // The trace is written before deserialization so its id can be attached to the
             // document. It stays even if reading the document fails.
             int traceMasterId = eVemTraceRepository.SaveTraceMessage(EVemTraceAction.ImportEBoLDocument, "Ročno dodajanje eBol dokumenta", 0, null, null, sessionData);
-            UserDocument userDocument;
-            if (!UserDocumentsRepository.TryDeserializeUserDocumentEBol(stream, traceMasterId, out userDocument))
+            // the library's reader gives null for a document it cannot read
+            UserDocument userDocument = UserDocumentsRepository.TryDeserializeUserDocumentEBol(stream).GetAwaiter().GetResult();
+            if (userDocument == null)
             {
                 response.Status = -7;
                 response.Message = "Napaka pri branju eBol dokumenta";

@@ -35,7 +35,7 @@ namespace Fentevo.Rest.Services.Apps.Crm
 
                 // Passing fetchValues: true asks the repository for the full contact values, and
                 // the paged list is loaded without that flag.
-                response.PartnerContacts = PartnerContactsRepository.GetAll(fetchValues: true);
+                response.PartnerContacts = PartnerContactsRepository.GetAll(true);
                 // The trace uses id 0 because the read covers every contact rather than a single
                 // row.
                 SaveTraceMessage(ServiceIds.GetAllPartnerContacts_53001, TraceAction.Read, typeof(PartnerContact), 0, "Get all PartnerContacts");

@@ -32,7 +32,7 @@ namespace Fentevo.Rest.Services.Apps.Crm
             }
 
             using (LockManager.Locker.UpgradableReadLock())
-            using (DBManager.dbHelper.GetConnection() as IFentevoConnection)
+            using (DBManager.dbHelper.GetConnection())
             {
                 response.WorkTaskTypes = WorkTaskTypesRepository.GetAllWorkTaskTypes();
                 SaveTraceMessage(ServiceIds.TaskTypes, TraceAction.Preview, typeof(WorkTaskType), 0, "Get all WorkTaskTypes");
@@ -64,7 +64,7 @@ namespace Fentevo.Rest.Services.Apps.Crm
             // The write lock, connection and transaction are disposed in reverse order, so the
             // transaction ends before the connection and lock are released.
             using (LockManager.Locker.WriteLock())
-            using (DBManager.dbHelper.GetConnection() as IFentevoConnection)
+            using (DBManager.dbHelper.GetConnection())
             using (var transaction = DBManager.dbHelper.BeginTransaction())
             {
                 try
@@ -116,7 +116,7 @@ namespace Fentevo.Rest.Services.Apps.Crm
                 return response;
             }
             using (LockManager.Locker.WriteLock())
-            using (DBManager.dbHelper.GetConnection() as IFentevoConnection)
+            using (DBManager.dbHelper.GetConnection())
             using (var transaction = DBManager.dbHelper.BeginTransaction())
             {
                 try

@@ -348,11 +348,11 @@ namespace Fentevo.Rest.Services.Apps.Hotel
                         {
                             // New common-place passages receive the same always-open access as the
                             // room's own passages, under the group's current revision.
-                            Access newAccess = new Access()
+                            Domain.Access newAccess = new Domain.Access()
                             {
                                 AccessGroup = group.Id,
                                 AccessRevisionId = revision,
-                                Action = (int)FentevoSecurity.UserAction.OPEN,
+                                Action = 1, // open
                                 TimetableId = timetableId,
                                 PlaceId = passage.Id
                             };
@@ -488,7 +488,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel
                         controller = HardwareRepository.AddController(request.CommunicationLineId, kit.Name, type, controllerParameters);
 
                         // get default values for controller properties
-                        var defaultParams = HardwareDefaultsRepository.GetDefaultControllerParameters(controller.Id, type);
+                        var defaultParams = HardwareDefaultsRepository.GetDefaultControllerParameters(controller.Id, type, false);
 
                         List<string> keywords = defaultParams.Select(dp => dp.Keyword).ToList();
                         List<string> values = defaultParams.Select(dp => dp.Value).ToList();
@@ -690,7 +690,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel
                                         Saturday = true,
                                         Sunday = true,
                                         Holiday = true,
-                                        IntervalTypeId = (int)Interval.IntervalType.ALWAYS_TRUE
+                                        IntervalTypeId = 8 // always true
                                     };
 
                                     intervalId = TimetablesRepository.CreateInterval(0, hotelAlwaysAccess);
@@ -722,11 +722,11 @@ namespace Fentevo.Rest.Services.Apps.Hotel
 
                             foreach(var subPlace in newPlace.Places.Where(pl => pl.Type == PlaceTypes.Passage))
                             {
-                                Access newAccess = new Access()
+                                Domain.Access newAccess = new Domain.Access()
                                 {
                                     AccessGroup = groupAccess.Id,
                                     AccessRevisionId = revision,
-                                    Action = (int)FentevoSecurity.UserAction.OPEN,
+                                    Action = 1, // open
                                     TimetableId = timetableId,
                                     PlaceId = subPlace.Id
                                 };
@@ -741,11 +741,11 @@ namespace Fentevo.Rest.Services.Apps.Hotel
                                     var plc = PlacesRepository.GetPlace(commonPlaceId);
                                     foreach (var subplace in plc.Places.Where(spl => spl.Type == PlaceTypes.Passage))
                                     {
-                                        Access newAccess = new Access()
+                                        Domain.Access newAccess = new Domain.Access()
                                         {
                                             AccessGroup = groupAccess.Id,
                                             AccessRevisionId = revision,
-                                            Action = (int)FentevoSecurity.UserAction.OPEN,
+                                            Action = 1, // open
                                             TimetableId = timetableId,
                                             PlaceId = subplace.Id
                                         };

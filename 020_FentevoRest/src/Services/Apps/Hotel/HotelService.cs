@@ -278,7 +278,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel
                     RoomStatus rs = new RoomStatus()
                     {
                         HotelRoomId = hr.Id,
-                        CurrentRoomStatus = HotelRoomStatus.Availible
+                        CurrentRoomStatus = HotelRoomStatus.Available
                     };
 
                     foreach (var av in roomAV)
@@ -333,7 +333,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel
                     RoomStatus rs = new RoomStatus()
                     {
                         HotelRoomId = hr.Id,
-                        CurrentRoomStatus = HotelRoomStatus.Availible
+                        CurrentRoomStatus = HotelRoomStatus.Available
                     };
 
                     // Reservations on the room block it unless they are the reservation being
@@ -359,7 +359,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel
 
                     // Checked-in visitors are consulted only when no reservation already blocked
                     // the room. Visitors belonging to the edited reservation are ignored.
-                    if (rs.CurrentRoomStatus == HotelRoomStatus.Availible)
+                    if (rs.CurrentRoomStatus == HotelRoomStatus.Available)
                     {
                         var roomAV = guests.Where(av => av.GuestRoomId == hr.Id).ToList();
 

@@ -36,7 +36,7 @@ namespace Fentevo.Rest.Services.Apps.Lunch
 			LunchMenuServedResponse resp = new LunchMenuServedResponse();
 			using (Locker.WriteLock())
 			{
-				List<Setting> allSettings = LunchLocationRepository.GetLunchLocationSettings();
+				List<Setting> allSettings = LunchLocationRepository.GetLunchLocationSettings(0);
 				foreach (LunchMenuServedData served in request.ServedLunches)
 				{
 					if (served.IntervalId == 0) served.IntervalId = TASettings.IntervalSysLunchUndefined.Id;
@@ -129,10 +129,10 @@ namespace Fentevo.Rest.Services.Apps.Lunch
                                     PlaceName = p.GetFullName(),
 
                                     HasTZOffset = true,
-                                    UTCOffset = PelmeRia.Definitions.FentevoEvent.GetUTCOffset(tz, served.TimeServed),
-                                    DSTDelta = PelmeRia.Definitions.FentevoEvent.GetDSTDelta(tz, served.TimeServed),
+                                    UTCOffset = PelmeRia.FentevoEvent.GetUTCOffset(tz, served.TimeServed),
+                                    DSTDelta = PelmeRia.FentevoEvent.GetDSTDelta(tz, served.TimeServed),
 
-                                    EventId = (int)TimetablesEvent.LunchLocationEntrance,
+                                    EventId = (int)EventNumbers.Entry, // an entry at the lunch location
                                     EventTime = DateTimeUtils.RoundTimeToSeconds(served.TimeServed),
                                     EventSource = EventSource.WegaFeedback                                 
                                 };

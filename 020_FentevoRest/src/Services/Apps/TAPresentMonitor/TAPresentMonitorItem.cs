@@ -41,6 +41,10 @@ namespace Fentevo.Rest.Services.Apps.TAPresentMonitor
         [DataMember]
         public bool IsInHouse { get; set; }
 
+        [XmlAttribute]
+        [DataMember]
+        public bool IsRemoteWork { get; set; }
+
         /// <summary>
         /// A non-nullable DateTime, so an item never assigned a clock event carries
         /// DateTime.MinValue.

@@ -41,7 +41,7 @@ namespace Fentevo.Rest.Services.Apps.TAPresentMonitor
         {
             TAPresentMonitorResponse response = new TAPresentMonitorResponse();
 
-            using (ReadLock(LockManager.Locker))
+            using (LockManager.Locker.ReadLock())
             {
                 if (CodeksConfigManager.haveLicense(8, 4))
                 {
@@ -109,19 +109,19 @@ namespace Fentevo.Rest.Services.Apps.TAPresentMonitor
             MinimalUser[] users = null;
             TAPresentMonitorJsonPagedResponse response = new TAPresentMonitorJsonPagedResponse();
 
-            using (ReadLock(LockManager.Locker))
+            using (LockManager.Locker.ReadLock())
             {
                 if (CodeksConfigManager.haveLicense(8, 4))
                 {
                     int userId = 0;
 
-                    if (CurrentSessionType == SessionTypes.NotInitialized)
+                    if (CurrentSessionType == FentevoLib.Definitions.SessionTypes.None)
                     {
                         response.Status = -1;
                         response.Message = "Invalid session";
                         return response;
                     }
-                    else if (CurrentSessionType == SessionTypes.Admin)
+                    else if (CurrentSessionType == FentevoLib.Definitions.SessionTypes.Admin)
                     {
                         List<AdminRight> rights = new List<AdminRight>();
                         rights.Add(new AdminRight(AdminRight.ObjectTypeEnum.Panel, AdminRight.ActionsEnum.View, MenuActions.MonitorPrisustva.ToString()));
@@ -131,7 +131,7 @@ namespace Fentevo.Rest.Services.Apps.TAPresentMonitor
                             return response;
                         }
                     }
-                    else if (CurrentSessionType == SessionTypes.User)
+                    else if (CurrentSessionType == FentevoLib.Definitions.SessionTypes.User)
                     {
                         userId = sessionData.User.Id;
                     }

@@ -52,7 +52,7 @@ namespace Fentevo.Rest.Services.TA.DriveRoutes {
             if (!CheckRight(response, ObjectTypeEnum.DriveRoutes, ActionsEnum.View, user.DepartmentId.ToString()) && !CheckSessionUser(response, request.UserId)) return response;
             using (LockManager.Locker.UpgradableReadLock())
             using (DBManager.dbHelper.GetConnection()) {
-                response.DriveRoutes = DriveRoutesRepository.GetDriveRoutesForUser(request.UserId);
+                response.DriveRoutes = DriveRoutesRepository.GetDriveRoutesForUser(request.UserId, FentevoLib.Definitions.DriveRouteTypes.Regular);
                 SaveTraceMessage(ServiceIds.DriveRouteSetList, TraceAction.Get, typeof(User), request.UserId, "Got drive routes for user with id: " + request.UserId);
                 return response;
             }
@@ -70,7 +70,7 @@ namespace Fentevo.Rest.Services.TA.DriveRoutes {
             if (!CheckRight(response, ObjectTypeEnum.DriveRoutes, ActionsEnum.Add, user.DepartmentId.ToString()) && !CheckSessionUser(response, request.UserId)) return response;
             // Duplicate from/destination pairs are rejected before anything is written.
             if (!CheckRouteData(response, request.DriveRouteData)) return response;
-            DriveRouteSet route = DriveRoutesRepository.GetDriveRouteValidOnDay(request.UserId, request.ValidFrom);
+            DriveRouteSet route = DriveRoutesRepository.GetDriveRouteValidOnDay(request.UserId, request.ValidFrom, FentevoLib.Definitions.DriveRouteTypes.Regular);
             // GetDriveRouteValidOnDay can return a route that began earlier and is still valid.
             // The ValidFrom comparison keeps such a route from being overwritten. A null result
             // also compares unequal, which creates a new route.

@@ -532,7 +532,7 @@ namespace Fentevo.Rest.Services.TA.Shifts
                 }
 
                 //  user list exists?
-                UserList userList = UserListsRepository.Get(userListId);
+                Domain.UserList userList = UserListsRepository.Get(userListId);
                 if (userList == null)
                 {
                     response.Status = -10;
@@ -662,7 +662,7 @@ namespace Fentevo.Rest.Services.TA.Shifts
         /// </summary>
         private bool CheckLicenseAndSession(ref ShiftsResponse response, ActionsEnum action)
         {
-            if (!CodeksConfigManager.haveLicense((int)LicenseFeature.Codeks, (int)Discounts.TimeAttendance))
+            if (!CodeksConfigManager.haveLicense(7, 6) /* shifts */)
                 return response.SetMessageInvalidLicense(-1);
 
             if (!IsAdminSession())

@@ -18,6 +18,7 @@ using Fentevo.Application.Repositories;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories.TA;
 using Fentevo.Application.TA;
+using IntervalDuration = Fentevo.Application.TA.DataTypes.IntervalDuration;
 using static Fentevo.Domain.AdminRight;
 using Fentevo.Domain.Lunch;
 using Fentevo.Application.Repositories.Lunch;
@@ -397,10 +398,10 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                                     // A shift edit changes that day's shift schedule only when the
                                     // employee has a personal shift, meaning the shift's ForUserId
                                     // is this employee.
-                                    if (updateType == WorktimesRecordType.SHIFT && CodeksConfigManager.haveLicense(LicencesManager.numberOfLic.ShiftSchedule))
+                                    if (updateType == WorktimesRecordType.SHIFT && CodeksConfigManager.haveLicense(7, 6) /* shifts */)
                                     {
                                         DateTime day = request.startDate.Date;
-                                        Shift shift = navigatorForUser.GetShift(request.EntryPlaceId, day);
+                                        Shift shift = navigatorForUser.GetShift(request.EntryPlaceId, day, null);
                                         if (shift != null && shift.ForUserId == user1.Id)
                                         {
                                             ShiftSchedule shiftSchedule = ShiftsRepository.GetShiftSchedules(shift.Id, day, day, false).FirstOrDefault();

@@ -165,7 +165,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                             dateDay.Month,
                             checkMonthLocking: false,
                             now: now,
-                            twn: worktimes);
+                            navigator: worktimes);
 
                         SaveTraceMessage(ServiceIds.TAEventsEditorDeleteEntryExit, TraceAction.Delete, typeof(User), wt.UserId,
                             "Delete entry: " + deleteEntry + ", Delete exit: " + deleteExit +

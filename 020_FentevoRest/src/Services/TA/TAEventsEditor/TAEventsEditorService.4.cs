@@ -487,7 +487,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
 				response.Status = -7; // Invalid license
 				response.Message = "Invalid license";
 				return false;
-			} else if (SessionManager.CheckAnySessionStatus(GetSessionId()) != SessionStatus.Ok)
+			} else if (SessionManager.CheckAnySessionStatus(GetSessionId()) != Fentevo.Application.Managers.SessionStatus.OK)
 			{
 				response.Status = -1; // Invalid session
 				response.Message = "Invalid session";

@@ -101,7 +101,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
 							case EventSource.WebAdmin:
 							case EventSource.WebAdminMobile:
 								// Check rights
-								hasRight = sessionData.HasTimeAttendanceRight(user, AdminRight.ActionsEnum.Edit);
+								hasRight = sessionData.HasTimeAttendanceRight(user, AdminRight.ActionsEnum.Edit, false, false);
 								break;
 							default:
 								hasRight = false;
@@ -146,10 +146,10 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
 								break;
 							case EventSource.WebAdmin:
 								// Check rights
-								hasRight = sessionData.HasTimeAttendanceRight(user, AdminRight.ActionsEnum.Edit);
+								hasRight = sessionData.HasTimeAttendanceRight(user, AdminRight.ActionsEnum.Edit, false, false);
 								break;
 							case EventSource.SysAdmin:
-								hasRight = sessionData.HasTimeAttendanceRight(user, AdminRight.ActionsEnum.SysAdmin);
+								hasRight = sessionData.HasTimeAttendanceRight(user, AdminRight.ActionsEnum.SysAdmin, false, false);
 								break;
 							default:
 								hasRight = false;
@@ -264,7 +264,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
 						// Check GeoLocation license
 						if (place.EnableGeoLocation)
 						{
-							var licenseData = CodeksConfigManager.allLicenses.FirstOrDefault(l => l.tag == LicenseTags.geolocation);
+							var licenseData = CodeksConfigManager.allLicenses.FirstOrDefault(l => l.aNum == FentevoApplicationNumber.CodeksGeofencingController);
 
 							// Get license 
 							if (licenseData == null)
@@ -519,8 +519,8 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
 					// The offset and DST delta are taken at the event time in the place's zone, so
 					// an event falling in a different DST period from now gets its own offset.
 					ev.HasTZOffset = true;
-					ev.UTCOffset = PelmeRia.Definitions.FentevoEvent.GetUTCOffset(timeZoneInfo, localServerTime);
-					ev.DSTDelta = PelmeRia.Definitions.FentevoEvent.GetDSTDelta(timeZoneInfo, localServerTime);
+					ev.UTCOffset = PelmeRia.FentevoEvent.GetUTCOffset(timeZoneInfo, localServerTime);
+					ev.DSTDelta = PelmeRia.FentevoEvent.GetDSTDelta(timeZoneInfo, localServerTime);
 					ev.IPAddress = GetRemoteIP();
 					ev.LocationTag = request.LocationTag;
 					ev.GeoLatitude = request.GeoLatitude;

@@ -119,13 +119,13 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                         // mid-read in parallel work.
                         using (user.Locker.ObjectWriteLock())
                         {
-                            UserYearData userData = UserSaldoRepository.GetUserYearData(user.Id, month);
+                            UserYearData userData = UserSaldoRepository.GetUserYearData(user.Id, month, DateTime.Now);
 
                             // A MinValue start or end date means the statistic has no usage
                             // window, so the limit check is skipped.
                             if (s.StatisticStartDate != DateTime.MinValue &&
                                 s.StatisticEndDate != DateTime.MinValue &&
-                                (!TASettings.AllowOldLeaveUseAfterExired || !userData.AllowOldLeaveAfterValidityExpires))
+                                (!string.Equals(SettingsRepository.GetSetting("taAllowOldLeaveUseAfterValidityExpires", "false").Value, "true", StringComparison.OrdinalIgnoreCase) || !userData.AllowOldLeaveAfterValidityExpires))
                             {
                                 bool check = StatisticsRepository.CheckStatisticLimit(s, request.DateFrom, request.DateTo);
                                 if (!check)
@@ -298,8 +298,8 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                                     request.DateFrom,
                                     request.DateTo,
                                     sessionData.CheckMonthLocking,
-                                    recalculateAllUsers: false,
-                                    twn: worktimes);
+                                    false,
+                                    worktimes);
 
                                 // The balance is carried forward from the DateFrom month to today,
                                 // so later months reflect the change.
@@ -309,7 +309,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                                     request.DateFrom.Month,
                                     sessionData.CheckMonthLocking,
                                     now: DateTime.Now,
-                                    twn: worktimes);
+                                    navigator: worktimes);
 
                                 #region remove lunch
                                 // Meal orders are cancelled only for attendance users, and only

@@ -107,7 +107,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                             }).ToList();
                             response.WorktimeUserNotes = WorktimeUserNoteRepository.GetUserNotes(request.ForUserId, request.DateFrom, request.DateTo);
                             response.WorktimeUserNotes.AddRange(WorktimeUserNoteRepository.GetUserNotesForType(request.ForUserId, new DateTime(request.DateFrom.Year, 1, 1), DateTime.MinValue, UserDocumentTitle.TimetableYearNote));
-                            response.AutomaticStatistics = AutomaticStatisticsRepository.GetAutomaticStatisticsForUser(request.ForUserId, request.DateFrom, request.DateTo);
+                            response.AutomaticStatistics = AutomaticStatisticsRepository.GetAutomaticStatisticsForUser(request.ForUserId, request.DateFrom, request.DateTo, false);
                             response.IsComparativeSummary = response.UserAttendanceData.WorktimesNavigator.GetWorktimes(request.DateFrom, request.DateTo, WorktimesRecordType.DayInterval).
                                 Select(w => response.UserAttendanceData.WorktimesNavigator.GetTimetable(w.EventInPlaceId, w.startDay)).Any(t => t.ComparativeTimetableId > 0);
                             if (CodeksConfigManager.haveLicense(7, 6))

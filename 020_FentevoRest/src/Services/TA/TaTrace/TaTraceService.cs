@@ -25,7 +25,7 @@ namespace Fentevo.Rest.Services.TA.TaTrace
             if(request.UserIds.Count > 0) tempMess += " for multiple users";
             
             response.ChangeInfo = TaTraceRerpository.GetByUsers(request.UserIds, request.DateFrom, request.DateTo);
-            this.SaveTraceMessage(FentevoLib.Definitions.ServiceIds.TA_Traces_GetUserChanges, TraceAction.View, typeof(Fentevo.Domain.TaTrace), 0, tempMess, FentevoLib.Definitions.ServiceTraceTypes.TA, request.DateFrom, request.DateTo);
+            this.SaveTraceMessage(FentevoLib.Definitions.ServiceIds.TA_Traces_GetUserChanges, FentevoLib.Definitions.TraceAction.View, typeof(Fentevo.Domain.TaTrace), 0, tempMess, FentevoLib.Definitions.ServiceTraceTypes.TA, request.DateFrom, request.DateTo);
             return response;
         }
 
@@ -35,7 +35,7 @@ namespace Fentevo.Rest.Services.TA.TaTrace
         /// <returns></returns>
         private bool checkLicenseAndSession()
         {
-            if (!Fentevo.Application.Managers.CodeksConfigManager.haveLicense(FentevoLib.Definitions.CodeksLicenses.CodeksCloud, FentevoLib.Definitions.CodeksLicenseTypes.Basic) && !Fentevo.Application.Managers.CodeksConfigManager.haveLicense(FentevoLib.Definitions.CodeksLicenses.CodeksOn, FentevoLib.Definitions.CodeksLicenseTypes.Basic))
+            if (!Fentevo.Application.Managers.CodeksConfigManager.haveLicense(5) && !Fentevo.Application.Managers.CodeksConfigManager.haveLicense(6) /* T&A or T&A kit */)
             {
                 response.SetMessageInvalidLicense(-3);
                 return false;
@@ -61,7 +61,7 @@ namespace Fentevo.Rest.Services.TA.TaTrace
                     return false;
                 }
 
-                if (!sessionData.HasTimeAttendanceRight(userToCheck, action, false))
+                if (!sessionData.HasTimeAttendanceRight(userToCheck, action, false, false))
                 {
                     response.Status = TATraceResponse.UserDoNotHaveRight;
                     response.AddMessagePart(new MessageToTranslate("mm_user", false));

@@ -158,7 +158,7 @@ namespace Fentevo.Rest.Services.TA.WOHistory
                 return false;
             }
 
-            if (SessionManager.CheckAnySessionStatus(GetSessionId()) != SessionTypes.User)
+            if (SessionManager.GetSessionObject(GetSessionId())?.SessionType != SessionTypes.User)
             {
                 response.Status = WOHistoryResponse.StatusInvalidSession;
                 response.Message = "Invalid session";
