@@ -4,7 +4,9 @@
 //    formatter always uses DataContractSerializer, so <places_request> bodies fail and replies change shape);
 //  - wrapped JSON requests ({"name": value, ...}) are read parameter by parameter (Mono's reader fails on them);
 //  - a fault leaves as an <error> reply with the HTTP status the error handler set (Mono cannot write a SOAP fault
-//    on a web endpoint and sends an empty 200).
+//    on a web endpoint and sends an empty 200);
+//  - task-returning operations (Task, Task<T>) finish before the reply and reply with the task's result (Mono calls
+//    them as plain methods and tries to serialize the Task itself).
 // Everything else (streams, DataContract XML and JSON bodies and replies, URI templates) stays with Mono's own webHttp.
 using System;
 using System.Collections.Concurrent;
@@ -36,6 +38,48 @@ namespace Fentevo.Stubs.MonoWebHttp
         /// .NET Framework did (json/&lt;method&gt;: {"param": value, ...}).
         /// </summary>
         public bool WrapBareRequests { get; set; }
+
+        public override void ApplyDispatchBehavior(ServiceEndpoint endpoint, EndpointDispatcher endpointDispatcher)
+        {
+            // the reply of a task-returning operation is the task's result: described before the formatters are made
+            List<OperationDescription> taskOperations = endpoint.Contract.Operations.Where(o => IsTask(Method(o)?.ReturnType)).ToList();
+            foreach (OperationDescription operation in taskOperations)
+            {
+                MessagePartDescription returnValue = operation.Messages.Count > 1 ? operation.Messages[1].Body.ReturnValue : null;
+                if (returnValue != null)
+                    returnValue.Type = TaskResultType(Method(operation).ReturnType) ?? typeof(void);
+            }
+
+            base.ApplyDispatchBehavior(endpoint, endpointDispatcher);
+
+            foreach (OperationDescription operation in taskOperations)
+            {
+                DispatchOperation dispatch = endpointDispatcher.DispatchRuntime.Operations.FirstOrDefault(d => d.Name == operation.Name);
+                if (dispatch != null && dispatch.Invoker != null)
+                    dispatch.Invoker = new TaskResultInvoker(dispatch.Invoker, TaskResultType(Method(operation).ReturnType));
+            }
+
+            // an address no operation's template matches: 404 with an empty body (Mono's own invoker throws, and the
+            // reply goes out as an empty 200)
+            DispatchOperation unhandled = endpointDispatcher.DispatchRuntime.UnhandledDispatchOperation;
+            if (unhandled != null && unhandled.Invoker != null)
+            {
+                unhandled.Invoker = new NotFoundInvoker(unhandled.Invoker);
+            }
+        }
+
+        internal static bool IsTask(Type type)
+        {
+            return type != null && typeof(System.Threading.Tasks.Task).IsAssignableFrom(type);
+        }
+
+        /// <summary>
+        /// T of Task&lt;T&gt;; null for Task.
+        /// </summary>
+        internal static Type TaskResultType(Type type)
+        {
+            return type.IsGenericType && type.GetGenericTypeDefinition() == typeof(System.Threading.Tasks.Task<>) ? type.GetGenericArguments()[0] : null;
+        }
 
         protected override IDispatchMessageFormatter GetRequestDispatchFormatter(OperationDescription operationDescription, ServiceEndpoint endpoint)
         {
@@ -106,6 +150,106 @@ namespace Fentevo.Stubs.MonoWebHttp
         }
 
         private static readonly ConcurrentDictionary<Type, XmlSerializer> serializers = new ConcurrentDictionary<Type, XmlSerializer>();
+    }
+
+    /// <summary>
+    /// Calls a task-returning operation, waits for its task and gives the task's result (null for a Task) as the
+    /// operation's result; the task's exception is thrown as the operation's (in a TargetInvocationException, as
+    /// from a synchronous method).
+    /// </summary>
+    internal class TaskResultInvoker : IOperationInvoker
+    {
+        private readonly IOperationInvoker inner;
+        private readonly Type resultType;
+
+        /// <param name="resultType">T of the declared Task&lt;T&gt;; null for a declared Task (whose runtime type may still be a Task&lt;...&gt;)</param>
+        public TaskResultInvoker(IOperationInvoker inner, Type resultType)
+        {
+            this.inner = inner;
+            this.resultType = resultType;
+        }
+
+        public object[] AllocateInputs()
+        {
+            return inner.AllocateInputs();
+        }
+
+        public object Invoke(object instance, object[] inputs, out object[] outputs)
+        {
+            object result = inner.Invoke(instance, inputs, out outputs);
+            System.Threading.Tasks.Task task = result as System.Threading.Tasks.Task;
+            if (task == null)
+                return result;
+            try
+            {
+                task.GetAwaiter().GetResult();
+            }
+            catch (Exception e)
+            {
+                // wrapped as a synchronous method's exception is: Mono replies with the error handlers' fault only then
+                throw new System.Reflection.TargetInvocationException(e);
+            }
+            return resultType == null ? null : task.GetType().GetProperty("Result").GetValue(task, null);
+        }
+
+        public IAsyncResult InvokeBegin(object instance, object[] inputs, AsyncCallback callback, object state)
+        {
+            return inner.InvokeBegin(instance, inputs, callback, state);
+        }
+
+        public object InvokeEnd(object instance, out object[] outputs, IAsyncResult result)
+        {
+            return inner.InvokeEnd(instance, out outputs, result);
+        }
+
+        public bool IsSynchronous
+        {
+            get { return inner.IsSynchronous; }
+        }
+    }
+
+    /// <summary>
+    /// The invoker of the unhandled operation (no template matched): replies 404 without a body.
+    /// </summary>
+    internal class NotFoundInvoker : IOperationInvoker
+    {
+        private readonly IOperationInvoker inner;
+
+        public NotFoundInvoker(IOperationInvoker inner)
+        {
+            this.inner = inner;
+        }
+
+        public object[] AllocateInputs()
+        {
+            return inner.AllocateInputs();
+        }
+
+        public object Invoke(object instance, object[] inputs, out object[] outputs)
+        {
+            // the unhandled operation does not serialize its reply: the result is the reply message
+            outputs = new object[0];
+            if (WebOperationContext.Current != null)
+                WebOperationContext.Current.OutgoingResponse.StatusCode = HttpStatusCode.NotFound;
+            Message reply = Message.CreateMessage(OperationContext.Current?.IncomingMessageVersion ?? MessageVersion.None, (string)null);
+            reply.Properties.Add(HttpResponseMessageProperty.Name, new HttpResponseMessageProperty { StatusCode = HttpStatusCode.NotFound, SuppressEntityBody = true });
+            return reply;
+        }
+
+        public IAsyncResult InvokeBegin(object instance, object[] inputs, AsyncCallback callback, object state)
+        {
+            return inner.InvokeBegin(instance, inputs, callback, state);
+        }
+
+        public object InvokeEnd(object instance, out object[] outputs, IAsyncResult result)
+        {
+            return inner.InvokeEnd(instance, out outputs, result);
+        }
+
+        public bool IsSynchronous
+        {
+            get { return true; }
+        }
     }
 
     /// <summary>
