@@ -8,7 +8,7 @@ namespace Wcf.Tests
 {
     /// <summary>
     /// The jobs only the WCF layer offers, through the services TorlaTia opens: places, access groups and the users'
-    /// records, cards, passwords and details, and the finger template upload.
+    /// records, cards, passwords and details, the finger template upload and the ANPR camera events.
     /// </summary>
     [Collection("wcf")]
     public class WcfServicesTests
@@ -163,6 +163,26 @@ namespace Wcf.Tests
 
             string unknown = Post(client, "/json/UploadFingerTemplate", upload.Replace("\"userId\":" + id, "\"userId\":999999"), "application/json").Content.ReadAsStringAsync().Result;
             Assert.Contains("\"Status\":-5", unknown);
+        }
+
+        [Fact]
+        public void AnprEventOfAPlaceWithoutCameraIsTakenAndDropped()
+        {
+            // the camera gets an empty 200 whatever becomes of the event (the service logs what it cannot use);
+            // the task-returning operation has finished by then
+            HttpResponseMessage response = Post(new HttpClient { BaseAddress = new System.Uri(BaseAddress) }, "/anpr/NOCAMERA/RegisterEvent",
+                "{\"plate\":\"LJ-123\"}", "application/octet-stream");
+
+            Assert.Equal(200, (int)response.StatusCode);
+            Assert.Equal("", response.Content.ReadAsStringAsync().Result);
+        }
+
+        [Fact]
+        public void UnknownAddressIsNotFound()
+        {
+            HttpResponseMessage response = Post(host.AdminClient(), "/access/places/nothere", "<places_request/>", "application/xml");
+
+            Assert.Equal(404, (int)response.StatusCode);
         }
 
         [Fact]
