@@ -534,7 +534,7 @@ namespace Fentevo.Rest.Services.Http
                 if (place.CameraUrl == null || place.CameraUrl == "")
                     return null;
                 string contentType = null;
-                var stream = EventImagesRepository.DownloadImageStream(place.CameraUrl, ref contentType);
+                var stream = EventImagesRepository.DownloadImageStream(place.CameraUrl, out contentType);
 
                 WebOperationContext.Current.OutgoingResponse.Headers.Add("Cache-Control", "no-store");
                 WebOperationContext.Current.OutgoingResponse.ContentType = contentType;

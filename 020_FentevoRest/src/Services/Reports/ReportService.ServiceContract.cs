@@ -281,7 +281,7 @@ namespace Fentevo.Rest.Services.Reports
     public class ReportServiceKeyManagerResponse : Fentevo.Rest.Shared.Responses.ServiceResponseBase
     {
         [XmlElement("keymanagercontroller")]
-        public List<Application.Reports.KeyManagerController> KeyManagerControllers { get; set; }
+        public List<Fentevo.Models.KeyManagerController> KeyManagerControllers { get; set; }
     }
 
     [XmlRoot("sqlreport_request")]

@@ -687,7 +687,7 @@ namespace Fentevo.Rest.Services.Reports
             using (RWLSExtension.UpgradableReadLock(LockManager.Locker))
             {
                 response.KeyManagerControllers = KeyManagerReportADV.GetKeyManagerControllers(placeIds, DateTime.Now, true, generationStarted);
-                SaveTraceMessage(ServiceIds.GetKeyManagerData, TraceAction.Export, typeof(KeyManagerController), 0, "Got key manager controller data");
+                SaveTraceMessage(ServiceIds.GetKeyManagerData, TraceAction.Export, typeof(Fentevo.Models.KeyManagerController), 0, "Got key manager controller data");
             }
             return response;
         }
