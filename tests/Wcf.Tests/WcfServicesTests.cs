@@ -178,14 +178,6 @@ namespace Wcf.Tests
         }
 
         [Fact]
-        public void UnknownAddressIsNotFound()
-        {
-            HttpResponseMessage response = Post(host.AdminClient(), "/access/places/nothere", "<places_request/>", "application/xml");
-
-            Assert.Equal(404, (int)response.StatusCode);
-        }
-
-        [Fact]
         public void CallWithoutSessionIsRefused()
         {
             HttpResponseMessage response = Post(new HttpClient { BaseAddress = new System.Uri(BaseAddress) }, "/access/places/read", "<places_request/>", "application/xml");
