@@ -4,9 +4,7 @@ using Fentevo.Domain;
 using Fentevo.Rest.Shared.Responses;
 using System.Collections.Generic;
 using System.Linq;
-using FentevoLib = Fentevo.FentevoLibEX.FentevoLibEXStrings;
 using Fentevo.Rest.Services;
-using Fentevo.Application.Services.UserList;
 using System.Xml.Serialization;
 using Fentevo.DomainMapper;
 

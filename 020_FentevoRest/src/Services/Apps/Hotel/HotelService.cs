@@ -1,15 +1,11 @@
-using Fentevo.Application.Helpers;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.Repositories.Hotel;
 using Fentevo.Application.Services.ChangedControllerMarkers;
-using Fentevo.Application.Utils;
 using Fentevo.Domain;
 using Fentevo.DomainMapper;
 using Fentevo.DomainMaps;
 using Fentevo.FentevoLib.Definitions;
-using Fentevo.FentevoLib.Models;
-using Fentevo.FentevoLib.ReportCreators;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.Rest.Services.Users;
 using Fentevo.Rest.Shared.Responses;
@@ -282,7 +278,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel
                     RoomStatus rs = new RoomStatus()
                     {
                         HotelRoomId = hr.Id,
-                        CurrentRoomStatus = HotelRoomStatus.Availible
+                        CurrentRoomStatus = HotelRoomStatus.Available
                     };
 
                     foreach (var av in roomAV)
@@ -337,7 +333,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel
                     RoomStatus rs = new RoomStatus()
                     {
                         HotelRoomId = hr.Id,
-                        CurrentRoomStatus = HotelRoomStatus.Availible
+                        CurrentRoomStatus = HotelRoomStatus.Available
                     };
 
                     // Reservations on the room block it unless they are the reservation being
@@ -363,7 +359,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel
 
                     // Checked-in visitors are consulted only when no reservation already blocked
                     // the room. Visitors belonging to the edited reservation are ignored.
-                    if (rs.CurrentRoomStatus == HotelRoomStatus.Availible)
+                    if (rs.CurrentRoomStatus == HotelRoomStatus.Available)
                     {
                         var roomAV = guests.Where(av => av.GuestRoomId == hr.Id).ToList();
 

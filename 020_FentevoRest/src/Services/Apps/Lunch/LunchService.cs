@@ -9,17 +9,16 @@ using Fentevo.Domain.Lunch;
 using Fentevo.Domain.TA;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
-using Fentevo.FentevoLib.Measurements;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Utils;
 using PelmeRia;
 using PelmeRia.Controllers;
-using Fentevo.Rest.Exceptions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Fentevo.Rest.Shared.Responses;
 using Fentevo.Rest.Services.Timetables;
+using static Fentevo.Application.Managers.LockManager;
 
 namespace Fentevo.Rest.Services.Apps.Lunch
 {
@@ -37,7 +36,7 @@ namespace Fentevo.Rest.Services.Apps.Lunch
 			LunchMenuServedResponse resp = new LunchMenuServedResponse();
 			using (Locker.WriteLock())
 			{
-				List<Setting> allSettings = LunchLocationRepository.GetLunchLocationSettings();
+				List<Setting> allSettings = LunchLocationRepository.GetLunchLocationSettings(0);
 				foreach (LunchMenuServedData served in request.ServedLunches)
 				{
 					if (served.IntervalId == 0) served.IntervalId = TASettings.IntervalSysLunchUndefined.Id;
@@ -130,10 +129,10 @@ namespace Fentevo.Rest.Services.Apps.Lunch
                                     PlaceName = p.GetFullName(),
 
                                     HasTZOffset = true,
-                                    UTCOffset = CommonControllerBase.GetUTCOffset(tz, served.TimeServed),
-                                    DSTDelta = CommonControllerBase.GetDSTDelta(tz, served.TimeServed),
+                                    UTCOffset = PelmeRia.FentevoEvent.GetUTCOffset(tz, served.TimeServed),
+                                    DSTDelta = PelmeRia.FentevoEvent.GetDSTDelta(tz, served.TimeServed),
 
-                                    EventId = (int)TimetablesEvent.LunchLocationEntrance,
+                                    EventId = (int)EventNumbers.Entry, // an entry at the lunch location
                                     EventTime = DateTimeUtils.RoundTimeToSeconds(served.TimeServed),
                                     EventSource = EventSource.WegaFeedback                                 
                                 };

@@ -1,4 +1,3 @@
-using Norrerel.Rest.Interfaces.Services.TA.TAEvents;
 using PelmeRia;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
@@ -11,9 +10,6 @@ using Fentevo.DomainMapper;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.Models;
-using Fentevo.Rest.Interfaces.Model.TA;
-using Fentevo.Rest.Interfaces.Services.TA.TAEventsEditor;
-using Fentevo.Rest.Model.Services.Extensions;
 using Fentevo.Rest.Shared;
 using Fentevo.Rest.Shared.Requests;
 using Fentevo.Rest.Shared.Responses;
@@ -105,7 +101,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
 							case EventSource.WebAdmin:
 							case EventSource.WebAdminMobile:
 								// Check rights
-								hasRight = sessionData.HasTimeAttendanceRight(user, AdminRight.ActionsEnum.Edit);
+								hasRight = sessionData.HasTimeAttendanceRight(user, AdminRight.ActionsEnum.Edit, false, false);
 								break;
 							default:
 								hasRight = false;
@@ -150,10 +146,10 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
 								break;
 							case EventSource.WebAdmin:
 								// Check rights
-								hasRight = sessionData.HasTimeAttendanceRight(user, AdminRight.ActionsEnum.Edit);
+								hasRight = sessionData.HasTimeAttendanceRight(user, AdminRight.ActionsEnum.Edit, false, false);
 								break;
 							case EventSource.SysAdmin:
-								hasRight = sessionData.HasTimeAttendanceRight(user, AdminRight.ActionsEnum.SysAdmin);
+								hasRight = sessionData.HasTimeAttendanceRight(user, AdminRight.ActionsEnum.SysAdmin, false, false);
 								break;
 							default:
 								hasRight = false;
@@ -268,7 +264,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
 						// Check GeoLocation license
 						if (place.EnableGeoLocation)
 						{
-							var licenseData = CodeksConfigManager.allLicenses.FirstOrDefault(l => l.tag == LicenseTags.geolocation);
+							var licenseData = CodeksConfigManager.allLicenses.FirstOrDefault(l => l.aNum == FentevoApplicationNumber.CodeksGeofencingController);
 
 							// Get license 
 							if (licenseData == null)
@@ -523,8 +519,8 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
 					// The offset and DST delta are taken at the event time in the place's zone, so
 					// an event falling in a different DST period from now gets its own offset.
 					ev.HasTZOffset = true;
-					ev.UTCOffset = PelmeRia.Controllers.CommonControllerBase.GetUTCOffset(timeZoneInfo, localServerTime);
-					ev.DSTDelta = PelmeRia.Controllers.CommonControllerBase.GetDSTDelta(timeZoneInfo, localServerTime);
+					ev.UTCOffset = PelmeRia.FentevoEvent.GetUTCOffset(timeZoneInfo, localServerTime);
+					ev.DSTDelta = PelmeRia.FentevoEvent.GetDSTDelta(timeZoneInfo, localServerTime);
 					ev.IPAddress = GetRemoteIP();
 					ev.LocationTag = request.LocationTag;
 					ev.GeoLatitude = request.GeoLatitude;
@@ -620,85 +616,5 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
 			// Return data
 			return response;
 		}
-	}
-
-	[XmlRoot]
-	public class TAEventsEditorIgnoreRequest
-	{
-		public TAEventsEditorIgnoreRequest()
-		{
-		}
-
-		[XmlAttribute]
-		public int Id { get; set; }
-
-		[XmlAttribute]
-		public bool IgnoreInTA { get; set; }
-	}
-
-	[XmlRoot("ta_updatehardwareevent_request")]
-	public class TAEventsEditorUpdateHardwareEventRequest : TAEventsEditorRequestBase
-	{
-		public TAEventsEditorUpdateHardwareEventRequest()
-		{
-		}
-
-		/// <summary>
-		/// HardwareEventId and IgnoreInTA are not read by UpdateHardwareEvent.
-		/// </summary>
-		[XmlAttribute("hardwareeventid")]
-		public int HardwareEventId { get; set; }
-
-		[XmlAttribute("userid")]
-		public int UserId { get; set; }
-
-		[XmlAttribute("placeid")]
-		public int PlaceId { get; set; }
-
-		[XmlAttribute("keycode")]
-		public int KeyCode { get; set; }
-
-		[XmlAttribute("notes")]
-		public string Notes { get; set; }
-
-		[XmlAttribute("replacenotes")]
-		public bool ReplaceNotes { get; set; }
-
-		[XmlAttribute("eventtype")]
-		public int EventType { get; set; }
-
-		/// <summary>
-		/// EventTime is rounded to whole seconds. Depending on the source, it may be replaced by
-		/// server time or converted to the place's time zone.
-		/// </summary>
-		[XmlAttribute("eventtime")]
-		public DateTime EventTime { get; set; }
-
-		[XmlAttribute("eventsource")]
-		public EventSource EventSource { get; set; }
-
-		[XmlAttribute("locationtag")]
-		public string LocationTag { get; set; }
-
-		[XmlAttribute("geolatitude")]
-		public double GeoLatitude { get; set; }
-
-		[XmlAttribute("geolongitude")]
-		public double GeoLongitude { get; set; }
-
-		[XmlAttribute("geoaltitude")]
-		public double GeoAltitude { get; set; }
-
-		[XmlAttribute("geoaccuracy")]
-		public double GeoAccuracy { get; set; }
-
-		[XmlAttribute("ignoreinta")]
-		public bool IgnoreInTA { get; set; }
-
-		[XmlAttribute]
-		public int UserCardId { get; set; }
-
-		[XmlAttribute]
-		public string UserToken { get; set; }
 	}
 }

@@ -5,9 +5,7 @@ using Fentevo.Application.Repositories.Lunch;
 using Fentevo.Application.Repositories.TA;
 using Fentevo.Application.TA;
 using Fentevo.Application.TA.DataTypes;
-using Fentevo.Attributes;
 using Fentevo.DAL;
-using Fentevo.DAL.Reports;
 using Fentevo.Domain;
 using Fentevo.Domain.TA;
 using Fentevo.DomainMapper;
@@ -18,7 +16,6 @@ using Fentevo.FentevoLibEX;
 using Fentevo.Models;
 using Fentevo.Rest.Services.TA;
 using Fentevo.Rest.Shared;
-using Fentevo.Rest.Shared.DataTypes;
 using Fentevo.Rest.Shared.Requests;
 using Fentevo.Rest.Shared.Responses;
 using System;
@@ -122,13 +119,13 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                         // mid-read in parallel work.
                         using (user.Locker.ObjectWriteLock())
                         {
-                            UserYearData userData = UserSaldoRepository.GetUserYearData(user.Id, month);
+                            UserYearData userData = UserSaldoRepository.GetUserYearData(user.Id, month, DateTime.Now);
 
                             // A MinValue start or end date means the statistic has no usage
                             // window, so the limit check is skipped.
                             if (s.StatisticStartDate != DateTime.MinValue &&
                                 s.StatisticEndDate != DateTime.MinValue &&
-                                (!TASettings.AllowOldLeaveUseAfterExired || !userData.AllowOldLeaveAfterValidityExpires))
+                                (!string.Equals(SettingsRepository.GetSetting("taAllowOldLeaveUseAfterValidityExpires", "false").Value, "true", StringComparison.OrdinalIgnoreCase) || !userData.AllowOldLeaveAfterValidityExpires))
                             {
                                 bool check = StatisticsRepository.CheckStatisticLimit(s, request.DateFrom, request.DateTo);
                                 if (!check)
@@ -301,8 +298,8 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                                     request.DateFrom,
                                     request.DateTo,
                                     sessionData.CheckMonthLocking,
-                                    recalculateAllUsers: false,
-                                    twn: worktimes);
+                                    false,
+                                    worktimes);
 
                                 // The balance is carried forward from the DateFrom month to today,
                                 // so later months reflect the change.
@@ -312,7 +309,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                                     request.DateFrom.Month,
                                     sessionData.CheckMonthLocking,
                                     now: DateTime.Now,
-                                    twn: worktimes);
+                                    navigator: worktimes);
 
                                 #region remove lunch
                                 // Meal orders are cancelled only for attendance users, and only
