@@ -14,7 +14,6 @@ using System.Linq;
 using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
-using Fentevo.FentevoLib.CustomConfiguration;
 using PelmeRia.FENVIRO;
 
 namespace Fentevo.Application.Managers

@@ -10,7 +10,6 @@ using Fentevo.Domain.TA;
 using Fentevo.FentevoLib;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
-using Fentevo.FentevoLib.Reports;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.Models.DTO;
 using Fentevo.Rest.Services.Reports;

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Fentevo.Domain;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
-using Fentevo.FentevoLib.Managers;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.DomainMapper;
 using Fentevo.Rest.Shared;

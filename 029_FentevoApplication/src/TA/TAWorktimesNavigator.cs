@@ -6,7 +6,6 @@ using Fentevo.Domain;
 using Fentevo.Domain.TA;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
-using Fentevo.FentevoLib.Models;
 using Fentevo.FentevoLib.Utils;
 using System.Data;
 using Fentevo.DomainMaps;

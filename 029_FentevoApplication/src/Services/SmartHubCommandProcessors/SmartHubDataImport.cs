@@ -3,7 +3,6 @@ using Fentevo.Application.Managers;
 using Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors;
 using Fentevo.DAL;
 using Fentevo.FentevoLib.Logger;
-using Fentevo.FentevoLib.Svc;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.Models.Cloud;
 using Fentevo.SmartHub.Services.SmartHubCommandProcessors;

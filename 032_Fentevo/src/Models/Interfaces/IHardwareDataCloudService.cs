@@ -1,7 +1,6 @@
 using Fentevo.Application.Exports;
 using Fentevo.Domain;
 using Fentevo.Domain.Shared;
-using Fentevo.FentevoLib.Transfers;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.Models.Cloud;
 using Fentevo.Models.Cloud.SmartHouse;

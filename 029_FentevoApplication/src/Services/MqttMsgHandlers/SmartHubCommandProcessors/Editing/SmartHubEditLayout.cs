@@ -4,7 +4,6 @@ using Fentevo.Application.Repositories;
 using Fentevo.DAL;
 using Fentevo.Definitions;
 using Fentevo.DomainMapper;
-using Fentevo.FentevoLib.Extensions;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.Models;

@@ -4,7 +4,6 @@ using Fentevo.DAL;
 using Fentevo.Domain.Shared;
 using Fentevo.DomainMapper;
 using Fentevo.DomainMaps;
-using Fentevo.FentevoLib.Debug;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Utils;

@@ -10,7 +10,6 @@ using System.Text.Json;
 using System.Threading.Tasks;
 using Fentevo.Application.Repositories;
 using Fentevo.FentevoLibEX;
-using Fentevo.FentevoLib.Debug;
 using PelmeRia;
 using Fentevo.Application.Managers;
 

@@ -10,7 +10,6 @@ using System.Text.Json;
 using System.Threading.Tasks;
 using Fentevo.Application.Repositories;
 using Fentevo.FentevoLibEX;
-using Fentevo.FentevoLib.Debug;
 using Fentevo.FentevoLib.Definitions;
 using PelmeRia;
 using Fentevo.Application.Managers;
