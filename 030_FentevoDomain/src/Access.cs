@@ -20,6 +20,15 @@ namespace Fentevo.Domain
 		public static string FK_ACCESS_COLLECTION = "AccessGroup";
 		public static string FK_ACCESS_REVISION = "AccessRevisionId";
 
+		/// <summary>
+		/// Values of Action the event processors test: 1 opens (grants) the passage, as GetActionName names it.
+		/// </summary>
+		public enum Actions
+		{
+			Allow = 1,
+			GRANTING = Allow,
+		}
+
 		[PrimaryKey]
 		[XmlAttribute("id")]
 		public int Id { get; set; }
@@ -90,6 +99,16 @@ namespace Fentevo.Domain
 		/// Copy overwrites every mapped field except Id, so a copied rule keeps its own key and can
 		/// be saved as a separate row.
 		/// </summary>
+		/// <summary>
+		/// What the access is given to: a group, or a user, which is a key manager's key tag when
+		/// its card is one (the key tag's own access to its slot).
+		/// </summary>
+		[XmlIgnore]
+		public ObjectType AccessObjectType =>
+			AccessGroup > 0 ? ObjectType.AccessGroup
+			: FentevoObjectCollection<User>.GetIfSet(UserId)?.CardType == UserCardType.KeyManagerKeyTag ? ObjectType.KeyManagerKeyTag
+			: ObjectType.User;
+
 		public Access Copy(Access access)
 		{
 			this.Deleted = access.Deleted;
@@ -200,5 +219,15 @@ namespace Fentevo.Domain
 
 			return str;
 		}
+	}
+
+	/// <summary>
+	/// The kinds of owner an access has (Access.AccessObjectType).
+	/// </summary>
+	public enum ObjectType
+	{
+		AccessGroup,
+		User,
+		KeyManagerKeyTag,
 	}
 }

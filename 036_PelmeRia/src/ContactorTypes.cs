@@ -11,5 +11,7 @@ namespace PelmeRia
         Undefined,
         MonoStable,
         BiStable,
+        // a normally open contact, which a smart hub's bistable relay sets
+        CT_NO,
     }
 }

@@ -218,6 +218,9 @@ namespace PelmeRia
         /// </summary>
         Alarm = 0x41,
         Fire = 0x46,
+        // the two ends (A and B) of a smart hub's macro, lettered like the others: 'H' and 'B'
+        MCT_SMART_HUB = 0x48,
+        MCT_SMART_HUB_B = 0x42,
     }
 
     /// <summary>

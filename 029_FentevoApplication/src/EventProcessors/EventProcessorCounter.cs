@@ -4,6 +4,7 @@ using System.Linq;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Domain;
+using Fentevo.DomainMapper;
 using PelmeRia;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Translations;
@@ -460,8 +461,8 @@ namespace Fentevo.Application.EventProcessors
                 {
                     // Function group items run in stored order, each on its own place and macro,
                     // whatever the event place is.
-                    FuncGroup funcGroup = FuncGroup.Get(action.FunctionGroupId);
-                    funcGroup.Items = FuncGroupItem.GetByPropertyIfSet("FuncGroupId", funcGroup.Id);
+                    FuncGroup funcGroup = FentevoObjectCollection<FuncGroup>.Get(action.FunctionGroupId);
+                    funcGroup.Items = FentevoObjectCollection<FuncGroupItem>.GetByPropertyIfSet("FuncGroupId", funcGroup.Id);
                     if (funcGroup.Items != null)
                     {
                         foreach (FuncGroupItem fgi in funcGroup.Items)

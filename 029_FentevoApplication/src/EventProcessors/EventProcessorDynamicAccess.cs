@@ -2,6 +2,7 @@ using System;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Domain;
+using Fentevo.DomainMapper;
 
 namespace Fentevo.Application.EventProcessors
 {
@@ -32,7 +33,7 @@ namespace Fentevo.Application.EventProcessors
             {
                 if(!ePermitApproved)
                 {
-                    AccessesCollection ac = AccessesCollection.Get(ec.User.DynamicAccess);
+                    AccessesCollection ac = FentevoObjectCollection<AccessesCollection>.Get(ec.User.DynamicAccess);
                     access = AccessGroupsRepository.GetAccessForGroup(ac.Id, ec.Event.EventTime, ec.Place.Id);
                     // Any failed lookup returns before the assign and clear step, so the user's
                     // dynamic access stays as it is.

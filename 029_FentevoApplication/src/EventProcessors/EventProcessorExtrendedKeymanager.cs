@@ -1,4 +1,5 @@
 using FunctionType = Fentevo.Application.Managers.FunctionIds;
+using ActionType = Fentevo.Domain.Access.Actions;
 using PelmeRia;
 using Fentevo.Application.Managers;
 using Fentevo.FentevoLib.Definitions;

@@ -312,6 +312,8 @@ namespace Fentevo.Application.Managers
 
             Check.LicenseServerUrl = SettingsRepository.GetValue("LicenseServerUrl", Check.LicenseServerUrl);
             LoadLicenses();
+            // the interval types the licences allow (the timetable editor, the reports and the LCD texts of TA events)
+            Repositories.IntervalTypesCollection.Instance.PrepareIntervalsList();
 
             codeksDefaultLanguage = SettingsRepository.GetValue("DefaultLanguage", "en");
             try

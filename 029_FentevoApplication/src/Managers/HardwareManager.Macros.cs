@@ -6,6 +6,7 @@ using PelmeRia.Definitions;
 
 using Fentevo.Application.Repositories;
 using Fentevo.Domain;
+using Fentevo.DomainMapper;
 using Fentevo.Domain.Shared;
 
 using PelmeRia;
@@ -98,7 +99,7 @@ public sealed partial class HardwareManager
         foreach (Place p in places)
         {
             // Functional group items
-            List<FuncGroupItem> functionalGroupItems = FuncGroupItem.GetByPropertyIfSet("PlaceId", p.Id);
+            List<FuncGroupItem> functionalGroupItems = FentevoObjectCollection<FuncGroupItem>.GetByPropertyIfSet("PlaceId", p.Id);
 
             foreach (FuncGroupItem fgi in functionalGroupItems)
             {
@@ -160,7 +161,7 @@ public sealed partial class HardwareManager
         for (int i = 0; i < usedMacros.Count;)
         {
             int macroId = usedMacros[i];
-            Macro macro = Macro.GetIfSet(macroId);
+            Macro macro = FentevoObjectCollection<Macro>.GetIfSet(macroId);
 
             // A deleted macro is treated the same as a missing one.
             if (macro != null && !macro.Deleted)
@@ -232,7 +233,7 @@ public sealed partial class HardwareManager
         {
             PelmeRiaMacro hwMacro = new PelmeRiaMacro();
 
-            Macro m = Macro.Get(k);
+            Macro m = FentevoObjectCollection<Macro>.Get(k);
 
             hwMacro.ReferenceId = m.Id;
             hwMacro.EventId = m.EventId;

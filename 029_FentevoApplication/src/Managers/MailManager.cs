@@ -752,7 +752,7 @@ namespace Fentevo.Application.Managers
         /// </summary>
         public static void OAuthGmail_isEnabled()
         {
-            string authenticationMethod = SettingsRepository.GetValue<string>("mail_authentication_method", string.Empty);
+            string authenticationMethod = SettingsRepository.GetValue("mail_authentication_method", string.Empty);
 
             if (
                 (string.IsNullOrEmpty(authenticationMethod))
@@ -886,7 +886,7 @@ namespace Fentevo.Application.Managers
         {
             // get google OAuth credentials from Settings table
             // token is encrypted and need to be decrypted
-            string existingEncryptedAccessToken = SettingsRepository.GetExtendedValue<string>("GoogleOAuthAccessToken", string.Empty);
+            string existingEncryptedAccessToken = SettingsRepository.GetExtendedValue("GoogleOAuthAccessToken", string.Empty);
             
             if (string.IsNullOrEmpty(existingEncryptedAccessToken))
             { return null; }

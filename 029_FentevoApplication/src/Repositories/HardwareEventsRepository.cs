@@ -5,6 +5,7 @@ using Fentevo.DomainMapper;
 using Fentevo.DomainMaps;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.Models;
+using Fentevo.Models.DTO;
 using PelmeRia;
 using System;
 using System.Collections.Generic;
@@ -19,6 +20,17 @@ namespace Fentevo.Application.Repositories
     /// </summary>
     public class HardwareEventsRepository
     {
+        /// <summary>
+        /// The event numbers the extended key manager processor reads under these names: those of
+        /// the same branches of the FIFO key manager processor (card pass with a button, key out,
+        /// key inserted, and the two refusals that show a text on the reader).
+        /// </summary>
+        public const int BUTTON_WITH_PASS = EventProcessors.EventTypes.EventCardPass;
+        public const int KEY_OUT = EventProcessors.EventTypes.EventSlotOutputFreed;
+        public const int KEY_INSERTED = EventProcessors.EventTypes.EventSlotKeyInserted;
+        public const int PASS = EventProcessors.EventTypes.EventCardNoAccess;
+        public const int PASSWORD = EventProcessors.EventTypes.EventCardInvalidKeyReader;
+
         /// <summary>
         /// Returns selected HardwareEvent
         /// </summary>
@@ -874,6 +886,44 @@ AND lastEvents.EventTIme = he.EventTime
 
             var theRestOfEvents = HardwareEventMap.SelectAllWhere(SQL_where + SQL_order, null);
             return theRestOfEvents;
+        }
+
+        /// <summary>
+        /// The events a smart hub asks for: each filter of the request that is set (a controller,
+        /// a place, an event id, a time bound) narrows the result; newest first.
+        /// </summary>
+        public static List<HardwareEvent> GetSmartHubHardwareEvents(DownloadHardwareEventsRequest request)
+        {
+            var where = new List<string>();
+            var dbParams = new List<DbMapParameter>();
+            if (request.ControllerId > 0)
+            {
+                where.Add($"ControllerId = {DBManager.DbParamChar}controllerId");
+                dbParams.Add(DBManager.MakeDbMapParameter("controllerId", System.Data.DbType.Int32, request.ControllerId));
+            }
+            if (request.PlaceId > 0)
+            {
+                where.Add($"PlaceId = {DBManager.DbParamChar}placeId");
+                dbParams.Add(DBManager.MakeDbMapParameter("placeId", System.Data.DbType.Int32, request.PlaceId));
+            }
+            if (request.EventId != EventId.Undefined)
+            {
+                where.Add($"EventId = {DBManager.DbParamChar}eventId");
+                dbParams.Add(DBManager.MakeDbMapParameter("eventId", System.Data.DbType.Int32, (int)request.EventId));
+            }
+            if (request.EventTimeFrom != DateTime.MinValue)
+            {
+                where.Add($"EventTime >= {DBManager.DbParamChar}fromTime");
+                dbParams.Add(DBManager.MakeDbMapParameter("fromTime", DBManager.DbDateType, request.EventTimeFrom));
+            }
+            if (request.EventTimeTo != DateTime.MinValue)
+            {
+                where.Add($"EventTime <= {DBManager.DbParamChar}toTime");
+                dbParams.Add(DBManager.MakeDbMapParameter("toTime", DBManager.DbDateType, request.EventTimeTo));
+            }
+
+            string SQL_where = (where.Count > 0 ? "WHERE " + string.Join(" AND ", where) : "") + " ORDER BY EventTime DESC, Id DESC";
+            return HardwareEventMap.SelectAllWhere(SQL_where, dbParams);
         }
 
         public static HardwareEvent GetLastResetCounters(DateTime fromTime, DateTime toTime)

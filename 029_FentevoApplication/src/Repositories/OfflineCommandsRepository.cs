@@ -148,7 +148,7 @@ namespace Fentevo.Application.Repositories
         /// Status only moves forward: Executed and Error are final, and requesting Created or
         /// Canceled does nothing. Returns null for an unknown id.
         /// </summary>
-        public static OfflineCommand SetCommandStatus(int id, OfflineCommandStatus status, DateTime time, int returnedAddress)
+        public static OfflineCommand SetCommandStatus(int id, OfflineCommandStatus status, DateTime time, int returnedAddress = 0)
         {
             OfflineCommand command = Get(id);
             if (command != null)

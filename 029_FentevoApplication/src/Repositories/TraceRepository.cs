@@ -328,7 +328,8 @@ public class TraceRepository
 
     /// <summary>
     /// Time is taken from the local server clock. ObjectType stores only type.Name, which GetTrace
-    /// later matches by simple name. The date parameters are written only when supplied.
+    /// later matches by simple name. The date parameters are written only when supplied; callers
+    /// that leave out the trailing arguments write a master trace with no address.
     /// </summary>
     public static void CreateTrace(
       int adminId,
@@ -339,11 +340,11 @@ public class TraceRepository
       Type type,
       int objectId,
       string Message,
-      ServiceTraceTypes traceType,
-      DateTime? dateParamFrom,
-      DateTime? dateParamTo,
-      string remoteIP,
-      string referer
+      ServiceTraceTypes traceType = ServiceTraceTypes.Master,
+      DateTime? dateParamFrom = null,
+      DateTime? dateParamTo = null,
+      string remoteIP = null,
+      string referer = null
     )
     {
         var tm = new TraceMessage();

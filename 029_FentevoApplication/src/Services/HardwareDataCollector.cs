@@ -441,7 +441,7 @@ namespace Fentevo.Application.Services
                     }
                 }
             }
-            var controllerAccesses = AccessGroupsRepository.GetAccesses(now, placeIds, enableHardwareCache: true);
+            var controllerAccesses = AccessGroupsRepository.GetAccesses(now, placeIds);
 
             var userAccessGroups = AccessGroupsRepository.GetUserAccessGroups(now, placeIds);
 

@@ -39,7 +39,7 @@ namespace Fentevo.Application.Services
                     // resize image if x, y parameter has value
                     if (x * y > 0)
                     {
-                        bool isResized = JUtils.ResizeImage(resultationBitmapImage, targetPath, encodingType, x, y);
+                        bool isResized = JUtils.ResizeImage(resultationBitmapImage, targetPath, encodingType, x, y, false);
                         return isResized;
                     }
 

@@ -22,7 +22,7 @@ namespace Fentevo.Application.Services
 
             public SendNotificationsState(List<User> users, DateTime dateFrom, DateTime dateTo)
             {
-                Users = users.FindAll(u => u.IsTimeAttendance && u.Email.IsValidMailAddress());
+                Users = users.FindAll(u => u.IsTimeAttendance && Validators.IsValidMailAddress(u.Email));
                 DateFrom = dateFrom;
                 DateTo = dateTo;
             }

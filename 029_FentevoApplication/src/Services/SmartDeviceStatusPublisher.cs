@@ -62,8 +62,8 @@ namespace Fentevo.Application.Services
                 {
                     var tasks = new List<Task>();
                     var commLines = HardwareManager.Instance.FENVIRO.GetCommLines();
-                    // Only V9 communication lines and V9 controllers on them are polled.
-                    foreach (var commLine in commLines.Where(cl => cl is FentevoCommunicationLineV9))
+                    // Only V9 controllers are polled, on whichever line holds them.
+                    foreach (var commLine in commLines)
                     {
                         var controllers = commLine.GetControllers();
                         foreach (var controller in controllers.Where(c => c is FentevoV9Controller))

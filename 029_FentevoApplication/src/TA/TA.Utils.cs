@@ -163,7 +163,7 @@ namespace Fentevo.Application.TA
             if (!CodeksConfigManager.haveLicense(5))
                 return;
 
-            if (!SettingsRepository.GetValue<bool>("mail_send_when_statistic_limit_exceeded"))
+            if (!SettingsRepository.GetValue("mail_send_when_statistic_limit_exceeded", false))
             {
                 return;
             }
@@ -237,7 +237,7 @@ namespace Fentevo.Application.TA
         /// </summary>
         public static void SendMailForUser(User user, AdminRight.ObjectTypeEnum right, string subjectKeyword, string bodyKeyword, params string[] parameters)
         {
-            var groupsByLanguage = UsersRepository.GetRecipients(right, user.DepartmentId, excludeUsersIds: user.Id).GroupBy(u => u.Language);
+            var groupsByLanguage = UsersRepository.GetRecipients(right, user.DepartmentId, excludeUserId: user.Id).GroupBy(u => u.Language);
             foreach (var g in groupsByLanguage)
             {
                 var language = g.Key;

@@ -232,7 +232,7 @@ namespace Fentevo.Application.TA
                     {
                         if (!ec.UserStatus.isTemp)
                         {
-                            var intervalType = IntervalTypesCollection.Instance.GetType(ec.Interval.Type);
+                            var intervalType = Repositories.IntervalTypesCollection.Instance.GetType(ec.Interval.Type);
                             var line1 = TranslationManager.Translate(intervalType.translateKeyword, null, ec.User.Language);
                             LCDMessage.SetLine(1, line1);
                             LCDMessage.SetLine(2, ec.Interval.Text);
@@ -273,7 +273,7 @@ namespace Fentevo.Application.TA
                                 dateAutoStatIsUsed = ec.StartDay;
                             ec.TANavigator.OpenAutomaticStatistic(dateAutoStatIsUsed, ec.Interval.StatisticId);
 
-                            var intervalType = IntervalTypesCollection.Instance.GetType(ec.Interval.Type);
+                            var intervalType = Repositories.IntervalTypesCollection.Instance.GetType(ec.Interval.Type);
                             var line1 = TranslationManager.Translate(intervalType.translateKeyword, null, ec.User.Language);
                             LCDMessage.SetLine(1, line1);
                             LCDMessage.SetLine(2, ec.Interval.Text);

@@ -100,8 +100,8 @@ namespace Fentevo.Application.TA
                 var places = PlacesRepository.GetTAPlaceIds();
                 var userIds = new List<int> { user.Id };
                 var totalCount = 0;
-                var taEvents = HardwareEventsRepository.FindEvents(permitandovertimeBackwardDay, permitandovertimeFurtherDay, places, EventNumbers.TAEvents, userIds, filterControllerCause: "", cardNumber: "",
-                                                                    totalCount: ref totalCount, maxRecords: 500000, withLogicEvents: true);
+                var taEvents = HardwareEventsRepository.FindEvents(permitandovertimeBackwardDay, permitandovertimeFurtherDay, places, EventNumbers.TAEvents, userIds, null, null,
+                                                                    ref totalCount, 0, 0, sortDescending: false, Limit: 500000);
 
                 var filteredTAEvents = new List<HardwareEvent>();
                 var usedPermitIds = new HashSet<int>();
@@ -154,7 +154,7 @@ namespace Fentevo.Application.TA
 
 
                 //Pomembne pri odvzemu dopusta z odobreno izvrzbo
-                TAUserStatus userDayStatusToday = TAUserStatusRepository.GetForUser(user.Id);
+                TAUserStatus userDayStatusToday = TAUserStatusRepository.GetForUser(user.Id, false);
                 TAUserStatus userDayStatusRecompute = TAUserStatusRepository.GetForUser(user.Id, true);
                 // If today's live status began before the range, the replay continues from it.
                 // Otherwise it starts from an initialised status.

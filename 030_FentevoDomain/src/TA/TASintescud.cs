@@ -239,6 +239,11 @@ namespace Fentevo.Domain.TA
         public bool HasOutTime { get { return OutTime > DateTime.MinValue; } }
 
         /// <summary>
+        /// Where the record starts: its in time, or its day when it has none (a day with no events).
+        /// </summary>
+        public DateTime StartTime { get { return HasInTime ? InTime : startDay; } }
+
+        /// <summary>
         /// Per side, the event time is used when that side was not edited by hand and an event time
         /// exists; otherwise the entered time is used. The two results are combined with
         /// MaxOrDefault.

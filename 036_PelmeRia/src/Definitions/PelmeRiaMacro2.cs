@@ -30,6 +30,7 @@ namespace PelmeRia.Definitions
         public bool flags_ncinputs { get; set; }
         public bool flags_maskedinputs { get; set; }
         public bool flags_ctr_executed { get; set; }
+        public bool flags_disabled { get; set; }
         public ushort rut { get; set; }
         public byte evnt { get; set; }
         public byte shc { get; set; }

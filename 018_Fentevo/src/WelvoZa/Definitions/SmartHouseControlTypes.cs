@@ -68,6 +68,7 @@ namespace Fentevo.FentevoLib.Definitions
         TemperatureSensor = 61,
         VirtualSwitch = 62,
         WiFiSocket = 63,
+        Relay = 64,
     }
 
 }

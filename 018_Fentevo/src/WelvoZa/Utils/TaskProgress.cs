@@ -20,7 +20,7 @@ namespace Fentevo.FentevoLib.Utils
             Status = TaskProgressStatus.Pending;
         }
 
-        public TaskState(TaskProgressStatus status, int progress, string message)
+        public TaskState(TaskProgressStatus status, int progress = 0, string message = null)
         {
             Status = status;
             Progress = progress;

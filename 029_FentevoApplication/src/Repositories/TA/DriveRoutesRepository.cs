@@ -19,6 +19,43 @@ namespace Fentevo.Application.Repositories.TA
         }
 
         /// <summary>
+        /// The route of any type that took effect most recently on or before the date (the one the
+        /// time attendance counts drives by), or null if none has started yet.
+        /// </summary>
+        public static DriveRouteSet? GetDriveRouteValidOnDay(int userId, DateTime date)
+        {
+            var whereClause =
+$@"Where UserId={DBManager.DbParamChar}userId
+AND ValidFrom <={DBManager.DbParamChar}forDate
+ORDER BY ValidFrom DESC, RouteStatus DESC, Id DESC";
+
+            var param = new List<DbMapParameter>()
+            {
+                new DbMapParameter{ Name=$"userId", ParamType=DbType.Int32, Value=userId },
+                new DbMapParameter{ Name=$"forDate", ParamType=DBManager.DbDateType, Value=date },
+            };
+
+            return DriveRouteSetMap.SelectOneWhere(whereClause, param);
+        }
+
+        /// <summary>
+        /// Every route of the user, of any type and status, newest ValidFrom first.
+        /// </summary>
+        public static List<DriveRouteSet> GetDriveRoutesForUser(int userId)
+        {
+            var whereClause =
+$@"Where UserId={DBManager.DbParamChar}userId
+ORDER BY ValidFrom DESC, RouteStatus DESC, Id DESC";
+
+            var param = new List<DbMapParameter>()
+            {
+                new DbMapParameter{ Name=$"userId", ParamType=DbType.Int32, Value=userId },
+            };
+
+            return DriveRouteSetMap.SelectAllWhere(whereClause, param);
+        }
+
+        /// <summary>
         /// Returns the route of this type that took effect most recently on or before the date, or
         /// null if none has started yet.
         /// </summary>

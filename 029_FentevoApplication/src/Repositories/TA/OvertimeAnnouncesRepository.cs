@@ -36,7 +36,7 @@ namespace Fentevo.Application.Repositories.TA
 			return GetOvertimeAnnounces(new List<int> { userId }, dateFrom, dateTo, false, false, includeUsed);
 		}
 
-		public static List<OvertimeAnnounce> GetOvertimeAnnounces(List<int> userIds, DateTime dateFrom, DateTime dateTo, bool includePending, bool includeIgnored, bool includeUsed)
+		public static List<OvertimeAnnounce> GetOvertimeAnnounces(List<int> userIds, DateTime dateFrom, DateTime dateTo, bool includePending, bool includeIgnored = true, bool includeUsed = true)
 		{
 			// An empty id list would produce "IN ()", which is invalid SQL, so it returns an empty
 			// list before querying.

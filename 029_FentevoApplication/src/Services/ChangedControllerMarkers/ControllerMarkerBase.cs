@@ -1,5 +1,6 @@
 using Fentevo.FentevoLib.Logger;
 using Fentevo.Domain;
+using Fentevo.DomainMapper;
 using Fentevo.Application.Repositories;
 
 namespace Fentevo.Application.Services.ChangedControllerMarkers;
@@ -64,7 +65,7 @@ public abstract class ControllerMarkerBase
         {
             Controller controller = HardwareRepository.GetController(controllerId);
             controller.NeedTableSend = true;
-            Controller.Save(controller);
+            FentevoObjectCollection<Controller>.Save(controller);
             log.LogMessage(Message.Trace, $"Marked controller Id:{controllerId}, {controller.Name} for sending table sending");
 
         }

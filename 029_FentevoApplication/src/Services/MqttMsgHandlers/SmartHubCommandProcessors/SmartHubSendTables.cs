@@ -1,6 +1,7 @@
 using Fentevo.Application.Managers;
 using Fentevo.Application.Services.MqttMsgHandlers;
 using Fentevo.Domain;
+using Fentevo.DomainMapper;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -41,11 +42,11 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
                     {
                         // clear all Macro2 data
                         Macro2Map.DeleteAllWhere("");
-                        Macro2.ClearAll();
+                        FentevoObjectCollection<Macro2>.ClearAll();
 
                         // clear all SmartDeviceMact2Id mappings
                         SmartDeviceMacro2IdMap.DeleteAllWhere("");
-                        SmartDeviceMacro2Id.ClearAll();
+                        FentevoObjectCollection<SmartDeviceMacro2Id>.ClearAll();
                         
                         Dictionary<int, int> insertedMacrosList = new Dictionary<int, int>();
 
@@ -261,11 +262,11 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
 
                             // The macro is saved before the mapping, because the mapping takes
                             // macro.Id as it stands after this save.
-                            Macro2.Save(macro);
+                            FentevoObjectCollection<Macro2>.Save(macro);
 
                             smartDeviceMacro2Id.SmartDeviceControlId = control.Id;
                             smartDeviceMacro2Id.Macro2Id = macro.Id;
-                            SmartDeviceMacro2Id.Save(smartDeviceMacro2Id);
+                            FentevoObjectCollection<SmartDeviceMacro2Id>.Save(smartDeviceMacro2Id);
 
                             insertedMacrosList[control.Id] = macro.MacroId;
                         }

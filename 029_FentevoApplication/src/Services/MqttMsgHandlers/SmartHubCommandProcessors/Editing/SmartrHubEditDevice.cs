@@ -133,7 +133,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
                                     }
                                 }
                                 // Keywords and values are passed as two lists paired by index.
-                                HardwareRepository.UpdateControllerParameters(wrapper.ControllersWrapper.listControllers[0].Id, keywords, values);
+                                HardwareRepository.UpdateControllerParameters(wrapper.ControllersWrapper.listControllers[0].Id, keywords, values, false);
                                 PublishProgress(TaskProgressStatus.inProgress, 50, "Smart Hub: Edit controllers completed");
                             }
                         }
@@ -163,7 +163,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
                                     keywords.Add(rp.Keyword);
                                     values.Add(rp.Value);
                                 }
-                                HardwareRepository.UpdateReaderParameters(wrapper.ReadersWrapper.listReader[0].Id, keywords, values);
+                                HardwareRepository.UpdateReaderParameters(wrapper.ReadersWrapper.listReader[0].Id, keywords, values, false);
                                 PublishProgress(TaskProgressStatus.inProgress, 75, "Smart Hub: Edit readers completed");
                             }
                         }
