@@ -10,6 +10,7 @@ using Fentevo.Domain.TA;
 using Fentevo.FentevoLib;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
+using Fentevo.FentevoLib.Reports;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.Models.DTO;
 using Fentevo.Rest.Services.Reports;
@@ -112,7 +113,7 @@ namespace Fentevo.Application.Services
                     var report7 = new PresentUsersReport(reportCreator);
                     // The request's report type is passed on so the shared presence report can
                     // tell this case apart from the assembly-point variant.
-                    reportPath = report7.GenerateReport(fromTime, toTime, placeIdsAll, request.OutputFormat, false, request.ReportType);
+                    reportPath = report7.GenerateReport(fromTime, toTime, placeIdsAll, request.OutputFormat, type: request.ReportType);
                     reportType = typeof(PresentUsersReport);
                     break;
                 case ReportType.UsersNotApprovedAdministratorReport: //- UsersNotApprovedAdministratorReport
@@ -392,7 +393,7 @@ namespace Fentevo.Application.Services
                     else if (toTime.TimeOfDay == TimeSpan.Zero) toTime = toTime.AddDays(1);
 
                     var report49 = new PresentUsersReport(reportCreator);
-                    reportPath = report49.GenerateReport(fromTime, toTime, placeIdsAll, request.OutputFormat, false, request.ReportType);
+                    reportPath = report49.GenerateReport(fromTime, toTime, placeIdsAll, request.OutputFormat, type: request.ReportType);
                     reportType = typeof(PresentUsersReport);
                     break;
                 case ReportType.PriorityEventReport:

@@ -212,12 +212,6 @@ namespace Fentevo.Rest.Services.Reports
 		public bool ShowTimeCuts { get; set; }
 		[XmlElement]
 		public int TravelOrderId { get; set; }
-		[XmlAttribute]
-		public bool ShowWeeklySums { get; set; }
-		[XmlElement]
-		public int VehicleId { get; set; }
-		[XmlAttribute]
-		public bool ShowMissingDistances { get; set; }
 
 		/// <summary>
 		/// Shallow copy with fresh copies of the four id lists, so edits to the clone do not affect
