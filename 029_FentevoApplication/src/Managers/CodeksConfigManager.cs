@@ -481,9 +481,9 @@ namespace Fentevo.Application.Managers
         /// </summary>
         public static DateTime LastDbChangeForHardware { get; private set; } = DateTime.Now;
 
-        public static void UpdateLastDbChangeForHardware()
+        public static void UpdateLastDbChangeForHardware(DateTime? changeTime = null)
         {
-            LastDbChangeForHardware = DateTime.Now;
+            LastDbChangeForHardware = changeTime ?? DateTime.Now;
         }
 
         #endregion

@@ -43,7 +43,7 @@ namespace Fentevo.Application.TA
         public List<Command> Commands = new List<Command>();
         public List<IPotrdiloOZadrzanostiOdDela> EBolDocuments = new List<IPotrdiloOZadrzanostiOdDela>();
 
-        private List<Worktime> Worktimes = new List<Worktime>();
+        public List<Worktime> Worktimes = new List<Worktime>();
         private HashSet<int> CountDriveStatisticIds = new HashSet<int>();
         private HashSet<int> AutoEntryIntervalIds = new HashSet<int>();
         private HashSet<int> AutoExitIntervalIds = new HashSet<int>();
@@ -1627,7 +1627,7 @@ namespace Fentevo.Application.TA
             return DateTimeUtils.IsWeekend(revisionDate);
         }
 
-        public bool IsHoliday(int placeId, DateTime revisionDate, string cardNumber)
+        public bool IsHoliday(int placeId, DateTime revisionDate, string cardNumber = null)
         {
             var timetable = GetTimetable(placeId, revisionDate, cardNumber);
             if (timetable.Wo0IgnoreHd)

@@ -986,7 +986,7 @@ namespace Fentevo.Application.Reports.TA
 					// row on that date. Sub rows are left out of that total.
 					if (showFooter)
 					{
-						Worktime lastday = hourstatus.WorktimeNavigator.GetLastDayInterval(w.startDay);
+						Worktime lastday = hourstatus.WorktimesNavigator.GetLastDayInterval(w.startDay);
 						//If we have SPLIT WORKTIME - we have to show lastday
 						if(w.Id != lastday.Id)
 						{
