@@ -96,10 +96,6 @@ namespace Fentevo.Domain
 		public int AccessRevisionId { get; set; }
 
 		/// <summary>
-		/// Copy overwrites every mapped field except Id, so a copied rule keeps its own key and can
-		/// be saved as a separate row.
-		/// </summary>
-		/// <summary>
 		/// What the access is given to: a group, or a user, which is a key manager's key tag when
 		/// its card is one (the key tag's own access to its slot).
 		/// </summary>
@@ -109,6 +105,10 @@ namespace Fentevo.Domain
 			: FentevoObjectCollection<User>.GetIfSet(UserId)?.CardType == UserCardType.KeyManagerKeyTag ? ObjectType.KeyManagerKeyTag
 			: ObjectType.User;
 
+		/// <summary>
+		/// Copy overwrites every mapped field except Id, so a copied rule keeps its own key and can
+		/// be saved as a separate row.
+		/// </summary>
 		public Access Copy(Access access)
 		{
 			this.Deleted = access.Deleted;
