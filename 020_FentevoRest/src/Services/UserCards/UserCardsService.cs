@@ -13,9 +13,6 @@ using Fentevo.FentevoLib.Logger;
 using Fentevo.Rest.Shared.Responses;
 using Fentevo.Utils;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.FentevoLibEX.MobileCard;
-using Fentevo.FentevoLibEX.Admin;
-using Fentevo.Domain.MobileCards;
 
 namespace Fentevo.Rest.Services.UserCards
 {
@@ -33,7 +30,7 @@ namespace Fentevo.Rest.Services.UserCards
 		{
 			using (LockManager.Locker.UpgradableReadLock())
 			{
-				GetLogger().LogMessage((Message)FentevoLibEX.Messages.SetUserMobileCardStart, "SetUserMobileCard IN", "");
+				GetLogger().LogMessage(Message.SystemDiagnosticMessage, "SetUserMobileCard IN", "");
 
 				UserCardsServiceResponse response = new UserCardsServiceResponse();
 

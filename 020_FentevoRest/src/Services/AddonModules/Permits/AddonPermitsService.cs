@@ -1,4 +1,3 @@
-using Codeks.scalable;
 using Fentevo.Application;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
@@ -8,25 +7,20 @@ using Fentevo.Application.TA.DataTypes;
 using Fentevo.DAL;
 using Fentevo.Domain;
 using static Fentevo.Domain.AdminRight;
-using Fentevo.Domain.DataTypes;
 using Fentevo.Domain.TA;
 using Fentevo.DomainMapper;
-using Fentevo.Infozaposlitev.util;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.ExtentionMethods;
-using Fentevo.FentevoLib.Licensing;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Utils;
 using MailKit.Net.Smtp;
 using Fentevo.Rest.Services.AddonModules.Permits;
-using Fentevo.SDK.JatRESTLibrary.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
 using static Fentevo.FentevoLib.Definitions.Constants;
-using static Fentevo.FentevoLib.Definitions.RESTServices;
 
 namespace Fentevo.Rest.Services.AddonModules.Permits
 {
@@ -75,7 +69,7 @@ namespace Fentevo.Rest.Services.AddonModules.Permits
                 Session userSession = sessionData;
 
                 // The caller may only file permits for users they manage as department manager.
-                if (!UsersRepository.GetUsersForDepartmentManager(userSession.User.Id).Any(u => u.Id == request.ForUserId))
+                if (!UsersRepository.GetUsersForDepartmentManager(userSession.User.Id, false, AdminRight.ObjectTypeEnum.TAPERMITENTERY).Any(u => u.Id == request.ForUserId))
                 {
                     response.Status = -2;
                     response.Message = "User is not department manager.";
@@ -104,7 +98,7 @@ namespace Fentevo.Rest.Services.AddonModules.Permits
                     return response;
                 }
 
-                DateTime currentTime = DateTime.Now.RoundTimeToSeconds();
+                DateTime currentTime = DateTimeUtils.RoundTimeToSeconds(DateTime.Now);
                 DateTime currentDate = currentTime.Date;
 
                 // The period must start at least PermitsDaysInAdvance days ahead and less than a
@@ -393,7 +387,7 @@ namespace Fentevo.Rest.Services.AddonModules.Permits
                 Session userSession = sessionData;
 
                 response.Permits = PermitsRepository.GetUsersPermits(userSession.User);
-                response.PermitUsers = UsersRepository.GetUsersForDepartmentManager(userSession.User.Id).Select(u => new PermitUser(u.Id, u.Firstname, u.Lastname, u.IsTimeAttendance)).ToList();
+                response.PermitUsers = UsersRepository.GetUsersForDepartmentManager(userSession.User.Id, false, AdminRight.ObjectTypeEnum.TAPERMITENTERY).Select(u => new PermitUser(u.Id, u.Firstname, u.Lastname, u.IsTimeAttendance)).ToList();
                 response.PermitAddressees = UsersRepository.GetUsersWithDepartmentRight(ObjectTypeEnum.AnnounceAbsence, userSession.User.DepartmentId).Where(u => u.Id != userSession.User.Id).Select(u => new PermitAddressee(u.Id, u.Firstname, u.Lastname)).ToList();
 
                 int userId = userSession.User.Id;
@@ -440,7 +434,7 @@ namespace Fentevo.Rest.Services.AddonModules.Permits
                 // FilterDateRequested is passed twice, as both ends of the requested-date range.
                 response.Permits = PermitsRepository.GetPendingPermits(userSession.User.Id, request.FilterId, request.FilterUser, request.FilterDateRequested, request.FilterDateRequested, request.FilterDateFrom, request.FilterDateTo, request.FilterTimeFrom, request.FilterTimeTo, request.FilterType, request.FilterComment, request.FilterNotes, request.FilterPUser, request.FilterRecipients, request.FilterActions);
 
-                response.PermitUsers = UsersRepository.GetUsersForDepartmentManager(userSession.User.Id, true).Select(u => new PermitUser(u.Id, u.Firstname, u.Lastname, u.IsTimeAttendance)).ToList();
+                response.PermitUsers = UsersRepository.GetUsersForDepartmentManager(userSession.User.Id, true, AdminRight.ObjectTypeEnum.TAPERMITENTERY).Select(u => new PermitUser(u.Id, u.Firstname, u.Lastname, u.IsTimeAttendance)).ToList();
                 response.PermitAddressees = UsersRepository.GetUsersWithDepartmentRight(ObjectTypeEnum.AnnounceAbsence, userSession.User.DepartmentId).Where(u => u.Id != userSession.User.Id).Select(u => new PermitAddressee(u.Id, u.Firstname, u.Lastname)).ToList();
 
                 int userId = userSession.User.Id;

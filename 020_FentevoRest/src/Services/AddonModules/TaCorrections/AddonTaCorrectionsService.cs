@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
 using System.ServiceModel.Web;
-using Fentevo.DAL.DBManager;
+using static Fentevo.DAL.DBManager;
 using Fentevo.Domain;
 using static Fentevo.Domain.AdminRight;
 using Fentevo.Domain.TA;
@@ -12,8 +12,6 @@ using Fentevo.FentevoLib.ExtentionMethods;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.Rest.Models.DataTypes;
-using Fentevo.Rest.Services.DataTypes.Responses;
 using Fentevo.Rest.Shared.Responses;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
@@ -250,7 +248,7 @@ namespace Fentevo.Rest.Services.AddonModules.TaCorrections
 
                     if (!string.IsNullOrEmpty(taCorrectionDetail.CardNumber))
                     {
-                        var userCards = UsersRepository.GetCardsForUser(user, request.StartDay, includeHistory: true);
+                        var userCards = UsersRepository.GetCardsForUser(user, request.StartDay, false);
                         if (!userCards.Any(uc => uc.Card == taCorrectionDetail.CardNumber))
                         {
                             response.SetMessageArgumentOutOfRange((int)ClockServiceStatus.OUT_OF_RANGE, nameof(taCorrectionDetail.CardNumber), taCorrectionDetail.CardNumber);
@@ -275,7 +273,7 @@ namespace Fentevo.Rest.Services.AddonModules.TaCorrections
                         case TaCorrectionDetailAction.Modify:
                             if (taCorrectionDetail.OldHardwareEventId == null)
                             {
-                                response.SetMessageArgumentOutOfRange((int)ClockServiceStatus.OUT_OF_RANGE, nameof(taCorrectionDetail.OldHardwareEventId));
+                                response.SetMessageArgumentOutOfRange((int)ClockServiceStatus.OUT_OF_RANGE, nameof(taCorrectionDetail.OldHardwareEventId), taCorrectionDetail.OldHardwareEventId);
                                 return response;
                             }
                             // For Modify, the place, card and time are copied from the stored
@@ -307,7 +305,7 @@ namespace Fentevo.Rest.Services.AddonModules.TaCorrections
                         case TaCorrectionDetailAction.Delete:
                             if (taCorrectionDetail.OldHardwareEventId == null)
                             {
-                                response.SetMessageArgumentOutOfRange((int)ClockServiceStatus.OUT_OF_RANGE, nameof(taCorrectionDetail.OldHardwareEventId));
+                                response.SetMessageArgumentOutOfRange((int)ClockServiceStatus.OUT_OF_RANGE, nameof(taCorrectionDetail.OldHardwareEventId), taCorrectionDetail.OldHardwareEventId);
                                 return response;
                             }
                             // For Delete, only the reference to the old event matters, so the
@@ -602,7 +600,7 @@ namespace Fentevo.Rest.Services.AddonModules.TaCorrections
         private bool CheckLicenseAndSession(out AddonTaCorrectionsResponse response, out DateTime now, params SessionTypes[] sessionTypes)
         {
             response = new AddonTaCorrectionsResponse();
-            now = DateTime.Now.RoundTimeToSeconds();
+            now = DateTimeUtils.RoundTimeToSeconds(DateTime.Now);
 
             // The license check comes before the session check, so an unlicensed install reports
             // the license error whatever the session.

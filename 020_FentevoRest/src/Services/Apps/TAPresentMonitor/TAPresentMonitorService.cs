@@ -16,22 +16,15 @@ using Fentevo.Application.TA.DataTypes;
 using Fentevo.Application.TA;
 using Fentevo.DAL;
 using Fentevo.Domain;
-using Fentevo.Models.TA.DataTypes;
 using Fentevo.Models;
-using Fentevo.Application.TA.Abstractions;
 using Fentevo.DomainMapper;
 using Fentevo.Application.Repositories.TA;
-using Fentevo.Models.TA.Errors;
-using Fentevo.Domain.TA.DataTypes;
 
 using Fentevo.Rest.Services.Apps.TAPresentMonitor;
 using Fentevo.Rest.Services;
-using Fentevo.Application.Managers.TA;
 
 using static Fentevo.Application.Managers.RWLSExtension;
 using static Fentevo.Domain.AdminRight;
-using static Fentevo.DomainMapper.RWLSExtensionObject;
-using Fentevo.Application.Managers.Forest;
 
 namespace Fentevo.Rest.Services.Apps.TAPresentMonitor
 {
@@ -48,7 +41,7 @@ namespace Fentevo.Rest.Services.Apps.TAPresentMonitor
         {
             TAPresentMonitorResponse response = new TAPresentMonitorResponse();
 
-            using (ReadLock(LockManager.Locker))
+            using (LockManager.Locker.ReadLock())
             {
                 if (CodeksConfigManager.haveLicense(8, 4))
                 {
@@ -83,7 +76,7 @@ namespace Fentevo.Rest.Services.Apps.TAPresentMonitor
 
                             if (stat == null)
                             {
-                                using (RWLSExtensionObject.ObjectWriteLock(un.Locker))
+                                using (un.Locker.ObjectWriteLock())
                                 {
                                     TAWorktimesNavigator viewNavigator = new TAWorktimesNavigator(un.Id, today);
                                     Worktime dayStateInterval = viewNavigator.GetLastDayInterval(today);
@@ -116,19 +109,19 @@ namespace Fentevo.Rest.Services.Apps.TAPresentMonitor
             MinimalUser[] users = null;
             TAPresentMonitorJsonPagedResponse response = new TAPresentMonitorJsonPagedResponse();
 
-            using (ReadLock(LockManager.Locker))
+            using (LockManager.Locker.ReadLock())
             {
                 if (CodeksConfigManager.haveLicense(8, 4))
                 {
                     int userId = 0;
 
-                    if (CurrentSessionType == SessionTypes.NotInitialized)
+                    if (CurrentSessionType == FentevoLib.Definitions.SessionTypes.None)
                     {
                         response.Status = -1;
                         response.Message = "Invalid session";
                         return response;
                     }
-                    else if (CurrentSessionType == SessionTypes.Admin)
+                    else if (CurrentSessionType == FentevoLib.Definitions.SessionTypes.Admin)
                     {
                         List<AdminRight> rights = new List<AdminRight>();
                         rights.Add(new AdminRight(AdminRight.ObjectTypeEnum.Panel, AdminRight.ActionsEnum.View, MenuActions.MonitorPrisustva.ToString()));
@@ -138,7 +131,7 @@ namespace Fentevo.Rest.Services.Apps.TAPresentMonitor
                             return response;
                         }
                     }
-                    else if (CurrentSessionType == SessionTypes.User)
+                    else if (CurrentSessionType == FentevoLib.Definitions.SessionTypes.User)
                     {
                         userId = sessionData.User.Id;
                     }
@@ -158,7 +151,7 @@ namespace Fentevo.Rest.Services.Apps.TAPresentMonitor
                     int total = 0;
 
                     UsersRepository.PagedGetUsers(iDisplayStart, iDisplayLength, iSortingCols, sSearch, bRegex,
-                                   pagingParams, allowedDepartments, userId, out users, out total, true);
+                                   pagingParams, allowedDepartments, userId, out users, ref total, true);
 
                     List<TAPresentMonitorItem> presentMonitorList = new List<TAPresentMonitorItem>();
 

@@ -87,7 +87,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                 // Lock order is global lock, then user lock, then connection and transaction, the
                 // same order as in ChangeStatPeriod.
                 using (user.Locker.ObjectWriteLock())
-                using (DBManager.GetCurrentDbConnection()) // needs to be connected to database because of bulk delete in Worktimes manager
+                using (DBManager.dbHelper.GetConnection()) // needs to be connected to database because of bulk delete in Worktimes manager
                 using (var t = DBManager.dbHelper.BeginTransaction())
                 {
 
@@ -165,7 +165,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                             dateDay.Month,
                             checkMonthLocking: false,
                             now: now,
-                            twn: worktimes);
+                            navigator: worktimes);
 
                         SaveTraceMessage(ServiceIds.TAEventsEditorDeleteEntryExit, TraceAction.Delete, typeof(User), wt.UserId,
                             "Delete entry: " + deleteEntry + ", Delete exit: " + deleteExit +
