@@ -1,137 +1,116 @@
-using Fentevo.Application.Managers;
-using Fentevo.Domain;
-using Fentevo.FentevoLib.Logger;
-using Fentevo.FentevoLib.Utils;
-using SkiaSharp;
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using Fentevo.Application.Managers;
+using Fentevo.Application.Repositories.TA;
+using Fentevo.Domain;
+using Fentevo.FentevoLib.Logger;
+using SkiaSharp;
 
 namespace Fentevo.Application.Repositories
 {
     /// <summary>
-    /// Pictures from the IP cameras of places: the live picture the web client shows, and the
-    /// picture taken at an event, kept in the event pictures folder with a thumbnail and named on
-    /// the event (CameraImage, CameraImageThumb).
+    /// Pictures that IP and ANPR cameras take at events: fetched from the camera, kept with a
+    /// thumbnail in the event pictures directory and named on the event (CameraImage,
+    /// CameraImageThumb), which the web layer serves from assets/EventPictures.
     /// </summary>
-    public class EventImagesRepository
+    public static class EventImagesRepository
     {
-        private static IMessageLog log = MessageLogFactory.GetMessageLogger(typeof(EventImagesRepository));
+        private static readonly IMessageLog log = MessageLogFactory.GetMessageLogger();
+        private const int thumbnailWidth = 160;
+        // {Name} in the IpCameraFilenameFormat setting stands for the event's property Name.
+        private static readonly Regex variable = new Regex(@"\{([^{}]*)\}");
 
-        private const int ThumbnailWidth = 160;
-        private const int ThumbnailHeight = 120;
-
-        /// <summary>
-        /// The variables the "IpCameraFilenameFormat" setting may hold, each in braces, and the
-        /// event's value each stands for.
-        /// </summary>
-        private static readonly Dictionary<string, Func<HardwareEvent, string>> FilenameVariables = new Dictionary<string, Func<HardwareEvent, string>>(StringComparer.OrdinalIgnoreCase)
+        private static HttpClient CreateClient(string username, string password)
         {
-            { "Id", e => e.Id.ToString() },
-            { "EventId", e => e.EventId.ToString() },
-            { "EventTime", e => e.EventTime.ToString("yyyyMMdd_HHmmss_fff") },
-            { "PlaceId", e => e.PlaceId.ToString() },
-            { "ControllerId", e => e.ControllerId.ToString() },
-            { "Reader", e => e.Reader.ToString() },
-            { "UserId", e => e.UserId.ToString() },
-        };
-
-        private const string DefaultFilenameFormat = "{EventTime}_{PlaceId}_{Reader}";
-
-        private static readonly HttpClient httpClient = new HttpClient();
+            var handler = new HttpClientHandler();
+            if (!string.IsNullOrEmpty(username)) handler.Credentials = new NetworkCredential(username, password);
+            return new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(10) };
+        }
 
         /// <summary>
-        /// True when every {variable} of the format is one the file names know and no brace is left
-        /// unpaired.
+        /// True when every {} variable of the format names a property of the event.
         /// </summary>
         public static bool IsImageFilenameFormatValid(string format)
         {
-            if (string.IsNullOrEmpty(format))
-                return true;
-            foreach (Match m in Regex.Matches(format, @"\{([^{}]*)\}"))
+            foreach (Match m in variable.Matches(format ?? string.Empty))
             {
-                if (!FilenameVariables.ContainsKey(m.Groups[1].Value))
-                    return false;
+                if (typeof(HardwareEvent).GetProperty(m.Groups[1].Value) == null) return false;
             }
-            string rest = Regex.Replace(format, @"\{[^{}]*\}", string.Empty);
-            return !rest.Contains('{') && !rest.Contains('}');
+            return true;
         }
 
         /// <summary>
-        /// The camera's current picture, for the client to show; contentType is the type the
-        /// camera gave.
+        /// The file name (without extension) the setting's format gives for the event; without a
+        /// format, the event time and place.
         /// </summary>
-        public static Stream DownloadImageStream(string url, out string contentType)
+        private static string GetImageFileName(HardwareEvent hwe)
         {
-            using HttpResponseMessage response = httpClient.Send(new HttpRequestMessage(HttpMethod.Get, url));
-            response.EnsureSuccessStatusCode();
-            contentType = response.Content.Headers.ContentType?.MediaType ?? "image/jpeg";
-            var stream = new MemoryStream();
-            response.Content.ReadAsStream().CopyTo(stream);
-            stream.Position = 0;
-            return stream;
+            string format = TASettings.IpCameraFilenameFormat;
+            if (string.IsNullOrEmpty(format)) format = "{EventTime}_{PlaceId}";
+            string name = variable.Replace(format, m =>
+            {
+                object value = typeof(HardwareEvent).GetProperty(m.Groups[1].Value)?.GetValue(hwe);
+                return value is DateTime time ? time.ToString("yyyyMMdd_HHmmss_fff") : Convert.ToString(value);
+            });
+            return string.Concat(name.Split(Path.GetInvalidFileNameChars()));
         }
 
         /// <summary>
-        /// Takes the camera's picture for the event: stores it and its thumbnail in the event
-        /// pictures folder and names them on the event, which is saved again when updateEvent is
-        /// set (an event already stored). A camera that cannot be reached is logged and the event
-        /// is left without a picture.
+        /// Fetches the camera's picture for the event and stores it with a thumbnail. With
+        /// updateEvent the event, already stored, is saved again with the picture names; otherwise
+        /// the names are only set on it for the caller to store. A failure is logged and leaves the
+        /// event without a picture.
         /// </summary>
-        public static async Task DownloadAndSaveAsync(string url, HardwareEvent hardwareEvent, string username, string password, bool updateEvent)
+        public static async Task DownloadAndSaveAsync(string url, HardwareEvent hwe, string username, string password, bool updateEvent)
         {
             try
             {
                 byte[] image;
-                string contentType;
-                using (var handler = new HttpClientHandler())
+                using (HttpClient client = CreateClient(username, password))
                 {
-                    if (!string.IsNullOrEmpty(username))
-                        handler.Credentials = new NetworkCredential(username, password);
-                    using var client = new HttpClient(handler);
-                    using HttpResponseMessage response = await client.GetAsync(url);
-                    response.EnsureSuccessStatusCode();
-                    contentType = response.Content.Headers.ContentType?.MediaType ?? "image/jpeg";
-                    image = await response.Content.ReadAsByteArrayAsync();
+                    image = await client.GetByteArrayAsync(url);
                 }
 
-                bool isPng = contentType == "image/png";
-                string extension = isPng ? ".png" : ".jpg";
-                string name = GetImageName(hardwareEvent);
-                Directory.CreateDirectory(CodeksConfigManager.EventPicturesDirectory);
-                await File.WriteAllBytesAsync(JDirectory.SafePathCombine(CodeksConfigManager.EventPicturesDirectory, name + extension), image);
-                hardwareEvent.CameraImage = name + extension;
+                string directory = CodeksConfigManager.EventPicturesDirectory;
+                Directory.CreateDirectory(directory);
+                string name = GetImageFileName(hwe);
+                File.WriteAllBytes(Path.Combine(directory, name + ".jpg"), image);
 
-                SKBitmap bitmap = SKBitmap.Decode(image);
-                if (bitmap != null && JUtils.ResizeImage(bitmap, JDirectory.SafePathCombine(CodeksConfigManager.EventPicturesDirectory, name + "_thumb" + extension),
-                        isPng ? SKEncodedImageFormat.Png : SKEncodedImageFormat.Jpeg, ThumbnailWidth, ThumbnailHeight, true))
-                    hardwareEvent.CameraImageThumb = name + "_thumb" + extension;
-
-                if (updateEvent)
+                using (SKBitmap bitmap = SKBitmap.Decode(image))
                 {
-                    using (LockManager.Locker.WriteLock())
-                        HardwareEventsRepository.Update(hardwareEvent);
+                    if (bitmap != null)
+                    {
+                        int height = Math.Max(1, bitmap.Height * thumbnailWidth / Math.Max(1, bitmap.Width));
+                        using SKBitmap thumbnail = bitmap.Resize(new SKImageInfo(thumbnailWidth, height), SKFilterQuality.Medium);
+                        using SKData data = thumbnail.Encode(SKEncodedImageFormat.Jpeg, 80);
+                        File.WriteAllBytes(Path.Combine(directory, name + "_thumb.jpg"), data.ToArray());
+                        hwe.CameraImageThumb = name + "_thumb.jpg";
+                    }
                 }
+                hwe.CameraImage = name + ".jpg";
+
+                if (updateEvent && hwe.Id > 0) HardwareEventsRepository.Update(hwe);
             }
-            catch (Exception ex)
+            catch (Exception e)
             {
-                log.LogMessage(Message.Error, "Camera picture for event " + hardwareEvent.Id + " not taken from " + url, "", "DownloadAndSaveAsync", ex);
+                log.LogMessage(Message.Error, "Event picture from " + url + " not saved: " + e.Message, "", "DownloadAndSaveAsync");
             }
         }
 
         /// <summary>
-        /// The file name (without extension) the "IpCameraFilenameFormat" setting gives the event.
+        /// The camera's current picture, for the web layer to pass on unchanged.
         /// </summary>
-        private static string GetImageName(HardwareEvent hardwareEvent)
+        public static Stream DownloadImageStream(string url, out string contentType)
         {
-            string format = SettingsRepository.GetValue("IpCameraFilenameFormat", string.Empty);
-            if (string.IsNullOrWhiteSpace(format) || !IsImageFilenameFormatValid(format) || JDirectory.DoesFilenameContainProhibitedCharacters(format))
-                format = DefaultFilenameFormat;
-            return Regex.Replace(format, @"\{([^{}]*)\}", m => FilenameVariables[m.Groups[1].Value](hardwareEvent));
+            using HttpClient client = CreateClient(null, null);
+            HttpResponseMessage response = client.GetAsync(url).GetAwaiter().GetResult();
+            response.EnsureSuccessStatusCode();
+            contentType = response.Content.Headers.ContentType?.MediaType ?? "image/jpeg";
+            return new MemoryStream(response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult());
         }
     }
 }

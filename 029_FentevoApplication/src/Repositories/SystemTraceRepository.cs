@@ -10,8 +10,7 @@ namespace Fentevo.Application.Repositories
     {
         /// <summary>
         /// The write lock covers the insert and the read of the new Id, so the returned Id belongs
-        /// to this trace. Time is local server time. Callers may leave out the trailing arguments (a
-        /// general trace of no object).
+        /// to this trace. Time is local server time.
         /// </summary>
         public static int SaveTraceMessage(SystemTraceAction action, string message = "", int objectId = 0, ServiceTraceTypes traceType = ServiceTraceTypes.General, int masterId = 0)
         {
