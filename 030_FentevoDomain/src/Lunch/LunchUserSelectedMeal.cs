@@ -93,11 +93,12 @@ namespace Fentevo.Domain.Lunch
             Changed,
             Canceled,
             CANCELED = Canceled,
-            CHANGED_MEAL = 6,
-            DID_NOT_PLAN = 7,
-            NORMAL_MEAL = 8,
-            NOT_EATEN = 9,
-            UNDEFINED = 10,
+            // the names the lunch data of a user is counted under (UNDEFINED: any status)
+            CHANGED_MEAL = Changed,
+            DID_NOT_PLAN = DidNotOrder,
+            NORMAL_MEAL = Normal,
+            NOT_EATEN = DidNotEat,
+            UNDEFINED = All,
         }
 
         /// <summary>
