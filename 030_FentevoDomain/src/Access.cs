@@ -99,7 +99,6 @@ namespace Fentevo.Domain
 		/// What the access is given to: a group, or a user, which is a key manager's key tag when
 		/// its card is one (the key tag's own access to its slot).
 		/// </summary>
-		[XmlIgnore]
 		public ObjectType AccessObjectType =>
 			AccessGroup > 0 ? ObjectType.AccessGroup
 			: FentevoObjectCollection<User>.GetIfSet(UserId)?.CardType == UserCardType.KeyManagerKeyTag ? ObjectType.KeyManagerKeyTag
