@@ -56,6 +56,9 @@ namespace Fentevo.DAL
             get { return configuredDbType; }
         }
 
+        // SQL's not-equal operator, the same for every supported database
+        public const string NotEqualOperator = "<>";
+
         // Character used for escaping database parameters
         public static char DbParamChar
         {

@@ -1311,7 +1311,7 @@ namespace Fentevo.Application.Repositories
 			bool isFailure;
 			// isFailure is true for PROGRESS, EXECUTE, NONEXISTENT, TIMEOUT and any unknown
 			// status. It is false only for SUCCESS and FAIL. private1 is set only for SUCCESS with
-			// a nonzero ControllerId, and private0 is always false.
+			// a nonzero returned address, and private0 is always false.
 			switch (ocd.Status)
 			{
 				case OfflineCommandStatus.PROGRESS:
@@ -1322,7 +1322,7 @@ namespace Fentevo.Application.Repositories
 					break;
 				case OfflineCommandStatus.SUCCESS:
 					private0 = false;
-					private1 = ocd.ControllerId == 0 ? false : true;
+					private1 = ocd.ReturnedAddress == 0 ? false : true;
 					isFailure = false;
 					break;
 				case OfflineCommandStatus.FAIL:

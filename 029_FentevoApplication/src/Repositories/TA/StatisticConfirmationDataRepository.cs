@@ -49,10 +49,10 @@ namespace Fentevo.Application.Repositories.TA
             {
                 return new List<StatisticConfirmationData>();
             }
-            // Rows whose status is TimeOnBadgeMissing are left out.
+            // Cancelled overtimes are left out.
             var sql = string.Join("\n", new string []
             {
-                $"WHERE Status <> {((int)FullTimeWithSecondsSessionCalcState.TimeOnBadgeMissing)}",
+                $"WHERE Status <> {((int)StatisticConfirmationStatus.Cancelled)}",
                 $"AND UserId = {userId}",
                 $"AND DateOfStatistic BETWEEN {DBManager.DbParamChar}fromDate AND {DBManager.DbParamChar}toDate",
                 $"AND StatisticId IN ({string.Join(", ", statisticIds)})"
