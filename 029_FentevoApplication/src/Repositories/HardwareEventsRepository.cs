@@ -159,6 +159,25 @@ namespace Fentevo.Application.Repositories
         }
 
         /// <summary>
+        /// Events of the users in the given access groups (no group: no restriction), as the event
+        /// report asks for them; with onlyWithPersonalDetails only the events that name a user.
+        /// </summary>
+        public static List<HardwareEvent> FindEvents(DateTime fromTime, DateTime toTime, List<int> places, List<int> groupIds, List<int> EventTypes,
+            List<int> UserIds, List<int> ReaderIds, List<int> ControllerIds, ref int filteredCount, int BetweenFromTime, int BetweenToTime,
+            bool sortDescending, List<string> UserTokens, bool onlyWithPersonalDetails)
+        {
+            if (groupIds != null && groupIds.Count > 0)
+            {
+                var groupUserIds = UserAccessGroupMap.SelectAll(false)
+                    .Where(g => !g.Deleted && groupIds.Contains(g.Aid)).Select(g => g.Uid).Distinct().ToList();
+                UserIds = UserIds == null || UserIds.Count == 0 ? groupUserIds : UserIds.Intersect(groupUserIds).ToList();
+            }
+            var events = FindEvents(fromTime, toTime, places, EventTypes, UserIds, ReaderIds, ControllerIds, ref filteredCount,
+                BetweenFromTime, BetweenToTime, sortDescending, UserTokens);
+            return onlyWithPersonalDetails ? events.Where(e => e.UserId > 0).ToList() : events;
+        }
+
+        /// <summary>
         /// Returns filtered, sorted and sliced events
         /// </summary>
         /// <param name="fromTime"></param>

@@ -1,5 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
+using Fentevo.DAL;
+using Fentevo.DomainMapper;
+using Fentevo.DomainMaps;
 
 using GemBox.Spreadsheet;
 
@@ -185,6 +189,67 @@ namespace Fentevo.Application.Reports.TA
             headers.FirstPage.Header.CenterSection.Content = TranslationManager.Translate("ta_period_report", "Full report", reportLang);
             // The default page header reuses the first page header, so every page shows the title.
             headers.DefaultPage.Header = headers.FirstPage.Header;
+        }
+
+        #endregion
+
+        #region private void AddUserDataToReport
+
+        /// <summary>
+        /// Writes one row per worktime of the user in the report period, in the columns of
+        /// AddUserHeaderToReport, below the header row.
+        /// </summary>
+        private void AddUserDataToReport(User user, int rowOffset, int colOffset)
+        {
+            int row = rowOffset + headerRows;
+            var worktimes = WorktimeMap.SelectAllWhere(
+                $"WHERE UserId = {DBManager.DbParamChar}userId AND startDay >= {DBManager.DbParamChar}fromDate AND startDay < {DBManager.DbParamChar}toDate",
+                new List<DbMapParameter>
+                {
+                    DBManager.MakeDbMapParameter("userId", DbType.Int32, user.Id),
+                    DBManager.MakeDbMapParameter("fromDate", DBManager.DbDateType, reportPeriodStart.Date),
+                    DBManager.MakeDbMapParameter("toDate", DBManager.DbDateType, reportPeriodEnd.Date.AddDays(1))
+                }).OrderBy(w => w.startDay).ThenBy(w => w.StartTime);
+            foreach (Worktime worktime in worktimes)
+            {
+                int col = colOffset;
+                Statistic statistic = StatisticsRepository.GetById(worktime.StatId);
+                Place inPlace = FentevoObjectCollection<Place>.GetIfSet(worktime.EventInPlaceId);
+                Place outPlace = FentevoObjectCollection<Place>.GetIfSet(worktime.EventOutPlaceId);
+                if (showPersonalId)
+                {
+                    WriteData(user.PersonalId, row, col++);
+                }
+                WriteData(user.ExportId, row, col++);
+                WriteData(user.ExternalId, row, col++);
+                WriteData(user.LastAndFirstName, row, col++);
+                WriteData((worktime.startDay - reportPeriodStart.Date).Days + 1, row, col++);
+                WriteData(worktime.startDay.ToShortDateString(), row, col++);
+                WriteData(DateTimeUtils.GetDayOfWeekTranslated(worktime.startDay, reportLang), row, col++);
+                WriteData(worktime.HasInTime ? worktime.InTime.ToShortTimeString() : "", row, col++);
+                WriteData(worktime.InTimeText, row, col++);
+                WriteData(inPlace?.Name, row, col++);
+                WriteData(inPlace?.Id, row, col++);
+                WriteData(worktime.HasOutTime ? worktime.OutTime.ToShortTimeString() : "", row, col++);
+                WriteData(worktime.OutTimeText, row, col++);
+                WriteData(outPlace?.Name, row, col++);
+                WriteData(outPlace?.Id, row, col++);
+                WriteData(DateTimeUtils.FormatTime(worktime.sumtime), row, col++);
+                WriteData(statistic?.Name, row, col++);
+                WriteData(statistic?.Id, row, col++);
+                WriteData(worktime.DriveCount, row, col++);
+                WriteData(worktime.LunchCount, row, col++);
+                WriteData(worktime.Lunch2Count, row, col++);
+                WriteData(DateTimeUtils.FormatTime(worktime.Lunch2Minutes), row, col++);
+                WriteData(DateTimeUtils.FormatTime(worktime.WorkObligation), row, col++);
+                if (ShowEventTimes)
+                {
+                    WriteData(worktime.EventInTime > DateTime.MinValue ? worktime.EventInTime.ToShortTimeString() : "", row, col++);
+                    WriteData(worktime.EventOutTime > DateTime.MinValue ? worktime.EventOutTime.ToShortTimeString() : "", row, col++);
+                }
+                WriteData(user.DepartmentName, row, col++);
+                row++;
+            }
         }
 
         #endregion
