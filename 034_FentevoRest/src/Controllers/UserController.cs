@@ -20,7 +20,7 @@ using Fentevo.Application.Managers;
 namespace Fentevo.Rest.Controllers
 {
     [ApiController]
-    public class UserController : FentevoWebApiControllerBase
+    public partial class UserController : FentevoWebApiControllerBase
     {
         private readonly ILogger<UserController> _logger;
 

@@ -78,7 +78,7 @@ public static class ServiceExtensions
         return objectResult;
     }
 
-    public static JsonResult JsonResultWrapped(object value, bool msDate = true, bool dataContractJsonString = true) =>
+    public static JsonResult JsonResultWrapped(this object value, bool msDate = true, bool dataContractJsonString = true) =>
         new JsonDataWrapper(value, dataContractJsonString, msDate);
 
     private class JsonDataWrapper : JsonResult

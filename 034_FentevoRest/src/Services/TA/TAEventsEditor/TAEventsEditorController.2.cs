@@ -26,8 +26,7 @@ using static Fentevo.Domain.AdminRight;
 
 namespace Fentevo.Rest.Services.TA.TAEventsEditor;
 
-[ApiController]
-public class TAEventsEditorController : FentevoWebApiControllerBase
+public partial class TAEventsEditorController : FentevoWebApiControllerBase
 {
     /// <summary>
     /// Změna statistiky pro zvolené uživatele v zadaném období

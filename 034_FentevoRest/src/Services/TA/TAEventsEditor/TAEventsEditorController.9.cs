@@ -24,8 +24,7 @@ using PelmeRia;
 
 namespace Fentevo.Rest.Services.TA.TAEventsEditor;
 
-[ApiController]
-public class TAEventsEditorController : FentevoWebApiControllerBase
+public partial class TAEventsEditorController : FentevoWebApiControllerBase
 {
     public async Task<TAEventsEditorResponse> AddHardwareEvent(HardwareEventRequest request)
     {

@@ -31,7 +31,7 @@ using Microsoft.Extensions.Primitives;
 namespace Fentevo.Rest.Services.TA.TAEventsEditor
 {
     [ApiController]
-    public class TAEventsEditorController : FentevoWebApiControllerBase
+    public partial class TAEventsEditorController : FentevoWebApiControllerBase
     {
         private TAEventsEditorResponse UpdateWorktime(TAEventsEditorUpdateIntervalRequest request, WorktimesRecordType updateType, ServiceIds serviceId = ServiceIds.TAEventsEditor)
         {

@@ -27,7 +27,6 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
     using RouteAttribute = Microsoft.AspNetCore.Mvc.RouteAttribute;
     using IHttpContextAccessor = Microsoft.AspNetCore.Http.IHttpContextAccessor;
 
-    [Microsoft.AspNetCore.Mvc.ApiController]
     public partial class TAEventsEditorController : FentevoWebApiControllerBase
     {
         public TAEventsEditorController(IHttpContextAccessor httpContextAccessor)
