@@ -593,6 +593,10 @@ namespace Fentevo.Domain
 		[XmlAttribute("adminid")]
 		[Property]
         public int AdminId { get; set; }
-		
+
+		/// <summary>
+		/// Licence numbers the travel-order code registers pass to CheckRights (the travel warrants app).
+		/// </summary>
+		public enum MenuEnum { TaStart = 8 }
 	}
 }

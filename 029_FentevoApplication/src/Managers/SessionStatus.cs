@@ -7,7 +7,7 @@ namespace Fentevo.Application.Managers
     /// </summary>
     public enum SessionStatus
     { Valid, Invalid,
-    NOK = 2,
-    OK = 3,
+    NOK = Invalid,
+    OK = Valid,
 }
 }

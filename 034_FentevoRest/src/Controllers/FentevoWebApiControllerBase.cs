@@ -95,7 +95,7 @@ namespace Fentevo.Rest.Controllers
         /// </summary>
         protected bool ValidateSession(IServiceResponse response)
         {
-            if (SessionManager.CheckAnySessionStatus(GetSessionId()) != SessionState.Valid)
+            if (SessionManager.CheckAnySessionStatus(GetSessionId()) != SessionStatus.Valid)
             {
                 response.Message = "InvalidSession";
                 response.Status = Status.INVALID_SESSION;
@@ -144,7 +144,7 @@ namespace Fentevo.Rest.Controllers
             return sessionData!.HasDepartmentRight(user);
         }
 
-        protected bool HasTimeAttendanceRight(User user, AdminRight.ActionsEnum action, bool checkYearData, bool checkStatisticEdit)
+        protected bool HasTimeAttendanceRight(User user, AdminRight.ActionsEnum action, bool checkYearData = false, bool checkStatisticEdit = false)
         {
             return sessionData!.HasTimeAttendanceRight(user, action, checkYearData, checkStatisticEdit);
         }

@@ -1714,5 +1714,9 @@ namespace Fentevo.FentevoLib.Definitions
 		workTasksServiceRestoreWorkTask = 150838,
 		workTasksServiceSaveWorkTask = 150839,
 		workTasksServiceWorkTaskPagedSearch = 150840,
+		GetVehicleGroups_ = 150841,
+		AddVehicleGroup_ = 150842,
+		DeleteVehicleGroup_ = 150843,
+		UpdateVehicleGroup_ = 150844,
 	}
 }

@@ -7,6 +7,7 @@ namespace Fentevo.Rest.Services.Trace
     public enum TraceType
     {
         UserTrace,
-        UserChanges
+        UserChanges,
+        History = UserTrace
     }
 }

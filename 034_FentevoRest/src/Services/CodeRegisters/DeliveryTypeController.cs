@@ -1,3 +1,4 @@
+using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories.CodeRegisters;
 using Fentevo.DAL;
 using Fentevo.Domain.CodeRegisters;

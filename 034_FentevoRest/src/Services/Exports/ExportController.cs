@@ -36,7 +36,7 @@ namespace Fentevo.Rest.Services.Exports
                 log.LogMessage(Fentevo.FentevoLib.Logger.Message.MessageTypeInfo, "GenerateExport " + request.ExportType.ToString());
 
                 Type tp = null;
-                string exportFilename = exp.Generate(request.ExportType, request.ExportFormat, request.UserIds, request.FromDate, request.ToDate, request.PredictWorktime, language, request.UserExportType, ref tp);
+                string exportFilename = exp.Generate(request.ExportType, request.ExportFormat, request.UserIds, request.FromDate, request.ToDate, request.PredictWorktime, language, request.UserExportType, out tp);
 
                 res.Filename = exportFilename;
 

@@ -6,6 +6,7 @@ using Fentevo.Application.Managers;
 using Fentevo.Domain;
 using Fentevo.Application.Repositories;
 using Fentevo.FentevoLib.Definitions;
+using PelmeRia;
 
 namespace Fentevo.Rest.Services.Macros;
 
@@ -113,7 +114,7 @@ public class MacroController : FentevoWebApiControllerBase
         var m = MacrosRepository.GetMacro(request.MacroId);
         // Only macros of type Niormal may be removed. A MacroId with no stored macro (null) passes
         // this check and still reaches Delete and the audit entry below.
-        if (m != null && m.Type != MacroType.Niormal)
+        if (m != null && m.Type != MacroType.Normal)
         {
             // Status 1 marks a refusal for a system macro. Message is a key that is not yet
             // translated, so Translated is false and the client resolves it.
@@ -150,7 +151,7 @@ public class MacroController : FentevoWebApiControllerBase
         var m = MacrosRepository.GetMacro(request.MacroItem.Id);
         // The type is read from the stored macro, not from the request's MacroItem, so a request
         // cannot pass this check by sending a different Type.
-        if (m != null && m.Type != MacroType.Niormal)
+        if (m != null && m.Type != MacroType.Normal)
         {
             r.Status = 1;
             r.Message = "ackit_changing_system_macros_is_not_allowed";

@@ -34,7 +34,7 @@ public class CountryController : FentevoWebApiControllerBase
         using (LockManager.Locker.UpgradableReadLock())
         {
             CountriesResponse response = CheckAdminRights(ActionsEnum.Read);
-            if(response.Status != CountriesResponse.StatusOk)
+            if(response.Status != CountriesResponse.StatusSuccess)
                 return response;
 
             SaveTraceMessage(ServiceIds.CountryGetAll, TraceAction.GetRecord, typeof(Country));
@@ -49,7 +49,7 @@ public class CountryController : FentevoWebApiControllerBase
         using (LockManager.Locker.WriteLock())
         {
             CountriesResponse response = CheckAdminRights(ActionsEnum.Create);
-            if (response.Status != CountriesResponse.StatusOk)
+            if (response.Status != CountriesResponse.StatusSuccess)
                 return response;
 
             var country = new Country();
@@ -71,7 +71,7 @@ public class CountryController : FentevoWebApiControllerBase
         using (LockManager.Locker.WriteLock())
         {
             CountriesResponse response = CheckAdminRights(ActionsEnum.Update);
-            if (response.Status != CountriesResponse.StatusOk)
+            if (response.Status != CountriesResponse.StatusSuccess)
                 return response;
 
             var country = CountriesRepository.Get(request.Id);
@@ -98,7 +98,7 @@ public class CountryController : FentevoWebApiControllerBase
         using (LockManager.Locker.WriteLock())
         {
             CountriesResponse response = CheckAdminRights(ActionsEnum.Delete);
-            if (response.Status != CountriesResponse.StatusOk)
+            if (response.Status != CountriesResponse.StatusSuccess)
                 return response;
 
             var country = CountriesRepository.Get(request.Id);

@@ -908,7 +908,7 @@ namespace Fentevo.Rest.Services.Reports
 		/// <returns>Generated report filename</returns>
 		[HttpPost]
 		[Route("/reports/executesqlreport")]
-		public ReportServiceResponse ExecuteSqlReport(Fentevo.Rest.Shared.Requests.SQLReportRequest request)
+		public ReportServiceResponse ExecuteSqlReport(SQLReportRequest request)
 		{
 			ReportServiceResponse response = new ReportServiceResponse();
 

@@ -189,7 +189,7 @@ namespace Fentevo.Rest.Services.SaldoTransferRequests
 			{
 				// filter list (people)
 
-				var availableUsers = UsersRepository.GetUsersForDepartmentManager(sessionData.User.Id, checkActive: false);
+				var availableUsers = UsersRepository.GetUsersForDepartmentManager(sessionData.User.Id, false, Domain.AdminRight.ObjectTypeEnum.SaldoTransferRequestProcess);
 
 				var userIds = availableUsers.Select(u => u.Id).ToList();
 
@@ -310,7 +310,7 @@ namespace Fentevo.Rest.Services.SaldoTransferRequests
 							return response;
 						}
 
-						var availableUsers = UsersRepository.GetUsersForDepartmentManager(sessionData.User.Id, checkActive: false);
+						var availableUsers = UsersRepository.GetUsersForDepartmentManager(sessionData.User.Id, false, Domain.AdminRight.ObjectTypeEnum.SaldoTransferRequestProcess);
 
 						var userIds = availableUsers.Select(u => u.Id).ToList();
 

@@ -1,7 +1,6 @@
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Domain;
-using Fentevo.Domain.DBMigCS;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.Rest.Controllers;
 using Fentevo.Rest.Services;
@@ -306,20 +305,20 @@ namespace Fentevo.Rest.Services.Trace
         {
             // A non-admin session gets only a status code with no message; a missing right gets a
             // status plus a readable message.
-            if (sessionData.SessionType != SessionDataTypes.Admin)
+            if (sessionData.SessionType != SessionTypes.Admin)
             {
-                response.Status = (int)ResponseStatusEnum.InvalidSessionType;
+                response.Status = (int)TraceServiceResponse.StatusInvalidSession;
             }
             else if (!sessionData.ACL.HasRight(Domain.AdminRight.ObjectTypeEnum.Access, Domain.AdminRight.ActionsEnum.Get, Domain.AdminRight.MenuActions.accTrace.ToString()))
             {
-                response.Status = (int)ResponseStatusEnum.UserDoesNotHaveRequiredRight;
+                response.Status = (int)TraceServiceResponse.StatusInsufficientRights;
                 response.Message = "User does not have required right " + Domain.AdminRight.ActionsEnum.Get.ToString() + " on object " + Domain.AdminRight.ObjectTypeEnum.Access.ToString() + " [" + Domain.AdminRight.MenuActions.accTrace.ToString() + "]";
                 response.Translated = true;
             }
 
             // The result depends on the status alone, so it relies on the response starting out
             // with the OK status.
-            return response.Status == (int)ResponseStatusEnum.OK;
+            return response.Status == (int)TraceServiceResponse.StatusSuccess;
         }
 
         #endregion

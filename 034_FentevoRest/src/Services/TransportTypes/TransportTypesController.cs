@@ -151,7 +151,7 @@ namespace Fentevo.Rest.Services.TransportTypes
             string innerObjectId = objectId?.ToString() ?? AdminRight.MenuActions.ttsMenuTransportTypes.ToString();
 
             // Rights are checked against the transport types object type and menu entry.
-            return CheckRights<TransportType>(response, 8, rightGroup: 8, ObjectType: AdminRight.ObjectTypeEnum.RiTransportTypes, action: action, objectId: innerObjectId);
+            return CheckRights<TransportType>(response, 8, fentevoAppsNumber: 8, objectType: AdminRight.ObjectTypeEnum.RiTransportTypes, action: action, objectId: innerObjectId);
         }
 
         #endregion

@@ -160,7 +160,7 @@ namespace Fentevo.Rest.Services.TravelExpenseTypes
 
             // This checks rights on the transport types object type and menu entry, so travel
             // expense types share their access rights with transport types.
-            return CheckRights<TravelExpenseType>(response, 8, rightGroup: 8, ObjectType: AdminRight.ObjectTypeEnum.RiTransportTypes, action: action, objectId: innerObjectId);
+            return CheckRights<TravelExpenseType>(response, 8, fentevoAppsNumber: 8, objectType: AdminRight.ObjectTypeEnum.RiTransportTypes, action: action, objectId: innerObjectId);
         }
 
         #endregion

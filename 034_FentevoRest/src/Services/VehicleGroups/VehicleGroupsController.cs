@@ -38,7 +38,7 @@ public class VehicleGroupsController : FentevoWebApiControllerBase
         {
             response.VehicleGroups = VehicleGroupRepository.GetAll();
 
-            SaveTraceMessage(GetVehicleGroups_, View, typeof(VehicleGroup), 0, "Got all vehicle groups");
+            SaveTraceMessage(GetVehicleGroups_, TraceAction.View, typeof(VehicleGroup), 0, "Got all vehicle groups");
         }
 
         return response.JsonResultWrapped();
@@ -78,7 +78,7 @@ public class VehicleGroupsController : FentevoWebApiControllerBase
         {
             VehicleGroupRepository.Delete(request.Id);
 
-            SaveTraceMessage(DeleteVehicleGroup_, Delete, typeof(VehicleGroup), request.Id);
+            SaveTraceMessage(DeleteVehicleGroup_, TraceAction.Delete, typeof(VehicleGroup), request.Id);
         }
 
         return response.JsonResultWrapped();
@@ -96,7 +96,7 @@ public class VehicleGroupsController : FentevoWebApiControllerBase
         {
             VehicleGroupRepository.Update(request.Id, request.Name);
 
-            SaveTraceMessage(UpdateVehicleGroup_, Update, typeof(VehicleGroup), request.Id);
+            SaveTraceMessage(UpdateVehicleGroup_, TraceAction.Update, typeof(VehicleGroup), request.Id);
         }
 
         return response.JsonResultWrapped(true);

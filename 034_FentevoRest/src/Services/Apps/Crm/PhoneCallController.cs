@@ -39,7 +39,7 @@ namespace Fentevo.Rest.Services.Apps.Crm {
                 }
 
                 int recordsTotal = 0, recordsFiltered = 0;
-                List<PhoneCall> phoneCalls = PhoneCallsRepository.GetPaged(start, length, columns, order, search, ref recordsTotal, ref recordsFiltered);
+                List<PhoneCall> phoneCalls = PhoneCallsRepository.GetPaged(start, length, columns, order, search, out recordsTotal, out recordsFiltered);
 
                 response.sEcho = draw;
                 response.iTotalRecords = recordsTotal;
@@ -154,7 +154,7 @@ namespace Fentevo.Rest.Services.Apps.Crm {
                         if (call.Ongoing) {
                             // only one ongoing call per user
 
-                            if (PhoneCallsRepository.GetForUser(call.UserId, ongoing: true).Where(c => c.Id != call.Id).Count() > 0) {
+                            if (PhoneCallsRepository.GetForUser(call.UserId, ongoingOnly: true).Where(c => c.Id != call.Id).Count() > 0) {
                                 response.Status = -1;
                                 response.Message = "Only one call can be active at a time.";
 
