@@ -2,6 +2,7 @@ using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.DAL;
 using Fentevo.DomainMapper;
+using static Fentevo.Domain.AdminRight;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.Rest.Extensions;
@@ -424,7 +425,7 @@ namespace Fentevo.Rest.Controllers
             UserMenuItem umi = new UserMenuItem();
             umi.Name = "mm_codeks_ta_login";
             umi.Url = "ta/adminuserslogin.html";
-            umi.Type = UserMenuItem.UserMenuItemType.ModuleMenu.ToString();
+            umi.Type = UserMenuItem.UserMenuItemType.core.ToString();
             umi.Disabled = true;
             if (CodeksConfigManager.haveLicense(5, 0)) { umi.Position = pos++; umi.Disabled = false; }
             lumi.Add(umi);
@@ -433,7 +434,7 @@ namespace Fentevo.Rest.Controllers
             umi.Name = "mm_codeks_ac_login";
             umi.Position = pos++;
             umi.Url = "ac/adminuserslogin.html";
-            umi.Type = UserMenuItem.UserMenuItemType.ModuleMenu.ToString();
+            umi.Type = UserMenuItem.UserMenuItemType.core.ToString();
             umi.Disabled = true;
             if (CodeksConfigManager.haveLicense(4, 0)) { umi.Disabled = false;  }
             lumi.Add(umi);
@@ -442,7 +443,7 @@ namespace Fentevo.Rest.Controllers
             umi.Name = "mm_codeks_takit_login";
             umi.Position = pos++;
             umi.Url = "takit/adminuserslogin.html";
-            umi.Type = UserMenuItem.UserMenuItemType.ModuleMenu.ToString();
+            umi.Type = UserMenuItem.UserMenuItemType.core.ToString();
             umi.Disabled = true;
             if (CodeksConfigManager.haveLicense(6, 0)) { umi.Disabled = false; }
             lumi.Add(umi);
@@ -451,7 +452,7 @@ namespace Fentevo.Rest.Controllers
             umi.Name = "mm_user_login";
             umi.Position = pos++;
             umi.Url = "addons/userslogin.html";
-            umi.Type = UserMenuItem.UserMenuItemType.ModuleMenu.ToString();
+            umi.Type = UserMenuItem.UserMenuItemType.core.ToString();
             umi.Disabled = true;
             if (CodeksConfigManager.haveLicense(6, 0) || CodeksConfigManager.haveLicense(5, 0)) { umi.Disabled = false; }
             lumi.Add(umi);
@@ -460,7 +461,7 @@ namespace Fentevo.Rest.Controllers
             umi.Name = "hotel_apartment_kit";
             umi.Position = pos++;
             umi.Url = "apps/hotelkit/hotelkitlogin.html";
-            umi.Type = UserMenuItem.UserMenuItemType.ModuleMenu.ToString();
+            umi.Type = UserMenuItem.UserMenuItemType.core.ToString();
             umi.Disabled = true;
             if (CodeksConfigManager.haveLicense(11, 0)) { umi.Disabled = false; }
             lumi.Add(umi);
@@ -473,7 +474,7 @@ namespace Fentevo.Rest.Controllers
                     umi.Name = jai.Name;
                     umi.Position = pos++;
                     umi.Url = jai.StartUrl;
-                    umi.Type = UserMenuItem.UserMenuItemType.AddonMenu.ToString();
+                    umi.Type = UserMenuItem.UserMenuItemType.addon.ToString();
                     umi.Disabled = true;
                     if (CodeksConfigManager.haveLicense(LicenseFeatures.HAS_FENTEVO_ADDON, jai.AddonNumber))
                     {
@@ -496,7 +497,7 @@ namespace Fentevo.Rest.Controllers
                     umi.Name = jai.Name;
                     umi.Position = pos++;
                     umi.Url = jai.StartUrl;
-                    umi.Type = UserMenuItem.UserMenuItemType.AppMenu.ToString();
+                    umi.Type = UserMenuItem.UserMenuItemType.app.ToString();
                     umi.Disabled = true;
                     if (CodeksConfigManager.haveLicense(LicenseFeatures.HAS_FENTEVO_APP, jai.AppNumber))
                     {
@@ -522,7 +523,7 @@ namespace Fentevo.Rest.Controllers
             umi = new UserMenuItem();
             umi.Name = "mm_time_attendance";
             umi.Url = "/modules/showuserstats/showuserstats.html?is_admin=1";
-            umi.Type = UserMenuItem.UserMenuItemType.ModuleMenu.ToString();
+            umi.Type = UserMenuItem.UserMenuItemType.core.ToString();
             umi.ActionName = MenuActions.Attendance;
             umi.Position = pos++;
             if (CodeksConfigManager.haveLicense(5, 0) && ACL != null && ACL.HasRight(Domain.AdminRight.ObjectTypeEnum.Menu, Domain.AdminRight.ActionsEnum.Read, MenuActions.Attendance.ToString()))
@@ -534,7 +535,7 @@ namespace Fentevo.Rest.Controllers
             umi = new UserMenuItem();
             umi.Name = "mm_monitor";
             umi.Url = "/modules/monitor/ackit_monitor_submenu.html";
-            umi.Type = UserMenuItem.UserMenuItemType.ModuleMenu.ToString();
+            umi.Type = UserMenuItem.UserMenuItemType.core.ToString();
             umi.ActionName = MenuActions.Monitor;
             umi.Position = pos++;
             if (ACL != null && ACL.HasRight(Domain.AdminRight.ObjectTypeEnum.Menu, Domain.AdminRight.ActionsEnum.Read, umi.ActionName.ToString()))
@@ -545,7 +546,7 @@ namespace Fentevo.Rest.Controllers
             UserMenuItem sumi = new UserMenuItem();
             sumi.Name = "ackit_layouts";
             sumi.Url = "/addons/layouts/ackit_layouts.html";
-            sumi.Type = UserMenuItem.UserMenuItemType.AddonMenu.ToString();
+            sumi.Type = UserMenuItem.UserMenuItemType.addon.ToString();
             sumi.ActionName = MenuActions.LayoutsMonitor;
             sumi.Position = pos2++;
             if (CodeksConfigManager.haveLicense(LicenseFeatures.HAS_FENTEVO_ADDON, 5))
@@ -561,7 +562,7 @@ namespace Fentevo.Rest.Controllers
             sumi = new UserMenuItem();
             sumi.Name = "mm_monitor";
             sumi.Url = "/modules/monitor/ackit_monitor.html";
-            sumi.Type = UserMenuItem.UserMenuItemType.ModuleMenu.ToString();
+            sumi.Type = UserMenuItem.UserMenuItemType.core.ToString();
             sumi.ActionName = MenuActions.DeviceStatus;
             sumi.Position = pos2++;
             if (ACL != null && ACL.HasRight(Domain.AdminRight.ObjectTypeEnum.Menu, Domain.AdminRight.ActionsEnum.Read, sumi.ActionName.ToString()))
@@ -573,7 +574,7 @@ namespace Fentevo.Rest.Controllers
             sumi = new UserMenuItem();
             sumi.Name = "mm_presence";
             sumi.Url = "/modules/monitor/ackit_monitor.html";
-            sumi.Type = UserMenuItem.UserMenuItemType.ModuleMenu.ToString();
+            sumi.Type = UserMenuItem.UserMenuItemType.core.ToString();
             sumi.ActionName = MenuActions.PresenceMonitor;
             sumi.Position = pos2++;
             if (ACL != null && ACL.HasRight(Domain.AdminRight.ObjectTypeEnum.Menu, Domain.AdminRight.ActionsEnum.Read, sumi.ActionName.ToString()))
@@ -585,7 +586,7 @@ namespace Fentevo.Rest.Controllers
             sumi = new UserMenuItem();
             sumi.Name = "ackit_sensors";
             sumi.Url = "/modules/sensors/ackit_sensors.html";
-            sumi.Type = UserMenuItem.UserMenuItemType.ModuleMenu.ToString();
+            sumi.Type = UserMenuItem.UserMenuItemType.core.ToString();
             sumi.ActionName = MenuActions.Sensors;
             sumi.Position = pos2++;
             if (ACL != null && ACL.HasRight(Domain.AdminRight.ObjectTypeEnum.Menu, Domain.AdminRight.ActionsEnum.Read, sumi.ActionName.ToString()))
@@ -597,7 +598,7 @@ namespace Fentevo.Rest.Controllers
             sumi = new UserMenuItem();
             sumi.Name = "ac_device_statuses";
             sumi.Url = "/modules/devicestatuses/ackit_device_statuses.html";
-            sumi.Type = UserMenuItem.UserMenuItemType.ModuleMenu.ToString();
+            sumi.Type = UserMenuItem.UserMenuItemType.core.ToString();
             sumi.ActionName = MenuActions.DeviceStatuses;
             sumi.Position = pos2++;
             if (ACL != null && ACL.HasRight(Domain.AdminRight.ObjectTypeEnum.Menu, Domain.AdminRight.ActionsEnum.Read, sumi.ActionName.ToString()))
@@ -610,7 +611,7 @@ namespace Fentevo.Rest.Controllers
             umi = new UserMenuItem();
             umi.Name = "mm_settings";
             umi.Url = "/modules/settings/ackit_settings.html";
-            umi.Type = UserMenuItem.UserMenuItemType.ModuleMenu.ToString();
+            umi.Type = UserMenuItem.UserMenuItemType.core.ToString();
             umi.ActionName = MenuActions.Setting;
             umi.Position = pos++;
             if (ACL != null && ACL.HasRight(Domain.AdminRight.ObjectTypeEnum.Menu, Domain.AdminRight.ActionsEnum.Read, umi.ActionName.ToString()))
@@ -624,7 +625,7 @@ namespace Fentevo.Rest.Controllers
             sumi.ActionName = MenuActions.AdministratorModule;
             sumi.Name = "mm_administrators";
             sumi.Url = "/modules/administrators/ackit_administrators.html";
-            sumi.Type = UserMenuItem.UserMenuItemType.AddonMenu.ToString();
+            sumi.Type = UserMenuItem.UserMenuItemType.addon.ToString();
             sumi.Position = pos2++;
             if (ACL != null && ACL.HasRight(Domain.AdminRight.ObjectTypeEnum.Menu, Domain.AdminRight.ActionsEnum.Read, sumi.ActionName.ToString()))
             {
@@ -635,7 +636,7 @@ namespace Fentevo.Rest.Controllers
             sumi = new UserMenuItem();
             sumi.Name = "mm_calendars";
             sumi.Url = "/modules/calendars/ta_calendars.html";
-            sumi.Type = UserMenuItem.UserMenuItemType.ModuleMenu.ToString();
+            sumi.Type = UserMenuItem.UserMenuItemType.core.ToString();
             sumi.ActionName = MenuActions.CalendarModule;
             sumi.Position = pos2++;
             if (CodeksConfigManager.haveLicense(5, 0))
@@ -650,7 +651,7 @@ namespace Fentevo.Rest.Controllers
             sumi = new UserMenuItem();
             sumi.Name = "mm_statistics";
             sumi.Url = "/modules/statistics/ackit_statistics.html";
-            sumi.Type = UserMenuItem.UserMenuItemType.ModuleMenu.ToString();
+            sumi.Type = UserMenuItem.UserMenuItemType.core.ToString();
             sumi.ActionName = MenuActions.StatisticsModule;
             sumi.Position = pos2++;
             if (CodeksConfigManager.haveLicense(5, 0))
@@ -665,7 +666,7 @@ namespace Fentevo.Rest.Controllers
             sumi = new UserMenuItem();
             sumi.Name = "mm_macros";
             sumi.Url = "/modules/macros/ackit_macros.html";
-            sumi.Type = UserMenuItem.UserMenuItemType.ModuleMenu.ToString();
+            sumi.Type = UserMenuItem.UserMenuItemType.core.ToString();
             sumi.ActionName = MenuActions.MacroModule;
             sumi.Position = pos2++;
             if (ACL != null && ACL.HasRight(Domain.AdminRight.ObjectTypeEnum.Menu, Domain.AdminRight.ActionsEnum.Read, sumi.ActionName.ToString()))
@@ -677,7 +678,7 @@ namespace Fentevo.Rest.Controllers
             sumi = new UserMenuItem();
             sumi.Name = "mm_counters";
             sumi.Url = "/modules/counters/ackit_counters.html";
-            sumi.Type = UserMenuItem.UserMenuItemType.ModuleMenu.ToString();
+            sumi.Type = UserMenuItem.UserMenuItemType.core.ToString();
             sumi.ActionName = MenuActions.CounterModule;
             sumi.Position = pos2++;
             if (ACL != null && ACL.HasRight(Domain.AdminRight.ObjectTypeEnum.Menu, Domain.AdminRight.ActionsEnum.Read, sumi.ActionName.ToString()))
@@ -689,7 +690,7 @@ namespace Fentevo.Rest.Controllers
             sumi = new UserMenuItem();
             sumi.Name = "mm_functions_groups";
             sumi.Url = "/modules/functions_groups/ackit_functions_groups.html";
-            sumi.Type = UserMenuItem.UserMenuItemType.ModuleMenu.ToString();
+            sumi.Type = UserMenuItem.UserMenuItemType.core.ToString();
             sumi.ActionName = MenuActions.FunctionsGroupModule;
             sumi.Position = pos2++;
             if (ACL != null && ACL.HasRight(Domain.AdminRight.ObjectTypeEnum.Menu, Domain.AdminRight.ActionsEnum.Read, sumi.ActionName.ToString()))
@@ -701,7 +702,7 @@ namespace Fentevo.Rest.Controllers
             sumi = new UserMenuItem();
             sumi.Name = "mm_events";
             sumi.Url = "/modules/events/ackit_events.html";
-            sumi.Type = UserMenuItem.UserMenuItemType.ModuleMenu.ToString();
+            sumi.Type = UserMenuItem.UserMenuItemType.core.ToString();
             sumi.ActionName = MenuActions.In_Out_ref;
             sumi.Position = pos2++;
             if (ACL != null && ACL.HasRight(Domain.AdminRight.ObjectTypeEnum.Menu, Domain.AdminRight.ActionsEnum.Read, sumi.ActionName.ToString()))
@@ -713,7 +714,7 @@ namespace Fentevo.Rest.Controllers
             sumi = new UserMenuItem();
             sumi.Name = "application_preferences";
             sumi.Url = "";
-            sumi.Type = UserMenuItem.UserMenuItemType.ModuleMenu.ToString();
+            sumi.Type = UserMenuItem.UserMenuItemType.core.ToString();
             sumi.ActionName = MenuActions.Prefrences;
             sumi.Position = pos2++;
             if (ACL != null && ACL.HasRight(Domain.AdminRight.ObjectTypeEnum.Menu, Domain.AdminRight.ActionsEnum.Read, sumi.ActionName.ToString()))
@@ -725,7 +726,7 @@ namespace Fentevo.Rest.Controllers
             sumi = new UserMenuItem();
             sumi.Name = "mm_holidays";
             sumi.Url = "/modules/holidays/takit_holidays.html";
-            sumi.Type = UserMenuItem.UserMenuItemType.ModuleMenu.ToString();
+            sumi.Type = UserMenuItem.UserMenuItemType.core.ToString();
             sumi.ActionName = MenuActions.HolidaysModule;
             sumi.Position = pos2++;
             if (ACL != null && ACL.HasRight(Domain.AdminRight.ObjectTypeEnum.Menu, Domain.AdminRight.ActionsEnum.Read, sumi.ActionName.ToString()))
@@ -737,7 +738,7 @@ namespace Fentevo.Rest.Controllers
             sumi = new UserMenuItem();
             sumi.Name = "takit_company_organization";
             sumi.Url = "/modules/departments/takit_company_organization.html";
-            sumi.Type = UserMenuItem.UserMenuItemType.ModuleMenu.ToString();
+            sumi.Type = UserMenuItem.UserMenuItemType.core.ToString();
             sumi.ActionName = MenuActions.DepartmentModule;
             sumi.Position = pos2++;
             if (ACL != null && ACL.HasRight(Domain.AdminRight.ObjectTypeEnum.Menu, Domain.AdminRight.ActionsEnum.Read, sumi.ActionName.ToString()))
@@ -750,7 +751,7 @@ namespace Fentevo.Rest.Controllers
             umi = new UserMenuItem();
             umi.Name = "mm_reports";
             umi.Url = "/modules/reports/ackit_reports.html";
-            umi.Type = UserMenuItem.UserMenuItemType.ModuleMenu.ToString();
+            umi.Type = UserMenuItem.UserMenuItemType.core.ToString();
             umi.ActionName = MenuActions.ReportModule;
             umi.Position = pos++;
             if (ACL != null && ACL.HasRight(Domain.AdminRight.ObjectTypeEnum.Menu, Domain.AdminRight.ActionsEnum.Read, umi.ActionName.ToString()))
@@ -762,7 +763,7 @@ namespace Fentevo.Rest.Controllers
             umi = new UserMenuItem();
             umi.Name = "ac_administrator_dashboard";
             umi.Url = "/modules/admindashboard/ackit_admindashboard.html";
-            umi.Type = UserMenuItem.UserMenuItemType.ModuleMenu.ToString();
+            umi.Type = UserMenuItem.UserMenuItemType.core.ToString();
             umi.ActionName = MenuActions.AcAdminDashboard;
             umi.Position = pos++;
             if (ACL != null && ACL.HasRight(Domain.AdminRight.ObjectTypeEnum.Menu, Domain.AdminRight.ActionsEnum.Read, umi.ActionName.ToString()))
@@ -785,7 +786,7 @@ namespace Fentevo.Rest.Controllers
             umi = new UserMenuItem();
             umi.Name = "codeks_user_client_logout";
             umi.Url = "";
-            umi.Type = UserMenuItem.UserMenuItemType.ModuleMenu.ToString();
+            umi.Type = UserMenuItem.UserMenuItemType.core.ToString();
             umi.Position = pos++;
             if (ACL != null && ACL.HasRight(Domain.AdminRight.ObjectTypeEnum.Menu, Domain.AdminRight.ActionsEnum.Read, umi.ActionName.ToString()))
             {
@@ -796,7 +797,7 @@ namespace Fentevo.Rest.Controllers
             umi = new UserMenuItem();
             umi.Name = "mm_hardware";
             umi.Url = "/modules/hardware/takit_hardware.html";
-            umi.Type = UserMenuItem.UserMenuItemType.ModuleMenu.ToString();
+            umi.Type = UserMenuItem.UserMenuItemType.core.ToString();
             umi.ActionName = MenuActions.HardwareModule;
             umi.Position = pos++;
             if (ACL != null && ACL.HasRight(Domain.AdminRight.ObjectTypeEnum.Menu, Domain.AdminRight.ActionsEnum.Read, umi.ActionName.ToString()))
@@ -808,7 +809,7 @@ namespace Fentevo.Rest.Controllers
             umi = new UserMenuItem();
             umi.Name = "mm_timetables";
             umi.Url = "/modules/timetables/takit_timetables.html";
-            umi.Type = UserMenuItem.UserMenuItemType.ModuleMenu.ToString();
+            umi.Type = UserMenuItem.UserMenuItemType.core.ToString();
             umi.ActionName = MenuActions.TimeTableModule;
             umi.Position = pos++;
             if (ACL != null && ACL.HasRight(Domain.AdminRight.ObjectTypeEnum.Menu, Domain.AdminRight.ActionsEnum.Read, umi.ActionName.ToString()))
@@ -820,7 +821,7 @@ namespace Fentevo.Rest.Controllers
             umi = new UserMenuItem();
             umi.Name = "takit_users";
             umi.Url = "/modules/users/takit_users.html";
-            umi.Type = UserMenuItem.UserMenuItemType.ModuleMenu.ToString();
+            umi.Type = UserMenuItem.UserMenuItemType.core.ToString();
             umi.ActionName = MenuActions.UserModule;
             umi.Position = pos++;
             if (ACL != null && ACL.HasRight(Domain.AdminRight.ObjectTypeEnum.Menu, Domain.AdminRight.ActionsEnum.Read, umi.ActionName.ToString()))
@@ -839,7 +840,7 @@ namespace Fentevo.Rest.Controllers
             umi = new UserMenuItem();
             umi.Name = "mm_groups";
             umi.Url = "/modules/groups/takit_groups.html";
-            umi.Type = UserMenuItem.UserMenuItemType.ModuleMenu.ToString();
+            umi.Type = UserMenuItem.UserMenuItemType.core.ToString();
             umi.ActionName = MenuActions.GroupModule;
             umi.Position = pos++;
             if (ACL != null && ACL.HasRight(Domain.AdminRight.ObjectTypeEnum.Menu, Domain.AdminRight.ActionsEnum.Read, umi.ActionName.ToString()))
@@ -851,7 +852,7 @@ namespace Fentevo.Rest.Controllers
             umi = new UserMenuItem();
             umi.Name = "mm_send_tables";
             umi.Url = "/modules/send_tables/ackit_send_tables.html";
-            umi.Type = UserMenuItem.UserMenuItemType.ModuleMenu.ToString();
+            umi.Type = UserMenuItem.UserMenuItemType.core.ToString();
             umi.ActionName = MenuActions.SendTablesModule;
             umi.Position = pos++;
             if (ACL != null && ACL.HasRight(Domain.AdminRight.ObjectTypeEnum.Menu, Domain.AdminRight.ActionsEnum.Read, umi.ActionName.ToString()))
@@ -863,7 +864,7 @@ namespace Fentevo.Rest.Controllers
             umi = new UserMenuItem();
             umi.Name = "Lunch";
             umi.Url = "";
-            umi.Type = UserMenuItem.UserMenuItemType.AppMenu.ToString();
+            umi.Type = UserMenuItem.UserMenuItemType.app.ToString();
             umi.ActionName = MenuActions.LunchKit;
             umi.Position = pos++;
             if (CodeksConfigManager.haveLicense(LicenseFeatures.HAS_FENTEVO_APP, 5) && ACL != null && ACL.HasRight(Domain.AdminRight.ObjectTypeEnum.Menu, Domain.AdminRight.ActionsEnum.Read, umi.ActionName.ToString()))
@@ -875,7 +876,7 @@ namespace Fentevo.Rest.Controllers
             umi = new UserMenuItem();
             umi.Name = "am_fd_main";
             umi.Url = "";
-            umi.Type = UserMenuItem.UserMenuItemType.AddonMenu.ToString();
+            umi.Type = UserMenuItem.UserMenuItemType.addon.ToString();
             umi.ActionName = MenuActions.FollowingDoorsModule;
             umi.Position = pos++;
             if (CodeksConfigManager.haveLicense(LicenseFeatures.HAS_FENTEVO_ADDON, 4) && ACL != null && ACL.HasRight(Domain.AdminRight.ObjectTypeEnum.Menu, Domain.AdminRight.ActionsEnum.Read, umi.ActionName.ToString()))
@@ -887,7 +888,7 @@ namespace Fentevo.Rest.Controllers
             umi = new UserMenuItem();
             umi.Name = "mm_screen_keypad_editor";
             umi.Url = "";
-            umi.Type = UserMenuItem.UserMenuItemType.AppMenu.ToString();
+            umi.Type = UserMenuItem.UserMenuItemType.app.ToString();
             umi.ActionName = MenuActions.AppScreenEditor;
             umi.Position = pos++;
             if (CodeksConfigManager.haveLicense(LicenseFeatures.HAS_FENTEVO_APP, 2) && ACL != null && ACL.HasRight(Domain.AdminRight.ObjectTypeEnum.Menu, Domain.AdminRight.ActionsEnum.Read, umi.ActionName.ToString()))
@@ -899,7 +900,7 @@ namespace Fentevo.Rest.Controllers
             umi = new UserMenuItem();
             umi.Name = "hw_electronic_purse";
             umi.Url = "";
-            umi.Type = UserMenuItem.UserMenuItemType.AppMenu.ToString();
+            umi.Type = UserMenuItem.UserMenuItemType.app.ToString();
             umi.ActionName = MenuActions.AppElectronicPurse;
             umi.Position = pos++;
             if (CodeksConfigManager.haveLicense(LicenseFeatures.HAS_FENTEVO_APP, 3) && ACL != null && ACL.HasRight(Domain.AdminRight.ObjectTypeEnum.Menu, Domain.AdminRight.ActionsEnum.Read, umi.ActionName.ToString()))
@@ -914,7 +915,7 @@ namespace Fentevo.Rest.Controllers
                 umi = new UserMenuItem();
                 umi.Name = "ta_ZENDENIAExport";
                 umi.Url = "";
-                umi.Type = UserMenuItem.UserMenuItemType.AddonMenu.ToString();
+                umi.Type = UserMenuItem.UserMenuItemType.addon.ToString();
                 umi.ActionName = MenuActions.AddonZENDENIAExport;
                 if (ACL != null && ACL.HasAnyRight(MenuActions.AddonZENDENIAExport))
                 {

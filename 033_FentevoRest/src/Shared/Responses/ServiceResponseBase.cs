@@ -48,6 +48,11 @@ namespace Fentevo.Rest.Shared.Responses
 
 		public const int ArgumentOutOfRange = -6;
 
+		//Login and two-factor authentication: a failed step, and a code or request that does not match
+		public const int ReturnCodeError = -2;
+
+		public const int ReturnCodeAuthenticationError = -5;
+
 
 		/// <summary>
 		/// A new response starts as success with Translated true, so a handler that sets no status
