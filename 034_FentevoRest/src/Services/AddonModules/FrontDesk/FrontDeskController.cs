@@ -338,7 +338,7 @@ namespace Fentevo.Rest.Services.AddonModules.FrontDesk
                 int iTotalRecords = 0;
                 Fentevo.Domain.ActiveVisitor[] data;
 
-                AddonFrontDeskRepository.FindActiveVisitors(displayStart, displayLength, sortingColumns, search, isRegex, parsedParameters, out data, out iTotalRecords);
+                AddonFrontDeskRepository.FindActiveVisitors(displayStart, displayLength, sortingColumns, search, isRegex, parsedParameters, out data, ref iTotalRecords);
                 SaveTraceMessage(ServiceIds.FrontDesk_PagedGetActiveVisitors, FentevoLib.Definitions.TraceAction.View, typeof(Visitor));
 
 
@@ -880,7 +880,7 @@ namespace Fentevo.Rest.Services.AddonModules.FrontDesk
                 }
 
                 HotelReservation hr = HotelReservationRepository.GetHotelReservationById(VisitorAnnounce.Id);
-                if (sessionData.User.Id != hr.RequestedBy && !UsersRepository.GetUsersForDepartmentManager(sessionData.User.Id).Any(u => u.Id == VisitorAnnounce.ForUserId))
+                if (sessionData.User.Id != hr.RequestedBy && !UsersRepository.GetUsersForDepartmentManager(sessionData.User.Id, false, AdminRight.ObjectTypeEnum.FrontDeskNew).Any(u => u.Id == VisitorAnnounce.ForUserId))
                 {
                     response.Status = (int)ServiceResponseStatus.InsufficientRights;
                     response.Message = "User is not department manager.";
@@ -1016,7 +1016,7 @@ namespace Fentevo.Rest.Services.AddonModules.FrontDesk
                 {
                     case ReservationStatus.Denied:
                     case ReservationStatus.Confirmed:
-                        if (hr.ForUserId != sessionData.User.Id && !UsersRepository.GetUsersForDepartmentManager(sessionData.User.Id).Any(u => u.Id == hr.ForUserId) || hr.ForUserId == sessionData.User.Id && !sessionData.User.FDProccessOwnVisitorAnnounces)
+                        if (hr.ForUserId != sessionData.User.Id && !UsersRepository.GetUsersForDepartmentManager(sessionData.User.Id, false, AdminRight.ObjectTypeEnum.FrontDeskNew).Any(u => u.Id == hr.ForUserId) || hr.ForUserId == sessionData.User.Id && !sessionData.User.FDProccessOwnVisitorAnnounces)
                         {
                             response.Status = (int)ServiceResponseStatus.InsufficientRights;
                             response.Message = "User is not department manager.";
@@ -1513,10 +1513,10 @@ namespace Fentevo.Rest.Services.AddonModules.FrontDesk
                 List<User> users = UsersRepository.GetUsersForDepartmentManager(this.sessionData.User.Id, false, AdminRight.ObjectTypeEnum.DepartmentFrontDesk);
                 departmentIds = users.Select(au => au.DepartmentId).Distinct<int>().ToList<int>();
                 Fentevo.Domain.MinimalUser[] data;
-                int iTotalRecords;
+                int iTotalRecords = 0;
                 Dictionary<string, string> parsedParameters = JUtils.SplitStringParameter(parameters);
                 parsedParameters.Add("iColumns", columns.ToString());
-                AddonFrontDeskRepository.GetAccompanyingUsers(displayStart, displayLength, sortingColumns, search, isRegex, departmentIds, parsedParameters, out data, out iTotalRecords);
+                AddonFrontDeskRepository.GetAccompanyingUsers(displayStart, displayLength, sortingColumns, search, isRegex, departmentIds, parsedParameters, out data, ref iTotalRecords);
                 response.aaData = data;
                 response.iTotalDisplayRecords = iTotalRecords;
                 response.iTotalRecords = iTotalRecords;
@@ -1741,7 +1741,7 @@ namespace Fentevo.Rest.Services.AddonModules.FrontDesk
             if (accGroup.Type != AccessCollectionType.Visitor)
                 return response.SetMessageArgumentOutOfRange((int)ServiceResponseStatus.ArgumentOutOfRange, "Type", accGroup.Type);
 
-            Access badAccess;
+            Domain.Access badAccess;
 
             if (!CheckAccessGroupRights(groupId, revisionDate, out badAccess))
                 return response.SetMessageInsufficientRights((int)ServiceResponseStatus.InsufficientRights, AdminRight.ObjectTypeEnum.Place.ToString(), AdminRight.ActionsEnum.Read.ToString(), badAccess.Place.ToString());
