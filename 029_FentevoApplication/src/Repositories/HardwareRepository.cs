@@ -603,7 +603,7 @@ namespace Fentevo.Application.Repositories
 		/// keywords and values are parallel lists. values must hold at least keywords.Count
 		/// entries.
 		/// </summary>
-		public static bool UpdateCommunicationParameters(int commId, List<string> keywords, List<string> values, bool replace)
+		public static bool UpdateCommunicationParameters(int commId, List<string> keywords, List<string> values, bool replace = false)
 		{
 			List<CommunicationParameter> parameters = GetCommunicationParameters(commId);
 

@@ -27,6 +27,8 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using System.Xml;
+using PelmeRia.Controllers.V9;
+using Controller = Fentevo.Domain.Controller;
 
 namespace Fentevo.Rest.Services.Hardware
 {
@@ -1235,7 +1237,7 @@ namespace Fentevo.Rest.Services.Hardware
                         else
                         {
                             string key = null;
-                            response.CustomV9CommunicationKey = HardwareManager.Instance.GetBase64EncryptedCommunicationKey(request.PublicKeyXml, ref key);
+                            response.CustomV9CommunicationKey = HardwareManager.Instance.GetBase64EncryptedCommunicationKey(request.PublicKeyXml, out key);
                             response.EncryptionKey = key;
                         }
                     }
@@ -1557,7 +1559,7 @@ namespace Fentevo.Rest.Services.Hardware
                     {
                         byte[] cryptString = Encoding.ASCII.GetBytes("AES_KEY_PLACEHOLDER_0123456789AB");
                         byte[] initVector = Encoding.ASCII.GetBytes("IV_PLACEHOLDER__");
-                        byte[] encryptedImage = Utils.Crypto.JEncryptAES(fingerOperation.Template.TemplateImage, cryptString, initVector);
+                        byte[] encryptedImage = FentevoLib.Utils.Crypto.JEncryptAES(fingerOperation.Template.TemplateImage, cryptString, initVector);
                         template.Validator = Convert.ToBase64String(encryptedImage);
                     }
                 }

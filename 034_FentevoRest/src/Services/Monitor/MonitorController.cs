@@ -25,6 +25,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Controller = Fentevo.Domain.Controller;
 
 namespace Fentevo.Rest.Services.Monitor
 {

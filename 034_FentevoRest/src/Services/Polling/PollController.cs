@@ -10,6 +10,7 @@ using Microsoft.AspNetCore.Mvc;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Controller = Fentevo.Domain.Controller;
 
 namespace Fentevo.Rest.Services.Polling
 {

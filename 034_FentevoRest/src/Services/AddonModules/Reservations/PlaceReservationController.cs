@@ -24,6 +24,7 @@ using Fentevo.FentevoLib.Logger;
 
 namespace Fentevo.Rest.Services.AddonModules.Reservations
 {
+    using Access = Fentevo.Domain.Access;
     [ApiController]
     [Route("json/[action]")]
     public class PlaceReservationController : FentevoWebApiControllerBase

@@ -38,8 +38,10 @@ using System.Text.Json;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
 using static LanneNex.JSDKBase;
+using Controller = Fentevo.Domain.Controller;
 
 namespace Fentevo.Rest.Services.Apps.Hotel {
+    using Access = Fentevo.Domain.Access;
 	[ApiController]
 	public class HotelController:FentevoWebApiControllerBase {
 		public HotelController(IHttpContextAccessor httpContextAccessor) : base(typeof(HotelController), httpContextAccessor) {

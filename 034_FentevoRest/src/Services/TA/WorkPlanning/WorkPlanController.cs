@@ -86,7 +86,7 @@ namespace Fentevo.Rest.Services.TA.WorkPlanning
                     return response;
                 }
 
-                string tempFile = Utils.JDirectory.SafePathCombine(CodeksConfigManager.TempDirectory, request.TemplateFile);
+                string tempFile = FentevoLib.Utils.JDirectory.SafePathCombine(CodeksConfigManager.TempDirectory, request.TemplateFile);
                 if (!File.Exists(tempFile))
                 {
                     response.Message = "Template file not found";
@@ -155,7 +155,7 @@ namespace Fentevo.Rest.Services.TA.WorkPlanning
                 bool hasFile = false;
                 if (string.IsNullOrEmpty(request.TemplateFile) == false)
                 {
-                    tempFile = Utils.JDirectory.SafePathCombine(CodeksConfigManager.TempDirectory, request.TemplateFile);
+                    tempFile = FentevoLib.Utils.JDirectory.SafePathCombine(CodeksConfigManager.TempDirectory, request.TemplateFile);
                     if (!File.Exists(tempFile))
                     {
                         response.Message = "Template file not found";
