@@ -109,7 +109,9 @@ namespace Fentevo.Domain
 							ViewArchive = 80,
 							WRITE = Write,
 							write = Write,
-};
+                        // used by the REST controllers (034)
+                        AE_Show = Read, AE_Edit = Write, developer = 81
+                        };
 
 		public enum ObjectTypeEnum { Place, Communication,Controller,Menu,User,AccessesCollection,Holiday, Macro, FuncGroup, 
 						  Type, Department, Worktime, AbsenceThirdAddressee, PermitThirdAddressee,AbsenceReceive,PermitReceive,AbsenceProcess,PermitProcess,AbsenceRequest,PermitRequest,AbsenceRequestNotification,PermitRequestNotification,
@@ -298,7 +300,21 @@ namespace Fentevo.Domain
                         UserTimeAttendance = 235,
                         UserYearDataPart = 236,
                         WorkplaceReservation = 237,
-};
+                        // used by the REST controllers (034)
+                        TAPERMITENTERY = PermitRequest, TAPERMITREQUEST_USER = PermitRequestNotification, TAPERMITREQUEST_MANAGER = PermitThirdAddressee,
+                        TAPERMITSTATUS = PermitProcessNotification, TAPERMITPENDING = PermitProcess,
+                        TA_PRESENCE_ANNOUNCES_NOTIFY_PROCESSED = PresenceAnnounceProcessNotification, TA_PRESENCE_ANNOUNCES_NOTIFY_ANNOUNCED = PresenceAnnounceRequestNotification,
+                        TA_PRESENCE_ANNOUNCES_THIRD_ADDRESSEE = PresenceAnnounceThirdAddresee, TA_PRESENCE_ANNOUNCES_RESPONSIBLE = PresenceAnnounceProcess, TA_DEPARTMENT_WORKTIMES = PresenceAnnounceRequest,
+                        LunchOrders = LunchEditUserSelectedMeals, LunchChanges = LunchViewUserSelectedMeals, WorkSchedulePlace = FlexibleWorkingHoursLocation,
+                        OTE_UserAttendance_ViewOthers = Worktime, OTE_UserAttendanceList = Worktime, otkUserWorkTime = Worktime, otkWorkTimeApproval = WorktimeApprove,
+                        OTE_LeaveAnnouncesApproverApproveRejectDelegated = AbsenceProcess, OTE_LeaveAnnouncesApprover = AbsenceReceive, OTE_LeaveAnnouncesAnnounceForOthers = AbsenceRequest,
+                        OTE_LeaveAnnouncesApproverOrParent = AbsenceRequestNotification, OTE_LeaveAnnounceApproversOrParent = AbsenceProcessNotification,
+                        OTE_LeaveAnnouncesThirdAddressee = AbsenceThirdAddressee, OTE_LeaveAnnouncesReplacement = AbsenceReplacement, OTE_LeaveAnnouncesMiddleAddressee = AbsenceMiddleAddressee,
+                        OTE_PresenceAnnounceExtendedWithSuite = PresenceAnnounceRequest, OTE_PermitsSelfGenerating = PermitRequest, OTE_OvertimeAnnouncesSelfGenerating = OvertimeAnnounceAssign,
+                        OTE_TACorrectionSelfGenerating = TaCorrectionRequest, OTE_EBolSelfGenerating = ViewEBolDocuments,
+                        TaParameterDefine = TaCorrectionRequestNotification, TaCorrectionManagement = TaCorrectionProcess, TaCorrectionNotification = TaCorrectionProcessNotification,
+                        otkTSAttributeList = 238, ActivityConfiguration = 239
+                        };
 
 
 		
@@ -555,7 +571,12 @@ namespace Fentevo.Domain
 					     Worktime = 262,
 					     ZENDENIA_EXPORT = 263,
 					     ZENDENIAImport = 264,
-};
+                        // used by the REST controllers (034)
+                        AcAdminDashboard = 265, AddonZENDENIAExport, AdministratorModule, AppElectronicPurse, AppScreenEditor, Attendance, CalendarModule, CounterModule,
+                        DepartmentModule, DeviceStatus, EBol, FollowingDoorsModule, FunctionsGroupModule, GroupModule, HWProtocolCard, HardwareModule, HolidaysModule,
+                        In_Out_ref, LayoutsMonitor, LunchKit, MacroModule, PersonalDetails, Prefrences, ReportModule, SendTablesModule, Setting, StatisticsModule,
+                        TimeTableModule, UserModule, WorkSchedule
+                        };
 
 
 		/// <summary>

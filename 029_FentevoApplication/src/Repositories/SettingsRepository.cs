@@ -35,6 +35,20 @@ namespace Fentevo.Application.Repositories
     public class SettingsRepository
     {
         /// <summary>
+        /// Keys of the mail settings, read by their names (SettingsEnum.X.ToString()).
+        /// </summary>
+        public enum SettingsEnum
+        {
+            mail_name,
+            mail_sender,
+            mail_do_not_send_links,
+            mail_include_ics_calendar_attachement,
+            mail_ics_notify_pending_announcements,
+            mail_ics_use_method_request_for_changes,
+            mail_send_on_approval_or_rejection,
+        }
+
+        /// <summary>
         /// Members are stored by number in comma-separated lists and select values, so they must
         /// not be reordered or have new members inserted. For example, "1,2,3" means Lastname,
         /// Firstname, Department.

@@ -760,14 +760,14 @@ namespace Fentevo.Rest.Services.AddonModules.Permits {
                 if (includeIcs) {
                     MailResource icsAttachement = CreateIcsAttachment(permit, user, icsSummary, icsUrl, icsDescription.ToString(), icsDescriptionString);
                     var ics = new List<MailResource>() { icsAttachement };
-                    MailManager.Send(recipients: recipientGroup.Select(u => u.Email),
+                    MailManager.Send(fromName: null, to: recipientGroup.Select(u => u.Email),
                                      subject: emailSubject,
                                      body: emailMessage.ToString(),
                                      isHtml: true,
-                                     attachments: ics);
+                                     mailResources: ics);
                 }
                 else {
-                    MailManager.Send(recipients: recipientGroup.Select(u => u.Email),
+                    MailManager.Send(fromName: null, to: recipientGroup.Select(u => u.Email),
                                      subject: emailSubject,
                                      body: emailMessage.ToString(),
                                      isHtml: true);
