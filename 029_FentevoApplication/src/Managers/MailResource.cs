@@ -39,7 +39,7 @@ namespace Fentevo.Application.Managers
 			ContentStream			= contentStream;
 		}
 
-		public MailResource(string fileName, string contentId, ContentType contentType, byte[] contentBytes, bool linked, bool inline) : this(fileName, contentId, contentType, linked, inline)
+		public MailResource(string fileName, string contentId, ContentType contentType, byte[] contentBytes, bool linked = false, bool inline = false) : this(fileName, contentId, contentType, linked, inline)
 		{
 			ContentBytes			= contentBytes;
 		}

@@ -18,7 +18,7 @@ namespace Fentevo.Application.Repositories.Lunch
         /// Applies one change for a single day, where chosenLunch is a menu ID. Users who already
         /// have meals for this place and interval get them updated; the others get a new record.
         /// </summary>
-        public static void ChangeUserLunch(DateTime date, Place p, Interval i, int identifier, List<int> identifierIDs, int chosenLunch, int type)
+        public static void ChangeUserLunch(DateTime date, Place p, Interval i, int identifier, List<int> identifierIDs, int chosenLunch = 0, int type = 0)
         {
             List<int> userIds = new List<int>();
             if (identifier > 0)

@@ -126,7 +126,7 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                     addonTAUserStatsResponse.UserAttendanceData = TAUtils.GetUserAttendanceData(user, request.DateFrom, request.DateTo, false, tAWorktimesNavigator);
                     addonTAUserStatsResponse.UserAttendanceData.User = user.Clone();
                     addonTAUserStatsResponse.UserAttendanceData.User.AccessGroupsList = AccessGroupsRepository.GetAccessCollectionsByUserId(user.Id, request.DateFrom).FindAll((AccessesCollection g) => g.Type == AccessCollectionType.AccessList);
-                    addonTAUserStatsResponse.AverageWorkObligation = tAWorktimesNavigator.GetLeaveDayHours(0, request.DateFrom);
+                    addonTAUserStatsResponse.AverageWorkObligation = tAWorktimesNavigator.GetLeaveDayHours(0, request.DateFrom, null);
                 }
                 List<MonthlyStatisticSum> list = MonthlyStatisticSumRepository.FindAllHourFundsForUser(user.Id, request.DateFrom.Year, request.DateFrom.Month);
                 addonTAUserStatsResponse.UserAttendanceData.HourFundSums = list.Select((MonthlyStatisticSum mss) => new UserHourFundSum
@@ -141,8 +141,8 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                 }).ToList();
                 addonTAUserStatsResponse.WorktimeUserNotes = WorktimeUserNoteRepository.GetUserNotes(request.ForUserId, request.DateFrom, request.DateTo);
                 addonTAUserStatsResponse.WorktimeUserNotes.AddRange(WorktimeUserNoteRepository.GetUserNotesForType(request.ForUserId, new DateTime(request.DateFrom.Year, 1, 1), DateTime.MinValue, UserDocumentTitle.UserDocumentTitleCompensation));
-                addonTAUserStatsResponse.AutomaticStatistics = AutomaticStatisticsRepository.GetAutomaticStatisticsForUser(request.ForUserId, request.DateFrom, request.DateTo, useCache: true);
-                addonTAUserStatsResponse.IsComparativeSummary = tAWorktimesNavigator.GetWorktimes(request.DateFrom, request.DateTo, WorktimesRecordType.WorktimeNULL).Select((Worktime w) => tAWorktimesNavigator.GetTimetable(w.EventInPlaceId, w.startDay)).Any((Timetable t) => t.ComparativeTimetableId > 0);
+                addonTAUserStatsResponse.AutomaticStatistics = AutomaticStatisticsRepository.GetAutomaticStatisticsForUser(request.ForUserId, request.DateFrom, request.DateTo, false);
+                addonTAUserStatsResponse.IsComparativeSummary = tAWorktimesNavigator.GetWorktimes(request.DateFrom, request.DateTo, WorktimesRecordType.WorktimeNULL).Select((Worktime w) => tAWorktimesNavigator.GetTimetable(w.EventInPlaceId, w.startDay, null)).Any((Timetable t) => t.ComparativeTimetableId > 0);
                 if (CodeksConfigManager.haveLicense(7, 6))
                 {
                     addonTAUserStatsResponse.ShiftSchedules = tAWorktimesNavigator.GetIndividualShiftSchedules(request.DateFrom, request.DateTo);
@@ -341,7 +341,7 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                 }
                 if (!TAUtils.CheckAbsence(request.ForUserId, request.StatisticId, request.DateFrom, request.DateTo, dateTime))
                 {
-                    result.SetMessage(-14, "am_invalid_usage_of_days", translate: false);
+                    result.SetMessage(-14, "am_invalid_usage_of_days", translated: false);
                     return result;
                 }
                 AnnounceStatus status = AnnounceStatus.Requested;
@@ -493,7 +493,7 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                                         CheckMonthLocking = true,
                                         StartDay = leaveAnnounce.DateFrom,
                                         EndDay = leaveAnnounce.DateTo,
-                                        WorktimesNavigator = new TAWorktimesNavigator(leaveAnnounce.UserId, leaveAnnounce.DateFrom, leaveAnnounce.DateTo, usePrecalculatedSum: true, checkTaStartDate: true)
+                                        WorktimesNavigator = new TAWorktimesNavigator(leaveAnnounce.UserId, leaveAnnounce.DateFrom, leaveAnnounce.DateTo)
                                     };
                                     TAUtils.Recompute(recomputeInputInfo);
                                     deletedDays = recomputeInputInfo.DeletedDays;
@@ -703,10 +703,10 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                                                          }).ToList();
                 List<int> list = addonTAUserStatsResponse.MinimalUsers.Select((MinimalUser u) => u.Id).ToList();
                 addonTAUserStatsResponse.LeaveUsers = TADailySumRepository.GetLeaveUsers(sessionData.User.Id, ObjectTypeEnum.OTE_UserAttendanceList, today);
-                addonTAUserStatsResponse.Permits = PermitsRepository.GetPermitInfos(list, request.DateFrom, request.DateTo, onlyPermits: true, useServerTime: false);
-                addonTAUserStatsResponse.OvertimeAnnounces = OvertimeAnnouncesRepository.GetOvertimeAnnounceInfos(list, request.DateFrom, request.DateTo, onlyPermits: true, useServerTime: false);
-                addonTAUserStatsResponse.LeaveAnnounces = LeaveAnnouncesRepository.GetLeaveAnnounceInfos(list, request.DateFrom, request.DateTo, onlyPermits: true, useServerTime: false);
-                addonTAUserStatsResponse.PresenceAnnounces = PresenceAnnounceRepository.GetPresenceAnnounceInfos(list, request.DateFrom, request.DateTo, onlyPermits: true, useServerTime: false);
+                addonTAUserStatsResponse.Permits = PermitsRepository.GetPermitInfos(list, request.DateFrom, request.DateTo, includePending: false, includeIgnored: false);
+                addonTAUserStatsResponse.OvertimeAnnounces = OvertimeAnnouncesRepository.GetOvertimeAnnounceInfos(list, request.DateFrom, request.DateTo, includePending: false, includeIgnored: false);
+                addonTAUserStatsResponse.LeaveAnnounces = LeaveAnnouncesRepository.GetLeaveAnnounceInfos(list, request.DateFrom, request.DateTo, includePending: false, includeIgnored: false);
+                addonTAUserStatsResponse.PresenceAnnounces = PresenceAnnounceRepository.GetPresenceAnnounceInfos(list, request.DateFrom, request.DateTo, includePending: false, includeIgnored: false);
                 addonTAUserStatsResponse.WorkIntervals = WorktimesRepository.GetAbsenceDays(list, request.DateFrom, request.DateTo);
                 addonTAUserStatsResponse.Holidays = HolidayRepository.GetForUser(sessionData.User.Id, today).FindAll((Holiday h) => h.IsValid(request.DateFrom, request.DateTo));
                 addonTAUserStatsResponse.Statistics = StatisticsRepository.GetAll().FindAll((Statistic s) => s.isAbsent || s.IsPresenceAnnounce || s.Alias == StatAliasType.IntervalCodeTypeAbsence || s.Alias == StatAliasType.IntervalCodeTypePresence || s.Alias == StatAliasType.IntervalCodeTypeSickAbsence);
@@ -835,10 +835,10 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                         }
                         if (request.action == AnnounceStatus.Approved && !TAUtils.CheckAbsence(leaveAnnounce.UserId, leaveAnnounce.StatisticId, leaveAnnounce.DateFrom, leaveAnnounce.DateTo, tAWorktimesNavigator.Now))
                         {
-                            addonLeaveAnnounceResponse.SetMessage(-14, "am_invalid_usage_of_days", translate: false);
+                            addonLeaveAnnounceResponse.SetMessage(-14, "am_invalid_usage_of_days", translated: false);
                             return addonLeaveAnnounceResponse;
                         }
-                        if ((sessionData.User.Id == leaveAnnounce.UserId && !session.User.ProcessOwnAbsences) || (sessionData.User.Id != leaveAnnounce.UserId && sessionData.User.Id != leaveAnnounce.MiddleAddresseeId && sessionData.User.Id != leaveAnnounce.ThirdAddresseeId && !UsersRepository.GetUsersForDepartmentManager(session.User.Id, onlySubordinates: false, ObjectTypeEnum.OTE_LeaveAnnouncesApprover).Any((User u) => u.Id == leaveAnnounce.UserId)))
+                        if ((sessionData.User.Id == leaveAnnounce.UserId && !session.User.ProcessOwnAbsences) || (sessionData.User.Id != leaveAnnounce.UserId && sessionData.User.Id != leaveAnnounce.MiddleAddresseeId && sessionData.User.Id != leaveAnnounce.ThirdAddresseeId && !UsersRepository.GetUsersForDepartmentManager(session.User.Id, addManager: false, ObjectTypeEnum.OTE_LeaveAnnouncesApprover).Any((User u) => u.Id == leaveAnnounce.UserId)))
                         {
                             addonLeaveAnnounceResponse.Status = -2;
                             addonLeaveAnnounceResponse.Message = "User is not department manager.";
@@ -1178,7 +1178,7 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                     MailResource calendarMailResource = CreateIcsAttachment(leaveAnnounce, text3, empty, stringBuilder2.ToString(), icsDescription);
                     List<MailResource> a = new List<MailResource> { calendarMailResource };
                     MailManager.Send(null, from u in grouping
-                                           select u.Email, text2, stringBuilder.ToString(), isBodyHtml: true, a);
+                                           select u.Email, text2, stringBuilder.ToString(), isHtml: true, a);
                 }
                 else
                 {
@@ -1298,7 +1298,7 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                 Charset = Encoding.UTF8.WebName
             };
             contentType.Parameters.Add("method", text);
-            return new MailResource("calendar.ics", null, contentType, content);
+            return new MailResource("calendar.ics", null, contentType, content, false, false);
         }
     }
 }

@@ -5,7 +5,6 @@ using Fentevo.Domain;
 using static Fentevo.Domain.AdminRight;
 using Fentevo.Domain.HardwareEvents;
 using Fentevo.Domain.TA;
-using Fentevo.Domain.Timetable;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.ExtentionMethods;
 using Fentevo.FentevoLib.Logger;
