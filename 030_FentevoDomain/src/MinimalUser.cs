@@ -121,6 +121,17 @@ namespace Fentevo.Domain
         /// <summary>
         /// Names start empty rather than null. The other constructors leave any unset strings null.
         /// </summary>
+        /// <summary>
+        /// The column numbers (mDataProp) the paged user search sorts and filters by: 0 to 7 are
+        /// the JSON names above, the rest the columns UsersRepository sorts without showing them.
+        /// </summary>
+        public enum ResultOrder
+        {
+            RO_LASTNAME = 0, RO_FIRSTNAME = 1, RO_PERSONALID = 2, RO_CARD = 3, RO_DEPARTMENTNAME = 4, RO_GROUPNAME = 6,
+            RO_EMAIL = 8, RO_USERNAME = 11, RO_CALENDAR = 12, RO_EXTERNALID = 13, RO_EXPORTID = 14,
+            RO_CUSTOMFIELD1 = 15, RO_CUSTOMFIELD2 = 16, RO_CUSTOMFIELD3 = 17, RO_VEHICLEREGISTRATIONPLATE = 18,
+        }
+
         public MinimalUser()
         {
             Id = 0;

@@ -20,6 +20,7 @@ using Microsoft.Extensions.Logging;
 using Fentevo.Rest.Authorization;
 using Microsoft.AspNetCore.Http;
 using Fentevo.FentevoLib.Utils;
+using Fentevo.Application.Repositories.TA;
 
 namespace Fentevo.Rest.Controllers;
 [ApiController]
@@ -334,7 +335,7 @@ public class HttpController : FentevoWebApiControllerBase {
             // The write lock covers only the settings write, not the reading of the upload or the
             // credential refresh.
             using (LockManager.Locker.WriteLock()) {
-                SettingsRepository.SetValue(nameof(CodeksConfig.GoogleOAuthRefreshToken), null, encryptedOAuthRefreshToken);
+                SettingsRepository.SetValue(nameof(TASettings.GoogleOAuthRefreshToken), null, encryptedOAuthRefreshToken);
             }
 
             //Refresh GoogleOAuth credentials

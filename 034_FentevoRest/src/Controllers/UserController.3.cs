@@ -445,5 +445,42 @@ namespace Fentevo.Rest.Controllers
                 return ret;
             }
         }
+
+        /// <summary>
+        /// Sets status 17 (InsufficientRights) and a message naming the missing right, and logs it.
+        /// </summary>
+        private void InsufficientUserRights<T>(ref T r, AdminRight.ObjectTypeEnum type, AdminRight.ActionsEnum action, string id) where T : ServiceResponseBase
+        {
+            r.Status = (int)UsersServiceResponseStatus.InsufficientRights;
+            string userMsg = "User does not have required right " + action.ToString() + " on object " + type.ToString() + " [" + id + "]";
+            log.LogMessage(FentevoLib.Logger.Message.InsufficientUserRights3004_RestService, userMsg, "", "");
+            r.Message = userMsg;
+            r.Translated = true;
+        }
+
+        /// <summary>
+        /// The trace text of a change of a user's access groups, e.g. "Added: {A} Removed: {B}";
+        /// groups are matched by id, and the text is empty when nothing changed.
+        /// </summary>
+        private string GetGroupsChangeMessage(List<AccessesCollection> oldGroups, List<AccessesCollection> newGroups)
+        {
+            string msg = string.Empty;
+            List<AccessesCollection> added = newGroups.Where(n => !oldGroups.Any(g => g.Id == n.Id)).ToList();
+            List<AccessesCollection> removed = oldGroups.Where(o => !newGroups.Any(g => g.Id == o.Id)).ToList();
+            if (added.Count > 0)
+            {
+                msg += "Added: " + GroupsToString(added);
+                if (removed.Count > 0)
+                    msg += " ";
+            }
+            if (removed.Count > 0)
+                msg += "Removed: " + GroupsToString(removed);
+            return msg;
+        }
+
+        private string GroupsToString(List<AccessesCollection> groups)
+        {
+            return "{" + string.Join(", ", groups.Select(ag => ag.Name)) + "}";
+        }
     }
 }

@@ -347,7 +347,7 @@ namespace Fentevo.Rest.Controllers
                         // filters, and iTotalRecords does not.
                         UsersRepository.PagedGetUsers(start, length, iSortingCols, sSearch, bRegex, dataParams,
                             allowedDepartmentIds, userId,
-                            ref aaData, ref totalDisplayRecords, false);
+                            out aaData, ref totalDisplayRecords, false);
                         response.iTotalDisplayRecords = totalDisplayRecords;
 
                         response.aaData = aaData;

@@ -562,7 +562,7 @@ namespace Fentevo.Rest.Services.Apps.Crm
 		/// </summary>
 		private bool CheckCRMRights(ref WorkTaskMessagesServiceResponse response, AdminRight.ActionsEnum action)
 		{
-			if (!CodeksConfigManager.haveLicense((int)CodeksConfig.Flags.Basic, (int)CodeksConfig.Modules.Tasks))
+			if (!CodeksConfigManager.haveLicense(8, 7))
 			{
 				response.Status = ServiceStatuses.ErrorNotAnEnterprise;
 				response.Message = "Invalid license";
