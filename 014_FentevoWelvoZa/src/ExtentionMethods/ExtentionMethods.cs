@@ -49,5 +49,14 @@ namespace Fentevo.FentevoLib.ExtentionMethods
         public static DateTime GetFirstDayOfMonth(this DateTime date) => DateTimeUtils.GetFirstDayOfMonth(date);
 
         public static DateTime GetLastDayOfMonth(this DateTime date) => DateTimeUtils.GetLastDayOfMonth(date);
+
+        /// <summary>
+        /// The items as a list, or null when there are none (an empty id filter means no filter).
+        /// </summary>
+        public static List<T> ToListOrDefault<T>(this IEnumerable<T> source)
+        {
+            List<T> list = source.ToList();
+            return list.Count > 0 ? list : null;
+        }
     }
 }

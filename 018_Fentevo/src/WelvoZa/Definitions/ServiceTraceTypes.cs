@@ -65,5 +65,7 @@ namespace Fentevo.FentevoLib.Definitions
         USER_LOCATION = 47,
         VERBOSE = 48,
         WebTrace = 49,
+        TA_MANUAL_MESSAGE = 50,
+        TA_AUTOMATIC_MESSAGE = 51,
     }
 }

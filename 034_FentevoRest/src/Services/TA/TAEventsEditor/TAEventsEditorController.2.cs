@@ -23,6 +23,7 @@ using Fentevo.Rest.Shared.Responses;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using static Fentevo.Domain.AdminRight;
+using static Fentevo.FentevoLib.Definitions.ServiceTraceTypes;
 
 namespace Fentevo.Rest.Services.TA.TAEventsEditor;
 
@@ -140,7 +141,7 @@ public partial class TAEventsEditorController : FentevoWebApiControllerBase
 
                     // In the single-user path the manual trace entry is written before any day is
                     // changed. A later lock or failure in the loop still leaves this entry.
-                    SaveTraceMessage(ServiceIds._26009_TA_USERSTATS, TraceAction.Edit, typeof(User), user.Id, traceMessage, details: TA_MANUAL_MESSAGE, dateFrom: request.DateFrom, dateTo: request.DateTo);
+                    SaveTraceMessage(ServiceIds._26009_TA_USERSTATS, TraceAction.Edit, typeof(User), user.Id, traceMessage, traceType: TA_MANUAL_MESSAGE, dateParamFrom: request.DateFrom, dateParamTo: request.DateTo);
                 }
             }
             else
@@ -156,7 +157,7 @@ public partial class TAEventsEditorController : FentevoWebApiControllerBase
                     }
                     // The multi-user trace entry uses user id 0, and it is only written when the
                     // statistic has a seasonal limit.
-                    SaveTraceMessage(ServiceIds._26009_TA_USERSTATS, TraceAction.Edit, typeof(User), 0, "Multi user. " + traceMessage, details: TA_MANUAL_MESSAGE, dateFrom: request.DateFrom, dateTo: request.DateTo);
+                    SaveTraceMessage(ServiceIds._26009_TA_USERSTATS, TraceAction.Edit, typeof(User), 0, "Multi user. " + traceMessage, traceType: TA_MANUAL_MESSAGE, dateParamFrom: request.DateFrom, dateParamTo: request.DateTo);
                 }
             }
             Log("ChangeStatPeriod: UserIds=(" + string.Join(", ", request.UserIds) + "), StatId=" + request.StatId + ", DateFrom=" + request.DateFrom + ", DateTo=" + request.DateTo, "", "");
@@ -345,7 +346,7 @@ public partial class TAEventsEditorController : FentevoWebApiControllerBase
                             response.Message = string.Join("\n", changedStats);
                         }
 
-                        SaveTraceMessage(ServiceIds._26009_TA_USERSTATS, TraceAction.Edit, typeof(User), user.Id, traceMessage, details: TA_AUTOMATIC_MESSAGE, dateFrom: request.DateFrom, dateTo: request.DateTo);
+                        SaveTraceMessage(ServiceIds._26009_TA_USERSTATS, TraceAction.Edit, typeof(User), user.Id, traceMessage, traceType: TA_AUTOMATIC_MESSAGE, dateParamFrom: request.DateFrom, dateParamTo: request.DateTo);
                         // The automatic trace and the detailed change record are written inside
                         // the transaction, so they are committed or dropped together with the day
                         // changes.
@@ -486,7 +487,7 @@ public partial class TAEventsEditorController : FentevoWebApiControllerBase
                         TAUtils.SetNewSaldoToToday(userId, date.Year, date.Month, false, now, wNavigator);
                         string traceMessage = $"Delete entry: {deleteEntry}, Delete exit: {deleteExit}, Date: {myWorktime.startDay.ToString(CodeksConfigManager.defaultDateTimeFormats.ShortDatePattern)}";
                         // This trace uses request.startDate instead of the worktime's date.
-                        SaveTraceMessage(ServiceIds._26028_TA_REGENERATE_WORKTIME_ENTRY, TraceAction.Delete, typeof(User), myWorktime.UserId, traceMessage, details: TA_MANUAL_MESSAGE, dateFrom: request.startDate);
+                        SaveTraceMessage(ServiceIds._26028_TA_REGENERATE_WORKTIME_ENTRY, TraceAction.Delete, typeof(User), myWorktime.UserId, traceMessage, traceType: TA_MANUAL_MESSAGE, dateParamFrom: request.startDate);
                         TaTraceRerpository.Add(changeInfo);
 
                         transaction.Commit();

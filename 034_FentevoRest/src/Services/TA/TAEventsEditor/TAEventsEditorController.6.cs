@@ -89,8 +89,8 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
 
                             var info = hardwareEvent.EventTime.ToString("s");
 
-                            string oldVal = TranslationManager.Translate(hardwareEvent.IgnoreInTA ? "takit_ignore" : "takit_do_not_ignore", DalsanorConfigManager.dalsanorDefaultLanguage) + ' ' + info;
-                            string newVal = TranslationManager.Translate(request.IgnoreInTA ? "takit_ignore" : "takit_do_not_ignore", DalsanorConfigManager.dalsanorDefaultLanguage) + ' ' + info;
+                            string oldVal = TranslationManager.Translate(hardwareEvent.IgnoreInTA ? "takit_ignore" : "takit_do_not_ignore", CodeksConfigManager.codeksDefaultLanguage) + ' ' + info;
+                            string newVal = TranslationManager.Translate(request.IgnoreInTA ? "takit_ignore" : "takit_do_not_ignore", CodeksConfigManager.codeksDefaultLanguage) + ' ' + info;
 
                             hardwareEvent.IgnoreInTA = request.IgnoreInTA;
                             HardwareEventsRepository.Update(hardwareEvent);
@@ -158,10 +158,10 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                             Log($"TAEventsEditorService.UpdateAutomaticStatistic: UserId=" + automaticStatistic.UserId + ", Id=" + request.Id + ", fromDate=" + automaticStatistic.fromDate + ", toDate=" + automaticStatistic.toDate);
 
                             string statisticString = automaticStatistic.StatId == 0
-                                ? TranslationManager.Translate("mm_leave", null, DalsanorConfigManager.dalsanorDefaultLanguage)
+                                ? TranslationManager.Translate("mm_leave", null, CodeksConfigManager.codeksDefaultLanguage)
                                 : (StatisticsRepository.GetById(automaticStatistic.StatId)?.ToString() ?? automaticStatistic.StatId.ToString());
-                            string oldVal = TranslationManager.Translate(automaticStatistic.IgnoreInTA ? "takit_ignore" : "takit_do_not_ignore", DalsanorConfigManager.dalsanorDefaultLanguage) + ' ' + statisticString;
-                            string newVal = TranslationManager.Translate(request.IgnoreInTA ? "takit_ignore" : "takit_do_not_ignore", DalsanorConfigManager.dalsanorDefaultLanguage) + ' ' + statisticString;
+                            string oldVal = TranslationManager.Translate(automaticStatistic.IgnoreInTA ? "takit_ignore" : "takit_do_not_ignore", CodeksConfigManager.codeksDefaultLanguage) + ' ' + statisticString;
+                            string newVal = TranslationManager.Translate(request.IgnoreInTA ? "takit_ignore" : "takit_do_not_ignore", CodeksConfigManager.codeksDefaultLanguage) + ' ' + statisticString;
 
                             automaticStatistic.IgnoreInTA = request.IgnoreInTA;
                             AutomaticStatisticsRepository.Update(automaticStatistic);
@@ -212,7 +212,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                     return response;
                 }
 
-                if (!DalsanorConfigManager.haveLicense(7, 2))
+                if (!CodeksConfigManager.haveLicense(7, 2))
                 {
                     response.Status = -7;
                     response.Message = "Invalid license";
@@ -236,10 +236,10 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                             Log($"TAEventsEditorService.UpdateLeaveAnnounce: UserId=" + leaveAnnounce.UserId + ", Id=" + leaveAnnounce.Id + ", DateFrom=" + leaveAnnounce.DateFrom + ", DateTo=" + leaveAnnounce.DateTo);
 
                             string statisticString = leaveAnnounce.StatisticId == 0
-                                ? TranslationManager.Translate("mm_leave", null, DalsanorConfigManager.dalsanorDefaultLanguage)
+                                ? TranslationManager.Translate("mm_leave", null, CodeksConfigManager.codeksDefaultLanguage)
                                 : (StatisticsRepository.GetById(leaveAnnounce.StatisticId)?.ToString() ?? leaveAnnounce.StatisticId.ToString());
-                            string oldVal = TranslationManager.Translate(leaveAnnounce.IgnoreInTA ? "takit_ignore" : "takit_do_not_ignore", DalsanorConfigManager.dalsanorDefaultLanguage) + ' ' + statisticString;
-                            string newVal = TranslationManager.Translate(request.IgnoreInTA ? "takit_ignore" : "takit_do_not_ignore", DalsanorConfigManager.dalsanorDefaultLanguage) + ' ' + statisticString;
+                            string oldVal = TranslationManager.Translate(leaveAnnounce.IgnoreInTA ? "takit_ignore" : "takit_do_not_ignore", CodeksConfigManager.codeksDefaultLanguage) + ' ' + statisticString;
+                            string newVal = TranslationManager.Translate(request.IgnoreInTA ? "takit_ignore" : "takit_do_not_ignore", CodeksConfigManager.codeksDefaultLanguage) + ' ' + statisticString;
 
                             leaveAnnounce.IgnoreInTA = request.IgnoreInTA;
                             LeaveAnnouncesRepository.Update(leaveAnnounce);
@@ -290,7 +290,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                     return response;
                 }
 
-                if (!DalsanorConfigManager.haveLicense(7, 3))
+                if (!CodeksConfigManager.haveLicense(7, 3))
                 {
                     response.Status = -7;
                     response.Message = "Invalid license";
@@ -315,8 +315,8 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
 
                             KeypadButton keypadButton = GetKeypadButtonByKeyCode(permit.KeyCode);
                             string permitString = keypadButton?.ToString() ?? ("[" + permit.KeyCode + "]");
-                            string oldVal = TranslationManager.Translate(permit.IgnoreInTA ? "takit_ignore" : "takit_do_not_ignore", DalsanorConfigManager.dalsanorDefaultLanguage) + ' ' + permitString;
-                            string newVal = TranslationManager.Translate(request.IgnoreInTA ? "takit_ignore" : "takit_do_not_ignore", DalsanorConfigManager.dalsanorDefaultLanguage) + ' ' + permitString;
+                            string oldVal = TranslationManager.Translate(permit.IgnoreInTA ? "takit_ignore" : "takit_do_not_ignore", CodeksConfigManager.codeksDefaultLanguage) + ' ' + permitString;
+                            string newVal = TranslationManager.Translate(request.IgnoreInTA ? "takit_ignore" : "takit_do_not_ignore", CodeksConfigManager.codeksDefaultLanguage) + ' ' + permitString;
 
                             permit.IgnoreInTA = request.IgnoreInTA;
                             PermitsRepository.Update(permit);
@@ -367,7 +367,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                     return response;
                 }
 
-                if (!DalsanorConfigManager.haveLicense(7, 16))
+                if (!CodeksConfigManager.haveLicense(7, 16))
                 {
                     response.Status = -7;
                     response.Message = "Invalid license";
@@ -392,8 +392,8 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
 
                             KeypadButton keypadButton = GetKeypadButtonByKeyCode(overtimeAnnounce.KeyCode);
                             string overtimeString = keypadButton?.ToString() ?? ("[" + overtimeAnnounce.KeyCode + "]");
-                            string oldVal = TranslationManager.Translate(overtimeAnnounce.IgnoreInTA ? "takit_ignore" : "takit_do_not_ignore", DalsanorConfigManager.dalsanorDefaultLanguage) + ' ' + overtimeString;
-                            string newVal = TranslationManager.Translate(request.IgnoreInTA ? "takit_ignore" : "takit_do_not_ignore", DalsanorConfigManager.dalsanorDefaultLanguage) + ' ' + overtimeString;
+                            string oldVal = TranslationManager.Translate(overtimeAnnounce.IgnoreInTA ? "takit_ignore" : "takit_do_not_ignore", CodeksConfigManager.codeksDefaultLanguage) + ' ' + overtimeString;
+                            string newVal = TranslationManager.Translate(request.IgnoreInTA ? "takit_ignore" : "takit_do_not_ignore", CodeksConfigManager.codeksDefaultLanguage) + ' ' + overtimeString;
 
                             overtimeAnnounce.IgnoreInTA = request.IgnoreInTA;
                             OvertimeAnnouncesRepository.Update(overtimeAnnounce);

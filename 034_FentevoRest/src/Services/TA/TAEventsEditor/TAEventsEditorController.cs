@@ -17,6 +17,7 @@ using Fentevo.Domain.Time;
 using Fentevo.DomainMapper;
 using Fentevo.FentevoLib;
 using Fentevo.FentevoLib.Definitions;
+using Fentevo.FentevoLib.ExtentionMethods;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Repositories.TA;
 using Fentevo.FentevoLib.Translations;
@@ -102,7 +103,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                                     HardwareEventsRepository.Update(hardEvent);
                                     TaChangeInfoDetail changeDetail = new TaChangeInfoDetail { ChangedProperty = TaChangeProperties.TAEE_event, OldValue = oldValue, NewValue = newValue };
                                     changeInfo.Details.Add(changeDetail);
-                                    SaveTraceMessage(serviceId, TraceAction.Change, typeof(User), hardEvent.UserId, newValue, date1: hardEvent.EventTime);
+                                    SaveTraceMessage(serviceId, TraceAction.Change, typeof(User), hardEvent.UserId, newValue, dateParamFrom: hardEvent.EventTime);
                                 }
                                 // A single audit record collects the details for all events in the
                                 // request.
@@ -386,12 +387,12 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                             }
                         }
 
-                        SaveTraceMessage(serviceId, TraceAction.Change, typeof (User), 0, "Multi user. " + traceMessage, date1: request.DateFrom, date2: request.DateTo);
+                        SaveTraceMessage(serviceId, TraceAction.Change, typeof (User), 0, "Multi user. " + traceMessage, dateParamFrom: request.DateFrom, dateParamTo: request.DateTo);
                     }
                     else
                     {
                         userIdList.Add(request.ForUserId);
-                        SaveTraceMessage(serviceId, TraceAction.Change, typeof (User), request.ForUserId, traceMessage, date1: request.DateFrom, date2: request.DateTo);
+                        SaveTraceMessage(serviceId, TraceAction.Change, typeof (User), request.ForUserId, traceMessage, dateParamFrom: request.DateFrom, dateParamTo: request.DateTo);
                     }
                     // Ids of zero or less and duplicates are removed, so each user is processed
                     // once.

@@ -131,34 +131,34 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                             result.IsComparativeSummary = worktimeIntervals.GetWorktimes(request.DateFrom, request.DateTo, WorktimesRecordType.Day).Select(w =>
                                 worktimeIntervals.GetTimetable(w.EventInPlaceId, w.startDay)).Any(t => t.ComparativeTimetableId > 0);
 
-                            if (DalsanorConfigManager.haveLicense((int)LicenseSection.TimeAttendance, (int)LicenseTypesTA.TimeAttendanceIntervalsModule))
+                            if (CodeksConfigManager.haveLicense((int)LicenseSection.TimeAttendance, (int)LicenseTypesTA.TimeAttendanceIntervalsModule))
                             {
                                 result.ShiftSchedules = worktimeIntervals.GetIndividualShiftSchedules(request.DateFrom, request.DateTo);
                             }
 
-                            if (DalsanorConfigManager.haveLicense((int)LicenseSection.TimeAttendance, (int)LicenseTypesTA.LeaveAnnouncementsModule))
+                            if (CodeksConfigManager.haveLicense((int)LicenseSection.TimeAttendance, (int)LicenseTypesTA.LeaveAnnouncementsModule))
                             {
                                 result.LeaveAnnounceInfos = LeaveAnnouncesRepository.GetLeaveAnnounceInfos(request.ForUserId, request.DateFrom, request.DateTo);
                                 result.PresenceAnnounceInfos = PresenceAnnounceRepository.GetPresenceAnnounceInfos(request.ForUserId, request.DateFrom, request.DateTo);
                             }
 
-                            if (DalsanorConfigManager.haveLicense((int)LicenseSection.TimeAttendance, (int)LicenseTypesTA.TaUserPermitsExceptionsModule))
+                            if (CodeksConfigManager.haveLicense((int)LicenseSection.TimeAttendance, (int)LicenseTypesTA.TaUserPermitsExceptionsModule))
                             {
                                 result.PermitInfos = PermitsRepository.GetPermitInfos(request.ForUserId, request.DateFrom, request.DateTo);
                                 result.TaCorrectionInfos = TaCorrectionsRepository.GetTaCorrectionInfos(request.ForUserId, request.DateFrom, request.DateTo);
                             }
 
-                            if (DalsanorConfigManager.haveLicense((int)LicenseSection.TimeAttendance, (int)LicenseTypesTA.OvertimeAnnouncementModule))
+                            if (CodeksConfigManager.haveLicense((int)LicenseSection.TimeAttendance, (int)LicenseTypesTA.OvertimeAnnouncementModule))
                             {
                                 result.OvertimeAnnounceInfos = OvertimeAnnouncesRepository.GetOvertimeAnnounceInfos(request.ForUserId, request.DateFrom, request.DateTo);
                             }
 
-                            if (DalsanorConfigManager.haveLicense((int)LicenseSection.TimeAttendance, (int)LicenseTypesTA.ElectronicSickLeave))
+                            if (CodeksConfigManager.haveLicense((int)LicenseSection.TimeAttendance, (int)LicenseTypesTA.ElectronicSickLeave))
                             {
                                 result.EBolInfos = UserDocumentsRepository.GetEBolInfoForUser(request.ForUserId, request.DateFrom, request.DateTo);
                             }
 
-                            if (DalsanorConfigManager.isImportCommandsEnabled)
+                            if (CodeksConfigManager.isImportCommandsEnabled)
                             {
                                 result.Commands = ImportCommandsRepository.GetUserImportCommands(request.ForUserId, request.DateFrom, request.DateTo, new List<ImportCommandResult> { ImportCommandResult.Success, ImportCommandResult.Failure });
                             }
