@@ -7,8 +7,8 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using Domain.Shared;
-using DAL;
 using DomainMapper;
+using Fentevo.DAL;
 
 /// <summary>
 /// DTO SmartControlTimetable mapper

@@ -4,9 +4,6 @@ using System.Collections.Generic;
 
 using Fentevo.DAL;
 using Fentevo.DomainMapper;
-using DAL;
-using Fentevo.Utils.DateUtils;
-using Fentevo.Utils;
 using Fentevo.Domain.TA;
 
 namespace Fentevo.DomainMaps

@@ -19,6 +19,7 @@ using Fentevo.Application.TA.DataTypes;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Utils;
+using Fentevo.DomainMapper;
 
 namespace Fentevo.Application.Reports.TA
 {
@@ -167,7 +168,7 @@ namespace Fentevo.Application.Reports.TA
 			}
 
 			// header
-			IHeader header = mainGrid.AddHeader();
+			Siberix.Report.Grid.IHeader header = mainGrid.AddHeader();
 			header.Repeat = true;
 			IRow headerrow = header.AddRow();
 
