@@ -17,7 +17,6 @@ using Fentevo.Domain.Time;
 using Fentevo.DomainMapper;
 using Fentevo.FentevoLib;
 using Fentevo.FentevoLib.Definitions;
-using Fentevo.FentevoLib.ExtentionMethods;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Repositories.TA;
 using Fentevo.FentevoLib.Translations;
