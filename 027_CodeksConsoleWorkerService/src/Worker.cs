@@ -1,11 +1,8 @@
 using CodeksConsoleWorkerService;
-using Fentevo.Domain.Constants;
 using Fentevo.Domain;
 using Fentevo.Application.Managers;
 using Fentevo.Application.TA;
 using Fentevo.Rest.Extensions;
-using Fentevo.Rest.Serializers;
-using Fentevo.Rest.Xml.Formatters;
 using Fentevo.Utils;
 using Fentevo.Listeners;
 using Fentevo.Application.Services.MqttMsgHandlers;

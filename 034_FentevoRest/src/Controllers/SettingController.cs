@@ -11,7 +11,6 @@ using Fentevo.FentevoLib.Translations;
 using Fentevo.Rest.Extensions;
 using Fentevo.Rest.Shared.Requests;
 using Fentevo.Rest.Shared.Responses;
-using Fentevo.Domain.Error_Handling;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;

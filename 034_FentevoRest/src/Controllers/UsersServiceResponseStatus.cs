@@ -3,22 +3,12 @@
 
 using GemBox.Spreadsheet;
 
-using Fentevo.Application.Drivers;
 using Fentevo.Application.Managers;
-using Fentevo.DbSets;
 using Fentevo.FentevoLib;
 using Fentevo.Models;
-using Fentevo.Rest.Attributes;
-using Fentevo.Rest.Filters;
-using Fentevo.Rest.Helpers;
-using Fentevo.Rest.OutputModels;
-using Fentevo.Rest.Services.Users.Validators;
-using Fentevo.Shared.Models.Users;
 
 using Microsoft.AspNetCore.Mvc;
 
-using static Fentevo.Models.DB_Setting;
-using static Fentevo.Models.DB_User;
 
 #endregion
 

@@ -1,7 +1,6 @@
 using Fentevo.Application;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
-using Fentevo.Application.Repositories.Mapper;
 using Fentevo.Application.Repositories.TA;
 using Fentevo.Application.TA;
 using Fentevo.DAL;
@@ -12,8 +11,6 @@ using Fentevo.DomainMapper;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.Models;
 using Fentevo.Rest.Controllers;
-using Fentevo.Rest.Models;
-using Fentevo.Rest.Models.Validation;
 using Fentevo.Rest.Shared.Responses;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;

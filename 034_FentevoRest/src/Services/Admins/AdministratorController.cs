@@ -7,8 +7,6 @@ using Fentevo.FentevoLib.Utils;
 using Fentevo.Rest.Controllers;
 using Fentevo.Rest.Shared.Requests;
 using Fentevo.Rest.Shared.Responses;
-using Fentevo.Rest.Shared.Responses.Admins;
-using Fentevo.Rest.Shared.Services.Admins;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using System;

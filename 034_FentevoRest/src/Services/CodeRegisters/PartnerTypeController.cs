@@ -2,7 +2,6 @@ using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories.CodeRegisters;
 using Fentevo.DAL;
 using Fentevo.FentevoLib.Definitions;
-using Fentevo.FentevoLib.Definitions.Abstractions;
 using Fentevo.Rest.Controllers;
 using Fentevo.Rest.Shared.Responses;
 using Microsoft.AspNetCore.Http;

@@ -5,7 +5,6 @@ using Fentevo.DomainMapper;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.Rest.Controllers;
 using Fentevo.Rest.Shared.Responses;
-using Fentevo.Rest.Shared.Services.Conditions;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using System.Collections.Generic;

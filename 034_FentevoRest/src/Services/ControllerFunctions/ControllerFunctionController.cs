@@ -2,8 +2,6 @@ using Fentevo.Application.Repositories;
 using Fentevo.Domain;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.Rest.Controllers;
-using Fentevo.Rest.Shared.Responses.ControllerFunctions;
-using Fentevo.Rest.Shared.Services.ControllerFunctions;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using System.Linq;

@@ -2,11 +2,8 @@
 
 
 using Fentevo.DAL;
-using Fentevo.DAL.Drivers;
 using Fentevo.Domain;
-using Fentevo.Domain.Departments;
 using Fentevo.Models;
-using Fentevo.Rest.Attributes;
 
 #endregion
 

@@ -4,7 +4,6 @@ using Fentevo.DAL;
 using Fentevo.Domain;
 using Fentevo.DomainMapper;
 using Fentevo.FentevoLib.Definitions;
-using Fentevo.Rest.Attributes;
 using Fentevo.Rest.Controllers;
 
 

@@ -7,7 +7,6 @@ using Fentevo.Application.Exports;
 using Fentevo.Domain;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.DomainMapper;
-using Fentevo.DAL.DbHelperBase;
 
 namespace Fentevo.Rest.Services.Exports
 {

@@ -1,6 +1,5 @@
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
-using Fentevo.Django;
 using Fentevo.Domain;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.Rest.Controllers;

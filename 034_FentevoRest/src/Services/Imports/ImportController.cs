@@ -4,7 +4,6 @@ using Fentevo.Application.Imports;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.TA;
-using Fentevo.Django;
 using Fentevo.Domain;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Utils;

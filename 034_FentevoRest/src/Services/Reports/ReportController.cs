@@ -13,14 +13,12 @@ namespace Fentevo.Rest.Services.Reports
 	using System.Xml;
 	using System.Xml.Serialization;
 	using GemBox.Spreadsheet;
-	using Fentevo.Application.DTO;
 	using Fentevo.Application.Managers;
 	using Fentevo.Application.Reports;
 	using Fentevo.Application.Reports.TA;
 	using Fentevo.Application.Repositories;
 	using Fentevo.Application.Repositories.TA;
 	using Fentevo.Domain;
-	using Fentevo.Domain.Filters;
 	using Fentevo.Domain.TA;
 	using Fentevo.DomainMapper;
 	using Fentevo.FentevoLib.ExtentionMethods;

@@ -2,7 +2,6 @@ using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Domain;
 using Fentevo.FentevoLib.Definitions;
-using Fentevo.Rest.Attributes;
 using Fentevo.Rest.Controllers;
 using Fentevo.Rest.Extensions;
 using Fentevo.Rest.Services.TravelOrders;

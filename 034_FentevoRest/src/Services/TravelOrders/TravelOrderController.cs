@@ -1,4 +1,3 @@
-using DAL;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.Repositories.TA;

@@ -2,7 +2,6 @@ using Macross.Json.Extensions;
 using Fentevo.Rest.Shared.Responses;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
-using Fentevo.Rest.Shared.Login;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Rest.Shared.TravelOrders;

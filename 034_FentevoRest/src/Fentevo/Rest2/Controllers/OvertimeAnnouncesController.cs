@@ -14,8 +14,6 @@ using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.Rest.Controllers;
-using Fentevo.Rest.Requests;
-using Fentevo.Rest.Responses;
 using Fentevo.Rest.Services.AddonModules.Permits;
 using Fentevo.Rest.Shared.Requests;
 using Fentevo.Rest.Shared.Responses;

@@ -17,7 +17,6 @@ using Fentevo.Application.TA;
 using Fentevo.Application.TA.DataTypes;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLibEX.Service;
-using Fentevo.Rest.Services.AddonModules.Schedulers;
 using Fentevo.Domain.TA;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
@@ -27,7 +26,6 @@ using Fentevo.FentevoLib.Translations;
 using Fentevo.Application.Services;
 using MimeKit;
 
-using Fentevo.Rest.Managers;
 
 namespace Fentevo.Rest.Services.AddonModules.Permits {
     [ApiController]

@@ -10,7 +10,6 @@ using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.Rest.Controllers;
-using Fentevo.Rest.Services.addons_modules.PresenceAnnounces;
 using Fentevo.Rest.Shared.Responses;
 using Fentevo.Application.Repositories.Lunch;
 using Microsoft.AspNetCore.Http;

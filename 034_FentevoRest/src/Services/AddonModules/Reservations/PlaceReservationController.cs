@@ -1,4 +1,3 @@
-using Fentevo.Application.Extensions;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.TA;
@@ -6,13 +5,11 @@ using Fentevo.Application.Services;
 using Fentevo.Application.Services.ChangedControllerMarkers;
 using Fentevo.DAL;
 using Fentevo.Domain;
-using Fentevo.Domain.Workhours;
 using Fentevo.Domain.AddonReservations;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLibEX.Definitions;
 using Fentevo.Rest.Controllers;
 using Fentevo.Rest.Extensions;
-using Fentevo.Rest.Shared.Values;
 using Fentevo.Rest.Shared.Requests;
 using Fentevo.Rest.Shared.Responses;
 using Microsoft.AspNetCore.Http;

@@ -8,7 +8,6 @@ namespace Fentevo.Rest.Services.Apps.Crm
     using Fentevo.Domain.Crm;
     using Fentevo.FentevoLib.Definitions;
     using Fentevo.FentevoLib.Logger;
-    using Fentevo.FentevoLib.Managers;
     using Fentevo.Rest.Controllers;
     using Fentevo.Rest.Shared.Responses;
     using Microsoft.AspNetCore.Connections.Features;

@@ -1,23 +1,18 @@
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories.Crm;
 using Fentevo.DAL;
-using Fentevo.DAL.Managers;
 using Fentevo.Domain;
 using static Fentevo.Domain.AdminRight;
 using Fentevo.Domain.Crm;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
-using Fentevo.FentevoLib.Managers;
 using Fentevo.Rest.Controllers;
 using Fentevo.Rest.Shared.Responses;
 using Microsoft.AspNetCore.Connections.Features;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
-using Fentevo.Domain.DataConfig;
 using System;
 using System.Collections.Generic;
-using Fentevo.FentevoLib.Definitions.Extensions;
-using Fentevo.Domain.Support;
 
 namespace Fentevo.Rest.Services.Apps.Crm
 {

@@ -1,13 +1,11 @@
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories.Crm;
 using Fentevo.DAL;
-using Fentevo.DAL.Managers;
 using Fentevo.Domain;
 using static Fentevo.Domain.AdminRight;
 using Fentevo.Domain.Crm;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
-using Fentevo.FentevoLib.Managers;
 using Fentevo.Rest.Controllers;
 using Fentevo.Rest.Shared.Responses;
 using Microsoft.AspNetCore.Connections.Features;

@@ -8,7 +8,6 @@ using Fentevo.Models;
 using Fentevo.Rest.Controllers;
 using Fentevo.Rest.Shared.Requests;
 using Fentevo.Rest.Shared.Responses;
-using FentevoLib;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using System.Collections.Generic;

@@ -8,19 +8,14 @@ using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.Models;
 using Fentevo.Rest.Controllers;
-using Fentevo.Rest.Data;
-using Fentevo.Rest.Hubs;
 using Fentevo.Rest.Services.Hardware;
 using Fentevo.Rest.Services.Users;
-using Fentevo.Rest.Services.Versions;
 using Fentevo.Rest.Shared.Requests;
 using Fentevo.Rest.Shared.Responses;
 using PelmeRia;
 using PelmeRia.FENVIRO;
 using PelmeRia.Manager;
 using LanneNex;
-using LanneNex.Definitions;
-using LanneNex.Enums;
 using MailKit;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
@@ -37,7 +32,6 @@ using System.Security.Cryptography;
 using System.Text.Json;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
-using static LanneNex.JSDKBase;
 using Controller = Fentevo.Domain.Controller;
 
 namespace Fentevo.Rest.Services.Apps.Hotel {

@@ -13,7 +13,6 @@ using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.Rest.Controllers;
-using Fentevo.Rest.Services.Base;
 using Fentevo.Rest.Services.Timetables;
 using Fentevo.Rest.Shared.Responses;
 using PelmeRia;

@@ -9,7 +9,6 @@ using Fentevo.Rest.Controllers;
 using Fentevo.Rest.Shared.Responses;
 using Fentevo.Application.Services;
 using Fentevo.Models;
-using Fentevo.Rest.Helpers.HttpContextHelpers;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 

@@ -1,7 +1,6 @@
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories.TA;
 using Fentevo.Application.Repositories;
-using Fentevo.DAL.DbHelperBase;
 using Fentevo.Domain;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Translations;

@@ -17,7 +17,6 @@ using Fentevo.Rest.Controllers;
 using Fentevo.Rest.Extensions;
 using Fentevo.Rest.Shared.Requests;
 using Fentevo.Rest.Shared.Responses;
-using Fentevo.Rest.TAEventEditor;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using System;

@@ -3,12 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Fentevo.Domain;
 using Fentevo.Rest.Controllers;
-using Fentevo.Rest.Model.ApiModel;
-using Fentevo.Rest.Model.ApiModel.Request;
 using Fentevo.Rest.Services.Monitor;
 using Fentevo.Rest.Services.Places;
-using Fentevo.Rest.Services.TA.TA;
-using Fentevo.Rest.Services.TA.TAEventsEditor.Request;
 using Fentevo.Application.Repositories;
 using Fentevo.Domain.TA;
 using Fentevo.FentevoLib.Definitions;
@@ -17,7 +13,6 @@ using Fentevo.Application.Managers;
 using Fentevo.Application.TA;
 using Fentevo.DAL;
 using Fentevo.DomainMapper;
-using FentevoWebApi;
 using Fentevo.Application.Repositories.TA;
 
 namespace Fentevo.Rest.Services.TA.TAEventsEditor

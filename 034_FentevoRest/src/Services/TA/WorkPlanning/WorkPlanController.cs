@@ -4,7 +4,6 @@ using Fentevo.Application.Repositories.TA;
 using Fentevo.Application.Reports.TA;
 using Fentevo.Application.TA;
 using Fentevo.Application.TA.DataTypes;
-using Fentevo.Application.Utils;
 using Fentevo.Domain;
 using Fentevo.Domain.TA;
 using Fentevo.FentevoLib;
