@@ -1,0 +1,115 @@
+using System.Net;
+using System.Text.Json;
+using Xunit;
+using static Backend.Tests.Rest.RestHost;
+
+namespace Backend.Tests.Rest;
+
+/// <summary>
+/// One request an area of the REST API, through the web application as the server builds it, on a
+/// database DomainInitializer has just created. DBManager and the domain collections are statics, so
+/// these run in the database collection, one after another.
+/// </summary>
+[Collection("Database")]
+public class RestApiTests : IClassFixture<RestHost>
+{
+    private readonly RestHost host;
+
+    public RestApiTests(RestHost host)
+    {
+        this.host = host;
+    }
+
+    [Fact]
+    public async Task AdminLogsInWithTheSessionCookieAndOut()
+    {
+        HttpClient client = host.NewClient();
+
+        JsonElement login = await Post(client, "/access/login", new { Username = "admin", Password = "admin" });
+        Assert.Equal(0, login.GetProperty("Status").GetInt32());
+        Assert.False(string.IsNullOrEmpty(login.GetProperty("SessionId").GetString()));
+        Assert.Equal("admin", login.GetProperty("Admin").GetProperty("Username").GetString());
+
+        JsonElement logout = await Post(client, "/access/logout", new { });
+        Assert.Equal(0, logout.GetProperty("Status").GetInt32());
+
+        // the cookie is gone with the session: the API refuses the next call
+        using HttpResponseMessage after = await client.PostAsync("/access/admins/get", JsonContent());
+        Assert.Equal(HttpStatusCode.Unauthorized, after.StatusCode);
+    }
+
+    [Fact]
+    public async Task WrongPasswordGivesNoSession()
+    {
+        HttpClient client = host.NewClient();
+        JsonElement login = await Post(client, "/access/login", new { Username = "admin", Password = "wrong" });
+
+        Assert.NotEqual(0, login.GetProperty("Status").GetInt32());
+        using HttpResponseMessage after = await client.PostAsync("/access/admins/get", JsonContent());
+        Assert.Equal(HttpStatusCode.Unauthorized, after.StatusCode);
+    }
+
+    [Fact]
+    public async Task AdminsListTheDefaultAdministrator()
+    {
+        JsonElement admins = await Post(await host.AdminClient(), "/access/admins/get", new { });
+
+        Assert.Contains(admins.GetProperty("Admins").EnumerateArray(), a => a.GetProperty("Username").GetString() == "admin");
+    }
+
+    [Fact]
+    public async Task DepartmentsAreReadFromTheDatabase()
+    {
+        JsonElement departments = await Post(await host.AdminClient(), "/access/departments/all", new { });
+
+        Assert.Equal(0, departments.GetProperty("Status").GetInt32());
+        Assert.Equal(JsonValueKind.Array, departments.GetProperty("Departments").ValueKind);
+    }
+
+    [Fact]
+    public async Task CountriesAndTimeZonesAreReadFromTheDatabase()
+    {
+        HttpClient client = await host.AdminClient();
+
+        JsonElement countries = await Post(client, "/Regions/GetAllCountries", new { });
+        JsonElement timeZones = await Post(client, "/Regions/GetAllTimeZones", new { });
+
+        Assert.Equal(0, countries.GetProperty("Status").GetInt32());
+        Assert.Equal(0, timeZones.GetProperty("Status").GetInt32());
+    }
+
+    [Fact]
+    public async Task HolidaysAreReadFromTheDatabase()
+    {
+        JsonElement holidays = await Post(await host.AdminClient(), "/access/holidays/all", new { });
+
+        Assert.Equal(0, holidays.GetProperty("Status").GetInt32());
+    }
+
+    [Fact]
+    public async Task HardwareConfigurationIsReadFromTheDatabase()
+    {
+        JsonElement hardware = await Post(await host.AdminClient(), "/access/hardware/all", new { });
+
+        Assert.Equal(0, hardware.GetProperty("Status").GetInt32());
+    }
+
+    [Fact]
+    public async Task TraceActionTypesAreListed()
+    {
+        JsonElement types = await Post(await host.AdminClient(), "/access/trace/gettraceactiontypes", new { });
+
+        Assert.Equal(0, types.GetProperty("Status").GetInt32());
+    }
+
+    [Fact]
+    public async Task ClientFilesNeedASessionOrGoToTheLoginPage()
+    {
+        using HttpResponseMessage root = await new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { BaseAddress = host.BaseAddress }.GetAsync("/");
+
+        Assert.Equal(HttpStatusCode.Found, root.StatusCode);
+        Assert.Equal("CodeksClient.html", root.Headers.Location?.OriginalString);
+    }
+
+    private static StringContent JsonContent() => new StringContent("{}", System.Text.Encoding.UTF8, "application/json");
+}
