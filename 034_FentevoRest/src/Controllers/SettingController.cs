@@ -351,7 +351,7 @@ public class SettingController : FentevoWebApiControllerBase
 
                 SettingsGrid langGrid = new SettingsGrid("takit_language");
                 Setting languageSetting = SettingsRepository.GetSetting("DefaultLanguage");
-                param1 = new SettingParam(SettingParamTypes.Select, languageSetting.Key, "takit_language", languageSetting.Value);
+                param1 = new SettingParam(SettingParamTypes.select, languageSetting.Key, "takit_language", languageSetting.Value);
                 param1.SelectItems = new List<SettingParamSelectValue>();
 
                 foreach (var supportedLanguage in TranslationManager.supportedLanguages)
@@ -364,7 +364,7 @@ public class SettingController : FentevoWebApiControllerBase
 
                 SettingsGrid hwAdvanced = new SettingsGrid("hw_advanced");
                 Setting cardNumberLength = SettingsRepository.GetSetting("CardNumberLength", ((int)CardNumberLength.L4).ToString("d"));
-                param1 = new SettingParam(SettingParamTypes.Select, cardNumberLength.Key, "ac_card_number_length", cardNumberLength.Value);
+                param1 = new SettingParam(SettingParamTypes.select, cardNumberLength.Key, "ac_card_number_length", cardNumberLength.Value);
                 param1.SelectItems = new List<SettingParamSelectValue>();
                 param1.SelectItems.Add(new SettingParamSelectValue("3B", ((int)CardNumberLength.L3).ToString()));
                 param1.SelectItems.Add(new SettingParamSelectValue("4B", ((int)CardNumberLength.L4).ToString()));
@@ -376,7 +376,7 @@ public class SettingController : FentevoWebApiControllerBase
                 {
                     var setting = SettingsRepository.GetSetting("AutomaticTableSendingMode",
                         ((int)SettingsRepository.AutomaticTableSendingMode).ToString("d"));
-                    var settingParam = new SettingParam(SettingParamTypes.Select, setting.Key, "mm_mode", setting.Value)
+                    var settingParam = new SettingParam(SettingParamTypes.select, setting.Key, "mm_mode", setting.Value)
                     {
                         SelectItems =
                         [
@@ -392,7 +392,7 @@ public class SettingController : FentevoWebApiControllerBase
                 {
                     var setting = SettingsRepository.GetSetting("AutomaticTableSendingTriggerPeriod",
                         SettingsRepository.AutomaticTableSendingTriggerPeriod.ToString());
-                    var settingParam = new SettingParam(SettingParamTypes.Duration, setting.Key,
+                    var settingParam = new SettingParam(SettingParamTypes.timespan, setting.Key,
                         "mm_trigger_period", setting.Value);
                     automaticTableSending.SettingParams.Add(settingParam);
                 }
@@ -400,14 +400,14 @@ public class SettingController : FentevoWebApiControllerBase
                 {
                     var setting = SettingsRepository.GetSetting("AutomaticTableSendingFixedTimes",
                         string.Join(",", SettingsRepository.AutomaticTableSendingFixedTimes));
-                    var settingParam = new SettingParam(SettingParamTypes.PeriodsOfDayTime, setting.Key,
+                    var settingParam = new SettingParam(SettingParamTypes.timelist, setting.Key,
                         "mm_fixed_times", setting.Value);
                     automaticTableSending.SettingParams.Add(settingParam);
                 }
                 {
                     var setting = SettingsRepository.GetSetting("AutomaticTableSendingSoundSignal",
                         string.Join(",", SettingsRepository.AutomaticTableSendingSoundSignal));
-                    var settingParam = new SettingParam(SettingParamTypes.Bool, setting.Key,
+                    var settingParam = new SettingParam(SettingParamTypes.checkbox, setting.Key,
                         "mm_acknowledgment_of_receipt_with_a_sound_signal", setting.Value);
                     automaticTableSending.SettingParams.Add(settingParam);
                 }
@@ -456,25 +456,25 @@ public class SettingController : FentevoWebApiControllerBase
 
                 Setting mustContainCapitalLetter = SettingsRepository.GetSetting("password_must_contain_capital_letter",
                     true.ToString().ToLowerInvariant());
-                SettingParam param4 = new SettingParam(SettingParamTypes.Bool, mustContainCapitalLetter.Key, "mustContainCapitalLetter",
+                SettingParam param4 = new SettingParam(SettingParamTypes.checkbox, mustContainCapitalLetter.Key, "mustContainCapitalLetter",
                     mustContainCapitalLetter.Value);
                 settingsGrid.SettingParams.Add(param4);
 
                 Setting mustContainSpecialChar = SettingsRepository.GetSetting("password_must_contain_special_character",
                     true.ToString().ToLowerInvariant());
-                SettingParam param5 = new SettingParam(SettingParamTypes.Bool, mustContainSpecialChar.Key, "mustContainSpecialCharacter",
+                SettingParam param5 = new SettingParam(SettingParamTypes.checkbox, mustContainSpecialChar.Key, "mustContainSpecialCharacter",
                     mustContainSpecialChar.Value);
                 settingsGrid.SettingParams.Add(param5);
 
                 Setting dontAllowSimplePasswords = SettingsRepository.GetSetting("password_dont_allow_simple_passwords",
                     true.ToString().ToLowerInvariant());
-                SettingParam param6 = new SettingParam(SettingParamTypes.Bool, dontAllowSimplePasswords.Key, "dontAllowSimplePasswords",
+                SettingParam param6 = new SettingParam(SettingParamTypes.checkbox, dontAllowSimplePasswords.Key, "dontAllowSimplePasswords",
                     dontAllowSimplePasswords.Value);
                 settingsGrid.SettingParams.Add(param6);
 
                 Setting passwordRequiredSecurityLevel = SettingsRepository.GetSetting("password_required_security_level",
                     TASettings.passwordRequiredSecurityLevel.ToString());
-                SettingParam param7 = new SettingParam(SettingParamTypes.Select, passwordRequiredSecurityLevel.Key, "minSecurityLevel",
+                SettingParam param7 = new SettingParam(SettingParamTypes.select, passwordRequiredSecurityLevel.Key, "minSecurityLevel",
                     passwordRequiredSecurityLevel.Value);
                 settingsGrid.SettingParams.Add(param7);
 

@@ -34,7 +34,7 @@ namespace Fentevo.Rest.Services.Access.Revisions
             using (LockManager.Locker.UpgradableReadLock())
             {
                 AccessRevisionsResponse response = this.CheckAdminRights(request, AdminRight.ActionsEnum.Read);
-                if (response.Status != ServiceResponseBase.StatusCode.OperationCompletedSuccessfully) return response;
+                if (response.Status != ServiceResponseBase.StatusSuccess) return response;
                 response = this.GetForGroup(request);
                 this.SaveTraceMessage(ServiceIds.GetAccessRevisionsForGroup, TraceAction.Read, typeof(AccessesCollection), request.GroupId, "Got access revisions for group");
                 return response;
@@ -54,7 +54,7 @@ namespace Fentevo.Rest.Services.Access.Revisions
                 if (sessionData.SessionType == SessionTypes.Login)
                 {
                     response = this.CheckAdminRights(request, AdminRight.ActionsEnum.Read);
-                    if (response.Status != ServiceResponseBase.StatusCode.OperationCompletedSuccessfully) return response;
+                    if (response.Status != ServiceResponseBase.StatusSuccess) return response;
                 }
                 else if (sessionData.SessionType == SessionTypes.Card)
                 {
@@ -75,7 +75,7 @@ namespace Fentevo.Rest.Services.Access.Revisions
             using (LockManager.Locker.UpgradableReadLock())
             {
                 AccessRevisionsResponse response = this.CheckAdminRights(request, AdminRight.ActionsEnum.Read);
-                if (response.Status != ServiceResponseBase.StatusCode.OperationCompletedSuccessfully) return response;
+                if (response.Status != ServiceResponseBase.StatusSuccess) return response;
                 response = this.GetForPlace(request);
                 this.SaveTraceMessage(ServiceIds.GetAccessRevisionsForPlace, TraceAction.Read, typeof(Place), request.PlaceId, "Got access revisions for place");
                 return response;
@@ -89,7 +89,7 @@ namespace Fentevo.Rest.Services.Access.Revisions
             using (LockManager.Locker.UpgradableReadLock())
             {
                 User user = UsersRepository.GetUserIfSet(request.UserId);
-                if (user == null) return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusCode.MissingUser, Message = $"User id {request.UserId} does not exist!", Translated = true };
+                if (user == null) return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusMissingUser, Message = $"User id {request.UserId} does not exist!", Translated = true };
                 // Login sessions need read rights on users in the target user's department.
                 if (sessionData.SessionType == SessionTypes.Login)
                 {
@@ -122,21 +122,21 @@ namespace Fentevo.Rest.Services.Access.Revisions
             using (LockManager.Locker.WriteLock())
             {
                 AccessRevisionsResponse response = this.CheckAdminRights(request, AdminRight.ActionsEnum.Create);
-                if (response.Status != ServiceResponseBase.StatusCode.OperationCompletedSuccessfully) return response;
+                if (response.Status != ServiceResponseBase.StatusSuccess) return response;
                 // The right checks come before the feature switch, so a caller without rights gets
                 // a rights error even when revisions are disabled.
                 if (!CodeksConfigManager.EnableAccessRevisions) return this.DisabledRevisions();
                 this.log.LogMessage(Fentevo.FentevoLib.Logger.Message.ReceiveRequestInfo, $"IN, for userid {request.UserId}, RevisionDate {request.RevisionDate}, Name {request.RevisionMessage}", "", "CreateAccessRevision");
                 // Exactly one of group and user must be set. Both zero, or both positive, is
                 // rejected.
-                if (request.GroupId == 0 && request.UserId == 0 || request.GroupId > 0 && request.UserId > 0) { return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusCode.InvalidAccessRevisionsParameters, Message = $"Invalid group id {request.GroupId} and user id {request.UserId} parameters!", Translated = true }; }
+                if (request.GroupId == 0 && request.UserId == 0 || request.GroupId > 0 && request.UserId > 0) { return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusInvalidParameters, Message = $"Invalid group id {request.GroupId} and user id {request.UserId} parameters!", Translated = true }; }
                 List<AccessRevision> accessRevisions = new List<AccessRevision>();
                 if (request.GroupId > 0) accessRevisions.AddRange(AccessRevisionsRepository.GetByGroupId(request.GroupId));
                 if (request.UserId > 0) accessRevisions.AddRange(AccessRevisionsRepository.GetByUserId(request.UserId));
                 // Only one revision per calendar day is allowed for each owner, and the time of
                 // day is ignored. The id of the clashing revision is returned so the client can
                 // open it.
-                if (accessRevisions.Any(r => r.RevisionDate.Date == request.RevisionDate.Date)) return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusCode.AccessRevisionExists, Message = $"Access revision for {request.RevisionDate.Date} already exists!", CurrentAccessRevisionId = accessRevisions.FirstOrDefault(r => r.RevisionDate.Date == request.RevisionDate.Date)?.Id ?? 0, Translated = true };
+                if (accessRevisions.Any(r => r.RevisionDate.Date == request.RevisionDate.Date)) return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusExistingRevision, Message = $"Access revision for {request.RevisionDate.Date} already exists!", CurrentAccessRevisionId = accessRevisions.FirstOrDefault(r => r.RevisionDate.Date == request.RevisionDate.Date)?.Id ?? 0, Translated = true };
                 AccessRevision newAccessRevision = new AccessRevision { GroupId = request.GroupId, UserId = request.UserId, TimetableId = request.TimetableId, CalendarId = request.CalendarId, RegionId = request.RegionId, ShiftId = request.ShiftId, RevisionDate = request.RevisionDate, RevisionMessage = request.RevisionMessage };
                 // Markers are built before the save. Controllers are marked only when the new
                 // revision turns out to be the one in force now, since future revisions need no
@@ -165,18 +165,18 @@ namespace Fentevo.Rest.Services.Access.Revisions
             using (LockManager.Locker.WriteLock())
             {
                 AccessRevisionsResponse response = this.CheckAdminRights(request, AdminRight.ActionsEnum.Create);
-                if (response.Status != ServiceResponseBase.StatusCode.OperationCompletedSuccessfully) return response;
+                if (response.Status != ServiceResponseBase.StatusSuccess) return response;
                 if (!CodeksConfigManager.EnableAccessRevisions) return this.DisabledRevisions();
-                if (request.GroupId == 0 && request.UserId == 0 || request.GroupId > 0 && request.UserId > 0) return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusCode.InvalidAccessRevisionsParameters, Message = $"Invalid group id {request.GroupId} and user id {request.UserId} parameters!", Translated = true };
+                if (request.GroupId == 0 && request.UserId == 0 || request.GroupId > 0 && request.UserId > 0) return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusInvalidParameters, Message = $"Invalid group id {request.GroupId} and user id {request.UserId} parameters!", Translated = true };
                 List<AccessRevision> accessRevisions = new List<AccessRevision>();
                 if (request.GroupId > 0) accessRevisions.AddRange(AccessRevisionsRepository.GetByGroupId(request.GroupId));
                 if (request.UserId > 0) accessRevisions.AddRange(AccessRevisionsRepository.GetByUserId(request.UserId));
-                if (accessRevisions.Any(r => r.RevisionDate.Date == request.RevisionDate.Date)) return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusCode.AccessRevisionExists, Message = $"Access revision for selected date already exists!", Translated = true };
+                if (accessRevisions.Any(r => r.RevisionDate.Date == request.RevisionDate.Date)) return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusExistingRevision, Message = $"Access revision for selected date already exists!", Translated = true };
                 AccessRevision oldAccessRevision = AccessRevisionsRepository.Get(request.Id);
                 if (oldAccessRevision == null) return this.MissingRevision(request.Id);
                 // The source revision must belong to the same group or user as the target, so a
                 // copy cannot move rights from one owner to another.
-                if (oldAccessRevision.GroupId != request.GroupId || oldAccessRevision.UserId != request.UserId) return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusCode.InvalidAccessRevisionsParameters, Message = $"Invalid group id {request.GroupId} and user id {request.UserId} parameters!", Translated = true };
+                if (oldAccessRevision.GroupId != request.GroupId || oldAccessRevision.UserId != request.UserId) return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusInvalidParameters, Message = $"Invalid group id {request.GroupId} and user id {request.UserId} parameters!", Translated = true };
                 AccessRevision accessRevision = new AccessRevision { GroupId = request.GroupId, UserId = request.UserId, TimetableId = request.TimetableId, CalendarId = request.CalendarId, RegionId = request.RegionId, ShiftId = request.ShiftId, RevisionDate = request.RevisionDate, RevisionMessage = request.RevisionMessage };
                 GroupsControllerMarker groupsControllerMarker = accessRevision.GroupId > 0 ? new GroupsControllerMarker(accessRevision.GroupId, accessRevision.RevisionDate) : null;
                 UsersControllerMarker usersControllerMarker = accessRevision.UserId > 0 ? new UsersControllerMarker(accessRevision.UserId, accessRevision.RevisionDate) : null;
@@ -211,22 +211,22 @@ namespace Fentevo.Rest.Services.Access.Revisions
             using (LockManager.Locker.WriteLock())
             {
                 AccessRevisionsResponse response = this.CheckAdminRights(request, AdminRight.ActionsEnum.Edit);
-                if (response.Status != ServiceResponseBase.StatusCode.OperationCompletedSuccessfully) return response;
+                if (response.Status != ServiceResponseBase.StatusSuccess) return response;
                 if (!CodeksConfigManager.EnableAccessRevisions) return this.DisabledRevisions();
-                if (request.GroupId == 0 && request.UserId == 0 || request.GroupId > 0 && request.UserId > 0) return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusCode.InvalidAccessRevisionsParameters, Message = $"Invalid group id {request.GroupId} and user id {request.UserId} parameters!", Translated = true };
+                if (request.GroupId == 0 && request.UserId == 0 || request.GroupId > 0 && request.UserId > 0) return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusInvalidParameters, Message = $"Invalid group id {request.GroupId} and user id {request.UserId} parameters!", Translated = true };
                 List<AccessRevision> accessRevisions = new List<AccessRevision>();
                 if (request.GroupId > 0) accessRevisions.AddRange(AccessRevisionsRepository.GetByGroupId(request.GroupId));
                 if (request.UserId > 0) accessRevisions.AddRange(AccessRevisionsRepository.GetByUserId(request.UserId));
                 // The revision being edited is excluded, so saving it again on its own date is not
                 // a conflict.
-                if (accessRevisions.Any(r => r.RevisionDate.Date == request.RevisionDate.Date && r.Id != request.Id)) return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusCode.AccessRevisionExists, Message = $"Access revision for selected date already exists!", Translated = true };
+                if (accessRevisions.Any(r => r.RevisionDate.Date == request.RevisionDate.Date && r.Id != request.Id)) return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusExistingRevision, Message = $"Access revision for selected date already exists!", Translated = true };
                 AccessRevision accessRevision = AccessRevisionsRepository.Get(request.Id);
                 if (accessRevision == null) return this.MissingRevision(request.Id);
                 // Rights are checked a second time against the stored revision's own group or
                 // user. The first check only covered the ids the caller sent, which may differ
                 // from the stored ones.
                 response = this.CheckAdminRights(new AccessRevisionsRequest { GroupId = accessRevision.GroupId, UserId = accessRevision.UserId }, AdminRight.ActionsEnum.Edit);
-                if (response.Status != ServiceResponseBase.StatusCode.OperationCompletedSuccessfully) return response;
+                if (response.Status != ServiceResponseBase.StatusSuccess) return response;
                 bool isCurrent = AccessRevisionsRepository.IsCurrent(accessRevision);
                 // A revision that is current now is flagged from its old date. A revision that is
                 // not current is flagged from the requested new date, where it may start to apply.
@@ -262,18 +262,18 @@ namespace Fentevo.Rest.Services.Access.Revisions
             using (LockManager.Locker.WriteLock())
             {
                 AccessRevisionsResponse response = this.CheckAdminRights(request, AdminRight.ActionsEnum.Delete);
-                if (response.Status != ServiceResponseBase.StatusCode.OperationCompletedSuccessfully) return response;
+                if (response.Status != ServiceResponseBase.StatusSuccess) return response;
                 if (!CodeksConfigManager.EnableAccessRevisions) return this.DisabledRevisions();
                 AccessRevision accessRevision = AccessRevisionsRepository.Get(request.Id);
                 if (accessRevision == null) return this.MissingRevision(request.Id);
                 response = this.CheckAdminRights(new AccessRevisionsRequest { GroupId = accessRevision.GroupId, UserId = accessRevision.UserId }, AdminRight.ActionsEnum.Delete);
-                if (response.Status != ServiceResponseBase.StatusCode.OperationCompletedSuccessfully) return response;
+                if (response.Status != ServiceResponseBase.StatusSuccess) return response;
                 List<AccessRevision> accessRevisions = new List<AccessRevision>();
                 if (accessRevision.GroupId > 0) accessRevisions.AddRange(AccessRevisionsRepository.GetByGroupId(accessRevision.GroupId));
                 if (accessRevision.UserId > 0) accessRevisions.AddRange(AccessRevisionsRepository.GetByUserId(accessRevision.UserId));
                 // Each group or user must keep at least one revision. Here the count covers every
                 // revision of that owner, including the one being deleted.
-                if (accessRevisions.Count < 2) return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusCode.LastAccessRevision, Message = $"Cannot delete last access revision id {request.Id}!", Translated = true };
+                if (accessRevisions.Count < 2) return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusLastRevision, Message = $"Cannot delete last access revision id {request.Id}!", Translated = true };
                 bool isCurrent = AccessRevisionsRepository.IsCurrent(accessRevision);
                 GroupsControllerMarker groupsControllerMarker = null;
                 UsersControllerMarker usersControllerMarker = null;
@@ -436,7 +436,7 @@ namespace Fentevo.Rest.Services.Access.Revisions
                 groupsToAdd.AddRange(groupOfGroups.Where(ug => ug.CardNumber == firstUserGroup.CardNumber));
             }
             // получение прав доступа к контроллерам пользователя для выбранной ревизии
-            List<Fentevo.Domain.Access> accesses = AccessGroupsRepository.GetAccessesForUser(currentRevision.UserId, cardNumber, currentAccessDate, null, isRevisionsRequest: true);
+            List<Fentevo.Domain.Access> accesses = AccessGroupsRepository.GetAccessesForUser(currentRevision.UserId, cardNumber, currentAccessDate, null, disabledAccesses: true);
             return new AccessRevisionsResponse { CurrentAccessRevisionId = currentRevision.Id, AccessRevisions = revisions, CurrentUserAccessGroups = groupsToAdd, CurrentAccesses = accesses };
         }
 
@@ -447,7 +447,7 @@ namespace Fentevo.Rest.Services.Access.Revisions
             // place as of that moment.
             if (request.RevisionDate > DateTime.MinValue) currentAccessDate = request.RevisionDate;
             List<UserAccessGroup> userAccessGroups = AccessGroupsRepository.GetUserAccessGroupsByPlaceId(request.PlaceId, currentAccessDate);
-            List<Fentevo.Domain.Access> accesses = AccessGroupsRepository.GetAccesses(currentAccessDate, request.PlaceId, isRevisionsRequest: true);
+            List<Fentevo.Domain.Access> accesses = AccessGroupsRepository.GetAccesses(currentAccessDate, request.PlaceId, disabledAccesses: true);
             return new AccessRevisionsResponse { CurrentUserAccessGroups = userAccessGroups, CurrentAccesses = accesses };
         }
         
@@ -461,7 +461,7 @@ namespace Fentevo.Rest.Services.Access.Revisions
             if (request.GroupId != 0)
             {
                 AccessesCollection accessGroup = AccessGroupsRepository.Get(request.GroupId);
-                if (accessGroup == null) return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusCode.MissingAccessGroup, Message = $"Group id {request.GroupId} does not exist!", Translated = true };
+                if (accessGroup == null) return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusMissingGroup, Message = $"Group id {request.GroupId} does not exist!", Translated = true };
                 List<AdminRight> neededRights = new List<AdminRight>();
                 neededRights.Add(new AdminRight(AdminRight.ObjectTypeEnum.Groups, action, AdminRight.MenuActions.AccessGroup.ToString()));
                 if (!this.checkAdminAnyRights(neededRights)) return this.InsufficientAccessRights(AdminRight.ObjectTypeEnum.Groups, action, AdminRight.MenuActions.AccessGroup.ToString());
@@ -472,7 +472,7 @@ namespace Fentevo.Rest.Services.Access.Revisions
             if (request.UserId != 0)
             {
                 User user = UsersRepository.GetUserIfSet(request.UserId);
-                if (user == null) return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusCode.MissingUser, Message = $"User id {request.UserId} does not exist!", Translated = true };
+                if (user == null) return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusMissingUser, Message = $"User id {request.UserId} does not exist!", Translated = true };
                 List<AdminRight> neededRights = new List<AdminRight>();
                 neededRights.Add(new AdminRight(AdminRight.ObjectTypeEnum.Users, action, user.DepartmentId.ToString()));
                 if (!this.checkAdminAnyRights(neededRights)) return this.InsufficientAccessRights(AdminRight.ObjectTypeEnum.UserDetails, action, request.UserId.ToString());
@@ -480,41 +480,41 @@ namespace Fentevo.Rest.Services.Access.Revisions
             if (request.PlaceId != 0)
             {
                 Place place = PlacesRepository.GetPlace(request.PlaceId);
-                if (place == null) return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusCode.MissingPlace, Message = $"Place id {request.PlaceId} does not exist!", Translated = true };
+                if (place == null) return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusMissingPlace, Message = $"Place id {request.PlaceId} does not exist!", Translated = true };
                 List<AdminRight> neededRights = new List<AdminRight> { new AdminRight(AdminRight.ObjectTypeEnum.Place, action, request.PlaceId.ToString()) };
                 if (!this.checkAdminAnyRights(neededRights)) return this.InsufficientAccessRights(AdminRight.ObjectTypeEnum.Place, action, request.PlaceId.ToString());
             }
             if (request.TimetableId != 0)
             {
                 Timetable timetable = TimetablesRepository.Get(request.TimetableId);
-                if (timetable == null) return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusCode.MissingTimetable, Message = $"Timetable id {request.TimetableId} does not exist!", Translated = true };
+                if (timetable == null) return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusMissingTimetable, Message = $"Timetable id {request.TimetableId} does not exist!", Translated = true };
             }
             if (request.CalendarId != 0)
             {
                 WorkObligationCalendar workObligationCalendar = WOCalendarRepository.Get(request.CalendarId);
-                if (workObligationCalendar == null) return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusCode.MissingCalendar, Message = $"Calendar id {request.CalendarId} does not exist!", Translated = true };
+                if (workObligationCalendar == null) return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusMissingCalendar, Message = $"Calendar id {request.CalendarId} does not exist!", Translated = true };
             }
             if (request.RegionId != 0)
             {
                 Region region = RegionsRepository.Get(request.RegionId);
-                if (region == null) return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusCode.MissingRegion, Message = $"Region id {request.RegionId} does not exist!", Translated = true };
+                if (region == null) return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusMissingRegion, Message = $"Region id {request.RegionId} does not exist!", Translated = true };
             }
             return new AccessRevisionsResponse();
         }
 
         private AccessRevisionsResponse DisabledRevisions()
         {
-            return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusCode.DisabledAccessRevision, Message = $"Access revisions are disabled!", Translated = true };
+            return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusDisabledRevisions, Message = $"Access revisions are disabled!", Translated = true };
         }
 
         private AccessRevisionsResponse MissingRevision(int revisionId)
         {
-            return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusCode.MissingAccessRevision, Message = $"Access revision id {revisionId} does not exist!", Translated = true };
+            return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusMissingRevision, Message = $"Access revision id {revisionId} does not exist!", Translated = true };
         }
 
         private AccessRevisionsResponse InsufficientAccessRights(AdminRight.ObjectTypeEnum type, AdminRight.ActionsEnum action, string id)
         {
-            return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusCode.InsufficientAdminRights, Message = $"User does not have required right {action} on object {type} [{id}]", Translated = true };
+            return new AccessRevisionsResponse { Status = AccessRevisionsResponse.StatusInsufficientRights, Message = $"User does not have required right {action} on object {type} [{id}]", Translated = true };
         }
     }
 }
