@@ -71,7 +71,7 @@ namespace Fentevo.Rest.Services.Reports
 					return response;
 				}
 
-				log.LogMessage(LogMessageDefinition.SystemMessage, "GenerateAbsenceReport " + request.ReportType, "", "", null, Message.Prio.medium);
+				log.LogMessage(LogMessageDefinition.SystemMessage, "GenerateAbsenceReport " + request.ReportType, "", "", null, 5);
 
 				switch (request.ReportType)
 				{
@@ -270,7 +270,7 @@ namespace Fentevo.Rest.Services.Reports
 
 				Type reportType = null;
 
-				log.LogMessage(LogMessageDefinition.SystemMessage, "GenerateReport " + request.ReportType, "", "", null, Message.Prio.medium);
+				log.LogMessage(LogMessageDefinition.SystemMessage, "GenerateReport " + request.ReportType, "", "", null, 5);
 
 				switch (request.ReportType)
 				{
@@ -952,7 +952,7 @@ namespace Fentevo.Rest.Services.Reports
 					List<object[]> list = null;
 					if (SQLReportsRepository.isSQLAllowed(finalSql))
 					{
-						list = SQLReportsRepository.ExecuteSQLStatment(report, ref statError, ref resultStatus, usersLanguage);
+						list = SQLReportsRepository.ExecuteSQLStatment(report, out statError, out resultStatus, usersLanguage);
 					}
 					else
 					{

@@ -98,7 +98,7 @@ namespace Fentevo.Rest.Services.UsersSaldo
                             }
                             UserSaldoRepository.Update(dbUserSaldo);
 
-                            TAUtils.SetNewSaldoToToday(userSaldo.UserId, userSaldo.ForYear, DataSourceTypeEnum.manual, true, DateTime.Now);
+                            TAUtils.SetNewSaldoToToday(userSaldo.UserId, userSaldo.ForYear, userSaldo.Month, true, DateTime.Now);
                             SaveTraceMessage(ServiceIds.SAVE_USER_SALDOS, TraceAction.Edit, typeof(User), userSaldo.UserId, "Updated leave for month: " + userSaldo.Month + ", year: " + userSaldo.ForYear, ServiceTraceTypes.Record);
                             transaction.Commit();
                         }
@@ -345,9 +345,9 @@ namespace Fentevo.Rest.Services.UsersSaldo
                 {
                     response.Status = ErrorState.NO_ADMIN_RIGHT;
                     response.AddMessagePart(new MessageToTranslate("mm_user"));
-                    response.AddMessagePart(new MessageToTranslate(sessionData.LastAndFirstName, doTranslate: true));
+                    response.AddMessagePart(new MessageToTranslate(sessionData.LastAndFirstName, isTranslated: true));
                     response.AddMessagePart(new MessageToTranslate("csm_do_not_have_right_to_edit_events"));
-                    response.AddMessagePart(new MessageToTranslate(user.LastAndFirstName, doTranslate: true));
+                    response.AddMessagePart(new MessageToTranslate(user.LastAndFirstName, isTranslated: true));
                     return false;
                 }
             }

@@ -36,7 +36,7 @@ namespace Fentevo.Rest.Services.Apps.ScreenKeypads
         public ScreenKeypadsServiceResponse GetAllScreenKeypads()
         {
             // GetAll checks only the admin right and the licence, with no per-user filtering.
-            using (Managers.LockManager.Locker.UpgradableReadLock())
+            using (Application.Managers.LockManager.Locker.UpgradableReadLock())
             {
                 var response = new ScreenKeypadsServiceResponse();
                 var requiredRights = new List<AdminRight>();
@@ -66,7 +66,7 @@ namespace Fentevo.Rest.Services.Apps.ScreenKeypads
         [Route("get")]
         public ScreenKeypadsServiceResponse GetScreenKeypad(ScreenKeypadsServiceRequest request)
         {
-            using (Managers.LockManager.Locker.UpgradableReadLock())
+            using (Application.Managers.LockManager.Locker.UpgradableReadLock())
             {
                 ScreenKeypadsServiceResponse response = new ScreenKeypadsServiceResponse();
                 // Id 0 never names a stored keypad. The method returns an empty response with no
@@ -124,7 +124,7 @@ namespace Fentevo.Rest.Services.Apps.ScreenKeypads
         [Route("save")]
         public ScreenKeypadsServiceResponse SaveScreenKeypad(ScreenKeypadsServiceRequest request)
         {
-            using (Managers.LockManager.Locker.WriteLock())
+            using (Application.Managers.LockManager.Locker.WriteLock())
             {
                 ScreenKeypadsServiceResponse response = new ScreenKeypadsServiceResponse();
                 var requiredRights = new List<AdminRight>();
@@ -169,7 +169,7 @@ namespace Fentevo.Rest.Services.Apps.ScreenKeypads
         [Route("delete")]
         public ScreenKeypadsServiceResponse DeleteScreenKeypad(ScreenKeypadsServiceRequest request)
         {
-            using (Managers.LockManager.Locker.WriteLock())
+            using (Application.Managers.LockManager.Locker.WriteLock())
             {
                 ScreenKeypadsServiceResponse response = new ScreenKeypadsServiceResponse();
                 var requiredRights = new List<AdminRight>();
@@ -231,7 +231,7 @@ namespace Fentevo.Rest.Services.Apps.ScreenKeypads
             // This action returns IActionResult because a successful result is a file. Failures
             // come back as HTTP 403 or 500 with a text body, not as a
             // ScreenKeypadsServiceResponse.
-            using (Managers.LockManager.Locker.UpgradableReadLock())
+            using (Application.Managers.LockManager.Locker.UpgradableReadLock())
             {
                 var requiredRights = new List<AdminRight>();
                 requiredRights.Add(new AdminRight(AdminRight.ObjectTypeEnum.MenuItem, AdminRight.ActionsEnum.View, AdminRight.MenuActions.CSM_ScrKeypads.ToString()));
@@ -276,7 +276,7 @@ namespace Fentevo.Rest.Services.Apps.ScreenKeypads
         [Route("import")]
         public ScreenKeypadsServiceResponse ImportScreenKeypad(IFormFile fileField)
         {
-            using (Managers.LockManager.Locker.WriteLock())
+            using (Application.Managers.LockManager.Locker.WriteLock())
             {
                 ScreenKeypadsServiceResponse response = new ScreenKeypadsServiceResponse();
                 var requiredRights = new List<AdminRight>();
@@ -297,7 +297,7 @@ namespace Fentevo.Rest.Services.Apps.ScreenKeypads
                 // The uploaded file name is checked before its content is opened.
                 if (!JDirectory.IsValidFileName(fileField.FileName))
                 {
-                    response.SetMessage(Fentevo.Rest.Shared.Definitions.ResponseStatus.FileNameNotValid, "Document file name is not valid");
+                    response.SetMessage(ScreenKeypadsServiceResponse.StatusInvalidFileName, "Document file name is not valid");
                     return response;
                 }
 

@@ -97,7 +97,7 @@ public class ShiftController : FentevoWebApiControllerBase {
         }
         // only shifts of type Shift can be set for individual users
         if (shift.ForUserId > 0) {
-          if (shift.ShiftType != ShiftTypeEnum.Shift) {
+          if (shift.ShiftType != ShiftTypes.Shift) {
             response.Status = -12;
             response.Message = "Only shifts of type Shift can be set for individual users";
             return response.JsonResultWrapped(true);
@@ -501,7 +501,7 @@ public class ShiftController : FentevoWebApiControllerBase {
           return response.JsonResultWrapped(true);
         }
         //check if user list exists
-        UserList? userList = UserListsRepository.Get(userListId,false);
+        Domain.UserList? userList = UserListsRepository.Get(userListId,false);
         if (userList is null) {
           response.Status = -10;
           response.Message = "Unknown user list";
