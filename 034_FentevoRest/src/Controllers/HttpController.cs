@@ -132,7 +132,7 @@ public class HttpController : FentevoWebApiControllerBase {
 
         if (!session.ACL.HasAnyRight(AdminRight.MenuActions.Keypad)) return StatusCode(404);
         // The licence is checked only after the session and its rights have passed.
-        if (!CodeksConfigManager.haveLicense((int)Libraries.Enum.CodeksLicense.Keypad_NG, 2)) return StatusCode(404);
+        if (!CodeksConfigManager.haveLicense(FentevoApplicationNumber.CodeksApps, 2)) return StatusCode(404);
 
         return await HttpFileServer(@"assets\KeypadImages\" + fileName);
     }
@@ -144,7 +144,7 @@ public class HttpController : FentevoWebApiControllerBase {
         if (session.SessionType != SessionTypes.Admin) return StatusCode(404);
 
         if (!session.ACL.HasAnyRight(AdminRight.MenuActions.Keypad)) return StatusCode(404);
-        if (!CodeksConfigManager.haveLicense((int)Libraries.Enum.CodeksLicense.Keypad_NG, 2)) return StatusCode(404);
+        if (!CodeksConfigManager.haveLicense(FentevoApplicationNumber.CodeksApps, 2)) return StatusCode(404);
 
         return await HttpFileServer(@"assets\KeypadSounds\" + fileName);
     }
@@ -156,7 +156,7 @@ public class HttpController : FentevoWebApiControllerBase {
         if (session.SessionType != SessionTypes.Admin) return StatusCode(404);
 
         if (!session.ACL.HasAnyRight(AdminRight.MenuActions.Maps)) return StatusCode(404);
-        if (!CodeksConfigManager.haveLicense((int)Libraries.Enum.CodeksLicense.Maps_NG, 5)) return StatusCode(404);
+        if (!CodeksConfigManager.haveLicense(FentevoApplicationNumber.CodeksAddons, FentevoAddonsNumber.CodeksAddonLayouts)) return StatusCode(404);
 
         return await HttpFileServer(@"assets\Layouts\" + fileName);
     }
@@ -168,7 +168,7 @@ public class HttpController : FentevoWebApiControllerBase {
 
         // Any session type may read statistics icons. Only a licence is needed, and either of the
         // two is enough.
-        if (!CodeksConfigManager.haveLicense((int)Libraries.Enum.CodeksLicense.TimeAttendance_NG, 0) && !CodeksConfigManager.haveLicense((int)Libraries.Enum.CodeksLicense.AccessControlPro_ACP, 0)) return StatusCode(404);
+        if (!CodeksConfigManager.haveLicense(FentevoApplicationNumber.CodeksTA, 0) && !CodeksConfigManager.haveLicense(FentevoApplicationNumber.CodeksAC, 0)) return StatusCode(404);
 
         return await HttpFileServer(@"assets\StatisticsIcons\" + fileName);
     }

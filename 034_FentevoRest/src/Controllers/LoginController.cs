@@ -230,7 +230,7 @@ namespace Fentevo.Rest.Controllers
                                     response.Status = ServiceResponseBase.ReturnCodeAuthenticationError;
                                     return response;
                                 }
-                                _pendingEmailAuthentications.TryRemove(request.AuthenticationRequestId, out _);
+                                _pendingEmailAuthentications.TryRemove(request.AuthenticationRequestId, out var removedUserId);
                             }
                             else if (TwoFactorAuthenticationManager.Provider is Fentevo.Application._2FAProviders.TotpAuthenticationProvider totpAuthenticationProvider)
                             {

@@ -6,6 +6,7 @@ using Fentevo.Rest.Shared.Responses;
 using Fentevo.Rest.Services.Timetables;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.Domain;
+using Fentevo.DomainMapper;
 using Fentevo.Domain.TA;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
@@ -471,7 +472,7 @@ namespace Fentevo.Rest.Controllers
 
                     response.ClientMessage = new List<MessageToTranslate>();
                     response.AddMessagePart(new MessageToTranslate("takit_timetable"));
-                    response.AddMessagePart(new MessageToTranslate(timetable.Name, isUserInput: true, isLink: 2));
+                    response.AddMessagePart(new MessageToTranslate(timetable.Name, isTranslated: true));
                     response.AddMessagePart(new MessageToTranslate("csm_already_exist"));
                     return false;
                 }
@@ -834,7 +835,7 @@ namespace Fentevo.Rest.Controllers
                             response.Status = -7;
                             response.ClientMessage = new List<MessageToTranslate>();
                             response.AddMessagePart(new MessageToTranslate("csm_interval"));
-                            response.AddMessagePart(new MessageToTranslate(interval.Name, isUserInput: true));
+                            response.AddMessagePart(new MessageToTranslate(interval.Name, isTranslated: true));
                             response.AddMessagePart(new MessageToTranslate("csm_is_in_timetables"));
                             response.AddMessagePart(new MessageToTranslate(checkTimetable.Name));
                             return response;
@@ -995,8 +996,8 @@ namespace Fentevo.Rest.Controllers
                     return response;
                 }
 
-                Interval i = Interval.Get(request.Id);
-                Timetable t = Timetable.Get(request.ParentId);
+                Interval i = FentevoObjectCollection<Interval>.Get(request.Id);
+                Timetable t = FentevoObjectCollection<Timetable>.Get(request.ParentId);
                 if (t == null)
                 {
                     response.Status = -3;
@@ -1032,7 +1033,7 @@ namespace Fentevo.Rest.Controllers
                     return response;
                 }
 
-                Interval i = Interval.Get(request.Id);
+                Interval i = FentevoObjectCollection<Interval>.Get(request.Id);
                 if (i == null)
                 {
                     response.Status = -9;
@@ -1048,15 +1049,15 @@ namespace Fentevo.Rest.Controllers
                         response.Status = -6;
                         response.ClientMessage = new List<MessageToTranslate>();
                         response.AddMessagePart(new MessageToTranslate("csm_interval"));
-                        response.AddMessagePart(new MessageToTranslate(i.Name, isUserInput: true));
+                        response.AddMessagePart(new MessageToTranslate(i.Name, isTranslated: true));
                         response.AddMessagePart(new MessageToTranslate("csm_is_in_timetables"));
-                        response.AddMessagePart(new MessageToTranslate("\n", isUserInput: true));
+                        response.AddMessagePart(new MessageToTranslate("\n", isTranslated: true));
                         foreach (Timetable t in timetablesWithInterval)
                         {
-                            response.AddMessagePart(new MessageToTranslate(t.Name, isUserInput: true));
-                            response.AddMessagePart(new MessageToTranslate("\n", isUserInput: true));
+                            response.AddMessagePart(new MessageToTranslate(t.Name, isTranslated: true));
+                            response.AddMessagePart(new MessageToTranslate("\n", isTranslated: true));
                         }
-                        response.AddMessagePart(new MessageToTranslate("\n", isUserInput: true));
+                        response.AddMessagePart(new MessageToTranslate("\n", isTranslated: true));
                         response.AddMessagePart(new MessageToTranslate("csm_do_you_want_to_delete_this_interval_anyway"));
                     }
                     else
@@ -1243,7 +1244,7 @@ namespace Fentevo.Rest.Controllers
                 }
                 else
                 {
-                    Interval.Save(checkInterval);
+                    FentevoObjectCollection<Interval>.Save(checkInterval);
                 }
                 return response;
             }
@@ -1792,8 +1793,8 @@ namespace Fentevo.Rest.Controllers
                         response.AddMessagePart(new MessageToTranslate("ta_display_cannot_be_deleted_used_on"));
                         foreach (var timetable in timetables)
                         {
-                            response.AddMessagePart(new MessageToTranslate(Environment.NewLine, isUserInput: true));
-                            response.AddMessagePart(new MessageToTranslate(timetable.Name, isUserInput: true));
+                            response.AddMessagePart(new MessageToTranslate(Environment.NewLine, isTranslated: true));
+                            response.AddMessagePart(new MessageToTranslate(timetable.Name, isTranslated: true));
                         }
                         return response;
                     }

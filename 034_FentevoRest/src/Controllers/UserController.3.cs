@@ -299,7 +299,7 @@ namespace Fentevo.Rest.Controllers
                             user.IsTimeAttendance = request.IsTimeAttendance;
                             user.TAStartDate = request.TAStartDate;
 
-                            User.Save(user);
+                            UsersRepository.Update(user);
 
                             if (request.IsTimeAttendance && (!previousIsTimeAttendance || previousTaStartDate != request.TAStartDate))
                             {
@@ -357,7 +357,7 @@ namespace Fentevo.Rest.Controllers
                     return ret;
                 }
 
-                User user = User.Get(request.UserId);
+                User user = UsersRepository.GetUser(request.UserId);
 
                 rights = new List<AdminRight>();
                 rights.Add(new AdminRight(AdminRight.ObjectTypeEnum.Department, AdminRight.ActionsEnum.Edit, user.DepartmentId.ToString()));

@@ -104,7 +104,7 @@ namespace Fentevo.Rest.Controllers
                         var user = UsersRepository.GetUser(request.User.Id);
                         if (user == null)
                         {
-                            response.Status = (int)Fentevo.Rest.Constants.Domain.ReturnCodes.OBJECT_NOT_FOUND;
+                            response.Status = ResponseStatus.UnknownUser;
                             response.Message = "UnknownUser";
                             return response;
                         }

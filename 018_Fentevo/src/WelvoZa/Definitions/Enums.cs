@@ -151,7 +151,9 @@ namespace Fentevo.FentevoLib.Definitions
         Draft,
         Created,
         Archived,
-        Deleted
+        Deleted,
+        New = Created,
+        Custom = Draft,
     }
 
     public enum KeyManagerStatus

@@ -267,7 +267,7 @@ public class AdminDashboardController : FentevoWebApiControllerBase
 			return false;
 		}
 
-		if (sessionData.SessionType != Shared.Enums.SessionTypeEnum.Administrator)
+		if (sessionData.SessionType != SessionTypes.Admin)
 		{
 			return false;
 		}
@@ -280,7 +280,7 @@ public class AdminDashboardController : FentevoWebApiControllerBase
 	/// </summary>
 	private bool isAdminSession(bool superAdminRequired, ref AdminDashboardResponse response)
 	{
-		if (sessionData == null || sessionData.SessionType != Shared.Enums.SessionTypeEnum.Administrator)
+		if (sessionData == null || sessionData.SessionType != SessionTypes.Admin)
 		{
 			response.Status = -1;
 			response.Message = "Administrator rights required for this call";

@@ -1258,7 +1258,7 @@ namespace Fentevo.Rest.Services.Hardware
             }
         }
 
-        public static void ConnectReadersWithPassages(Controller controller, List<ConnectedPassage> connectedPassageList, bool addAllReaders)
+        public static void ConnectReadersWithPassages(Controller controller, List<ConnectedPassage> connectedPassageList, bool addAllReaders = false)
         {
             if (connectedPassageList == null)
                 return;

@@ -120,12 +120,12 @@ namespace Fentevo.Rest.Services.AddonModules.Reservations
                         }
                         catch (Exception e)
                         {
-                            log.LogMessage(FentevoLib.Logger.Message.Types.Error, "Exception initializing TAWorktimesNavigator. Trying rollback.", e);
+                            log.LogMessage(FentevoLib.Logger.Message.Error, "Exception initializing TAWorktimesNavigator. Trying rollback.", e);
                             try {
                                 trans.Rollback();
                             }
                             catch (Exception e2) {
-                                log.LogMessage(FentevoLib.Logger.Message.Types.Error, "Initializing TAWorktimesNavigator rollback exception", e2);
+                                log.LogMessage(FentevoLib.Logger.Message.Error, "Initializing TAWorktimesNavigator rollback exception", e2);
                             }
                         }
                     }
@@ -271,7 +271,7 @@ namespace Fentevo.Rest.Services.AddonModules.Reservations
             var now = DateTime.Now;
             var userAGids = AccessGroupsRepository.GetUserAccessGroupsByUserId(userId, now).Select(g => g.Aid).ToList();
 
-            foreach (Access route in AccessGroupsRepository.GetAccesses(now, locationId))
+            foreach (Access route in AccessGroupsRepository.GetAccesses(now, locationId, false))
             {
                 //jei prieigos taisykle taikoma grupei, o userio grupiu sarase nera tos grupes - toliau
                 if (route.AccessGroup > 0)
@@ -429,14 +429,14 @@ namespace Fentevo.Rest.Services.AddonModules.Reservations
                             }
                         }
                         catch (Exception e) {
-                            log.LogMessage(FentevoLib.Logger.Message.Types.Error, "Exception adding place reservation. Trying rollback.", e);
+                            log.LogMessage(FentevoLib.Logger.Message.Error, "Exception adding place reservation. Trying rollback.", e);
                             try
                             {
                                 trans.Rollback();
                             }
                             catch (Exception e2)
                             {
-                                log.LogMessage(FentevoLib.Logger.Message.Types.Error, "Adding place reservation rollback exception", e2);
+                                log.LogMessage(FentevoLib.Logger.Message.Error, "Adding place reservation rollback exception", e2);
                             }
                             response.Status = -8;
                             response.Message = "There was a problem processing your request. Please refresh the page and try again.";
@@ -518,14 +518,14 @@ namespace Fentevo.Rest.Services.AddonModules.Reservations
                         }
                     }
                     catch (Exception e) {
-                        log.LogMessage(FentevoLib.Logger.Message.Types.Error, "Exception canceling place reservation. Trying rollback.", e);
+                        log.LogMessage(FentevoLib.Logger.Message.Error, "Exception canceling place reservation. Trying rollback.", e);
                         try
                         {
                             trans.Rollback();
                         }
                         catch (Exception e2)
                         {
-                            log.LogMessage(FentevoLib.Logger.Message.Types.Error, "Canceling place reservation rollback exception", e2);
+                            log.LogMessage(FentevoLib.Logger.Message.Error, "Canceling place reservation rollback exception", e2);
                         }
                         response.Status = -8;
                         response.Message = "There was a problem processing your request. Please refresh the page and try again.";
@@ -891,14 +891,14 @@ namespace Fentevo.Rest.Services.AddonModules.Reservations
                             trans.Commit();
                         }
                         catch (Exception e) {
-                            log.LogMessage(FentevoLib.Logger.Message.Types.Error, "Exception " + (placeRes.Id > 0 ? "editing" : "adding") + " reservation for period. Trying rollback.", e);
+                            log.LogMessage(FentevoLib.Logger.Message.Error, "Exception " + (placeRes.Id > 0 ? "editing" : "adding") + " reservation for period. Trying rollback.", e);
                             try
                             {
                                 trans.Rollback();
                             }
                             catch (Exception e2)
                             {
-                                log.LogMessage(FentevoLib.Logger.Message.Types.Error,
+                                log.LogMessage(FentevoLib.Logger.Message.Error,
                                                (placeRes.Id > 0 ? "Editing" : "Adding") + " reservation for period rollback exception.", e2);
                             }                            
                         }

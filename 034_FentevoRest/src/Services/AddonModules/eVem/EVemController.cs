@@ -188,7 +188,7 @@ namespace Fentevo.Rest.Services.AddonModules.eVem
             // parsed.
             if (!JDirectory.IsValidFileName(fileField.FileName))
             {
-                result.SetMessage(eServiceResponseStatus.ClientFileNameNotValid, "Document file name is not valid");
+                result.SetMessage((int)eServiceResponseStatus.ClientFileNameNotValid, "Document file name is not valid");
                 return result;
             }
             using (var stream = fileField.OpenReadStream())
@@ -245,7 +245,7 @@ namespace Fentevo.Rest.Services.AddonModules.eVem
                         if (EBolConstants.RednieBolDocumentTypeIds.Contains(userDocument.DocumentType))
                         {
                             int idUserDocument = 0;
-                            if (UserDocumentsRepository.IsDocumentAlreadyInSystem(userDocument.DocumentId, out idUserDocument))
+                            if (UserDocumentsRepository.IsDocumentAlreadyInSystem(userDocument.DocumentId, ref idUserDocument))
                             {
                                 result.Status = (int)eServiceResponseStatus.IsDuplicated;
                                 result.Message = $"Izbran dokument že obstaja v sistemu";

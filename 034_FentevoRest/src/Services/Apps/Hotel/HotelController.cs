@@ -2,6 +2,7 @@ using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.Repositories.Hotel;
 using Fentevo.Domain;
+using Fentevo.DomainMapper;
 using Fentevo.DomainMaps;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Translations;
@@ -207,7 +208,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 					List<ActiveVisitor> visitorsWithMatchingRoomId = activeVisitors.Where(av => av.GuestRoomId == hr.Id).ToList();
 					Models.RoomStatus roomState = new Models.RoomStatus();
 					roomState.HotelRoomId = hr.Id;
-					roomState.CurrentRoomStatus = HotelRoomStatus.AVAILABLE;
+					roomState.CurrentRoomStatus = HotelRoomStatus.Available;
 					foreach(ActiveVisitor av in visitorsWithMatchingRoomId) {
 						DateTime visitorStatusIn = av.TimeIn;
 						DateTime visitorStatusOut = av.TimeOut;
@@ -219,7 +220,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 						if(request.ValidFrom <= visitorStatusIn && visitorStatusIn <= request.ValidTo
 						  || request.ValidFrom <= visitorStatusOut && visitorStatusOut <= request.ValidTo
 						  || (visitorStatusIn < request.ValidFrom && request.ValidTo < visitorStatusOut)) {
-							roomState.CurrentRoomStatus = HotelRoomStatus.UNAVAILABLE;
+							roomState.CurrentRoomStatus = HotelRoomStatus.Occupied;
 							break;
 						}
 
@@ -245,7 +246,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 				foreach(HotelRoom hr in hotelRooms) {
 					Models.RoomStatus roomState = new Models.RoomStatus();
 					roomState.HotelRoomId = hr.Id;
-					roomState.CurrentRoomStatus = HotelRoomStatus.AVAILABLE;
+					roomState.CurrentRoomStatus = HotelRoomStatus.Available;
 					foreach(HotelReservation reservation in reservations) {
 						bool breakOuterLoop = false;
 						foreach(HotelReservationRoom hrr in reservation.ReservedRooms) {
@@ -255,7 +256,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 								// reservation ReservationId is 0, so every reservation on the room
 								// blocks it.
 								if(request.ReservationId != reservation.Id) {
-									roomState.CurrentRoomStatus = HotelRoomStatus.UNAVAILABLE;
+									roomState.CurrentRoomStatus = HotelRoomStatus.Occupied;
 									breakOuterLoop = true;
 								}
 								// Once the room is found in a reservation, that reservation's
@@ -270,7 +271,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 					}
 					// Checked-in guests are looked at only when no other reservation has already
 					// blocked the room.
-					if(roomState.CurrentRoomStatus == HotelRoomStatus.AVAILABLE) {
+					if(roomState.CurrentRoomStatus == HotelRoomStatus.Available) {
 						List<ActiveVisitor> visitorsWithMatchingRoomId = activeVisitors.Where(av => av.GuestRoomId == hr.Id).ToList();
 						foreach(ActiveVisitor av in visitorsWithMatchingRoomId) {
 							DateTime visitorStatusIn = av.TimeIn;
@@ -281,7 +282,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 								// Guests checked in under the reservation being edited do not
 								// block their own room.
 								if(request.ReservationId != av.ReservationId) {
-									roomState.CurrentRoomStatus = HotelRoomStatus.UNAVAILABLE;
+									roomState.CurrentRoomStatus = HotelRoomStatus.Occupied;
 									break;
 								}
 							}
@@ -2040,7 +2041,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 				if(controller != null) {
 					if(!controller.NeedTableSend) {
 						controller.NeedTableSend = true;
-						Controller.Save(controller);
+						FentevoObjectCollection<Controller>.Save(controller);
 					}
 				}
 				// Controllers of every common place that was kept, added or removed are flagged
@@ -2054,7 +2055,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 						continue;
 					}
 					commonController.NeedTableSend = true;
-					Controller.Save(commonController);
+					FentevoObjectCollection<Controller>.Save(commonController);
 				}
 
 				PlacesRepository.GetStructuredPlaces();
@@ -2232,7 +2233,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 							HardwareRepository.UpdateReaderParameter(reader.Id, "Tag", request.Address);
 							if(!controller.NeedTableSend) {
 								controller.NeedTableSend = true;
-								Controller.Save(controller);
+								FentevoObjectCollection<Controller>.Save(controller);
 							}
 							SaveTraceMessage((ServiceIds)39034, TraceAction.UPDATE, typeof(Reader), reader.Id, "Set protocol reader address to "+request.Address);
 						}
