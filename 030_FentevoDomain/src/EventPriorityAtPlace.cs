@@ -10,7 +10,11 @@ namespace Fentevo.Domain
     {
         Active = 0,
         Deleted = 1,
-        Inactive = 2
+        Inactive = 2,
+        /// <summary>
+        /// The event is kept but waits for a confirmation (HardwareEvent.RequireConfirmation).
+        /// </summary>
+        Contingent = 3
     }
 
     /// <summary>

@@ -45,6 +45,14 @@ namespace Fentevo.Domain
         [Property]
         public int BrdColor { get; set;}
 
+        /// <summary>
+        /// ButtonType numbers: 4 is a button that stands for a keypad key (its KeyCode).
+        /// </summary>
+        public enum Types
+        {
+            Keypad = 4,
+        }
+
         [XmlAttribute("buttontype")]
         [Property]
         public int ButtonType { get; set;}

@@ -108,7 +108,7 @@ public class HttpController : FentevoWebApiControllerBase {
                 return StatusCode(404);
             }
         } catch (Exception e) {
-            log.LogMessage(Message.LogCode.msgError, nameof(HttpFileServer), e);
+            log.LogMessage(Message.Error, nameof(HttpFileServer), e);
             return StatusCode(500, e.Message);
         }
     }
@@ -267,7 +267,7 @@ public class HttpController : FentevoWebApiControllerBase {
             return File(fileStream, contentType);
         }
         catch (Exception e) {
-            log.LogMessage(Message.LogCode.msgError, nameof(HttpFileServer), e);
+            log.LogMessage(Message.Error, nameof(HttpFileServer), e);
             return StatusCode(500, e.Message);
         }
     }
@@ -304,7 +304,7 @@ public class HttpController : FentevoWebApiControllerBase {
             await fileField.CopyToAsync(file);
         } catch {
             // A failed write is only logged. The request still ends without an error status.
-            log.LogMessage(Message.LogCode.msgError, "File " + path + " could not be written!");
+            log.LogMessage(Message.Error, "File " + path + " could not be written!");
         }
     }
 
@@ -339,7 +339,7 @@ public class HttpController : FentevoWebApiControllerBase {
             //Refresh GoogleOAuth credentials
             await MailManager.OAuthGmail_GetCredentialsAsync();
         } catch (Exception) {
-            log.LogMessage(Message.LogCode.msgError, "JSON file " + fileName + " could not be written!");
+            log.LogMessage(Message.Error, "JSON file " + fileName + " could not be written!");
         }
     }
 
@@ -352,26 +352,26 @@ public class HttpController : FentevoWebApiControllerBase {
         // remove following 3 lines to allow unsecured upload
         if (!(this.sessionData != null && this.sessionData.ACL != null) || this.sessionData.SessionType != SessionTypes.Admin) {
             // Unlike the plain file upload, every refusal here is logged before the redirect.
-            log.LogMessage(Message.LogCode.msgError, nameof(HttpUploadImage), new Exception("Only administrators can upload images"));
+            log.LogMessage(Message.Error, nameof(HttpUploadImage), new Exception("Only administrators can upload images"));
             await FileAccessChecker.RedirectToAdminLogin(HttpContext);
             return;
         }
 
         if (string.IsNullOrEmpty(folderName) || !UploadFolders.TryGetValue(folderName, out HashSet<string> fileExtensions)) {
-            log.LogMessage(Message.LogCode.msgError, nameof(HttpUploadImage), new Exception("Can not upload image to selected folder"));
+            log.LogMessage(Message.Error, nameof(HttpUploadImage), new Exception("Can not upload image to selected folder"));
             await FileAccessChecker.RedirectToAdminLogin(HttpContext);
             return;
         }
 
         string fileExtension = Path.GetExtension(fileName);
         if (string.IsNullOrEmpty(fileExtension) || !fileExtensions.Contains(fileExtension)) {
-            log.LogMessage(Message.LogCode.msgError, nameof(HttpUploadImage), new Exception("Invalid file extension"));
+            log.LogMessage(Message.Error, nameof(HttpUploadImage), new Exception("Invalid file extension"));
             await FileAccessChecker.RedirectToAdminLogin(HttpContext);
             return;
         }
 
         if (!JDirectory.IsValidFileName(fileName)) {
-            log.LogMessage(Message.LogCode.msgError, nameof(HttpUploadImage), new Exception("Invalid file name"));
+            log.LogMessage(Message.Error, nameof(HttpUploadImage), new Exception("Invalid file name"));
             await FileAccessChecker.RedirectToAdminLogin(HttpContext);
             return;
         }
@@ -382,7 +382,7 @@ public class HttpController : FentevoWebApiControllerBase {
             ImageUpload.HttpUploadImage(folderName, fileName, x, y, fileField.OpenReadStream());
         }
         catch (Exception e) {
-            log.LogMessage(Message.LogCode.msgError, nameof(HttpUploadImage), e);
+            log.LogMessage(Message.Error, nameof(HttpUploadImage), e);
             await FileAccessChecker.RedirectToAdminLogin(HttpContext);
         }
     }

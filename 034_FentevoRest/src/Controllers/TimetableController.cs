@@ -1844,7 +1844,7 @@ namespace Fentevo.Rest.Controllers
                 response.Translated = false;
                 return false;
             }
-            if (this.sessionData == null || this.sessionData.SessionType != FentevoSession.Types.Terminal)
+            if (this.sessionData == null || this.sessionData.SessionType != SessionTypes.Admin)
             {
                 response.Status = -2;
                 response.Message = "Invalid session";

@@ -136,7 +136,7 @@ namespace Fentevo.Rest.Shared.Responses
 			return SetMessage(status, $"User does not have required right {action} on object {type} [{id}]");
 		}
 
-		public bool SetMessageObjectNotFound(int status, string type, int? id)
+		public bool SetMessageObjectNotFound(int status, string type, int? id = null)
 		{
 			// A null id gives "type [] not found".
 			return SetMessage(status, $"{type} [{id}] not found");

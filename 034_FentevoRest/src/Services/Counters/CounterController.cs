@@ -462,7 +462,7 @@ namespace Fentevo.Rest.Services.Counters
 								}
 								else if(counter.CounterSubtype == ParkingCounterType.PCT_Department)
 								{
-                                    SaveTraceMessage(ServiceIds.SRCID_CNT_RESET_DEPARTMENTS_PARKING_COUNTERS, TraceAction.TA_WRITE, typeof(UserList),
+                                    SaveTraceMessage(ServiceIds.SRCID_CNT_RESET_DEPARTMENTS_PARKING_COUNTERS, TraceAction.TA_WRITE, typeof(Domain.UserList),
                                         counter.ObjectId, $"Reset parking counters", ServiceTraceTypes.SRTTTA);
 								}
 								break;

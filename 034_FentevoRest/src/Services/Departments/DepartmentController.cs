@@ -4,6 +4,7 @@ using Fentevo.DAL;
 using Fentevo.Domain;
 using Fentevo.DomainMapper;
 using Fentevo.FentevoLib.Definitions;
+using Fentevo.FentevoLib.Utils;
 using Fentevo.Rest.Controllers;
 
 
@@ -68,7 +69,7 @@ namespace Fentevo.Rest.Services.Departments {
                     if( checkDepartmentData( request, DepartmentAction.AddDepartment, ref r ) ) {
                         r.Id = DepartmentsRepository.Add( request.Name, request.Code, request.DefaultPassageId, request.DepartmentHeadId, request.DepartmentHeadDeputyId, request.Type, request.ParentId, request.LAReplacementRequired, request.LAMiddleAddresseeRequired, 0 );
 
-                        if (CodeksConfigManager.haveLicense(LicensFeatures.Parking)) {
+                        if (CodeksConfigManager.haveLicense(FentevoApplicationNumber.CodeksAddons, FentevoAddonsNumber.CodeksAddonParking)) {
                             // Shranjevanje single counters za lokacije za parkirisca
                             List<Counter> plvl = request.ParkingCounterData ?? new List<Counter>();
 
@@ -105,7 +106,7 @@ namespace Fentevo.Rest.Services.Departments {
                         r.Id = request.Id;
 
 
-                        if (CodeksConfigManager.haveLicense(LicensFeatures.Parking)) {
+                        if (CodeksConfigManager.haveLicense(FentevoApplicationNumber.CodeksAddons, FentevoAddonsNumber.CodeksAddonParking)) {
                             // Delete single counters
                             CountersRepository.UpdateParkingCounters(ParkingCounterType.OrgLocation, request.Id, new List<Counter>(), sessionData.Language);
                         }
@@ -113,7 +114,7 @@ namespace Fentevo.Rest.Services.Departments {
                         SaveTraceMessage( ServiceIds.DepartmentDelete, TraceAction.DELETE, typeof( Department ), request.Id, "Deleted department with id: " + request.Id );
                     } else {
                         Department delDep = DepartmentsRepository.Get( request.Id );
-                        r.Status = DepartmentsServiceResponse.DepartmentHasSubdepartments;
+                        r.Status = DepartmentsServiceResponse.CannotDeleteDepartmentWithSubdepartments;
                         r.Message = "error";
                         r.ClientMessage = new List<Rest.Shared.Responses.MessageToTranslate>();
                         r.ClientMessage.Add( new Rest.Shared.Responses.MessageToTranslate( "mm_department", false, 0 ) );
@@ -156,7 +157,7 @@ namespace Fentevo.Rest.Services.Departments {
                             department.Type = request.Type;
                             DepartmentsRepository.Update( department, true );
 
-                            if (CodeksConfigManager.haveLicense(LicensFeatures.Parking))
+                            if (CodeksConfigManager.haveLicense(FentevoApplicationNumber.CodeksAddons, FentevoAddonsNumber.CodeksAddonParking))
                             {
                                 // Shranjevanje single counters za lokacije za parkirisca
                                 List<Counter> plvl = request.ParkingCounterData ?? new List<Counter>();
@@ -264,7 +265,7 @@ namespace Fentevo.Rest.Services.Departments {
                             r.Departments = sessionData.GetAllowedDepartments();
                             r.AllowedDepartments = sessionData.GetAllowedDepartmentIds();
                         } else {
-                            r.Status = DepartmentsServiceResponse.InvalidDepartmentHierarchy;
+                            r.Status = DepartmentsServiceResponse.ChangeParentFailed;
                             r.Message = "csm_move_department_failed";
 
                             Department newParent = DepartmentsRepository.Get(request.ParentId);
@@ -286,7 +287,7 @@ namespace Fentevo.Rest.Services.Departments {
 
                         }
                     } else {
-                        r.Status = DepartmentsServiceResponse.DepartmentDoesNotExist;
+                        r.Status = DepartmentsServiceResponse.ChangeParentFailed;
                         r.Message = "error";
                         r.ClientMessage = new List<Rest.Shared.Responses.MessageToTranslate>();
                         r.ClientMessage.Add( new Rest.Shared.Responses.MessageToTranslate( "mm_department", false, (int)ServiceIds.DepartmentService ) );
@@ -307,7 +308,7 @@ namespace Fentevo.Rest.Services.Departments {
                 User dh = FentevoObjectCollection<User>.GetIfSet( request.DepartmentHeadId );
                 if( dh == null ) {
                     retVal = false;
-                    r.Status = DepartmentsServiceResponse.DepartmentHeadInvalid;
+                    r.Status = DepartmentsServiceResponse.InvalidDepartmentHead;
                     r.Message = "mm_department_head_invalid";
                     r.Translated = false;
                     return false;
@@ -317,7 +318,7 @@ namespace Fentevo.Rest.Services.Departments {
                 User dhd = FentevoObjectCollection<User>.GetIfSet( request.DepartmentHeadDeputyId );
                 if( dhd == null ) {
                     retVal = false;
-                    r.Status = DepartmentsServiceResponse.DepartmentHeadDeputyInvalid;
+                    r.Status = DepartmentsServiceResponse.InvalidDepartmentHeadDeputy;
                     r.Message = "mm_department_head_deputy_invalid";
                     r.Translated = false;
                     return false;
@@ -326,7 +327,7 @@ namespace Fentevo.Rest.Services.Departments {
             foreach(Department d in deps) {
                 if(!string.IsNullOrEmpty( request.Code ) && request.Code == d.Code && ( action == DepartmentAction.AddDepartment || ( action == DepartmentAction.UpdateDepartment && !( request.Id == d.Id  ) ) ) ) {
                     retVal = false;
-                    r.Status = DepartmentsServiceResponse.DepartmentInvalidCode;
+                    r.Status = DepartmentsServiceResponse.InvalidDepartmentCode;
                     r.Message = "Invalid department code";
 
                     r.ClientMessage = new List<Rest.Shared.Responses.MessageToTranslate>();
@@ -339,7 +340,7 @@ namespace Fentevo.Rest.Services.Departments {
                 }
             }
 
-            if (CodeksConfigManager.haveLicense(LicensFeatures.Parking)) {
+            if (CodeksConfigManager.haveLicense(FentevoApplicationNumber.CodeksAddons, FentevoAddonsNumber.CodeksAddonParking)) {
                 if (request.ParkingCounterData != null) {
                     foreach (Domain.Counter counter in request.ParkingCounterData) {
 
@@ -347,7 +348,7 @@ namespace Fentevo.Rest.Services.Departments {
 
                         if (!PlacesRepository.CheckPresenceConfigured(counterLocation)) {
                             retVal = false;
-                            r.Status = DepartmentsServiceResponse.JustificationError;
+                            r.Status = DepartmentsServiceResponse.PlaceNotConfiguredForParking;
                             r.Message = counterLocation.Name + " is not configured for Parking";
                             break;
                         }

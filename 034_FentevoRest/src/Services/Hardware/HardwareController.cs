@@ -759,7 +759,7 @@ namespace Fentevo.Rest.Services.Hardware
                 }
 
                 response.FingerController = fingerController;
-                response.FullFingerControllerData = HardwareManager.Instance.GetControllerSettings(fingerController.GetTopLevel(), fingerController, fingerController.Readers).ToDataItemList();
+                response.FullFingerControllerData = HardwareManager.Instance.GetControllerSettings(fingerController.GetTopLevel(), fingerController, fingerController.Readers, false).ToDataItemList();
 
                 SaveTraceMessage(ServiceIds.GetFingerControllerDataOnPlace, TraceAction.RETRIEVE, typeof(Controller), fingerController.Id,
                     $"Get finger controller for place: {place.Name}");

@@ -3,6 +3,7 @@ using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.DAL;
 using Fentevo.Domain;
+using Fentevo.DomainMapper;
 using Fentevo.FentevoLib;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.ExtentionMethods;
@@ -682,7 +683,7 @@ namespace Fentevo.Rest.Services.Monitor
                     betweenToTime = int.Parse(pagingParams["betweentotime"]);
                 }
                 if (pagingParams.ContainsKey("filterByListId")) {
-                    userIds = UserListMember.GetAll().Where(userlm => userlm.UserListId == int.Parse(pagingParams["filterByListId"])).Select(ulm => ulm.UserId).ToList();
+                    userIds = FentevoObjectCollection<UserListMember>.GetAll().Where(userlm => userlm.UserListId == int.Parse(pagingParams["filterByListId"])).Select(ulm => ulm.UserId).ToList();
                 }
 
                 int eventsLeft = 0;
@@ -1063,7 +1064,7 @@ namespace Fentevo.Rest.Services.Monitor
                 List<FirstLastEvent> flEvents = null;
                 if (request.FilterByListId > 0)
                 {
-                    request.UserIds = UserListMember.GetAll().Where(userlm => userlm.UserListId == request.FilterByListId).Select(ulm => ulm.UserId).ToList();
+                    request.UserIds = FentevoObjectCollection<UserListMember>.GetAll().Where(userlm => userlm.UserListId == request.FilterByListId).Select(ulm => ulm.UserId).ToList();
                 }
                 List<int> allowedUsers = sessionData.GetAllowedUserIds();
                 if ((request.UserIds == null || request.UserIds.Count == 0) || request.UserIds.Contains(0))
@@ -1081,11 +1082,11 @@ namespace Fentevo.Rest.Services.Monitor
 
                 if (request.Offset >= 0 && request.Limit > 0)
                 {
-                    HardwareEventsRepository.UsersFirstLastEvent(request.FromTime, request.ToTime, request.UserIds, request.PlaceIds, true, ref flEvents, request.BetweenFromTime, request.BetweenEndTime, request.Offset, request.Limit);
+                    HardwareEventsRepository.UsersFirstLastEvent(request.FromTime, request.ToTime, request.UserIds, request.PlaceIds, true, out flEvents, request.BetweenFromTime, request.BetweenEndTime, request.Offset, request.Limit);
                 }
                 else
                 {
-                    HardwareEventsRepository.UsersFirstLastEvent(request.FromTime, request.ToTime, request.UserIds, request.PlaceIds, false, ref flEvents, request.BetweenFromTime, request.BetweenEndTime, 0, 10000);
+                    HardwareEventsRepository.UsersFirstLastEvent(request.FromTime, request.ToTime, request.UserIds, request.PlaceIds, false, out flEvents, request.BetweenFromTime, request.BetweenEndTime, 0, 10000);
                 }
 
                 if (flEvents != null && flEvents.Count > 0)
@@ -1283,6 +1284,14 @@ namespace Fentevo.Rest.Services.Monitor
             r.Message = a;
             r.Translated = true;
             SaveErrorToAuditTrail(ServiceIds.MonitorInsufficientRights, "Monitor service:" + a);
+        }
+
+        /// <summary>
+        /// Records a refused monitor call in the trace (the audit trail the admins read).
+        /// </summary>
+        private void SaveErrorToAuditTrail(ServiceIds serviceId, string message)
+        {
+            SaveTraceMessage(serviceId, TraceAction.Error, typeof(MonitorController), 0, message, ServiceTraceTypes.Error);
         }
 
     }

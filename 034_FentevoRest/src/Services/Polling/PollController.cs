@@ -2,6 +2,7 @@ using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Domain;
 using Fentevo.DomainMapper;
+using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.ExtentionMethods;
 using Fentevo.Models;
 using Fentevo.Rest.Controllers;
@@ -28,7 +29,7 @@ namespace Fentevo.Rest.Services.Polling
         {
             PollServiceResponse response = new PollServiceResponse();
 
-            if (sessionData?.SessionType != Fentevo.Application.Session.SessionTypeEnum.Panel)
+            if (sessionData?.SessionType != SessionTypes.Admin)
                 return response;
 
             if (request.NumberOfEvents > 1000)
@@ -72,7 +73,7 @@ namespace Fentevo.Rest.Services.Polling
         {
             PollServiceResponse response = new PollServiceResponse();
 
-            if (sessionData?.SessionType != Fentevo.Application.Session.SessionTypeEnum.Panel)
+            if (sessionData?.SessionType != SessionTypes.Admin)
                 return response;
 
             using (LockManager.Locker.ReadLock())
@@ -110,7 +111,7 @@ namespace Fentevo.Rest.Services.Polling
         {
             var response = new PollServiceResponse();
 
-            if (sessionData?.SessionType != Fentevo.Application.Session.SessionTypeEnum.Panel)
+            if (sessionData?.SessionType != SessionTypes.Admin)
                 return response;
 
             int waitTime = Math.Min(Math.Max(request.PollTime, 1000), 60000);
@@ -144,7 +145,7 @@ namespace Fentevo.Rest.Services.Polling
 
             var session = SessionManager.GetSessionObject(GetSessionId());
 
-            if (session?.SessionType != Fentevo.Application.Session.SessionTypeEnum.Panel)
+            if (session?.SessionType != SessionTypes.Admin)
                 return response;
 
             int waitTime = Math.Min(Math.Max(request.PollTime, 1000), 60000);

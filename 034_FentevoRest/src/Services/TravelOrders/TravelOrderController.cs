@@ -48,7 +48,7 @@ namespace Fentevo.Rest.Services.TravelOrders
 
             if (!CheckRights(response, ActionsEnum.View))
             {
-                return response.JsonResultWrapped(forceWrap: true);
+                return response.JsonResultWrapped(true);
             }
 
             using (LockManager.Locker.UpgradableReadLock())
@@ -68,7 +68,7 @@ namespace Fentevo.Rest.Services.TravelOrders
 
             if (!CheckRights(response, ActionsEnum.Edit))
             {
-                return response.JsonResultWrapped(forceWrap: true);
+                return response.JsonResultWrapped(true);
             }
 
             using (LockManager.Locker.WriteLock())
@@ -146,7 +146,7 @@ namespace Fentevo.Rest.Services.TravelOrders
 
             if (!CheckRights(response, ActionsEnum.Edit, request.Id))
             {
-                return response.JsonResultWrapped(forceWrap: true);
+                return response.JsonResultWrapped(true);
             }
 
             using (LockManager.Locker.WriteLock())
@@ -187,7 +187,7 @@ namespace Fentevo.Rest.Services.TravelOrders
 
             if (!CheckRights(response, ActionsEnum.Edit, request.Id))
             {
-                return response.JsonResultWrapped(forceWrap: true);
+                return response.JsonResultWrapped(true);
             }
 
             using (LockManager.Locker.WriteLock())
@@ -229,7 +229,7 @@ namespace Fentevo.Rest.Services.TravelOrders
                     {
                         if (!CheckRights(response, ActionsEnum.Delete, request.Id))
                         {
-                            return response.JsonResultWrapped(forceWrap: true);
+                            return response.JsonResultWrapped(true);
                         }
 
                         TravelOrdersRepository.DeleteTravelOrder(request.Id);
@@ -252,7 +252,7 @@ namespace Fentevo.Rest.Services.TravelOrders
             {
                 if (!CheckRights(response, ActionsEnum.View, request.Id))
                 {
-                    return response.JsonResultWrapped(forceWrap: true);
+                    return response.JsonResultWrapped(true);
                 }
 
                 var user = UsersRepository.GetUser(request.UserId);
@@ -309,7 +309,7 @@ namespace Fentevo.Rest.Services.TravelOrders
             {
                 if (!CheckRights(response, ActionsEnum.View, request.Id))
                 {
-                    return response.JsonResultWrapped(forceWrap: true);
+                    return response.JsonResultWrapped(true);
                 }
 
                 var expense = TravelExpensesRepository.GetTravelExpenseForId(request.Id);
@@ -570,7 +570,7 @@ namespace Fentevo.Rest.Services.TravelOrders
 
             if (!CheckRights(response, ActionsEnum.View))
             {
-                return response.JsonResultWrapped(forceWrap: true);
+                return response.JsonResultWrapped(true);
             }
 
             using (LockManager.Locker.UpgradableReadLock())
@@ -614,7 +614,7 @@ namespace Fentevo.Rest.Services.TravelOrders
         private bool CheckRights(ServiceResponseBase response, ActionsEnum action, int? objectId = null)
         {
             var actionRepositoryId = (objectId?.ToString()) ?? MenuActions.ModuleUsers.ToString();
-            return CheckRights<Domain.TravelOrder>(response, MenuActions.UserProperties, Objects.User, ObjectTypeEnum.MenuColumn, action, actionRepositoryId: actionRepositoryId);
+            return CheckRights<Domain.TravelOrder>(response, 8, 8, ObjectTypeEnum.MenuColumn, action, actionRepositoryId);
         }
 
         private class ApiExchangeResponse

@@ -40,7 +40,7 @@ namespace Fentevo.Rest.Services.Apps.Lunch
 
             using (LockManager.Locker.WriteLock())
             {
-                List<Domain.Setting> lunchSettings = Application.Repositories.Lunch.LunchLocationRepository.GetLunchLocationSettings();
+                List<Domain.Setting> lunchSettings = Application.Repositories.Lunch.LunchLocationRepository.GetLunchLocationSettings(0);
                 DateTime now = DateTime.Now;
                 foreach (LunchMenuServedData servedLunch in request.ServedLunches)
                 {
@@ -143,7 +143,7 @@ namespace Fentevo.Rest.Services.Apps.Lunch
                                         taEvent.HasTZOffset = true;
                                         taEvent.UTCOffset = FentevoEvent.GetUTCOffset(tzInfo, taEvent.EventTime);
                                         taEvent.DSTDelta = FentevoEvent.GetDSTDelta(tzInfo, taEvent.EventTime);
-                                        taEvent.EventId = (int)EventType.EV_TA_LUNCH;
+                                        taEvent.EventId = (int)EventType.Entry;
                                         taEvent.EventTime = DateTimeUtils.RoundTimeToSeconds(servedLunch.TimeServed);
                                         taEvent.EventSource = EventSource.ES_LUNCH_SERVED;
 

@@ -141,7 +141,7 @@ namespace Fentevo.Rest.Services.Apps.TAPresentMonitor
 
                     List<int> allowedDepartments = sessionData.GetAllowedDepartmentIds(AdminRight.ObjectTypeEnum.Administrator, AdminRight.ActionsEnum.Read);
                     int iTotalDisplayRecords = 0;
-                    UsersRepository.PagedGetUsers(iDisplayStart, iDisplayLength, iSortingCols, sSearch, bRegex, pagingParams, allowedDepartments, userId, ref users, ref iTotalDisplayRecords, true);
+                    UsersRepository.PagedGetUsers(iDisplayStart, iDisplayLength, iSortingCols, sSearch, bRegex, pagingParams, allowedDepartments, userId, out users, ref iTotalDisplayRecords, true);
 
                     List<TAPresentMonitorItem> tapresentmonitorlist = new List<TAPresentMonitorItem>();
 

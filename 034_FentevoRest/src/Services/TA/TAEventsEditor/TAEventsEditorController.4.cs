@@ -218,7 +218,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
         [Route("ta/taeventseditor/tauserstats/addhardwareevent")]
         public async Task<TAEventsEditorResponse> AddHardwareEvent(TAEventsEditorUpdateHardwareEventRequest request)
         {
-            return await this.stDivaravPosoApp(request.ToEventAddFENVIRORequest());
+            return await this.AddHardwareEvent(request.ToEventAddFENVIRORequest());
         }
 
         [HttpPost]

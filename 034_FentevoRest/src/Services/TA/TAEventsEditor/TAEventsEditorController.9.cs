@@ -92,9 +92,9 @@ public partial class TAEventsEditorController : FentevoWebApiControllerBase
                         default:
                             result.ClientMessage = new List<MessageToTranslate>();
                             result.AddMessagePart(new MessageToTranslate("csm_administrator"));
-                            result.AddMessagePart(new MessageToTranslate(sessionData.Admin.LastAndFirstname, isNameOfNounDeclensedPeople: true));
+                            result.AddMessagePart(new MessageToTranslate(sessionData.Admin.LastAndFirstname, isTranslated: true));
                             result.AddMessagePart(new MessageToTranslate("csm_do_not_have_right_to_edit_events"));
-                            result.AddMessagePart(new MessageToTranslate(user.LastAndFirstName, isNameOfNounDeclensedPeople: true));
+                            result.AddMessagePart(new MessageToTranslate(user.LastAndFirstName, isTranslated: true));
                             result.Status = -8;
                             return result;
                     }
@@ -144,9 +144,9 @@ public partial class TAEventsEditorController : FentevoWebApiControllerBase
                         default:
                             result.ClientMessage = new List<MessageToTranslate>();
                             result.AddMessagePart(new MessageToTranslate("mm_user"));
-                            result.AddMessagePart(new MessageToTranslate(sessionData.User.LastAndFirstName, isNameOfNounDeclensedPeople: true));
+                            result.AddMessagePart(new MessageToTranslate(sessionData.User.LastAndFirstName, isTranslated: true));
                             result.AddMessagePart(new MessageToTranslate("csm_do_not_have_right_to_edit_events"));
-                            result.AddMessagePart(new MessageToTranslate(user.LastAndFirstName, isNameOfNounDeclensedPeople: true));
+                            result.AddMessagePart(new MessageToTranslate(user.LastAndFirstName, isTranslated: true));
                             result.Status = -8;
                             return result;
                     }
@@ -229,7 +229,7 @@ public partial class TAEventsEditorController : FentevoWebApiControllerBase
                     {
                         // The geolocation license is found by its id in the loaded licenses; when
                         // it is absent, or its limit is zero or less, the event is refused.
-                        var currentLicense = CodeksConfigManager.allLicenses.FirstOrDefault(l => l.id == 41);
+                        var currentLicense = CodeksConfigManager.allLicenses.FirstOrDefault(l => l.aNum == FentevoApplicationNumber.CodeksGeofencingController);
                         if (currentLicense == null)
                         {
                             result.Status = -7;
@@ -348,7 +348,7 @@ public partial class TAEventsEditorController : FentevoWebApiControllerBase
                     return result;
             }
 
-            var taStatus = TAUserStatusRepository.GetForUserIfExists(user.Id);
+            var taStatus = TAUserStatusRepository.GetForUserIfExists(user.Id, false);
             // Duplicate detection compares only with the user's last stored event time, already
             // rounded to whole seconds; an identical time that is not the latest one passes this
             // check.
@@ -475,7 +475,7 @@ public partial class TAEventsEditorController : FentevoWebApiControllerBase
             hardwareEvent.OriginalReader = hardwareEvent.Reader;
 
             var evtPrioritiesAtPlaces = FentevoObjectCollection<EventPriorityAtPlace>.GetByPropertyIfSet("PlaceId", hardwareEvent.PlaceId);
-            var evtPriorityAtPlace = evtPrioritiesAtPlaces.FirstOrDefault(epp => epp.EventId == eventType.Code);
+            var evtPriorityAtPlace = evtPrioritiesAtPlaces.FirstOrDefault(epp => epp.EventTypeId == eventType.Code);
             if (evtPriorityAtPlace != null)
             {
                 // A Contingent priority for this event at this place leaves the event unconfirmed
@@ -527,7 +527,7 @@ public partial class TAEventsEditorController : FentevoWebApiControllerBase
             }
 
             SaveTraceMessage(ServiceIds.HardwareEvent, TraceAction.insert, typeof(Domain.User), user.Id, "",
-                ServiceTraceTypes.NoTrace, eventDateTime: dt);
+                ServiceTraceTypes.NoTrace, dateParamFrom: dt);
 
             tr.Commit();
 

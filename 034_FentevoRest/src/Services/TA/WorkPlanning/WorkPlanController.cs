@@ -4,6 +4,7 @@ using Fentevo.Application.Repositories.TA;
 using Fentevo.Application.Reports.TA;
 using Fentevo.Application.TA;
 using Fentevo.Application.TA.DataTypes;
+using Fentevo.DAL;
 using Fentevo.Domain;
 using Fentevo.Domain.TA;
 using Fentevo.FentevoLib;
@@ -86,7 +87,7 @@ namespace Fentevo.Rest.Services.TA.WorkPlanning
                 }
 
                 string tempFile = FentevoLib.Utils.JDirectory.SafePathCombine(CodeksConfigManager.TempDirectory, request.TemplateFile);
-                if (!File.Exists(tempFile))
+                if (!System.IO.File.Exists(tempFile))
                 {
                     response.Message = "Template file not found";
                     response.Status = -6;
@@ -105,17 +106,17 @@ namespace Fentevo.Rest.Services.TA.WorkPlanning
                 template.FileName = Path.GetFileName(tempFile);
                 template.Name = request.Name;
                 template.PeriodMode = request.PeriodMode;
-                template.TemplateFile = File.ReadAllBytes(tempFile);
+                template.TemplateFile = System.IO.File.ReadAllBytes(tempFile);
                 WorkPlanRepository.SaveWorkPlanTemplate(template);
 
                 SaveTraceMessage(ServiceIds.WorkPlanRest_CreateTemplate, TraceAction.Insert, typeof(WorkPlanTemplate), template.Id);
 
                 //clear temp file
-                if (File.Exists(tempFile))
+                if (System.IO.File.Exists(tempFile))
                 {
                     try
                     {
-                        File.Delete(tempFile);
+                        System.IO.File.Delete(tempFile);
                     }
                     catch (Exception ex)
                     {
@@ -155,7 +156,7 @@ namespace Fentevo.Rest.Services.TA.WorkPlanning
                 if (string.IsNullOrEmpty(request.TemplateFile) == false)
                 {
                     tempFile = FentevoLib.Utils.JDirectory.SafePathCombine(CodeksConfigManager.TempDirectory, request.TemplateFile);
-                    if (!File.Exists(tempFile))
+                    if (!System.IO.File.Exists(tempFile))
                     {
                         response.Message = "Template file not found";
                         response.Status = -6;
@@ -172,7 +173,7 @@ namespace Fentevo.Rest.Services.TA.WorkPlanning
                     if (hasFile)
                     {
                         existing.FileName = Path.GetFileName(tempFile);
-                        existing.TemplateFile = File.ReadAllBytes(tempFile);
+                        existing.TemplateFile = System.IO.File.ReadAllBytes(tempFile);
                     }
                     WorkPlanRepository.SaveWorkPlanTemplate(existing);
 
@@ -180,11 +181,11 @@ namespace Fentevo.Rest.Services.TA.WorkPlanning
                 }
 
                 //clear temp file
-                if (File.Exists(tempFile))
+                if (System.IO.File.Exists(tempFile))
                 {
                     try
                     {
-                        File.Delete(tempFile);
+                        System.IO.File.Delete(tempFile);
                     }
                     catch (Exception ex)
                     {
