@@ -31,7 +31,7 @@ namespace Fentevo.FentevoLib.Definitions
         Fentevo = AdminSession,
         FentevoHOST = 11,
         FentevoWeb = 12,
-        HTClient = 13,
+        HTClient = UserSession,
         Login = AdminSession,
         MANAGER = UserSession,
         Manual = 16,

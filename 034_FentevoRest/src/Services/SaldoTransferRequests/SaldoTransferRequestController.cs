@@ -5,6 +5,7 @@ using Fentevo.Application.Repositories.TA;
 using Fentevo.Application.TA;
 using Fentevo.Domain.TA;
 using Fentevo.FentevoLib.Definitions;
+using Fentevo.FentevoLib.Utils;
 using Fentevo.Rest.Shared;
 using Fentevo.Rest.Shared.Responses;
 using Microsoft.AspNetCore.Authorization;
@@ -371,7 +372,7 @@ namespace Fentevo.Rest.Services.SaldoTransferRequests
 
 		private bool hasLicenceAndSession()
 		{
-			return CodeksConfigManager.haveLicense((int)Fentevo.Domain.Codeks.CodeksLicense.LicenseIndices.TA_SALDO_TRANSFER_REQUESTS, 0) && CurrentSessionType == SessionTypes.HTClient;
+			return CodeksConfigManager.haveLicense(FentevoApplicationNumber.CodeksTA, 0) && CurrentSessionType == SessionTypes.HTClient;
 		}
 	}
 }

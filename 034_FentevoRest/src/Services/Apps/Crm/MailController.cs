@@ -205,7 +205,7 @@ namespace Fentevo.Rest.Services.Apps.Crm
                 {
                     response.Status = -2;
                     response.Message = "Failed to claim received mail";
-                    log.LogMessage(FentevoLib.Logger.Message.logERROR, "Exception while claiming received mail. Trying to do rollback", e);
+                    log.LogMessage(FentevoLib.Logger.Message.Error, "Exception while claiming received mail. Trying to do rollback", e);
                     // The rollback has its own try block, so a failing rollback is logged and does
                     // not replace the -2 response that was already prepared.
                     try
@@ -214,7 +214,7 @@ namespace Fentevo.Rest.Services.Apps.Crm
                     }
                     catch (Exception e2)
                     {
-                        log.LogMessage(FentevoLib.Logger.Message.logERROR, "Claim received mail rollback exception", e2);
+                        log.LogMessage(FentevoLib.Logger.Message.Error, "Claim received mail rollback exception", e2);
                     }
                 }
                 return response;
@@ -257,14 +257,14 @@ namespace Fentevo.Rest.Services.Apps.Crm
                 {
                     response.Status = -2;
                     response.Message = "Failed to archive received mail";
-                    log.LogMessage(FentevoLib.Logger.Message.logERROR, "Exception while archiving email. Trying to do rollback", e);
+                    log.LogMessage(FentevoLib.Logger.Message.Error, "Exception while archiving email. Trying to do rollback", e);
                     try
                     {
                         transaction.Rollback();
                     }
                     catch (Exception e2)
                     {
-                        log.LogMessage(FentevoLib.Logger.Message.logERROR, "Archive email rollback exception", e2);
+                        log.LogMessage(FentevoLib.Logger.Message.Error, "Archive email rollback exception", e2);
                     }
                 }
                 return response;
@@ -306,14 +306,14 @@ namespace Fentevo.Rest.Services.Apps.Crm
                 {
                     response.Status = -2;
                     response.Message = "Failed to delete received mail";
-                    log.LogMessage(FentevoLib.Logger.Message.logERROR, "Exception while deleting email. Trying to do rollback", e);
+                    log.LogMessage(FentevoLib.Logger.Message.Error, "Exception while deleting email. Trying to do rollback", e);
                     try
                     {
                         transaction.Rollback();
                     }
                     catch (Exception e2)
                     {
-                        log.LogMessage(FentevoLib.Logger.Message.logERROR, "Delete email rollback exception", e2);
+                        log.LogMessage(FentevoLib.Logger.Message.Error, "Delete email rollback exception", e2);
                     }
                 }
                 return response;
@@ -356,14 +356,14 @@ namespace Fentevo.Rest.Services.Apps.Crm
                 {
                     response.Status = -2;
                     response.Message = "Failed to restore received mail";
-                    log.LogMessage(FentevoLib.Logger.Message.logERROR, "Exception while restoring email. Trying to do rollback", e);
+                    log.LogMessage(FentevoLib.Logger.Message.Error, "Exception while restoring email. Trying to do rollback", e);
                     try
                     {
                         transaction.Rollback();
                     }
                     catch (Exception e2)
                     {
-                        log.LogMessage(FentevoLib.Logger.Message.logERROR, "Restore email rollback exception", e2);
+                        log.LogMessage(FentevoLib.Logger.Message.Error, "Restore email rollback exception", e2);
                     }
                 }
                 return response;
@@ -407,14 +407,14 @@ namespace Fentevo.Rest.Services.Apps.Crm
                 {
                     response.Status = -2;
                     response.Message = "Failed to connect received mail";
-                    log.LogMessage(FentevoLib.Logger.Message.logERROR, "Exception while connecting email. Trying to do rollback", e);
+                    log.LogMessage(FentevoLib.Logger.Message.Error, "Exception while connecting email. Trying to do rollback", e);
                     try
                     {
                         transaction.Rollback();
                     }
                     catch (Exception e2)
                     {
-                        log.LogMessage(FentevoLib.Logger.Message.logERROR, "Connect email rollback exception", e2);
+                        log.LogMessage(FentevoLib.Logger.Message.Error, "Connect email rollback exception", e2);
                     }
                 }
                 return response;

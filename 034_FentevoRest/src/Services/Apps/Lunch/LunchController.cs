@@ -143,7 +143,7 @@ namespace Fentevo.Rest.Services.Apps.Lunch
                                         taEvent.HasTZOffset = true;
                                         taEvent.UTCOffset = FentevoEvent.GetUTCOffset(tzInfo, taEvent.EventTime);
                                         taEvent.DSTDelta = FentevoEvent.GetDSTDelta(tzInfo, taEvent.EventTime);
-                                        taEvent.EventId = (int)EventType.Entry;
+                                        taEvent.EventId = (int)EventNumbers.Entry;
                                         taEvent.EventTime = DateTimeUtils.RoundTimeToSeconds(servedLunch.TimeServed);
                                         taEvent.EventSource = EventSource.ES_LUNCH_SERVED;
 

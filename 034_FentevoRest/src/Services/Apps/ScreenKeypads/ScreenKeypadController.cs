@@ -325,7 +325,7 @@ namespace Fentevo.Rest.Services.Apps.ScreenKeypads
                     // An empty SystemGUIDs list means the keypad may be imported on any system. A
                     // non-empty list limits the import to systems whose SystemGUID is in it.
                     if (screenKeypad.SystemGUIDs.Count > 0 &&
-                        !screenKeypad.SystemGUIDs.Contains(Managers.CodeksConfigManager.SystemGUID))
+                        !screenKeypad.SystemGUIDs.Contains(Application.Managers.CodeksConfigManager.SystemGUID))
                     {
                         response.Status = 5;
                         response.Message = "Failed to import locked keypad!";

@@ -60,5 +60,5 @@ public partial class TAEventsEditorController
     /// <summary>
     /// The event types an added hardware event may have in T&amp;A: entry, exit and pass.
     /// </summary>
-    private static readonly int[] TAEvents = [Domain.EventType.Entry, Domain.EventType.Exit, Domain.EventType.Pass];
+    private static readonly int[] TAEvents = [EventNumbers.Entry, EventNumbers.Exit, EventNumbers.Pass];
 }

@@ -1,5 +1,4 @@
 using Fentevo.Domain;
-using Fentevo.Definitions;
 using Fentevo.Rest.Controllers;
 using Fentevo.Rest.Services.TA.TAEventsEditor;
 using Fentevo.FentevoLib;

@@ -1,6 +1,7 @@
 using Fentevo.Rest.Controllers;
 using Fentevo.Rest.Shared;
 using Fentevo.Rest.Shared.Responses;
+using Fentevo.Application.Managers;
 using Fentevo.DAL;
 using Fentevo.Domain.TA;
 using Microsoft.AspNetCore.Mvc;
@@ -74,7 +75,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
 
             } else {
               // Po periodima
-              var userSaldo = Fentevo.Application.Repositories.TA.UserSaldoRepository.GetUserSaldoForMonth (request.ForUserId, request.DateTo.Year);
+              var userSaldo = Fentevo.Application.Repositories.TA.UserSaldoRepository.GetUserSaldoForMonth (request.ForUserId, request.DateTo.Year, request.DateTo.Month);
 
               if (userSaldo.ApprovalDate >= request.DateTo) {
                 // Ako je već priorvana veća datum nema potrebe za ažuriranjem

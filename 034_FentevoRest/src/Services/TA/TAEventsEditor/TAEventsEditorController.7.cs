@@ -40,7 +40,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
         {
             using (LockManager.Locker.WriteLock())
             {
-                TAEventsEditorResponse response = new TAEventsEditorResponse(null);
+                TAEventsEditorResponse response = new TAEventsEditorResponse(null, 0);
 
                 PresenceAnnounce presenceAnnounce = PresenceAnnounceRepository.Select(request.Id);
                 if (presenceAnnounce == null)
@@ -140,7 +140,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
         {
             using (LockManager.Locker.WriteLock())
             {
-                TAEventsEditorResponse response = new TAEventsEditorResponse(null);
+                TAEventsEditorResponse response = new TAEventsEditorResponse(null, 0);
 
                 Fentevo.Domain.TA.Command command = ImportCommandsRepository.Get(request.Id);
                 if (command == null)
@@ -301,7 +301,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                 return processorResponse;
             }
 
-            if (!SettingsRepository.GetValue<bool>("ExternalEventProcessorEndPoint", false))
+            if (!SettingsRepository.GetValue("ExternalEventProcessorEndPoint", false))
             {
                 Log("Setting", "ExternalEventProcessorEndPoint Setting turned off", "ProcessExternalEvents");
                 processorResponse.Status = ((int)ResultStatus.IllegalState).ToString();
