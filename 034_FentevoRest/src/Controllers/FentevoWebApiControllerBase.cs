@@ -95,7 +95,7 @@ namespace Fentevo.Rest.Controllers
         /// </summary>
         protected bool ValidateSession(IServiceResponse response)
         {
-            if (SessionManager.CheckAnySessionStatus(GetSessionId()) != SessionStatus.Valid)
+            if (SessionManager.CheckAnySessionStatus(GetSessionId()) != Application.Managers.SessionStatus.Valid)
             {
                 response.Message = "InvalidSession";
                 response.Status = Status.INVALID_SESSION;

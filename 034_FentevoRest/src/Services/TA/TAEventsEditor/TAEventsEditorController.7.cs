@@ -430,7 +430,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                 return false;
             }
 
-            if (SessionManager.CheckAnySessionStatus(GetSessionId()) != SessionStatus.CheckResultSessionOk)
+            if (SessionManager.CheckAnySessionStatus(GetSessionId()) != Application.Managers.SessionStatus.Valid)
             {
                 response.Status = (int)ResultStatus.UnauthorizedSession;
                 response.Message = "Invalid session";

@@ -86,7 +86,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                                     {
                                         response.Status = FentevoService.SoapStatus.InvalidKey;
                                         response.Message = "Unknown HardwareEvent, can't change ignore: " + ignoreRequest.Id;
-                                        log.LogMessage(Message.MessageId.SgMessageUserError, response.Message);
+                                        log.LogMessage(Message.Error, response.Message);
                                         continue;
                                     }
                                     Log("Ignore event, UserId=" +  hardEvent.UserId + ", Id=" + ignoreRequest.Id + ", EventTime=" + hardEvent.EventTime);
