@@ -11,7 +11,6 @@ using Fentevo.DomainMapper;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.ExtentionMethods;
 using Fentevo.FentevoLib.Translations;
-using Fentevo.FentevoLibEX;
 using Fentevo.Rest.Controllers;
 using Fentevo.Rest.Shared.Responses;
 using PelmeRia;

@@ -27,7 +27,6 @@ namespace Fentevo.Rest.Services.Reports
 	using Fentevo.DAL;
 	using Fentevo.FentevoLib;
 	using Fentevo.FentevoLib.Definitions;
-	using Fentevo.FentevoLibEX;
 	using Fentevo.Models;
 	using Fentevo.Rest.Controllers;
 	using Fentevo.Rest.Shared.Requests;

@@ -8,7 +8,6 @@ using Fentevo.Domain;
 using Fentevo.Domain.TA;
 using Fentevo.FentevoLib;
 using Fentevo.FentevoLib.Definitions;
-using Fentevo.FentevoLibEX.Definitions.UsersDefinitions;
 using Fentevo.FentevoLib.ExtentionMethods;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Translations;

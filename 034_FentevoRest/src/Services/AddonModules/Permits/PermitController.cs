@@ -16,7 +16,6 @@ using Fentevo.Application.Repositories.TA;
 using Fentevo.Application.TA;
 using Fentevo.Application.TA.DataTypes;
 using Fentevo.FentevoLib.Logger;
-using Fentevo.FentevoLibEX.Service;
 using Fentevo.Domain.TA;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;

@@ -7,7 +7,6 @@ using Fentevo.DAL;
 using Fentevo.Domain;
 using Fentevo.Domain.AddonReservations;
 using Fentevo.FentevoLib.Definitions;
-using Fentevo.FentevoLibEX.Definitions;
 using Fentevo.Rest.Controllers;
 using Fentevo.Rest.Extensions;
 using Fentevo.Rest.Shared.Requests;

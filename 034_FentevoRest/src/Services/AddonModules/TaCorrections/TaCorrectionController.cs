@@ -9,7 +9,6 @@ using Fentevo.FentevoLib.ExtentionMethods;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.FentevoLibEX;
 using Fentevo.Rest.Controllers;
 using Fentevo.Rest.Shared.Requests;
 using Fentevo.Rest.Shared.Responses;

@@ -11,7 +11,6 @@ using Fentevo.FentevoLib;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.FentevoLibEX;
 using Fentevo.Rest.Controllers;
 using Fentevo.Rest.Shared.Responses;
 using Microsoft.AspNetCore.Http;

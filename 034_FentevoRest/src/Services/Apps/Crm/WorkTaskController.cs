@@ -15,7 +15,6 @@ using Fentevo.DomainMaps;
 using Fentevo.FentevoLib;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
-using Fentevo.FentevoLibEX;
 using Fentevo.Rest.Controllers;
 using Fentevo.Rest.Shared.Requests;
 using Fentevo.Rest.Shared.Responses;

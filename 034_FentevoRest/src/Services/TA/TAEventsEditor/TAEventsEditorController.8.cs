@@ -9,8 +9,6 @@ using Fentevo.Domain.TA;
 using Fentevo.FentevoLib;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.FentevoLibEX.Lunch;
-using Fentevo.FentevoLibEX.States;
 using Fentevo.Models;
 using Fentevo.Rest.Controllers;
 using PelmeRia;
