@@ -6,9 +6,9 @@ namespace Fentevo.Application.EventProcessors
   /// <summary>
   /// Request body sent to the external event processor as JSON.
   /// </summary>
-  internal class ExternalEventProcessorRequest
+  public class ExternalEventProcessorRequest
   {
-    internal ExternalEventProcessorRequest(string clientId, string placeId, string eventTime, int eventButton,
+    public ExternalEventProcessorRequest(string clientId, string placeId, string eventTime, int eventButton,
       string cardId, int cardType, string userId)
     {
       ClientId = clientId;
