@@ -1,5 +1,9 @@
 using System.Net;
 using System.Text.Json;
+using Fentevo.Application.Managers;
+using Fentevo.Domain;
+using Fentevo.DomainMapper;
+using Fentevo.FentevoLib.Utils;
 using Xunit;
 using static Backend.Tests.Rest.RestHost;
 
@@ -46,6 +50,49 @@ public class RestApiTests : IClassFixture<RestHost>
 
         Assert.NotEqual(0, login.GetProperty("Status").GetInt32());
         using HttpResponseMessage after = await client.PostAsync("/access/admins/get", JsonContent());
+        Assert.Equal(HttpStatusCode.Unauthorized, after.StatusCode);
+    }
+
+    [Fact]
+    public async Task WithTwoFactorLoginAsksForTheCodeAndGivesNoSessionYet()
+    {
+        TwoFactorAuthenticationManager.setProviderType((int)TwoFactorAuthenticationManager.ProviderType.Totp);
+        TwoFactorAuthenticationManager._2FAEnabledAdmins = true;
+        try
+        {
+            HttpClient client = host.NewClient();
+            JsonElement login = await Post(client, "/access/login", new { Username = "admin", Password = "admin" });
+
+            Assert.Equal("TOTP", login.GetProperty("AuthenticationRequestId").GetString());
+            using HttpResponseMessage after = await client.PostAsync("/access/admins/get", JsonContent());
+            Assert.Equal(HttpStatusCode.Unauthorized, after.StatusCode);
+        }
+        finally
+        {
+            TwoFactorAuthenticationManager._2FAEnabledAdmins = false;
+            TwoFactorAuthenticationManager.setProviderType((int)TwoFactorAuthenticationManager.ProviderType.None);
+        }
+    }
+
+    [Fact]
+    public async Task EmployeeLogsInWithTheSessionCookieAndOut()
+    {
+        // an employee with a password, stored as the users service stores it
+        var employee = new User { Firstname = "Ana", Lastname = "Novak", Username = "ana", IsTimeAttendance = true };
+        employee.Password = Hashing.SHA256Hash(CodeksConfigManager.SystemGUID + "ana" + "secret");
+        FentevoObjectCollection<User>.Save(employee);
+
+        HttpClient client = host.NewClient();
+        JsonElement login = await Post(client, "/addons/userlogin", new { Username = "ana", Password = "secret" });
+        Assert.Equal(0, login.GetProperty("Status").GetInt32());
+        Assert.Equal("ana", login.GetProperty("User").GetProperty("Username").GetString());
+
+        JsonElement session = await Post(client, "/addons/getusersessiondata", new { });
+        Assert.Equal(0, session.GetProperty("Status").GetInt32());
+
+        JsonElement logout = await Post(client, "/addons/userlogout", new { });
+        Assert.Equal(0, logout.GetProperty("Status").GetInt32());
+        using HttpResponseMessage after = await client.PostAsync("/addons/getusersessiondata", JsonContent());
         Assert.Equal(HttpStatusCode.Unauthorized, after.StatusCode);
     }
 
