@@ -79,7 +79,7 @@ namespace Fentevo.Listeners
         /// </summary>
         /// <param name="messageInfo"></param>
         /// <returns>true if processed successfully</returns>
-        public async Task<bool> ProcessMessageAsync(MqttApplicationMessageReceivedEventArgs messageInfo)
+        public async Task<bool> ProcessMessageAsync(MqttMsgHandlerParameters messageInfo)
         {
             // The status callback runs on the thread pool before any parsing, so the hub is shown
             // as active even when the message turns out to be bad.
@@ -89,9 +89,8 @@ namespace Fentevo.Listeners
                 ShowSmartHubState?.Invoke(true);
             });
 
-            // Malformed JSON makes Deserialize throw rather than return null. Null comes back only
-            // for a literal JSON null payload.
-            CloudRequest? request = JsonSerializer.Deserialize<CloudRequest>(messageInfo.ApplicationMessage.ConvertPayloadToString());
+            // The listener has already read the payload as a CloudRequest.
+            CloudRequest? request = messageInfo.Request;
             if (request == null)
             {
                 var msg = "Unable to process request, bad request";

@@ -1,14 +1,13 @@
 using Fentevo.Application.Repositories;
 using Fentevo.DomainMapper;
 using PelmeRia;
+using PelmeRia.Definitions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Fentevo.Domain;
-using Fentevo.Domain.Repositories;
 using Fentevo.DomainMaps;
 using Fentevo.DAL;
-using FentevoLib;
 
 namespace Fentevo.Application.Services {
     public class ControllerData {

@@ -1,3 +1,5 @@
+using IntervalDuration = Fentevo.Application.TA.DataTypes.IntervalDuration;
+using IntervalAggregate = Fentevo.Application.TA.DataTypes.IntervalAggregate;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.Repositories.TA;
@@ -10,7 +12,6 @@ using Fentevo.FentevoLib.Messages;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.Models;
-using Fentevo.Models.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;

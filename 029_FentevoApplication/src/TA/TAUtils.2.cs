@@ -19,7 +19,7 @@ namespace Fentevo.Application.TA
 {
     public partial class TAUtils
     {
-        public static UserAttendanceData ComputeWorkHours(TAWorktimesNavigator navigator, DateTime fromDate, DateTime toDate, bool predictWorktime, List<int> passageIds, bool sendMail, int[] sendMailStatIds = null, bool eBolStatGrouping = false)
+        public static UserAttendanceData ComputeWorkHours(TAWorktimesNavigator navigator, DateTime fromDate, DateTime toDate, bool predictWorktime = false, List<int> passageIds = null, bool sendMail = false, int[] sendMailStatIds = null, bool eBolStatGrouping = false)
         {
             log.LogMessage(Message.TASumComputing, "ComputeWorkHours IN", "UserId=" + navigator.User.Id + " fromDate=" + fromDate + " toDate=" + toDate + " navigatorLoadedStart=" + navigator.LoadedStart + " navigatorLoadedEnd=" + navigator.LoadedEnd);
 
@@ -630,7 +630,7 @@ namespace Fentevo.Application.TA
                     case TADailySumType.Statistic:
                         if (setting.StatisticId != null)
                         {
-                            IEnumerable<TADailySum> sumsInRange = userAttendance.TADailySums.Where(k => k.Day >= fromDate && k.Day <= toDate);
+                            IEnumerable<TADailySum> sumsInRange = userAttendance.TADailySums.Where(k => k.startDay >= fromDate && k.startDay <= toDate);
                             foreach (TADailySum s in sumsInRange)
                             {
                                 Statistic statistic = StatisticsRepository.GetById((int)setting.StatisticId);
