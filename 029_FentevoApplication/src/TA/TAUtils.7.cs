@@ -20,7 +20,7 @@ namespace Fentevo.Application.TA
 {
     public partial class TAUtils
     {
-        public static List<IntervalDuration> GetLatenessIntervals(Interval interval, int placeId, int dayPlaceId, bool modifyInTime, bool modifyOutTime, DateTime date, DateTime inTime, DateTime outTime, DateTime dayInTime, DateTime dayOutTime, TAWorktimesNavigator worktimesNavigator, OvertimeAnnounce overtimeAnnounce, WorkSchedule workSchedule, bool overtimeUsed, bool workScheduleUsed)
+        public static List<IntervalDuration> GetLatenessIntervals(Interval interval, int placeId, int dayPlaceId, bool modifyInTime, bool modifyOutTime, DateTime date, DateTime inTime, DateTime outTime, DateTime dayInTime, DateTime dayOutTime, TAWorktimesNavigator worktimesNavigator, OvertimeAnnounce overtimeAnnounce = null, WorkSchedule workSchedule = null, bool overtimeUsed = false, bool workScheduleUsed = false)
         {
             // The overload is started with an empty set.
             List<IntervalDuration> intervals = GetLatenessIntervals(interval, placeId, dayPlaceId, modifyInTime, modifyOutTime, date, inTime, outTime, dayInTime, dayOutTime, worktimesNavigator, overtimeAnnounce, workSchedule, overtimeUsed, workScheduleUsed, new HashSet<int>()).ToList();

@@ -210,8 +210,8 @@ public partial class TAEventsEditorController : FentevoWebApiControllerBase
                             // its request flag is set, so with all flags off every day in the
                             // range is changed.
                             if (!(request.onlyIfWorkObligation && wNavigator.IsRestday(day.EventInPlaceId, date) ||
-                                request.onlyIfNotHoliday && wNavigator.IsHoliday(day.EventInPlaceId, date) ||
-                                request.onlyIfNotWeekend && wNavigator.IsWeekend(day.EventInPlaceId, date)))
+                                request.onlyIfNotHoliday && wNavigator.IsHoliday(day.EventInPlaceId, date, null) ||
+                                request.onlyIfNotWeekend && wNavigator.IsWeekend(day.EventInPlaceId, date, null)))
                             {
                                 // A secondary statistic is added as a separate day record beside
                                 // the existing one. The primary statistic of the day is left

@@ -83,7 +83,7 @@ public partial class TAEventsEditorController : FentevoWebApiControllerBase
                         case EventSource.ManualIntegration:
                             // Without the edit right this falls to default, which returns status
                             // -8 naming the administrator.
-                            if (sessionData.HasTimeAttendanceRight(user, ActionsEnum.edit))
+                            if (sessionData.HasTimeAttendanceRight(user, ActionsEnum.edit, false, false))
                             {
                                 break;
                             }
@@ -128,14 +128,14 @@ public partial class TAEventsEditorController : FentevoWebApiControllerBase
                             break;
 
                         case EventSource.Manual:
-                            if (!sessionData.HasTimeAttendanceRight(user, ActionsEnum.edit))
+                            if (!sessionData.HasTimeAttendanceRight(user, ActionsEnum.edit, false, false))
                             {
                                 goto default;
                             }
                             break;
 
                         case EventSource.MobileIntegration:
-                            if (!sessionData.HasTimeAttendanceRight(user, ActionsEnum.developer))
+                            if (!sessionData.HasTimeAttendanceRight(user, ActionsEnum.developer, false, false))
                             {
                                 goto default;
                             }

@@ -446,7 +446,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                                         if (updateType == WorktimesRecordType.worktime && CodeksConfigManager.haveLicense(LicenseGroups.TimeAttendance, LicenseModules.TA_Shifts))
                                         {
                                             DateTime dayToFind = request.startDate.Date;
-                                            Shift userShift = worktimesNavigator.GetShift(request.EntryPlaceId, dayToFind);
+                                            Shift userShift = worktimesNavigator.GetShift(request.EntryPlaceId, dayToFind, null);
 
                                             if (userShift != null && userShift.ForUserId == user.Id)
                                             {
@@ -589,8 +589,8 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                                                     // onlyIfNotWeekend. Skipped days get no record but
                                                     // still shift the dates.
                                                     if ((request.onlyIfWorkObligation == false || worktimesNavigator.IsRestday(intervalForAllUsers.EventInPlaceId, slE) == false) &&
-                                                        (request.onlyIfNotHoliday == false || worktimesNavigator.IsHoliday(intervalForAllUsers.EventInPlaceId, slE) == false) &&
-                                                        (request.onlyIfNotWeekend == false || worktimesNavigator.IsWeekend(intervalForAllUsers.EventInPlaceId, slE) == false))
+                                                        (request.onlyIfNotHoliday == false || worktimesNavigator.IsHoliday(intervalForAllUsers.EventInPlaceId, slE, null) == false) &&
+                                                        (request.onlyIfNotWeekend == false || worktimesNavigator.IsWeekend(intervalForAllUsers.EventInPlaceId, slE, null) == false))
                                                     {
                                                         // A worktime edit updates the day's main interval.
                                                         // Other types add a new record when WorktimeId is 0,

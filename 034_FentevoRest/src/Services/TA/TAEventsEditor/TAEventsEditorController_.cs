@@ -105,7 +105,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                             result.UserAttendanceData.User.AccessGroupsList = AccessGroupsRepository.GetAccessCollectionsByUserId(user.Id, request.DateFrom)
                                 .FindAll(g => g.Type == AccessCollectionType.User);
 
-                            result.AverageWorkObligation = worktimeIntervals.GetLeaveDayHours(0, request.DateFrom);
+                            result.AverageWorkObligation = worktimeIntervals.GetLeaveDayHours(0, request.DateFrom, null);
                             List<MonthlyStatisticSum> monthlyStatisticSums = MonthlyStatisticSumRepository.FindAllHourFundsForUser(request.ForUserId, request.DateFrom.Year, request.DateFrom.Month);
                             result.UserAttendanceData.HourFundSums = monthlyStatisticSums.Select(mss => new Application.TA.DataTypes.UserHourFundSum
                             {
