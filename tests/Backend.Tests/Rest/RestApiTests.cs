@@ -104,41 +104,37 @@ public class RestApiTests : IClassFixture<RestHost>
         Assert.Contains(admins.GetProperty("Admins").EnumerateArray(), a => a.GetProperty("Username").GetString() == "admin");
     }
 
-    [Fact]
-    public async Task DepartmentsAreReadFromTheDatabase()
+    /// <summary>
+    /// The configuration an admin reads, one list an area: each comes from the database
+    /// DomainInitializer has filled (the required macros, the default region, ...).
+    /// </summary>
+    [Theory]
+    [InlineData("/access/departments/all", "Departments")]
+    [InlineData("/Regions/GetAllRegions", "Regions")]
+    [InlineData("/Regions/GetAllCountries", "Countries")]
+    [InlineData("/Regions/GetAllTimeZones", "TimeZones")]
+    [InlineData("/access/holidays/all", "Holidays")]
+    [InlineData("/access/hardware/all", "CommLines")]
+    [InlineData("/access/macros/all", "Macros")]
+    [InlineData("/access/funcgroups/all", "FuncGroups")]
+    [InlineData("/access/conditions/all", "Conditions")]
+    [InlineData("/access/counters/all", "Counters")]
+    [InlineData("/access/views/readviews", "Views")]
+    [InlineData("/Notifications/GetUnConfirmedNotifications", "Notifications")]
+    public async Task AdminReadsAnAreaFromTheDatabase(string path, string list)
     {
-        JsonElement departments = await Post(await host.AdminClient(), "/access/departments/all", new { });
+        JsonElement response = await Post(await host.AdminClient(), path, new { });
 
-        Assert.Equal(0, departments.GetProperty("Status").GetInt32());
-        Assert.Equal(JsonValueKind.Array, departments.GetProperty("Departments").ValueKind);
+        Assert.Equal(0, response.GetProperty("Status").GetInt32());
+        Assert.Equal(JsonValueKind.Array, response.GetProperty(list).ValueKind);
     }
 
     [Fact]
-    public async Task CountriesAndTimeZonesAreReadFromTheDatabase()
+    public async Task MacrosListTheRequiredMacrosDomainInitializerCreates()
     {
-        HttpClient client = await host.AdminClient();
+        JsonElement macros = await Post(await host.AdminClient(), "/access/macros/all", new { });
 
-        JsonElement countries = await Post(client, "/Regions/GetAllCountries", new { });
-        JsonElement timeZones = await Post(client, "/Regions/GetAllTimeZones", new { });
-
-        Assert.Equal(0, countries.GetProperty("Status").GetInt32());
-        Assert.Equal(0, timeZones.GetProperty("Status").GetInt32());
-    }
-
-    [Fact]
-    public async Task HolidaysAreReadFromTheDatabase()
-    {
-        JsonElement holidays = await Post(await host.AdminClient(), "/access/holidays/all", new { });
-
-        Assert.Equal(0, holidays.GetProperty("Status").GetInt32());
-    }
-
-    [Fact]
-    public async Task HardwareConfigurationIsReadFromTheDatabase()
-    {
-        JsonElement hardware = await Post(await host.AdminClient(), "/access/hardware/all", new { });
-
-        Assert.Equal(0, hardware.GetProperty("Status").GetInt32());
+        Assert.NotEmpty(macros.GetProperty("Macros").EnumerateArray());
     }
 
     [Fact]
