@@ -18,6 +18,7 @@ namespace Fentevo.Rest.Services.Reports
 	using Fentevo.Application.Reports.TA;
 	using Fentevo.Application.Repositories;
 	using Fentevo.Application.Repositories.TA;
+	using Fentevo.Application.TA.DataTypes;
 	using Fentevo.Domain;
 	using Fentevo.Domain.TA;
 	using Fentevo.DomainMapper;
