@@ -187,7 +187,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 		public HotelRoomResponse GetHotelRoomStatuses(HotelRoomRequest request) {
 			using(LockManager.Locker.UpgradableReadLock()) {
 				HotelRoomResponse r = new HotelRoomResponse();
-				r.RoomStatuses = new List<Models.RoomStatus>();
+				r.RoomStatuses = new List<RoomStatus>();
 				// The list set just above is replaced by the repository result.
 				r.RoomStatuses = HotelReportsRepository.GetHotelRoomStatusForDay(request.ValidFrom);
 				SaveTraceMessage((ServiceIds)39006, TraceAction.READ, typeof(HotelRoom), 0, "Got hotel room statuses");
@@ -200,13 +200,13 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 		public HotelRoomResponse GetAvailibleRoomsForPeriod(HotelRoomRequest request) {
 			using(LockManager.Locker.UpgradableReadLock()) {
 				HotelRoomResponse r = new HotelRoomResponse();
-				r.RoomStatuses = new List<Models.RoomStatus>();
+				r.RoomStatuses = new List<RoomStatus>();
 
 				List<HotelRoom> hotelRooms = HotelRoomRepository.GetAllHotelRooms();
 				List<ActiveVisitor> activeVisitors = HotelGuestRepository.GetAllActiveGuests();
 				foreach(HotelRoom hr in hotelRooms) {
 					List<ActiveVisitor> visitorsWithMatchingRoomId = activeVisitors.Where(av => av.GuestRoomId == hr.Id).ToList();
-					Models.RoomStatus roomState = new Models.RoomStatus();
+					RoomStatus roomState = new RoomStatus();
 					roomState.HotelRoomId = hr.Id;
 					roomState.CurrentRoomStatus = HotelRoomStatus.Available;
 					foreach(ActiveVisitor av in visitorsWithMatchingRoomId) {
@@ -238,13 +238,13 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 		public HotelRoomResponse GetAvailibleRoomsForReservation(HotelRoomRequest request) {
 			using(LockManager.Locker.UpgradableReadLock()) {
 				HotelRoomResponse r = new HotelRoomResponse();
-				r.RoomStatuses = new List<Models.RoomStatus>();
+				r.RoomStatuses = new List<RoomStatus>();
 
 				List<HotelRoom> hotelRooms = HotelRoomRepository.GetAllHotelRooms();
 				List<ActiveVisitor> activeVisitors = HotelGuestRepository.GetAllActiveGuests();
 				List<HotelReservation> reservations = HotelReservationRepository.GetActiveHotelReservationsForPeriod(request.ValidFrom, request.ValidTo);
 				foreach(HotelRoom hr in hotelRooms) {
-					Models.RoomStatus roomState = new Models.RoomStatus();
+					RoomStatus roomState = new RoomStatus();
 					roomState.HotelRoomId = hr.Id;
 					roomState.CurrentRoomStatus = HotelRoomStatus.Available;
 					foreach(HotelReservation reservation in reservations) {
@@ -1432,7 +1432,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 
 		[HttpPost]
 		[Route("Apps/Hotel/GetHotelReportData")]
-		public HotelReportResponse GetHotelReportData(Models.HotelReportFilters request) {
+		public HotelReportResponse GetHotelReportData(HotelReportFilters request) {
 			using(LockManager.Locker.UpgradableReadLock()) {
 				HotelReportResponse r = new HotelReportResponse();
 				List<HotelReservation> reservations = new List<HotelReservation>();
@@ -1451,7 +1451,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 							DateTime to = (DateTime)request.DateTo;
 							reservations = HotelReservationRepository.GetHotelReservations(from, to);
 							foreach(HotelReservation reservation in reservations) {
-								Models.ReportDisplayData rdd = new Models.ReportDisplayData() {
+								ReportDisplayData rdd = new ReportDisplayData() {
 									ReservationType = (int)reservation.GuestType,
 									ReservationName = reservation.Firstname,
 									TimeIn = reservation.TimeIn,
@@ -1477,7 +1477,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 									// A reserved room that is not among the loaded rooms is shown
 									// with the translated error label instead of a name.
 									string roomName = hr != null ? hr.Name : TranslationManager.Translate("mm_error", "Error");
-									Models.ReportDisplayData rdd = new Models.ReportDisplayData() {
+									ReportDisplayData rdd = new ReportDisplayData() {
 										RoomName = roomName,
 										ReservationType = (int)reservation.GuestType,
 										ReservationName = reservation.Firstname,
@@ -1498,7 +1498,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 							reservations = HotelReservationRepository.GetHotelReservations(from, to);
 							foreach(HotelReservation reservation in reservations) {
 								foreach(HotelReservationRoom hrr in reservation.ReservedRooms) {
-									Models.ReportDisplayData rdd = new Models.ReportDisplayData() {
+									ReportDisplayData rdd = new ReportDisplayData() {
 										ReservationName = reservation.Firstname,
 										TimeIn = reservation.TimeIn,
 										TimeOut = reservation.TimeOut,
@@ -1521,7 +1521,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 
 		[HttpPost]
 		[Route("Apps/Hotel/GenerateHotelReport")]
-		public HotelReportResponse GenerateHotelReport(Models.HotelReportFilters request) {
+		public HotelReportResponse GenerateHotelReport(HotelReportFilters request) {
 			using(LockManager.Locker.UpgradableReadLock()) {
 				HotelReportResponse r = new HotelReportResponse();
 				string fileName = string.Empty;
