@@ -27,6 +27,8 @@ namespace Fentevo.Domain
 							A_READ = 15,
 							ACCESS = 16,
 							ACT_CREATE = 17,
+                        // used by the REST controllers (034)
+                        AE_Show = Read, AE_Edit = Write, developer = 81,
 							ACT_DELETE = 18,
 							ACT_MODIFY = 19,
 							ACT_READ = 20,
@@ -109,9 +111,7 @@ namespace Fentevo.Domain
 							ViewArchive = 80,
 							WRITE = Write,
 							write = Write,
-                        // used by the REST controllers (034)
-                        AE_Show = Read, AE_Edit = Write, developer = 81
-                        };
+};
 
 		public enum ObjectTypeEnum { Place, Communication,Controller,Menu,User,AccessesCollection,Holiday, Macro, FuncGroup, 
 						  Type, Department, Worktime, AbsenceThirdAddressee, PermitThirdAddressee,AbsenceReceive,PermitReceive,AbsenceProcess,PermitProcess,AbsenceRequest,PermitRequest,AbsenceRequestNotification,PermitRequestNotification,
@@ -127,6 +127,20 @@ namespace Fentevo.Domain
                         TravelOrder,FlexibleWorkingHoursLocation,SmartHouseGroup1,SmartHouseGroup2,SmartHouseGroup3,SmartHouseLayout,WorktimeApprove,
                         Access = 73,
                         AcktAnyDepartment = 74,
+                        // used by the REST controllers (034)
+                        TAPERMITENTERY = PermitRequest, TAPERMITREQUEST_USER = PermitRequestNotification, TAPERMITREQUEST_MANAGER = PermitThirdAddressee,
+                        TAPERMITSTATUS = PermitProcessNotification, TAPERMITPENDING = PermitProcess,
+                        TA_PRESENCE_ANNOUNCES_NOTIFY_PROCESSED = PresenceAnnounceProcessNotification, TA_PRESENCE_ANNOUNCES_NOTIFY_ANNOUNCED = PresenceAnnounceRequestNotification,
+                        TA_PRESENCE_ANNOUNCES_THIRD_ADDRESSEE = PresenceAnnounceThirdAddresee, TA_PRESENCE_ANNOUNCES_RESPONSIBLE = PresenceAnnounceProcess, TA_DEPARTMENT_WORKTIMES = PresenceAnnounceRequest,
+                        LunchOrders = LunchEditUserSelectedMeals, LunchChanges = LunchViewUserSelectedMeals, WorkSchedulePlace = FlexibleWorkingHoursLocation,
+                        OTE_UserAttendance_ViewOthers = Worktime, OTE_UserAttendanceList = Worktime, otkUserWorkTime = Worktime, otkWorkTimeApproval = WorktimeApprove,
+                        OTE_LeaveAnnouncesApproverApproveRejectDelegated = AbsenceProcess, OTE_LeaveAnnouncesApprover = AbsenceReceive, OTE_LeaveAnnouncesAnnounceForOthers = AbsenceRequest,
+                        OTE_LeaveAnnouncesApproverOrParent = AbsenceRequestNotification, OTE_LeaveAnnounceApproversOrParent = AbsenceProcessNotification,
+                        OTE_LeaveAnnouncesThirdAddressee = AbsenceThirdAddressee, OTE_LeaveAnnouncesReplacement = AbsenceReplacement, OTE_LeaveAnnouncesMiddleAddressee = AbsenceMiddleAddressee,
+                        OTE_PresenceAnnounceExtendedWithSuite = PresenceAnnounceRequest, OTE_PermitsSelfGenerating = PermitRequest, OTE_OvertimeAnnouncesSelfGenerating = OvertimeAnnounceAssign,
+                        OTE_TACorrectionSelfGenerating = TaCorrectionRequest, OTE_EBolSelfGenerating = ViewEBolDocuments,
+                        TaParameterDefine = TaCorrectionRequestNotification, TaCorrectionManagement = TaCorrectionProcess, TaCorrectionNotification = TaCorrectionProcessNotification,
+                        otkTSAttributeList = 238, ActivityConfiguration = 239,
                         AcktUserAllowCreditTransfer = 75,
                         AcktUserAllowPlaceReservations = 76,
                         AcktUserViewOwnTimeAndAttendance = 77,
@@ -300,21 +314,7 @@ namespace Fentevo.Domain
                         UserTimeAttendance = 235,
                         UserYearDataPart = 236,
                         WorkplaceReservation = 237,
-                        // used by the REST controllers (034)
-                        TAPERMITENTERY = PermitRequest, TAPERMITREQUEST_USER = PermitRequestNotification, TAPERMITREQUEST_MANAGER = PermitThirdAddressee,
-                        TAPERMITSTATUS = PermitProcessNotification, TAPERMITPENDING = PermitProcess,
-                        TA_PRESENCE_ANNOUNCES_NOTIFY_PROCESSED = PresenceAnnounceProcessNotification, TA_PRESENCE_ANNOUNCES_NOTIFY_ANNOUNCED = PresenceAnnounceRequestNotification,
-                        TA_PRESENCE_ANNOUNCES_THIRD_ADDRESSEE = PresenceAnnounceThirdAddresee, TA_PRESENCE_ANNOUNCES_RESPONSIBLE = PresenceAnnounceProcess, TA_DEPARTMENT_WORKTIMES = PresenceAnnounceRequest,
-                        LunchOrders = LunchEditUserSelectedMeals, LunchChanges = LunchViewUserSelectedMeals, WorkSchedulePlace = FlexibleWorkingHoursLocation,
-                        OTE_UserAttendance_ViewOthers = Worktime, OTE_UserAttendanceList = Worktime, otkUserWorkTime = Worktime, otkWorkTimeApproval = WorktimeApprove,
-                        OTE_LeaveAnnouncesApproverApproveRejectDelegated = AbsenceProcess, OTE_LeaveAnnouncesApprover = AbsenceReceive, OTE_LeaveAnnouncesAnnounceForOthers = AbsenceRequest,
-                        OTE_LeaveAnnouncesApproverOrParent = AbsenceRequestNotification, OTE_LeaveAnnounceApproversOrParent = AbsenceProcessNotification,
-                        OTE_LeaveAnnouncesThirdAddressee = AbsenceThirdAddressee, OTE_LeaveAnnouncesReplacement = AbsenceReplacement, OTE_LeaveAnnouncesMiddleAddressee = AbsenceMiddleAddressee,
-                        OTE_PresenceAnnounceExtendedWithSuite = PresenceAnnounceRequest, OTE_PermitsSelfGenerating = PermitRequest, OTE_OvertimeAnnouncesSelfGenerating = OvertimeAnnounceAssign,
-                        OTE_TACorrectionSelfGenerating = TaCorrectionRequest, OTE_EBolSelfGenerating = ViewEBolDocuments,
-                        TaParameterDefine = TaCorrectionRequestNotification, TaCorrectionManagement = TaCorrectionProcess, TaCorrectionNotification = TaCorrectionProcessNotification,
-                        otkTSAttributeList = 238, ActivityConfiguration = 239
-                        };
+};
 
 
 		
@@ -324,6 +324,12 @@ namespace Fentevo.Domain
 					     Holidays, CompanyOrganization, Layouts, None, MonitorPresent, Sensors, Lunch, FrontDesk, EPurse, ScreenKeypadEditor, ZENDENIA
 					     , AdminDashboard, UserPersonalDetails, eBol, ProtocolCards, DeviceStatuses, TravelOrders,
 					     A_MENU_ACCESS_GROUP_USERS_ADD = 35,
+                        // used by the REST controllers (034)
+                        AcAdminDashboard = 265, AddonZENDENIAExport = 266, AdministratorModule = 267, AppElectronicPurse = 268, AppScreenEditor = 269, Attendance = 270,
+                        CalendarModule = 271, CounterModule = 272, DepartmentModule = 273, DeviceStatus = 274, EBol = 275, FollowingDoorsModule = 276,
+                        FunctionsGroupModule = 277, GroupModule = 278, HWProtocolCard = 279, HardwareModule = 280, HolidaysModule = 281, In_Out_ref = 282,
+                        LayoutsMonitor = 283, LunchKit = 284, MacroModule = 285, PersonalDetails = 286, Prefrences = 287, ReportModule = 288,
+                        SendTablesModule = 289, Setting = 290, StatisticsModule = 291, TimeTableModule = 292, UserModule = 293, WorkSchedule = 294,
 					     A_MENU_ACCESS_USER_READ = 36,
 					     A_MENU_ACCESS_ZONE_READ = 37,
 					     A_MENU_CONFIG_MANAGEMENT_READ = 38,
@@ -571,12 +577,7 @@ namespace Fentevo.Domain
 					     Worktime = 262,
 					     ZENDENIA_EXPORT = 263,
 					     ZENDENIAImport = 264,
-                        // used by the REST controllers (034)
-                        AcAdminDashboard = 265, AddonZENDENIAExport, AdministratorModule, AppElectronicPurse, AppScreenEditor, Attendance, CalendarModule, CounterModule,
-                        DepartmentModule, DeviceStatus, EBol, FollowingDoorsModule, FunctionsGroupModule, GroupModule, HWProtocolCard, HardwareModule, HolidaysModule,
-                        In_Out_ref, LayoutsMonitor, LunchKit, MacroModule, PersonalDetails, Prefrences, ReportModule, SendTablesModule, Setting, StatisticsModule,
-                        TimeTableModule, UserModule, WorkSchedule
-                        };
+};
 
 
 		/// <summary>

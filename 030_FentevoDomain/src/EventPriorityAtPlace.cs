@@ -8,13 +8,13 @@ namespace Fentevo.Domain
     /// </summary>
     public enum PriorityAtPlaceStatus
     {
-        Active = 0,
-        Deleted = 1,
-        Inactive = 2,
         /// <summary>
         /// The event is kept but waits for a confirmation (HardwareEvent.RequireConfirmation).
         /// </summary>
-        Contingent = 3
+        Contingent = 3,
+        Active = 0,
+        Deleted = 1,
+        Inactive = 2
     }
 
     /// <summary>
