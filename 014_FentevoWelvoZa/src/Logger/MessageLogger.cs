@@ -35,7 +35,7 @@ public class MessageLogger : IMessageLog
             XmlConfigurator.Configure(repository, new FileInfo(configFile));
     }
 
-    public void LogMessage(Message messageType, string? messageKeyword, string? parameters)
+    public void LogMessage(Message messageType, string? messageKeyword = null, string? parameters = null)
     {
         LogMessage(messageType, messageKeyword, parameters, null, null);
     }
@@ -48,6 +48,11 @@ public class MessageLogger : IMessageLog
     public void LogMessage(Message messageType, string? messageKeyword, Exception ex)
     {
         LogMessage(messageType, messageKeyword, null, null, ex);
+    }
+
+    public void LogMessage(Message messageType, string? messageKeyword, string? function, Exception? ex, int msgDebugLevel)
+    {
+        LogMessage(messageType, messageKeyword, null, function, ex, msgDebugLevel);
     }
 
     public void LogMessage(Message messageType, string? messageKeyword, string? parameters, string? function, Exception? ex, int msgDebugLevel = -1)

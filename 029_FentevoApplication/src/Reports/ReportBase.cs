@@ -7,18 +7,12 @@ using Fentevo.Application.Repositories;
 using Fentevo.Application.Managers;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.Domain;
-using Fentevo.Domain.Utils;
-using Fentevo.Domain.Utils.Employees;
-using Fentevo.Domain.Utils.WorkTime;
-using Fentevo.Domain.DailyLogic;
-using Fentevo.Domain.DailyLogic.Work;
 using Fentevo.FentevoLib.Definitions;
 using Siberix.Report;
 using Siberix.Report.Grid;
 using Siberix.Report.Section;
 using Siberix.Report.Shapes;
 using Siberix.Report.Text;
-using Fentevo.Application.Exports.GrandReportScheme;
 using System.Windows.Threading;
 using Siberix.Graphics;
 using Fentevo.FentevoLib.Translations;
@@ -62,7 +56,18 @@ namespace Fentevo.Application.Reports
             LastMenu,
             CheapMenu,
             ExpensiveMenu,
-            Special
+            Special,
+            // the names the lunch settings and the lunch price rules give these values
+            DesignatedMenu = SelectedMenu,
+            CheapestMenu = CheapMenu,
+            MostExpensiveMenu = ExpensiveMenu,
+            SpecialMenuPrice = Special,
+            MIN_PREPARED_PRICE = SelectedMenu,
+            LOWEST_CHEAPEST_PRICE = FirstMenu,
+            LAST_CHEAPEST_PRICE = LastMenu,
+            LOWEST_EXPENSIVE_PRICE = CheapMenu,
+            LAST_EXPENSIVE_PRICE = ExpensiveMenu,
+            SPECIAL_DEFAULT_PRICES = Special,
         }
 
         public ReportBase()
@@ -93,7 +98,7 @@ namespace Fentevo.Application.Reports
         /// <param name="reportName"></param>
         /// <param name="msg"></param>
         /// <param name="ex"></param>
-        protected static void Log(Message t, string reportName, string msg, Exception ex = null)
+        protected void Log(Message t, string reportName, string msg, Exception ex = null)
         {
             // The logger is fetched again if the static field is still null when this runs.
             if (log == null) log = MessageLogFactory.GetMessageLogger();
@@ -206,7 +211,7 @@ namespace Fentevo.Application.Reports
             /// </summary>
             /// <param name="row"></param>
             /// <param name="columns"></param>
-            protected static void SetTableHeaderStyle(GemBox.Spreadsheet.ExcelRow row, int columns)
+            protected void SetTableHeaderStyle(GemBox.Spreadsheet.ExcelRow row, int columns)
             {
                 for (int i = 0; i < columns; i++)
                 {
@@ -229,7 +234,7 @@ namespace Fentevo.Application.Reports
             /// Sets the default table data style for the specific row.
             /// </summary>
             /// <param name="row"></param>
-            protected static void SetTableDataStyle(GemBox.Spreadsheet.ExcelRow row, int colorIndex)
+            protected void SetTableDataStyle(GemBox.Spreadsheet.ExcelRow row, int colorIndex)
             {
                 // Even indexes get a light grey fill and odd ones white, giving alternating row
                 // bands.
@@ -246,7 +251,7 @@ namespace Fentevo.Application.Reports
             /// Sets the default table data style for the specific row.
             /// </summary>
             /// <param name="row"></param>
-            protected static void SetTableDataStyle(GemBox.Spreadsheet.ExcelRow row)
+            protected void SetTableDataStyle(GemBox.Spreadsheet.ExcelRow row)
             {
                 // Shading follows the absolute row index, so even worksheet rows are grey wherever
                 // the table starts.
@@ -264,7 +269,7 @@ namespace Fentevo.Application.Reports
                 }
                 catch (Exception)
                 {
-                    Log(LoggerMessageTypes.UH_OH, workSheet.Name, "Codex icon missing!");
+                    Log(Message.UH_OH, workSheet.Name, "Codex icon missing!");
                 }
 
                 // "&" plus a number is the header code for font size. The title is read from the
@@ -491,7 +496,7 @@ namespace Fentevo.Application.Reports
         /// </summary>
         /// <param name="report"></param>
         /// <returns></returns>
-        protected static string PublishReport(Report report, string reportName)
+        protected string PublishReport(Report report, string reportName)
         {
             // The file name holds the year, month and current millisecond, e.g.
             // "Absences_<year>_3_517.pdf". It is relative to the generated reports directory.
@@ -503,13 +508,17 @@ namespace Fentevo.Application.Reports
             }
             catch (Exception ex)
             {
-                Log(LoggerMessageTypes.EXCLAMATION, reportName, ex.Message, ex);
+                Log(Message.EXCLAMATION, reportName, ex.Message, ex);
             }
 
 
 
             return path;
         }
+
+        /// <summary>A cell spanning <paramref name="colSpan"/> columns (the form the PDF headers call).</summary>
+        protected static void CreateCell(IRow row, string data, HorizontalAlignment alignment, Siberix.Report.Text.Style style, Siberix.Graphics.Brush background, int colSpan)
+            => CreateCell(row, data, alignment, style, background, 0, colSpan);
 
         protected static void CreateCell(IRow row, string data, HorizontalAlignment alignment, Siberix.Report.Text.Style style, Siberix.Graphics.Brush background, int offset, int colSpan, 
             Borders borders = null, Paddings paddings = null, TextAlignment textAlignment = TextAlignment.Left)

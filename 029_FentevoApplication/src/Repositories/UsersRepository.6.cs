@@ -6,9 +6,7 @@ using System.Linq;
 using Fentevo.DomainMapper;
 using System.Data;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.Domain.MailTransform;
 using Fentevo.DomainMaps;
-using Fentevo.Application.Definitions;
 using Fentevo.FentevoLib.ExtentionMethods;
 using Fentevo.Application.Services.Authentication.LDAP;
 using Fentevo.Application.Managers;
@@ -683,7 +681,7 @@ namespace Fentevo.Application.Repositories
                 else if (!string.IsNullOrEmpty(user.Username) 
                             && user.Card != null 
                             && !string.IsNullOrEmpty(user.Card)
-                            && SettingsRepository.GetValue<bool>("ta_enable_user_card_login", false)
+                            && SettingsRepository.GetValue("ta_enable_user_card_login", false)
                             && allowUserCardLogin)
                 {
                     if (user.Card == username)

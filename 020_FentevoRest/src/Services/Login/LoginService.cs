@@ -4,7 +4,6 @@ using System.ServiceModel;
 using System.ServiceModel.Web;
 using MimeKit;
 using MailKit.Net.Smtp;
-using Fentevo.Rest.Services.AddonModules.TimeAttendanceKit;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.Application.Managers;
 using Fentevo.Domain;
@@ -21,7 +20,6 @@ using PelmeRia;
 using System.Threading.Tasks;
 using Fentevo.Rest.Shared.Requests;
 using Fentevo.Rest.Shared.Responses;
-using Fentevo.Rest.Services.AddonModules.PersonnelFile;
 using Fentevo.DAL;
 using static Fentevo.Rest.Services.CommonRestApi;
 using Fentevo.FentevoLib.Logger;
@@ -148,7 +146,7 @@ namespace Fentevo.Rest.Services.Login
                 else
                 {
                     response.LicenseData = new List<string>();
-                    response.SerialData = new List<LicenseData>();
+                    response.SerialData = new List<Application.Services.DataTypes.LicenseDataObject>();
                 }
 
                 transaction.Commit();
@@ -997,7 +995,7 @@ namespace Fentevo.Rest.Services.Login
                     SettingParam settingParam = new SettingParam(SettingParamTypes.TEXT, "admin_username", "mm_username", sessionData.Admin.Username);
                     adminData.SettingParams.Add(settingParam);
                     
-                    settingParam = new SettingParam(SettingParamTypes.PASSWORD, "admin_password", "mm_password", Administrator.PASSWORD_REPLACEMENT);
+                    settingParam = new SettingParam(SettingParamTypes.PASSWORD, "admin_password", "mm_password", Constants.PasswordReplacement);
                     adminData.SettingParams.Add(settingParam);
 
                     settingParam = new SettingParam(SettingParamTypes.TEXT, "admin_name", "mm_name", sessionData.Admin.Name);
@@ -1036,7 +1034,7 @@ namespace Fentevo.Rest.Services.Login
                     SettingParam settingParam = new SettingParam(SettingParamTypes.TEXT, "admin_username", "mm_username", sessionData.Admin.Username);
                     adminData.SettingParams.Add(settingParam);
                     
-                    settingParam = new SettingParam(SettingParamTypes.PASSWORD, "admin_password", "mm_password", Administrator.PASSWORD_REPLACEMENT);
+                    settingParam = new SettingParam(SettingParamTypes.PASSWORD, "admin_password", "mm_password", Constants.PasswordReplacement);
                     adminData.SettingParams.Add(settingParam);
 
                     settingParam = new SettingParam(SettingParamTypes.TEXT, "admin_name", "mm_name", sessionData.Admin.Name);

@@ -8,33 +8,9 @@ using Fentevo.Application.Repositories;
 using Fentevo.Domain;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.Rest.Shared.Responses;
-using Fentevo.Rest.Shared.Utils;
 
 namespace Fentevo.Rest.Services.Macros
 {
-    [ServiceContract(Namespace = ServiceUtilsMethods.FentevoRestNamespace)]
-    interface IMacrosService
-    {
-        //Macro Rest interface methods
-        [OperationContract]
-        [WebInvoke(Method = "POST", RequestFormat = WebMessageFormat.JsonFormat, ResponseFormat = WebMessageFormat.JsonFormat, BodyStyle = WebMessageBodyStyle.WrappedRequest)]
-        MacrosServiceResponse GetMacros();
-        [OperationContract]
-        [WebInvoke(Method = "POST", RequestFormat = WebMessageFormat.JsonFormat, ResponseFormat = WebMessageFormat.JsonFormat, BodyStyle = WebMessageBodyStyle.WrappedRequest)]
-        MacrosServiceResponse AddMacro(MacrosServiceRequest request);
-        [OperationContract]
-        [WebInvoke(Method = "POST", RequestFormat = WebMessageFormat.JsonFormat, ResponseFormat = WebMessageFormat.JsonFormat, BodyStyle = WebMessageBodyStyle.WrappedRequest)]
-        MacrosServiceResponse UpdateMacro(MacrosServiceRequest request);
-        [OperationContract]
-        [WebInvoke(Method = "POST", RequestFormat = WebMessageFormat.JsonFormat, ResponseFormat = WebMessageFormat.JsonFormat, BodyStyle = WebMessageBodyStyle.WrappedRequest)]
-        MacrosServiceResponse DeleteMacro(MacrosServiceRequest request); 
-        [OperationContract]
-        [WebInvoke(Method = "POST", RequestFormat = WebMessageFormat.JsonFormat, ResponseFormat = WebMessageFormat.JsonFormat, BodyStyle = WebMessageBodyStyle.WrappedRequest)]
-        MacrosServiceResponse AddMacroToController(MacrosServiceRequest request);
-        [OperationContract]
-        [WebInvoke(Method = "POST", RequestFormat = WebMessageFormat.JsonFormat, ResponseFormat = WebMessageFormat.JsonFormat, BodyStyle = WebMessageBodyStyle.WrappedRequest)]
-        MacrosServiceResponse RemoveMacroFromController(MacrosServiceRequest request);
-    }
 
     /// <summary>
     /// Every operation holds the shared LockManager lock for its whole body: an upgradable read
@@ -268,48 +244,5 @@ namespace Fentevo.Rest.Services.Macros
             r.Translated = true; // true if it is a specific message
         }
         #endregion
-    }
-
-    /// <summary>
-    /// MacroId and ControllerId are attributes of the root element; the macro itself travels as the
-    /// "item" child.
-    /// </summary>
-    [XmlRoot("macros_request")]
-    public class MacrosServiceRequest
-    {
-        public MacrosServiceRequest() { }
-
-        [XmlAttribute("id")]
-        public Int32 MacroId { get; set; }
-        [XmlAttribute("controllerid")]
-        public Int32 ControllerId { get; set; }
-        [XmlElement("item")]
-        public Macro MacroItem { get; set; }
-    }
-
-    /// <summary>
-    /// Status 0 with "Success" is the default, so any path that returns without setting Status
-    /// reports success.
-    /// </summary>
-    [XmlRoot]
-    public class MacrosServiceResponse : ServiceResponseBase, IServiceResponse
-    {
-        /// <summary>
-        /// A positive status marks a refused change to a system macro, kept apart from the negative
-        /// rights failure.
-        /// </summary>
-        public const int IsSystemMacro = 1;
-        public const int InsufficientRights = -1;
-
-        public MacrosServiceResponse()
-        {
-            Status = 0;
-            Message = "Success";
-        }
-
-        [XmlElement("id")]
-        public Int32 Id { get; set; }
-        [XmlElement("item")]
-        public List<Macro> Macros { get; set; }
     }
 }

@@ -25,7 +25,7 @@ namespace Fentevo.Rest.Services.Polling
 
             var session = sessionData;
 
-            if (session == null || session.SessionType != SessionTypeEnum.STS_SYNC)
+            if (session == null || session.SessionType != FentevoLib.Definitions.SessionTypes.Server /* the server-to-server (sync) session */)
                 return response;
 
             if (request.NumberOfEvents > 1000)
@@ -72,7 +72,7 @@ namespace Fentevo.Rest.Services.Polling
             var response = new PollServiceResponse();
             var session = sessionData;
 
-            if (session == null || session.SessionType != SessionTypeEnum.STS_SYNC)
+            if (session == null || session.SessionType != FentevoLib.Definitions.SessionTypes.Server /* the server-to-server (sync) session */)
                 return response;
 
             var time = Math.Min(Math.Max(request.PollTime, 1 * 1000), 60 * 1000);
@@ -104,7 +104,7 @@ namespace Fentevo.Rest.Services.Polling
             var response = new PollServiceResponse();
             var session = SessionManager.GetSessionObject(GetSessionId());
 
-            if (session == null || session.SessionType != SessionTypeEnum.STS_SYNC)
+            if (session == null || session.SessionType != FentevoLib.Definitions.SessionTypes.Server /* the server-to-server (sync) session */)
                 return response;
 
             var time = Math.Min(Math.Max(request.PollTime, 1 * 1000), 60 * 1000);
@@ -153,60 +153,6 @@ namespace Fentevo.Rest.Services.Polling
 
             return response;
         }
-    }
-
-    [XmlRoot("poll_request")]
-    public class PollServiceRequest
-    {
-        public PollServiceRequest()
-        {
-        }
-
-        [XmlElement]
-        public int Id { get; set; }
-
-        [XmlElement("deviceinfo")]
-        public bool ReturnDeviceInfo { get; set; }
-
-        [XmlElement("polltime")]
-        public int PollTime { get; set; }
-
-        [XmlElement("numberofevents")]
-        public int NumberOfEvents { get; set; }
-
-        [XmlElement]
-        public int ObserverId { get; set; }
-
-        [XmlArray]
-        public List<int> PlaceIds { get; set; }
-
-        [XmlArray]
-        public List<int> ControllerIds { get; set; }
-    }
-
-    [DataContract]
-    [XmlRoot("poll_response")]
-    public class PollServiceResponse : Fentevo.Rest.Shared.Responses.ServiceResponseBase, IServiceResponse
-    {
-        public PollServiceResponse()
-        {
-        }
-
-        [DataMember]
-        [XmlElement]
-        public int ObserverId { get; set; }
-
-        [IgnoreDataMember]
-        [XmlArray]
-        public List<HardwareEvent> HardwareEvents { get; set; }
-
-        [DataMember]
-        [XmlElement("devicestatus")]
-        public List<FentevoDeviceStatus> DeviceStatuses { get; set; }
-
-        [IgnoreDataMember]
-        [XmlElement("task")]
-        public List<Application.Managers.BackgroundTask> Tasks { get; set; }
     }
 
 }

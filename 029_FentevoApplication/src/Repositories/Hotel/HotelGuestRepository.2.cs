@@ -1,16 +1,12 @@
 using Fentevo.Application.Managers;
 using Fentevo.DAL;
 using Fentevo.Domain;
-using Fentevo.Domain.Reports;
 using Fentevo.Domain.Shared;
 using Fentevo.DomainMaps;
 using Fentevo.DomainMapper;
-using Fentevo.eVem.Managers;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.Application.Reports;
-using Fentevo.Rest.Managers;
 using MimeKit;
-using ScaleManager.DomainLib.ScaleModels;
 using SkiaSharp;
 using System;
 using System.Collections.Generic;
@@ -22,14 +18,19 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
-using static Fentevo.FentevoLib.Utils.Printing;
-using static PelmeRia.FENVIRO.Commands;
 
 namespace Fentevo.Application.Repositories.Hotel
 {
     public partial class HotelGuestRepository
     {
         #region Generate Hotel key file
+
+        /// <summary>AES key and IV of the access files, held as BackgroundTaskPelmeRiaOperation holds its own.</summary>
+        private static byte[] AesKey = new byte[32];
+        private static byte[] AesIV = new byte[16];
+
+        /// <summary>The picture an access file carries: the Codeks logo the report headers print, or none when it is missing.</summary>
+        private static string base64ImageFixed => File.Exists("Assets/codeks.png") ? Convert.ToBase64String(File.ReadAllBytes("Assets/codeks.png")) : null;
 
         /// <summary>
         /// Generates hotel access file

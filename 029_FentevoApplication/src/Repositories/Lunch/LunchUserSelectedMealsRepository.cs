@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using DataAccess;
 using Fentevo.Domain;
 using Fentevo.Domain.Lunch;
 using Fentevo.DAL;
@@ -12,7 +11,7 @@ using Fentevo.FentevoLib.Definitions;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Reports.Lunch;
 using Fentevo.FentevoLib.Translations;
-using Fentevo.Application.Reports.ReportBase;
+using static Fentevo.Application.Reports.ReportBase;
 
 namespace Fentevo.Application.Repositories.Lunch
 {
@@ -572,11 +571,11 @@ namespace Fentevo.Application.Repositories.Lunch
 					// missed-lunch value. A meal that has both ids gets 0.
 					if (meal.ActualMenuId == 0)
 					{
-						mealPrice = SettingsRepository.GetValue<decimal>("valueOfMissedSpecialLunch", 0.00M);
+						mealPrice = SettingsRepository.GetValue("valueOfMissedSpecialLunch", 0.00M);
 					}
 					else if (meal.OrderedMenuId == 0)
 					{
-						mealPrice = SettingsRepository.GetValue<decimal>("valueOfUnorderedSpecialLunch", 0.00M);
+						mealPrice = SettingsRepository.GetValue("valueOfUnorderedSpecialLunch", 0.00M);
 					}
 					break;
 			}

@@ -8,11 +8,9 @@ using Fentevo.Application.Repositories.TA;
 using Fentevo.Application.Services;
 using Fentevo.Application.Services.ChangedControllerMarkers;
 using Fentevo.Domain;
-using Fentevo.FentevoLib.DBFieldInfos;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.Rest.Services.Places;
 using Fentevo.Rest.Services.Timetables;
-using FentevoShared.Host;
 
 #endregion
 
@@ -342,7 +340,7 @@ namespace Fentevo.Rest.Services.Access.Revisions
                     ACL.FilterList(AdminRight.ObjectTypeEnum.Place, AdminRight.ActionsEnum.View,
                             PlacesRepository.All())
                         .Select(p => p.Id).Distinct().ToList();
-                AccessRevisionsRepository.Copy(sourceRevision.Id, accessRevision.Id, placeIds);
+                AccessRevisionsRepository.Copy(sourceRevision.Id, accessRevision.Id);
                 //**************************
 
                 var isCurrent = AccessRevisionsRepository.IsCurrent(accessRevision);

@@ -1,15 +1,13 @@
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories.Crm;
 using Fentevo.DAL;
-using Fentevo.DAL.DBManager;
+using static Fentevo.DAL.DBManager;
 using Fentevo.Domain;
 using Fentevo.Domain.Crm;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.Rest.Shared.Requests;
 using Fentevo.Rest.Shared.Responses;
-using Fentevo.Rest.Shared.ServiceContracts;
-using Fentevo.Utilities;
 using System;
 using System.Collections.Generic;
 using System.ServiceModel;

@@ -4,6 +4,7 @@ using Fentevo.Application.Repositories.TA;
 using Fentevo.Domain;
 using static Fentevo.Domain.AdminRight;
 using Fentevo.Domain.TA;
+using static Fentevo.Domain.Timetable;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.ExtentionMethods;
 using Fentevo.FentevoLib.Logger;
