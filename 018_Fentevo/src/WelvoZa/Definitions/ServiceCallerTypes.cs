@@ -15,7 +15,7 @@ namespace Fentevo.FentevoLib.Definitions
         /// <summary>System</summary>
         System = 2,
         ADMIN = Admin,
-        administrator = 3,
+        administrator = Admin,
         Administrator = administrator,
         API = 4,
         CloudClientLibrary = 5,
