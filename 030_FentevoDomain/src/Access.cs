@@ -20,6 +20,15 @@ namespace Fentevo.Domain
 		public static string FK_ACCESS_COLLECTION = "AccessGroup";
 		public static string FK_ACCESS_REVISION = "AccessRevisionId";
 
+		/// <summary>
+		/// Values of Action the event processors test: 1 opens (grants) the passage, as GetActionName names it.
+		/// </summary>
+		public enum Actions
+		{
+			Allow = 1,
+			GRANTING = Allow,
+		}
+
 		[PrimaryKey]
 		[XmlAttribute("id")]
 		public int Id { get; set; }
@@ -85,6 +94,15 @@ namespace Fentevo.Domain
 		[XmlAttribute()]
 		[PropertyAttribute(Index = "IX_Accesses_AccessRevisionId")]
 		public int AccessRevisionId { get; set; }
+
+		/// <summary>
+		/// What the access is given to: a group, or a user, which is a key manager's key tag when
+		/// its card is one (the key tag's own access to its slot).
+		/// </summary>
+		public ObjectType AccessObjectType =>
+			AccessGroup > 0 ? ObjectType.AccessGroup
+			: FentevoObjectCollection<User>.GetIfSet(UserId)?.CardType == UserCardType.KeyManagerKeyTag ? ObjectType.KeyManagerKeyTag
+			: ObjectType.User;
 
 		/// <summary>
 		/// Copy overwrites every mapped field except Id, so a copied rule keeps its own key and can
@@ -200,5 +218,15 @@ namespace Fentevo.Domain
 
 			return str;
 		}
+	}
+
+	/// <summary>
+	/// The kinds of owner an access has (Access.AccessObjectType).
+	/// </summary>
+	public enum ObjectType
+	{
+		AccessGroup,
+		User,
+		KeyManagerKeyTag,
 	}
 }

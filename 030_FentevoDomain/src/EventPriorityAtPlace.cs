@@ -14,7 +14,9 @@ namespace Fentevo.Domain
         Contingent = 3,
         Active = 0,
         Deleted = 1,
-        Inactive = 2
+        Inactive = 2,
+        Enabled = Active,
+        Disabled = Inactive
     }
 
     /// <summary>

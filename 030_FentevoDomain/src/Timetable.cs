@@ -136,6 +136,7 @@ namespace Fentevo.Domain
             SecondLunchSheduled = 18,
             TIMEINTERVALYES = 19,
             WITHOUTSECOND = 20,
+            StandardCounting = Standard,
         }
 
         [XmlAttribute("lunchcountmode"), Property(Default = "0")]
@@ -157,6 +158,7 @@ namespace Fentevo.Domain
             NEVER = 6,
             ONCE = 7,
             TWICE = 8,
+            StandardCounting = Standard,
         }
 
         [XmlAttribute("drivecountmode"), Property(Default = "0")]
@@ -174,6 +176,16 @@ namespace Fentevo.Domain
         public bool isReservationTimetable { get; set; }
 		
 		#region Timetable type
+
+        /// <summary>
+        /// The worktime approval periods the settings page offers (taWorktimeApprovalType), stored
+        /// as the PeriodModes values TASettings reads the setting as.
+        /// </summary>
+        public enum PeriodType
+        {
+            Month = (int)FentevoLib.Definitions.PeriodModes.month,
+            Period = (int)FentevoLib.Definitions.PeriodModes.Periodic,
+        }
 
         public enum TimetableType
         {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data;
 using Fentevo.DAL;
 using Fentevo.Domain;
 using Fentevo.DomainMaps;
@@ -9,39 +8,39 @@ using Fentevo.FentevoLib.Definitions;
 namespace Fentevo.Application.Repositories
 {
     /// <summary>
-    /// The notifications shown to admins and users (the server writes them, e.g. DomainInitializer
-    /// at start). A notification is for every caller of its recipient type when RecipientId is 0,
-    /// else for the one admin or user with that id.
+    /// Notifications shown to administrators or users. A notification is addressed to one kind of
+    /// recipient (RecipientType); a RecipientId of 0 addresses every recipient of that kind.
     /// </summary>
-    public class NotificationsRepository
+    public static class NotificationsRepository
     {
         public static Notification Get(int id)
         {
             return NotificationMap.Select(id);
         }
 
-        public static List<Notification> GetForAdmin(int adminId, bool unconfirmedOnly)
+        public static List<Notification> GetForAdmin(int adminId, bool onlyUnconfirmed)
         {
-            return GetFor(ServiceCallerTypes.Admin, adminId, unconfirmedOnly);
+            return GetFor(ServiceCallerTypes.Admin, adminId, onlyUnconfirmed);
         }
 
-        public static List<Notification> GetForUser(int userId, bool unconfirmedOnly)
+        public static List<Notification> GetForUser(int userId, bool onlyUnconfirmed)
         {
-            return GetFor(ServiceCallerTypes.User, userId, unconfirmedOnly);
+            return GetFor(ServiceCallerTypes.User, userId, onlyUnconfirmed);
         }
 
         public static int CountUnConfirmedForAdmin(int adminId)
         {
-            return GetFor(ServiceCallerTypes.Admin, adminId, true).Count;
+            return NotificationMap.Count(Where(true), Parameters(ServiceCallerTypes.Admin, adminId));
         }
 
         public static int CountUnConfirmedForUser(int userId)
         {
-            return GetFor(ServiceCallerTypes.User, userId, true).Count;
+            return NotificationMap.Count(Where(true), Parameters(ServiceCallerTypes.User, userId));
         }
 
         /// <summary>
-        /// Marks the notification confirmed by its recipient (an admin or user of its recipient type).
+        /// Marks the notification confirmed by the given admin or user (of the notification's
+        /// recipient kind), now.
         /// </summary>
         public static void ConfirmNotification(Notification notification, int confirmedById)
         {
@@ -52,18 +51,24 @@ namespace Fentevo.Application.Repositories
             NotificationMap.Update(notification);
         }
 
-        private static List<Notification> GetFor(ServiceCallerTypes recipientType, int recipientId, bool unconfirmedOnly)
+        private static List<Notification> GetFor(ServiceCallerTypes recipientType, int recipientId, bool onlyUnconfirmed)
         {
-            char p = DBManager.DbParamChar;
-            string where = $"WHERE RecipientType = {p}recipientType AND (RecipientId = 0 OR RecipientId = {p}recipientId)";
-            if (unconfirmedOnly)
-                where += " AND Confirmed = 0";
-            where += " ORDER BY TimeGenerated DESC";
-            return NotificationMap.SelectAllWhere(where, new List<DbMapParameter>
+            return NotificationMap.SelectAllWhere(Where(onlyUnconfirmed) + " ORDER BY TimeGenerated DESC", Parameters(recipientType, recipientId));
+        }
+
+        private static string Where(bool onlyUnconfirmed)
+        {
+            string where = $"WHERE RecipientType = {DBManager.DbParamChar}recipientType AND (RecipientId = 0 OR RecipientId = {DBManager.DbParamChar}recipientId)";
+            return onlyUnconfirmed ? where + " AND Confirmed = 0" : where;
+        }
+
+        private static List<DbMapParameter> Parameters(ServiceCallerTypes recipientType, int recipientId)
+        {
+            return new List<DbMapParameter>
             {
-                new DbMapParameter { Name = "recipientType", ParamType = DbType.Int32, Value = (int)recipientType },
-                new DbMapParameter { Name = "recipientId", ParamType = DbType.Int32, Value = recipientId },
-            });
+                DBManager.MakeDbMapParameter("recipientType", System.Data.DbType.Int32, (int)recipientType),
+                DBManager.MakeDbMapParameter("recipientId", System.Data.DbType.Int32, recipientId),
+            };
         }
     }
 }

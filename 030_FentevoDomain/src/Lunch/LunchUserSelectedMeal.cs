@@ -93,11 +93,12 @@ namespace Fentevo.Domain.Lunch
             Changed,
             Canceled,
             CANCELED = Canceled,
-            CHANGED_MEAL = 6,
-            DID_NOT_PLAN = 7,
-            NORMAL_MEAL = 8,
-            NOT_EATEN = 9,
-            UNDEFINED = 10,
+            // the names the lunch data of a user is counted under (UNDEFINED: any status)
+            CHANGED_MEAL = Changed,
+            DID_NOT_PLAN = DidNotOrder,
+            NORMAL_MEAL = Normal,
+            NOT_EATEN = DidNotEat,
+            UNDEFINED = All,
         }
 
         /// <summary>
@@ -124,6 +125,8 @@ namespace Fentevo.Domain.Lunch
             Recurring = 14,
             Served = 15,
             STATUS_ORDERED = 16,
+            SignOff = Canceled,
+            Pending = 17,
         }
 
         public enum LunchUserChangeType
@@ -148,6 +151,8 @@ namespace Fentevo.Domain.Lunch
             OnlyEmployers = 4,
             OnlyNonEmployeers = 5,
             PAY_ONLY = 6,
+            OnlyFreeLunch = OnlyNormal,
+            OnlyPayLunch = OnlySelfPayed,
         }
 
         /// <summary>
@@ -164,6 +169,7 @@ namespace Fentevo.Domain.Lunch
             User = 6,
             VISITOR = Visitor,
             VisitorUser = 7,
+            Internal = Codeks,
         }
     }
 }

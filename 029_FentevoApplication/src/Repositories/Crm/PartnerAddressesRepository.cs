@@ -5,13 +5,13 @@ using Fentevo.DomainMapper;
 namespace Fentevo.Application.Repositories.Crm
 {
     /// <summary>
-    /// Manages the collection of partner addresses (the CRM partner addresses service).
+    /// The addresses of CRM partners.
     /// </summary>
     public class PartnerAddressesRepository
     {
-        public static int Save(PartnerAddress partnerAddress)
+        public static List<PartnerAddress> GetAll()
         {
-            return FentevoObjectCollection<PartnerAddress>.Save(partnerAddress);
+            return FentevoObjectCollection<PartnerAddress>.GetAll();
         }
 
         public static PartnerAddress Get(int id)
@@ -19,9 +19,9 @@ namespace Fentevo.Application.Repositories.Crm
             return FentevoObjectCollection<PartnerAddress>.GetIfSet(id);
         }
 
-        public static List<PartnerAddress> GetAll()
+        public static int Save(PartnerAddress partnerAddress)
         {
-            return FentevoObjectCollection<PartnerAddress>.GetAll();
+            return FentevoObjectCollection<PartnerAddress>.Save(partnerAddress);
         }
     }
 }
