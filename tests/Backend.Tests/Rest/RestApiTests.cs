@@ -78,7 +78,7 @@ public class RestApiTests : IClassFixture<RestHost>
     public async Task EmployeeLogsInWithTheSessionCookieAndOut()
     {
         // an employee with a password, stored as the users service stores it
-        var employee = new User { Firstname = "Ana", Lastname = "Novak", Username = "ana", IsTimeAttendance = true };
+        var employee = new User { Firstname = "Ana", Lastname = "Novak", Username = "ana", IsTimeAttendance = true, IsLoginAllowed = true };
         employee.Password = Hashing.SHA256Hash(CodeksConfigManager.SystemGUID + "ana" + "secret");
         FentevoObjectCollection<User>.Save(employee);
 
@@ -110,9 +110,6 @@ public class RestApiTests : IClassFixture<RestHost>
     /// </summary>
     [Theory]
     [InlineData("/access/departments/all", "Departments")]
-    [InlineData("/Regions/GetAllRegions", "Regions")]
-    [InlineData("/Regions/GetAllCountries", "Countries")]
-    [InlineData("/Regions/GetAllTimeZones", "TimeZones")]
     [InlineData("/access/holidays/all", "Holidays")]
     [InlineData("/access/hardware/all", "CommLines")]
     [InlineData("/access/macros/all", "Macros")]
@@ -127,6 +124,33 @@ public class RestApiTests : IClassFixture<RestHost>
 
         Assert.Equal(0, response.GetProperty("Status").GetInt32());
         Assert.Equal(JsonValueKind.Array, response.GetProperty(list).ValueKind);
+    }
+
+    /// <summary>
+    /// Regions, countries and time zones: with no default region set (DefaultRegionId, as on a new
+    /// database) the regions are off and each answers -3; with regions on each lists its table.
+    /// </summary>
+    [Theory]
+    [InlineData("/Regions/GetAllRegions", "Regions")]
+    [InlineData("/Regions/GetAllCountries", "Countries")]
+    [InlineData("/Regions/GetAllTimeZones", "TimeZones")]
+    public async Task RegionsAnswerOnlyWhenEnabled(string path, string list)
+    {
+        HttpClient client = await host.AdminClient();
+        Assert.False(CodeksConfigManager.EnableRegions);
+        Assert.Equal(-3, (await Post(client, path, new { })).GetProperty("Status").GetInt32());
+
+        CodeksConfigManager.EnableRegions = true;
+        try
+        {
+            JsonElement response = await Post(client, path, new { });
+            Assert.Equal(0, response.GetProperty("Status").GetInt32());
+            Assert.Equal(JsonValueKind.Array, response.GetProperty(list).ValueKind);
+        }
+        finally
+        {
+            CodeksConfigManager.EnableRegions = false;
+        }
     }
 
     [Fact]

@@ -25,6 +25,8 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor;
 
 public partial class TAEventsEditorController : FentevoWebApiControllerBase
 {
+    // the body of the routed AddHardwareEvent (TAEventsEditorController.4), not an action of its own
+    [NonAction]
     public async Task<TAEventsEditorResponse> AddHardwareEvent(HardwareEventRequest request)
     {
         #region Check license and session
