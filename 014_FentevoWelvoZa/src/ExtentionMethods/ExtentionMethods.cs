@@ -32,5 +32,14 @@ namespace Fentevo.FentevoLib.ExtentionMethods
                 return defaultValue;
             }
         }
+
+        /// <summary>
+        /// The items as a list, or null when there are none (an empty id filter means no filter).
+        /// </summary>
+        public static List<T> ToListOrDefault<T>(this IEnumerable<T> source)
+        {
+            List<T> list = source.ToList();
+            return list.Count > 0 ? list : null;
+        }
     }
 }

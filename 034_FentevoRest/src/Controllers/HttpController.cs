@@ -2,9 +2,7 @@ using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.Services;
 using Fentevo.FentevoLib;
-using Fentevo.FentevoLib.abstractions;
 using Fentevo.FentevoLib.Definitions;
-using Fentevo.FentevoLib.Fields;
 using Fentevo.FentevoLib.Logger;
 using System;
 using System.Collections.Generic;
@@ -20,6 +18,7 @@ using Microsoft.Extensions.Logging;
 using Fentevo.Rest.Authorization;
 using Microsoft.AspNetCore.Http;
 using Fentevo.FentevoLib.Utils;
+using Fentevo.Application.Repositories.TA;
 
 namespace Fentevo.Rest.Controllers;
 [ApiController]
@@ -109,7 +108,7 @@ public class HttpController : FentevoWebApiControllerBase {
                 return StatusCode(404);
             }
         } catch (Exception e) {
-            log.LogMessage(Message.LogCode.msgError, nameof(HttpFileServer), e);
+            log.LogMessage(Message.Error, nameof(HttpFileServer), e);
             return StatusCode(500, e.Message);
         }
     }
@@ -133,7 +132,7 @@ public class HttpController : FentevoWebApiControllerBase {
 
         if (!session.ACL.HasAnyRight(AdminRight.MenuActions.Keypad)) return StatusCode(404);
         // The licence is checked only after the session and its rights have passed.
-        if (!CodeksConfigManager.haveLicense((int)Libraries.Enum.CodeksLicense.Keypad_NG, 2)) return StatusCode(404);
+        if (!CodeksConfigManager.haveLicense(FentevoApplicationNumber.CodeksApps, 2)) return StatusCode(404);
 
         return await HttpFileServer(@"assets\KeypadImages\" + fileName);
     }
@@ -145,7 +144,7 @@ public class HttpController : FentevoWebApiControllerBase {
         if (session.SessionType != SessionTypes.Admin) return StatusCode(404);
 
         if (!session.ACL.HasAnyRight(AdminRight.MenuActions.Keypad)) return StatusCode(404);
-        if (!CodeksConfigManager.haveLicense((int)Libraries.Enum.CodeksLicense.Keypad_NG, 2)) return StatusCode(404);
+        if (!CodeksConfigManager.haveLicense(FentevoApplicationNumber.CodeksApps, 2)) return StatusCode(404);
 
         return await HttpFileServer(@"assets\KeypadSounds\" + fileName);
     }
@@ -157,7 +156,7 @@ public class HttpController : FentevoWebApiControllerBase {
         if (session.SessionType != SessionTypes.Admin) return StatusCode(404);
 
         if (!session.ACL.HasAnyRight(AdminRight.MenuActions.Maps)) return StatusCode(404);
-        if (!CodeksConfigManager.haveLicense((int)Libraries.Enum.CodeksLicense.Maps_NG, 5)) return StatusCode(404);
+        if (!CodeksConfigManager.haveLicense(FentevoApplicationNumber.CodeksAddons, FentevoAddonsNumber.CodeksAddonLayouts)) return StatusCode(404);
 
         return await HttpFileServer(@"assets\Layouts\" + fileName);
     }
@@ -169,7 +168,7 @@ public class HttpController : FentevoWebApiControllerBase {
 
         // Any session type may read statistics icons. Only a licence is needed, and either of the
         // two is enough.
-        if (!CodeksConfigManager.haveLicense((int)Libraries.Enum.CodeksLicense.TimeAttendance_NG, 0) && !CodeksConfigManager.haveLicense((int)Libraries.Enum.CodeksLicense.AccessControlPro_ACP, 0)) return StatusCode(404);
+        if (!CodeksConfigManager.haveLicense(FentevoApplicationNumber.CodeksTA, 0) && !CodeksConfigManager.haveLicense(FentevoApplicationNumber.CodeksAC, 0)) return StatusCode(404);
 
         return await HttpFileServer(@"assets\StatisticsIcons\" + fileName);
     }
@@ -268,7 +267,7 @@ public class HttpController : FentevoWebApiControllerBase {
             return File(fileStream, contentType);
         }
         catch (Exception e) {
-            log.LogMessage(Message.LogCode.msgError, nameof(HttpFileServer), e);
+            log.LogMessage(Message.Error, nameof(HttpFileServer), e);
             return StatusCode(500, e.Message);
         }
     }
@@ -305,7 +304,7 @@ public class HttpController : FentevoWebApiControllerBase {
             await fileField.CopyToAsync(file);
         } catch {
             // A failed write is only logged. The request still ends without an error status.
-            log.LogMessage(Message.LogCode.msgError, "File " + path + " could not be written!");
+            log.LogMessage(Message.Error, "File " + path + " could not be written!");
         }
     }
 
@@ -334,13 +333,13 @@ public class HttpController : FentevoWebApiControllerBase {
             // The write lock covers only the settings write, not the reading of the upload or the
             // credential refresh.
             using (LockManager.Locker.WriteLock()) {
-                SettingsRepository.SetValue(nameof(CodeksConfig.GoogleOAuthRefreshToken), null, encryptedOAuthRefreshToken);
+                SettingsRepository.SetValue(nameof(TASettings.GoogleOAuthRefreshToken), null, encryptedOAuthRefreshToken);
             }
 
             //Refresh GoogleOAuth credentials
             await MailManager.OAuthGmail_GetCredentialsAsync();
         } catch (Exception) {
-            log.LogMessage(Message.LogCode.msgError, "JSON file " + fileName + " could not be written!");
+            log.LogMessage(Message.Error, "JSON file " + fileName + " could not be written!");
         }
     }
 
@@ -353,26 +352,26 @@ public class HttpController : FentevoWebApiControllerBase {
         // remove following 3 lines to allow unsecured upload
         if (!(this.sessionData != null && this.sessionData.ACL != null) || this.sessionData.SessionType != SessionTypes.Admin) {
             // Unlike the plain file upload, every refusal here is logged before the redirect.
-            log.LogMessage(Message.LogCode.msgError, nameof(HttpUploadImage), new Exception("Only administrators can upload images"));
+            log.LogMessage(Message.Error, nameof(HttpUploadImage), new Exception("Only administrators can upload images"));
             await FileAccessChecker.RedirectToAdminLogin(HttpContext);
             return;
         }
 
         if (string.IsNullOrEmpty(folderName) || !UploadFolders.TryGetValue(folderName, out HashSet<string> fileExtensions)) {
-            log.LogMessage(Message.LogCode.msgError, nameof(HttpUploadImage), new Exception("Can not upload image to selected folder"));
+            log.LogMessage(Message.Error, nameof(HttpUploadImage), new Exception("Can not upload image to selected folder"));
             await FileAccessChecker.RedirectToAdminLogin(HttpContext);
             return;
         }
 
         string fileExtension = Path.GetExtension(fileName);
         if (string.IsNullOrEmpty(fileExtension) || !fileExtensions.Contains(fileExtension)) {
-            log.LogMessage(Message.LogCode.msgError, nameof(HttpUploadImage), new Exception("Invalid file extension"));
+            log.LogMessage(Message.Error, nameof(HttpUploadImage), new Exception("Invalid file extension"));
             await FileAccessChecker.RedirectToAdminLogin(HttpContext);
             return;
         }
 
         if (!JDirectory.IsValidFileName(fileName)) {
-            log.LogMessage(Message.LogCode.msgError, nameof(HttpUploadImage), new Exception("Invalid file name"));
+            log.LogMessage(Message.Error, nameof(HttpUploadImage), new Exception("Invalid file name"));
             await FileAccessChecker.RedirectToAdminLogin(HttpContext);
             return;
         }
@@ -383,7 +382,7 @@ public class HttpController : FentevoWebApiControllerBase {
             ImageUpload.HttpUploadImage(folderName, fileName, x, y, fileField.OpenReadStream());
         }
         catch (Exception e) {
-            log.LogMessage(Message.LogCode.msgError, nameof(HttpUploadImage), e);
+            log.LogMessage(Message.Error, nameof(HttpUploadImage), e);
             await FileAccessChecker.RedirectToAdminLogin(HttpContext);
         }
     }

@@ -156,7 +156,9 @@ namespace Fentevo.FentevoLib.Definitions
         Draft,
         Created,
         Archived,
-        Deleted
+        Deleted,
+        New = Created,
+        Custom = Draft,
     }
 
     public enum KeyManagerStatus

@@ -13,14 +13,13 @@ namespace Fentevo.Rest.Services.Reports
 	using System.Xml;
 	using System.Xml.Serialization;
 	using GemBox.Spreadsheet;
-	using Fentevo.Application.DTO;
 	using Fentevo.Application.Managers;
 	using Fentevo.Application.Reports;
 	using Fentevo.Application.Reports.TA;
 	using Fentevo.Application.Repositories;
 	using Fentevo.Application.Repositories.TA;
+	using Fentevo.Application.TA.DataTypes;
 	using Fentevo.Domain;
-	using Fentevo.Domain.Filters;
 	using Fentevo.Domain.TA;
 	using Fentevo.DomainMapper;
 	using Fentevo.FentevoLib.ExtentionMethods;
@@ -29,7 +28,6 @@ namespace Fentevo.Rest.Services.Reports
 	using Fentevo.DAL;
 	using Fentevo.FentevoLib;
 	using Fentevo.FentevoLib.Definitions;
-	using Fentevo.FentevoLibEX;
 	using Fentevo.Models;
 	using Fentevo.Rest.Controllers;
 	using Fentevo.Rest.Shared.Requests;
@@ -73,7 +71,7 @@ namespace Fentevo.Rest.Services.Reports
 					return response;
 				}
 
-				log.LogMessage(LogMessageDefinition.SystemMessage, "GenerateAbsenceReport " + request.ReportType, "", "", null, Message.Prio.medium);
+				log.LogMessage(LogMessageDefinition.SystemMessage, "GenerateAbsenceReport " + request.ReportType, "", "", null, 5);
 
 				switch (request.ReportType)
 				{
@@ -272,7 +270,7 @@ namespace Fentevo.Rest.Services.Reports
 
 				Type reportType = null;
 
-				log.LogMessage(LogMessageDefinition.SystemMessage, "GenerateReport " + request.ReportType, "", "", null, Message.Prio.medium);
+				log.LogMessage(LogMessageDefinition.SystemMessage, "GenerateReport " + request.ReportType, "", "", null, 5);
 
 				switch (request.ReportType)
 				{
@@ -908,7 +906,7 @@ namespace Fentevo.Rest.Services.Reports
 		/// <returns>Generated report filename</returns>
 		[HttpPost]
 		[Route("/reports/executesqlreport")]
-		public ReportServiceResponse ExecuteSqlReport(Fentevo.Rest.Shared.Requests.SQLReportRequest request)
+		public ReportServiceResponse ExecuteSqlReport(SQLReportRequest request)
 		{
 			ReportServiceResponse response = new ReportServiceResponse();
 
@@ -954,7 +952,7 @@ namespace Fentevo.Rest.Services.Reports
 					List<object[]> list = null;
 					if (SQLReportsRepository.isSQLAllowed(finalSql))
 					{
-						list = SQLReportsRepository.ExecuteSQLStatment(report, ref statError, ref resultStatus, usersLanguage);
+						list = SQLReportsRepository.ExecuteSQLStatment(report, out statError, out resultStatus, usersLanguage);
 					}
 					else
 					{

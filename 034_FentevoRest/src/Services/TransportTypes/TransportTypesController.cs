@@ -2,7 +2,6 @@ using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Domain;
 using Fentevo.FentevoLib.Definitions;
-using Fentevo.Rest.Attributes;
 using Fentevo.Rest.Controllers;
 using Fentevo.Rest.Extensions;
 using Fentevo.Rest.Services.TravelOrders;
@@ -151,7 +150,7 @@ namespace Fentevo.Rest.Services.TransportTypes
             string innerObjectId = objectId?.ToString() ?? AdminRight.MenuActions.ttsMenuTransportTypes.ToString();
 
             // Rights are checked against the transport types object type and menu entry.
-            return CheckRights<TransportType>(response, 8, rightGroup: 8, ObjectType: AdminRight.ObjectTypeEnum.RiTransportTypes, action: action, objectId: innerObjectId);
+            return CheckRights<TransportType>(response, 8, fentevoAppsNumber: 8, objectType: AdminRight.ObjectTypeEnum.RiTransportTypes, action: action, objectId: innerObjectId);
         }
 
         #endregion

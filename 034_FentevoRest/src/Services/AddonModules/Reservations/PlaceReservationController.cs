@@ -1,4 +1,3 @@
-using Fentevo.Application.Extensions;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.TA;
@@ -6,13 +5,10 @@ using Fentevo.Application.Services;
 using Fentevo.Application.Services.ChangedControllerMarkers;
 using Fentevo.DAL;
 using Fentevo.Domain;
-using Fentevo.Domain.Workhours;
 using Fentevo.Domain.AddonReservations;
 using Fentevo.FentevoLib.Definitions;
-using Fentevo.FentevoLibEX.Definitions;
 using Fentevo.Rest.Controllers;
 using Fentevo.Rest.Extensions;
-using Fentevo.Rest.Shared.Values;
 using Fentevo.Rest.Shared.Requests;
 using Fentevo.Rest.Shared.Responses;
 using Microsoft.AspNetCore.Http;
@@ -24,6 +20,7 @@ using Fentevo.FentevoLib.Logger;
 
 namespace Fentevo.Rest.Services.AddonModules.Reservations
 {
+    using Access = Fentevo.Domain.Access;
     [ApiController]
     [Route("json/[action]")]
     public class PlaceReservationController : FentevoWebApiControllerBase
@@ -122,12 +119,12 @@ namespace Fentevo.Rest.Services.AddonModules.Reservations
                         }
                         catch (Exception e)
                         {
-                            log.LogMessage(FentevoLib.Logger.Message.Types.Error, "Exception initializing TAWorktimesNavigator. Trying rollback.", e);
+                            log.LogMessage(FentevoLib.Logger.Message.Error, "Exception initializing TAWorktimesNavigator. Trying rollback.", e);
                             try {
                                 trans.Rollback();
                             }
                             catch (Exception e2) {
-                                log.LogMessage(FentevoLib.Logger.Message.Types.Error, "Initializing TAWorktimesNavigator rollback exception", e2);
+                                log.LogMessage(FentevoLib.Logger.Message.Error, "Initializing TAWorktimesNavigator rollback exception", e2);
                             }
                         }
                     }
@@ -273,7 +270,7 @@ namespace Fentevo.Rest.Services.AddonModules.Reservations
             var now = DateTime.Now;
             var userAGids = AccessGroupsRepository.GetUserAccessGroupsByUserId(userId, now).Select(g => g.Aid).ToList();
 
-            foreach (Access route in AccessGroupsRepository.GetAccesses(now, locationId))
+            foreach (Access route in AccessGroupsRepository.GetAccesses(now, locationId, false))
             {
                 //jei prieigos taisykle taikoma grupei, o userio grupiu sarase nera tos grupes - toliau
                 if (route.AccessGroup > 0)
@@ -431,14 +428,14 @@ namespace Fentevo.Rest.Services.AddonModules.Reservations
                             }
                         }
                         catch (Exception e) {
-                            log.LogMessage(FentevoLib.Logger.Message.Types.Error, "Exception adding place reservation. Trying rollback.", e);
+                            log.LogMessage(FentevoLib.Logger.Message.Error, "Exception adding place reservation. Trying rollback.", e);
                             try
                             {
                                 trans.Rollback();
                             }
                             catch (Exception e2)
                             {
-                                log.LogMessage(FentevoLib.Logger.Message.Types.Error, "Adding place reservation rollback exception", e2);
+                                log.LogMessage(FentevoLib.Logger.Message.Error, "Adding place reservation rollback exception", e2);
                             }
                             response.Status = -8;
                             response.Message = "There was a problem processing your request. Please refresh the page and try again.";
@@ -520,14 +517,14 @@ namespace Fentevo.Rest.Services.AddonModules.Reservations
                         }
                     }
                     catch (Exception e) {
-                        log.LogMessage(FentevoLib.Logger.Message.Types.Error, "Exception canceling place reservation. Trying rollback.", e);
+                        log.LogMessage(FentevoLib.Logger.Message.Error, "Exception canceling place reservation. Trying rollback.", e);
                         try
                         {
                             trans.Rollback();
                         }
                         catch (Exception e2)
                         {
-                            log.LogMessage(FentevoLib.Logger.Message.Types.Error, "Canceling place reservation rollback exception", e2);
+                            log.LogMessage(FentevoLib.Logger.Message.Error, "Canceling place reservation rollback exception", e2);
                         }
                         response.Status = -8;
                         response.Message = "There was a problem processing your request. Please refresh the page and try again.";
@@ -893,14 +890,14 @@ namespace Fentevo.Rest.Services.AddonModules.Reservations
                             trans.Commit();
                         }
                         catch (Exception e) {
-                            log.LogMessage(FentevoLib.Logger.Message.Types.Error, "Exception " + (placeRes.Id > 0 ? "editing" : "adding") + " reservation for period. Trying rollback.", e);
+                            log.LogMessage(FentevoLib.Logger.Message.Error, "Exception " + (placeRes.Id > 0 ? "editing" : "adding") + " reservation for period. Trying rollback.", e);
                             try
                             {
                                 trans.Rollback();
                             }
                             catch (Exception e2)
                             {
-                                log.LogMessage(FentevoLib.Logger.Message.Types.Error,
+                                log.LogMessage(FentevoLib.Logger.Message.Error,
                                                (placeRes.Id > 0 ? "Editing" : "Adding") + " reservation for period rollback exception.", e2);
                             }                            
                         }

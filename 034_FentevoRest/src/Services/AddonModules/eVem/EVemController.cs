@@ -1,6 +1,5 @@
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
-using Fentevo.Application.Repository;
 using Fentevo.Application.Services;
 using Fentevo.Application.TA;
 using Fentevo.Application.TA.DataTypes;
@@ -8,16 +7,12 @@ using Fentevo.DAL;
 using Fentevo.Domain;
 using Fentevo.Domain.Shared;
 using Fentevo.eVem;
-using Fentevo.Integration.DiLauncher;
 using Fentevo.FentevoLib;
 using Fentevo.FentevoLib.Definitions;
-using Fentevo.FentevoLib.Enumerations;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.FentevoLibEX;
 using Fentevo.Rest.Controllers;
 using Fentevo.Rest.Shared.Responses;
-using Fentevo.Rest2.Services.Controllers;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using System;
@@ -192,7 +187,7 @@ namespace Fentevo.Rest.Services.AddonModules.eVem
             // parsed.
             if (!JDirectory.IsValidFileName(fileField.FileName))
             {
-                result.SetMessage(eServiceResponseStatus.ClientFileNameNotValid, "Document file name is not valid");
+                result.SetMessage((int)eServiceResponseStatus.ClientFileNameNotValid, "Document file name is not valid");
                 return result;
             }
             using (var stream = fileField.OpenReadStream())
@@ -249,7 +244,7 @@ namespace Fentevo.Rest.Services.AddonModules.eVem
                         if (EBolConstants.RednieBolDocumentTypeIds.Contains(userDocument.DocumentType))
                         {
                             int idUserDocument = 0;
-                            if (UserDocumentsRepository.IsDocumentAlreadyInSystem(userDocument.DocumentId, out idUserDocument))
+                            if (UserDocumentsRepository.IsDocumentAlreadyInSystem(userDocument.DocumentId, ref idUserDocument))
                             {
                                 result.Status = (int)eServiceResponseStatus.IsDuplicated;
                                 result.Message = $"Izbran dokument že obstaja v sistemu";

@@ -2,25 +2,21 @@ using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.Repositories.Hotel;
 using Fentevo.Domain;
+using Fentevo.DomainMapper;
 using Fentevo.DomainMaps;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.Models;
 using Fentevo.Rest.Controllers;
-using Fentevo.Rest.Data;
-using Fentevo.Rest.Hubs;
 using Fentevo.Rest.Services.Hardware;
 using Fentevo.Rest.Services.Users;
-using Fentevo.Rest.Services.Versions;
 using Fentevo.Rest.Shared.Requests;
 using Fentevo.Rest.Shared.Responses;
 using PelmeRia;
 using PelmeRia.FENVIRO;
 using PelmeRia.Manager;
 using LanneNex;
-using LanneNex.Definitions;
-using LanneNex.Enums;
 using MailKit;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
@@ -37,9 +33,10 @@ using System.Security.Cryptography;
 using System.Text.Json;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
-using static LanneNex.JSDKBase;
+using Controller = Fentevo.Domain.Controller;
 
 namespace Fentevo.Rest.Services.Apps.Hotel {
+    using Access = Fentevo.Domain.Access;
 	[ApiController]
 	public class HotelController:FentevoWebApiControllerBase {
 		public HotelController(IHttpContextAccessor httpContextAccessor) : base(typeof(HotelController), httpContextAccessor) {
@@ -190,7 +187,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 		public HotelRoomResponse GetHotelRoomStatuses(HotelRoomRequest request) {
 			using(LockManager.Locker.UpgradableReadLock()) {
 				HotelRoomResponse r = new HotelRoomResponse();
-				r.RoomStatuses = new List<Models.RoomStatus>();
+				r.RoomStatuses = new List<RoomStatus>();
 				// The list set just above is replaced by the repository result.
 				r.RoomStatuses = HotelReportsRepository.GetHotelRoomStatusForDay(request.ValidFrom);
 				SaveTraceMessage((ServiceIds)39006, TraceAction.READ, typeof(HotelRoom), 0, "Got hotel room statuses");
@@ -203,15 +200,15 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 		public HotelRoomResponse GetAvailibleRoomsForPeriod(HotelRoomRequest request) {
 			using(LockManager.Locker.UpgradableReadLock()) {
 				HotelRoomResponse r = new HotelRoomResponse();
-				r.RoomStatuses = new List<Models.RoomStatus>();
+				r.RoomStatuses = new List<RoomStatus>();
 
 				List<HotelRoom> hotelRooms = HotelRoomRepository.GetAllHotelRooms();
 				List<ActiveVisitor> activeVisitors = HotelGuestRepository.GetAllActiveGuests();
 				foreach(HotelRoom hr in hotelRooms) {
 					List<ActiveVisitor> visitorsWithMatchingRoomId = activeVisitors.Where(av => av.GuestRoomId == hr.Id).ToList();
-					Models.RoomStatus roomState = new Models.RoomStatus();
+					RoomStatus roomState = new RoomStatus();
 					roomState.HotelRoomId = hr.Id;
-					roomState.CurrentRoomStatus = HotelRoomStatus.AVAILABLE;
+					roomState.CurrentRoomStatus = HotelRoomStatus.Available;
 					foreach(ActiveVisitor av in visitorsWithMatchingRoomId) {
 						DateTime visitorStatusIn = av.TimeIn;
 						DateTime visitorStatusOut = av.TimeOut;
@@ -223,7 +220,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 						if(request.ValidFrom <= visitorStatusIn && visitorStatusIn <= request.ValidTo
 						  || request.ValidFrom <= visitorStatusOut && visitorStatusOut <= request.ValidTo
 						  || (visitorStatusIn < request.ValidFrom && request.ValidTo < visitorStatusOut)) {
-							roomState.CurrentRoomStatus = HotelRoomStatus.UNAVAILABLE;
+							roomState.CurrentRoomStatus = HotelRoomStatus.Occupied;
 							break;
 						}
 
@@ -241,15 +238,15 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 		public HotelRoomResponse GetAvailibleRoomsForReservation(HotelRoomRequest request) {
 			using(LockManager.Locker.UpgradableReadLock()) {
 				HotelRoomResponse r = new HotelRoomResponse();
-				r.RoomStatuses = new List<Models.RoomStatus>();
+				r.RoomStatuses = new List<RoomStatus>();
 
 				List<HotelRoom> hotelRooms = HotelRoomRepository.GetAllHotelRooms();
 				List<ActiveVisitor> activeVisitors = HotelGuestRepository.GetAllActiveGuests();
 				List<HotelReservation> reservations = HotelReservationRepository.GetActiveHotelReservationsForPeriod(request.ValidFrom, request.ValidTo);
 				foreach(HotelRoom hr in hotelRooms) {
-					Models.RoomStatus roomState = new Models.RoomStatus();
+					RoomStatus roomState = new RoomStatus();
 					roomState.HotelRoomId = hr.Id;
-					roomState.CurrentRoomStatus = HotelRoomStatus.AVAILABLE;
+					roomState.CurrentRoomStatus = HotelRoomStatus.Available;
 					foreach(HotelReservation reservation in reservations) {
 						bool breakOuterLoop = false;
 						foreach(HotelReservationRoom hrr in reservation.ReservedRooms) {
@@ -259,7 +256,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 								// reservation ReservationId is 0, so every reservation on the room
 								// blocks it.
 								if(request.ReservationId != reservation.Id) {
-									roomState.CurrentRoomStatus = HotelRoomStatus.UNAVAILABLE;
+									roomState.CurrentRoomStatus = HotelRoomStatus.Occupied;
 									breakOuterLoop = true;
 								}
 								// Once the room is found in a reservation, that reservation's
@@ -274,7 +271,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 					}
 					// Checked-in guests are looked at only when no other reservation has already
 					// blocked the room.
-					if(roomState.CurrentRoomStatus == HotelRoomStatus.AVAILABLE) {
+					if(roomState.CurrentRoomStatus == HotelRoomStatus.Available) {
 						List<ActiveVisitor> visitorsWithMatchingRoomId = activeVisitors.Where(av => av.GuestRoomId == hr.Id).ToList();
 						foreach(ActiveVisitor av in visitorsWithMatchingRoomId) {
 							DateTime visitorStatusIn = av.TimeIn;
@@ -285,7 +282,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 								// Guests checked in under the reservation being edited do not
 								// block their own room.
 								if(request.ReservationId != av.ReservationId) {
-									roomState.CurrentRoomStatus = HotelRoomStatus.UNAVAILABLE;
+									roomState.CurrentRoomStatus = HotelRoomStatus.Occupied;
 									break;
 								}
 							}
@@ -1435,7 +1432,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 
 		[HttpPost]
 		[Route("Apps/Hotel/GetHotelReportData")]
-		public HotelReportResponse GetHotelReportData(Models.HotelReportFilters request) {
+		public HotelReportResponse GetHotelReportData(HotelReportFilters request) {
 			using(LockManager.Locker.UpgradableReadLock()) {
 				HotelReportResponse r = new HotelReportResponse();
 				List<HotelReservation> reservations = new List<HotelReservation>();
@@ -1454,7 +1451,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 							DateTime to = (DateTime)request.DateTo;
 							reservations = HotelReservationRepository.GetHotelReservations(from, to);
 							foreach(HotelReservation reservation in reservations) {
-								Models.ReportDisplayData rdd = new Models.ReportDisplayData() {
+								ReportDisplayData rdd = new ReportDisplayData() {
 									ReservationType = (int)reservation.GuestType,
 									ReservationName = reservation.Firstname,
 									TimeIn = reservation.TimeIn,
@@ -1480,7 +1477,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 									// A reserved room that is not among the loaded rooms is shown
 									// with the translated error label instead of a name.
 									string roomName = hr != null ? hr.Name : TranslationManager.Translate("mm_error", "Error");
-									Models.ReportDisplayData rdd = new Models.ReportDisplayData() {
+									ReportDisplayData rdd = new ReportDisplayData() {
 										RoomName = roomName,
 										ReservationType = (int)reservation.GuestType,
 										ReservationName = reservation.Firstname,
@@ -1501,7 +1498,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 							reservations = HotelReservationRepository.GetHotelReservations(from, to);
 							foreach(HotelReservation reservation in reservations) {
 								foreach(HotelReservationRoom hrr in reservation.ReservedRooms) {
-									Models.ReportDisplayData rdd = new Models.ReportDisplayData() {
+									ReportDisplayData rdd = new ReportDisplayData() {
 										ReservationName = reservation.Firstname,
 										TimeIn = reservation.TimeIn,
 										TimeOut = reservation.TimeOut,
@@ -1524,7 +1521,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 
 		[HttpPost]
 		[Route("Apps/Hotel/GenerateHotelReport")]
-		public HotelReportResponse GenerateHotelReport(Models.HotelReportFilters request) {
+		public HotelReportResponse GenerateHotelReport(HotelReportFilters request) {
 			using(LockManager.Locker.UpgradableReadLock()) {
 				HotelReportResponse r = new HotelReportResponse();
 				string fileName = string.Empty;
@@ -2044,7 +2041,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 				if(controller != null) {
 					if(!controller.NeedTableSend) {
 						controller.NeedTableSend = true;
-						Controller.Save(controller);
+						FentevoObjectCollection<Controller>.Save(controller);
 					}
 				}
 				// Controllers of every common place that was kept, added or removed are flagged
@@ -2058,7 +2055,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 						continue;
 					}
 					commonController.NeedTableSend = true;
-					Controller.Save(commonController);
+					FentevoObjectCollection<Controller>.Save(commonController);
 				}
 
 				PlacesRepository.GetStructuredPlaces();
@@ -2236,7 +2233,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 							HardwareRepository.UpdateReaderParameter(reader.Id, "Tag", request.Address);
 							if(!controller.NeedTableSend) {
 								controller.NeedTableSend = true;
-								Controller.Save(controller);
+								FentevoObjectCollection<Controller>.Save(controller);
 							}
 							SaveTraceMessage((ServiceIds)39034, TraceAction.UPDATE, typeof(Reader), reader.Id, "Set protocol reader address to "+request.Address);
 						}

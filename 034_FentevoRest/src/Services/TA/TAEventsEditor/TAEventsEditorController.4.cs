@@ -1,12 +1,10 @@
 using Fentevo.Application;
-using Fentevo.Application.Helpers;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.Repositories.TA;
 using Fentevo.Application.TA;
 using Fentevo.Application.TA.DataTypes;
 using Fentevo.DAL;
-using Fentevo.DataTypes;
 using Fentevo.Domain;
 using static Fentevo.Domain.AdminRight;
 using Fentevo.Domain.TA;
@@ -18,8 +16,6 @@ using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.Models;
 using Fentevo.Rest.Controllers;
-using Fentevo.Rest.Services.Common;
-using Fentevo.Rest.Services.Common.Requests;
 using Fentevo.Rest.Shared.Responses;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Routing;
@@ -222,7 +218,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
         [Route("ta/taeventseditor/tauserstats/addhardwareevent")]
         public async Task<TAEventsEditorResponse> AddHardwareEvent(TAEventsEditorUpdateHardwareEventRequest request)
         {
-            return await this.stDivaravPosoApp(request.ToEventAddFENVIRORequest());
+            return await this.AddHardwareEvent(request.ToEventAddFENVIRORequest());
         }
 
         [HttpPost]

@@ -1,0 +1,182 @@
+using System.Net;
+using System.Text.Json;
+using Fentevo.Application.Managers;
+using Fentevo.Domain;
+using Fentevo.DomainMapper;
+using Fentevo.FentevoLib.Utils;
+using Xunit;
+using static Backend.Tests.Rest.RestHost;
+
+namespace Backend.Tests.Rest;
+
+/// <summary>
+/// One request an area of the REST API, through the web application as the server builds it, on a
+/// database DomainInitializer has just created. DBManager and the domain collections are statics, so
+/// these run in the database collection, one after another.
+/// </summary>
+[Collection("Database")]
+public class RestApiTests : IClassFixture<RestHost>
+{
+    private readonly RestHost host;
+
+    public RestApiTests(RestHost host)
+    {
+        this.host = host;
+    }
+
+    [Fact]
+    public async Task AdminLogsInWithTheSessionCookieAndOut()
+    {
+        HttpClient client = host.NewClient();
+
+        JsonElement login = await Post(client, "/access/login", new { Username = "admin", Password = "admin" });
+        Assert.Equal(0, login.GetProperty("Status").GetInt32());
+        Assert.False(string.IsNullOrEmpty(login.GetProperty("SessionId").GetString()));
+        Assert.Equal("admin", login.GetProperty("Admin").GetProperty("Username").GetString());
+
+        JsonElement logout = await Post(client, "/access/logout", new { });
+        Assert.Equal(0, logout.GetProperty("Status").GetInt32());
+
+        // the cookie is gone with the session: the API refuses the next call
+        using HttpResponseMessage after = await client.PostAsync("/access/admins/get", JsonContent());
+        Assert.Equal(HttpStatusCode.Unauthorized, after.StatusCode);
+    }
+
+    [Fact]
+    public async Task WrongPasswordGivesNoSession()
+    {
+        HttpClient client = host.NewClient();
+        JsonElement login = await Post(client, "/access/login", new { Username = "admin", Password = "wrong" });
+
+        Assert.NotEqual(0, login.GetProperty("Status").GetInt32());
+        using HttpResponseMessage after = await client.PostAsync("/access/admins/get", JsonContent());
+        Assert.Equal(HttpStatusCode.Unauthorized, after.StatusCode);
+    }
+
+    [Fact]
+    public async Task WithTwoFactorLoginAsksForTheCodeAndGivesNoSessionYet()
+    {
+        TwoFactorAuthenticationManager.setProviderType((int)TwoFactorAuthenticationManager.ProviderType.Totp);
+        TwoFactorAuthenticationManager._2FAEnabledAdmins = true;
+        try
+        {
+            HttpClient client = host.NewClient();
+            JsonElement login = await Post(client, "/access/login", new { Username = "admin", Password = "admin" });
+
+            Assert.Equal("TOTP", login.GetProperty("AuthenticationRequestId").GetString());
+            using HttpResponseMessage after = await client.PostAsync("/access/admins/get", JsonContent());
+            Assert.Equal(HttpStatusCode.Unauthorized, after.StatusCode);
+        }
+        finally
+        {
+            TwoFactorAuthenticationManager._2FAEnabledAdmins = false;
+            TwoFactorAuthenticationManager.setProviderType((int)TwoFactorAuthenticationManager.ProviderType.None);
+        }
+    }
+
+    [Fact]
+    public async Task EmployeeLogsInWithTheSessionCookieAndOut()
+    {
+        // an employee with a password, stored as the users service stores it
+        var employee = new User { Firstname = "Ana", Lastname = "Novak", Username = "ana", IsTimeAttendance = true, IsLoginAllowed = true };
+        employee.Password = Hashing.SHA256Hash(CodeksConfigManager.SystemGUID + "ana" + "secret");
+        FentevoObjectCollection<User>.Save(employee);
+
+        HttpClient client = host.NewClient();
+        JsonElement login = await Post(client, "/addons/userlogin", new { Username = "ana", Password = "secret" });
+        Assert.Equal(0, login.GetProperty("Status").GetInt32());
+        Assert.Equal("ana", login.GetProperty("User").GetProperty("Username").GetString());
+
+        JsonElement session = await Post(client, "/addons/getusersessiondata", new { });
+        Assert.Equal(0, session.GetProperty("Status").GetInt32());
+
+        JsonElement logout = await Post(client, "/addons/userlogout", new { });
+        Assert.Equal(0, logout.GetProperty("Status").GetInt32());
+        using HttpResponseMessage after = await client.PostAsync("/addons/getusersessiondata", JsonContent());
+        Assert.Equal(HttpStatusCode.Unauthorized, after.StatusCode);
+    }
+
+    [Fact]
+    public async Task AdminsListTheDefaultAdministrator()
+    {
+        JsonElement admins = await Post(await host.AdminClient(), "/access/admins/get", new { });
+
+        Assert.Contains(admins.GetProperty("Admins").EnumerateArray(), a => a.GetProperty("Username").GetString() == "admin");
+    }
+
+    /// <summary>
+    /// The configuration an admin reads, one list an area: each comes from the database
+    /// DomainInitializer has filled (the required macros, the default region, ...).
+    /// </summary>
+    [Theory]
+    [InlineData("/access/departments/all", "Departments")]
+    [InlineData("/access/holidays/all", "Holidays")]
+    [InlineData("/access/hardware/all", "CommLines")]
+    [InlineData("/access/macros/all", "Macros")]
+    [InlineData("/access/funcgroups/all", "FuncGroups")]
+    [InlineData("/access/conditions/all", "Conditions")]
+    [InlineData("/access/counters/all", "Counters")]
+    [InlineData("/access/views/readviews", "Views")]
+    [InlineData("/Notifications/GetUnConfirmedNotifications", "Notifications")]
+    public async Task AdminReadsAnAreaFromTheDatabase(string path, string list)
+    {
+        JsonElement response = await Post(await host.AdminClient(), path, new { });
+
+        Assert.Equal(0, response.GetProperty("Status").GetInt32());
+        Assert.Equal(JsonValueKind.Array, response.GetProperty(list).ValueKind);
+    }
+
+    /// <summary>
+    /// Regions, countries and time zones: with no default region set (DefaultRegionId, as on a new
+    /// database) the regions are off and each answers -3; with regions on each lists its table.
+    /// </summary>
+    [Theory]
+    [InlineData("/Regions/GetAllRegions", "Regions")]
+    [InlineData("/Regions/GetAllCountries", "Countries")]
+    [InlineData("/Regions/GetAllTimeZones", "TimeZones")]
+    public async Task RegionsAnswerOnlyWhenEnabled(string path, string list)
+    {
+        HttpClient client = await host.AdminClient();
+        Assert.False(CodeksConfigManager.EnableRegions);
+        Assert.Equal(-3, (await Post(client, path, new { })).GetProperty("Status").GetInt32());
+
+        CodeksConfigManager.EnableRegions = true;
+        try
+        {
+            JsonElement response = await Post(client, path, new { });
+            Assert.Equal(0, response.GetProperty("Status").GetInt32());
+            Assert.Equal(JsonValueKind.Array, response.GetProperty(list).ValueKind);
+        }
+        finally
+        {
+            CodeksConfigManager.EnableRegions = false;
+        }
+    }
+
+    [Fact]
+    public async Task MacrosListTheRequiredMacrosDomainInitializerCreates()
+    {
+        JsonElement macros = await Post(await host.AdminClient(), "/access/macros/all", new { });
+
+        Assert.NotEmpty(macros.GetProperty("Macros").EnumerateArray());
+    }
+
+    [Fact]
+    public async Task TraceActionTypesAreListed()
+    {
+        JsonElement types = await Post(await host.AdminClient(), "/access/trace/gettraceactiontypes", new { });
+
+        Assert.Equal(0, types.GetProperty("Status").GetInt32());
+    }
+
+    [Fact]
+    public async Task ClientFilesNeedASessionOrGoToTheLoginPage()
+    {
+        using HttpResponseMessage root = await new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { BaseAddress = host.BaseAddress }.GetAsync("/");
+
+        Assert.Equal(HttpStatusCode.Found, root.StatusCode);
+        Assert.Equal("CodeksClient.html", root.Headers.Location?.OriginalString);
+    }
+
+    private static StringContent JsonContent() => new StringContent("{}", System.Text.Encoding.UTF8, "application/json");
+}
