@@ -1,10 +1,14 @@
 using System.Net;
 using System.Net.Sockets;
 using System.Text.Json;
+using System.Xml.Serialization;
+using Fentevo.Application.Exports;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.Repositories.TA;
+using Fentevo.Application.Services;
 using Fentevo.Domain;
+using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.Listeners;
 using Fentevo.Models.Cloud;
@@ -19,7 +23,7 @@ namespace Backend.Tests.AppCore;
 
 /// <summary>
 /// The application core as the servers start it: a SQLite database made by DomainInitializer,
-/// CodeksConfigManager.Configure, the timers' minute tick, the hardware event queue with its
+/// CodeksConfigManager.Configure, the timers' minute tick, an automatic report, the hardware event queue with its
 /// processors, the MQTT listener on a local broker and the mail manager with a local SMTP server.
 /// The database and the managers live in statics, so these tests share one database and run one
 /// after the other.
@@ -114,6 +118,37 @@ public class ApplicationCoreTests
         Assert.NotNull(HardwareEventsRepository.Select(hardwareEvent.Id));
         // The offline command processor marked the command the controller reported on.
         Assert.Equal(OfflineCommandStatus.Finished, OfflineCommandsRepository.GetByCommandId(command.CommandId).Status);
+    }
+
+    [Fact]
+    public void AutomaticEventsExportWritesTheEventsSinceItsLastRun()
+    {
+        InitializeDatabase();
+        CodeksConfigManager.Configure(false);
+        DateTime now = DateTime.Now;
+        HardwareEvent hardwareEvent = new HardwareEvent(now) { EventId = EventNumbers.Pass, EventTime = now.AddMinutes(-30) };
+        HardwareEventsRepository.Insert(hardwareEvent);
+        AutomaticReport report = new AutomaticReport
+        {
+            Title = "Events",
+            ReportType = ReportTypes.HardareEventsExport,
+            TriggerPeriod = PeriodModes.AfterOneTime,
+            ReportTimeSchedule = 60,
+            LastGenerated = now.AddHours(-2),
+        };
+        AutomaticReportRepository.Save(report);
+
+        // What the minute tick's TriggerGeneration runs for the report once the licence allows it.
+        AutomaticReportGenerator.GetDataAndGenerateReport(report.LastGenerated.AddMinutes(60), now.Date, now, report);
+
+        string export = Directory.GetFiles(CodeksConfigManager.GeneratedExportsDirectory, $"HardwareEvents_{report.Id}_*.xml").Single();
+        using (StreamReader reader = new StreamReader(export))
+        {
+            HardwareEventsWrapper events = (HardwareEventsWrapper)new XmlSerializer(typeof(HardwareEventsWrapper)).Deserialize(reader)!;
+            Assert.Contains(events.listHardwareEvents, e => e.Id == hardwareEvent.Id);
+        }
+        // Stamped only after the export, so the next run starts where this one ended.
+        Assert.Equal(now, AutomaticReportRepository.Get(report.Id).LastGenerated, TimeSpan.FromSeconds(1));
     }
 
     [Fact]
