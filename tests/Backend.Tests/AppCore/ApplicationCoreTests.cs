@@ -23,8 +23,9 @@ namespace Backend.Tests.AppCore;
 
 /// <summary>
 /// The application core as the servers start it: a SQLite database made by DomainInitializer,
-/// CodeksConfigManager.Configure, the timers' minute tick, an automatic report, the hardware event queue with its
-/// processors, the MQTT listener on a local broker and the mail manager with a local SMTP server.
+/// CodeksConfigManager.Configure, the timers' minute tick, an automatic report, the hardware event
+/// queue with its processors, the MQTT listener on a local broker and the mail manager with a
+/// local SMTP server.
 /// The database and the managers live in statics, so these tests share one database and run one
 /// after the other.
 /// </summary>
