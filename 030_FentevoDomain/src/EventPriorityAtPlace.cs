@@ -8,6 +8,10 @@ namespace Fentevo.Domain
     /// </summary>
     public enum PriorityAtPlaceStatus
     {
+        /// <summary>
+        /// The event is kept but waits for a confirmation (HardwareEvent.RequireConfirmation).
+        /// </summary>
+        Contingent = 3,
         Active = 0,
         Deleted = 1,
         Inactive = 2,

@@ -6,20 +6,16 @@ using Microsoft.AspNetCore.Mvc;
 using System.Collections.Generic;
 using System.Globalization;
 using Fentevo.Application.Managers;
-using Fentevo.Application.Managers.I18N;
 using Fentevo.Application.Repositories;
 using Fentevo.DomainMapper;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.ExtentionMethods;
-using Fentevo.FentevoLib.HardwareDefinitions;
 using Fentevo.FentevoLib.Translations;
-using Fentevo.FentevoLibEX;
 using Fentevo.Rest.Controllers;
 using Fentevo.Rest.Shared.Responses;
 using PelmeRia;
 using PelmeRia.Controllers.V9;
 using PelmeRia.Definitions;
-using PelmeRia.Definitions.NsComponents;
 using PelmeRia.Manager;
 using System;
 using System.IO;
@@ -27,6 +23,8 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using System.Xml;
+using PelmeRia.Controllers.V9;
+using Controller = Fentevo.Domain.Controller;
 
 namespace Fentevo.Rest.Services.Hardware
 {
@@ -760,7 +758,7 @@ namespace Fentevo.Rest.Services.Hardware
                 }
 
                 response.FingerController = fingerController;
-                response.FullFingerControllerData = HardwareManager.Instance.GetControllerSettings(fingerController.GetTopLevel(), fingerController, fingerController.Readers).ToDataItemList();
+                response.FullFingerControllerData = HardwareManager.Instance.GetControllerSettings(fingerController.GetTopLevel(), fingerController, fingerController.Readers, false).ToDataItemList();
 
                 SaveTraceMessage(ServiceIds.GetFingerControllerDataOnPlace, TraceAction.RETRIEVE, typeof(Controller), fingerController.Id,
                     $"Get finger controller for place: {place.Name}");
@@ -1235,7 +1233,7 @@ namespace Fentevo.Rest.Services.Hardware
                         else
                         {
                             string key = null;
-                            response.CustomV9CommunicationKey = HardwareManager.Instance.GetBase64EncryptedCommunicationKey(request.PublicKeyXml, ref key);
+                            response.CustomV9CommunicationKey = HardwareManager.Instance.GetBase64EncryptedCommunicationKey(request.PublicKeyXml, out key);
                             response.EncryptionKey = key;
                         }
                     }
@@ -1259,7 +1257,7 @@ namespace Fentevo.Rest.Services.Hardware
             }
         }
 
-        public static void ConnectReadersWithPassages(Controller controller, List<ConnectedPassage> connectedPassageList, bool addAllReaders)
+        public static void ConnectReadersWithPassages(Controller controller, List<ConnectedPassage> connectedPassageList, bool addAllReaders = false)
         {
             if (connectedPassageList == null)
                 return;
@@ -1557,7 +1555,7 @@ namespace Fentevo.Rest.Services.Hardware
                     {
                         byte[] cryptString = Encoding.ASCII.GetBytes("AES_KEY_PLACEHOLDER_0123456789AB");
                         byte[] initVector = Encoding.ASCII.GetBytes("IV_PLACEHOLDER__");
-                        byte[] encryptedImage = Utils.Crypto.JEncryptAES(fingerOperation.Template.TemplateImage, cryptString, initVector);
+                        byte[] encryptedImage = FentevoLib.Utils.Crypto.JEncryptAES(fingerOperation.Template.TemplateImage, cryptString, initVector);
                         template.Validator = Convert.ToBase64String(encryptedImage);
                     }
                 }

@@ -8,14 +8,9 @@ using Fentevo.DomainMaps;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.Rest.Consts;
 using Fentevo.Rest.Controllers;
-using Fentevo.Rest.Requests;
-using Fentevo.Rest.Responses;
 using Fentevo.Rest.Shared.Requests;
 using Fentevo.Rest.Shared.Responses;
-using Fentevo.Rest2.Consts;
-using Fentevo.Rest2.Requests;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using System;
@@ -562,7 +557,7 @@ namespace Fentevo.Rest.Services.Apps.Crm
 		/// </summary>
 		private bool CheckCRMRights(ref WorkTaskMessagesServiceResponse response, AdminRight.ActionsEnum action)
 		{
-			if (!CodeksConfigManager.haveLicense((int)CodeksConfig.Flags.Basic, (int)CodeksConfig.Modules.Tasks))
+			if (!CodeksConfigManager.haveLicense(8, 7))
 			{
 				response.Status = ServiceStatuses.ErrorNotAnEnterprise;
 				response.Message = "Invalid license";

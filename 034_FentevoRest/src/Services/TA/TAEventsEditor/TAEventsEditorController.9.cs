@@ -10,11 +10,9 @@ using Fentevo.Application.TA.DataTypes;
 using Fentevo.DAL;
 using Fentevo.Domain;
 using static Fentevo.Domain.AdminRight;
-using Fentevo.Domain.EventNumbers;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.Models;
-using Fentevo.Models.Requests;
 using Fentevo.Rest.Controllers;
 using Fentevo.Rest.Shared.Responses;
 using Microsoft.AspNetCore.Mvc;
@@ -25,9 +23,10 @@ using Fentevo.DomainMapper;
 
 namespace Fentevo.Rest.Services.TA.TAEventsEditor;
 
-[ApiController]
-public class TAEventsEditorController : FentevoWebApiControllerBase
+public partial class TAEventsEditorController : FentevoWebApiControllerBase
 {
+    // the body of the routed AddHardwareEvent (TAEventsEditorController.4), not an action of its own
+    [NonAction]
     public async Task<TAEventsEditorResponse> AddHardwareEvent(HardwareEventRequest request)
     {
         #region Check license and session
@@ -86,7 +85,7 @@ public class TAEventsEditorController : FentevoWebApiControllerBase
                         case EventSource.ManualIntegration:
                             // Without the edit right this falls to default, which returns status
                             // -8 naming the administrator.
-                            if (sessionData.HasTimeAttendanceRight(user, ActionsEnum.edit))
+                            if (sessionData.HasTimeAttendanceRight(user, ActionsEnum.edit, false, false))
                             {
                                 break;
                             }
@@ -95,9 +94,9 @@ public class TAEventsEditorController : FentevoWebApiControllerBase
                         default:
                             result.ClientMessage = new List<MessageToTranslate>();
                             result.AddMessagePart(new MessageToTranslate("csm_administrator"));
-                            result.AddMessagePart(new MessageToTranslate(sessionData.Admin.LastAndFirstname, isNameOfNounDeclensedPeople: true));
+                            result.AddMessagePart(new MessageToTranslate(sessionData.Admin.LastAndFirstname, isTranslated: true));
                             result.AddMessagePart(new MessageToTranslate("csm_do_not_have_right_to_edit_events"));
-                            result.AddMessagePart(new MessageToTranslate(user.LastAndFirstName, isNameOfNounDeclensedPeople: true));
+                            result.AddMessagePart(new MessageToTranslate(user.LastAndFirstName, isTranslated: true));
                             result.Status = -8;
                             return result;
                     }
@@ -131,14 +130,14 @@ public class TAEventsEditorController : FentevoWebApiControllerBase
                             break;
 
                         case EventSource.Manual:
-                            if (!sessionData.HasTimeAttendanceRight(user, ActionsEnum.edit))
+                            if (!sessionData.HasTimeAttendanceRight(user, ActionsEnum.edit, false, false))
                             {
                                 goto default;
                             }
                             break;
 
                         case EventSource.MobileIntegration:
-                            if (!sessionData.HasTimeAttendanceRight(user, ActionsEnum.developer))
+                            if (!sessionData.HasTimeAttendanceRight(user, ActionsEnum.developer, false, false))
                             {
                                 goto default;
                             }
@@ -147,9 +146,9 @@ public class TAEventsEditorController : FentevoWebApiControllerBase
                         default:
                             result.ClientMessage = new List<MessageToTranslate>();
                             result.AddMessagePart(new MessageToTranslate("mm_user"));
-                            result.AddMessagePart(new MessageToTranslate(sessionData.User.LastAndFirstName, isNameOfNounDeclensedPeople: true));
+                            result.AddMessagePart(new MessageToTranslate(sessionData.User.LastAndFirstName, isTranslated: true));
                             result.AddMessagePart(new MessageToTranslate("csm_do_not_have_right_to_edit_events"));
-                            result.AddMessagePart(new MessageToTranslate(user.LastAndFirstName, isNameOfNounDeclensedPeople: true));
+                            result.AddMessagePart(new MessageToTranslate(user.LastAndFirstName, isTranslated: true));
                             result.Status = -8;
                             return result;
                     }
@@ -232,7 +231,7 @@ public class TAEventsEditorController : FentevoWebApiControllerBase
                     {
                         // The geolocation license is found by its id in the loaded licenses; when
                         // it is absent, or its limit is zero or less, the event is refused.
-                        var currentLicense = CodeksConfigManager.allLicenses.FirstOrDefault(l => l.id == 41);
+                        var currentLicense = CodeksConfigManager.allLicenses.FirstOrDefault(l => l.aNum == FentevoApplicationNumber.CodeksGeofencingController);
                         if (currentLicense == null)
                         {
                             result.Status = -7;
@@ -351,7 +350,7 @@ public class TAEventsEditorController : FentevoWebApiControllerBase
                     return result;
             }
 
-            var taStatus = TAUserStatusRepository.GetForUserIfExists(user.Id);
+            var taStatus = TAUserStatusRepository.GetForUserIfExists(user.Id, false);
             // Duplicate detection compares only with the user's last stored event time, already
             // rounded to whole seconds; an identical time that is not the latest one passes this
             // check.
@@ -478,7 +477,7 @@ public class TAEventsEditorController : FentevoWebApiControllerBase
             hardwareEvent.OriginalReader = hardwareEvent.Reader;
 
             var evtPrioritiesAtPlaces = FentevoObjectCollection<EventPriorityAtPlace>.GetByPropertyIfSet("PlaceId", hardwareEvent.PlaceId);
-            var evtPriorityAtPlace = evtPrioritiesAtPlaces.FirstOrDefault(epp => epp.EventId == eventType.Code);
+            var evtPriorityAtPlace = evtPrioritiesAtPlaces.FirstOrDefault(epp => epp.EventTypeId == eventType.Code);
             if (evtPriorityAtPlace != null)
             {
                 // A Contingent priority for this event at this place leaves the event unconfirmed
@@ -530,7 +529,7 @@ public class TAEventsEditorController : FentevoWebApiControllerBase
             }
 
             SaveTraceMessage(ServiceIds.HardwareEvent, TraceAction.insert, typeof(Domain.User), user.Id, "",
-                ServiceTraceTypes.NoTrace, eventDateTime: dt);
+                ServiceTraceTypes.NoTrace, dateParamFrom: dt);
 
             tr.Commit();
 

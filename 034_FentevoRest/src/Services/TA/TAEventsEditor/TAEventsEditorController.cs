@@ -13,12 +13,10 @@ using Fentevo.DAL;
 using Fentevo.Domain;
 using Fentevo.Domain.Lunch;
 using Fentevo.Domain.TA;
-using Fentevo.Domain.Time;
 using Fentevo.DomainMapper;
 using Fentevo.FentevoLib;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
-using Fentevo.FentevoLib.Repositories.TA;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.Models;
@@ -31,7 +29,7 @@ using Microsoft.Extensions.Primitives;
 namespace Fentevo.Rest.Services.TA.TAEventsEditor
 {
     [ApiController]
-    public class TAEventsEditorController : FentevoWebApiControllerBase
+    public partial class TAEventsEditorController : FentevoWebApiControllerBase
     {
         private TAEventsEditorResponse UpdateWorktime(TAEventsEditorUpdateIntervalRequest request, WorktimesRecordType updateType, ServiceIds serviceId = ServiceIds.TAEventsEditor)
         {
@@ -88,7 +86,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                                     {
                                         response.Status = FentevoService.SoapStatus.InvalidKey;
                                         response.Message = "Unknown HardwareEvent, can't change ignore: " + ignoreRequest.Id;
-                                        log.LogMessage(Message.MessageId.SgMessageUserError, response.Message);
+                                        log.LogMessage(Message.Error, response.Message);
                                         continue;
                                     }
                                     Log("Ignore event, UserId=" +  hardEvent.UserId + ", Id=" + ignoreRequest.Id + ", EventTime=" + hardEvent.EventTime);
@@ -102,7 +100,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                                     HardwareEventsRepository.Update(hardEvent);
                                     TaChangeInfoDetail changeDetail = new TaChangeInfoDetail { ChangedProperty = TaChangeProperties.TAEE_event, OldValue = oldValue, NewValue = newValue };
                                     changeInfo.Details.Add(changeDetail);
-                                    SaveTraceMessage(serviceId, TraceAction.Change, typeof(User), hardEvent.UserId, newValue, date1: hardEvent.EventTime);
+                                    SaveTraceMessage(serviceId, TraceAction.Change, typeof(User), hardEvent.UserId, newValue, dateParamFrom: hardEvent.EventTime);
                                 }
                                 // A single audit record collects the details for all events in the
                                 // request.
@@ -386,12 +384,12 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                             }
                         }
 
-                        SaveTraceMessage(serviceId, TraceAction.Change, typeof (User), 0, "Multi user. " + traceMessage, date1: request.DateFrom, date2: request.DateTo);
+                        SaveTraceMessage(serviceId, TraceAction.Change, typeof (User), 0, "Multi user. " + traceMessage, dateParamFrom: request.DateFrom, dateParamTo: request.DateTo);
                     }
                     else
                     {
                         userIdList.Add(request.ForUserId);
-                        SaveTraceMessage(serviceId, TraceAction.Change, typeof (User), request.ForUserId, traceMessage, date1: request.DateFrom, date2: request.DateTo);
+                        SaveTraceMessage(serviceId, TraceAction.Change, typeof (User), request.ForUserId, traceMessage, dateParamFrom: request.DateFrom, dateParamTo: request.DateTo);
                     }
                     // Ids of zero or less and duplicates are removed, so each user is processed
                     // once.
@@ -448,7 +446,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                                         if (updateType == WorktimesRecordType.worktime && CodeksConfigManager.haveLicense(LicenseGroups.TimeAttendance, LicenseModules.TA_Shifts))
                                         {
                                             DateTime dayToFind = request.startDate.Date;
-                                            Shift userShift = worktimesNavigator.GetShift(request.EntryPlaceId, dayToFind);
+                                            Shift userShift = worktimesNavigator.GetShift(request.EntryPlaceId, dayToFind, null);
 
                                             if (userShift != null && userShift.ForUserId == user.Id)
                                             {
@@ -591,8 +589,8 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                                                     // onlyIfNotWeekend. Skipped days get no record but
                                                     // still shift the dates.
                                                     if ((request.onlyIfWorkObligation == false || worktimesNavigator.IsRestday(intervalForAllUsers.EventInPlaceId, slE) == false) &&
-                                                        (request.onlyIfNotHoliday == false || worktimesNavigator.IsHoliday(intervalForAllUsers.EventInPlaceId, slE) == false) &&
-                                                        (request.onlyIfNotWeekend == false || worktimesNavigator.IsWeekend(intervalForAllUsers.EventInPlaceId, slE) == false))
+                                                        (request.onlyIfNotHoliday == false || worktimesNavigator.IsHoliday(intervalForAllUsers.EventInPlaceId, slE, null) == false) &&
+                                                        (request.onlyIfNotWeekend == false || worktimesNavigator.IsWeekend(intervalForAllUsers.EventInPlaceId, slE, null) == false))
                                                     {
                                                         // A worktime edit updates the day's main interval.
                                                         // Other types add a new record when WorktimeId is 0,
