@@ -15,7 +15,7 @@ namespace Backend.Tests.Rest;
 /// these run in the database collection, one after another.
 /// </summary>
 [Collection("Database")]
-public class RestApiTests : IClassFixture<RestHost>
+public partial class RestApiTests : IClassFixture<RestHost>
 {
     private readonly RestHost host;
 

@@ -1,0 +1,186 @@
+using System.Net;
+using System.Text.Json;
+using Fentevo.Application.Managers;
+using Fentevo.Domain;
+using Fentevo.DomainMapper;
+using Xunit;
+using static Backend.Tests.Rest.RestHost;
+
+namespace Backend.Tests.Rest;
+
+/// <summary>
+/// The other areas of the REST API, one request each, as the administrator DomainInitializer
+/// creates. The server runs with the core T&amp;A licence only (RestHost), so the add-ons and apps
+/// that need a licence of their own answer with their licence refusal, computed from the licences
+/// CodeksConfigManager holds; the rest answer from the database.
+/// </summary>
+public partial class RestApiTests
+{
+    /// <summary>
+    /// The routes under json/ answer wrapped in "d", as the old web services did.
+    /// </summary>
+    private static JsonElement Unwrap(JsonElement response) =>
+        response.TryGetProperty("d", out JsonElement d) ? d : response;
+
+    [Fact]
+    public async Task DashboardListsItsItemsAndTheLicence()
+    {
+        HttpClient client = await host.AdminClient();
+
+        JsonElement items = await Post(client, "/AdminDashboard/GetAdminDashboardItems", new { });
+        Assert.Equal(0, items.GetProperty("Status").GetInt32());
+        Assert.NotEmpty(items.GetProperty("DashboardItems").EnumerateArray());
+
+        JsonElement licence = await Post(client, "/AdminDashboard/GetCodeksLicenseData", new { });
+        Assert.Contains(licence.GetProperty("LicenseData").GetProperty("LicenseItem").EnumerateArray(),
+            item => item.GetProperty("Name").GetString() == "Codeks T&A");
+    }
+
+    [Fact]
+    public async Task UsersAndUserListsComeFromTheDatabase()
+    {
+        var user = new User { Firstname = "Marko", Lastname = "Kranjc", Username = "marko" };
+        FentevoObjectCollection<User>.Save(user);
+        HttpClient client = await host.AdminClient();
+
+        // MinimalUser rows carry their id as DT_RowId (the web list views' row id)
+        JsonElement users = await Post(client, "/access/users/minimalget", new { });
+        Assert.Equal(0, users.GetProperty("Status").GetInt32());
+        Assert.Contains(users.GetProperty("MinimalUsers").EnumerateArray(), u => u.GetProperty("DT_RowId").GetInt32() == user.Id);
+
+        JsonElement lists = await Post(client, "/access/userlist/get", new { });
+        Assert.Equal(0, lists.GetProperty("Status").GetInt32());
+    }
+
+    [Fact]
+    public async Task CardsOfferTheFirstUnusedNumber()
+    {
+        HttpClient client = await host.AdminClient();
+        using HttpResponseMessage response = await client.PostAsync("/Access/UserCards/GetUnusedCardNumber", null);
+
+        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        Assert.True(long.TryParse((await response.Content.ReadAsStringAsync()).Trim('"'), out long number) && number > 0);
+    }
+
+    [Fact]
+    public async Task AccessRevisionsOfAMissingUserAreRefused()
+    {
+        JsonElement response = await Post(await host.AdminClient(), "/Access/Revisions/GetAllForUser", new { UserId = 987654 });
+
+        Assert.Equal(-5, response.GetProperty("Status").GetInt32());
+    }
+
+    [Fact]
+    public async Task TimetablesListTheIntervalsDomainInitializerCreates()
+    {
+        JsonElement response = await Post(await host.AdminClient(), "/access/timetables/getallintervals", new { });
+
+        Assert.Contains(response.GetProperty("Intervals").EnumerateArray(), i => i.GetProperty("Name").GetString() == "Error");
+    }
+
+    /// <summary>
+    /// Monitor, polling, trace and the time and attendance screens: each reads its data and
+    /// answers success.
+    /// </summary>
+    [Theory]
+    [InlineData("/access/sensorviews/read", "SensorViews")]
+    [InlineData("/access/monitor/geteventtypes", "EventTypes")]
+    [InlineData("/access/monitor/getevents", "Events")]
+    [InlineData("/access/poll/getdevicestatuses", "DeviceStatuses")]
+    [InlineData("/access/trace/getservices", "ObjectTypes")]
+    [InlineData("/ta/wocalendarseditor/getcalendars", "WOCalendar")]
+    [InlineData("/ta/statistics/getall", "Statistics")]
+    [InlineData("/TADailySums/GetSettings", "TADailySumSettings")]
+    [InlineData("/reports/automaticreport/getall", "AutomaticReports")]
+    [InlineData("/reports/getsqlreports", "SQLReport")]
+    [InlineData("/ta/customreport/getall", "CustomReportList")]
+    [InlineData("/apps/hotel/getallhotelrooms", "RoomDescription")]
+    [InlineData("/apps/lunch/getlunchusers", "Users")]
+    [InlineData("/apps/lunch/getmenues", "Menus")]
+    [InlineData("/CodeRegisters/PaymentTypeService/GetAll", "PaymentTypes")]
+    [InlineData("/CodeRegisters/DeliveryTypeService/GetAll", "DeliveryTypes")]
+    [InlineData("/CodeRegisters/PartnerTypeService/GetAll", "PartnerTypes")]
+    [InlineData("/json/GetTravelOrders", "TravelOrders")]
+    [InlineData("/json/GetVehicles", "Vehicles")]
+    public async Task AdminReadsAListOfAnArea(string path, string list)
+    {
+        JsonElement response = Unwrap(await Post(await host.AdminClient(), path, new { }));
+
+        Assert.Equal(0, response.GetProperty("Status").GetInt32());
+        Assert.Equal(JsonValueKind.Array, response.GetProperty(list).ValueKind);
+    }
+
+    [Fact]
+    public async Task StatisticsHoldTheWorkTimeStatistic()
+    {
+        JsonElement response = await Post(await host.AdminClient(), "/ta/statistics/getall", new { });
+
+        Assert.Contains(response.GetProperty("Statistics").EnumerateArray(), s => s.GetProperty("Description").GetString() == "Work Time");
+    }
+
+    [Fact]
+    public async Task TheEventsEditorAnswersForAUser()
+    {
+        JsonElement response = await Post(await host.AdminClient(), "/ta/taeventseditor/tauserstats/gettauserstats", new { });
+
+        Assert.Equal(JsonValueKind.Object, response.GetProperty("UserAttendanceData").ValueKind);
+    }
+
+    [Fact]
+    public async Task AnExportIsGeneratedAsAFile()
+    {
+        JsonElement response = await Post(await host.AdminClient(), "/ta/export/generate", new { });
+
+        Assert.Equal(0, response.GetProperty("Status").GetInt32());
+        Assert.EndsWith(".xml", response.GetProperty("Filename").GetString());
+    }
+
+    /// <summary>
+    /// The add-ons, apps and modules with licences of their own refuse without them, each with its
+    /// own status and message.
+    /// </summary>
+    [Theory]
+    [InlineData("/WorkPlan/GetAllTemplates", -10, "Invalid license")]
+    [InlineData("/json/GetShifts", -1, "csm_you_do_not_have_license_for_this_product")]
+    [InlineData("/WorkSchedule/GetWorkSchedules", -3, "csm_you_do_not_have_license_for_this_product")]
+    [InlineData("/addons/permits/getpendingpermitsannounces", -4, "csm_you_do_not_have_license_for_this_product")]
+    [InlineData("/Addon/PresenceAnnounce/GetPendingPresenceAnnounces", -4, "csm_you_do_not_have_license_for_this_product")]
+    [InlineData("/Addon/TaCorrections/GetPending", -3, "csm_you_do_not_have_license_for_this_product")]
+    [InlineData("/json/GetReservationLocations", -1, "csm_you_do_not_have_license_for_this_product")]
+    [InlineData("/Addons/DriveRoutes/GetAllRoutesForUser", -2, "csm_you_do_not_have_license_for_this_product")]
+    [InlineData("/Addon/EBol/GetLastSynchronisation", -4, "eBol licence was not found")]
+    [InlineData("/Addons/Overtimeannounces/GetPendingOvertimeAnnounces", -4, "csm_you_do_not_have_license_for_this_product")]
+    [InlineData("/addons/frontdesk/getactivevisitors", -3, "csm_you_do_not_have_license_for_this_product")]
+    [InlineData("/apps/epursesetcard/readpursecard", 1, "csm_you_do_not_have_license_for_this_product")]
+    [InlineData("/apps/screenkeypads/getall", 1, "csm_you_do_not_have_license_for_this_product")]
+    [InlineData("/Crm/PartnerService/GetAll", -2, "Invalid license")]
+    public async Task UnlicensedAreasRefuse(string path, int status, string message)
+    {
+        JsonElement response = Unwrap(await Post(await host.AdminClient(), path, new { }));
+
+        Assert.Equal(status, response.GetProperty("Status").GetInt32());
+        Assert.Equal(message, response.GetProperty("Message").GetString());
+    }
+
+    [Fact]
+    public async Task ThePresenceMonitorAnswers()
+    {
+        JsonElement response = await Post(await host.AdminClient(), "/apps/tapresentmonitor/gettapresentlist", new { });
+
+        Assert.Equal(0, response.GetProperty("Status").GetInt32());
+    }
+
+    /// <summary>
+    /// Settings come as XML when the controller writes XML (ConfigureXml), with the status in it.
+    /// </summary>
+    [Fact]
+    public async Task SettingsAnswerInXml()
+    {
+        HttpClient client = await host.AdminClient();
+        using HttpResponseMessage response = await client.PostAsync("/access/settings/getappsettings", new StringContent("{}", System.Text.Encoding.UTF8, "application/json"));
+
+        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        string xml = await response.Content.ReadAsStringAsync();
+        Assert.Contains("<status>0</status>", xml);
+    }
+}
