@@ -1,4 +1,5 @@
 using System.Net;
+using System.Net.Http.Json;
 using System.Text.Json;
 using Fentevo.Application.Managers;
 using Fentevo.Domain;
@@ -168,6 +169,19 @@ public partial class RestApiTests
         JsonElement response = await Post(await host.AdminClient(), "/apps/tapresentmonitor/gettapresentlist", new { });
 
         Assert.Equal(0, response.GetProperty("Status").GetInt32());
+    }
+
+    /// <summary>
+    /// Swagger describes the controllers (served in the Development environment, before login).
+    /// </summary>
+    [Fact]
+    public async Task SwaggerDescribesTheApi()
+    {
+        using HttpResponseMessage response = await host.NewClient().GetAsync("/swagger/v1/swagger.json");
+
+        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        JsonElement document = await response.Content.ReadFromJsonAsync<JsonElement>();
+        Assert.True(document.GetProperty("paths").TryGetProperty("/access/login", out _));
     }
 
     /// <summary>
