@@ -51,6 +51,9 @@ public class HttpController : FentevoWebApiControllerBase {
     /// funnels through here, so header and caching rules apply to all of them.
     /// </summary>
     private async Task<IActionResult> HttpFileServer(string documentName) {
+        // The callers name files with Windows separators (assets\UserPictures\...); on other systems they become the system's,
+        // and SafePathCombine still keeps the result inside the web root.
+        documentName = documentName.Replace('\\', Path.DirectorySeparatorChar);
         string filePath = JDirectory.SafePathCombine(CodeksConfigManager.WebRootDirectory,documentName); 
         try {
             if (System.IO.File.Exists(filePath)) {

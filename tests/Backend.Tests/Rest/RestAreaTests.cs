@@ -171,6 +171,42 @@ public partial class RestApiTests
         Assert.Equal(0, response.GetProperty("Status").GetInt32());
     }
 
+    [Fact]
+    public async Task AUsersPictureIsServedFromTheWebRoot()
+    {
+        string folder = Path.Combine(CodeksConfigManager.WebRootDirectory, "assets", "UserPictures");
+        Directory.CreateDirectory(folder);
+        byte[] picture = [0x89, 0x50, 0x4E, 0x47, 1, 2, 3];
+        File.WriteAllBytes(Path.Combine(folder, "rest-test-user.png"), picture);
+        var user = new User { Firstname = "Eva", Lastname = "Zupan", Username = "eva", Picture = "rest-test-user.png" };
+        FentevoObjectCollection<User>.Save(user);
+
+        using HttpResponseMessage response = await (await host.AdminClient()).GetAsync($"/UserPicture/{user.Id}");
+
+        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        Assert.Equal(picture, await response.Content.ReadAsByteArrayAsync());
+    }
+
+    /// <summary>
+    /// The saldo editor stores a user's leave for a year, read back from the database.
+    /// </summary>
+    [Fact(Skip = "StatAliasType (030): the aliases TASettings looks up (WorkTime, NotPresent, Holiday, ...) have values of their own, not those of the statistics DomainInitializer creates (SysWorkTime, SysNotPresent, ...), so TASettings' system statistics stay null and the worktimes navigator fails")]
+    public async Task SaldoStoresAUsersLeave()
+    {
+        var user = new User { Firstname = "Luka", Lastname = "Horvat", Username = "luka", IsTimeAttendance = true };
+        FentevoObjectCollection<User>.Save(user);
+        int year = DateTime.Now.Year;
+
+        JsonElement response = await Post(await host.AdminClient(), "/ta/userssaldo/saveusersleave", new
+        {
+            isLeave = true,
+            UserSaldo = new[] { new { UserId = user.Id, ForYear = year, Month = 1, Leave = 25 } }
+        });
+
+        Assert.Equal(0, response.GetProperty("Status").GetInt32());
+        Assert.Equal(25, Fentevo.Application.Repositories.TA.UserSaldoRepository.GetUserSaldoForMonth(user.Id, year, 0, false, false).Leave);
+    }
+
     /// <summary>
     /// Swagger describes the controllers (served in the Development environment, before login).
     /// </summary>
