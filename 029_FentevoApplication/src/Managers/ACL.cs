@@ -97,6 +97,14 @@ namespace Fentevo.Application.Repositories
         }
 
         /// <summary>
+        /// The ids in the list on whose objects the administrator has the right.
+        /// </summary>
+        public List<int> FilterList(ObjectTypeEnum type, ActionsEnum action, List<int> ids)
+        {
+            return ids.Where(id => HasRight(type, action, id.ToString())).ToList();
+        }
+
+        /// <summary>
         /// The ids of the objects of T with the right, within the filter; the filter unchanged
         /// (null: no restriction) when every object is allowed.
         /// </summary>

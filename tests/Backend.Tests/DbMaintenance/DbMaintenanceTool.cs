@@ -36,10 +36,15 @@ public sealed class DbMaintenanceTool : IDisposable
         if (exitCode != 0) throw new InvalidOperationException("Creating the database failed:\n" + output);
     }
 
+    // the tool's own output folder (beside tests/, same configuration and framework): there its
+    // packages are as the tool resolves them, which the web framework of this project changes
+    static string ToolDir => Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../projects/DbMaintenanceConsole/bin",
+        new DirectoryInfo(AppContext.BaseDirectory).Parent.Name, "net10.0"));
+
     string[] StartArguments(string[] args) =>
     [
-        Path.Combine(AppContext.BaseDirectory, "DbMaintenanceConsole.dll"),
-        "--loggingConfig", Path.Combine(AppContext.BaseDirectory, "DbMaintenanceLogging.config"),
+        Path.Combine(ToolDir, "DbMaintenanceConsole.dll"),
+        "--loggingConfig", Path.Combine(ToolDir, "DbMaintenanceLogging.config"),
         "--databaseConfig", Path.Combine(WorkDir, "Database.config"),
         "--cryptoKeysFile", Path.Combine(WorkDir, "CryptoKeys.key"),
         .. args

@@ -29,9 +29,9 @@ public class LoggingAndTranslationTests
         log.LogMessage(Message.ServerDebug, "below the configured level", "");
         log.LogMessage(Message.ServerInfo, "detail at debug level 10", "", "Save", null, 10);
 
+        // other tests log through the same root logger meanwhile
         var text = File.ReadAllText(logFile);
-        Assert.Contains("[Save]: disk full C:", text);
-        Assert.StartsWith("ERROR ", text);
+        Assert.Contains(File.ReadAllLines(logFile), l => l.StartsWith("ERROR ") && l.Contains("[Save]: disk full C:"));
         Assert.DoesNotContain("below the configured level", text);
         Assert.DoesNotContain("detail at debug level 10", text);
         Assert.Equal((int)LogLevels.INFO, log.GetXMLLogLevel());

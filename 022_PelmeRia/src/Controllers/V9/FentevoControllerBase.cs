@@ -157,8 +157,22 @@ namespace PelmeRia.Controllers.V9
             connectedControllerType = connectedControllerDescriptor.controllerType;
             connectedControllerVersion = Convert.ToInt32(def.GetValue(record, "VersionMajor")) * 10000 + Convert.ToInt32(def.GetValue(record, "VersionMinor"));
             connectedControllerMACAddress = Convert.ToString(def.GetValue(record, "MACAddress"));
+            // The commercial name takes the 16 bytes from CommercialName_Name (0xD0) on.
+            commercialNameDescriptor = FentevoDevices.GetDescriptorByCommercialNameData(record.Skip(0xD0).Take(16).ToArray());
             return ToData(def, record);
         }
+
+        CommercialNameDescriptor commercialNameDescriptor;
+
+        /// <summary>
+        /// Whether the application record read last names a known commercial model.
+        /// </summary>
+        public bool HasCommercialName() => commercialNameDescriptor != null;
+
+        /// <summary>
+        /// The outputs of the commercial model, or -1 when it is not known.
+        /// </summary>
+        public int GetCommercialNameMaxOutputs() => commercialNameDescriptor?.Outputs ?? -1;
 
         public FentevoData GetSystemSettings()
         {

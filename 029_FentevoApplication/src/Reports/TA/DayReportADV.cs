@@ -8,6 +8,10 @@ using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.Models;
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using Fentevo.Application.TA;
+using Fentevo.FentevoLib.Logger;
 using System.Text.Json;
 using Fentevo.FentevoLib.Utils;
 
@@ -33,6 +37,49 @@ namespace Fentevo.Application.Reports.TA
         public DayReportADV(ReportCreatorInfo creatorInfo) : base(creatorInfo)
         {
 
+        }
+
+        /// <summary>
+        /// The day report of the users on time and attendance: a row for the day and, with
+        /// reportSubIntervals, a row for each interval of it. Returns the file name, or null on
+        /// failure.
+        /// </summary>
+        public string GenerateReport(List<Domain.User> users, DateTime start, bool reportSubIntervals, bool showEventTimes, FileFormat OutputFormat)
+        {
+            Log(Message.Info, reportName, "Generate start");
+            isPDF = OutputFormat == FileFormat.PDF;
+            printPersonalId = !SettingsRepository.GetValue("NoPersonalIdOnReport", true);
+            try
+            {
+                workSheet = spreadsheetDoc.Worksheets.Add(TranslatedStrings.Report.Translate(reportLang));
+                CreateTableHeader();
+
+                // Only the calendar day of start is used.
+                start = start.Date;
+                int colorIndex = 0;
+                foreach (Domain.User user in users.Where(u => u.IsTimeAttendance))
+                {
+                    TAWorktimesNavigator navigator = new TAWorktimesNavigator(user.Id, start);
+                    printWorkInterval(colorIndex, user, navigator.GetDayInterval(start), showEventTimes, true);
+                    if (reportSubIntervals)
+                    {
+                        foreach (Worktime subInterval in navigator.Worktimes.Where(w => w.master != WorktimesRecordType.Day && w.master != WorktimesRecordType.SDay))
+                        {
+                            printWorkInterval(colorIndex, user, subInterval, showEventTimes);
+                        }
+                    }
+                    colorIndex++;
+                }
+
+                reportFile = reportName + "_" + DateTime.Now.Year + "_" + DateTime.Now.Month + "_" + DateTimeUtils.GetUTCTimeInMiliseconds() + "." + OutputFormat;
+                Save(reportFile, OutputFormat);
+            }
+            catch (Exception ex)
+            {
+                Log(Message.Error, reportName, ex.Message, ex);
+                return null;
+            }
+            return reportFile;
         }
 
         void printWorkInterval(int colorIndex, Domain.User u, Worktime workTime, bool showEventTimes, bool isDayMaster = false)

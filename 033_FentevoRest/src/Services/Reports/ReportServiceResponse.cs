@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using Fentevo.Domain;
 using Fentevo.Models;
+using Fentevo.Application.Reports.TA;
 using Fentevo.Rest.Shared.Responses;
 
 namespace Fentevo.Rest.Services.Reports

@@ -1,5 +1,6 @@
 using Fentevo.FentevoLib;
 using Fentevo.Models;
+using PelmeRia;
 using System.Xml.Serialization;
 
 

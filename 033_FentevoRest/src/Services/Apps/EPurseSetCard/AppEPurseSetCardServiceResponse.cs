@@ -1,6 +1,7 @@
 using Fentevo.Domain;
 using Fentevo.FentevoLib;
 using Fentevo.Models;
+using PelmeRia;
 using System.Xml.Serialization;
 using Fentevo.Rest.Shared.Responses;
 

@@ -11,6 +11,7 @@ using Fentevo.Rest.Shared.Responses;
 
 using Fentevo.Application.Managers;
 using Fentevo.Models;
+using PelmeRia;
 namespace Fentevo.Rest.Services.Apps.EPurseSetCard;
 
 [ApiController]
