@@ -5,17 +5,10 @@ using System.Windows.Forms;
 using log4net;
 using Castle.ActiveRecord;
 using Fentevo.Domain;
-using Fentevo.Domain.Communication;
-using Fentevo.Domain.DataSets;
-using Fentevo.Domain.Repositories;
-using Fentevo.Domain.Repositories.Base;
 using Fentevo.Application.Repositories;
-using Fentevo.BusinessObjects.Blocker;
-using Fentevo.FentevoLib.DbConnector;
 using Fentevo.FentevoLib.Translations;
 using GemBox.Spreadsheet;
 using PelmeRia;
-using Fentevo.Application.Reporting;
 using Fentevo.DomainMapper;
 
 
@@ -36,9 +29,9 @@ namespace DrameLio
             if (places.Count() < 1)
             {
                 RootPlace = PlacesRepository.GetPlace(
-                    (int)(PlacesRepository.Add("Blocker building", 0,
-                     PlaceTypes.Building, 0, string.Empty, string.Empty, true, 
-                     false, false, false, 10, 1, 0, int.MaxValue, 0)));
+                    (int)(PlacesRepository.Add(new Fentevo.Domain.Place("Blocker building") { Parent = 0,
+                     Type = PlaceTypes.Building, isTimeAttendance = true, reservationIntervalDuration = 10,
+                     reservationMinIntervalCount = 1, reservationMaxTimeBefore = int.MaxValue })));
             }
             else
             {

@@ -5,17 +5,13 @@ using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
 using Fentevo.Application;
-using Fentevo.Application.Jcc;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.CustomComponents;
 using Fentevo.Domain;
-using Fentevo.Domain.Extensions;
 using PelmeRia;
-using Fentevo.FentevoLib.Object_Oriented_Classes;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.NHibernate;
 using log4net;
 using log4net.Config;
 
@@ -111,7 +107,7 @@ namespace DrameLio
         private void btnRefresh_Click(object sender, EventArgs e)
         {
             // This takes the last 20 events and ignores the date pickers and the user filter.
-            EventsList = HardwareEventsRepository.GetLastXEvents(20, null);
+            EventsList = HardwareEventsRepository.GetLastXEvents(20, null, null);
         }
 
         private void ReloadHardwareEvents()
@@ -137,7 +133,7 @@ namespace DrameLio
             
             int total = 0;
 
-            EventsList = HardwareEventsRepository.FindEvents(datePickerFrom.Value, datePickerTo.Value, userAccessLevels, controllerIds, readerIds, userIds, userOTIds, doorNumbers, ref total, 0, 0, true, null, false, false, 0, 500000, null, "");
+            EventsList = HardwareEventsRepository.FindEvents(datePickerFrom.Value, datePickerTo.Value, userAccessLevels, readerIds, userIds, userOTIds, doorNumbers, ref total, 0, 0, true, null, false, 0, 500000, null, "");
             hwEventsBindingSource.DataSource = EventsList;                        
         }
 

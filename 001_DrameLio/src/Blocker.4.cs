@@ -1,9 +1,7 @@
 using System.Windows.Forms;
 using Fentevo.Domain;
 using Fentevo.Application.Repositories;
-using Fentevo.Domain.Hardware;
 using PelmeRia;
-using Fentevo.CustomComponents.Dialogs;
 using PelmeRia;
 using log4net;
 using log4net.Appender;
@@ -40,6 +38,18 @@ namespace DrameLio
             Ready,
             Initializing,
             UpdatingEdits
+        }
+
+        /// <summary>
+        /// The events periods in the order TranslateForm fills ddlEventsPeriod, so a value is the
+        /// index of its item.
+        /// </summary>
+        private enum enumEventsPeriod
+        {
+            MONTH,
+            WEEK,
+            DAY,
+            CUSTOM
         }
 
         /// <summary>

@@ -23,16 +23,12 @@ using Castle.ActiveRecord.Framework.Config;
 
 using Fentevo.Application.Managers;
 using PelmeRia.Manager;
-using Fentevo.Application.Exceptions;
-using Fentevo.CustomComponents.Exception;
 
 
 namespace DrameLio
 {
 	public partial class Blocker : Form
 	{
-		public static readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
-
 		private AdminActions LastAdminAction;
 		private EditorState CurrentBlockerState;
 		private bool isFirstRun = false;
@@ -289,7 +285,7 @@ namespace DrameLio
 
 				//Fill combos for controller list
 				ddlSerialPort.Items.AddRange(System.IO.Ports.SerialPort.GetPortNames());
-				ddlUSBId.Items.AddRange(PelmeRia.FentevoUSBCommunicationStream.Enumerate().ToArray());
+				ddlUSBId.Items.AddRange(PelmeRia.FentevoUSBCommunicationStream.GetPortNames().ToArray());
 
 				//Initializing data for database...
 				Blocker.SetProgressInfo(20, "Initializing database...");
@@ -304,7 +300,7 @@ namespace DrameLio
 				Fentevo.Domain.DomainConfig.SetDatabaseConfigFileName(dbConfigFileName);
 				// The domain is initialised with the language from the command line or the default
 				// "en"; the stored DefaultLanguage setting can only be read after this succeeds.
-				DomainInitializer domainInit = new DomainInitializer(source, language);
+				DomainInitializer domainInit = new DomainInitializer(dbConfigFileName, null, language, false, null);
 				log.Debug("Domain init complete.");
 
 				// The stored setting replaces any language given on the command line from here on.
@@ -323,11 +319,11 @@ namespace DrameLio
 				hm = HardwareManager.Instance;
 				// The manager must be initialised before LoadData, because LoadHardware calls
 				// UpdateHardwareManager, which re-initialises it.
-				hm.Init(true);
+				hm.Init(null, null, null, true);
 				log.Debug("Loading data...");
 				Blocker.SetProgressInfo(80, TranslationManager.Translate("blk_loading_data_from_database", "Loading data from database...", language));
 				// Interval types are prepared before LoadData, which loads the timetable.
-				IntervalTypesCollection.Instance.PrepareIntervalsList(-2);
+				Fentevo.Domain.IntervalTypesCollection.Instance.PrepareIntervalsList(-2);
 				LoadData();
 				log.Debug("Loading data complete.");
 				// LoadHardware always creates a root node, so index 0 exists here.
@@ -340,7 +336,7 @@ namespace DrameLio
 
 				log.Debug("Blocker started");
 				// The session is kept in a static field so other forms can reach it.
-				blockerSession = SessionManager.Login("admin", "admin");
+				blockerSession = SessionManager.Login("admin", "admin", null, null);
 
 				Blocker.SetProgressInfo(90, "Setting events list...");
 
@@ -360,7 +356,7 @@ namespace DrameLio
 				this.dgvColumnEventName.HeaderText = TranslationManager.Translate("mm_event", "Event", language);
 
 				//Find last event date;
-				this.EventsList = HardwareEventsRepository.GetLastXEvents(1, null);
+				this.EventsList = HardwareEventsRepository.GetLastXEvents(1, null, null);
 				this.hwEventsBindingSource = new BindingSource();
 				this.hwEventsBindingSource.DataSource = this.EventsList;
 				this.dataGridHardwareEvents.DataSource = this.hwEventsBindingSource;
@@ -412,14 +408,12 @@ namespace DrameLio
 		{
 			log.Debug("Loading hardware...");
 			UpdateStatusText(TranslationManager.Translate("blk_loading_hardware_data", "Loading hardware data...", language));
-			HardwareRepository.InvalidateCache();
 			Communications = HardwareRepository.GetHardware();
 
-			// With no stored line, a TCP/IP line with default parameters is created; the cache is
-			// then reloaded so later reads see the new rows.
+			// With no stored line, a TCP/IP line with default parameters is created.
 			if (Communications.Count() < 1)
 			{
-				CommLine = HardwareRepository.AddCommunicationLine("Fentevo Blocker Communication", Communication.CommType.TCP_IP, null);
+				CommLine = HardwareRepository.AddCommunicationLine("Fentevo Blocker Communication", CommType.TCP_IP, null);
 				HardwareRepository.AddCommunicationParameter(CommLine.Id, "Host", "192.168.110.103");
 				HardwareRepository.AddCommunicationParameter(CommLine.Id, "Port", "100");
 				HardwareRepository.AddCommunicationParameter(CommLine.Id, "Place", "-1");
@@ -429,7 +423,6 @@ namespace DrameLio
 				HardwareRepository.AddCommunicationParameter(CommLine.Id, "SecureTransfer", "true");
 				HardwareRepository.AddCommunicationParameter(CommLine.Id, "EncryptCommunication", "false");
 				HardwareRepository.AddCommunicationParameter(CommLine.Id, "Protocol", "V7");
-				HardwareRepository.LoadCache();
 			}
 			else
 			{
@@ -570,7 +563,7 @@ namespace DrameLio
 				// session scope. RootPlace must be loaded first.
 				for (int i = 1; i < 100000; i++)
 				{
-					HardwareEvent ev = new HardwareEvent(lang);
+					HardwareEvent ev = new HardwareEvent();
 					ev.EventTime = DateTime.Now.AddMinutes(i);
 					ev.PlaceId = RootPlace.Id;
 					ev.PlaceName = "Place name " + i;
@@ -593,7 +586,7 @@ namespace DrameLio
 		{
 			if (hm != null)
 			{
-				hm.Init(true);
+				hm.Init(null, null, null, true);
 			}
 		}
 
@@ -609,7 +602,7 @@ namespace DrameLio
 				List<FentevoDeviceStatus> statuses = hm.FENVIRO.GetDeviceStatuses();
 				foreach (FentevoDeviceStatus s in statuses)
 				{
-					Controller c = Controller.Get(s.ControllerId);
+					Controller c = HardwareRepository.GetController(s.ControllerId);
 					foreach (TreeNode node in this.treeHardware.Nodes[0].Nodes)
 					{
 						// Only direct children of the root node are checked, which are the
@@ -653,24 +646,24 @@ namespace DrameLio
 				PelmeRiaDiscoveryCommunicationLine scl = fcl.selectedLine;
 				switch (scl.Transport)
 				{
-					case "USB":
+					case CommType.USB:
 						rdoUSB.Checked = true;
 						ddlUSBId.Text = scl.UsbSerial;
 						break;
-					case "Socket":
+					case CommType.Socket:
 						rdoTcpIP.Checked = true;
 						txtIPAddress.Text = scl.IP;
 						// Convert.ToInt16 throws for ports above 32767, and the control's range
 						// can reject the value as well.
 						nudTCPPort.Value = Convert.ToInt16(scl.Port);
 						break;
-					case "SerialPort":
+					case CommType.Serial:
 						// The port list is re-read because the found port may not have existed
 						// when the list was filled at start-up.
 						ddlSerialPort.Items.Clear();
 						ddlSerialPort.Items.AddRange(System.IO.Ports.SerialPort.GetPortNames());
 						rdoSerial.Checked = true;
-						ddlSerialPort.Text = scl.Port;
+						ddlSerialPort.Text = scl.ComPort;
 						break;
 				}
 				// Saves the chosen line at once, as if the save button were pressed.
@@ -695,7 +688,7 @@ namespace DrameLio
 			{
 				foreach (PelmeRiaDiscoveryController contr in fcf.controllersToAdd)
 				{
-					ControllerType type = HardwareRepository.GetControllerTypeFromModel(contr.Model, contr.Version);
+					ControllerType type = HardwareRepository.GetControllerTypeFromModel(contr.Model);
 
 					// Controllers with a single reader get a passage name prompt; cancelling
 					// leaves the name null.
@@ -726,7 +719,7 @@ namespace DrameLio
 							pass.Dispose();
 						}
 
-						Controller c = BlockerRepository.AddControllerAndReader(contr.Address, contr.Model, contr.Version, controllerName, CommLine.Id, RootPlace.Id, passName);
+						Controller c = BlockerRepository.AddControllerAndReader(contr.Address.ToString(), contr.Model, contr.VersionString, controllerName, CommLine.Id, RootPlace.Id, passName);
 					}
 					else
 					{

@@ -7,18 +7,16 @@ using System.Windows.Forms;
 using Castle.ActiveRecord;
 using log4net;
 using GemBox.Spreadsheet;
-using Fentevo.Application.Extensions;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.CustomComponents;
-using Fentevo.CustomComponents.DataBinding;
 using Fentevo.Domain;
 using Fentevo.FentevoLib;
+using Fentevo.FentevoLib.Utils;
+using Translations = Fentevo.FentevoLib.Translations;
 using PelmeRia;
-using PelmeRia.Helpers;
 using PelmeRia.Manager;
 using FentevoObject = Fentevo.DomainMapper.FentevoObject;
-using Fentevo.Application.Managers.Api;
 using System.Text.RegularExpressions;
 using Fentevo.Application;
 using Fentevo.DomainMapper;
@@ -148,8 +146,8 @@ namespace DrameLio
             FentevoData jData = new FentevoData();
             jData.Add("Address", nudControlerAddress.Value.ToString());
 
-            FentevoOperationChangeAddress op = new FentevoOperationChangeAddress(Convert.ToInt32(nudControlerAddress.Value), false);
-            FentevoOperationGroup opGroup = new FentevoOperationGroup(op, c.Id, 10000, HardwareManager.Instance.FENVIRO);
+            FentevoOperationChangeAddress op = new FentevoOperationChangeAddress(Convert.ToInt32(nudControlerAddress.Value));
+            Task.Run(() => HardwareManager.Instance.FENVIRO.ExecuteOperation(c.Id, op, 10000)).Wait();
 
             // Called with null sender and args, so btnHwSave_Click must not rely on either.
             btnHwSave_Click(null, null);
@@ -315,7 +313,7 @@ namespace DrameLio
                 NHibernate.Criterion.Restrictions.Eq("Name", TimetableName)
             };
 
-            Timetable[] timetables = ActiveRecordMediator<Timetable>.FindAll(matching);
+            Timetable[] timetables = FentevoObjectCollection<Timetable>.GetAllByProperty("Name", TimetableName).ToArray();
             if (timetables.Count() < 1)
             {
                 // Only one timetable for this program
@@ -324,7 +322,7 @@ namespace DrameLio
 
                 // The Id returned by the repository is stored back, because BlockerTimetable.Id is
                 // later written into every Access.
-                BlockerTimetable.Id = TimetablesRepository.Add(BlockerTimetable);
+                BlockerTimetable.Id = TimetablesRepository.Save(BlockerTimetable);
             }
             else
             {
@@ -337,7 +335,7 @@ namespace DrameLio
                 NHibernate.Criterion.Restrictions.Eq("Name", IntervalName)
             };
 
-            Interval[] intervals = ActiveRecordMediator<Interval>.FindAll(matching1);
+            Interval[] intervals = FentevoObjectCollection<Interval>.GetAllByProperty("Name", IntervalName).ToArray();
             if (intervals.Count() < 1)
             {
                 // Only one interval for this program
@@ -470,7 +468,7 @@ namespace DrameLio
 				txtUserFirstName.Text = u.Firstname;
 				txtUserLastName.Text = u.Lastname;
                 ckbKeypadCode.Checked = u.UseKeypad;
-                List<AccessesCollection> ua = u.AccessGroups;
+                List<AccessesCollection> ua = AccessGroupsRepository.GetAccessCollectionsByUserId(u.Id, DateTime.Now);
 
                 // Only the first group of the user is shown, matching the single-group rule used
                 // on save.
@@ -665,14 +663,14 @@ namespace DrameLio
 				access.TimetableId = BlockerTimetable.Id;
 				access.Action = 1;
 				List<int> affectedIds = new List<int>();
-				AccessGroupsRepository.AddAccess(p.Id, access, affectedIds);
+				AccessGroupsRepository.AddAccess(access);
 			}
 			else
 			{
-				List<Access> accesses = AccessGroupsRepository.HasAccessToPlace(group, p.Id);
+				List<Access> accesses = AccessGroupsRepository.GetAccessesForGroup(group.Id, DateTime.Now, new List<int> { p.Id });
 				foreach (Access a in accesses)
 				{
-					AccessGroupsRepository.RemoveAccess(group.Id, a.Id);
+					AccessGroupsRepository.DeleteAccess(a);
 				}
 			}
 		}
@@ -688,7 +686,7 @@ namespace DrameLio
 			{
 				AccessesCollection g = (AccessesCollection)selection[0].Tag;
 				List<int> placeIds = new List<int>();
-				foreach (Access a in g.Accesses)
+				foreach (Access a in AccessGroupsRepository.GetAccessesForGroup(g.Id, DateTime.Now))
 				{
 					placeIds.Add(a.PlaceId);
 				}
@@ -730,19 +728,19 @@ namespace DrameLio
 			}
 			if (hm != null)
 			{
-				if (!hm.WorkInProgress)
+				if (!BackgroundTaskManager.GetTasks().Any(t => !t.IsDone))
 				{
 					this.Cursor = Cursors.WaitCursor;
 					UpdateStatusText(Translations.TranslationManager.Translate("blk_sending_data_to_controllers_please_wait", "Sending data to controllers. Please wait...", language));
-					hm.StartTask_SendUsersForPlaces(false, true, controllerIds);
+					hm.StartTask_SendUsersForPlaces(false, true, false, false, controllerIds, this);
 
 					// Counts every background task report that is Working or Waiting, not only the
 					// ones started by this call.
-					List<BackgroundTaskReport> reports = BackgroundTaskManager.GetTaskReports();
+					List<BackgroundTask> reports = BackgroundTaskManager.GetTasks();
 					int busyTasks = 0;
-					foreach (BackgroundTaskReport r in reports)
+					foreach (BackgroundTask r in reports)
 					{
-						if (r.TaskStatus == BackgroundTaskReport.Status.Working || r.TaskStatus == BackgroundTaskReport.Status.Waiting)
+						if (!r.IsDone)
 						{
 							busyTasks++;
 						}
@@ -756,14 +754,14 @@ namespace DrameLio
 						UpdateStatusText(Translations.TranslationManager.Translate("blk_sending_tables_operations_in_progress", "Sending tables... Operations in progress:", language) + " " + busyTasks);
 						Thread.Sleep(500);
 						busyTasks = 0;
-						reports = BackgroundTaskManager.GetTaskReports();
-						foreach (BackgroundTaskReport r in reports)
+						reports = BackgroundTaskManager.GetTasks();
+						foreach (BackgroundTask r in reports)
 						{
-							if (r.TaskStatus == BackgroundTaskReport.Status.Working || r.TaskStatus == BackgroundTaskReport.Status.Waiting)
+							if (!r.IsDone)
 							{
 								busyTasks++;
 							}
-							if (r.TaskStatus == BackgroundTaskReport.Status.Failed || r.TaskStatus == BackgroundTaskReport.Status.FailedWithException)
+							if (r.Status == TaskProgressStatus.Failed)
 							{
 								errorCounter++;
 								// Names of failed tasks are collected for the message shown after

@@ -6,7 +6,6 @@ using Fentevo.FentevoLib;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.Jlog;
 using PelmeRia;
 using PelmeRia.Manager;
 using Fentevo.FentevoLib.Translations;
@@ -87,10 +86,11 @@ namespace DrameLio
 			jtData.Add("IPV4NetPort", nudNetPort.Value.ToString());
 			jtData.Add("IPV4NetEnable", (chkNetEnable.Checked ? "true" : "false"));
 
-			// Carries the same keys and strings as the stored parameters.
-			FentevoOperationUpdateNetSettings oUpdateNet = new FentevoOperationUpdateNetSettings(jtData, false, 0);
+			// Carries the same keys and strings as the stored parameters; the commit makes the controller take them.
+			FentevoOperationUpdateSystemSettings oUpdateNet = new FentevoOperationUpdateSystemSettings(jtData);
 
-			FentevoOperationGroup groupUpdateNet = new FentevoOperationGroup(oUpdateNet, controller.Id, 10000, HardwareManager.Instance.FENVIRO);
+			Task.Run(() => HardwareManager.Instance.FENVIRO.ExecuteOperation(controller.Id, oUpdateNet, 10000)).Wait();
+			Task.Run(() => HardwareManager.Instance.FENVIRO.ExecuteOperation(controller.Id, new FentevoOperationCommit(true), 10000)).Wait();
 		}
 	}
 }

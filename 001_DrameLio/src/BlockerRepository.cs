@@ -20,7 +20,7 @@ namespace DrameLio
         /// </summary>
         public static Reader AddReaderAndPlace(string ReaderPlaceName, int RootPlaceId, int ControllerId, ReaderType readerType, int readerNumber = 1)
         {
-            var placeId = Fentevo.Application.Repositories.PlacesRepository.Add(ReaderPlaceName, RootPlaceId, PlaceTypes.Passage, 0, string.Empty, string.Empty, true, false, false, false, 10, 1, 0, int.MaxValue, 0);
+            var placeId = Fentevo.Application.Repositories.PlacesRepository.Add(new Place(ReaderPlaceName) { Parent = RootPlaceId, Type = PlaceTypes.Passage, isTimeAttendance = true, reservationIntervalDuration = 10, reservationMinIntervalCount = 1, reservationMaxTimeBefore = int.MaxValue });
             var passagePlace = FentevoObjectCollection<Place>.Get(placeId);
             var reader = Fentevo.Application.Repositories.HardwareRepository.AddReader(ControllerId, readerType, ReaderPlaceName, readerNumber);
             reader.ConnectedPlace = passagePlace.Id;
@@ -48,7 +48,7 @@ namespace DrameLio
         public static Controller AddControllerAndReader(string address, string model, string version, string name, int parentCommLineId, int rootPlaceId, string passageName = null)
         {
 
-            var type = Fentevo.Application.Repositories.HardwareRepository.GetControllerTypeFromModel(model, version);
+            var type = Fentevo.Application.Repositories.HardwareRepository.GetControllerTypeFromModel(model);
             var ctrlr = Fentevo.Application.Repositories.HardwareRepository.AddController(parentCommLineId, name, type);
             int openIn = 3;
             int openFor = 3;
@@ -83,7 +83,7 @@ namespace DrameLio
             // controller's id, or none are updated.
             if(createParameters)
             {
-                ctrlrParams = HardwareDefaultsRepository.GetDefaultControllerParameters(ctrlr.Id, ctrlr.Type);
+                ctrlrParams = HardwareDefaultsRepository.GetDefaultControllerParameters(ctrlr.Id, ctrlr.Type, false);
             }
             else
             {
@@ -156,8 +156,6 @@ namespace DrameLio
 
                 var reader = AddReaderAndPlace(passageName, rootPlaceId, ctrlr.Id, readerType, i);
             }
-            // Runs after all readers are added so later lookups see the new hardware.
-            HardwareRepository.InvalidateCache();
             return ctrlr.Id;
         }
 

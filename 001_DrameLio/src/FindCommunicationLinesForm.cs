@@ -84,7 +84,7 @@ namespace DrameLio
           
 
             discoveredLines
-                = hm.FENVIRO.FindCommunicationLines("all");
+                = hm.FENVIRO.FindCommunicationLines();
             Application.DoEvents();
 
             pnlSearchProgress.Visible = false;
@@ -97,13 +97,13 @@ namespace DrameLio
                      in discoveredLines)
             {
                 ListViewItem li
-                    = new ListViewItem(commLine.Transport);
+                    = new ListViewItem(commLine.Transport.ToString());
 
                 // The Address column shows the USB serial number for USB lines and the IP for
                 // every other transport.
                 switch (commLine.Transport)
                 {
-                    case "USB":
+                    case PelmeRia.CommType.USB:
                         li.SubItems.Add(commLine.UsbSerial);
                         break;
                     default:
@@ -111,7 +111,7 @@ namespace DrameLio
                         break;
                 }
 
-                li.SubItems.Add(commLine.Port);
+                li.SubItems.Add(commLine.Port.ToString());
                 // The tag carries the discovery object, so a selected row maps straight back to
                 // it.
                 li.Tag = commLine;

@@ -82,32 +82,32 @@ namespace DrameLio
             {
                 // TCP lines use the "Socket" transport name, with both host and port taken from
                 // the settings.
-                case Communication.CommType.TCP:
+                case PelmeRia.CommType.TCP:
                     hardwareDiscoveryCommunicationLine.Transport
-                        = "Socket";
+                        = PelmeRia.CommType.Socket;
                     hardwareDiscoveryCommunicationLine.IP
                        = CommLine.GetParameterValue("Host");
                     hardwareDiscoveryCommunicationLine.Port
-                        = CommLine.GetParameterValue("Port");
+                        = Convert.ToUInt16(CommLine.GetParameterValue("Port"));
                     break;
 
                 // Serial lines set only the port. IP is not assigned.
-                case Communication.CommType.Serial:
+                case PelmeRia.CommType.Serial:
                     hardwareDiscoveryCommunicationLine.Transport
-                        = "SerialPort";
-                    hardwareDiscoveryCommunicationLine.Port
+                        = PelmeRia.CommType.Serial;
+                    hardwareDiscoveryCommunicationLine.ComPort
                         = CommLine.GetParameterValue("Port");
                     break;
 
-                case Communication.CommType.USB:
+                case PelmeRia.CommType.USB:
                     hardwareDiscoveryCommunicationLine.Transport
-                       = "USB";
+                       = PelmeRia.CommType.USB;
                     hardwareDiscoveryCommunicationLine.UsbSerial
                        = CommLine.GetParameterValue("USBSerialNumber");
                     break;
             }
             hardwareDiscoveryCommunicationLine.Protocol
-                = CommLine.GetParameterValue("Protocol");
+                = (PelmeRia.CommunicationProtocol)Enum.Parse(typeof(PelmeRia.CommunicationProtocol), CommLine.GetParameterValue("Protocol"));
 
             // Controls stay disabled while the search blocks, so pumped messages cannot start a
             // second search or an Add on a partial list.
@@ -135,9 +135,7 @@ namespace DrameLio
             List<PelmeRiaDiscoveryController>
                 discoveredControllers
                     = hm.FENVIRO.FindControllers(
-                        hardwareDiscoveryCommunicationLine,
-                        OperationProgressDelegateMethodRef,
-                        true);
+                        hardwareDiscoveryCommunicationLine);
             Application.DoEvents();
 
             pnlSearchProgress.Visible = false;
@@ -151,8 +149,8 @@ namespace DrameLio
             {
                 ListViewItem li
                     = new ListViewItem(controllerDesc.Model);
-                li.SubItems.Add(controllerDesc.Address);
-                li.SubItems.Add(controllerDesc.Version);
+                li.SubItems.Add(controllerDesc.Address.ToString());
+                li.SubItems.Add(controllerDesc.VersionString);
                 // The tag keeps the discovery object, so both Add handlers can return it without
                 // matching on text.
                 li.Tag = controllerDesc;

@@ -6,7 +6,7 @@ using Fentevo.FentevoLib;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.Jlog;
+using Fentevo.DomainMapper;
 using PelmeRia;
 using PelmeRia.Manager;
 using Fentevo.FentevoLib.Translations;
@@ -53,6 +53,7 @@ namespace DrameLio
 			txtCard.Text = String.Empty;
 			btnSave.Enabled = false;
 
+			Blocker.blockerSession.LoadHardwareEvents = true;
 			Blocker.blockerSession.HardwareEventsBuffer.Clear();
 
 			timerCheckCards.Enabled = true;
@@ -102,8 +103,7 @@ namespace DrameLio
 				User uTmp = UsersRepository.FindByCardNumber(currentUser.Card);
 				if (uTmp == null || uTmp.Id == currentUser.Id)
 				{
-					User.Save(currentUser);
-					UsersRepository.InvalidateCache();
+					FentevoObjectCollection<User>.Save(currentUser);
 					txtReadCardsList.AppendText(txtCard.Text + " " + txtUser.Text + "\r\n");
 
 					if (chkContinious.Checked)

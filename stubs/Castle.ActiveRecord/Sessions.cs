@@ -106,14 +106,21 @@ namespace Castle.ActiveRecord
 {
     using Castle.ActiveRecord.Framework;
 
-    /// <summary>Shares one session per thread until disposed, then flushes and closes it.</summary>
+    /// <summary>
+    /// Shares one session per thread until disposed, then flushes and closes it. Opened while
+    /// ActiveRecord is not started (the domain then works over DBManager), it has no session to
+    /// share and only marks the block.
+    /// </summary>
     public class SessionScope : ISessionScope
     {
         private readonly Dictionary<object, ISession> sessions = new Dictionary<object, ISession>();
+        private readonly bool registered;
 
         public SessionScope()
         {
-            ActiveRecordStarter.Holder.ThreadScopeInfo.RegisterScope(this);
+            registered = ActiveRecordStarter.IsInitialized;
+            if (registered)
+                ActiveRecordStarter.Holder.ThreadScopeInfo.RegisterScope(this);
         }
 
         public bool IsKeyKnown(object key)
@@ -133,7 +140,8 @@ namespace Castle.ActiveRecord
 
         public void Dispose()
         {
-            ActiveRecordStarter.Holder.ThreadScopeInfo.UnRegisterScope(this);
+            if (registered)
+                ActiveRecordStarter.Holder.ThreadScopeInfo.UnRegisterScope(this);
             foreach (ISession session in sessions.Values)
             {
                 session.Flush();

@@ -102,9 +102,22 @@ namespace Fentevo.Application.Managers
 			return BackgroundTaskReportObservers.AssignObserver(timeout);
 		}
 
+		/// <summary>
+		/// Set by a desktop client that reads the events itself (DrameLio's Blocker): from then on
+		/// every event the session gets is also kept in HardwareEventsBuffer, until the client
+		/// clears it.
+		/// </summary>
+		[XmlIgnore, JsonIgnore]
+		public bool LoadHardwareEvents { get; set; }
+
+		[XmlIgnore, JsonIgnore]
+		public List<HardwareEvent> HardwareEventsBuffer { get; } = new List<HardwareEvent>();
+
 		public void AddHardwareEvent(HardwareEvent hardwareEvent)
 		{
 			HardwareEventObservers.AddMessage(hardwareEvent);
+			if (LoadHardwareEvents)
+				HardwareEventsBuffer.Add(hardwareEvent);
 		}
 
 		public void AddFentevoDeviceStatus(FentevoDeviceStatus fentevoDeviceStatus)

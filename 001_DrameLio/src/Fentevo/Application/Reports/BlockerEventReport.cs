@@ -89,10 +89,10 @@ namespace Fentevo.Application.Reports
                 // At most 500000 events are fetched starting at offset 0; the count written
                 // through the ref argument is not used afterwards.
                 List<HardwareEvent> hwdb = HardwareEventsRepository.FindEvents(
-                    StartDate, StopDate, Passages, GroupIds,
+                    StartDate, StopDate, Passages,
                     EventCodes, UserIds, null, null,
                     ref Count, BetweenFromTime, BetweenToTime,
-                    true, null, false, false,
+                    true, null, false,
                     0, 500000, null, "");
 
                 AddHardwareEvents(hwdb);
