@@ -235,8 +235,9 @@ namespace DrameLio
 
 				Process currentExe = Process.GetCurrentProcess();
 				// Makes the working directory the executable's folder, so relative paths used by
-				// later libraries resolve next to the program and not where it was launched from.
-				Directory.SetCurrentDirectory(Path.GetDirectoryName(currentExe.MainModule.FileName));
+				// later libraries resolve next to the program and not where it was launched from. The
+				// folder is the program's assembly's: under Mono the process's main module is the runtime.
+				Directory.SetCurrentDirectory(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location));
 				String dataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Fentevo", "Blocker");
 				if (!Directory.Exists(dataPath))
 				{
@@ -280,7 +281,7 @@ namespace DrameLio
 				SpreadsheetInfo.SetLicense("YOUR-GEMBOX-LICENSE-KEY");
 
 				//Load translations
-				string translationsFile = Path.Combine(System.IO.Path.GetDirectoryName(currentExe.MainModule.FileName), "WebRoot", "jantartranslations.xml");
+				string translationsFile = Path.Combine(System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "WebRoot", "jantartranslations.xml");
 				Fentevo.FentevoLib.Translations.TranslationManager.Init(translationsFile);
 
 				//Fill combos for controller list
@@ -302,6 +303,8 @@ namespace DrameLio
 				// "en"; the stored DefaultLanguage setting can only be read after this succeeds.
 				DomainInitializer domainInit = new DomainInitializer(dbConfigFileName, null, language, false, null);
 				log.Debug("Domain init complete.");
+				// The settings the repositories read (the system GUID the admin login hashes with, ...).
+				CodeksConfigManager.Configure(false);
 
 				// The stored setting replaces any language given on the command line from here on.
 				language = SettingsRepository.GetValue("DefaultLanguage");
@@ -414,7 +417,8 @@ namespace DrameLio
 			if (Communications.Count() < 1)
 			{
 				CommLine = HardwareRepository.AddCommunicationLine("Fentevo Blocker Communication", CommType.TCP_IP, null);
-				HardwareRepository.AddCommunicationParameter(CommLine.Id, "Host", "192.168.110.103");
+				// The host comes from the program's ControllerHost setting (DrameLio.exe.config) where it has one.
+				HardwareRepository.AddCommunicationParameter(CommLine.Id, "Host", System.Configuration.ConfigurationManager.AppSettings["ControllerHost"] ?? "192.168.110.103");
 				HardwareRepository.AddCommunicationParameter(CommLine.Id, "Port", "100");
 				HardwareRepository.AddCommunicationParameter(CommLine.Id, "Place", "-1");
 				HardwareRepository.AddCommunicationParameter(CommLine.Id, "ComCommunicationTimeout", "2000");
