@@ -64,6 +64,9 @@ namespace PelmeRia
         static public string[] GetPortNames()
         {
             List<string> devs = new List<string>();
+            // WMI exists on Windows only (Mono and .NET on Linux throw); elsewhere no device is listed.
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+                return devs.ToArray();
 
             // Lists devices through WMI. The serial number is the last backslash-separated segment
             // of the hub's DeviceID.
