@@ -39,7 +39,7 @@ namespace DrameLio
                 // collection is used.
                 foreach (Fentevo.Domain.Place pl in places)
                 {
-                    if (pl.Parent == null)
+                    if (pl.Parent == 0)
                         RootPlace = pl;
                 }
             }
