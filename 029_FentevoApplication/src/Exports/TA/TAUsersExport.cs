@@ -17,7 +17,6 @@ using static Fentevo.Domain.Timetable;
 using Fentevo.DomainMapper;
 using Fentevo.Application.Reports.TA;
 using Fentevo.Application.Reports.Lunch;
-using Fentevo.FentevoLibEX;
 using System.IO;
 using Fentevo.eVem.DTO;
 

@@ -1,5 +1,4 @@
 using Fentevo.Application.TA;
-using Pretvornik;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,8 +11,6 @@ using Fentevo.Domain.TA;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.FentevoLib;
 using Fentevo.FentevoLib.ExtentionMethods;
-using Fentevo.FentevoLib.Utils.CustomExtentions;
-using Fentevo.FentevoLib33.Ext;
 using System.Globalization;
 
 namespace Fentevo.Application.Exports.TA

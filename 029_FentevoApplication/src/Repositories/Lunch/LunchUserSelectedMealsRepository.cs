@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using DataAccess;
 using Fentevo.Domain;
 using Fentevo.Domain.Lunch;
 using Fentevo.DAL;
@@ -572,11 +571,11 @@ namespace Fentevo.Application.Repositories.Lunch
 					// missed-lunch value. A meal that has both ids gets 0.
 					if (meal.ActualMenuId == 0)
 					{
-						mealPrice = SettingsRepository.GetValue<decimal>("valueOfMissedSpecialLunch", 0.00M);
+						mealPrice = SettingsRepository.GetValue("valueOfMissedSpecialLunch", 0.00M);
 					}
 					else if (meal.OrderedMenuId == 0)
 					{
-						mealPrice = SettingsRepository.GetValue<decimal>("valueOfUnorderedSpecialLunch", 0.00M);
+						mealPrice = SettingsRepository.GetValue("valueOfUnorderedSpecialLunch", 0.00M);
 					}
 					break;
 			}
