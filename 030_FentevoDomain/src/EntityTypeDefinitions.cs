@@ -573,7 +573,8 @@ namespace Fentevo.Domain
         Executed,
         Canceled,
         Error,
-        Done = 7,
+        // user commands sent to the controller within its tables are done (no longer pending)
+        Done = Executed,
         EXECUTE = 8,
         Executing = 9,
         FAIL = 10,
@@ -1275,6 +1276,8 @@ namespace Fentevo.Domain
         Error,
         VALID = 5,
         Valid = VALID,
+        PendingUpdate = Pending,
+        Updated = Changed,
     }
 
     public enum UserCardStatus
@@ -1354,9 +1357,9 @@ namespace Fentevo.Domain
         Intercom = 33,
         Key = 34,
         KEY_HOLDER = 35,
-        KeyManager = 36,
+        KeyManager = KeyManagerKeyTag,
         KeyReturn = 37,
-        Keytag = 38,
+        Keytag = KeyManagerKeyTag,
         KeyTag = Keytag,
         Master = 39,
         MobileHotelcard = 40,
@@ -1374,7 +1377,7 @@ namespace Fentevo.Domain
         SimpleTemporary = 51,
         Standard = 52,
         Timereg = 53,
-        User = 54,
+        User = UserCard,
         UserOnly = 55,
         UserWithoutCard = 56,
         ValueCard = 57,

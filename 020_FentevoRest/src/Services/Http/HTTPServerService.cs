@@ -13,8 +13,6 @@ using Fentevo.Application.Repositories;
 using MenuActions = Fentevo.Domain.AdminRight.MenuActions;
 using Fentevo.FentevoLib.Logger;
 using Fentevo.Application.Managers;
-using Fentevo.FentevoLib.Exceptions;
-using Fentevo.Rest.Jct;
 using Fentevo.FentevoLib.Definitions;
 using System.Web;
 using System.Collections.Generic;
@@ -379,7 +377,7 @@ namespace Fentevo.Rest.Services.Http
                                 }
                             }
 
-                            sessionData.ACL.RequireAnyRight(ma);
+                            if (!sessionData.ACL.HasAnyRight(ma)) throw new CodeksACLException("Administrator does not have any right on " + ma);
                             break;
                         }
                         else if (sessionData.SessionType == SessionTypes.User)
@@ -536,7 +534,7 @@ namespace Fentevo.Rest.Services.Http
                 if (place.CameraUrl == null || place.CameraUrl == "")
                     return null;
                 string contentType = null;
-                var stream = EventImagesRepository.DownloadImageStream(place.CameraUrl, ref contentType);
+                var stream = EventImagesRepository.DownloadImageStream(place.CameraUrl, out contentType);
 
                 WebOperationContext.Current.OutgoingResponse.Headers.Add("Cache-Control", "no-store");
                 WebOperationContext.Current.OutgoingResponse.ContentType = contentType;
@@ -708,7 +706,8 @@ namespace Fentevo.Rest.Services.Http
 
                         if(width * height > 0)
                         {
-                            JUtils.ResizeImage(filename, filename, width, height, false);
+                            using (var bitmap = SkiaSharp.SKBitmap.Decode(filename))
+                                JUtils.ResizeImage(bitmap, filename, Path.GetExtension(filename) == ".png" ? SkiaSharp.SKEncodedImageFormat.Png : SkiaSharp.SKEncodedImageFormat.Jpeg, width, height, false);
                         }
                     }
                 }

@@ -15,10 +15,8 @@ using User = Fentevo.Domain.User;
 
 namespace Fentevo.Rest.Services.Users
 {
-    public class UsersService : ServiceBase, IUsersService
+    public partial class UsersService : ServiceBase, IUsersService
     {
-        private IMessageLog log;
-
         /// <summary>
         /// Replaces each user's access groups with the requested list. It works in two calls: the
         /// first with Confirm returns a question, and the second applies the change.
@@ -249,7 +247,7 @@ namespace Fentevo.Rest.Services.Users
                             };
                             AccessRevisionsRepository.Save(newRevision);
                             var placeIds = ACL.FilterList(AdminRight.ObjectTypeEnum.OBJ_TYPE_PLACE, AdminRight.ActionsEnum.Assign, PlacesRepository.All()).Select(p => p.Id).Distinct().ToList();
-                            AccessRevisionsRepository.Copy(currentRevision.Id, newRevision.Id, placeIds);
+                            AccessRevisionsRepository.Copy(currentRevision.Id, newRevision.Id);
                             currentRevision = newRevision;
                         }
 
@@ -490,7 +488,7 @@ namespace Fentevo.Rest.Services.Users
                             };
                             AccessRevisionsRepository.Save(newRevision);
                             var placeIds = ACL.FilterList(AdminRight.ObjectTypeEnum.OBJ_TYPE_PLACE, AdminRight.ActionsEnum.Assign, PlacesRepository.All()).Select(p => p.Id).Distinct().ToList();
-                            AccessRevisionsRepository.Copy(currentRevision.Id, newRevision.Id, placeIds);
+                            AccessRevisionsRepository.Copy(currentRevision.Id, newRevision.Id);
                             currentRevision = newRevision;
                         }
 

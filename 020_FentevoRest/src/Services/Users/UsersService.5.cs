@@ -1,18 +1,13 @@
 using Fentevo.Application;
-using Fentevo.Application.Definitions;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.DAL;
-using Fentevo.DAL.Helpers;
 using Fentevo.Domain;
 using Fentevo.Domain.Shared;
-using Fentevo.Domain.Shared.Dto;
 using Fentevo.DomainMapper;
 using Fentevo.FentevoLib;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Logger;
-using Fentevo.Rest.Shared.Definitions;
-using Fentevo.Rest.Shared.Helpers;
 using Fentevo.Rest.Shared.Requests;
 using Fentevo.Rest.Shared.Responses;
 using System;
@@ -319,7 +314,7 @@ namespace Fentevo.Rest.Services.Users
         {
             r.Status = 17;
             string userMsg = "User does not have required right " + action.ToString() + " on object " + type.ToString() + " [" + id + "]";
-            log.LogMessage(Message.INSUFFICIENT_RIGHTS, userMsg, "", "", null, LogLevel.TRACE);
+            log.LogMessage(Message.INSUFFICIENT_RIGHTS, userMsg, "", "", null, (int)LogLevels.TRACE);
             r.Message = userMsg;
             r.Translated = true;
         }
@@ -328,7 +323,7 @@ namespace Fentevo.Rest.Services.Users
         {
             r.Status = 17;
             string userMsg = "User does not have required right " + action.ToString() + " on object " + type.ToString() + " [" + id + "]";
-            log.LogMessage(Message.INSUFFICIENT_RIGHTS, userMsg, "", "", null, LogLevel.TRACE);
+            log.LogMessage(Message.INSUFFICIENT_RIGHTS, userMsg, "", "", null, (int)LogLevels.TRACE);
             r.Message = userMsg;
             r.Translated = true;
         }
@@ -337,7 +332,7 @@ namespace Fentevo.Rest.Services.Users
         {
             r.Status = 17;
             string userMsg = "User does not have required right " + action.ToString() + " on object " + type.ToString() + " [" + id + "]";
-            log.LogMessage(Message.INSUFFICIENT_RIGHTS, userMsg, "", "", null, LogLevel.TRACE);
+            log.LogMessage(Message.INSUFFICIENT_RIGHTS, userMsg, "", "", null, (int)LogLevels.TRACE);
             r.Message = userMsg;
             r.Translated = true;
         }

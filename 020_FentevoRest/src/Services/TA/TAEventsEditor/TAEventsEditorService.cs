@@ -16,13 +16,8 @@ using Fentevo.Domain.TA;
 using Fentevo.Application.TA;
 using Fentevo.Application.TA.DataTypes;
 using Fentevo.Rest.Services.Places;
-using Fentevo.Application.Safety.Views;
-using Fentevo.Application.TA.Errors;
-using Fentevo.Domain.TA.Views;
 using Fentevo.Domain;
 using Fentevo.DomainMapper;
-using Fentevo.Application.Outputs;
-using Fentevo.Application.Utils;
 using Fentevo.FentevoLib.Definitions;
 
 
@@ -59,7 +54,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
 
                     int count = 0;
                     List<int> placeIds = PlacesRepository.GetTAPlaceIds();
-                    response.Events = HardwareEventsRepository.FindEvents(request.FromTime.Date, request.FromTime, placeIds, EventNumbers.TAEvents, request.UserIds, null, null, ref count);
+                    response.Events = HardwareEventsRepository.FindEvents(request.FromTime.Date, request.FromTime, placeIds, EventNumbers.TAEvents, request.UserIds, null, null, ref count, 0, 0);
                 }
                 SaveTraceMessage(ServiceIds.TimeAttendanceGetMonitorEvents, TraceAction.Read, typeof(HardwareEvent));
                 return response;
@@ -112,7 +107,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                             }).ToList();
                             response.WorktimeUserNotes = WorktimeUserNoteRepository.GetUserNotes(request.ForUserId, request.DateFrom, request.DateTo);
                             response.WorktimeUserNotes.AddRange(WorktimeUserNoteRepository.GetUserNotesForType(request.ForUserId, new DateTime(request.DateFrom.Year, 1, 1), DateTime.MinValue, UserDocumentTitle.TimetableYearNote));
-                            response.AutomaticStatistics = AutomaticStatisticsRepository.GetAutomaticStatisticsForUser(request.ForUserId, request.DateFrom, request.DateTo);
+                            response.AutomaticStatistics = AutomaticStatisticsRepository.GetAutomaticStatisticsForUser(request.ForUserId, request.DateFrom, request.DateTo, false);
                             response.IsComparativeSummary = response.UserAttendanceData.WorktimesNavigator.GetWorktimes(request.DateFrom, request.DateTo, WorktimesRecordType.DayInterval).
                                 Select(w => response.UserAttendanceData.WorktimesNavigator.GetTimetable(w.EventInPlaceId, w.startDay)).Any(t => t.ComparativeTimetableId > 0);
                             if (CodeksConfigManager.haveLicense(7, 6))

@@ -5,29 +5,20 @@ using Fentevo.Application;
 using Fentevo.Domain;
 using Fentevo.Application.Managers;
 using System.IO;
-using Fentevo.Application.Simple;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.Domain.TA;
-using Fentevo.Application.Helpers;
 using Fentevo.Models;
 using System.Web;
 using Fentevo.FentevoLib.Logger;
 using System.Net.Http;
 using Fentevo.DAL;
-using Fentevo.Domain.SimpleClasses;
-using Fentevo.Rest.Services.Email;
-using Fentevo.Rest.Services.TA.WorkPlanning.Resources.RequestResponse;
-using Fentevo.Rest.Services.TA.Scheduler;
 using Fentevo.Rest.Services.Reports;
 using Fentevo.Application.TA.DataTypes;
 using Fentevo.Application.TA;
 using Fentevo.Application.Reports.TA;
 using Fentevo.FentevoLib.Definitions;
-using Fentevo.OutputModel;
-using Fentevo.Application.TA.Presence;
 using Fentevo.FentevoLib.Translations;
 using Fentevo.Application.Reports;
-using Fentevo.Application.TA.RawData.Models;
 using Fentevo.DomainMapper;
 
 namespace Fentevo.Rest.Services.TA.WorkPlanning
@@ -223,7 +214,7 @@ namespace Fentevo.Rest.Services.TA.WorkPlanning
 
             using (LockManager.Locker.WriteLock())
             {
-                using (DBConnection conn = DBManager.GetCurrentDbConnection())
+                using (var conn = DBManager.dbHelper.GetConnection())
                 using (FentevoTransaction t = DBManager.dbHelper.BeginTransaction())
                 {
                     Application.Repositories.TA.WorkPlanRepository.RecalculateWorkplansWithTemplate(request.TemplateId);
@@ -312,7 +303,7 @@ namespace Fentevo.Rest.Services.TA.WorkPlanning
                         response.WorkPlanRealisation = new List<UserStatisticSum>();
 
                         UserAttendanceData userAttendanceData;
-                        using (user.Locker.RWLSExtensionObject().ObjectWriteLock())
+                        using (user.Locker.ObjectWriteLock())
                         {
                             userAttendanceData = TAUtils.GetUserAttendanceData(user, plan.StartDate, plan.EndDate);
                         }
@@ -409,7 +400,7 @@ namespace Fentevo.Rest.Services.TA.WorkPlanning
                                     AdminRight.ActionsEnum.Edit,
                                     user.DepartmentId.ToString()))
                 {
-                    using (user.Locker.RWLSExtensionObject().ObjectWriteLock())
+                    using (user.Locker.ObjectWriteLock())
                     {
                         response.UsersWorkRealization[user.Id] = new List<UserStatisticSum>();
                         UserAttendanceData userAttendanceData =
@@ -506,7 +497,7 @@ namespace Fentevo.Rest.Services.TA.WorkPlanning
         public WorkPlanResponse UpdateWorkPlan(WorkPlanRequest request)
         {
             using (LockManager.Locker.WriteLock())
-            using (DBConnection conn = DBManager.GetCurrentDbConnection())
+            using (var conn = DBManager.dbHelper.GetConnection())
             using (FentevoTransaction t = DBManager.dbHelper.BeginTransaction())
             {
                 WorkPlanResponse response = new WorkPlanResponse();
