@@ -468,7 +468,7 @@ namespace DrameLio
 				txtUserFirstName.Text = u.Firstname;
 				txtUserLastName.Text = u.Lastname;
                 ckbKeypadCode.Checked = u.UseKeypad;
-                List<AccessesCollection> ua = AccessGroupsRepository.GetAccessCollectionsByUserId(u.Id, DateTime.Now);
+                List<AccessesCollection> ua = AccessGroupsRepository.GetAccessCollectionsByUserId(u.Id, DateTime.Now).Select(g => AccessGroupsRepository.Get(g.Id)).ToList();
 
                 // Only the first group of the user is shown, matching the single-group rule used
                 // on save.

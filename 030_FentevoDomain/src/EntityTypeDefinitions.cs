@@ -501,7 +501,7 @@ namespace Fentevo.Domain
         Tid = 111,
         TIME_CUT = TimeCut,
         TimeAndAttendance = 112,
-        Timetable = 113,
+        Timetable = Access,
         TIMETABLE_COMPARISON = 114,
         TIMETABLE_SELECTION = TimetableSelection,
         Union = 115,
