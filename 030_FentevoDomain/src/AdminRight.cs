@@ -29,6 +29,8 @@ namespace Fentevo.Domain
 							A_READ = 15,
 							ACCESS = 16,
 							ACT_CREATE = 17,
+                        // used by the REST controllers (034)
+                        AE_Show = Read, AE_Edit = Write, developer = 81,
 							ACT_DELETE = 18,
 							ACT_MODIFY = 19,
 							ACT_READ = 20,
@@ -137,6 +139,20 @@ namespace Fentevo.Domain
                         TAAddonPresenceAnnouncesManagePending = PresenceAnnounceProcessNotification,
                         Access = 73,
                         AcktAnyDepartment = 74,
+                        // used by the REST controllers (034)
+                        TAPERMITENTERY = PermitRequest, TAPERMITREQUEST_USER = PermitRequestNotification, TAPERMITREQUEST_MANAGER = PermitThirdAddressee,
+                        TAPERMITSTATUS = PermitProcessNotification, TAPERMITPENDING = PermitProcess,
+                        TA_PRESENCE_ANNOUNCES_NOTIFY_PROCESSED = PresenceAnnounceProcessNotification, TA_PRESENCE_ANNOUNCES_NOTIFY_ANNOUNCED = PresenceAnnounceRequestNotification,
+                        TA_PRESENCE_ANNOUNCES_THIRD_ADDRESSEE = PresenceAnnounceThirdAddresee, TA_PRESENCE_ANNOUNCES_RESPONSIBLE = PresenceAnnounceProcess, TA_DEPARTMENT_WORKTIMES = PresenceAnnounceRequest,
+                        LunchOrders = LunchEditUserSelectedMeals, LunchChanges = LunchViewUserSelectedMeals, WorkSchedulePlace = FlexibleWorkingHoursLocation,
+                        OTE_UserAttendance_ViewOthers = Worktime, OTE_UserAttendanceList = Worktime, otkUserWorkTime = Worktime, otkWorkTimeApproval = WorktimeApprove,
+                        OTE_LeaveAnnouncesApproverApproveRejectDelegated = AbsenceProcess, OTE_LeaveAnnouncesApprover = AbsenceReceive, OTE_LeaveAnnouncesAnnounceForOthers = AbsenceRequest,
+                        OTE_LeaveAnnouncesApproverOrParent = AbsenceRequestNotification, OTE_LeaveAnnounceApproversOrParent = AbsenceProcessNotification,
+                        OTE_LeaveAnnouncesThirdAddressee = AbsenceThirdAddressee, OTE_LeaveAnnouncesReplacement = AbsenceReplacement, OTE_LeaveAnnouncesMiddleAddressee = AbsenceMiddleAddressee,
+                        OTE_PresenceAnnounceExtendedWithSuite = PresenceAnnounceRequest, OTE_PermitsSelfGenerating = PermitRequest, OTE_OvertimeAnnouncesSelfGenerating = OvertimeAnnounceAssign,
+                        OTE_TACorrectionSelfGenerating = TaCorrectionRequest, OTE_EBolSelfGenerating = ViewEBolDocuments,
+                        TaParameterDefine = TaCorrectionRequestNotification, TaCorrectionManagement = TaCorrectionProcess, TaCorrectionNotification = TaCorrectionProcessNotification,
+                        otkTSAttributeList = 238, ActivityConfiguration = 239,
                         AcktUserAllowCreditTransfer = 75,
                         AcktUserAllowPlaceReservations = 76,
                         AcktUserViewOwnTimeAndAttendance = 77,
@@ -326,6 +342,12 @@ namespace Fentevo.Domain
 					     // used by the WCF services (020)
 					     AtTablicaKierownika = TAShiftSchedule, WORK_OBLIGATION_EDIT = TAWOEditorMenu,
 					     A_MENU_ACCESS_GROUP_USERS_ADD = 35,
+                        // used by the REST controllers (034)
+                        AcAdminDashboard = 265, AddonZENDENIAExport = 266, AdministratorModule = 267, AppElectronicPurse = 268, AppScreenEditor = 269, Attendance = 270,
+                        CalendarModule = 271, CounterModule = 272, DepartmentModule = 273, DeviceStatus = 274, EBol = 275, FollowingDoorsModule = 276,
+                        FunctionsGroupModule = 277, GroupModule = 278, HWProtocolCard = 279, HardwareModule = 280, HolidaysModule = 281, In_Out_ref = 282,
+                        LayoutsMonitor = 283, LunchKit = 284, MacroModule = 285, PersonalDetails = 286, Prefrences = 287, ReportModule = 288,
+                        SendTablesModule = 289, Setting = 290, StatisticsModule = 291, TimeTableModule = 292, UserModule = 293, WorkSchedule = 294,
 					     A_MENU_ACCESS_USER_READ = 36,
 					     A_MENU_ACCESS_ZONE_READ = 37,
 					     A_MENU_CONFIG_MANAGEMENT_READ = 38,
@@ -611,6 +633,10 @@ namespace Fentevo.Domain
 		[XmlAttribute("adminid")]
 		[Property]
         public int AdminId { get; set; }
-		
+
+		/// <summary>
+		/// Licence numbers the travel-order code registers pass to CheckRights (the travel warrants app).
+		/// </summary>
+		public enum MenuEnum { TaStart = 8 }
 	}
 }

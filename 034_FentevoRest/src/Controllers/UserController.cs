@@ -21,7 +21,7 @@ using Fentevo.DomainMapper;
 namespace Fentevo.Rest.Controllers
 {
     [ApiController]
-    public class UserController : FentevoWebApiControllerBase
+    public partial class UserController : FentevoWebApiControllerBase
     {
         private readonly ILogger<UserController> _logger;
 
@@ -104,7 +104,7 @@ namespace Fentevo.Rest.Controllers
                         var user = UsersRepository.GetUser(request.User.Id);
                         if (user == null)
                         {
-                            response.Status = (int)Fentevo.Rest.Constants.Domain.ReturnCodes.OBJECT_NOT_FOUND;
+                            response.Status = ResponseStatus.UnknownUser;
                             response.Message = "UnknownUser";
                             return response;
                         }
@@ -348,7 +348,7 @@ namespace Fentevo.Rest.Controllers
                         // filters, and iTotalRecords does not.
                         UsersRepository.PagedGetUsers(start, length, iSortingCols, sSearch, bRegex, dataParams,
                             allowedDepartmentIds, userId,
-                            ref aaData, ref totalDisplayRecords, false);
+                            out aaData, ref totalDisplayRecords, false);
                         response.iTotalDisplayRecords = totalDisplayRecords;
 
                         response.aaData = aaData;

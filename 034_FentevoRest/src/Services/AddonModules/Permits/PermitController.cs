@@ -16,8 +16,6 @@ using Fentevo.Application.Repositories.TA;
 using Fentevo.Application.TA;
 using Fentevo.Application.TA.DataTypes;
 using Fentevo.FentevoLib.Logger;
-using Fentevo.FentevoLibEX.Service;
-using Fentevo.Rest.Services.AddonModules.Schedulers;
 using Fentevo.Domain.TA;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
@@ -27,7 +25,6 @@ using Fentevo.FentevoLib.Translations;
 using Fentevo.Application.Services;
 using MimeKit;
 
-using Fentevo.Rest.Managers;
 
 namespace Fentevo.Rest.Services.AddonModules.Permits {
     [ApiController]
@@ -760,14 +757,14 @@ namespace Fentevo.Rest.Services.AddonModules.Permits {
                 if (includeIcs) {
                     MailResource icsAttachement = CreateIcsAttachment(permit, user, icsSummary, icsUrl, icsDescription.ToString(), icsDescriptionString);
                     var ics = new List<MailResource>() { icsAttachement };
-                    MailManager.Send(recipients: recipientGroup.Select(u => u.Email),
+                    MailManager.Send(fromName: null, to: recipientGroup.Select(u => u.Email),
                                      subject: emailSubject,
                                      body: emailMessage.ToString(),
                                      isHtml: true,
-                                     attachments: ics);
+                                     mailResources: ics);
                 }
                 else {
-                    MailManager.Send(recipients: recipientGroup.Select(u => u.Email),
+                    MailManager.Send(fromName: null, to: recipientGroup.Select(u => u.Email),
                                      subject: emailSubject,
                                      body: emailMessage.ToString(),
                                      isHtml: true);

@@ -4,12 +4,10 @@ using Fentevo.Domain;
 using Fentevo.DomainMapper;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Utils;
-using Fentevo.FentevoLibEX;
 using Fentevo.Rest.Controllers;
 using Fentevo.Rest.Shared.Responses;
 using Fentevo.Application.Services;
 using Fentevo.Models;
-using Fentevo.Rest.Helpers.HttpContextHelpers;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 
@@ -37,7 +35,7 @@ namespace Fentevo.Rest.Services.Apps.ScreenKeypads
         public ScreenKeypadsServiceResponse GetAllScreenKeypads()
         {
             // GetAll checks only the admin right and the licence, with no per-user filtering.
-            using (Managers.LockManager.Locker.UpgradableReadLock())
+            using (Application.Managers.LockManager.Locker.UpgradableReadLock())
             {
                 var response = new ScreenKeypadsServiceResponse();
                 var requiredRights = new List<AdminRight>();
@@ -67,7 +65,7 @@ namespace Fentevo.Rest.Services.Apps.ScreenKeypads
         [Route("get")]
         public ScreenKeypadsServiceResponse GetScreenKeypad(ScreenKeypadsServiceRequest request)
         {
-            using (Managers.LockManager.Locker.UpgradableReadLock())
+            using (Application.Managers.LockManager.Locker.UpgradableReadLock())
             {
                 ScreenKeypadsServiceResponse response = new ScreenKeypadsServiceResponse();
                 // Id 0 never names a stored keypad. The method returns an empty response with no
@@ -125,7 +123,7 @@ namespace Fentevo.Rest.Services.Apps.ScreenKeypads
         [Route("save")]
         public ScreenKeypadsServiceResponse SaveScreenKeypad(ScreenKeypadsServiceRequest request)
         {
-            using (Managers.LockManager.Locker.WriteLock())
+            using (Application.Managers.LockManager.Locker.WriteLock())
             {
                 ScreenKeypadsServiceResponse response = new ScreenKeypadsServiceResponse();
                 var requiredRights = new List<AdminRight>();
@@ -170,7 +168,7 @@ namespace Fentevo.Rest.Services.Apps.ScreenKeypads
         [Route("delete")]
         public ScreenKeypadsServiceResponse DeleteScreenKeypad(ScreenKeypadsServiceRequest request)
         {
-            using (Managers.LockManager.Locker.WriteLock())
+            using (Application.Managers.LockManager.Locker.WriteLock())
             {
                 ScreenKeypadsServiceResponse response = new ScreenKeypadsServiceResponse();
                 var requiredRights = new List<AdminRight>();
@@ -232,7 +230,7 @@ namespace Fentevo.Rest.Services.Apps.ScreenKeypads
             // This action returns IActionResult because a successful result is a file. Failures
             // come back as HTTP 403 or 500 with a text body, not as a
             // ScreenKeypadsServiceResponse.
-            using (Managers.LockManager.Locker.UpgradableReadLock())
+            using (Application.Managers.LockManager.Locker.UpgradableReadLock())
             {
                 var requiredRights = new List<AdminRight>();
                 requiredRights.Add(new AdminRight(AdminRight.ObjectTypeEnum.MenuItem, AdminRight.ActionsEnum.View, AdminRight.MenuActions.CSM_ScrKeypads.ToString()));
@@ -277,7 +275,7 @@ namespace Fentevo.Rest.Services.Apps.ScreenKeypads
         [Route("import")]
         public ScreenKeypadsServiceResponse ImportScreenKeypad(IFormFile fileField)
         {
-            using (Managers.LockManager.Locker.WriteLock())
+            using (Application.Managers.LockManager.Locker.WriteLock())
             {
                 ScreenKeypadsServiceResponse response = new ScreenKeypadsServiceResponse();
                 var requiredRights = new List<AdminRight>();
@@ -298,7 +296,7 @@ namespace Fentevo.Rest.Services.Apps.ScreenKeypads
                 // The uploaded file name is checked before its content is opened.
                 if (!JDirectory.IsValidFileName(fileField.FileName))
                 {
-                    response.SetMessage(Fentevo.Rest.Shared.Definitions.ResponseStatus.FileNameNotValid, "Document file name is not valid");
+                    response.SetMessage(ScreenKeypadsServiceResponse.StatusInvalidFileName, "Document file name is not valid");
                     return response;
                 }
 
@@ -326,7 +324,7 @@ namespace Fentevo.Rest.Services.Apps.ScreenKeypads
                     // An empty SystemGUIDs list means the keypad may be imported on any system. A
                     // non-empty list limits the import to systems whose SystemGUID is in it.
                     if (screenKeypad.SystemGUIDs.Count > 0 &&
-                        !screenKeypad.SystemGUIDs.Contains(Managers.CodeksConfigManager.SystemGUID))
+                        !screenKeypad.SystemGUIDs.Contains(Application.Managers.CodeksConfigManager.SystemGUID))
                     {
                         response.Status = 5;
                         response.Message = "Failed to import locked keypad!";

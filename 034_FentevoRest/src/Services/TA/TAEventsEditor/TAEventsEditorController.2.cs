@@ -3,31 +3,26 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Fentevo.Application.Managers;
-using Fentevo.Application.Models.TA;
-using Fentevo.Application.Models.Users;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.Repositories.Lunch;
 using Fentevo.Application.Repositories.TA;
 using Fentevo.Application.TA;
 using Fentevo.DAL;
-using Fentevo.Dal.DataAccess.Extensions;
 using Fentevo.Domain;
 using Fentevo.Domain.TA;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.Models;
 using Fentevo.Rest.Controllers;
-using Fentevo.Rest.Services.TA.TAEventsEditor.Extensions;
-using Fentevo.Rest.Shared.Constants;
 using Fentevo.Rest.Shared.Responses;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using static Fentevo.Domain.AdminRight;
+using static Fentevo.FentevoLib.Definitions.ServiceTraceTypes;
 
 namespace Fentevo.Rest.Services.TA.TAEventsEditor;
 
-[ApiController]
-public class TAEventsEditorController : FentevoWebApiControllerBase
+public partial class TAEventsEditorController : FentevoWebApiControllerBase
 {
     /// <summary>
     /// Změna statistiky pro zvolené uživatele v zadaném období
@@ -141,7 +136,7 @@ public class TAEventsEditorController : FentevoWebApiControllerBase
 
                     // In the single-user path the manual trace entry is written before any day is
                     // changed. A later lock or failure in the loop still leaves this entry.
-                    SaveTraceMessage(ServiceIds._26009_TA_USERSTATS, TraceAction.Edit, typeof(User), user.Id, traceMessage, details: TA_MANUAL_MESSAGE, dateFrom: request.DateFrom, dateTo: request.DateTo);
+                    SaveTraceMessage(ServiceIds._26009_TA_USERSTATS, TraceAction.Edit, typeof(User), user.Id, traceMessage, traceType: TA_MANUAL_MESSAGE, dateParamFrom: request.DateFrom, dateParamTo: request.DateTo);
                 }
             }
             else
@@ -157,7 +152,7 @@ public class TAEventsEditorController : FentevoWebApiControllerBase
                     }
                     // The multi-user trace entry uses user id 0, and it is only written when the
                     // statistic has a seasonal limit.
-                    SaveTraceMessage(ServiceIds._26009_TA_USERSTATS, TraceAction.Edit, typeof(User), 0, "Multi user. " + traceMessage, details: TA_MANUAL_MESSAGE, dateFrom: request.DateFrom, dateTo: request.DateTo);
+                    SaveTraceMessage(ServiceIds._26009_TA_USERSTATS, TraceAction.Edit, typeof(User), 0, "Multi user. " + traceMessage, traceType: TA_MANUAL_MESSAGE, dateParamFrom: request.DateFrom, dateParamTo: request.DateTo);
                 }
             }
             Log("ChangeStatPeriod: UserIds=(" + string.Join(", ", request.UserIds) + "), StatId=" + request.StatId + ", DateFrom=" + request.DateFrom + ", DateTo=" + request.DateTo, "", "");
@@ -215,8 +210,8 @@ public class TAEventsEditorController : FentevoWebApiControllerBase
                             // its request flag is set, so with all flags off every day in the
                             // range is changed.
                             if (!(request.onlyIfWorkObligation && wNavigator.IsRestday(day.EventInPlaceId, date) ||
-                                request.onlyIfNotHoliday && wNavigator.IsHoliday(day.EventInPlaceId, date) ||
-                                request.onlyIfNotWeekend && wNavigator.IsWeekend(day.EventInPlaceId, date)))
+                                request.onlyIfNotHoliday && wNavigator.IsHoliday(day.EventInPlaceId, date, null) ||
+                                request.onlyIfNotWeekend && wNavigator.IsWeekend(day.EventInPlaceId, date, null)))
                             {
                                 // A secondary statistic is added as a separate day record beside
                                 // the existing one. The primary statistic of the day is left
@@ -346,7 +341,7 @@ public class TAEventsEditorController : FentevoWebApiControllerBase
                             response.Message = string.Join("\n", changedStats);
                         }
 
-                        SaveTraceMessage(ServiceIds._26009_TA_USERSTATS, TraceAction.Edit, typeof(User), user.Id, traceMessage, details: TA_AUTOMATIC_MESSAGE, dateFrom: request.DateFrom, dateTo: request.DateTo);
+                        SaveTraceMessage(ServiceIds._26009_TA_USERSTATS, TraceAction.Edit, typeof(User), user.Id, traceMessage, traceType: TA_AUTOMATIC_MESSAGE, dateParamFrom: request.DateFrom, dateParamTo: request.DateTo);
                         // The automatic trace and the detailed change record are written inside
                         // the transaction, so they are committed or dropped together with the day
                         // changes.
@@ -487,7 +482,7 @@ public class TAEventsEditorController : FentevoWebApiControllerBase
                         TAUtils.SetNewSaldoToToday(userId, date.Year, date.Month, false, now, wNavigator);
                         string traceMessage = $"Delete entry: {deleteEntry}, Delete exit: {deleteExit}, Date: {myWorktime.startDay.ToString(CodeksConfigManager.defaultDateTimeFormats.ShortDatePattern)}";
                         // This trace uses request.startDate instead of the worktime's date.
-                        SaveTraceMessage(ServiceIds._26028_TA_REGENERATE_WORKTIME_ENTRY, TraceAction.Delete, typeof(User), myWorktime.UserId, traceMessage, details: TA_MANUAL_MESSAGE, dateFrom: request.startDate);
+                        SaveTraceMessage(ServiceIds._26028_TA_REGENERATE_WORKTIME_ENTRY, TraceAction.Delete, typeof(User), myWorktime.UserId, traceMessage, traceType: TA_MANUAL_MESSAGE, dateParamFrom: request.startDate);
                         TaTraceRerpository.Add(changeInfo);
 
                         transaction.Commit();

@@ -3,12 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Fentevo.Domain;
 using Fentevo.Rest.Controllers;
-using Fentevo.Rest.Model.ApiModel;
-using Fentevo.Rest.Model.ApiModel.Request;
 using Fentevo.Rest.Services.Monitor;
 using Fentevo.Rest.Services.Places;
-using Fentevo.Rest.Services.TA.TA;
-using Fentevo.Rest.Services.TA.TAEventsEditor.Request;
 using Fentevo.Application.Repositories;
 using Fentevo.Domain.TA;
 using Fentevo.FentevoLib.Definitions;
@@ -17,7 +13,6 @@ using Fentevo.Application.Managers;
 using Fentevo.Application.TA;
 using Fentevo.DAL;
 using Fentevo.DomainMapper;
-using FentevoWebApi;
 using Fentevo.Application.Repositories.TA;
 
 namespace Fentevo.Rest.Services.TA.TAEventsEditor
@@ -27,7 +22,6 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
     using RouteAttribute = Microsoft.AspNetCore.Mvc.RouteAttribute;
     using IHttpContextAccessor = Microsoft.AspNetCore.Http.IHttpContextAccessor;
 
-    [Microsoft.AspNetCore.Mvc.ApiController]
     public partial class TAEventsEditorController : FentevoWebApiControllerBase
     {
         public TAEventsEditorController(IHttpContextAccessor httpContextAccessor)
@@ -111,7 +105,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                             result.UserAttendanceData.User.AccessGroupsList = AccessGroupsRepository.GetAccessCollectionsByUserId(user.Id, request.DateFrom)
                                 .FindAll(g => g.Type == AccessCollectionType.User);
 
-                            result.AverageWorkObligation = worktimeIntervals.GetLeaveDayHours(0, request.DateFrom);
+                            result.AverageWorkObligation = worktimeIntervals.GetLeaveDayHours(0, request.DateFrom, null);
                             List<MonthlyStatisticSum> monthlyStatisticSums = MonthlyStatisticSumRepository.FindAllHourFundsForUser(request.ForUserId, request.DateFrom.Year, request.DateFrom.Month);
                             result.UserAttendanceData.HourFundSums = monthlyStatisticSums.Select(mss => new Application.TA.DataTypes.UserHourFundSum
                             {
@@ -132,34 +126,34 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                             result.IsComparativeSummary = worktimeIntervals.GetWorktimes(request.DateFrom, request.DateTo, WorktimesRecordType.Day).Select(w =>
                                 worktimeIntervals.GetTimetable(w.EventInPlaceId, w.startDay)).Any(t => t.ComparativeTimetableId > 0);
 
-                            if (DalsanorConfigManager.haveLicense((int)LicenseSection.TimeAttendance, (int)LicenseTypesTA.TimeAttendanceIntervalsModule))
+                            if (CodeksConfigManager.haveLicense((int)LicenseSection.TimeAttendance, (int)LicenseTypesTA.TimeAttendanceIntervalsModule))
                             {
                                 result.ShiftSchedules = worktimeIntervals.GetIndividualShiftSchedules(request.DateFrom, request.DateTo);
                             }
 
-                            if (DalsanorConfigManager.haveLicense((int)LicenseSection.TimeAttendance, (int)LicenseTypesTA.LeaveAnnouncementsModule))
+                            if (CodeksConfigManager.haveLicense((int)LicenseSection.TimeAttendance, (int)LicenseTypesTA.LeaveAnnouncementsModule))
                             {
                                 result.LeaveAnnounceInfos = LeaveAnnouncesRepository.GetLeaveAnnounceInfos(request.ForUserId, request.DateFrom, request.DateTo);
                                 result.PresenceAnnounceInfos = PresenceAnnounceRepository.GetPresenceAnnounceInfos(request.ForUserId, request.DateFrom, request.DateTo);
                             }
 
-                            if (DalsanorConfigManager.haveLicense((int)LicenseSection.TimeAttendance, (int)LicenseTypesTA.TaUserPermitsExceptionsModule))
+                            if (CodeksConfigManager.haveLicense((int)LicenseSection.TimeAttendance, (int)LicenseTypesTA.TaUserPermitsExceptionsModule))
                             {
                                 result.PermitInfos = PermitsRepository.GetPermitInfos(request.ForUserId, request.DateFrom, request.DateTo);
                                 result.TaCorrectionInfos = TaCorrectionsRepository.GetTaCorrectionInfos(request.ForUserId, request.DateFrom, request.DateTo);
                             }
 
-                            if (DalsanorConfigManager.haveLicense((int)LicenseSection.TimeAttendance, (int)LicenseTypesTA.OvertimeAnnouncementModule))
+                            if (CodeksConfigManager.haveLicense((int)LicenseSection.TimeAttendance, (int)LicenseTypesTA.OvertimeAnnouncementModule))
                             {
                                 result.OvertimeAnnounceInfos = OvertimeAnnouncesRepository.GetOvertimeAnnounceInfos(request.ForUserId, request.DateFrom, request.DateTo);
                             }
 
-                            if (DalsanorConfigManager.haveLicense((int)LicenseSection.TimeAttendance, (int)LicenseTypesTA.ElectronicSickLeave))
+                            if (CodeksConfigManager.haveLicense((int)LicenseSection.TimeAttendance, (int)LicenseTypesTA.ElectronicSickLeave))
                             {
                                 result.EBolInfos = UserDocumentsRepository.GetEBolInfoForUser(request.ForUserId, request.DateFrom, request.DateTo);
                             }
 
-                            if (DalsanorConfigManager.isImportCommandsEnabled)
+                            if (CodeksConfigManager.isImportCommandsEnabled)
                             {
                                 result.Commands = ImportCommandsRepository.GetUserImportCommands(request.ForUserId, request.DateFrom, request.DateTo, new List<ImportCommandResult> { ImportCommandResult.Success, ImportCommandResult.Failure });
                             }
