@@ -326,7 +326,7 @@ namespace DrameLio
 				log.Debug("Loading data...");
 				Blocker.SetProgressInfo(80, TranslationManager.Translate("blk_loading_data_from_database", "Loading data from database...", language));
 				// Interval types are prepared before LoadData, which loads the timetable.
-				Fentevo.Domain.IntervalTypesCollection.Instance.PrepareIntervalsList(-2);
+				IntervalTypesCollection.Instance.PrepareIntervalsList();
 				LoadData();
 				log.Debug("Loading data complete.");
 				// LoadHardware always creates a root node, so index 0 exists here.
