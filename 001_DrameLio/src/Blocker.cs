@@ -23,16 +23,12 @@ using Castle.ActiveRecord.Framework.Config;
 
 using Fentevo.Application.Managers;
 using PelmeRia.Manager;
-using Fentevo.Application.Exceptions;
-using Fentevo.CustomComponents.Exception;
 
 
 namespace DrameLio
 {
 	public partial class Blocker : Form
 	{
-		public static readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
-
 		private AdminActions LastAdminAction;
 		private EditorState CurrentBlockerState;
 		private bool isFirstRun = false;
@@ -239,8 +235,9 @@ namespace DrameLio
 
 				Process currentExe = Process.GetCurrentProcess();
 				// Makes the working directory the executable's folder, so relative paths used by
-				// later libraries resolve next to the program and not where it was launched from.
-				Directory.SetCurrentDirectory(Path.GetDirectoryName(currentExe.MainModule.FileName));
+				// later libraries resolve next to the program and not where it was launched from. The
+				// folder is the program's assembly's: under Mono the process's main module is the runtime.
+				Directory.SetCurrentDirectory(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location));
 				String dataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Fentevo", "Blocker");
 				if (!Directory.Exists(dataPath))
 				{
@@ -284,12 +281,12 @@ namespace DrameLio
 				SpreadsheetInfo.SetLicense("YOUR-GEMBOX-LICENSE-KEY");
 
 				//Load translations
-				string translationsFile = Path.Combine(System.IO.Path.GetDirectoryName(currentExe.MainModule.FileName), "WebRoot", "jantartranslations.xml");
+				string translationsFile = Path.Combine(System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "WebRoot", "jantartranslations.xml");
 				Fentevo.FentevoLib.Translations.TranslationManager.Init(translationsFile);
 
 				//Fill combos for controller list
 				ddlSerialPort.Items.AddRange(System.IO.Ports.SerialPort.GetPortNames());
-				ddlUSBId.Items.AddRange(PelmeRia.FentevoUSBCommunicationStream.Enumerate().ToArray());
+				ddlUSBId.Items.AddRange(PelmeRia.FentevoUSBCommunicationStream.GetPortNames().ToArray());
 
 				//Initializing data for database...
 				Blocker.SetProgressInfo(20, "Initializing database...");
@@ -304,8 +301,10 @@ namespace DrameLio
 				Fentevo.Domain.DomainConfig.SetDatabaseConfigFileName(dbConfigFileName);
 				// The domain is initialised with the language from the command line or the default
 				// "en"; the stored DefaultLanguage setting can only be read after this succeeds.
-				DomainInitializer domainInit = new DomainInitializer(source, language);
+				DomainInitializer domainInit = new DomainInitializer(dbConfigFileName, null, language, false, null);
 				log.Debug("Domain init complete.");
+				// The settings the repositories read (the system GUID the admin login hashes with, ...).
+				CodeksConfigManager.Configure(false);
 
 				// The stored setting replaces any language given on the command line from here on.
 				language = SettingsRepository.GetValue("DefaultLanguage");
@@ -323,11 +322,11 @@ namespace DrameLio
 				hm = HardwareManager.Instance;
 				// The manager must be initialised before LoadData, because LoadHardware calls
 				// UpdateHardwareManager, which re-initialises it.
-				hm.Init(true);
+				hm.Init(null, null, null, true);
 				log.Debug("Loading data...");
 				Blocker.SetProgressInfo(80, TranslationManager.Translate("blk_loading_data_from_database", "Loading data from database...", language));
 				// Interval types are prepared before LoadData, which loads the timetable.
-				IntervalTypesCollection.Instance.PrepareIntervalsList(-2);
+				IntervalTypesCollection.Instance.PrepareIntervalsList();
 				LoadData();
 				log.Debug("Loading data complete.");
 				// LoadHardware always creates a root node, so index 0 exists here.
@@ -340,7 +339,7 @@ namespace DrameLio
 
 				log.Debug("Blocker started");
 				// The session is kept in a static field so other forms can reach it.
-				blockerSession = SessionManager.Login("admin", "admin");
+				blockerSession = SessionManager.Login("admin", "admin", null, null);
 
 				Blocker.SetProgressInfo(90, "Setting events list...");
 
@@ -360,7 +359,7 @@ namespace DrameLio
 				this.dgvColumnEventName.HeaderText = TranslationManager.Translate("mm_event", "Event", language);
 
 				//Find last event date;
-				this.EventsList = HardwareEventsRepository.GetLastXEvents(1, null);
+				this.EventsList = HardwareEventsRepository.GetLastXEvents(1, null, null);
 				this.hwEventsBindingSource = new BindingSource();
 				this.hwEventsBindingSource.DataSource = this.EventsList;
 				this.dataGridHardwareEvents.DataSource = this.hwEventsBindingSource;
@@ -412,15 +411,14 @@ namespace DrameLio
 		{
 			log.Debug("Loading hardware...");
 			UpdateStatusText(TranslationManager.Translate("blk_loading_hardware_data", "Loading hardware data...", language));
-			HardwareRepository.InvalidateCache();
 			Communications = HardwareRepository.GetHardware();
 
-			// With no stored line, a TCP/IP line with default parameters is created; the cache is
-			// then reloaded so later reads see the new rows.
+			// With no stored line, a TCP/IP line with default parameters is created.
 			if (Communications.Count() < 1)
 			{
-				CommLine = HardwareRepository.AddCommunicationLine("Fentevo Blocker Communication", Communication.CommType.TCP_IP, null);
-				HardwareRepository.AddCommunicationParameter(CommLine.Id, "Host", "192.168.110.103");
+				CommLine = HardwareRepository.AddCommunicationLine("Fentevo Blocker Communication", CommType.TCP_IP, null);
+				// The host comes from the program's ControllerHost setting (DrameLio.exe.config) where it has one.
+				HardwareRepository.AddCommunicationParameter(CommLine.Id, "Host", System.Configuration.ConfigurationManager.AppSettings["ControllerHost"] ?? "192.168.110.103");
 				HardwareRepository.AddCommunicationParameter(CommLine.Id, "Port", "100");
 				HardwareRepository.AddCommunicationParameter(CommLine.Id, "Place", "-1");
 				HardwareRepository.AddCommunicationParameter(CommLine.Id, "ComCommunicationTimeout", "2000");
@@ -429,7 +427,6 @@ namespace DrameLio
 				HardwareRepository.AddCommunicationParameter(CommLine.Id, "SecureTransfer", "true");
 				HardwareRepository.AddCommunicationParameter(CommLine.Id, "EncryptCommunication", "false");
 				HardwareRepository.AddCommunicationParameter(CommLine.Id, "Protocol", "V7");
-				HardwareRepository.LoadCache();
 			}
 			else
 			{
@@ -570,7 +567,7 @@ namespace DrameLio
 				// session scope. RootPlace must be loaded first.
 				for (int i = 1; i < 100000; i++)
 				{
-					HardwareEvent ev = new HardwareEvent(lang);
+					HardwareEvent ev = new HardwareEvent();
 					ev.EventTime = DateTime.Now.AddMinutes(i);
 					ev.PlaceId = RootPlace.Id;
 					ev.PlaceName = "Place name " + i;
@@ -593,7 +590,7 @@ namespace DrameLio
 		{
 			if (hm != null)
 			{
-				hm.Init(true);
+				hm.Init(null, null, null, true);
 			}
 		}
 
@@ -609,7 +606,7 @@ namespace DrameLio
 				List<FentevoDeviceStatus> statuses = hm.FENVIRO.GetDeviceStatuses();
 				foreach (FentevoDeviceStatus s in statuses)
 				{
-					Controller c = Controller.Get(s.ControllerId);
+					Controller c = HardwareRepository.GetController(s.ControllerId);
 					foreach (TreeNode node in this.treeHardware.Nodes[0].Nodes)
 					{
 						// Only direct children of the root node are checked, which are the
@@ -653,24 +650,24 @@ namespace DrameLio
 				PelmeRiaDiscoveryCommunicationLine scl = fcl.selectedLine;
 				switch (scl.Transport)
 				{
-					case "USB":
+					case CommType.USB:
 						rdoUSB.Checked = true;
 						ddlUSBId.Text = scl.UsbSerial;
 						break;
-					case "Socket":
+					case CommType.Socket:
 						rdoTcpIP.Checked = true;
 						txtIPAddress.Text = scl.IP;
 						// Convert.ToInt16 throws for ports above 32767, and the control's range
 						// can reject the value as well.
 						nudTCPPort.Value = Convert.ToInt16(scl.Port);
 						break;
-					case "SerialPort":
+					case CommType.Serial:
 						// The port list is re-read because the found port may not have existed
 						// when the list was filled at start-up.
 						ddlSerialPort.Items.Clear();
 						ddlSerialPort.Items.AddRange(System.IO.Ports.SerialPort.GetPortNames());
 						rdoSerial.Checked = true;
-						ddlSerialPort.Text = scl.Port;
+						ddlSerialPort.Text = scl.ComPort;
 						break;
 				}
 				// Saves the chosen line at once, as if the save button were pressed.
@@ -695,7 +692,7 @@ namespace DrameLio
 			{
 				foreach (PelmeRiaDiscoveryController contr in fcf.controllersToAdd)
 				{
-					ControllerType type = HardwareRepository.GetControllerTypeFromModel(contr.Model, contr.Version);
+					ControllerType type = HardwareRepository.GetControllerTypeFromModel(contr.Model);
 
 					// Controllers with a single reader get a passage name prompt; cancelling
 					// leaves the name null.
@@ -726,7 +723,7 @@ namespace DrameLio
 							pass.Dispose();
 						}
 
-						Controller c = BlockerRepository.AddControllerAndReader(contr.Address, contr.Model, contr.Version, controllerName, CommLine.Id, RootPlace.Id, passName);
+						Controller c = BlockerRepository.AddControllerAndReader(contr.Address.ToString(), contr.Model, contr.VersionString, controllerName, CommLine.Id, RootPlace.Id, passName);
 					}
 					else
 					{
