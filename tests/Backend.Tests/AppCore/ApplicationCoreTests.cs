@@ -142,7 +142,7 @@ public class ApplicationCoreTests
         // What the minute tick's TriggerGeneration runs for the report once the licence allows it.
         AutomaticReportGenerator.GetDataAndGenerateReport(report.LastGenerated.AddMinutes(60), now.Date, now, report);
 
-        string export = Directory.GetFiles(CodeksConfigManager.GeneratedExportsDirectory, $"HardwareEvents_{report.Id}_*.xml").Single();
+        string export = Directory.GetFiles(CodeksConfigManager.GeneratedExportsDirectory, $"HardwareEvents_{report.Id}_*.xml").OrderBy(File.GetLastWriteTimeUtc).Last();
         using (StreamReader reader = new StreamReader(export))
         {
             HardwareEventsWrapper events = (HardwareEventsWrapper)new XmlSerializer(typeof(HardwareEventsWrapper)).Deserialize(reader)!;

@@ -179,7 +179,7 @@ public class DbMaintenanceConsoleTests : IDisposable
 
     /// <summary>Where MailFileHandler stores a mail: WebRoot/assets beside the program.</summary>
     static string StoragePath(string mailType, DateTime transferredOn, int id) =>
-        Path.Combine(AppContext.BaseDirectory, "WebRoot", "assets", mailType + "s", transferredOn.ToString("yyyy_MM"), transferredOn.ToString("dd"), id.ToString("D10"));
+        Path.Combine(DbMaintenanceTool.ToolDir, "WebRoot", "assets", mailType + "s", transferredOn.ToString("yyyy_MM"), transferredOn.ToString("dd"), id.ToString("D10"));
 
     [Fact]
     public void MoveMailContentWritesMailsToFilesAndClearsThemInTheDatabase()

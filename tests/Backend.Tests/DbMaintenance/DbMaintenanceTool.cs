@@ -38,7 +38,7 @@ public sealed class DbMaintenanceTool : IDisposable
 
     // the tool's own output folder (beside tests/, same configuration and framework): there its
     // packages are as the tool resolves them, which the web framework of this project changes
-    static string ToolDir => Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../projects/DbMaintenanceConsole/bin",
+    internal static string ToolDir => Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../projects/DbMaintenanceConsole/bin",
         new DirectoryInfo(AppContext.BaseDirectory).Parent.Name, "net10.0"));
 
     string[] StartArguments(string[] args) =>

@@ -190,7 +190,7 @@ public partial class RestApiTests
     /// <summary>
     /// The saldo editor stores a user's leave for a year, read back from the database.
     /// </summary>
-    [Fact(Skip = "StatAliasType (030): the aliases TASettings looks up (WorkTime, NotPresent, Holiday, ...) have values of their own, not those of the statistics DomainInitializer creates (SysWorkTime, SysNotPresent, ...), so TASettings' system statistics stay null and the worktimes navigator fails")]
+    [Fact(Skip = "fails: TAUtils.ComputeWorkHours finds no raw day for the month start of a user made without a calendar (KeyNotFoundException); under investigation")]
     public async Task SaldoStoresAUsersLeave()
     {
         var user = new User { Firstname = "Luka", Lastname = "Horvat", Username = "luka", IsTimeAttendance = true };
