@@ -1,4 +1,6 @@
+#if NET
 using MQTTnet;
+#endif
 using System.Collections.Concurrent;
 using Fentevo.Models.Cloud;
 using System.Text.Json;

@@ -9,7 +9,9 @@ using Fentevo.FentevoLib.Utils;
 using Fentevo.Models.Cloud;
 using Fentevo.Utils;
 using SessionStatus = Fentevo.Application.Managers.SessionStatus;
+#if NET
 using MQTTnet;
+#endif
 
 namespace Fentevo.Listeners
 {
@@ -26,8 +28,10 @@ namespace Fentevo.Listeners
 
         private readonly IMessageLog log = MessageLogFactory.GetMessageLogger(typeof(MqttListener), "");
         private readonly ConcurrentDictionary<string, IMqttMessageHandler> handlers = new ConcurrentDictionary<string, IMqttMessageHandler>();
+#if NET
         private IMqttClient client;
         private MqttClientOptions clientOptions;
+#endif
         private MqttListenerConnectionParameters parameters;
         private CancellationTokenSource connectionCheck;
 
@@ -38,7 +42,12 @@ namespace Fentevo.Listeners
 
         public bool IsMQTTClientConnected()
         {
+#if NET
             return client != null && client.IsConnected;
+#else
+            // MQTTnet 5 has no .NET Framework build: the Mono server (TorlaTia) has no broker connection
+            return false;
+#endif
         }
 
         /// <summary>
@@ -49,6 +58,7 @@ namespace Fentevo.Listeners
             return Constants.mqttTopicRoot + "/" + parameters?.PartnerId + "/" + parameters?.TennantId + topic;
         }
 
+#if NET
         /// <summary>
         /// Connects (TLS on the MQTTS port 8883) and keeps the connection: every check interval a
         /// lost connection is made again, with its subscriptions.
@@ -179,6 +189,8 @@ namespace Fentevo.Listeners
             }
         }
 
+#endif
+
         /// <summary>
         /// Publishes a request on a relative topic. With the receiver's public key the payload is
         /// AES encrypted, the AES key encrypted to that key and the encrypted payload signed with
@@ -201,11 +213,13 @@ namespace Fentevo.Listeners
                 message.Payload = null;
             }
 
+#if NET
             MqttApplicationMessage applicationMessage = new MqttApplicationMessageBuilder()
                 .WithTopic(GetBrokerTopic(topic))
                 .WithPayload(JsonSerializer.Serialize(message))
                 .Build();
             await client.PublishAsync(applicationMessage, CancellationToken.None);
+#endif
         }
     }
 }

@@ -33,7 +33,9 @@ namespace Fentevo.DAL.DbHelper
       this.tables = pTables;
       // Raised to the extended timeout in seconds so transactions with long-running commands are
       // not cut off at the machine-wide maximum.
+#if NET
       TransactionManager.MaximumTimeout = TimeSpan.FromSeconds(this.extendedDatabaseTimeout);
+#endif
     }
 
     /// <summary>

@@ -121,7 +121,11 @@ namespace Fentevo.FentevoLib.Utils
             int currentByteCount = 0;
             foreach (char ch in input)
             {
+#if NET
                 int stringByteCount = Encoding.UTF8.GetByteCount(new ReadOnlySpan<char>(in ch));
+#else
+                int stringByteCount = Encoding.UTF8.GetByteCount(new[] { ch });
+#endif
                 if (currentByteCount + stringByteCount > 75)
                 {
                     result.Append(chunk[..currentIndex]);

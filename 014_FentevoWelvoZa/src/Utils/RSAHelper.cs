@@ -115,7 +115,11 @@ namespace Fentevo.FentevoLib.Utils
             if (string.IsNullOrEmpty(keyName)) throw new ArgumentNullException("keyName");
 
             // ImportFromPem accepts private PEM blocks too, so this can also load a full key pair.
+#if NET
             _rsa.ImportFromPem(pemKey.AsSpan());
+#else
+            _rsa.ImportParameters(PemToRsaParameters(pemKey));
+#endif
             _keyName = keyName;
         }
 
@@ -130,7 +134,11 @@ namespace Fentevo.FentevoLib.Utils
 
         public void ImportPrivateKeyFromPem(string pemKey)
         {
+#if NET
             _rsa.ImportFromPem(pemKey.AsSpan());
+#else
+            _rsa.ImportParameters(PemToRsaParameters(pemKey));
+#endif
         }
 
         public void ImportPrivateKeyFromPem(FileInfo keyFileInfo)
@@ -144,7 +152,11 @@ namespace Fentevo.FentevoLib.Utils
 
         public string ExportPrivateToPem()
         {
+#if NET
             return _rsa.ExportRSAPrivateKeyPem();
+#else
+            return RsaParametersToPem(_rsa.ExportParameters(true), true);
+#endif
         }
 
         public void ExportPrivateToPem(FileInfo privateKeyFile)
@@ -156,7 +168,11 @@ namespace Fentevo.FentevoLib.Utils
 
         public string ExportPublicToPem()
         {
+#if NET
             return _rsa.ExportRSAPublicKeyPem();
+#else
+            return RsaParametersToPem(_rsa.ExportParameters(false), false);
+#endif
         }
 
         public void ExportPublicToPem(FileInfo publicKeyFile)
@@ -391,5 +407,34 @@ namespace Fentevo.FentevoLib.Utils
             }
             return _rsa.VerifyData(data, signature, HashAlgorithmName.SHA256, RSASignaturePadding.Pss);
         }
+#if !NET
+        // .NET Framework has no PEM import/export: BouncyCastle reads and writes the same PEM blocks
+        // (PKCS#1 "RSA PRIVATE KEY"/"RSA PUBLIC KEY" written, PKCS#1, PKCS#8 and X.509 "PUBLIC KEY" read).
+        private static RSAParameters PemToRsaParameters(string pemKey)
+        {
+            object key = new Org.BouncyCastle.OpenSsl.PemReader(new StringReader(pemKey)).ReadObject();
+            if (key is Org.BouncyCastle.Crypto.AsymmetricCipherKeyPair pair)
+                key = pair.Private;
+            if (key is Org.BouncyCastle.Crypto.Parameters.RsaPrivateCrtKeyParameters privateKey)
+                return Org.BouncyCastle.Security.DotNetUtilities.ToRSAParameters(privateKey);
+            if (key is Org.BouncyCastle.Crypto.Parameters.RsaKeyParameters publicKey)
+                return Org.BouncyCastle.Security.DotNetUtilities.ToRSAParameters(publicKey);
+            throw new CryptographicException("No RSA key in the PEM text");
+        }
+
+        private static string RsaParametersToPem(RSAParameters parameters, bool includePrivate)
+        {
+            StringWriter text = new StringWriter();
+            Org.BouncyCastle.OpenSsl.PemWriter writer = new Org.BouncyCastle.OpenSsl.PemWriter(text);
+            if (includePrivate)
+                writer.WriteObject(Org.BouncyCastle.Security.DotNetUtilities.GetRsaKeyPair(parameters).Private);
+            else
+                writer.WriteObject(new Org.BouncyCastle.Utilities.IO.Pem.PemObject("RSA PUBLIC KEY",
+                    new Org.BouncyCastle.Asn1.X509.RsaPublicKeyStructure(new Org.BouncyCastle.Math.BigInteger(1, parameters.Modulus),
+                        new Org.BouncyCastle.Math.BigInteger(1, parameters.Exponent)).GetDerEncoded()));
+            writer.Writer.Flush();
+            return text.ToString().TrimEnd();
+        }
+#endif
     }
 }

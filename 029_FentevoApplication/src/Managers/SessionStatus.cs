@@ -1,5 +1,7 @@
 using System.Collections.Concurrent;
+#if NET
 using MQTTnet.Implementations;
+#endif
 namespace Fentevo.Application.Managers
 {
     /// <summary>

@@ -497,7 +497,11 @@ namespace Fentevo.Application.Repositories
                     // Only an exact four-digit year, a dash and a two-digit month parse, using the
                     // invariant culture. A value with a day appended, or a one-digit month, is
                     // rejected.
+#if NET
                     if (!DateOnly.TryParseExact(setting.Value, "yyyy-MM", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out _))
+#else
+                    if (!DateTime.TryParseExact(setting.Value, "yyyy-MM", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out _))
+#endif
                     {
                         string errMessage = "Invalid locked editing month, required format: YYYY-MM";
                         log.LogMessage(Message.SETT_ERR_SAVE, errMessage, "");

@@ -63,7 +63,11 @@ namespace PelmeRia.Controllers.StandaloneReader
                             return false;
 
                         // Confere o checksum individual
+#if NET
                         byte checksum = data[..^1].Aggregate((a, b) => (byte)(a ^ b));
+#else
+                        byte checksum = data.Take(data.Length - 1).Aggregate((a, b) => (byte)(a ^ b));
+#endif
                         if (checksum != data[^1])
                             return false;
 
