@@ -156,9 +156,9 @@ public class LicensesListForm : Form
       MessageBox.Show("Codeks will not function with V9 Core license. Please upgrade or change the license to V10 in order to use Codeks.", TranslationManager.Translate("csm_info", "Info", this.language));
     using (LockManager.Locker.ReadLock())
     {
-      int countryIndex = SettingsRepository.GetValue<int>("country_index", 201);
-      this.txtCompany.Text = SettingsRepository.GetValue<string>("company_name", string.Empty);
-      this.txtContact.Text = SettingsRepository.GetValue<string>("e_mail", string.Empty);
+      int countryIndex = SettingsRepository.GetValue("country_index", 201);
+      this.txtCompany.Text = SettingsRepository.GetValue("company_name", string.Empty);
+      this.txtContact.Text = SettingsRepository.GetValue("e_mail", string.Empty);
       this.ddlCountry.SelectedIndex = countryIndex;
     }
     this.haveValidLicense = false;
@@ -205,10 +205,10 @@ public class LicensesListForm : Form
     using (LockManager.Locker.WriteLock())
     {
       if (this.txtCompany.Text.Trim() != string.Empty)
-        SettingsRepository.SetValue<string>("company_name", this.txtCompany.Text);
+        SettingsRepository.SetValue("company_name", this.txtCompany.Text);
       if (this.txtContact.Text.Trim() != string.Empty)
-        SettingsRepository.SetValue<string>("e_mail", this.txtContact.Text);
-      SettingsRepository.SetValue<int>("country_index", this.ddlCountry.SelectedIndex);
+        SettingsRepository.SetValue("e_mail", this.txtContact.Text);
+      SettingsRepository.SetValue("country_index", this.ddlCountry.SelectedIndex);
     }
   }
 

@@ -727,7 +727,7 @@ namespace CodeksServiceManager
 			if (IsTAKIT)
             {
 				// initial hardware if not exists
-				int cnt = ControllerMap.Count();
+				int cnt = ControllerMap.Count("", null);
 				// The hardware editor opens automatically only when no controllers are configured
 				// yet.
 				if (cnt == 0)
@@ -868,14 +868,14 @@ namespace CodeksServiceManager
 			// for new hardware.
 			if (CodeksConfigManager.haveLicense(6) || CodeksConfigManager.haveLicense(5))
 			{
-				int acCount = AccessesCollectionMap.Count();
+				int acCount = AccessesCollectionMap.Count("", null);
 				if (acCount == 0)
 				{
 					defaultGroup = Fentevo.Application.Repositories.AccessGroupsRepository.Add(Fentevo.FentevoLib.Translations.TranslationManager.Translate("blk_group_of_users", "Group of users",language), Fentevo.Domain.AccessCollectionType.Access, 0, 0);
 				}
 				else
 				{
-					var allList = Fentevo.Domain.AccessesCollection.GetAll();
+					var allList = AccessesCollectionMap.SelectAll(false);
 					defaultGroup = allList[0];
 				}
 				//create initial data structures from file
@@ -902,7 +902,7 @@ namespace CodeksServiceManager
 				{
 					import.ImportStatisticsFromXML(doc, false, true);
 				}
-				cnt = TimetableMap.Count();
+				cnt = TimetableMap.Count("", null);
 				if (cnt == 0)
 				{
 					// The timetable group is imported only into an empty table. defaultTimetableId
@@ -913,7 +913,7 @@ namespace CodeksServiceManager
 					import.ImportTADailySumSettingsFromXML(doc, false);
 					import.ImportTimetableTADailySumSettingsFromXML(doc, false);
 				}
-				cnt = CustomReportMap.Count();
+				cnt = CustomReportMap.Count("", null);
 				if (cnt == 0)
 				{
 					import.ImportCustomReports(doc, false);
@@ -956,7 +956,7 @@ namespace CodeksServiceManager
 			Fentevo.Import.ImportFunctions import = new Fentevo.Import.ImportFunctions();
 			// Holidays are imported only when the table is empty, so repeated first runs add
 			// nothing.
-			int cnt  = HolidayMap.Count();
+			int cnt  = HolidayMap.Count("", null);
 			if (cnt == 0)
 			{
 				import.ImportHolidaysFromXML(doc, false);
@@ -991,7 +991,7 @@ namespace CodeksServiceManager
 		private void importTimetables(Fentevo.Import.ImportFunctions import, XmlDocument doc)
 		{
            
-            int cnt = TimetableMap.Count();
+            int cnt = TimetableMap.Count("", null);
             if (cnt == 0)
             {
                 defaultTimetableId = import.ImportTimeTablesFromXML(doc, false);
@@ -1009,7 +1009,7 @@ namespace CodeksServiceManager
 		/// <param name="doc">XML document</param>
 		private void importCustomReports(Fentevo.Import.ImportFunctions import, XmlDocument doc)
         {
-			int cnt = CustomReportMap.Count();
+			int cnt = CustomReportMap.Count("", null);
 			if (cnt == 0)
 			{
 				import.ImportCustomReports(doc, false);

@@ -47,7 +47,7 @@ namespace CodeksServiceManager
 
             using (LockManager.Locker.WriteLock())
             {
-                List<Statistic> statistics = StatisticMap.SelectAll();
+                List<Statistic> statistics = StatisticMap.SelectAll(false);
 
                 // System categories, aliased ones and those hidden from menus are left out.
                 // Ordering by PrintPosition matches the printed order.

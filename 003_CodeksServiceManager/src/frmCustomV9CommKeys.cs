@@ -72,7 +72,7 @@ namespace CodeksServiceManager
             {
                 TraceRepository.CreateTrace(
                     administrator.Id,
-                    userId: 0,
+                    UserId: 0,
                     ServiceCallerTypes.Operator,
                     serviceId,
                     action,

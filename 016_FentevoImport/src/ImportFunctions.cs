@@ -311,7 +311,7 @@ namespace Fentevo.Import
                             {
                                 // The yearly balance holds leave values exactly as parsed from the
                                 // node, with no ×480.
-                                UserSaldo saldo = UserSaldoRepository.GetUserSaldoForMonth(id, V7YearLeave);
+                                UserSaldo saldo = UserSaldoRepository.GetUserSaldoForMonth(id, V7YearLeave, 0);
                                 saldo.Leave = V7Leave;
                                 saldo.OldLeave = V7OldLeave;
                                 saldo.CanNegativePlus = negativeHours;
@@ -2534,7 +2534,7 @@ namespace Fentevo.Import
                                 {
                                     // The yearly balance is for the year of ImportDateValue, even
                                     // when that date is the default.
-                                    UserSaldo saldo = UserSaldoRepository.GetUserSaldoForMonth(usr.Id, options.ImportDateValue.Year);
+                                    UserSaldo saldo = UserSaldoRepository.GetUserSaldoForMonth(usr.Id, options.ImportDateValue.Year, 0);
 
                                     int result;
                                     // Leave values from the file are multiplied by 480 minutes per
@@ -2892,7 +2892,7 @@ namespace Fentevo.Import
                                     // starts at ImportDateValue.
                                     if (usr.IsTimeAttendance)
                                     {
-                                        UserSaldo saldo = UserSaldoRepository.GetUserSaldoForMonth(usr.Id, dateFrom.Year);
+                                        UserSaldo saldo = UserSaldoRepository.GetUserSaldoForMonth(usr.Id, dateFrom.Year, 0);
 
                                         int result;
                                         int V7minpdayPTF = 480;

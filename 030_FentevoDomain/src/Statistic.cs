@@ -330,5 +330,8 @@ namespace Fentevo.Domain
         [XmlAttribute]
         [Property]
         public bool ShowWorkScheduleTime { get; set; }
+
+        /// <summary>A copy of the statistic (the service manager's statistic type change inserts it as a new one).</summary>
+        public Statistic Clone() => (Statistic)MemberwiseClone();
     }
 }

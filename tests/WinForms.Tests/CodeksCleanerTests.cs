@@ -7,6 +7,7 @@ using CodeksCleaner;
 using Fentevo.Application.Managers;
 using Fentevo.DAL;
 using Fentevo.Domain;
+using Fentevo.Domain.TA;
 using Fentevo.DomainMaps;
 using Xunit;
 

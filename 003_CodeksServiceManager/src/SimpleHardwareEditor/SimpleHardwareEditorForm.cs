@@ -140,7 +140,7 @@ namespace CodeksServiceManager.SimpleHardwareEditor {
                                     // Any status other than Running paints the node red, so a
                                     // controller that is still connecting shows the same as one
                                     // that is offline.
-                                    if (ctrl.DeviceStatus.Status == PelmeRia.FentevoDeviceStatus.Statuses.Running) {
+                                    if (ctrl.DeviceStatus.Status == PelmeRia.Manager.FentevoDeviceStatus.Statuses.OK) {
                                         tn.BackColor = Color.LightGreen;
                                     } else {
                                         tn.BackColor = Color.Red;

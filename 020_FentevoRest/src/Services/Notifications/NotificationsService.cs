@@ -46,7 +46,7 @@ namespace Fentevo.Rest.Services.Notifications
             using (LockManager.Locker.WriteLock())
             using (DBManager.dbHelper.GetConnection())
             {
-                NotificationsRepository.ConfirmNotification(notificationId, admId);
+                NotificationsRepository.ConfirmNotification(NotificationsRepository.Get(notificationId), admId);
                 SaveTraceMessage(ServiceIds.CONFIRM_NOTIFICATION, TraceAction.UPDATE, typeof(Notification), notificationId, "Confirm  notification");
             }
             return r;

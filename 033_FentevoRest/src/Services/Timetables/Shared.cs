@@ -345,6 +345,15 @@ namespace Fentevo.Rest.Services.Timetables
     [XmlElement]
     public int MaxDaySumCondition { get; set; }
 
+    /// <summary>
+    /// The older clients (020) name a lunch or reservation timetable by these flags when Type is None.
+    /// </summary>
+    [XmlElement]
+    public bool isLunchTimetable { get; set; }
+
+    [XmlElement]
+    public bool isReservationTimetable { get; set; }
+
     [XmlElement]
     public TimetableType Type { get; set; }
 

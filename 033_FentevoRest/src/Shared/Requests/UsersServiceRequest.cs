@@ -213,6 +213,18 @@ namespace Fentevo.Rest.Shared.Requests
 		public DateTime ForDate { get; set; }
 
 		/// <summary>
+		/// ForDate on the WCF layer's (020) JSON wire: "ForDate" as text ("s" form) for DataContractJsonSerializer.
+		/// </summary>
+		[DataMember(Name = "ForDate")]
+		[System.Text.Json.Serialization.JsonIgnore]
+		[System.Xml.Serialization.XmlIgnore]
+		public string ForDateJSON
+		{
+		    get => ForDate.ToString("s");
+		    set => ForDate = DateTime.Parse(value);
+		}
+
+		/// <summary>
 		/// No XmlIgnore, so the XML serializer still writes this under its property name.
 		/// </summary>
 		[DataMember]

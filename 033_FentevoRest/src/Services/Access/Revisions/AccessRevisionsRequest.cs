@@ -35,8 +35,20 @@ namespace Fentevo.Rest.Services.Access.Revisions
         /// <summary>
         /// Date the revision is filed under; when unset it is DateTime.MinValue.
         /// </summary>
-        [DataMember()]
+        [IgnoreDataMember]
         public DateTime RevisionDate { get; set; }
+
+        /// <summary>
+        /// RevisionDate on the WCF layer's (020) JSON wire: "RevisionDate" as text ("s" form) for DataContractJsonSerializer.
+        /// </summary>
+        [DataMember(Name = "RevisionDate")]
+        [System.Text.Json.Serialization.JsonIgnore]
+        [System.Xml.Serialization.XmlIgnore]
+        public string RevisionDateJSON
+        {
+            get => RevisionDate.ToString("s");
+            set => RevisionDate = DateTime.Parse(value);
+        }
 
         [DataMember()]
         public string RevisionMessage { get; set; }

@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
+using Fentevo.Application.Repositories;
 using System.Xml.Serialization;
 using Fentevo.Domain;
 using Fentevo.Domain.TA;
@@ -87,6 +90,24 @@ public class PermitUser
         FirstName = firstName;
         LastName = lastName;
         KeyCodes = new List<int>();
+    }
+
+    /// <summary>
+    /// Builds a user entry for the permit screen (020) and, for time-attendance users, gathers the
+    /// keypad codes they may use for a permit: the buttons of the permit intervals of the timetables
+    /// valid now, each once.
+    /// </summary>
+    public PermitUser(int userId, string firstName, string lastName, bool isTimeAttendance)
+        : this(userId, firstName, lastName)
+    {
+        if (isTimeAttendance)
+        {
+            foreach (Timetable timetable in TimetablesRepository.GetTimetablesForUser(userId, DateTime.Now))
+            {
+                KeyCodes.AddRange(timetable.Intervals.Where(i => i.Permit).Select(i => i.Button));
+            }
+            KeyCodes = KeyCodes.Distinct().ToList();
+        }
     }
 
     [XmlAttribute("userid")]

@@ -34,11 +34,35 @@ public class AddonPresenceAnnounceRequest
 
     /// <summary>
     /// DateFrom, DateTo and the date filters carry no DataMember, so DataContract serialization
-    /// skips them; only serializers that ignore that contract see them.
+    /// skips them; it exchanges their text forms (DateFromJSON, ...) under their names instead.
     /// </summary>
     public DateTime DateFrom { get; set; }
 
+    /// <summary>
+    /// DateFrom on the WCF layer's (020) JSON wire: "DateFrom" as text ("s" form) for DataContractJsonSerializer.
+    /// </summary>
+    [DataMember(Name = "DateFrom")]
+    [System.Text.Json.Serialization.JsonIgnore]
+    [System.Xml.Serialization.XmlIgnore]
+    public string DateFromJSON
+    {
+        get => DateFrom.ToString("s");
+        set => DateFrom = DateTime.Parse(value);
+    }
+
     public DateTime DateTo { get; set; }
+
+    /// <summary>
+    /// DateTo on the WCF layer's (020) JSON wire: "DateTo" as text ("s" form) for DataContractJsonSerializer.
+    /// </summary>
+    [DataMember(Name = "DateTo")]
+    [System.Text.Json.Serialization.JsonIgnore]
+    [System.Xml.Serialization.XmlIgnore]
+    public string DateToJSON
+    {
+        get => DateTo.ToString("s");
+        set => DateTo = DateTime.Parse(value);
+    }
 
     [DataMember]
     public int StatisticId { get; set; }
@@ -51,10 +75,10 @@ public class AddonPresenceAnnounceRequest
     public AnnounceStatus Action { get; set; }
 
     /// <summary>
-    /// ActionJSON carries no DataMember, so it is only exchanged by System.Text.Json, not
-    /// DataContract serialization.
+    /// ActionJSON is "Action" for both System.Text.Json and DataContract serialization.
     /// </summary>
     [JsonPropertyName("Action")]
+    [DataMember(Name = "Action")]
     public string ActionJSON
     {
         get => Action.ToString();
@@ -72,9 +96,45 @@ public class AddonPresenceAnnounceRequest
 
     public DateTime? FilterDateRequested { get; set; }
 
+    /// <summary>
+    /// FilterDateRequested on the WCF layer's (020) JSON wire: "FilterDateRequested" as text ("s" form) for DataContractJsonSerializer.
+    /// </summary>
+    [DataMember(Name = "FilterDateRequested")]
+    [System.Text.Json.Serialization.JsonIgnore]
+    [System.Xml.Serialization.XmlIgnore]
+    public string FilterDateRequestedJSON
+    {
+        get => FilterDateRequested?.ToString("s");
+        set => FilterDateRequested = value == null ? (DateTime?)null : DateTime.Parse(value);
+    }
+
     public DateTime? FilterDateFrom { get; set; }
 
+    /// <summary>
+    /// FilterDateFrom on the WCF layer's (020) JSON wire: "FilterDateFrom" as text ("s" form) for DataContractJsonSerializer.
+    /// </summary>
+    [DataMember(Name = "FilterDateFrom")]
+    [System.Text.Json.Serialization.JsonIgnore]
+    [System.Xml.Serialization.XmlIgnore]
+    public string FilterDateFromJSON
+    {
+        get => FilterDateFrom?.ToString("s");
+        set => FilterDateFrom = value == null ? (DateTime?)null : DateTime.Parse(value);
+    }
+
     public DateTime? FilterDateTo { get; set; }
+
+    /// <summary>
+    /// FilterDateTo on the WCF layer's (020) JSON wire: "FilterDateTo" as text ("s" form) for DataContractJsonSerializer.
+    /// </summary>
+    [DataMember(Name = "FilterDateTo")]
+    [System.Text.Json.Serialization.JsonIgnore]
+    [System.Xml.Serialization.XmlIgnore]
+    public string FilterDateToJSON
+    {
+        get => FilterDateTo?.ToString("s");
+        set => FilterDateTo = value == null ? (DateTime?)null : DateTime.Parse(value);
+    }
 
     [DataMember]
     public string FilterType { get; set; }
@@ -93,6 +153,7 @@ public class AddonPresenceAnnounceRequest
     /// name.
     /// </summary>
     [JsonPropertyName("FilterAction")]
+    [DataMember(Name = "FilterAction")]
     public List<string> FilterActionJSON
     {
         get => FilterActions.Select(a => a.ToString()).ToList();

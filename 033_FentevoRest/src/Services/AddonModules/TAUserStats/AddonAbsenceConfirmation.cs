@@ -18,6 +18,7 @@ public class AddonAbsenceConfirmation
     public FentevoLib.Definitions.AbsenceConfirmationAction Action { get; set; }
 
     [JsonPropertyName("Action")]
+    [DataMember(Name = "Action")]
     [XmlIgnore]
     public string ActionJSON
     {

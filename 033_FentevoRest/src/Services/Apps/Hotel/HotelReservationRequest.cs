@@ -25,8 +25,32 @@ namespace Fentevo.Rest.Services.Apps.Hotel
     /// </summary>
     [XmlAttribute]
     public DateTime TimeIn { get; set; }
+
+    /// <summary>
+    /// TimeIn on the WCF layer's (020) JSON wire: "TimeIn" as text ("s" form) for DataContractJsonSerializer.
+    /// </summary>
+    [DataMember(Name = "TimeIn")]
+    [System.Text.Json.Serialization.JsonIgnore]
+    [System.Xml.Serialization.XmlIgnore]
+    public string TimeInJSON
+    {
+        get => TimeIn.ToString("s");
+        set => TimeIn = DateTime.Parse(value);
+    }
     [XmlAttribute]
     public DateTime TimeOut { get; set; }
+
+    /// <summary>
+    /// TimeOut on the WCF layer's (020) JSON wire: "TimeOut" as text ("s" form) for DataContractJsonSerializer.
+    /// </summary>
+    [DataMember(Name = "TimeOut")]
+    [System.Text.Json.Serialization.JsonIgnore]
+    [System.Xml.Serialization.XmlIgnore]
+    public string TimeOutJSON
+    {
+        get => TimeOut.ToString("s");
+        set => TimeOut = DateTime.Parse(value);
+    }
     [XmlAttribute]
     public ReservationGuestType GuestType { get; set; }
     [XmlAttribute]

@@ -25,8 +25,32 @@ public class TAEventsEditorRequest
   [XmlElement("datefrom")]
   public DateTime DateFrom { get; set; }
 
+  /// <summary>
+  /// DateFrom on the WCF layer's (020) JSON wire: "DateFrom" as text ("s" form) for DataContractJsonSerializer.
+  /// </summary>
+  [DataMember(Name = "DateFrom")]
+  [System.Text.Json.Serialization.JsonIgnore]
+  [System.Xml.Serialization.XmlIgnore]
+  public string DateFromJSON
+  {
+      get => DateFrom.ToString("s");
+      set => DateFrom = DateTime.Parse(value);
+  }
+
   [XmlElement("dateto")]
   public DateTime DateTo { get; set; }
+
+  /// <summary>
+  /// DateTo on the WCF layer's (020) JSON wire: "DateTo" as text ("s" form) for DataContractJsonSerializer.
+  /// </summary>
+  [DataMember(Name = "DateTo")]
+  [System.Text.Json.Serialization.JsonIgnore]
+  [System.Xml.Serialization.XmlIgnore]
+  public string DateToJSON
+  {
+      get => DateTo.ToString("s");
+      set => DateTo = DateTime.Parse(value);
+  }
 
   /// <summary>
   /// Serialized as repeated WorktimeId elements; null or empty sends none.

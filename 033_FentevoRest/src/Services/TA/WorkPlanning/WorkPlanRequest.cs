@@ -39,6 +39,30 @@ namespace Fentevo.Rest.Services.TA.WorkPlanning
         /// writes them; after deserialisation both are DateTime.MinValue.
         /// </summary>
         public DateTime StartDate { get; set; }
+
+        /// <summary>
+        /// StartDate on the WCF layer's (020) JSON wire: "StartDate" as text ("s" form) for DataContractJsonSerializer.
+        /// </summary>
+        [DataMember(Name = "StartDate")]
+        [System.Text.Json.Serialization.JsonIgnore]
+        [System.Xml.Serialization.XmlIgnore]
+        public string StartDateJSON
+        {
+            get => StartDate.ToString("s");
+            set => StartDate = DateTime.Parse(value);
+        }
         public DateTime EndDate { get; set; }
+
+        /// <summary>
+        /// EndDate on the WCF layer's (020) JSON wire: "EndDate" as text ("s" form) for DataContractJsonSerializer.
+        /// </summary>
+        [DataMember(Name = "EndDate")]
+        [System.Text.Json.Serialization.JsonIgnore]
+        [System.Xml.Serialization.XmlIgnore]
+        public string EndDateJSON
+        {
+            get => EndDate.ToString("s");
+            set => EndDate = DateTime.Parse(value);
+        }
     }
 }
