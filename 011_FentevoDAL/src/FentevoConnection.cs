@@ -33,7 +33,10 @@ namespace Fentevo.DAL
     }
     public void Dispose()
     {
-      this.Connection.Dispose();
+      // A transaction's connection is closed by the transaction (as FentevoCommand leaves it open), not by a using
+      // of GetConnection() inside the transaction.
+      if (this.Transaction == null)
+        this.Connection.Dispose();
     }
   }
 }

@@ -40,7 +40,12 @@ namespace Fentevo.DAL
 
       // RequiresNew always starts an independent transaction, and async flow lets
       // Transaction.Current follow awaits so GetTransaction still finds this instance.
+#if NET
       this.TransactionScope = new TransactionScope(TransactionScopeOption.RequiresNew, transactionOptions, TransactionScopeAsyncFlowOption.Enabled);
+#else
+      // Mono (the net48 build's runtime) does not implement async flow: the transaction stays with the calling thread
+      this.TransactionScope = new TransactionScope(TransactionScopeOption.RequiresNew, transactionOptions);
+#endif
       this.LocalIdentifier = Transaction.Current!.TransactionInformation.LocalIdentifier;
       // A duplicate identifier would make two instances share one registry key, so the scope just
       // opened is disposed before throwing.
@@ -100,7 +105,7 @@ namespace Fentevo.DAL
     {
       // The shared connection is closed before the scope ends, and the registry entry is removed
       // last.
-      this.Connection.Dispose();
+      this.Connection.Connection.Dispose();
       this.TransactionScope.Dispose();
       Transactions.TryRemove(this.LocalIdentifier, out _);
     }

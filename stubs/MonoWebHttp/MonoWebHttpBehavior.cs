@@ -5,6 +5,8 @@
 //  - wrapped JSON requests ({"name": value, ...}) are read parameter by parameter (Mono's reader fails on them);
 //  - a fault leaves as an <error> reply with the HTTP status the error handler set (Mono cannot write a SOAP fault
 //    on a web endpoint and sends an empty 200);
+//  - the request's URI template match is there for every operation and carries the operation's name
+//    (UriTemplateMatch.Data), as with the .NET Framework's operation selector;
 //  - task-returning operations (Task, Task<T>) finish before the reply and reply with the task's result (Mono calls
 //    them as plain methods and tries to serialize the Task itself).
 // Everything else (streams, DataContract XML and JSON bodies and replies, URI templates) stays with Mono's own webHttp.
@@ -84,7 +86,7 @@ namespace Fentevo.Stubs.MonoWebHttp
         protected override IDispatchMessageFormatter GetRequestDispatchFormatter(OperationDescription operationDescription, ServiceEndpoint endpoint)
         {
             IDispatchMessageFormatter inner = base.GetRequestDispatchFormatter(operationDescription, endpoint);
-            return new RequestFormatter(operationDescription, inner, WrapBareRequests);
+            return new RequestFormatter(operationDescription, endpoint, inner, WrapBareRequests);
         }
 
         protected override IDispatchMessageFormatter GetReplyDispatchFormatter(OperationDescription operationDescription, ServiceEndpoint endpoint)
@@ -263,10 +265,13 @@ namespace Fentevo.Stubs.MonoWebHttp
         private readonly bool wrapped;
         private readonly HashSet<string> templateVariables;
         private readonly List<MessagePartDescription> parts;
+        private readonly ServiceEndpoint endpoint;
+        private readonly UriTemplate uriTemplate;
 
-        public RequestFormatter(OperationDescription operation, IDispatchMessageFormatter inner, bool wrapBareRequests)
+        public RequestFormatter(OperationDescription operation, ServiceEndpoint endpoint, IDispatchMessageFormatter inner, bool wrapBareRequests)
         {
             this.operation = operation;
+            this.endpoint = endpoint;
             this.inner = inner;
             xmlSerializer = MonoWebHttpBehavior.IsXmlSerializer(operation);
             parts = operation.Messages[0].Body.Parts.OrderBy(p => p.Index).ToList();
@@ -275,12 +280,28 @@ namespace Fentevo.Stubs.MonoWebHttp
             WebGetAttribute get = operation.Behaviors.Find<WebGetAttribute>();
             WebMessageBodyStyle style = invoke?.BodyStyle ?? get?.BodyStyle ?? WebMessageBodyStyle.Bare;
             string template = invoke?.UriTemplate ?? get?.UriTemplate ?? operation.Name;
-            UriTemplate uriTemplate = new UriTemplate(template);
+            uriTemplate = new UriTemplate(template);
             templateVariables = new HashSet<string>(uriTemplate.PathSegmentVariableNames.Concat(uriTemplate.QueryValueVariableNames), StringComparer.OrdinalIgnoreCase);
 
             int bodyParts = parts.Count(p => !templateVariables.Contains(p.Name));
             wrapped = style == WebMessageBodyStyle.Wrapped || style == WebMessageBodyStyle.WrappedRequest
                 || (wrapBareRequests && style == WebMessageBodyStyle.Bare && bodyParts > 0 && !IsStream(parts));
+        }
+
+        /// <summary>
+        /// The request's URI template match, as the .NET Framework's operation selector leaves it for the operation:
+        /// Mono's formatter makes it only when it reads the request itself, and with no operation name in Data
+        /// (020's ServiceBase reads both).
+        /// </summary>
+        private void Select(Message message)
+        {
+            IncomingWebRequestContext request = WebOperationContext.Current?.IncomingRequest;
+            if (request == null)
+                return;
+            if (request.UriTemplateMatch == null && message.Headers.To != null)
+                request.UriTemplateMatch = uriTemplate.Match(endpoint.Address.Uri, message.Headers.To);
+            if (request.UriTemplateMatch != null && request.UriTemplateMatch.Data == null)
+                request.UriTemplateMatch.Data = operation.Name;
         }
 
         private static bool IsStream(List<MessagePartDescription> parts)
@@ -295,8 +316,10 @@ namespace Fentevo.Stubs.MonoWebHttp
             if (!mine)
             {
                 inner.DeserializeRequest(message, parameters);
+                Select(message);
                 return;
             }
+            Select(message);
 
             UriTemplateMatch match = WebOperationContext.Current?.IncomingRequest.UriTemplateMatch;
             QueryStringConverter converter = new QueryStringConverter();

@@ -323,7 +323,9 @@ namespace Fentevo.Application.Repositories
         {
             // On .NET the windows code pages are only available after CodePagesEncodingProvider is
             // registered. The registration must come before the lookup below.
+#if NET
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+#endif
             TAExportsCharSet = JUtils.GetEncoding("windows-1250");
         }
 
@@ -433,7 +435,9 @@ namespace Fentevo.Application.Repositories
 
             // The code-pages provider is registered here as well, so the windows-125x names
             // resolve even when Load runs before any instance has been constructed.
+#if NET
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+#endif
             TAExportsCharSet = JUtils.GetEncoding(GetValue("taExportsCharSet", "windows-1250"));            
         }
 
@@ -1213,7 +1217,9 @@ namespace Fentevo.Application.Repositories
             }
 
             // Export Charset
+#if NET
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+#endif
             setting = GetSetting("taExportsCharSet", "windows-1250");
             param = new SettingParam(SettingParamTypes.SelectBox, setting.Key, "ta_exports_codepage", setting.Value, "");
             param.SelectItems = new List<SettingParamSelectValue>();
