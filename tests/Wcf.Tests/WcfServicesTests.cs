@@ -78,13 +78,14 @@ namespace Wcf.Tests
             XElement updated = PostXml(client, "/access/users/update", UserRequest(new XElement("user",
                 new XAttribute("id", id), new XAttribute("name", "Ana"), new XAttribute("lastname", "Kovač"), new XAttribute("cardtype", "Card"))));
             Assert.Equal("0", (string)updated.Element("status"));
-            XElement read = PostXml(client, "/access/users/get", new XElement("UsersServiceRequest", new XAttribute("id", id)));
+            XElement read = PostXml(client, "/access/users/get", new XElement("UsersServiceRequest", new XElement("user", new XAttribute("id", id))));
             Assert.Equal("Kovač", (string)read.Elements("item").Single().Attribute("lastname"));
 
             XElement deleted = PostXml(client, "/access/users/delete", new XElement("UsersServiceRequest", new XAttribute("id", id)));
             Assert.Equal("0", (string)deleted.Element("status"));
-            read = PostXml(client, "/access/users/get", new XElement("UsersServiceRequest", new XAttribute("id", id)));
-            Assert.Empty(read.Elements("item"));
+            // a deleted user stays, marked deleted
+            read = PostXml(client, "/access/users/get", new XElement("UsersServiceRequest", new XElement("user", new XAttribute("id", id))));
+            Assert.Equal("true", (string)read.Elements("item").Single().Attribute("deleted"));
         }
 
         [Fact]
@@ -105,7 +106,7 @@ namespace Wcf.Tests
             HttpClient admin = host.AdminClient();
             XElement added = PostXml(admin, "/access/users/add", UserRequest(new XElement("user",
                 new XAttribute("name", "Eva"), new XAttribute("lastname", "Horvat"), new XAttribute("cardtype", "Card"),
-                new XAttribute("username", "eva"), new XAttribute("password", "first"))));
+                new XAttribute("username", "eva"), new XAttribute("password", "first"), new XAttribute("isloginallowed", "true"), new XAttribute("email", ""))));
             Assert.Equal("0", (string)added.Element("status"));
             int id = (int)added.Element("id");
 
@@ -141,7 +142,7 @@ namespace Wcf.Tests
             int id = (int)added.Element("id");
 
             string saved = Post(client, "/Access/Users/SaveUserDetails",
-                "{\"UserId\":" + id + ",\"UserDetails\":{\"UserId\":" + id + ",\"Address\":\"Glavna 1\"}}", "application/json").Content.ReadAsStringAsync().Result;
+                "{\"UserId\":" + id + ",\"UserDetails\":{\"UserId\":" + id + ",\"PermanentResidence\":\"Glavna 1\"}}", "application/json").Content.ReadAsStringAsync().Result;
             Assert.Contains("\"Status\":0", saved);
             string details = Post(client, "/Access/Users/GetUserDetails", "{\"UserId\":" + id + "}", "application/json").Content.ReadAsStringAsync().Result;
             Assert.Contains("Glavna 1", details);
