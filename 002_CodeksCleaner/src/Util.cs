@@ -82,12 +82,14 @@ namespace CodeksCleaner
             Properties.Settings.Default.Reload();
             var settingsKey = Properties.Settings.Default.SettingsKey;
             var section = config.GetSection("appSettings") as AppSettingsSection;
-            xmlSettings.LoadXml(section.SectionInformation.GetRawXml());
+            // the saved file: Mono keeps the section's raw XML as it was read
+            xmlSettings.Load(config.FilePath);
         }
 
         public static void SaveConfig()
         {
-            config.Save();
+            // Full: Mono writes an empty configuration when nothing changed since the last save
+            config.Save(ConfigurationSaveMode.Full);
         }
 
         private static void InitCleanerConfig(string filename)

@@ -118,7 +118,9 @@ namespace WinForms.Tests
 
         private static void Protect(int eventId, DateTime startDay)
         {
-            int correction = TaCorrectionMap.Insert(new TaCorrection { StartDay = startDay });
+            // a correction is an employee's (the user id is a foreign key)
+            int user = UserMap.Insert(new User { Firstname = "Ana", Lastname = "Novak" });
+            int correction = TaCorrectionMap.Insert(new TaCorrection { StartDay = startDay, UserId = user });
             TaCorrectionDetailMap.Insert(new TaCorrectionDetail { TaCorrectionId = correction, OldHardwareEventId = eventId });
         }
 
