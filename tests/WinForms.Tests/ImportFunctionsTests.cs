@@ -3,10 +3,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml;
+using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Domain;
 using Fentevo.DomainMapper;
 using Fentevo.DomainMaps;
+using Fentevo.FentevoLib.Definitions;
+using Fentevo.FentevoLib.Utils;
 using Fentevo.Import;
 using Xunit;
 
@@ -57,6 +60,11 @@ namespace WinForms.Tests
         public void InitialDataFilesImportHolidaysAStatisticAndTheDefaultTimetableWithItsInterval()
         {
             TestDatabase.Open();
+            // the first run imports behind the licence check, here with the T&A core product licence (the TA intervals' types)
+            CodeksConfigManager.allLicenses = new List<LicenseData>
+            {
+                new LicenseData { aNum = FentevoApplicationNumber.CodeksTA, appType = FentevoLicenseType.Core, appName = "Codeks T&A", validTo = 1 },
+            };
             var import = new ImportFunctions();
 
             import.ImportHolidaysFromXML(Load("CodeksInitialData_en.xml"), false);
