@@ -105,6 +105,23 @@ namespace Fentevo.Application.Services
                 case IntervalTypes.Union:
                 case IntervalTypes.Send:
                 case IntervalTypes.CallAlarm:
+                // this version's types: the access interval (Timetable) as the standard one, and the time-attendance
+                // button types as TimeAndAttendance
+                case IntervalTypes.Access:
+                case IntervalTypes.GeneralPurpose:
+                case IntervalTypes.Entry:
+                case IntervalTypes.Exit:
+                case IntervalTypes.EntryExit:
+                case IntervalTypes.Info:
+                case IntervalTypes.Cancel:
+                case IntervalTypes.Lunch:
+                case IntervalTypes.Business:
+                case IntervalTypes.Permit:
+                case IntervalTypes.Standby:
+                case IntervalTypes.TimetableSelection:
+                case IntervalTypes.SelectableTimeCut:
+                case IntervalTypes.Notification:
+                case IntervalTypes.OvertimeAnnounce:
                     return true;
                 case IntervalTypes.ButtonPassively:
                 case IntervalTypes.RFTerminalPassively:
@@ -122,6 +139,19 @@ namespace Fentevo.Application.Services
                 case IntervalTypes.InputCheck:
                 case IntervalTypes.ButtonUnBlock:
                 case IntervalTypes.ButtonBlock:
+                // this version's system and automatic types, which no terminal offers
+                case IntervalTypes.SysPrivate:
+                case IntervalTypes.TimeCut:
+                case IntervalTypes.Automatic:
+                case IntervalTypes.AutomaticInsert:
+                case IntervalTypes.SysOvertime:
+                case IntervalTypes.SysError:
+                case IntervalTypes.WorkObligation:
+                case IntervalTypes.SysEntryExit:
+                case IntervalTypes.Undefined:
+                case IntervalTypes.SysLunchUndefined:
+                case IntervalTypes.AutomaticTimeCut:
+                case IntervalTypes.SmartHouse:
                     return false;
                 default:
                     throw new ArgumentOutOfRangeException("type", type, "Interval type is not supported!");
