@@ -190,7 +190,7 @@ public partial class RestApiTests
     /// <summary>
     /// The saldo editor stores a user's leave for a year, read back from the database.
     /// </summary>
-    [Fact(Skip = "fails: TAUtils.ComputeWorkHours finds no raw day for the month start of a user made without a calendar (KeyNotFoundException); under investigation")]
+    [Fact]
     public async Task SaldoStoresAUsersLeave()
     {
         var user = new User { Firstname = "Luka", Lastname = "Horvat", Username = "luka", IsTimeAttendance = true };
