@@ -15,17 +15,23 @@ namespace Fentevo.Domain
     public class ConditionAction : FentevoObject
     {
         /// <summary>
+        /// F.k. to homan readable Condition
+        /// </summary>
+        [Property]
+        public int ConditionId { get; set; }
+
+        /// <summary>
         /// IF true, condition is not negated. True if event matches condition. False, if condition is for event last scan of this card with this keyword.
         /// </summary>
         [Property]
         public Boolean ConditionResult { get; set; } = true;
 
         /// <summary>
-        /// F.k. to homan readable Condition
+        /// Defaults to -1, unlike the other ints, so a new action starts with no event id of 0.
         /// </summary>
         [Property]
-        public int ConditionId { get; set; }
-        
+        public int NewEventId { get; set; } = -1;
+
         /// <summary>
         ///  <br/> - Fentevo.Domain.AccessFunction. zero means no access by default, non-zero means access alowed by default
         /// </summary>
@@ -39,12 +45,6 @@ namespace Fentevo.Domain
         /// </summary>
         [Property]
         public int MacroId { get; set; }
-
-        /// <summary>
-        /// Defaults to -1, unlike the other ints, so a new action starts with no event id of 0.
-        /// </summary>
-        [Property]
-        public int NewEventId { get; set; } = -1;
 
         /// <summary>
         /// relation to humanly readable table Places<br/> . Camelot will wipe back from HardwareEvent Place to this place if condition evaluates and action is triggered. If set to -1 by admin, new place will not be set.

@@ -58,10 +58,6 @@ namespace Fentevo.Domain
         [DataMember]
         public float Value { get; set; }
 
-        [DataMember]
-        [Property(Default = "0", Index = "IX_SensorData_VariableId", ForeignKey = typeof(Shared.SmartVariable))]
-        public int VariableId { get; set; }
-
         /// <summary>
         /// When set, the reading covers the span from Timestamp up to IntervalEnd; otherwise
         /// IntervalEnd stays at MinValue.
@@ -73,5 +69,9 @@ namespace Fentevo.Domain
         [Property]
         [DataMember]
         public DateTime IntervalEnd { get; set; } = DateTime.MinValue;
+
+        [DataMember]
+        [Property(Default = "0", Index = "IX_SensorData_VariableId", ForeignKey = typeof(Shared.SmartVariable))]
+        public int VariableId { get; set; }
     }
 }

@@ -71,21 +71,6 @@ namespace Fentevo.Domain
         [XmlAttribute("woho"), Property()]
         public int WorkHoliday { get; set; }
 
-        /// <summary>
-        /// Fallback when AverageWorkObligation is not positive; LeaveDayHours then yields 480, and
-        /// a stored value of 450 would yield 450.
-        /// </summary>
-        public const int DefaultAverageWorkObligation = 480;
-
-        [XmlAttribute("averageworkobligation"), Property(Default = "0")]
-        public int AverageWorkObligation { get; set; }
-
-        [XmlIgnoreIgnore]
-        public int LeaveDayHours => AverageWorkObligation > 0 ? AverageWorkObligation : DefaultAverageWorkObligation;
-
-        [XmlAttribute("countleavebyhours"), Property(Default = "0")]
-        public bool CoutLeaveByHours { get; set; }
-
         #endregion
 
         [XmlAttribute("calendarid"), Property()]
@@ -108,6 +93,21 @@ namespace Fentevo.Domain
 
         [XmlAttribute("wo0ignorehd"), Property(Default = "0")]
         public bool Wo0IgnoreHd { get; set; }
+
+        /// <summary>
+        /// Fallback when AverageWorkObligation is not positive; LeaveDayHours then yields 480, and
+        /// a stored value of 450 would yield 450.
+        /// </summary>
+        public const int DefaultAverageWorkObligation = 480;
+
+        [XmlAttribute("averageworkobligation"), Property(Default = "0")]
+        public int AverageWorkObligation { get; set; }
+
+        [XmlIgnoreIgnore]
+        public int LeaveDayHours => AverageWorkObligation > 0 ? AverageWorkObligation : DefaultAverageWorkObligation;
+
+        [XmlAttribute("countleavebyhours"), Property(Default = "0")]
+        public bool CoutLeaveByHours { get; set; }
 
         #region Lunch count mode
 

@@ -58,10 +58,10 @@ namespace Fentevo.Domain.Shared
         public int SmartDeviceControlId { get; set; }
 
         [Property()]
-        public int GateNumber { get; set; }
+        public GateTypes ConnectionType { get; set; } = GateTypes.Input;
 
         [Property()]
-        public GateTypes ConnectionType { get; set; } = GateTypes.Input;
+        public int GateNumber { get; set; }
 
         [Property(ForeignKey = typeof(Domain.Place))]
         public int PlaceId { get; set; }

@@ -1,6 +1,10 @@
+using Fentevo.Application.Repositories;
 using Fentevo.Domain;
+using Fentevo.Domain.Shared;
+using Fentevo.Domain.Shared.Fifo;
 using Fentevo.DomainMapper;
 using Fentevo.DomainMaps;
+using Fentevo.FentevoLib.Definitions;
 using MySqlConnector;
 using Xunit;
 
@@ -48,6 +52,47 @@ public class DatabaseTests
         {
             Execute(server, "DROP DATABASE " + name);
         }
+    }
+
+    /// <summary>
+    /// The insert and update parameters and the read order of a map follow the entity's property order,
+    /// from which Mapper builds the table's SQL: a timetable, a condition action, a sensor reading, a
+    /// smart-control gate and a FIFO slot are stored and read back, each value from its own column.
+    /// </summary>
+    [Fact]
+    public void EntitiesAreStoredAndReadBackColumnByColumn()
+    {
+        string folder = Directory.CreateTempSubdirectory("backend-data-").FullName;
+        Environment.CurrentDirectory = AppContext.BaseDirectory;
+        new DomainInitializer(WriteConfig(folder, "NHibernate.Dialect.SQLiteDialect", "Data Source=" + Path.Combine(folder, "Codeks.db")), null, "en", false, null);
+
+        int timetableId = TimetablesRepository.Save(new Timetable(Timetable.TimetableType.TA) { Name = "Flexi", CalendarId = 3, NoWOStatId = 4, AverageWorkObligation = 450, CoutLeaveByHours = true });
+        Timetable timetable = TimetableMap.Select(timetableId);
+        Assert.Equal((3, 4, 450, true), (timetable.CalendarId, timetable.NoWOStatId, timetable.AverageWorkObligation, timetable.CoutLeaveByHours));
+
+        var action = new ConditionAction { ConditionId = 5, ConditionResult = false, NewEventId = 6, AccessFunction = 7, MacroId = 8 };
+        ConditionsRepository.Create(action);
+        ConditionAction readAction = ConditionActionMap.Select(action.Id);
+        Assert.Equal((5, false, 6, 7, 8), (readAction.ConditionId, readAction.ConditionResult, readAction.NewEventId, readAction.AccessFunction, readAction.MacroId));
+
+        // the rows the reading, the gate and the slot refer to
+        var place = new Place { Name = "Store" };
+        PlacesRepository.UpdatePlace(place);
+        int variable = FentevoObjectCollection<SmartVariable>.Save(new SmartVariable { Name = "Temperature" });
+        int control = FentevoObjectCollection<SmartDeviceControl>.Save(new SmartDeviceControl { Name = "Heating", PlaceId = place.Id });
+        int user = UsersRepository.Add(new User { Firstname = "Ana", Lastname = "Novak" });
+
+        var reading = new SensorData { ConnectedPlaceId = place.Id, Timestamp = new DateTime(2026, 3, 2, 8, 0, 0), Value = 21.5f, IsInterval = true, IntervalEnd = new DateTime(2026, 3, 2, 9, 0, 0), VariableId = variable };
+        SensorData readReading = SensorDataMap.Select(SensorDataMap.Insert(reading));
+        Assert.Equal((true, reading.IntervalEnd, variable), (readReading.IsInterval, readReading.IntervalEnd, readReading.VariableId));
+
+        var gate = new SmartControlIoPlace { SmartDeviceControlId = control, PlaceId = place.Id, ConnectionType = SmartControlIoPlace.GateTypes.Output, GateNumber = 3 };
+        SmartControlIoPlace readGate = SmartControlIoPlaceMap.Select(SmartControlIoPlaceRepository.Add(gate));
+        Assert.Equal((SmartControlIoPlace.GateTypes.Output, 3), (readGate.ConnectionType, readGate.GateNumber));
+
+        var slot = new SlotData { PlaceId = place.Id, Status = FifoSlotStatuses.Issued, LastUserId = user, LastChange = new DateTime(2026, 3, 2, 10, 0, 0) };
+        SlotData readSlot = SlotDataMap.Select(FentevoObjectCollection<SlotData>.Save(slot));
+        Assert.Equal((FifoSlotStatuses.Issued, (int?)user, slot.LastChange), (readSlot.Status, readSlot.LastUserId, readSlot.LastChange));
     }
 
     private static void InitializeAndWriteAndReadBack(string config)

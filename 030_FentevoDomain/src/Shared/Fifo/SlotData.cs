@@ -18,6 +18,12 @@ namespace Fentevo.Domain.Shared.Fifo
         public int PlaceId { get; set; }
 
         /// <summary>
+        ///     Slot status.
+        /// </summary>
+        [Property]
+        public FifoSlotStatuses Status { get; set; } = FifoSlotStatuses.Empty;
+
+        /// <summary>
         ///     User identifier.
         /// </summary>
         [Property(ForeignKey = typeof(User))]
@@ -28,11 +34,5 @@ namespace Fentevo.Domain.Shared.Fifo
         /// </summary>
         [Property]
         public DateTime LastChange { get; set; }
-
-        /// <summary>
-        ///     Slot status.
-        /// </summary>
-        [Property]
-        public FifoSlotStatuses Status { get; set; } = FifoSlotStatuses.Empty;
     }
 }
