@@ -94,6 +94,7 @@ namespace Fentevo.Application.Services
         {
             switch (type)
             {
+                case IntervalTypes.Access:
                 case IntervalTypes.Standard:
                 case IntervalTypes.ButtonActively:
                 case IntervalTypes.ButtonActiveCallDetectInner:

@@ -78,6 +78,25 @@ public class RepositoryTests
         Assert.Equal(place.Id, found.PlaceId);
     }
 
+    /// <summary>
+    /// An access interval, the only kind an access-control timetable takes, is one the hardware gets:
+    /// it is created in the timetable with its door function and macro kept.
+    /// </summary>
+    [Fact]
+    public void AnAccessIntervalIsCreatedInAnAccessTimetable()
+    {
+        OpenDatabase();
+        CodeksConfigManager.Configure();
+        int timetableId = TimetablesRepository.Save(new Timetable(Timetable.TimetableType.AC) { Name = "Doors" });
+
+        var interval = new Interval { Type = IntervalTypes.Access, Name = "Office hours", StartMin = 420, StopMin = 1020, Action = 1, MacroId = 2 };
+        int id = TimetablesRepository.CreateInterval(timetableId, interval);
+
+        Interval read = IntervalMap.Select(id);
+        Assert.Equal((IntervalTypes.Access, 1, 2), (read.Type, read.Action, read.MacroId));
+        Assert.True(TimetablesRepository.IsIntervalInTimetable(timetableId, read));
+    }
+
     [Fact]
     public void DepartmentTreeGivesFullNamesSubDepartmentsAndRoot()
     {
