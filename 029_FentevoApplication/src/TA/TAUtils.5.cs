@@ -266,7 +266,7 @@ namespace Fentevo.Application.TA
                             worktimesNavigator.Save(dayMaster);
                         }
 
-                        var ebolDay = worktimesNavigator.AddDayRecord(day, WorktimesRecordType.Day);
+                        var ebolDay = worktimesNavigator.AddDayRecord(day, WorktimesRecordType.WorkTime2);
                         ebolDay.UserDocumentId = eVemDoc.Id;
                         ebolDay.datasource = WorktimesDataSource.EBolDoc;
                         worktimesNavigator.SetDayStatistic(ebolDay, statistic, timetable, time, eBolTime);
