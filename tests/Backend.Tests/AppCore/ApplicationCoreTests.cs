@@ -61,6 +61,36 @@ public class ApplicationCoreTests
         }
     }
 
+    /// <summary>
+    /// Where worktime approval locks the editing, a month approved in the saldo editor is locked and
+    /// the month after it opens, under the approval type the settings page offers by default (monthly).
+    /// </summary>
+    [Fact]
+    public void AnApprovedMonthLocksTheEditingOfItsDays()
+    {
+        InitializeDatabase();
+        SettingsRepository.SetValue("taPeriodWorktimeApproval", true);
+        SettingsRepository.SetValue("taWorktmeApprovalLocksEditing", true);
+        TASettings.Load();
+        try
+        {
+            int user = UsersRepository.Add(new User { Firstname = "Eva", Lastname = "Kos", IsTimeAttendance = true });
+            var march = UserSaldoRepository.GetUserSaldoForMonth(user, 2025, 3);
+            march.ApprovedByAdminId = 1;
+            march.ApprovalDate = new DateTime(2025, 4, 2);
+            UserSaldoRepository.Update(march);
+
+            Assert.True(Fentevo.Application.TA.TAUtils.IsEditingLocked(user, new DateTime(2025, 3, 20)));
+            Assert.False(Fentevo.Application.TA.TAUtils.IsEditingLocked(user, new DateTime(2025, 4, 1)));
+        }
+        finally
+        {
+            SettingsRepository.SetValue("taPeriodWorktimeApproval", false);
+            SettingsRepository.SetValue("taWorktmeApprovalLocksEditing", false);
+            TASettings.Load();
+        }
+    }
+
     [Fact]
     public void ConfigureReadsTheSettingsAndTheLicenceCheckRefuses()
     {

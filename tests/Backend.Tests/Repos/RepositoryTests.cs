@@ -97,6 +97,24 @@ public class RepositoryTests
         Assert.True(TimetablesRepository.IsIntervalInTimetable(timetableId, read));
     }
 
+    /// <summary>
+    /// The users list shows the card types its filters ask for, each row coloured by its card type.
+    /// </summary>
+    [Fact]
+    public void UsersListFiltersAndColoursByCardType()
+    {
+        OpenDatabase();
+        int employee = UsersRepository.Add(new User { Firstname = "Ana", Lastname = "Novak", Card = "100200", CardType = UserCardType.UserCard });
+        int visitorCard = UsersRepository.Add(new User { Firstname = "Visitor", Lastname = "Card 1", Card = "900001", CardType = UserCardType.FrontDeskVisitorCard });
+        UsersRepository.Add(new User { Firstname = "Guest", Lastname = "Room 7", Card = "700007", CardType = UserCardType.HotelGuestCard });
+
+        var filters = new Dictionary<string, string> { ["showUserCards"] = "true", ["showFrontDeskVisitorCards"] = "true" };
+        int count = 0;
+        UsersRepository.PagedGetUsers(0, 10, 0, "", false, filters, new List<int> { 0 }, 0, out MinimalUser[] rows, ref count);
+
+        Assert.Equal(new[] { (employee, "acUser"), (visitorCard, "fdVisitor") }, rows.Select(r => (Convert.ToInt32(r.Id), r.DT_RowClass)).OrderBy(r => r.Item1));
+    }
+
     [Fact]
     public void DepartmentTreeGivesFullNamesSubDepartmentsAndRoot()
     {
