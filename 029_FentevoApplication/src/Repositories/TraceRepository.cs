@@ -287,7 +287,7 @@ public class TraceRepository
         conditions.Add($"EXISTS (SELECT 1 FROM tracemessagedetails WHERE tracemessagedetails.TraceMessageMasterId = tracemessages.Id)");
     }
 
-    var sqlConditions = "WHERE " + string.Join("\nAND ", conditions);
+    var sqlConditions = conditions.Count > 0 ? "WHERE " + string.Join("\nAND ", conditions) : "";
 
     // Newest first, so offset and limit page backwards from the latest entry.
     var order = " ORDER BY Id DESC";

@@ -208,6 +208,17 @@ public partial class RestApiTests
     }
 
     /// <summary>
+    /// The trace history with no filter lists the newest traces (the administrator's login among them).
+    /// </summary>
+    [Fact]
+    public async Task TraceHistoryWithoutFiltersListsTheTraces()
+    {
+        JsonElement response = await Post(await host.AdminClient(), "/Access/Trace/GetTrace", new { Type = "History" });
+
+        Assert.NotEmpty(response.GetProperty("aaData").EnumerateArray());
+    }
+
+    /// <summary>
     /// Swagger describes the controllers (served in the Development environment, before login).
     /// </summary>
     [Fact]
