@@ -597,7 +597,7 @@ namespace Fentevo.Application.Repositories
 
             foreach (var user in users)
             {
-                if (!string.IsNullOrEmpty(user.Username) && user.Username.ToUpper() == username.ToUpper())
+                if (user.IsLoginAllowed && !string.IsNullOrEmpty(user.Username) && user.Username.ToUpper() == username.ToUpper())
                 {
                     if (CodeksConfigManager.isADAuthentication)
                     {

@@ -219,6 +219,28 @@ public partial class RestApiTests
     }
 
     /// <summary>
+    /// A user allowed to log in gets a session from the user login; one who is not is refused as an
+    /// unknown username or password.
+    /// </summary>
+    [Fact]
+    public async Task UserLoginAdmitsOnlyUsersAllowedToLogIn()
+    {
+        foreach (var (name, allowed) in new[] { ("petra", true), ("tone", false) })
+        {
+            var user = new User { Firstname = name, Lastname = "Zorko", Username = name, IsLoginAllowed = allowed };
+            user.Password = Fentevo.FentevoLib.Utils.Hashing.SHA256Hash(CodeksConfigManager.SystemGUID + name + "secret");
+            FentevoObjectCollection<User>.Save(user);
+        }
+
+        JsonElement admitted = await Post(host.NewClient(), "/addons/userlogin", new { Username = "petra", Password = "secret" });
+        Assert.Equal(0, admitted.GetProperty("Status").GetInt32());
+        Assert.False(string.IsNullOrEmpty(admitted.GetProperty("SessionId").GetString()));
+
+        JsonElement refused = await Post(host.NewClient(), "/addons/userlogin", new { Username = "tone", Password = "secret" });
+        Assert.Equal(-2, refused.GetProperty("Status").GetInt32());
+    }
+
+    /// <summary>
     /// Swagger describes the controllers (served in the Development environment, before login).
     /// </summary>
     [Fact]
