@@ -126,8 +126,8 @@ public class Worker : BackgroundService
             {
                 var listenerParameters = new MqttListenerConnectionParameters
                 {
-                    BrokerAddress = "mqtt.broker.example",
-                    BrokerPort = 8883,
+                    BrokerAddress = CodeksConfigManager.MqttBrokerAddress,
+                    BrokerPort = CodeksConfigManager.MqttBrokerPort,
                     PartnerId = CodeksConfigManager.MqttPartnerId,
                     TennantId = CodeksConfigManager.MqttTennantId,
                     MqttSystemId = CodeksConfigManager.MqttSystemId,
