@@ -106,6 +106,23 @@ namespace Fentevo.Application.Services
                 case IntervalTypes.Union:
                 case IntervalTypes.Send:
                 case IntervalTypes.CallAlarm:
+                // this version's interval types: those a terminal offers or acts on are sent
+                case IntervalTypes.GeneralPurpose:
+                case IntervalTypes.Entry:
+                case IntervalTypes.Exit:
+                case IntervalTypes.EntryExit:
+                case IntervalTypes.Info:
+                case IntervalTypes.Cancel:
+                case IntervalTypes.TimeCut:
+                case IntervalTypes.Automatic:
+                case IntervalTypes.AutomaticInsert:
+                case IntervalTypes.WorkObligation:
+                case IntervalTypes.Lunch:
+                case IntervalTypes.Business:
+                case IntervalTypes.TimetableSelection:
+                case IntervalTypes.AutomaticTimeCut:
+                case IntervalTypes.SelectableTimeCut:
+                case IntervalTypes.SmartHouse:
                     return true;
                 case IntervalTypes.ButtonPassively:
                 case IntervalTypes.RFTerminalPassively:
@@ -123,6 +140,17 @@ namespace Fentevo.Application.Services
                 case IntervalTypes.InputCheck:
                 case IntervalTypes.ButtonUnBlock:
                 case IntervalTypes.ButtonBlock:
+                // the server's own interval types
+                case IntervalTypes.SysPrivate:
+                case IntervalTypes.SysOvertime:
+                case IntervalTypes.SysError:
+                case IntervalTypes.SysEntryExit:
+                case IntervalTypes.Undefined:
+                case IntervalTypes.Permit:
+                case IntervalTypes.Standby:
+                case IntervalTypes.SysLunchUndefined:
+                case IntervalTypes.Notification:
+                case IntervalTypes.OvertimeAnnounce:
                     return false;
                 default:
                     throw new ArgumentOutOfRangeException("type", type, "Interval type is not supported!");
