@@ -94,6 +94,7 @@ namespace Fentevo.Application.Services
         {
             switch (type)
             {
+                case IntervalTypes.Access:
                 case IntervalTypes.Standard:
                 case IntervalTypes.ButtonActively:
                 case IntervalTypes.ButtonActiveCallDetectInner:
@@ -105,23 +106,23 @@ namespace Fentevo.Application.Services
                 case IntervalTypes.Union:
                 case IntervalTypes.Send:
                 case IntervalTypes.CallAlarm:
-                // this version's types: the access interval (Timetable) as the standard one, and the time-attendance
-                // button types as TimeAndAttendance
-                case IntervalTypes.Access:
+                // this version's interval types: those a terminal offers or acts on are sent
                 case IntervalTypes.GeneralPurpose:
                 case IntervalTypes.Entry:
                 case IntervalTypes.Exit:
                 case IntervalTypes.EntryExit:
                 case IntervalTypes.Info:
                 case IntervalTypes.Cancel:
+                case IntervalTypes.TimeCut:
+                case IntervalTypes.Automatic:
+                case IntervalTypes.AutomaticInsert:
+                case IntervalTypes.WorkObligation:
                 case IntervalTypes.Lunch:
                 case IntervalTypes.Business:
-                case IntervalTypes.Permit:
-                case IntervalTypes.Standby:
                 case IntervalTypes.TimetableSelection:
+                case IntervalTypes.AutomaticTimeCut:
                 case IntervalTypes.SelectableTimeCut:
-                case IntervalTypes.Notification:
-                case IntervalTypes.OvertimeAnnounce:
+                case IntervalTypes.SmartHouse:
                     return true;
                 case IntervalTypes.ButtonPassively:
                 case IntervalTypes.RFTerminalPassively:
@@ -139,19 +140,17 @@ namespace Fentevo.Application.Services
                 case IntervalTypes.InputCheck:
                 case IntervalTypes.ButtonUnBlock:
                 case IntervalTypes.ButtonBlock:
-                // this version's system and automatic types, which no terminal offers
+                // the server's own interval types
                 case IntervalTypes.SysPrivate:
-                case IntervalTypes.TimeCut:
-                case IntervalTypes.Automatic:
-                case IntervalTypes.AutomaticInsert:
                 case IntervalTypes.SysOvertime:
                 case IntervalTypes.SysError:
-                case IntervalTypes.WorkObligation:
                 case IntervalTypes.SysEntryExit:
                 case IntervalTypes.Undefined:
+                case IntervalTypes.Permit:
+                case IntervalTypes.Standby:
                 case IntervalTypes.SysLunchUndefined:
-                case IntervalTypes.AutomaticTimeCut:
-                case IntervalTypes.SmartHouse:
+                case IntervalTypes.Notification:
+                case IntervalTypes.OvertimeAnnounce:
                     return false;
                 default:
                     throw new ArgumentOutOfRangeException("type", type, "Interval type is not supported!");

@@ -190,7 +190,7 @@ public partial class RestApiTests
     /// <summary>
     /// The saldo editor stores a user's leave for a year, read back from the database.
     /// </summary>
-    [Fact(Skip = "fails: TAUtils.ComputeWorkHours finds no raw day for the month start of a user made without a calendar (KeyNotFoundException); under investigation")]
+    [Fact]
     public async Task SaldoStoresAUsersLeave()
     {
         var user = new User { Firstname = "Luka", Lastname = "Horvat", Username = "luka", IsTimeAttendance = true };
@@ -205,6 +205,39 @@ public partial class RestApiTests
 
         Assert.Equal(0, response.GetProperty("Status").GetInt32());
         Assert.Equal(25, Fentevo.Application.Repositories.TA.UserSaldoRepository.GetUserSaldoForMonth(user.Id, year, 0, false, false).Leave);
+    }
+
+    /// <summary>
+    /// The trace history with no filter lists the newest traces (the administrator's login among them).
+    /// </summary>
+    [Fact]
+    public async Task TraceHistoryWithoutFiltersListsTheTraces()
+    {
+        JsonElement response = await Post(await host.AdminClient(), "/Access/Trace/GetTrace", new { Type = "History" });
+
+        Assert.NotEmpty(response.GetProperty("aaData").EnumerateArray());
+    }
+
+    /// <summary>
+    /// A user allowed to log in gets a session from the user login; one who is not is refused as an
+    /// unknown username or password.
+    /// </summary>
+    [Fact]
+    public async Task UserLoginAdmitsOnlyUsersAllowedToLogIn()
+    {
+        foreach (var (name, allowed) in new[] { ("petra", true), ("tone", false) })
+        {
+            var user = new User { Firstname = name, Lastname = "Zorko", Username = name, IsLoginAllowed = allowed };
+            user.Password = Fentevo.FentevoLib.Utils.Hashing.SHA256Hash(CodeksConfigManager.SystemGUID + name + "secret");
+            FentevoObjectCollection<User>.Save(user);
+        }
+
+        JsonElement admitted = await Post(host.NewClient(), "/addons/userlogin", new { Username = "petra", Password = "secret" });
+        Assert.Equal(0, admitted.GetProperty("Status").GetInt32());
+        Assert.False(string.IsNullOrEmpty(admitted.GetProperty("SessionId").GetString()));
+
+        JsonElement refused = await Post(host.NewClient(), "/addons/userlogin", new { Username = "tone", Password = "secret" });
+        Assert.Equal(-2, refused.GetProperty("Status").GetInt32());
     }
 
     /// <summary>
