@@ -266,4 +266,33 @@ public partial class RestApiTests
         string xml = await response.Content.ReadAsStringAsync();
         Assert.Contains("<status>0</status>", xml);
     }
+    /// <summary>
+    /// The overtime import reads the uploaded spreadsheet's tab the settings name and sets the hand
+    /// overtime of the user the first column identifies.
+    /// </summary>
+    [Fact]
+    public async Task TheOvertimeImportSetsAUsersOvertimeFromASpreadsheet()
+    {
+        var user = new User { Firstname = "Maja", Lastname = "Kos", Username = "maja", PersonalId = "4711", IsTimeAttendance = true };
+        FentevoObjectCollection<User>.Save(user);
+        Fentevo.Application.Repositories.SettingsRepository.SetValue("taImportOvertimeTabName", "Overtime");
+        var workbook = new ClosedXML.Excel.XLWorkbook();
+        var sheet = workbook.AddWorksheet("Overtime");
+        sheet.Cell(1, 1).Value = "PersonalId";
+        sheet.Cell(1, 4).Value = "Overtime";
+        sheet.Cell(2, 1).Value = "4711";
+        sheet.Cell(2, 4).Value = "7:30";
+        var file = new MemoryStream();
+        workbook.SaveAs(file);
+        DateTime month = new DateTime(DateTime.Now.Year, 3, 1);
+
+        using var form = new MultipartFormDataContent { { new ByteArrayContent(file.ToArray()), "fileField", "overtime.xlsx" } };
+        using HttpResponseMessage response = await (await host.AdminClient()).PostAsync($"/TA/Import/ImportTADataDocument?forDate={month:yyyy-MM-dd}", form);
+
+        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        Assert.Equal(0, (await response.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("Status").GetInt32());
+        var saldo = Fentevo.Application.Repositories.TA.UserSaldoRepository.GetUserSaldoForMonth(user.Id, month.Year, month.Month);
+        Assert.True(saldo.isHandOvertime);
+        Assert.Equal(450, saldo.HandOvertime);
+    }
 }
