@@ -6,6 +6,7 @@ using Fentevo.FentevoLib.Logger;
 using Fentevo.DAL;
 using Fentevo.DAL.DbHelper;
 using Fentevo.DAL.DbHelper.Compatibility;
+using static Fentevo.DAL.DbHelper.Compatibility.MessageConsts;
 using Fentevo.DomainMapper.ModelData;
 using System.Globalization;
 
