@@ -307,8 +307,8 @@ namespace PelmeRia
             int ready = Math.Min((int)bytesToRead, size);
             int toRead = 0;
 
-            // The caller's buffer must have room for offset plus all available bytes. No bounds
-            // check is done here.
+            // The caller's buffer must have room for offset plus the available bytes, at most size.
+            // No bounds check is done here.
             while (ready > 0)
             {
                 UInt32 theread = ReadBufferLen;

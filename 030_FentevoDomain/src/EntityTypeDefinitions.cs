@@ -559,7 +559,7 @@ namespace Fentevo.Domain
         ROUND_DOWN = 26,
         ROUND_TO_WORKOBLIGATION = 27,
         SET_DAY_WORK_TIME = SetDayWorktime,
-        SET_DAY_WORK_TIME_TO_WORKOBLIGATION = 28,
+        SET_DAY_WORK_TIME_TO_WORKOBLIGATION = SetDayWorktimeToWO,
         SUM_DURATION = 29,
         SUM_DURATION_PER_LOCATION = 30,
         SUM_DURATION_TO_IN_END = 31,

@@ -119,9 +119,6 @@ namespace Fentevo.Domain
         #endregion
 
         /// <summary>
-        /// Names start empty rather than null. The other constructors leave any unset strings null.
-        /// </summary>
-        /// <summary>
         /// The column numbers (mDataProp) the paged user search sorts and filters by: 0 to 7 are
         /// the JSON names above, the rest the columns UsersRepository sorts without showing them.
         /// </summary>
@@ -132,6 +129,9 @@ namespace Fentevo.Domain
             RO_CUSTOMFIELD1 = 15, RO_CUSTOMFIELD2 = 16, RO_CUSTOMFIELD3 = 17, RO_VEHICLEREGISTRATIONPLATE = 18,
         }
 
+        /// <summary>
+        /// Names start empty rather than null. The other constructors leave any unset strings null.
+        /// </summary>
         public MinimalUser()
         {
             Id = 0;

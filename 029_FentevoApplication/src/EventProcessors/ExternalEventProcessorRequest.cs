@@ -6,9 +6,9 @@ namespace Fentevo.Application.EventProcessors
   /// <summary>
   /// Request body sent to the external event processor as JSON.
   /// </summary>
-  public class ExternalEventProcessorRequest
+  internal class ExternalEventProcessorRequest
   {
-    public ExternalEventProcessorRequest(string clientId, string placeId, string eventTime, int eventButton, int eventId,
+    internal ExternalEventProcessorRequest(string clientId, string placeId, string eventTime, int eventButton, int eventId,
       string cardId, int cardType, string userId)
     {
       ClientId = clientId;

@@ -3,7 +3,7 @@ namespace Fentevo.Application.EventProcessors
   /// <summary>
   /// Reply from the external event processor; missing JSON keys leave null or default values.
   /// </summary>
-  public class ExternalEventProcessorResponse
+  internal class ExternalEventProcessorResponse
   {
     public string Status { get; set; }
     public string ErrorMsg { get; set; }

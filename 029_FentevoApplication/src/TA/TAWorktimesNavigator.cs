@@ -2304,11 +2304,6 @@ namespace Fentevo.Application.TA
         }
 
         /// <summary>
-        /// Fills every day in the range that lacks a WorkTime record. With records on days 1 and 4
-        /// of a range 1..5, days 2, 3 and 5 are added. A second record on the same day leaves an
-        /// empty gap, which adds nothing.
-        /// </summary>
-        /// <summary>
         /// After a recompute, makes sure the day records from startDay up to today (within the
         /// loaded range) exist again, so days without events still have their day record.
         /// </summary>
@@ -2319,6 +2314,11 @@ namespace Fentevo.Application.TA
                 CheckMissingDays(startDay.Date, to);
         }
 
+        /// <summary>
+        /// Fills every day in the range that lacks a WorkTime record. With records on days 1 and 4
+        /// of a range 1..5, days 2, 3 and 5 are added. A second record on the same day leaves an
+        /// empty gap, which adds nothing.
+        /// </summary>
         public void CheckMissingDays(DateTime dateFrom, DateTime dateTo)
         {
             var d = dateFrom;

@@ -101,7 +101,7 @@ namespace Fentevo.Domain.AddonReservations
             CHANGED = 2,
             CANCELED = 3,
             Canceled = CANCELED,
-            Cancelled = 4,
+            Cancelled = CANCELED,
             deleted = 5,
             Sent = SENT,
         }

@@ -111,7 +111,7 @@ namespace Fentevo.Domain.Lunch
             Used = 2,
             Canceled = 3,
             CANCELED = Canceled,
-            Cancelled = 4,
+            Cancelled = Canceled,
             Confirmed = 5,
             Finished = 6,
             LUNCH_STATUS_ORDERED = 7,

@@ -15,7 +15,7 @@ namespace Fentevo.FentevoLib.Definitions
         Active = 7,
         Approved = 8,
         Canceled = 9,
-        Cancelled = 10,
+        Cancelled = Canceled,
         Closed = 11,
         InExceptionHandling = 12,
         Initial = 13,

@@ -1,3 +1,4 @@
+using Fentevo.FentevoLibEX;
 using System;
 using System.Collections.Generic;
 using Fentevo.Application.Managers;

@@ -21,7 +21,7 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using System.Xml;
-using PelmeRia.Controllers.V9;
+using Fentevo.FentevoLibEX;
 using Controller = Fentevo.Domain.Controller;
 
 namespace Fentevo.Rest.Services.Hardware

@@ -1,20 +1,23 @@
+using EditorResponse = Fentevo.Rest.Services.TA.TAEventsEditor.TAEventsEditorResponse;
+
 namespace Fentevo.Definitions
 {
     /// <summary>
-    /// Status codes of the TA events editor services.
+    /// Status codes of the TA events editor services: the ones TAEventsEditorResponse defines for
+    /// each case.
     /// </summary>
     public static class TaEventsEditorServiceErrorCodes
     {
-        public const int EditMonthLocked = -10;
-        public const int ClearStatistic = -11;
-        public const int DayNotEmpty = -12;
-        public const int StatisticDateOutOfRange = -13;
-        public const int UnknownUserDocument = -14;
-        public const int UpdateIndateOutOfRange = -15;
-        public const int UpdateIntervalsNotFound = -16;
-        public const int UpdateMandatoryReason = -17;
-        public const int UsedUserDocumentOutOfRange = -18;
-        public const int UserDocumentStatMissmatch = -19;
+        public const int DayNotEmpty = EditorResponse.DeleteIntervals;
+        public const int UpdateIntervalsNotFound = EditorResponse.IntervalNotFound;
+        public const int ClearStatistic = EditorResponse.Unknownstatistic;
+        public const int UpdateIndateOutOfRange = EditorResponse.DateOutOfRange;
+        public const int EditMonthLocked = EditorResponse.MonthAlreadyLocked;
+        public const int StatisticDateOutOfRange = EditorResponse.DateForStatisticOutOfRange;
+        public const int UserDocumentStatMissmatch = EditorResponse.StatisticNotForUserDocument;
+        public const int UnknownUserDocument = EditorResponse.UnknownUserDocument;
+        public const int UsedUserDocumentOutOfRange = EditorResponse.DateForUserDocumentOutOfRange;
+        public const int UpdateMandatoryReason = EditorResponse.MissingMandatoryChangeReason;
     }
 
     /// <summary>
@@ -22,7 +25,7 @@ namespace Fentevo.Definitions
     /// </summary>
     public static class ServiceErrorCodes
     {
-        public const int UnknownUserId = -20;
+        public const int UnknownUserId = EditorResponse.UnknownUser;
     }
 
     /// <summary>

@@ -1,60 +1,63 @@
+using Fentevo.Rest.Services.Hardware;
+
 namespace Fentevo.FentevoLibEX
 {
     /// <summary>
-    /// Status of a service call as the REST services return it (0 is success).
+    /// Status codes of the eBol (eVem) responses: -1 the import failed, -2 an exception (the
+    /// changes were rolled back), -3 missing or wrong parameters, -4 no licence, -5 not an admin
+    /// or no right, then the document checks.
     /// </summary>
     public enum eServiceResponseStatus
     {
-        Success = 0,
-        Error = -1,
-        NotAdmin = -2,
-        NoLicense = -3,
-        MissingParameters = -4,
-        NotFound = -5,
-        ExceptionOccured = -6,
+        UnknownError = -1,
+        ExceptionOccured = -2,
+        MissingParameters = -3,
+        NoLicense = -4,
+        NotAdmin = -5,
+        NotFound = -6,
         XMLExceptionOccured = -7,
-        UnknownError = -8,
+        Error = -8,
         IsDuplicated = -9,
-        SocialSecNumberAlreadyAssignedToUsed = -10,
+        EBolUserNotFound = -10,
         SocialSecNumberAlreadyAssignedToSelf = -11,
-        EBolUserNotFound = -12,
-        ClientFileNameNotValid = -13,
-        ChiefForManager = -14,
+        SocialSecNumberAlreadyAssignedToUsed = -12,
+        ChiefForManager = -13,
+        ClientFileNameNotValid = -14,
     }
 
     /// <summary>
-    /// Status of the hardware services' calls (0 is success).
+    /// Status codes of the hardware service; each case has the number HardwareServiceResponse and
+    /// HardwareFingerprintResponse give it.
     /// </summary>
     public enum ServiceStatusValues
     {
-        SERVICE_CALL_OK = 0,
-        SERVICE_CALL_INSUFFICIENT_RIGHTS = -2,
-        SERVICE_CALL_INVALID_INPUT_PARAM = -100,
-        SERVICE_CALL_INVALID_LOGIN_CREDENTIALS = -101,
-        SERVICE_CALL_INVALID_TYPE_OF_COMMUNICATION = -102,
-        SERVICE_CALL_INVALID_TYPE_OF_CONTROLLER = -103,
-        SERVICE_CALL_INVALID_TYPE_OF_READER = -104,
-        SERVICE_CALL_INVALID_CONTROLLER_ADDRESS = -105,
-        SERVICE_CALL_INVALID_CONTROLLER_PARAMETERS = -106,
-        SERVICE_CALL_INVALID_READER_PARAMETERS = -107,
-        SERVICE_CALL_CONTROLLER_ADDRESS_IN_USE = -108,
-        SERVICE_CALL_NO_SUCH_CONTROLLER = -109,
-        SERVICE_CALL_NO_SUCH_FINGERPRINT = -110,
-        SERVICE_CALL_FINGERPRINT_EXISTS = -111,
-        SERVICE_CALL_CAPTURE_ONLY_ONE = -112,
-        SERVICE_CALL_DATA_COMMUNICATION_MISSING_NAME = -113,
-        SERVICE_CALL_DATA_CONTROLLER_MISSING_NAME = -114,
-        SERVICE_CALL_DATA_READER_MISSING_NAME = -115,
-        SERVICE_CALL_DATA_PASSAGE_NUMBER_IN_USE = -116,
-        SERVICE_CALL_DATA_REQUIRED_FIELD_CONTAINS_INVALID_VALUE = -117,
-        SERIVCE_CALL_DATA_COMM_PARAMS_INVALID = -118,
-        COMM_PROP_SETTNG_V7_ON_V9_CONTROLLER = -119,
-        CONTROLLER_NO_SUCH_COMMUNICATION_FOR_CONTROLLER_DATA_CREATE = -120,
-        CONTROLLER_NO_SUCH_CONTROLLER_FOR_CONTROLLER_DATA_UPDATE = -121,
-        CONTROLLER_NO_SUCH_CONTROLLER_IN_PLACE = -122,
-        READER_NO_SUCH_CONTROLLER_FOR_READER_DATA_CREATE = -123,
-        READER_NO_SUCH_READER_FOR_READER_DATA_UPDATE = -124,
-        COMM_PROP_SETTNG_V9PLUS_ON_V7_CONTROLLER = -125,
+        SERVICE_CALL_NO_SUCH_FINGERPRINT = HardwareFingerprintResponse.FingertemplateDoesntExists,
+        SERVICE_CALL_FINGERPRINT_EXISTS = HardwareFingerprintResponse.FingertemplateAlreadyExists,
+        SERVICE_CALL_INVALID_TYPE_OF_READER = HardwareServiceResponse.StatusInvalidReaderType,
+        SERVICE_CALL_DATA_COMMUNICATION_MISSING_NAME = HardwareServiceResponse.StatusNameEmpty,
+        SERVICE_CALL_DATA_CONTROLLER_MISSING_NAME = HardwareServiceResponse.StatusNameEmpty,
+        SERVICE_CALL_DATA_READER_MISSING_NAME = HardwareServiceResponse.StatusNameEmpty,
+        READER_NO_SUCH_CONTROLLER_FOR_READER_DATA_CREATE = HardwareServiceResponse.StatusParentControlerWrong,
+        SERVICE_CALL_INVALID_TYPE_OF_CONTROLLER = HardwareServiceResponse.StatusInvalidControllerType,
+        CONTROLLER_NO_SUCH_COMMUNICATION_FOR_CONTROLLER_DATA_CREATE = HardwareServiceResponse.StatusParentCommunicationWrong,
+        SERVICE_CALL_INVALID_TYPE_OF_COMMUNICATION = HardwareServiceResponse.StatusInvalidCommunicationType,
+        SERVICE_CALL_NO_SUCH_CONTROLLER = HardwareServiceResponse.StatusInvalidControllerId,
+        CONTROLLER_NO_SUCH_CONTROLLER_FOR_CONTROLLER_DATA_UPDATE = HardwareServiceResponse.StatusInvalidControllerId,
+        CONTROLLER_NO_SUCH_CONTROLLER_IN_PLACE = HardwareServiceResponse.StatusInvalidControllerId,
+        READER_NO_SUCH_READER_FOR_READER_DATA_UPDATE = HardwareServiceResponse.StatusInvalidReaderId,
+        SERVICE_CALL_INVALID_LOGIN_CREDENTIALS = HardwareServiceResponse.StatusNoDefaultFingerReader,
+        SERIVCE_CALL_DATA_COMM_PARAMS_INVALID = HardwareServiceResponse.StatusInvalidCommunicationParameters,
+        SERVICE_CALL_DATA_REQUIRED_FIELD_CONTAINS_INVALID_VALUE = HardwareServiceResponse.StatusInvalidCommunicationParameters,
+        SERVICE_CALL_INVALID_CONTROLLER_PARAMETERS = HardwareServiceResponse.StatusInvalidControllerParameters,
+        SERVICE_CALL_INVALID_CONTROLLER_ADDRESS = HardwareServiceResponse.StatusInvalidControllerParameters,
+        SERVICE_CALL_INVALID_READER_PARAMETERS = HardwareServiceResponse.StatusInvalidReaderParameters,
+        SERVICE_CALL_INVALID_INPUT_PARAM = HardwareServiceResponse.StatusInvalidReaderParameters,
+        SERVICE_CALL_CONTROLLER_ADDRESS_IN_USE = HardwareServiceResponse.StatusControllerAddressIsInUse,
+        SERVICE_CALL_DATA_PASSAGE_NUMBER_IN_USE = HardwareServiceResponse.StatusReaderNumberIsInUse,
+        SERVICE_CALL_INSUFFICIENT_RIGHTS = HardwareServiceResponse.InsufficientRights,
+        COMM_PROP_SETTNG_V7_ON_V9_CONTROLLER = HardwareServiceResponse.V7ControllerOnV9Comm,
+        COMM_PROP_SETTNG_V9PLUS_ON_V7_CONTROLLER = HardwareServiceResponse.V7ControllerOnV9Comm,
+        SERVICE_CALL_CAPTURE_ONLY_ONE = HardwareServiceResponse.StatusFingerEnrollStarted,
     }
 
     /// <summary>
@@ -95,17 +98,16 @@ namespace Fentevo.FentevoLibEX
     {
         public const Fentevo.FentevoLib.Logger.Message SystemMessage = Fentevo.FentevoLib.Logger.Message.Info;
         public const Fentevo.FentevoLib.Logger.Message GeneralError = Fentevo.FentevoLib.Logger.Message.Error;
-        public const Fentevo.FentevoLib.Logger.Message ActionFailed = Fentevo.FentevoLib.Logger.Message.OPERATION_FAILED;
-        public const Fentevo.FentevoLib.Logger.Message NoRights = Fentevo.FentevoLib.Logger.Message.Warning;
+        public const Fentevo.FentevoLib.Logger.Message ActionFailed = Fentevo.FentevoLib.Logger.Message.Warning;
+        public const Fentevo.FentevoLib.Logger.Message NoRights = Fentevo.FentevoLib.Logger.Message.INSUFFICIENT_RIGHTS;
     }
 
     /// <summary>
-    /// Answer of the user preference services.
+    /// The value of the preference that was read; -1 a missing argument, -2 no licence, -4 the
+    /// read or save failed.
     /// </summary>
-    public class UserPreferenceServiceResponse
+    public class UserPreferenceServiceResponse : Fentevo.Rest.Shared.Responses.ServiceResponseBase
     {
-        public int Status { get; set; }
-        public string Message { get; set; }
         public string PreferenceValue { get; set; }
     }
 }

@@ -7,7 +7,8 @@ using Fentevo.FentevoLib.Definitions;
 namespace Fentevo.Rest.Services.Trace
 {
   /// <summary>
-  /// DateFrom and DateTo lack DataMember, so the data contract serializer does not carry them.
+  /// DateFrom and DateTo lack DataMember; the data contract serializer carries them as text through
+  /// DateFromJSON and DateToJSON.
   /// </summary>
   [DataContract]
   public class TraceServiceRequest

@@ -11,6 +11,7 @@ using Fentevo.DomainMapper;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.ExtentionMethods;
 using Fentevo.FentevoLib.Translations;
+using Fentevo.FentevoLibEX;
 using Fentevo.Rest.Controllers;
 using Fentevo.Rest.Shared.Responses;
 using PelmeRia;
@@ -23,7 +24,6 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using System.Xml;
-using PelmeRia.Controllers.V9;
 using Controller = Fentevo.Domain.Controller;
 
 namespace Fentevo.Rest.Services.Hardware

@@ -112,7 +112,7 @@ public class MacroController : FentevoWebApiControllerBase
         }
 
         var m = MacrosRepository.GetMacro(request.MacroId);
-        // Only macros of type Niormal may be removed. A MacroId with no stored macro (null) passes
+        // Only macros of type Normal may be removed. A MacroId with no stored macro (null) passes
         // this check and still reaches Delete and the audit entry below.
         if (m != null && m.Type != MacroType.Normal)
         {

@@ -28,6 +28,7 @@ namespace Fentevo.Rest.Services.Reports
 	using Fentevo.DAL;
 	using Fentevo.FentevoLib;
 	using Fentevo.FentevoLib.Definitions;
+	using Fentevo.FentevoLibEX;
 	using Fentevo.Models;
 	using Fentevo.Rest.Controllers;
 	using Fentevo.Rest.Shared.Requests;

@@ -13,6 +13,7 @@ using Fentevo.Application.Repositories.TA;
 using Fentevo.Application.TA;
 using Fentevo.Application.TA.DataTypes;
 using Fentevo.DAL;
+using Fentevo.Definitions;
 using Fentevo.Domain;
 using Fentevo.Domain.Lunch;
 using Fentevo.Domain.TA;

@@ -9,8 +9,8 @@ namespace Fentevo.Rest.Services.Apps.Hotel
     public class HotelReportRequest
     {
         /// <summary>
-        /// Without DataMember, the data contract serializer neither reads nor writes DateFrom or
-        /// DateTo, so both stay null.
+        /// DateFrom and DateTo carry no DataMember; the data contract serializer reads and writes
+        /// them as text through DateFromJSON and DateToJSON.
         /// </summary>
         public DateTime? DateFrom { get; set; }
 

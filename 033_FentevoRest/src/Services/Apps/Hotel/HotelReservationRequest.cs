@@ -8,8 +8,8 @@ using Fentevo.Domain;
 namespace Fentevo.Rest.Services.Apps.Hotel
 {
   /// <summary>
-  /// Only ReservationId, Firstname and Lastname carry DataMember, so only they travel in
-  /// data-contract form. Every other member is carried only through XML.
+  /// Only ReservationId, Firstname and Lastname carry DataMember; TimeIn and TimeOut travel in
+  /// data-contract form as text (TimeInJSON, TimeOutJSON). Every other member is carried only through XML.
   /// </summary>
   [XmlRoot]
   [DataContract]

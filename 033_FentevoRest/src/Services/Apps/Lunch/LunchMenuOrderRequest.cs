@@ -20,8 +20,8 @@ namespace Fentevo.Rest.Services.Apps.Lunch
         public int UserId { get; set; }
 
         /// <summary>
-        /// Date, DateFrom and DateTo are XML attributes only and carry no DataMember, so they are
-        /// dropped under data contract serialization.
+        /// Date, DateFrom and DateTo are XML attributes and carry no DataMember. Date is dropped under
+        /// data contract serialization; DateFrom and DateTo travel there as text (DateFromJSON, DateToJSON).
         /// </summary>
         [XmlAttribute]
         public DateTime Date { get; set; }

@@ -22,8 +22,8 @@ namespace Fentevo.Rest.Services.Apps.Lunch
         [DataMember]
         public int IntervalId { get; set; }
         /// <summary>
-        /// DateFrom and DateTo carry no DataMember, so a data contract serializer never reads or
-        /// writes them.
+        /// DateFrom and DateTo carry no DataMember; a data contract serializer reads and writes them
+        /// as text through DateFromJSON and DateToJSON.
         /// </summary>
         public DateTime DateFrom { get; set; }
 

@@ -7,8 +7,8 @@ using System.Runtime.Serialization;
 namespace Fentevo.Rest.Services.TA.TAEventsEditor;
 
 /// <summary>
-/// Only ForUserId is a DataMember; with the data contract serializer every other field is dropped,
-/// and they travel only through XML.
+/// With the data contract serializer only ForUserId, and DateFrom and DateTo as text (DateFromJSON,
+/// DateToJSON), travel; every other field travels only through XML.
 /// </summary>
 [XmlRoot("ta_tauser_stats_request")]
 [DataContract]

@@ -35,8 +35,8 @@ namespace Fentevo.Rest.Services.TA.WorkPlanning
         [DataMember]
         public bool getRealisationData { get; set; }
         /// <summary>
-        /// StartDate and EndDate lack DataMember, so the data contract serializer neither reads nor
-        /// writes them; after deserialisation both are DateTime.MinValue.
+        /// StartDate and EndDate lack DataMember; the data contract serializer reads and writes them
+        /// as text through StartDateJSON and EndDateJSON.
         /// </summary>
         public DateTime StartDate { get; set; }
 

@@ -1,5 +1,3 @@
-using Fentevo.Rest.Shared.Responses;
-
 namespace Fentevo.Rest.Services.Apps.Crm
 {
     /// <summary>
@@ -9,15 +7,6 @@ namespace Fentevo.Rest.Services.Apps.Crm
     {
         public int? UserId { get; set; }
         public string PreferenceKey { get; set; }
-        public string PreferenceValue { get; set; }
-    }
-
-    /// <summary>
-    /// The value of the preference that was read; -1 a missing argument, -2 no licence, -4 the
-    /// read or save failed.
-    /// </summary>
-    public class UserPreferenceServiceResponse : ServiceResponseBase
-    {
         public string PreferenceValue { get; set; }
     }
 }

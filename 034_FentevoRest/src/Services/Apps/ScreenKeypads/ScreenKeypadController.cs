@@ -4,6 +4,7 @@ using Fentevo.Domain;
 using Fentevo.DomainMapper;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Utils;
+using Fentevo.FentevoLibEX;
 using Fentevo.Rest.Controllers;
 using Fentevo.Rest.Shared.Responses;
 using Fentevo.Application.Services;

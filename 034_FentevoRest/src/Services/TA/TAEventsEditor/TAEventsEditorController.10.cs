@@ -1,4 +1,5 @@
 using Fentevo.Domain;
+using Fentevo.Definitions;
 using Fentevo.Rest.Controllers;
 using Fentevo.Rest.Services.TA.TAEventsEditor;
 using Fentevo.FentevoLib;

@@ -4,6 +4,7 @@ using Fentevo.Application.Repositories.Lunch;
 using Fentevo.Application.Repositories.TA;
 using Fentevo.Application.TA;
 using Fentevo.DAL;
+using Fentevo.Definitions;
 using Fentevo.Domain;
 using Fentevo.Domain.Lunch;
 using Fentevo.Domain.TA;

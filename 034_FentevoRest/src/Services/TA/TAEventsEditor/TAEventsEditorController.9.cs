@@ -229,7 +229,7 @@ public partial class TAEventsEditorController : FentevoWebApiControllerBase
                     }
                     if (place.EnableGeoLocation)
                     {
-                        // The geolocation license is found by its id in the loaded licenses; when
+                        // The geolocation license is found by its application number in the loaded licenses; when
                         // it is absent, or its limit is zero or less, the event is refused.
                         var currentLicense = CodeksConfigManager.allLicenses.FirstOrDefault(l => l.aNum == FentevoApplicationNumber.CodeksGeofencingController);
                         if (currentLicense == null)

@@ -1,11 +1,11 @@
 using Fentevo.Domain;
-using Fentevo.Models;
+using Fentevo.Rest.Services.TA.TAEventsEditor;
 using PelmeRia;
 
-namespace Fentevo.Rest.Services.TA.TAEventsEditor;
+namespace Fentevo.Models;
 
 /// <summary>
-/// A hardware event to register for a user (TAEventsEditorService.AddHardwareEvent): who (user
+/// A hardware event to register for a user (the events editor's AddHardwareEvent): who (user
 /// id, or card id or token), where (place, location tag, geolocation), when and what (event type,
 /// key code), from which source, with the notes and the change reason.
 /// </summary>
@@ -53,12 +53,4 @@ public static class HardwareEventRequestExtensions
         GeoAccuracy = request.GeoAccuracy,
         ChangeInfo = request.ChangeInfo,
     };
-}
-
-internal partial class TAEventsEditorService
-{
-    /// <summary>
-    /// The event types an added hardware event may have in T&amp;A: entry, exit and pass.
-    /// </summary>
-    private static readonly int[] TAEvents = [EventNumbers.Entry, EventNumbers.Exit, EventNumbers.Pass];
 }

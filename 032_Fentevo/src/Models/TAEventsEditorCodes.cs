@@ -2,37 +2,10 @@ using Fentevo.FentevoLib.Utils;
 using Fentevo.Rest.Shared.Responses;
 using EditorResponse = Fentevo.Rest.Services.TA.TAEventsEditor.TAEventsEditorResponse;
 
-namespace Fentevo.Rest.Services.TA.TAEventsEditor
+namespace Fentevo.Models
 {
-    // Status codes and licence numbers of the T&A events editor. The status codes are the ones
+    // Status codes and licence numbers of the T&A events editor: the status codes are the ones
     // TAEventsEditorResponse defines for each case.
-
-    public static class TaEventsEditorServiceErrorCodes
-    {
-        public const int DayNotEmpty = EditorResponse.DeleteIntervals;
-        public const int UpdateIntervalsNotFound = EditorResponse.IntervalNotFound;
-        public const int ClearStatistic = EditorResponse.Unknownstatistic;
-        public const int UpdateIndateOutOfRange = EditorResponse.DateOutOfRange;
-        public const int EditMonthLocked = EditorResponse.MonthAlreadyLocked;
-        public const int StatisticDateOutOfRange = EditorResponse.DateForStatisticOutOfRange;
-        public const int UserDocumentStatMissmatch = EditorResponse.StatisticNotForUserDocument;
-        public const int UnknownUserDocument = EditorResponse.UnknownUserDocument;
-        public const int UsedUserDocumentOutOfRange = EditorResponse.DateForUserDocumentOutOfRange;
-        public const int UpdateMandatoryReason = EditorResponse.MissingMandatoryChangeReason;
-    }
-
-    /// <summary>
-    /// Message keywords the client translates.
-    /// </summary>
-    public static class TaErrorMessageCodes
-    {
-        public const string MissingMandatoryChangeReason = "ta_missing_mandatory_change_reason";
-    }
-
-    public static class ServiceErrorCodes
-    {
-        public const int UnknownUserId = EditorResponse.UnknownUser;
-    }
 
     public static class AnswerStatusses
     {
