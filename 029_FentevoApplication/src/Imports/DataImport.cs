@@ -29,6 +29,23 @@ namespace Fentevo.Application.Imports
         }
 
         /// <summary>
+        /// Imports the named files, read from the server's temporary folder; ZENDENIA is the one
+        /// import type. The texts the imports return are joined line by line.
+        /// </summary>
+        public string Generate(ImportType importType, ImportFormat importFormat, List<string> importFiles)
+        {
+            List<string> messages = new List<string>();
+            foreach (string importFile in importFiles ?? new List<string>())
+            {
+                using (Stream s = File.OpenRead(JDirectory.SafePathCombine(CodeksConfigManager.TempDirectory, importFile)))
+                {
+                    messages.Add(ImportZENDENIADocument(out _, s));
+                }
+            }
+            return string.Join(Environment.NewLine, messages);
+        }
+
+        /// <summary>
         /// Wraps ZendeniaImport.Generate. On any exception it logs, then returns an empty change list
         /// and an empty string instead of throwing.
         /// </summary>

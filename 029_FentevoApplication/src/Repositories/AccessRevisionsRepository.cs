@@ -395,9 +395,10 @@ namespace Fentevo.Application.Repositories
 
         /// <summary>
         /// Gives the destination revision the source's group memberships and door accesses. Clones
-        /// are re-pointed to the destination, so the source rows themselves are not modified.
+        /// are re-pointed to the destination, so the source rows themselves are not modified. With
+        /// placeIds, only the accesses on those places are copied.
         /// </summary>
-        public static void Copy(int sourceRevisionId, int destinationRevisionId)
+        public static void Copy(int sourceRevisionId, int destinationRevisionId, List<int> placeIds = null)
         {
             List<UserAccessGroup> groups = [];
             foreach (var group in AccessGroupsRepository.GetUserAccessGroupsByRevisionId(sourceRevisionId))
@@ -413,6 +414,8 @@ namespace Fentevo.Application.Repositories
             List<int> notDeletedAccessPlaces = [];
             foreach (var access in AccessGroupsRepository.GetAccesses(sourceRevisionId))
             {
+                if (placeIds != null && !placeIds.Contains(access.Place))
+                    continue;
                 var newAccess = access.Clone();
                 newAccess.AccessRevisionId = destinationRevisionId;
                 accesses.Add(newAccess);

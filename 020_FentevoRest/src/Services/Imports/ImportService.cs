@@ -3,8 +3,6 @@ using Fentevo.Domain;
 using Fentevo.FentevoLib.Logger;
 using System;
 using System.IO;
-using System.Collections.Generic;
-using Fentevo.FentevoLib.Utils;
 
 namespace Fentevo.Rest.Services.Imports
 {
@@ -48,16 +46,7 @@ namespace Fentevo.Rest.Services.Imports
 
                 Application.Imports.DataImport dataImport = new Application.Imports.DataImport();
 
-                // ZENDENIA is the one import type; the named files are read from the server's temporary folder
-                List<string> messages = new List<string>();
-                foreach (string importFile in request.ImportFiles ?? new List<string>())
-                {
-                    using (Stream s = File.OpenRead(JDirectory.SafePathCombine(CodeksConfigManager.TempDirectory, importFile)))
-                    {
-                        messages.Add(dataImport.ImportZENDENIADocument(out _, s));
-                    }
-                }
-                response.Message = string.Join(Environment.NewLine, messages);
+                response.Message = dataImport.Generate(request.ImportType, request.ImportFormat, request.ImportFiles);
 
                 return response;
             }

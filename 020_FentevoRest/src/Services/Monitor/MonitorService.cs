@@ -86,7 +86,7 @@ namespace Fentevo.Rest.Services.Monitor
                     request.ControllerIds = HardwareRepository.GetControllers().Where(c => c.IsInUse).Select(c => c.Id).ToList();
 
 
-                request.ControllerIds = ACL.GetObjectFilterFromRights<Controller>(AdminRight.ObjectTypeEnum.Controller, AdminRight.ActionsEnum.Set, request.ControllerIds);
+                request.ControllerIds = ACL.FilterList(AdminRight.ObjectTypeEnum.Controller, AdminRight.ActionsEnum.Set, request.ControllerIds);
                 request.ControllerIds = request.ControllerIds.Distinct().ToList();
 
                 hm.StartTask_SendUsersForPlaces(request.Reset, request.Silent, request.SendKeypads, request.SendAll, request.ControllerIds, sessionData.Owner);

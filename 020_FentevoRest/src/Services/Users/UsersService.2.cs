@@ -247,7 +247,7 @@ namespace Fentevo.Rest.Services.Users
                             };
                             AccessRevisionsRepository.Save(newRevision);
                             var placeIds = ACL.FilterList(AdminRight.ObjectTypeEnum.OBJ_TYPE_PLACE, AdminRight.ActionsEnum.Assign, PlacesRepository.All()).Select(p => p.Id).Distinct().ToList();
-                            AccessRevisionsRepository.Copy(currentRevision.Id, newRevision.Id);
+                            AccessRevisionsRepository.Copy(currentRevision.Id, newRevision.Id, placeIds);
                             currentRevision = newRevision;
                         }
 
@@ -488,7 +488,7 @@ namespace Fentevo.Rest.Services.Users
                             };
                             AccessRevisionsRepository.Save(newRevision);
                             var placeIds = ACL.FilterList(AdminRight.ObjectTypeEnum.OBJ_TYPE_PLACE, AdminRight.ActionsEnum.Assign, PlacesRepository.All()).Select(p => p.Id).Distinct().ToList();
-                            AccessRevisionsRepository.Copy(currentRevision.Id, newRevision.Id);
+                            AccessRevisionsRepository.Copy(currentRevision.Id, newRevision.Id, placeIds);
                             currentRevision = newRevision;
                         }
 

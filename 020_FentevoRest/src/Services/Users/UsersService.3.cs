@@ -193,7 +193,7 @@ namespace Fentevo.Rest.Services.Users
                             AccessRevisionsRepository.Save(newRev);
 
                             var placeIds = ACL.FilterList(AdminRight.ObjectTypeEnum.Place, AdminRight.ActionsEnum.Read, PlacesRepository.All()).Select(p => p.Id).Distinct().ToList();
-                            AccessRevisionsRepository.Copy(currentRevision.Id, newRev.Id);
+                            AccessRevisionsRepository.Copy(currentRevision.Id, newRev.Id, placeIds);
 
                             currentRevision = newRev;
                         }

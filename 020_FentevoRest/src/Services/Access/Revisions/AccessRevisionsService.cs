@@ -340,7 +340,7 @@ namespace Fentevo.Rest.Services.Access.Revisions
                     ACL.FilterList(AdminRight.ObjectTypeEnum.Place, AdminRight.ActionsEnum.View,
                             PlacesRepository.All())
                         .Select(p => p.Id).Distinct().ToList();
-                AccessRevisionsRepository.Copy(sourceRevision.Id, accessRevision.Id);
+                AccessRevisionsRepository.Copy(sourceRevision.Id, accessRevision.Id, placeIds);
                 //**************************
 
                 var isCurrent = AccessRevisionsRepository.IsCurrent(accessRevision);

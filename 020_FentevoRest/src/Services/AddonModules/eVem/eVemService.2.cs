@@ -184,8 +184,8 @@ namespace Fentevo.Rest.Services.AddonModules.eVem
                 return response;
             }
 
-            // The trace is written before deserialization so its id can be attached to the
-            // document. It stays even if reading the document fails.
+            // The trace is written before deserialization; its id goes with the document to
+            // the eBol processing below. It stays even if reading the document fails.
             int traceMasterId = eVemTraceRepository.SaveTraceMessage(EVemTraceAction.ImportEBoLDocument, "Ročno dodajanje eBol dokumenta", 0, null, null, sessionData);
             // the library's reader gives null for a document it cannot read
             UserDocument userDocument = UserDocumentsRepository.TryDeserializeUserDocumentEBol(stream).GetAwaiter().GetResult();

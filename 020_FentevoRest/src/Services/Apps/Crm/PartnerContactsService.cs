@@ -33,8 +33,8 @@ namespace Fentevo.Rest.Services.Apps.Crm
                 if (!CheckCRMRights(ref response, ActionsEnum.VIEW))
                     return response;
 
-                // Passing fetchValues: true asks the repository for the full contact values, and
-                // the paged list is loaded without that flag.
+                // Passing true (includeDeleted) reads every contact from the database, deleted
+                // ones included; the paged list leaves deleted contacts out.
                 response.PartnerContacts = PartnerContactsRepository.GetAll(true);
                 // The trace uses id 0 because the read covers every contact rather than a single
                 // row.

@@ -673,7 +673,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel
 
                                 if (alwaysAccess == null)
                                 {
-                                    // An ALWAYS_TRUE interval on every weekday and holiday gives
+                                    // An access interval on every weekday and holiday gives
                                     // round-the-clock access. Its 0/0 minutes are not used for
                                     // timing.
                                     Interval hotelAlwaysAccess = new Interval()
@@ -690,7 +690,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel
                                         Saturday = true,
                                         Sunday = true,
                                         Holiday = true,
-                                        IntervalTypeId = 8 // always true
+                                        IntervalTypeId = 8 // IntervalTypes.Access
                                     };
 
                                     intervalId = TimetablesRepository.CreateInterval(0, hotelAlwaysAccess);
