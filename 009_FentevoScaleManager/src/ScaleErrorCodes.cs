@@ -10,6 +10,7 @@ namespace Fentevo.ScaleManager
         /// </summary>
         Undefined = -1,
         NoError = 0,
+        OK = NoError,
         GeneralError = 11,
         ScaleOverload = 12,
         ScaleInMotion = 13,
@@ -22,7 +23,6 @@ namespace Fentevo.ScaleManager
         /// </summary>
         TransmissionError = 31,
         InvalidCommand = 32,
-        InvalidParameter = 33,
-        OK = 34,
+        InvalidParameter = 33
     }
 }
