@@ -193,10 +193,10 @@ namespace PelmeRia
         Entry = 1,
         Exit = 2,
         Pass = 3,
-        BOTH = 4,
-        In = 5,
-        InOut = 6,
-        Out = 7,
+        BOTH = Pass,
+        In = Entry,
+        InOut = Pass,
+        Out = Exit,
     }
 
     /// <summary>
@@ -1087,8 +1087,8 @@ namespace PelmeRia
         B57600 = 57600,
         B115200 = 115200,
         B230400 = 230400,
-        FENTEVO_BR_19200 = 230401,
-        JCP_COM_BRATE_19200 = 230402,
+        FENTEVO_BR_19200 = B19200,
+        JCP_COM_BRATE_19200 = B19200,
     }
 
     public enum SupportedParity
@@ -1096,20 +1096,20 @@ namespace PelmeRia
         None = 0,
         Odd = 1,
         Even = 2,
-        JCP_COM_PARITY_E = 3,
-        JCP_COM_PARITY_N = 4,
-        JCP_COM_PARITY_O = 5,
-        PAR_EVEN = 6,
-        PAR_NONE = 7,
-        PAR_ODD = 8,
+        JCP_COM_PARITY_E = Even,
+        JCP_COM_PARITY_N = None,
+        JCP_COM_PARITY_O = Odd,
+        PAR_EVEN = Even,
+        PAR_NONE = None,
+        PAR_ODD = Odd,
     }
 
     public enum SupportedStopBits
     {
         One = 1,
         Two = 2,
-        JCP_COM_STOP_BITS_1 = 3,
-        JCP_COM_STOP_BITS_2 = 4,
+        JCP_COM_STOP_BITS_1 = One,
+        JCP_COM_STOP_BITS_2 = Two,
     }
 
     public enum ControllerDeviceType
