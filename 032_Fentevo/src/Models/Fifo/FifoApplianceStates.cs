@@ -10,12 +10,12 @@ namespace Fentevo.Models.Fifo
         WaitingKeyCard,
         WaitingKeyInserted,
         WaitingKeyOut,
-        KeyOpened = 5,
-        KeyOut = 6,
+        KeyOpened = WaitingKeyOut,
+        KeyOut = WaitingKeyOut,
         KeyReturnFirstStage = 7,
-        NormalMode = 8,
-        Online = 9,
-        Waiting = 10,
-        WaitingKeyInsert = 11,
+        NormalMode = Ready,
+        Online = Ready,
+        Waiting = Ready,
+        WaitingKeyInsert = WaitingKeyInserted,
     }
 }
