@@ -330,9 +330,16 @@ namespace PelmeRia.Manager
         public List<PelmeRiaDiscoveryController> FindControllersV9(PelmeRiaDiscoveryCommunicationLine commLine
             , bool searchOnlyTerminals = false, TaskProgress progress = null)
         {
-            // The V9 line and controller talk through the native SDK library and are not in this build.
-            progress?.Fail(null);
-            throw new FentevoException("FindControllersV9: V9 communication is not available.");
+
+            logger.LogMessage(Message.FENVIROTrace, "IN", "Host=" + commLine.IP + " Address=" + commLine.Address, "FindControllersV9", null, 3);
+            List<PelmeRiaDiscoveryController> discovery = new List<PelmeRiaDiscoveryController>();
+            // The V9 line (FentevoCommunicationLineV9, on the older line engine) is not in this
+            // build, so no V9 controller can be pinged: the search fails its progress and finds
+            // none. It runs on a background thread of FindControllers, where a throw would end the
+            // process.
+            logger.LogMessage(Message.DebugError, "FindControllersV9: V9 communication line is not available, no controllers searched", "Host=" + commLine.IP, "FindControllersV9");
+            progress?.Fail("V9 communication is not available.");
+            return discovery;
         }
 
         public List<PelmeRiaDiscoveryController> FindControllers(PelmeRiaDiscoveryCommunicationLine commLine, TaskProgress progress)
