@@ -164,7 +164,8 @@ namespace Fentevo.Application.Repositories
         /// </summary>
         public static List<HardwareEvent> FindEvents(DateTime fromTime, DateTime toTime, List<int> places, List<int> groupIds, List<int> EventTypes,
             List<int> UserIds, List<int> ReaderIds, List<int> ControllerIds, ref int filteredCount, int BetweenFromTime, int BetweenToTime,
-            bool sortDescending, List<string> UserTokens, bool onlyWithPersonalDetails)
+            bool sortDescending, List<string> UserTokens, bool withoutIgnoredTAEvents = false, bool onlyWithPersonalDetails = false,
+            int Offset = 0, int Limit = 500000, List<int> ReaderNumbers = null, string parameters = "")
         {
             if (groupIds != null && groupIds.Count > 0)
             {
@@ -173,7 +174,7 @@ namespace Fentevo.Application.Repositories
                 UserIds = UserIds == null || UserIds.Count == 0 ? groupUserIds : UserIds.Intersect(groupUserIds).ToList();
             }
             var events = FindEvents(fromTime, toTime, places, EventTypes, UserIds, ReaderIds, ControllerIds, ref filteredCount,
-                BetweenFromTime, BetweenToTime, sortDescending, UserTokens);
+                BetweenFromTime, BetweenToTime, sortDescending, UserTokens, withoutIgnoredTAEvents, Offset, Limit, ReaderNumbers, parameters);
             return onlyWithPersonalDetails ? events.Where(e => e.UserId > 0).ToList() : events;
         }
 

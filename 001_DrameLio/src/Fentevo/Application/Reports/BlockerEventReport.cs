@@ -89,10 +89,10 @@ namespace Fentevo.Application.Reports
                 // At most 500000 events are fetched starting at offset 0; the count written
                 // through the ref argument is not used afterwards.
                 List<HardwareEvent> hwdb = HardwareEventsRepository.FindEvents(
-                    StartDate, StopDate, Passages,
+                    StartDate, StopDate, Passages, GroupIds,
                     EventCodes, UserIds, null, null,
                     ref Count, BetweenFromTime, BetweenToTime,
-                    true, null, false,
+                    true, null, false, false,
                     0, 500000, null, "");
 
                 AddHardwareEvents(hwdb);
