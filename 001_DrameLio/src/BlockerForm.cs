@@ -728,7 +728,7 @@ namespace DrameLio
 			}
 			if (hm != null)
 			{
-				if (!BackgroundTaskManager.GetTasks().Any(t => !t.IsDone))
+				if (!hm.WorkInProgress)
 				{
 					this.Cursor = Cursors.WaitCursor;
 					UpdateStatusText(Translations.TranslationManager.Translate("blk_sending_data_to_controllers_please_wait", "Sending data to controllers. Please wait...", language));
@@ -736,11 +736,11 @@ namespace DrameLio
 
 					// Counts every background task report that is Working or Waiting, not only the
 					// ones started by this call.
-					List<BackgroundTask> reports = BackgroundTaskManager.GetTasks();
+					List<BackgroundTaskReport> reports = BackgroundTaskManager.GetTaskReports();
 					int busyTasks = 0;
-					foreach (BackgroundTask r in reports)
+					foreach (BackgroundTaskReport r in reports)
 					{
-						if (!r.IsDone)
+						if (r.TaskStatus == BackgroundTaskReport.Status.Working || r.TaskStatus == BackgroundTaskReport.Status.Waiting)
 						{
 							busyTasks++;
 						}
@@ -754,14 +754,14 @@ namespace DrameLio
 						UpdateStatusText(Translations.TranslationManager.Translate("blk_sending_tables_operations_in_progress", "Sending tables... Operations in progress:", language) + " " + busyTasks);
 						Thread.Sleep(500);
 						busyTasks = 0;
-						reports = BackgroundTaskManager.GetTasks();
-						foreach (BackgroundTask r in reports)
+						reports = BackgroundTaskManager.GetTaskReports();
+						foreach (BackgroundTaskReport r in reports)
 						{
-							if (!r.IsDone)
+							if (r.TaskStatus == BackgroundTaskReport.Status.Working || r.TaskStatus == BackgroundTaskReport.Status.Waiting)
 							{
 								busyTasks++;
 							}
-							if (r.Status == TaskProgressStatus.Failed)
+							if (r.TaskStatus == BackgroundTaskReport.Status.Failed || r.TaskStatus == BackgroundTaskReport.Status.FailedWithException)
 							{
 								errorCounter++;
 								// Names of failed tasks are collected for the message shown after

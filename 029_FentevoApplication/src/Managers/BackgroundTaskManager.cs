@@ -50,7 +50,7 @@ namespace Fentevo.Application.Managers
 
         /// <summary>
         /// The current tasks as reports (the form the desktop tools read): a pending task is
-        /// Waiting and an active one Working.
+        /// Waiting, an active one or one waiting for its child tasks Working.
         /// </summary>
         public static List<BackgroundTaskReport> GetTaskReports()
         {
@@ -65,6 +65,7 @@ namespace Fentevo.Application.Managers
                 {
                     TaskProgressStatus.Pending => BackgroundTaskReport.Status.Waiting,
                     TaskProgressStatus.Active => BackgroundTaskReport.Status.Working,
+                    TaskProgressStatus.WaitingForChildren => BackgroundTaskReport.Status.Working,
                     TaskProgressStatus.Completed => BackgroundTaskReport.Status.Completed,
                     TaskProgressStatus.Canceled => BackgroundTaskReport.Status.Canceled,
                     _ => BackgroundTaskReport.Status.Failed,

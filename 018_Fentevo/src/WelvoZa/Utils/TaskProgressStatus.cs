@@ -36,6 +36,6 @@ namespace Fentevo.FentevoLib.Utils
         Starting = Active,
         stoppedFatalError = Failed,
         Success = Completed,
-        WaitingForChildren = Active,
+        WaitingForChildren = 5,
     }
 }
