@@ -172,7 +172,7 @@ namespace Fentevo.Application.Reports
             {
                 col = 0;
                 string userInfo = "";
-                userInfo = (string.IsNullOrEmpty(he.UserLastname) ? "" : he.UserLastname + " ") + he.Username;
+                userInfo = Utils.FormatEventUsername(he);
 
                 if (he.ConfirmedByAdminId > 0)
                 {
