@@ -197,7 +197,8 @@ namespace Fentevo.Application.Reports.TA
 
         /// <summary>
         /// Writes one row per worktime of the user in the report period, in the columns of
-        /// AddUserHeaderToReport, below the header row.
+        /// AddUserHeaderToReport, below the header row, and raises userDataRows (the most rows a
+        /// user's data takes) to the rows written, so the caller's next block starts below them.
         /// </summary>
         private void AddUserDataToReport(User user, int rowOffset, int colOffset)
         {
@@ -250,6 +251,7 @@ namespace Fentevo.Application.Reports.TA
                 WriteData(user.DepartmentName, row, col++);
                 row++;
             }
+            userDataRows = Math.Max(userDataRows, row - rowOffset - headerRows);
         }
 
         #endregion
