@@ -597,7 +597,10 @@ namespace Fentevo.Application.Repositories
 
             foreach (var user in users)
             {
-                if (user.IsLoginAllowed && !string.IsNullOrEmpty(user.Username) && user.Username.ToUpper() == username.ToUpper())
+                // SessionManager.UserLogin gives no session to a user without IsLoginAllowed, so
+                // neither the name nor the card branch returns one.
+                if (!user.IsLoginAllowed) continue;
+                if (!string.IsNullOrEmpty(user.Username) && user.Username.ToUpper() == username.ToUpper())
                 {
                     if (CodeksConfigManager.isADAuthentication)
                     {
