@@ -202,6 +202,12 @@ namespace PelmeRia.Manager
 
         public override object Do(IFentevoController controller)
         {
+            var templateType = controller.GetFingerTemplateType();
+            // The count is checked against the template type's limit before anything is written,
+            // so an oversize list fails without a partial upload.
+            if (FentevoDevices.GetMaxFingerTemplates(templateType) < Templates.Count)
+                throw new FentevoExceptionBadData("Too many finger templates (" + Templates.Count + ") for " + templateType.ToString() + " on controller " + controller.Id + "!");
+
             controller.SaveFingerTemplates(Templates, Progress);
 
             this.Progress.Complete(null);
