@@ -1425,7 +1425,7 @@ namespace PelmeRia
     {
         Spider = 0x00,
         Terminal = 0x01,
-        SmartController = 2,
+        SmartController = Terminal,
         Space = 3,
     }
 

@@ -295,4 +295,23 @@ public partial class RestApiTests
         Assert.True(saldo.isHandOvertime);
         Assert.Equal(450, saldo.HandOvertime);
     }
+
+    /// <summary>
+    /// A controller added through REST on a line with address 1 (a terminal address) is stored on
+    /// that line.
+    /// </summary>
+    [Fact]
+    public async Task AControllerIsAddedWithAddressOne()
+    {
+        Communication line = Fentevo.Application.Repositories.HardwareRepository.AddCommunicationLine("Hall", PelmeRia.CommType.TcpIp);
+
+        JsonElement response = await Post(await host.AdminClient(), "/access/hardware/addcontroller", new
+        {
+            Id = line.Id, Name = "Door", Type = "RegisT", Keywords = new[] { "Address" }, Values = new[] { "1" }, RestartFENVIRO = false
+        });
+
+        Assert.Equal(0, response.GetProperty("Status").GetInt32());
+        Assert.Equal(line.Id, FentevoObjectCollection<Controller>.Get(response.GetProperty("Id").GetInt32()).Parent);
+    }
+
 }
