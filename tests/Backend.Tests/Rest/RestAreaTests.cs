@@ -313,5 +313,27 @@ public partial class RestApiTests
         Assert.Equal(0, response.GetProperty("Status").GetInt32());
         Assert.Equal(line.Id, FentevoObjectCollection<Controller>.Get(response.GetProperty("Id").GetInt32()).Parent);
     }
+    /// <summary>
+    /// A manual event on a user's main card is stored: the main card is a card the manual source
+    /// accepts.
+    /// </summary>
+    [Fact]
+    public async Task AManualEventOnAUsersMainCardIsStored()
+    {
+        var user = new User { Firstname = "Jure", Lastname = "Kovač", Username = "jure", Card = "4242", CardType = UserCardType.Card, IsTimeAttendance = true };
+        FentevoObjectCollection<User>.Save(user);
+        var group = new AccessesCollection { Name = "Staff", Type = AccessCollectionType.UserGroup };
+        FentevoObjectCollection<AccessesCollection>.Save(group);
+        int timetableId = Fentevo.Application.Repositories.TimetablesRepository.Save(new Timetable(Timetable.TimetableType.TA) { Name = "Office" });
+        var revision = new AccessRevision { UserId = user.Id, TimetableId = timetableId, RevisionDate = DateTime.Today.AddYears(-1) };
+        Fentevo.Application.Repositories.AccessRevisionsRepository.Save(revision);
+        Fentevo.DomainMaps.UserAccessGroupMap.Insert(new UserAccessGroup { Uid = user.Id, Aid = group.Id, AccessRevisionId = revision.Id });
 
+        JsonElement response = await Post(await host.AdminClient(), "/ta/taeventseditor/tauserstats/addhardwareevent", new
+        {
+            UserId = user.Id, EventType = 1, EventTime = DateTime.Today.AddHours(8), EventSource = "Manual"
+        });
+
+        Assert.Equal(0, response.GetProperty("Status").GetInt32());
+    }
 }
