@@ -18,10 +18,14 @@ namespace PelmeRia
             CnCommercialFamilies commercialFamily, string commercialSubType, string fullCommercialName,
             ControllerType controllerType, string controllerModel, Version firstCodeksVersion)
         {
-            // This overload sets only the name designator and the identifier; every other field
-            // keeps its default before the key is built.
+            // Of the key's fields this overload sets only the name designator and the identifier;
+            // the others keep their defaults before the key is built.
             Name = CnCommercialName.XXX;
             DeviceIdentificator = deviceIdentificator;
+            FullCommercialName = fullCommercialName;
+            FirstCodeksVersion = firstCodeksVersion;
+            this.ControllerType = controllerType;
+            ControllerModel = controllerModel;
             // Must run after every field is assigned, because the key is a snapshot and later
             // property changes do not rebuild it.
             GenerateCommencialNameKey();

@@ -1415,7 +1415,7 @@ namespace PelmeRia
         V8 = 174,
         V9Populus = PopulusV9,
         Vin = 175,
-        VirtalCloud = 176,
+        VirtalCloud = ThirdPartyVirtual,
         Warmon = 177,
         ZK_SOLO4C_ONLINE = 178,
         Virtual_v51 = VirtualController,

@@ -313,6 +313,15 @@ public partial class RestApiTests
         Assert.Equal(0, response.GetProperty("Status").GetInt32());
         Assert.Equal(line.Id, FentevoObjectCollection<Controller>.Get(response.GetProperty("Id").GetInt32()).Parent);
     }
+
+    [Fact]
+    public async Task SupportedControllerTypesAreListed()
+    {
+        JsonElement response = await Post(await host.AdminClient(), "/access/hardware/getsupportedcontrollertypes", new { });
+
+        Assert.NotEmpty(response.GetProperty("SupportedControllerTypes").EnumerateArray());
+    }
+
     /// <summary>
     /// A manual event on a user's main card is stored: the main card is a card the manual source
     /// accepts.
