@@ -263,17 +263,17 @@ namespace PelmeRia
         FaceTempStarter = 5,
         FaceTempOK = 6,
         FaceTempAlarm = 7,
-        FaceTempStart = 8,
+        FaceTempStart = FaceTempStarter,
         INTERVAL = 9,
         INTERVAL_RELEASE = 10,
-        Macro = 11,
-        Master = 12,
+        Macro = Normal,
+        Master = TFStarter,
         PERSON_INTERVAL_RELEASE = 13,
-        PopulusTamper = 14,
-        RexTamper = 15,
+        PopulusTamper = TamperB,
+        RexTamper = TamperA,
         SWITCH = 16,
-        TamperPopulus = 17,
-        TamperREX = 18,
+        TamperPopulus = TamperB,
+        TamperREX = TamperA,
     }
 
     /// <summary>
@@ -398,11 +398,11 @@ namespace PelmeRia
         BUZZER_32_300_LONG = 16,
         BUZZER_5_60_SHORT = 17,
         BUZZER_64_1000_LONG = 18,
-        BUZZER_NONE = 19,
-        NoSound = 20,
+        BUZZER_NONE = None,
+        NoSound = None,
         Short = 21,
         Single = 22,
-        SND_Beep_Ok = 23,
+        SND_Beep_Ok = Ok,
     }
 
     /// <summary>
@@ -527,7 +527,7 @@ namespace PelmeRia
         FixedLCD = 6,
         Mobile = 0xFF,
         COLOR_1280X800 = 256,
-        COLOR_480x320 = 257,
+        COLOR_480x320 = R480x320,
         ColorOLED_128x128 = 258,
         Full = 259,
         FullColorTouchLCD = 260,
@@ -571,7 +571,7 @@ namespace PelmeRia
         ES_SYSTEM = 17,
         ExternalSuper = 18,
         Import = 19,
-        ManualEdit = 20,
+        ManualEdit = Manual,
         ManualIntegration = 21,
         MobileIntegration = 22,
         MobileIntegrationOffline = 23,
@@ -584,7 +584,7 @@ namespace PelmeRia
         WebAdminMobile = 30,
         WebAppEditor = 31,
         WebAppEmployee = 32,
-        WebUser = 33,
+        WebUser = Web,
         WegaFeedback = 34,
         xlapi = 35,
     }
@@ -667,9 +667,9 @@ namespace PelmeRia
         CardRegistering = 120,
         CreditDisable = 121,
         CreditEnable = 122,
-        DoorClose = 123,
+        DoorClose = DoorClosed,
         DoorLock = 124,
-        DoorOpen = 125,
+        DoorOpen = DoorOpened,
         DoorOpenTooLong = 126,
         OperationFailed = 127,
         ScaleWeighingError = 128,
@@ -680,8 +680,8 @@ namespace PelmeRia
         Disabled = 0,
         TriggerPeriod = 1,
         FixedTimes = 2,
-        AfterChange = 3,
-        AtFixedPoints = 4,
+        AfterChange = TriggerPeriod,
+        AtFixedPoints = FixedTimes,
     }
 
     /// <summary>
@@ -913,9 +913,9 @@ namespace PelmeRia
         Alarm = 10,
         Fire = 15,
         EnableDisable = 11,
-        AlarmDevice = 16,
-        AlarmDisabler = 17,
-        FireAlarmDevice = 18,
+        AlarmDevice = Alarm,
+        AlarmDisabler = EnableDisable,
+        FireAlarmDevice = Fire,
     }
 
     public enum ScreenKeypadOrientation
@@ -1135,18 +1135,18 @@ namespace PelmeRia
         EC10Slave = 18,
         EC10TwoDoorWireLess = 19,
         FingerReader = 20,
-        Online = 21,
+        Online = OnlineController,
         OSDP_CP = 22,
-        Purse = 23,
-        PurseValue = 24,
+        Purse = ElectronicPurse,
+        PurseValue = ElectronicPurseSetValue,
         RFIDCardReader = 25,
         Wieg_uni4 = 26,
         Wieg_uni5 = 27,
         Wieg_uni6 = 28,
-        Wieg72 = 29,
+        Wieg72 = Wiegand72bit,
         Wiegand = 30,
-        WiegandKeyCodesAfterEnter = 31,
-        WiegandSingleKeyOnly = 32,
+        WiegandKeyCodesAfterEnter = WiegandKeysAfterEnter,
+        WiegandSingleKeyOnly = WiegandSingleKey,
         WiegandUni3 = 33,
     }
 
@@ -1459,7 +1459,7 @@ namespace PelmeRia
         ISO19794_5V1 = 9,
         Nitgen = 10,
         REX_F = 11,
-        Unknown = 12,
+        Unknown = Undefined,
     }
 
     public enum FentevoHardwarIOStatus
@@ -1542,8 +1542,8 @@ namespace PelmeRia
         /// Anti-Pass-back disabled.
         /// </summary>
         None = 3,
-        CardEnteringArea = 4,
-        CardLeavingArea = 5,
+        CardEnteringArea = Entry,
+        CardLeavingArea = Exit,
         CardWaitingAction = 6,
     }
 
