@@ -31,13 +31,13 @@ namespace Fentevo.Application.EventProcessors
     ErrorHandling,
     ErrorHandlingWaitOpenDoor,
     ErrorHandlingWaitCloseDoor,
-    CheckingTrapEmptyAftertEntryToSecure = 21,
-    EnteredForEntry = 22,
-    EnteredForExit = 23,
-    ErrorOccured = 24,
-    WaitCloseDoorInErrorHandling = 25,
-    WaitErrorResolved = 26,
-    WaitOpenDoorInErrorHandling = 27,
+    CheckingTrapEmptyAftertEntryToSecure = CheckingTrapEmptyAfterEntryToSecure,
+    EnteredForEntry = EnteredTrapForEntry,
+    EnteredForExit = EnteredTrapForExit,
+    ErrorOccured = Error,
+    WaitCloseDoorInErrorHandling = ErrorHandlingWaitCloseDoor,
+    WaitErrorResolved = ErrorHandling,
+    WaitOpenDoorInErrorHandling = ErrorHandlingWaitOpenDoor,
   }
 
   [DataContract]

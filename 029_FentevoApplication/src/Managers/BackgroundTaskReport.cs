@@ -19,9 +19,9 @@ namespace Fentevo.Application.Managers
             Completed = 3,
             Failed = 4,
             Canceled = 5,
-            FailedWithException = 6,
-            Waiting = 7,
-            Working = 8,
+            FailedWithException = Failed,
+            Waiting = Pending,
+            Working = Active,
         };
 
         [XmlAttribute("id")]

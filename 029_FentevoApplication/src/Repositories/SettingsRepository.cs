@@ -81,7 +81,7 @@ namespace Fentevo.Application.Repositories
         {
             AlwaysFunNone,
             FunPulseIfAccess,
-            AccessesForUser = 2,
+            AccessesForUser = FunPulseIfAccess,
         }
 
         /// <summary>

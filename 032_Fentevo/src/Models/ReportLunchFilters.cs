@@ -16,8 +16,8 @@ public class ReportLunchFilters
         UserReport = 1,
         // Report of users who either came or didn't came at lunch
         OrdersByArrivalReport = 3,
-        Order = 4,
-        Usage = 5,
+        Order = OrderReport,
+        Usage = UserReport,
     }
 
     // Enum for selecting source of users to process

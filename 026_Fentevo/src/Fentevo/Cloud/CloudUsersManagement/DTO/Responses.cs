@@ -26,7 +26,7 @@ public enum Responses
     
     DatabaseConnectionFailed = 16,
     DatabaseError = 17,
-    DeserializationError = 18,
+    DeserializationError = UnableToDeserializeCloudResponse,
     EmptyResponse = 19,
     InvalidResponse = 20,
     InvalidStepUserInformatin = 21,
@@ -34,6 +34,6 @@ public enum Responses
     OK = Success,
     OperationFailed = 24,
     ParsingError = 25,
-    UnexpectedError = 26,
+    UnexpectedError = UnexpecedError,
     WrongProgramVersion = 27,
     }
