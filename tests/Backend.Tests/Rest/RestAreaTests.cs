@@ -3,7 +3,9 @@ using System.Net.Http.Json;
 using System.Text.Json;
 using Fentevo.Application.Managers;
 using Fentevo.Domain;
+using Fentevo.Domain.TA;
 using Fentevo.DomainMapper;
+using Fentevo.FentevoLib.Utils;
 using Xunit;
 using static Backend.Tests.Rest.RestHost;
 
@@ -127,13 +129,71 @@ public partial class RestApiTests
         Assert.Equal(JsonValueKind.Object, response.GetProperty("UserAttendanceData").ValueKind);
     }
 
-    [Fact]
-    public async Task AnExportIsGeneratedAsAFile()
+    /// <summary>
+    /// An export asked for by its stored ExportType number reaches its generator, which writes the
+    /// file: the statistics (5), the TA users (1) and, with its add-on licence, the BAAN export (8).
+    /// </summary>
+    [Theory]
+    [InlineData(5, ".xml")]
+    [InlineData(1, ".csv")]
+    [InlineData(8, ".csv")]
+    public async Task AnExportByItsStoredNumberIsGeneratedAsAFile(int exportType, string extension)
     {
-        JsonElement response = await Post(await host.AdminClient(), "/ta/export/generate", new { });
+        List<LicenseData> licences = CodeksConfigManager.allLicenses;
+        CodeksConfigManager.allLicenses = [.. licences, new LicenseData { aNum = FentevoApplicationNumber.CodeksAddons, aVersion = FentevoAddonsNumber.CodeksAddonBAANExport, validTo = 1 }];
+        try
+        {
+            JsonElement response = await Post(await host.AdminClient(), "/ta/export/generate", new { ExportType = exportType, UserIds = Array.Empty<int>() });
+
+            Assert.Equal(0, response.GetProperty("Status").GetInt32());
+            Assert.EndsWith(extension, response.GetProperty("Filename").GetString());
+        }
+        finally
+        {
+            CodeksConfigManager.allLicenses = licences;
+        }
+    }
+
+    /// <summary>
+    /// With the presence announces licence, a user allowed to process their own presence approves
+    /// their pending announce under the default confirmation action for manual changes.
+    /// </summary>
+    [Fact]
+    public async Task APresenceAnnounceIsApprovedWithTheDefaultConfirmationAction()
+    {
+        var user = new User { Firstname = "Nina", Lastname = "Golob", Username = "nina", IsTimeAttendance = true, IsLoginAllowed = true, ProcessOwnPresence = true };
+        user.Password = Fentevo.FentevoLib.Utils.Hashing.SHA256Hash(CodeksConfigManager.SystemGUID + "nina" + "secret");
+        FentevoObjectCollection<User>.Save(user);
+        var announce = new PresenceAnnounce { UserId = user.Id, DateFrom = DateTime.Today.AddDays(1), DateTo = DateTime.Today.AddDays(1), Status = AnnounceStatus.Pending };
+        Fentevo.Application.Repositories.TA.PresenceAnnounceRepository.Insert(announce);
+        List<LicenseData> licences = CodeksConfigManager.allLicenses;
+        CodeksConfigManager.allLicenses = [.. licences, new LicenseData { aNum = FentevoApplicationNumber.CodeksAddons, aVersion = FentevoAddonsNumber.CodeksAddonTAUserStats, validTo = 1 }];
+        try
+        {
+            HttpClient client = host.NewClient();
+            Assert.Equal(0, (await Post(client, "/addons/userlogin", new { Username = "nina", Password = "secret" })).GetProperty("Status").GetInt32());
+
+            JsonElement response = await Post(client, "/Addon/PresenceAnnounce/ProcessPresenceAnnounce", new { PresenceAnnounceId = announce.Id, Action = "Approved" });
+
+            Assert.Equal(0, response.GetProperty("Status").GetInt32());
+            Assert.Equal(AnnounceStatus.Approved, Fentevo.Application.Repositories.TA.PresenceAnnounceRepository.Select(announce.Id).Status);
+        }
+        finally
+        {
+            CodeksConfigManager.allLicenses = licences;
+        }
+    }
+
+    /// <summary>
+    /// The hotel report data of the first report type (the guests) is read for a period.
+    /// </summary>
+    [Fact]
+    public async Task AHotelReportAnswersWithItsData()
+    {
+        JsonElement response = await Post(await host.AdminClient(), "/Apps/Hotel/GetHotelReportData", new { ReportType = 0, DateFrom = new DateTime(2024, 1, 1), DateTo = new DateTime(2024, 2, 1) });
 
         Assert.Equal(0, response.GetProperty("Status").GetInt32());
-        Assert.EndsWith(".xml", response.GetProperty("Filename").GetString());
+        Assert.Equal(JsonValueKind.Array, response.GetProperty("DisplayData").ValueKind);
     }
 
     /// <summary>
