@@ -11,11 +11,11 @@ namespace Fentevo.FentevoLib.Definitions
         Transitioning,
         CleaningRequired,
         Error,
-        Reserved = 7,
-        OccupiedDepartingToday = 8,
-        OverlappingReservation = 9,
-        CleanReady = 10,
-        DepartingAndArriving = 11,
+        Reserved = Arriving,
+        OccupiedDepartingToday = Leaving,
+        OverlappingReservation = Error,
+        CleanReady = CleaningRequired,
+        DepartingAndArriving = Transitioning,
     }
 
     public enum HotelReportType
@@ -44,10 +44,10 @@ namespace Fentevo.FentevoLib.Definitions
         Active,
         WaitingConfirmation,
         ACTIVE = Active,
-        Announced = 2,
+        Announced = WaitingConfirmation,
         Disabled = 3,
-        Enabled = 4,
-        PENDING_ADMIN_APPROVAL = 5,
+        Enabled = Active,
+        PENDING_ADMIN_APPROVAL = WaitingConfirmation,
     }
 
     public enum DriveRouteTypes
@@ -55,13 +55,13 @@ namespace Fentevo.FentevoLib.Definitions
         UserHomeRoute,
         UserRegularRoute,
         CommonRegularRoute,
-        ANNOUNCEMENT = 3,
-        DAILY = 4,
-        DefualtDriveRoute = 5,
-        DRT_USER = 6,
-        Initial = 7,
-        Regular = 8,
-        UserRoute = 9,
+        ANNOUNCEMENT = UserRegularRoute,
+        DAILY = UserRegularRoute,
+        DefualtDriveRoute = UserHomeRoute,
+        DRT_USER = UserHomeRoute,
+        Initial = UserHomeRoute,
+        Regular = UserRegularRoute,
+        UserRoute = UserHomeRoute,
     }
 
     /// <summary>
@@ -76,9 +76,9 @@ namespace Fentevo.FentevoLib.Definitions
         AdvancedDatabase = Advance,
         BasicDatabase = SQLLight,
         ErrorDb = Error,
-        NoDatabase = 3,
+        NoDatabase = Undefined,
         SQLight = SQLLight,
-        unlicensed = 4,
+        unlicensed = Error,
     }
 
     public enum EVemTraceAction
@@ -93,20 +93,20 @@ namespace Fentevo.FentevoLib.Definitions
         ManualTriggerEBolImport,
         EBolDocumentManuallyImported,
         bndDOK = 9,
-        EBOL_OPEN_DOCUMENT = 10,
-        EBOL_UPDATE = 11,
+        EBOL_OPEN_DOCUMENT = EBolDocumentViewed,
+        EBOL_UPDATE = EBolStatusChange,
         EBOLProcessing = 12,
         GET_EBOL = GetEBol,
-        GET_EBOL_GET_LETO_MESEC = 13,
-        GET_EBOL_LIST = 14,
-        GET_EBOL_LIST_UPDATE_CHECK = 15,
-        ImportEBoLDocument = 16,
+        GET_EBOL_GET_LETO_MESEC = GetListMeseci,
+        GET_EBOL_LIST = GetListEBol,
+        GET_EBOL_LIST_UPDATE_CHECK = GetNewEbolDocuments,
+        ImportEBoLDocument = EBolDocumentManuallyImported,
         INIT = 17,
-        MANUAL_EBOL_ADD = 18,
-        MANUAL_EBOL_IMPORT = 19,
-        ReadDocument = 20,
-        TriggerImport = 21,
-        UpdateDocument = 22,
+        MANUAL_EBOL_ADD = EBolDocumentManuallyImported,
+        MANUAL_EBOL_IMPORT = ManualTriggerEBolImport,
+        ReadDocument = EBolDocumentViewed,
+        TriggerImport = ManualTriggerEBolImport,
+        UpdateDocument = EBolStatusChange,
     }
 
     public enum ExportType
@@ -142,7 +142,7 @@ namespace Fentevo.FentevoLib.Definitions
         XML,
         csv = CSV,
         Csv = CSV,
-        Excel = 2,
+        Excel = XML,
         xml = XML,
     }
 
@@ -198,25 +198,25 @@ namespace Fentevo.FentevoLib.Definitions
         TakenToMaintenance,
         MarkedForCleaning,
         TakenToCleaning,
-        CleaningIssuedToUser = 7,
-        CleaningReturnedByUser = 8,
+        CleaningIssuedToUser = TakenToCleaning,
+        CleaningReturnedByUser = MarkedForCleaning,
         ConnectInProgress = 9,
         Empty = 10,
         Enabled = 11,
-        IN_MAINTENANCE = 12,
-        IssuedToUser = 13,
+        IN_MAINTENANCE = TakenToMaintenance,
+        IssuedToUser = Issued,
         LOCKED = 14,
-        MaintenanceIssuedToUser = 15,
-        MaintenanceReturnedByUser = 16,
+        MaintenanceIssuedToUser = TakenToMaintenance,
+        MaintenanceReturnedByUser = MarkedForMaintenance,
         MARKED_FOR_CLEANING = MarkedForCleaning,
         MARKED_FOR_MAINTENANCE = MarkedForMaintenance,
-        ON_CLEANING = 17,
-        Ready = 18,
-        ReadyForCleaning = 19,
-        ReadyForMaintenance = 20,
-        RENTED = 21,
-        ReturnedByUser = 22,
-        UNLOCKED = 23,
+        ON_CLEANING = TakenToCleaning,
+        Ready = Available,
+        ReadyForCleaning = MarkedForCleaning,
+        ReadyForMaintenance = MarkedForMaintenance,
+        RENTED = Issued,
+        ReturnedByUser = Available,
+        UNLOCKED = Available,
     }
 
     public enum LunchOrderChangeType
@@ -239,27 +239,27 @@ namespace Fentevo.FentevoLib.Definitions
         WeekSum,
         ComparativeSaldo,
         WorktimeSaldo,
-        ComparativeSaldo1 = 11,
+        ComparativeSaldo1 = ComparativeSaldo,
         CurrentTime = 12,
         DateAndTime = 13,
-        DaySum = 14,
+        DaySum = Sum,
         ErrorCode = 15,
-        Fund = 16,
-        Line2 = 17,
-        Line3 = 18,
+        Fund = HoursFund,
+        Line2 = UserStatus,
+        Line3 = IntervalText,
         Line4 = 19,
         MessageLine1 = 20,
         MessageLine1_2 = 21,
         MessageLine2 = 22,
-        MessageNone = 23,
-        None = 24,
+        MessageNone = Empty,
+        None = Empty,
         Plan = 25,
         ProcessingAnimation = 26,
-        Saldo1 = 27,
-        Saldo2 = 28,
-        TotalTime = 29,
+        Saldo1 = Saldo,
+        Saldo2 = WorktimeSaldo,
+        TotalTime = Sum,
         UserFirstLastName = 30,
-        UserFullName = 31,
+        UserFullName = UserName,
         UserLastFirstName = 32,
         UserLastIntervalTimeInfo = 33,
         UserLastLunchSum = 34,
@@ -308,12 +308,12 @@ namespace Fentevo.FentevoLib.Definitions
         GeneralIntervalEnd,
         InfoPresent,
         InfoNotPresent,
-        Enter = 6,
+        Enter = Entry,
         Error = 7,
-        InFast = 8,
-        InHome = 9,
-        InInterval = 10,
-        Out = 11,
+        InFast = GeneralIntervalStart,
+        InHome = InfoPresent,
+        InInterval = InfoNotPresent,
+        Out = GeneralIntervalEnd,
         TemperatureOk = 12,
     }
 
@@ -339,9 +339,9 @@ namespace Fentevo.FentevoLib.Definitions
         Quarterly = Periodic,
         START_YEAR = 16,
         Staticstic = Daily,
-        WEEK = 18,
+        WEEK = Weekly,
         Week = WEEK,
-        YEAR = 19,
+        YEAR = Yearly,
         Year = YEAR,
     }
 
@@ -353,14 +353,14 @@ namespace Fentevo.FentevoLib.Definitions
         App,
         CoreOption,
         General,
-        AddonApplication = 6,
-        addons = 7,
-        all = 8,
-        CODEKS_CORE = 9,
-        CODEKS_DB_TYPE = 10,
-        None = 11,
-        Plugin = 12,
-        ThirdPartyHardware = 13,
+        AddonApplication = App,
+        addons = Addon,
+        all = App,
+        CODEKS_CORE = Core,
+        CODEKS_DB_TYPE = CoreOption,
+        None = Legacy,
+        Plugin = Addon,
+        ThirdPartyHardware = CoreOption,
     }
 
     /// <summary>
@@ -392,7 +392,7 @@ namespace Fentevo.FentevoLib.Definitions
         FentevoMobilePro = 1007,
         FentevoWebAPI = 1008,
         SessionUniqueKey = 1009,
-        Unknown = 1010,
+        Unknown = Undefined,
     }
 
     /// <summary>
@@ -412,13 +412,13 @@ namespace Fentevo.FentevoLib.Definitions
         Department,
         UserList,
         Group,
-        AccessGroup = 4,
+        AccessGroup = Group,
         None = 5,
         OrgLocation = Department,
         PCT_Department = Department,
-        PCT_TotalUsersInLocation = 8,
-        PCT_VisitorList = 9,
-        VisitorLog = 10,
+        PCT_TotalUsersInLocation = Department,
+        PCT_VisitorList = Group,
+        VisitorLog = Group,
     }
 
     public enum ExternalSystemRegistrationStatus
@@ -439,12 +439,12 @@ namespace Fentevo.FentevoLib.Definitions
         GreaterOrEqual,
         LessOrEqual,
         Ignore,
-        Different = 7,
-        Greater = 8,
-        GreaterEqual = 9,
-        Lower = 10,
-        LowerEqual = 11,
-        NA = 12,
+        Different = NotEqual,
+        Greater = GreaterThan,
+        GreaterEqual = GreaterOrEqual,
+        Lower = LessThan,
+        LowerEqual = LessOrEqual,
+        NA = Ignore,
         Unlimited = 13,
         Value = 14,
     }
@@ -466,14 +466,14 @@ namespace Fentevo.FentevoLib.Definitions
         ChangePauseTimer,
         ChangePulseTimer,
         LightType,
-        Dimmer1 = 14,
-        Enabled = 15,
-        Macro3Action = 16,
-        Macro3Param = 17,
+        Dimmer1 = DimmerValue,
+        Enabled = DisableMode,
+        Macro3Action = ThermostatMode,
+        Macro3Param = LightType,
         SegmentValue = 18,
-        SwitchDelay = 19,
+        SwitchDelay = ChangePauseTimer,
         SwitchType = 20,
-        ThermostatT1 = 21,
+        ThermostatT1 = ThermostatTemperature,
     }
 
     public enum CounterValueChangeType
@@ -483,7 +483,7 @@ namespace Fentevo.FentevoLib.Definitions
         Decrement,
         NoChange,
         Manually = 4,
-        NonSpecific = 5,
+        NonSpecific = Ignore,
         UponEntry = 6,
         UponExit = 7,
     }
@@ -515,7 +515,7 @@ namespace Fentevo.FentevoLib.Definitions
         /// </summary>
         BackgroundTasks,
         DashboardCheckForUpgrade = 3,
-        DB10License = 4,
+        DB10License = LicenceData,
     }
 
     /// <summary>
@@ -548,9 +548,9 @@ namespace Fentevo.FentevoLib.Definitions
     {
         Access,
         Service,
-        ASR_PLACE = 2,
-        ConnectedPlace = 3,
-        PLACE = 4,
+        ASR_PLACE = Access,
+        ConnectedPlace = Access,
+        PLACE = Access,
     }
 
     public enum NotificationMessages
@@ -560,8 +560,8 @@ namespace Fentevo.FentevoLib.Definitions
         UpdatesLicenceExpired,
         DuplicatedTAUserStatusesDeleted,
         DuplicatedUserReferenceIds,
-        MsgReferenceIds = 5,
-        MsgTAStatus = 6,
+        MsgReferenceIds = DuplicatedUserReferenceIds,
+        MsgTAStatus = DuplicatedTAUserStatusesDeleted,
     }
 
     /// <summary>
@@ -585,12 +585,12 @@ namespace Fentevo.FentevoLib.Definitions
         jpeg,
         png,
         none,
-        JpegImage = 9,
-        JPG = 10,
-        NoAttachment = 11,
+        JpegImage = jpeg,
+        JPG = jpeg,
+        NoAttachment = none,
         PNG = png,
-        PngImage = 12,
-        UNSET = 13,
+        PngImage = png,
+        UNSET = none,
         XML = xml,
     }
 
@@ -618,7 +618,7 @@ namespace Fentevo.FentevoLib.Definitions
         Database,
         FileSystem,
         DATABASE = Database,
-        FileDatabase = 2,
+        FileDatabase = Database,
         Input = 3,
         No = 4,
     }
@@ -675,7 +675,7 @@ namespace Fentevo.FentevoLib.Definitions
         Landscape,
         landscape = Landscape,
         LANDSCAPE = Landscape,
-        Lanscape = 2,
+        Lanscape = Landscape,
         portrait = Portrait,
     }
 }

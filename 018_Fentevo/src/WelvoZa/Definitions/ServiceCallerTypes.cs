@@ -20,11 +20,11 @@ namespace Fentevo.FentevoLib.Definitions
         API = 4,
         CloudClientLibrary = 5,
         MQTT = 6,
-        Operator = 7,
+        Operator = Admin,
         SCT_PP = 8,
         USER = User,
         user = User,
-        Web = 9,
+        Web = User,
     }
 
 }

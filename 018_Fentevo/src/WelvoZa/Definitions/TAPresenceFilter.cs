@@ -10,10 +10,10 @@ namespace Fentevo.FentevoLib.Definitions
         PresentInHouse = 2,
         PresentNotInHouse = 3,
         NotPresent = 4,
-        AnyStatus = 5,
-        OffClock = 6,
-        OnWork = 7,
-        PresentOffWork = 8,
-        PresentOnHouse = 9,
+        AnyStatus = Ignore,
+        OffClock = NotPresent,
+        OnWork = Present,
+        PresentOffWork = PresentNotInHouse,
+        PresentOnHouse = PresentInHouse,
     }
 }

@@ -17,7 +17,7 @@ namespace Fentevo.FentevoLib.Definitions
         BralelioMonthlyDataExport = 9,
         BralelioUsersExport = 10,
         DdvUserExport = 11,
-        LargoSpecialUsersExport = 12,
+        LargoSpecialUsersExport = LargoExport,
         ZaldatecUsersExport = 13,
     }
 }
