@@ -8,5 +8,5 @@ public enum UpgradeRequestActions
     UpgradeVersion,
     Activate,
     Deactivate,
-    UpgradeToV10 = 3,
+    UpgradeToV10 = Activate,
 }

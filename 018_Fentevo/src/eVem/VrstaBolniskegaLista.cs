@@ -18,8 +18,8 @@ namespace Fentevo.eVem
         /// code, so it cannot be renumbered.
         /// </summary>
         ePODK = 75,
-        EBOL75 = 91,
-        EBOL77_MODRO = 92,
-        EBOL90_ZELENO = 93,
+        EBOL75 = ePODK,
+        EBOL77_MODRO = Modri,
+        EBOL90_ZELENO = Zeleni,
     }
 }

@@ -7,6 +7,6 @@ namespace Fentevo.FentevoLib.Definitions
     {
         Standard = 0,
         Extended = 1,
-        Simple = 2,
+        Simple = Standard,
     }
 }
