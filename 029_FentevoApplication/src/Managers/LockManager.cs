@@ -10,11 +10,82 @@ namespace Fentevo.Application.Managers
     /// </summary>
     public static class LockManager
     {
-        public static readonly ReaderWriterLockSlim Locker = new ReaderWriterLockSlim(LockRecursionPolicy.SupportsRecursion);
+        public static readonly FlowLock Locker = new FlowLock();
     }
 
     /// <summary>
-    /// Enters a ReaderWriterLockSlim and returns an IDisposable that leaves it, for use in a using
+    /// A reader-writer lock held by a flow of work (a request, a timer job) and by the tasks that
+    /// flow starts while it holds the lock, such as the workers of a Parallel.ForEach, rather than
+    /// by one thread. Many flows read at once; an upgradeable reader or a writer holds it alone.
+    /// A flow that holds it enters again at once in the same or a weaker mode; a reader that goes
+    /// on to write gives its read up while it waits for the other readers, so two readers that
+    /// both write take turns.
+    /// </summary>
+    public sealed class FlowLock
+    {
+        private sealed class Hold
+        {
+            public bool Shared;
+            public volatile bool Released;
+        }
+
+        private readonly AsyncLocal<Hold> flow = new AsyncLocal<Hold>();
+        private readonly object gate = new object();
+        private Hold owner;
+        private int readers;
+        private int waitingOwners;
+
+        /// <summary>
+        /// Enters the lock for the current flow and returns what leaves it, or null when the flow
+        /// holds it already.
+        /// </summary>
+        internal Action Enter(bool shared)
+        {
+            Hold held = flow.Value;
+            if (held != null && held.Released)
+                held = null;
+            if (held != null && (shared || !held.Shared))
+                return null;
+
+            Hold entered = new Hold { Shared = shared };
+            lock (gate)
+            {
+                if (held != null)
+                    readers--;
+                if (!shared)
+                    waitingOwners++;
+                while (owner != null || (shared ? waitingOwners > 0 : readers > 0))
+                    Monitor.Wait(gate);
+                if (shared)
+                    readers++;
+                else
+                {
+                    waitingOwners--;
+                    owner = entered;
+                }
+            }
+            flow.Value = entered;
+
+            return () =>
+            {
+                lock (gate)
+                {
+                    entered.Released = true;
+                    if (shared)
+                        readers--;
+                    else
+                        owner = null;
+                    if (held != null)
+                        readers++;
+                    Monitor.PulseAll(gate);
+                }
+                flow.Value = held;
+            };
+        }
+    }
+
+    /// <summary>
+    /// Enters the lock and returns an IDisposable that leaves it, for use in a using
     /// statement; the exit runs when the block ends, even on exceptions.
     /// </summary>
     public static class RWLSExtension
@@ -34,22 +105,19 @@ namespace Fentevo.Application.Managers
             }
         }
 
-        public static IDisposable ReadLock(this ReaderWriterLockSlim rwls)
+        public static IDisposable ReadLock(this FlowLock rwls)
         {
-            rwls.EnterReadLock();
-            return new Disposable(rwls.ExitReadLock);
+            return new Disposable(rwls.Enter(true));
         }
 
-        public static IDisposable UpgradableReadLock(this ReaderWriterLockSlim rwls)
+        public static IDisposable UpgradableReadLock(this FlowLock rwls)
         {
-            rwls.EnterUpgradeableReadLock();
-            return new Disposable(rwls.ExitUpgradeableReadLock);
+            return new Disposable(rwls.Enter(false));
         }
 
-        public static IDisposable WriteLock(this ReaderWriterLockSlim rwls)
+        public static IDisposable WriteLock(this FlowLock rwls)
         {
-            rwls.EnterWriteLock();
-            return new Disposable(rwls.ExitWriteLock);
+            return new Disposable(rwls.Enter(false));
         }
     }
 }

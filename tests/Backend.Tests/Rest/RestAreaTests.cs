@@ -295,4 +295,42 @@ public partial class RestApiTests
         Assert.True(saldo.isHandOvertime);
         Assert.Equal(450, saldo.HandOvertime);
     }
+
+    /// <summary>
+    /// The period recalculation computes each user in parallel under the request's write lock; it
+    /// returns a result for each, and the next login is answered.
+    /// </summary>
+    [Fact]
+    public async Task RecalculationOfTwoUsersReturnsAndTheServerGoesOn()
+    {
+        var users = new[] { new User { Firstname = "Rok", Lastname = "Vidmar", Username = "rok", IsTimeAttendance = true }, new User { Firstname = "Tina", Lastname = "Vidmar", Username = "tina", IsTimeAttendance = true } };
+        foreach (User user in users)
+            FentevoObjectCollection<User>.Save(user);
+        HttpClient client = await host.AdminClient();
+
+        JsonElement response = await Post(client, "/ta/taeventseditor/tauserstats/recalculateperiodevents", new
+        {
+            UserIds = users.Select(u => u.Id), DateFrom = DateTime.Today.AddDays(-2), DateTo = DateTime.Today, ChangeInfo = new { Notes = "test" }
+        });
+
+        Assert.Equal(2, response.GetProperty("RecomputeResults").GetArrayLength());
+        await host.AdminClient();
+    }
+
+    /// <summary>
+    /// An employee lists the saldo transfers: read under the read lock, traced under the write lock.
+    /// </summary>
+    [Fact]
+    public async Task SaldoTransfersAreListed()
+    {
+        var user = new User { Firstname = "Nina", Lastname = "Bizjak", Username = "nina", IsTimeAttendance = true, IsLoginAllowed = true };
+        user.Password = Fentevo.FentevoLib.Utils.Hashing.SHA256Hash(CodeksConfigManager.SystemGUID + "nina" + "secret");
+        FentevoObjectCollection<User>.Save(user);
+        HttpClient client = host.NewClient();
+        await Post(client, "/addons/userlogin", new { Username = "nina", Password = "secret" });
+
+        JsonElement response = await Post(client, "/access/saldotransferrequests/getall", new { });
+
+        Assert.Equal(JsonValueKind.Array, response.GetProperty("SaldoTransferRequest").ValueKind);
+    }
 }
