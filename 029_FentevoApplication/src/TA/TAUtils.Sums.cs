@@ -87,7 +87,8 @@ namespace Fentevo.Application.TA
         /// Recomputes the daily sums of the periods covering the changed days: the sums from
         /// fromDateChange..toDateChange (and the hand-edited ones from fromDateManual..toDateManual)
         /// are deleted and made again day by day, each day continuing from the previous day's
-        /// closing balance. Leave sums take the leave days of the day records.
+        /// closing balance; a period not saved yet is saved first. Leave sums take the leave days of
+        /// the day records.
         /// </summary>
         public static void RecalculateDailySums(TAWorktimesNavigator navigator, DateTime fromDateChange, DateTime toDateChange, DateTime fromDateManual, DateTime toDateManual, params int[] settingIds)
         {
@@ -108,6 +109,9 @@ namespace Fentevo.Application.TA
                 {
                     foreach (TADailySumPeriod period in navigator.GetOrCreatePeriods(setting, dayMaster.startDay))
                     {
+                        // A period Id of 0 marks one that is not saved yet.
+                        if (period.Id == 0)
+                            navigator.CreateDailySumPeriod(setting, period);
                         TADailySum sum = navigator.GetOrCreateDailySum(setting.Id, period.Id, dayMaster.startDay);
                         TADailySum previous = navigator.DailySums
                             .Where(ds => ds.TADailySumPeriodId == period.Id && ds.startDay < dayMaster.startDay)

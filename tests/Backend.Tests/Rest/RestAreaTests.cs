@@ -333,4 +333,22 @@ public partial class RestApiTests
 
         Assert.Equal(JsonValueKind.Array, response.GetProperty("SaldoTransferRequest").ValueKind);
     }
+
+    /// <summary>
+    /// With a daily-sum setting, a day recalculation stores the day's sums in the setting's period,
+    /// which it saves first.
+    /// </summary>
+    [Fact]
+    public async Task ADayRecalculatesWithADailySumSetting()
+    {
+        var setting = new Fentevo.Domain.TA.TADailySumSetting { Name = "Balance", SumType = Fentevo.Domain.TA.TADailySumType.BalanceForInterval, PeriodType = Fentevo.Domain.TA.TADailySumPeriodType.Daily };
+        Fentevo.Application.Repositories.TA.TADailySumRepository.SaveSetting(setting);
+        var user = new User { Firstname = "Jan", Lastname = "Potocnik", Username = "jan", IsTimeAttendance = true };
+        FentevoObjectCollection<User>.Save(user);
+
+        JsonElement response = await Post(await host.AdminClient(), "/ta/taeventseditor/tauserstats/recalculatedayevents", new { ForUserId = user.Id, startDate = DateTime.Today, ChangeInfo = new { Notes = "test" } });
+
+        Assert.Single(response.GetProperty("RecomputeResults").EnumerateArray());
+        Assert.Contains(Fentevo.Application.Repositories.TA.TADailySumRepository.GetAllWithPrevious(user.Id, DateTime.Today, DateTime.Today, DateTime.Now), s => s.TADailySumSettingId == setting.Id && s.TADailySumPeriodId > 0);
+    }
 }
