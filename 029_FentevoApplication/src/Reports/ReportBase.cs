@@ -176,7 +176,7 @@ namespace Fentevo.Application.Reports
             /// <param name="OutputFormat"></param>
             public void Save(string fileName, FileFormat OutputFormat)
             {
-                string fullPath = JDirectory.SafePathCombine(CodeksConfigManager.GeneratedReportsDirectory, fileName);
+                string fullPath = JDirectory.GetFullPath(creatorInfo, CodeksConfigManager.GeneratedReportsDirectory, fileName);
                 SaveFullPath(fullPath, OutputFormat);
             }
 

@@ -351,4 +351,19 @@ public partial class RestApiTests
         Assert.Single(response.GetProperty("RecomputeResults").EnumerateArray());
         Assert.Contains(Fentevo.Application.Repositories.TA.TADailySumRepository.GetAllWithPrevious(user.Id, DateTime.Today, DateTime.Today, DateTime.Now), s => s.TADailySumSettingId == setting.Id && s.TADailySumPeriodId > 0);
     }
+
+    /// <summary>
+    /// A generated report is stored in the administrator's folder its url names, and downloads.
+    /// </summary>
+    [Fact]
+    public async Task AGeneratedReportDownloadsFromItsUrl()
+    {
+        HttpClient client = await host.AdminClient();
+        JsonElement report = await Post(client, "/access/reports/generate", new { ReportType = 200, OutputFormat = "xlsx" });
+
+        using HttpResponseMessage file = await client.GetAsync(report.GetProperty("url").GetString());
+
+        Assert.Equal(HttpStatusCode.OK, file.StatusCode);
+        Assert.NotEmpty(await file.Content.ReadAsByteArrayAsync());
+    }
 }
