@@ -366,4 +366,23 @@ public partial class RestApiTests
         Assert.Equal(HttpStatusCode.OK, file.StatusCode);
         Assert.NotEmpty(await file.Content.ReadAsByteArrayAsync());
     }
+
+    /// <summary>
+    /// An uploaded PNG is stored as a user picture at the size asked for, and the user's picture
+    /// reads it back.
+    /// </summary>
+    [Fact]
+    public async Task APngUploadsAsAUserPictureAndReadsBack()
+    {
+        var user = new User { Firstname = "Zala", Lastname = "Kovac", Username = "zala", Picture = "rest-upload.png" };
+        FentevoObjectCollection<User>.Save(user);
+        using var png = new SkiaSharp.SKBitmap(40, 40).Encode(SkiaSharp.SKEncodedImageFormat.Png, 100);
+        HttpClient client = await host.AdminClient();
+
+        using var form = new MultipartFormDataContent { { new ByteArrayContent(png.ToArray()), "fileField", "rest-upload.png" } };
+        (await client.PostAsync("/ImageUpload/UserPictures/rest-upload.png/20/20", form)).Dispose();
+
+        byte[] picture = await client.GetByteArrayAsync($"/UserPicture/{user.Id}");
+        Assert.Equal(20, SkiaSharp.SKBitmap.Decode(picture).Width);
+    }
 }
