@@ -18,6 +18,8 @@ namespace Fentevo.Application.Services
                 using (SKBitmap resultationBitmapImage = SKBitmap.Decode(fileStream))
                 {
                     string targetPath = JDirectory.SafePathCombine(CodeksConfigManager.AssetsDirectory, folderName, fileName);
+                    // The folder is made on its first upload.
+                    Directory.CreateDirectory(Path.GetDirectoryName(targetPath));
 
                     if (resultationBitmapImage == null)
                         throw new Exception("Failed to decode image");

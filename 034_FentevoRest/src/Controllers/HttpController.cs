@@ -303,6 +303,8 @@ public class HttpController : FentevoWebApiControllerBase {
         // FileMode.Create overwrites an existing file of the same name in the folder.
         string path = JDirectory.SafePathCombine(CodeksConfigManager.AssetsDirectory, folderName, fileName); 
         try {
+            // The folder is made on its first upload.
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
             using FileStream file = new FileStream(path, FileMode.Create);
             await fileField.CopyToAsync(file);
         } catch {
