@@ -385,4 +385,25 @@ public partial class RestApiTests
         byte[] picture = await client.GetByteArrayAsync($"/UserPicture/{user.Id}");
         Assert.Equal(20, SkiaSharp.SKBitmap.Decode(picture).Width);
     }
+
+    /// <summary>
+    /// The statistics export writes a line for each user and exported statistic (here the error
+    /// statistic of the user's days without events), served from its url.
+    /// </summary>
+    [Fact]
+    public async Task TheStatisticsExportHoldsTheUsersData()
+    {
+        var user = new User { Firstname = "Ema", Lastname = "Golob", Username = "ema", PersonalId = "815", IsTimeAttendance = true };
+        FentevoObjectCollection<User>.Save(user);
+        Statistic error = FentevoObjectCollection<Statistic>.GetAll().Single(s => s.Name == "E000");
+        error.Export = true;
+        FentevoObjectCollection<Statistic>.Save(error);
+        DateTime from = DateTime.Today.AddDays(-7);
+        HttpClient client = await host.AdminClient();
+
+        JsonElement export = await Post(client, "/ta/export/generate", new { ExportType = "STATS", ExportFormat = "CSV", UserIds = new[] { user.Id }, FromDate = from, ToDate = DateTime.Today });
+
+        string csv = await client.GetStringAsync(export.GetProperty("url").GetString());
+        Assert.Contains($"815;Golob;Ema;{from:yyyy-MM-dd};{DateTime.Today:yyyy-MM-dd};E000;", csv);
+    }
 }

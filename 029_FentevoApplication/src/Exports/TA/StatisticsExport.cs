@@ -81,7 +81,7 @@ namespace Fentevo.Application.Exports.TA
 
             XPathDocument xDoc = new XPathDocument(xmlMemoryStream);
             XslCompiledTransform xTr = new XslCompiledTransform();
-            xTr.Load(new FileInfo(System.Reflection.Assembly.GetExecutingAssembly().Location).DirectoryName + @"\" + "StatisticsExportCSV.xsl");
+            xTr.Load(Path.Combine(new FileInfo(System.Reflection.Assembly.GetExecutingAssembly().Location).DirectoryName, "StatisticsExportCSV.xsl"));
             FileStream fileStream = new FileStream(fullFilePath, FileMode.Create);
             Encoding charset = SettingsRepository.TAExportsCharSet;
             XmlTextWriter strXML = new XmlTextWriter(fileStream, charset);
