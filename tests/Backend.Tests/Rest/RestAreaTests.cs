@@ -405,4 +405,115 @@ public partial class RestApiTests
 
         Assert.Equal(0, response.GetProperty("Status").GetInt32());
     }
+
+    /// <summary>
+    /// The period recalculation computes each user in parallel under the request's write lock; it
+    /// returns a result for each, and the next login is answered.
+    /// </summary>
+    [Fact]
+    public async Task RecalculationOfTwoUsersReturnsAndTheServerGoesOn()
+    {
+        var users = new[] { new User { Firstname = "Rok", Lastname = "Vidmar", Username = "rok", IsTimeAttendance = true }, new User { Firstname = "Tina", Lastname = "Vidmar", Username = "tina", IsTimeAttendance = true } };
+        foreach (User user in users)
+            FentevoObjectCollection<User>.Save(user);
+        HttpClient client = await host.AdminClient();
+
+        JsonElement response = await Post(client, "/ta/taeventseditor/tauserstats/recalculateperiodevents", new
+        {
+            UserIds = users.Select(u => u.Id), DateFrom = DateTime.Today.AddDays(-2), DateTo = DateTime.Today, ChangeInfo = new { Notes = "test" }
+        });
+
+        Assert.Equal(2, response.GetProperty("RecomputeResults").GetArrayLength());
+        await host.AdminClient();
+    }
+
+    /// <summary>
+    /// An employee lists the saldo transfers: read under the read lock, traced under the write lock.
+    /// </summary>
+    [Fact]
+    public async Task SaldoTransfersAreListed()
+    {
+        var user = new User { Firstname = "Nina", Lastname = "Bizjak", Username = "nina", IsTimeAttendance = true, IsLoginAllowed = true };
+        user.Password = Fentevo.FentevoLib.Utils.Hashing.SHA256Hash(CodeksConfigManager.SystemGUID + "nina" + "secret");
+        FentevoObjectCollection<User>.Save(user);
+        HttpClient client = host.NewClient();
+        await Post(client, "/addons/userlogin", new { Username = "nina", Password = "secret" });
+
+        JsonElement response = await Post(client, "/access/saldotransferrequests/getall", new { });
+
+        Assert.Equal(JsonValueKind.Array, response.GetProperty("SaldoTransferRequest").ValueKind);
+    }
+
+    /// <summary>
+    /// With a daily-sum setting, a day recalculation stores the day's sums in the setting's period,
+    /// which it saves first.
+    /// </summary>
+    [Fact]
+    public async Task ADayRecalculatesWithADailySumSetting()
+    {
+        var setting = new Fentevo.Domain.TA.TADailySumSetting { Name = "Balance", SumType = Fentevo.Domain.TA.TADailySumType.BalanceForInterval, PeriodType = Fentevo.Domain.TA.TADailySumPeriodType.Daily };
+        Fentevo.Application.Repositories.TA.TADailySumRepository.SaveSetting(setting);
+        var user = new User { Firstname = "Jan", Lastname = "Potocnik", Username = "jan", IsTimeAttendance = true };
+        FentevoObjectCollection<User>.Save(user);
+
+        JsonElement response = await Post(await host.AdminClient(), "/ta/taeventseditor/tauserstats/recalculatedayevents", new { ForUserId = user.Id, startDate = DateTime.Today, ChangeInfo = new { Notes = "test" } });
+
+        Assert.Single(response.GetProperty("RecomputeResults").EnumerateArray());
+        Assert.Contains(Fentevo.Application.Repositories.TA.TADailySumRepository.GetAllWithPrevious(user.Id, DateTime.Today, DateTime.Today, DateTime.Now), s => s.TADailySumSettingId == setting.Id && s.TADailySumPeriodId > 0);
+    }
+
+    /// <summary>
+    /// A generated report is stored in the administrator's folder its url names, and downloads.
+    /// </summary>
+    [Fact]
+    public async Task AGeneratedReportDownloadsFromItsUrl()
+    {
+        HttpClient client = await host.AdminClient();
+        JsonElement report = await Post(client, "/access/reports/generate", new { ReportType = 200, OutputFormat = "xlsx" });
+
+        using HttpResponseMessage file = await client.GetAsync(report.GetProperty("url").GetString());
+
+        Assert.Equal(HttpStatusCode.OK, file.StatusCode);
+        Assert.NotEmpty(await file.Content.ReadAsByteArrayAsync());
+    }
+
+    /// <summary>
+    /// An uploaded PNG is stored as a user picture at the size asked for, and the user's picture
+    /// reads it back.
+    /// </summary>
+    [Fact]
+    public async Task APngUploadsAsAUserPictureAndReadsBack()
+    {
+        var user = new User { Firstname = "Zala", Lastname = "Kovac", Username = "zala", Picture = "rest-upload.png" };
+        FentevoObjectCollection<User>.Save(user);
+        using var png = new SkiaSharp.SKBitmap(40, 40).Encode(SkiaSharp.SKEncodedImageFormat.Png, 100);
+        HttpClient client = await host.AdminClient();
+
+        using var form = new MultipartFormDataContent { { new ByteArrayContent(png.ToArray()), "fileField", "rest-upload.png" } };
+        (await client.PostAsync("/ImageUpload/UserPictures/rest-upload.png/20/20", form)).Dispose();
+
+        byte[] picture = await client.GetByteArrayAsync($"/UserPicture/{user.Id}");
+        Assert.Equal(20, SkiaSharp.SKBitmap.Decode(picture).Width);
+    }
+
+    /// <summary>
+    /// The statistics export writes a line for each user and exported statistic (here the error
+    /// statistic of the user's days without events), served from its url.
+    /// </summary>
+    [Fact]
+    public async Task TheStatisticsExportHoldsTheUsersData()
+    {
+        var user = new User { Firstname = "Ema", Lastname = "Golob", Username = "ema", PersonalId = "815", IsTimeAttendance = true };
+        FentevoObjectCollection<User>.Save(user);
+        Statistic error = FentevoObjectCollection<Statistic>.GetAll().Single(s => s.Name == "E000");
+        error.Export = true;
+        FentevoObjectCollection<Statistic>.Save(error);
+        DateTime from = DateTime.Today.AddDays(-7);
+        HttpClient client = await host.AdminClient();
+
+        JsonElement export = await Post(client, "/ta/export/generate", new { ExportType = "STATS", ExportFormat = "CSV", UserIds = new[] { user.Id }, FromDate = from, ToDate = DateTime.Today });
+
+        string csv = await client.GetStringAsync(export.GetProperty("url").GetString());
+        Assert.Contains($"815;Golob;Ema;{from:yyyy-MM-dd};{DateTime.Today:yyyy-MM-dd};E000;", csv);
+    }
 }
