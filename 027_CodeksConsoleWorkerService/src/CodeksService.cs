@@ -126,7 +126,7 @@ namespace CodeksConsoleWorkerService
                     });
                 } 
                 builder.Services.AddHttpContextAccessor();
-                builder.Services.AddControllers().AddJsonOptions(options => options.JsonSerializerOptions.PropertyNamingPolicy = null);
+                builder.Services.AddControllers().AddJsonOptions(options => { options.JsonSerializerOptions.PropertyNamingPolicy = null; options.JsonSerializerOptions.IncludeFields = true; });
                 builder.Services.AddEndpointsApiExplorer();
                 builder.Services.AddSwaggerGen();
                 builder.Services.ConfigureXml();

@@ -183,6 +183,7 @@ public class Worker : BackgroundService
                 .AddJsonOptions(options =>
                 {
                     options.JsonSerializerOptions.PropertyNamingPolicy = null;
+                    options.JsonSerializerOptions.IncludeFields = true;
                     // Enums are written and read as their names rather than numbers, which
                     // CodeksService does not do.
                     options.JsonSerializerOptions.Converters.Add(new JsonStringEnumConverter());

@@ -4,6 +4,7 @@ using Fentevo.Application.Managers;
 using Fentevo.Domain;
 using Fentevo.DomainMapper;
 using Fentevo.FentevoLib.Utils;
+using netDumbster.smtp;
 using Xunit;
 using static Backend.Tests.Rest.RestHost;
 
@@ -94,6 +95,18 @@ public partial class RestApiTests : IClassFixture<RestHost>
         Assert.Equal(0, logout.GetProperty("Status").GetInt32());
         using HttpResponseMessage after = await client.PostAsync("/addons/getusersessiondata", JsonContent());
         Assert.Equal(HttpStatusCode.Unauthorized, after.StatusCode);
+    }
+
+    [Fact]
+    public async Task TheTestMailGoesThroughTheServerOfTheSettingsSent()
+    {
+        // on a free port
+        using SimpleSmtpServer smtp = SimpleSmtpServer.Start();
+        var settings = new Dictionary<string, string> { ["mail_host"] = "127.0.0.1", ["mail_port"] = smtp.Configuration.Port.ToString(), ["mail_options"] = "None", ["mail_sender"] = "codeks@test.local", ["testEmailAddressee"] = "admin@test.local" };
+
+        await Post(await host.AdminClient(), "/access/settings/sendtestemail", new { Settings = settings.Select(s => new { s.Key, s.Value }) });
+
+        Assert.Equal("admin@test.local", Assert.Single(smtp.ReceivedEmail).ToAddresses.Single().Address);
     }
 
     [Fact]
