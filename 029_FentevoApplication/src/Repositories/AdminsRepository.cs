@@ -43,11 +43,13 @@ namespace Fentevo.Application.Repositories
             return admins.Count == 1 && admins[0].Id == id;
         }
 
-        /// <summary>Stores a new administrator (with the password hashed) and returns its id.</summary>
+        /// <summary>
+        /// Stores a new administrator and returns its id. The password comes hashed (the REST
+        /// services hash it before they call Add) and is stored as it is.
+        /// </summary>
         public static int Add(Administrator admin)
         {
             if (admin.Created == DateTime.MinValue) admin.Created = DateTime.Now;
-            admin.Password = string.IsNullOrEmpty(admin.Password) ? admin.Password : HashPassword(admin.Username, admin.Password);
             return FentevoObjectCollection<Administrator>.Save(admin);
         }
 

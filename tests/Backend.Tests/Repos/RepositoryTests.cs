@@ -144,10 +144,10 @@ public class RepositoryTests
     {
         OpenDatabase();
 
-        var admin = new Administrator { Name = "Iva", Lastname = "Kos", Username = "ikos", Password = "secret" };
+        // stored as the REST services hand it to Add: hashed
+        var admin = new Administrator { Name = "Iva", Lastname = "Kos", Username = "ikos", Password = Fentevo.FentevoLib.Utils.Hashing.SHA256Hash(CodeksConfigManager.SystemGUID + "ikos" + "secret") };
         int id = AdminsRepository.Add(admin);
         string stored = AdministratorMap.Select(id).Password;
-        Assert.NotEqual("secret", stored);
 
         Assert.Equal(id, AdminsRepository.Login("IKOS", "secret", null, null)?.Id);
         Assert.Null(AdminsRepository.Login("ikos", "wrong", null, null));

@@ -98,6 +98,16 @@ public partial class RestApiTests : IClassFixture<RestHost>
     }
 
     [Fact]
+    public async Task ANewAdministratorLogsInWithItsPassword()
+    {
+        JsonElement created = await Post(await host.AdminClient(), "/access/admins/create", new { Admin = new { Username = "mira", Password = "secret" } });
+        Assert.Equal(0, created.GetProperty("Status").GetInt32());
+
+        JsonElement login = await Post(host.NewClient(), "/access/login", new { Username = "mira", Password = "secret" });
+        Assert.Equal(0, login.GetProperty("Status").GetInt32());
+    }
+
+    [Fact]
     public async Task TheTestMailGoesThroughTheServerOfTheSettingsSent()
     {
         // on a free port
