@@ -152,6 +152,7 @@ public class Worker : BackgroundService
             }
 
             TimerManager.SetupTimers();
+            NamedPipesListener.Start();
             var proxyOptions = builder.Configuration.GetSection("ReverseProxy").Get<ReverseProxyOptions>();
 
             if (proxyOptions?.Enabled ?? false)
@@ -240,6 +241,7 @@ public class Worker : BackgroundService
     {
         try
         {
+            NamedPipesListener.Stop();
             if (hm != null) hm.Shutdown();
             if (app != null) await app.StopAsync();
         }

@@ -87,6 +87,16 @@ namespace Fentevo.Application.Repositories
         {
             if (username == null) return null;
 
+            // the temporary "localadmin" login the service manager enables (EnableLocalAdmin): a
+            // super administrator, stored in no table, for the hour its password is valid
+            string localAdminPass = CodeksConfigManager.LocalAdminPass;
+            if (localAdminPass != null && username.ToUpper() == "LOCALADMIN")
+            {
+                var localAdmin = new Administrator { Username = "localadmin", Password = HashPassword("localadmin", localAdminPass), SuperHero = true, LastLogin = DateTime.Now };
+                if (!string.IsNullOrEmpty(clientId) && !string.IsNullOrEmpty(serverId) ? Hashing.SHA256Hash(clientId + serverId + localAdmin.Password) == password : password == localAdminPass)
+                    return localAdmin;
+            }
+
             foreach (var admin in All())
             {
                 if (string.IsNullOrEmpty(admin.Username) || admin.Username.ToUpper() != username.ToUpper()) continue;

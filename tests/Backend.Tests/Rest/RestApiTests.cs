@@ -1,9 +1,11 @@
+using System.IO.Pipes;
 using System.Net;
 using System.Text.Json;
 using Fentevo.Application.Managers;
 using Fentevo.Domain;
 using Fentevo.DomainMapper;
 using Fentevo.FentevoLib.Utils;
+using Fentevo.Listeners;
 using netDumbster.smtp;
 using Xunit;
 using static Backend.Tests.Rest.RestHost;
@@ -117,6 +119,36 @@ public partial class RestApiTests : IClassFixture<RestHost>
         await Post(await host.AdminClient(), "/access/settings/sendtestemail", new { Settings = settings.Select(s => new { s.Key, s.Value }) });
 
         Assert.Equal("admin@test.local", Assert.Single(smtp.ReceivedEmail).ToAddresses.Single().Address);
+    }
+
+    /// <summary>
+    /// "Enable local login" of the service manager: the command it writes to the service's pipe
+    /// (code 5) enables the localadmin login, with the password the manager shows.
+    /// </summary>
+    [Fact]
+    public async Task ThePipeCommandOfTheServiceManagerEnablesTheLocalAdmin()
+    {
+        NamedPipesListener.Start();
+        try
+        {
+            using (var pipeClient = new NamedPipeClientStream(".", NamedPipesListener._pipeName, PipeDirection.Out))
+            using (var sw = new StreamWriter(pipeClient))
+            {
+                pipeClient.Connect(10000);
+                sw.AutoFlush = true;
+                sw.WriteLine("!CmdStart!");
+                sw.Write(192 + 5);
+            }
+            for (int i = 0; i < 100 && CodeksConfigManager.LocalAdminPass == null; i++)
+                await Task.Delay(100);
+
+            JsonElement login = await Post(host.NewClient(), "/access/login", new { Username = "localadmin", Password = CodeksConfigManager.LocalAdminPass });
+            Assert.Equal(0, login.GetProperty("Status").GetInt32());
+        }
+        finally
+        {
+            NamedPipesListener.Stop();
+        }
     }
 
     [Fact]
