@@ -1037,7 +1037,7 @@ namespace CodeksServiceManager
 				Process currentProcess = Process.GetCurrentProcess();
 				// The working directory is switched to the executable's folder so later relative
 				// paths resolve there. Files read before this point use the launch directory.
-				Directory.SetCurrentDirectory(Path.GetDirectoryName(currentProcess.MainModule.FileName));
+				Directory.SetCurrentDirectory(Path.GetDirectoryName(Apps.ExecutablePath));
 				string dataDir = Fentevo.FentevoLib.Utils.JDirectory.GetExecutingAssemblyLocation("Data");
 				if (!Directory.Exists(dataDir))
 				{

@@ -74,7 +74,7 @@ namespace CodeksServiceManager.SimpleHardwareEditor {
             Process currentProcess = Process.GetCurrentProcess();
             // The working directory is set to the executable's folder, so relative paths such as
             // the Data folder resolve there.
-            System.IO.Directory.SetCurrentDirectory(Path.GetDirectoryName(currentProcess.MainModule.FileName));
+            System.IO.Directory.SetCurrentDirectory(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath));
             string dataDir = Fentevo.FentevoLib.Utils.JDirectory.GetExecutingAssemblyLocation("Data");
             if (!Directory.Exists(dataDir)) {
                 log.Debug($"Creating Data directory: {dataDir}");
