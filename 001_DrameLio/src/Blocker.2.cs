@@ -70,14 +70,14 @@ namespace DrameLio
                         rdoTcpIP.Checked = true;
                         txtIPAddress.Text = CommLine.GetParameterValue("Host");
                         var Port = CommLine.GetParameterValue("Port");
-                        // An empty Port parameter falls back to 100. Convert.ToInt16 throws on
+                        // An empty Port parameter falls back to 100. Convert.ToInt32 throws on
                         // text that is not a number, and the catch below logs it and shows a
                         // status message.
                         if (Port == string.Empty)
                         {
                             Port = "100";
                         }
-                        nudTCPPort.Value = Convert.ToInt16(Port);
+                        nudTCPPort.Value = Convert.ToInt32(Port);
                         break;
 
                     case (CommType.Serial):
