@@ -449,7 +449,7 @@ namespace Fentevo.Application.Managers
                 SettingsRepository.GetValue("pop3_password", string.Empty));
 
             string senderAddress = SettingsRepository.GetValue("mail_sender", string.Empty);
-            MailManager.Sender = string.IsNullOrWhiteSpace(senderAddress) ? null : new MailboxAddress(SettingsRepository.GetValue("mail_name", string.Empty), senderAddress);
+            MailManager.Sender = new MailboxAddress(SettingsRepository.GetValue("mail_name", string.Empty), senderAddress);
             MailManager.SyncReceivedBatchSize = SettingsRepository.GetValue("pop3_batch_size", 50);
             MailManager.DeleteFromServer = SettingsRepository.GetValue("pop3_delete_from_server", false);
             MailManager.OAuthGmail_username = SettingsRepository.GetValue("mail_username", string.Empty);
