@@ -6,6 +6,7 @@ using System.Xml;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.Listeners.UdpDiscovery;
+using Fentevo.Stubs.CloudUsersManagement;
 using Xunit;
 
 namespace Backend.Tests.DbMaintenance;

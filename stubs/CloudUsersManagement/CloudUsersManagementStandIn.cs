@@ -6,15 +6,16 @@ using System.Xml;
 using Fentevo.Cloud.CloudUsersManagement.DTO;
 using Fentevo.FentevoLib.Utils;
 
-namespace Backend.Tests.DbMaintenance;
+namespace Fentevo.Stubs.CloudUsersManagement;
 
 /// <summary>
 /// Stand-in for the cloud user-management service (outside, not rebuilt): an HTTP listener on loopback
 /// answering the three calls a registration makes. It hands out its public key, decrypts the
 /// registration with its private key and issues a request id, then checks the request id and the
-/// code it "mailed" and sends the MQTT account back encrypted with the registering server's public key.
+/// code it "mailed" (written to the console) and sends the MQTT account back encrypted with the
+/// registering server's public key.
 /// </summary>
-sealed class CloudUsersManagementStandIn : IDisposable
+public sealed class CloudUsersManagementStandIn : IDisposable
 {
     readonly HttpListener listener = new();
     readonly RSAHelper key = new();
@@ -27,14 +28,19 @@ sealed class CloudUsersManagementStandIn : IDisposable
     public string MqttUsername { get; } = "user-" + Guid.NewGuid().ToString("N")[..8];
     public CloudUserDTO RegisteredUser { get; private set; }
 
-    public CloudUsersManagementStandIn()
+    /// <summary>Listens on the URL prefix given, or without one on a free loopback port.</summary>
+    public CloudUsersManagementStandIn(string url = null)
     {
         // the clients import the public half under this name, and the encrypted key names it
         key.ImportPublicKeyFromPem(key.ExportPrivateToPem(), "CloudUsersManagement");
-        var port = new TcpListener(IPAddress.Loopback, 0);
-        port.Start();
-        Url = $"http://127.0.0.1:{((IPEndPoint)port.LocalEndpoint).Port}/";
-        port.Stop();
+        if (url == null)
+        {
+            var port = new TcpListener(IPAddress.Loopback, 0);
+            port.Start();
+            url = $"http://127.0.0.1:{((IPEndPoint)port.LocalEndpoint).Port}/";
+            port.Stop();
+        }
+        Url = url;
         listener.Prefixes.Add(Url);
         listener.Start();
         serving = Task.Run(Serve);
@@ -80,6 +86,7 @@ sealed class CloudUsersManagementStandIn : IDisposable
         string user = Encoding.UTF8.GetString(Convert.FromBase64String(doc.SelectSingleNode("//CloudMessageEnvelope/Message").InnerText));
         RegisteredUser = JsonSerializer.Deserialize<CloudUserDTO>(user);
         requestId = Guid.NewGuid().ToString();
+        Console.WriteLine($"Registration of {RegisteredUser.FirstName} {RegisteredUser.LastName} <{RegisteredUser.Email}>: confirmation code {ConfirmationCode}");
         return JsonSerializer.Serialize(new UserRegistrationRequestResult(Responses.Success, requestId));
     }
 
