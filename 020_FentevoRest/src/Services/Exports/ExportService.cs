@@ -64,9 +64,9 @@ namespace Fentevo.Rest.Services.Exports
 
                          Type sourceObject;
 
-                         // DataExport.Generate produces every export type the library has (statistics,
-                         // users, ZENDENIA, BELVABEX, SAP, BAAN); the user list exports of the older
-                         // version are not among them (their types give an empty file name)
+                         // DataExport.Generate writes the export of each type it has a generator for
+                         // (statistics, users, ZENDENIA, BELVABEX, SAP, BAAN); any other type gives an
+                         // empty file name, which the response reports as a failed generation
                          filename = dataExport.Generate(
                               request.ExportType,
                               request.ExportFormat,

@@ -28,7 +28,7 @@ namespace Fentevo.Rest.Services.Hardware
 {
     /// <summary>
     /// The service behind IHardwareService (/access/hardware/*): communication lines, controllers, readers, their
-    /// parameters, discovery and finger enrolment; the same operations as the newer REST layer's HardwareController.
+    /// parameters, discovery and finger enrolment.
     /// </summary>
     public partial class HardwareService : ServiceBase, IHardwareService
     {

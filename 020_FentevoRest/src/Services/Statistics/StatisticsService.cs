@@ -15,7 +15,7 @@ using System.Linq;
 namespace Fentevo.Rest.Services.Statistics
 {
     /// <summary>
-    /// The service behind IStatisticsService (T&amp;A statistics, their groups and the eBOL reason statistics); the same operations as the newer REST layer's StatisticController.
+    /// The service behind IStatisticsService (T&amp;A statistics, their groups and the eBOL reason statistics).
     /// </summary>
     public class StatisticsService : ServiceBase, IStatisticsService
     {

@@ -11,7 +11,7 @@ namespace Fentevo.Rest.Services.Views
     /// and writes take the write lock, so a save or delete never runs while a read is in progress.
     /// </summary>
     /// <summary>
-    /// The service behind IViewsService (monitoring views and their objects); the same operations as the newer REST layer's ViewController.
+    /// The service behind IViewsService (monitoring views and their objects).
     /// </summary>
     public class ViewsService : ServiceBase, IViewsService
     {

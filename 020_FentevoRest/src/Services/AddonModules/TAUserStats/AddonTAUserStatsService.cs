@@ -25,7 +25,7 @@ using System.Linq;
 namespace Fentevo.Rest.Services.AddonModules.TAUserStats
 {
     /// <summary>
-    /// The service behind IAddonTAUserStatsService (the employees' T&amp;A statistics and leave announces); the same operations as the newer REST layer's controller of this name.
+    /// The service behind IAddonTAUserStatsService (the employees' T&amp;A statistics and leave announces).
     /// </summary>
     public class AddonTAUserStatsService : ServiceBase, IAddonTAUserStatsService
     {

@@ -15,7 +15,7 @@ using System.ServiceModel.Web;
 namespace Fentevo.Rest.Services.TA.CustumReport;
 
 /// <summary>
-/// The service behind ICustomReportService (the custom report generators of T&amp;A); the same operations as the newer REST layer's ReportGeneratorController.
+/// The service behind ICustomReportService (the custom report generators of T&amp;A).
 /// </summary>
 public class ReportGeneratorService : ServiceBase, ICustomReportService
 {

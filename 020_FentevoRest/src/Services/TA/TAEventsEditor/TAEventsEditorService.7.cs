@@ -36,7 +36,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
     /// <summary>
     /// The events editor operations that no other piece of TAEventsEditorService holds (statistic changes,
     /// interval deletion, recalculations, hand-entered events, lunch and drive flags, worktime approval and the
-    /// statistic confirmations); the same operations as the newer REST layer's TAEventsEditorController.
+    /// statistic confirmations).
     /// </summary>
     internal partial class TAEventsEditorService
     {
