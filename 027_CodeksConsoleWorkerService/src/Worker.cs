@@ -152,6 +152,7 @@ public class Worker : BackgroundService
             }
 
             TimerManager.SetupTimers();
+            NamedPipesListener.Start();
             var proxyOptions = builder.Configuration.GetSection("ReverseProxy").Get<ReverseProxyOptions>();
 
             if (proxyOptions?.Enabled ?? false)
@@ -183,6 +184,7 @@ public class Worker : BackgroundService
                 .AddJsonOptions(options =>
                 {
                     options.JsonSerializerOptions.PropertyNamingPolicy = null;
+                    options.JsonSerializerOptions.IncludeFields = true;
                     // Enums are written and read as their names rather than numbers, which
                     // CodeksService does not do.
                     options.JsonSerializerOptions.Converters.Add(new JsonStringEnumConverter());
@@ -239,6 +241,7 @@ public class Worker : BackgroundService
     {
         try
         {
+            NamedPipesListener.Stop();
             if (hm != null) hm.Shutdown();
             if (app != null) await app.StopAsync();
         }

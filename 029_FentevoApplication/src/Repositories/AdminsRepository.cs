@@ -43,11 +43,13 @@ namespace Fentevo.Application.Repositories
             return admins.Count == 1 && admins[0].Id == id;
         }
 
-        /// <summary>Stores a new administrator (with the password hashed) and returns its id.</summary>
+        /// <summary>
+        /// Stores a new administrator and returns its id. The password comes hashed (the REST
+        /// services hash it before they call Add) and is stored as it is.
+        /// </summary>
         public static int Add(Administrator admin)
         {
             if (admin.Created == DateTime.MinValue) admin.Created = DateTime.Now;
-            admin.Password = string.IsNullOrEmpty(admin.Password) ? admin.Password : HashPassword(admin.Username, admin.Password);
             return FentevoObjectCollection<Administrator>.Save(admin);
         }
 
@@ -84,6 +86,16 @@ namespace Fentevo.Application.Repositories
         public static Administrator Login(string username, string password, string clientId, string serverId, string remoteIP = "")
         {
             if (username == null) return null;
+
+            // the temporary "localadmin" login the service manager enables (EnableLocalAdmin): a
+            // super administrator, stored in no table, for the hour its password is valid
+            string localAdminPass = CodeksConfigManager.LocalAdminPass;
+            if (localAdminPass != null && username.ToUpper() == "LOCALADMIN")
+            {
+                var localAdmin = new Administrator { Username = "localadmin", Password = HashPassword("localadmin", localAdminPass), SuperHero = true, LastLogin = DateTime.Now };
+                if (!string.IsNullOrEmpty(clientId) && !string.IsNullOrEmpty(serverId) ? Hashing.SHA256Hash(clientId + serverId + localAdmin.Password) == password : password == localAdminPass)
+                    return localAdmin;
+            }
 
             foreach (var admin in All())
             {
