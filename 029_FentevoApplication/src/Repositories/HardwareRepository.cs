@@ -1285,7 +1285,9 @@ namespace Fentevo.Application.Repositories
 
 			if (uint.TryParse(communication.GetParameterValue("ComCommunicationTimeout"), out var timeout)) j.Timeout = timeout;
 			if (uint.TryParse(communication.GetParameterValue("ComDelay"), out var delay)) j.Delay = delay;
-			if (uint.TryParse(communication.GetParameterValue("MaximumPayloadSize"), out var maximumPayloadSize))
+			// A stored 0 (the parameter's default) leaves the protocol's packet size, as a value that
+			// does not parse does.
+			if (uint.TryParse(communication.GetParameterValue("MaximumPayloadSize"), out var maximumPayloadSize) && maximumPayloadSize > 0)
 				j.MaximumPayloadSize = maximumPayloadSize;
 
 			if (int.TryParse(communication.GetParameterValue("PacketRetryCount"), out var packetRetryCount))

@@ -1,6 +1,7 @@
 using PelmeRia;
 using PelmeRia.Base;
 using PelmeRia.Controllers.StandaloneReader;
+using PelmeRia.Definitions;
 using PelmeRia.Manager;
 using Xunit;
 
@@ -20,6 +21,7 @@ public class CommunicationLineTests
         {
             { "Transport", "TcpIp" }, { "Host", "127.0.0.1" }, { "Port", port.ToString() },
             { "Protocol", protocol }, { "EventsFetchDelay", "100" }, { "ComCommunicationTimeout", "500" },
+            { "MaximumPayloadSize", "0" },   // a stored line's default
         };
         foreach (var (key, value) in more)
             data.Add(key, value);
@@ -63,6 +65,60 @@ public class CommunicationLineTests
         Assert.True(changeAddress.IsCompleted, changeAddress.Message);
         Assert.True(device.HasController(9));
         Assert.True(fenviro.IsControllerConnected(7));
+    }
+
+    static IFentevoCommunicationLine V7Line(PelmeRiaManager fenviro, ControllerStandIn.ControllerStandIn device)
+    {
+        var line = fenviro.AddCommLine(1, Data(device.Port, "V7"));
+        line.AddController(7, Data(device.Port, "V7", ("Address", "5"), ("TimeZone", TimeZoneInfo.Utc.ToSerializedString())));
+        line.StartOperationProcessing();
+        return line;
+    }
+
+    /// <summary>
+    /// Sending tables, as HardwareManager queues it, writes the users, the command of their group
+    /// and its intervals, and the holidays into the V7 controller's memory.
+    /// </summary>
+    [Fact]
+    public async Task SentTablesAreInTheControllerMemory()
+    {
+        using var device = new ControllerStandIn.ControllerStandIn(5);
+        using var fenviro = new PelmeRiaManager();
+        V7Line(fenviro, device);
+        var interval = new PelmeRiaTimeInterval { Id = 40, From = DateTime.Today.AddHours(7), To = DateTime.Today.AddHours(15.5), Monday = true, Friday = true };
+        var user = new PelmeRiaUser { CardID = "1193046", Name = "Ana Novak", PIN = "1234", ValidTill = new DateTime(2030, 6, 30), Master = true };
+        user.Intervals.Add(new PelmeRiaUserTimeInterval(40, 2, 1, 0, 0, 0, 0, 0, 0, false));
+        var send = new FentevoOperationSetData(new ControllerSetDataOptions
+        {
+            Users = [user], Intervals = new() { [Tuple.Create(40, 1, 0, 0, 0)] = interval }, AutomaticFunctions = [], OfflineCommands = [],
+            Holidays = [new PelmeRiaHoliday(new DateTime(2030, 12, 25))], Macros = [], EventMacros = [],
+        });
+
+        Assert.True(await fenviro.ExecuteOperation(7, send, 20000));
+        Assert.True(send.IsCompleted, send.Message);
+        var memory = device.Memory(5);
+        // card 0x123456 lowest byte first, group 1, flags (date validation, master), PIN 1234 in bytes
+        // 10, 9 and 6, valid till 2030-06-30 (year from 2000, month, day: 0x3CDE), name; then the empty record
+        byte[] users = [0x56, 0x34, 0x12, 1, 0xA0, 0, 0, 0x3C, 0xDE, 0x04, 0xD2, .. "Ana Novak"u8, 0, 0, 0, 0, .. new byte[24]];
+        Assert.Equal(users, memory[524288..(524288 + 48)]);
+        // group 1, readers 2 to 2, function 1, interval 1, end of its intervals; then the empty record
+        Assert.Equal(new byte[] { 1, 0, 2, 2, 0, 1, 1, 0, 0, 0, 0, 0, 0, 0 }, memory[81920..81934]);
+        // interval 1: 07:00 to 15:30, function 0, Monday and Friday
+        Assert.Equal(new byte[] { 7, 0, 15, 30, 0, 0x88, 0, 0 }, memory[65544..65552]);
+        Assert.Equal(new byte[] { 0x3D, 0x99 }, memory[114688..114690]);
+    }
+
+    [Fact]
+    public async Task SetTimeWritesTheClockWithTheTimeSyncFunction()
+    {
+        using var device = new ControllerStandIn.ControllerStandIn(5);
+        using var fenviro = new PelmeRiaManager();
+        V7Line(fenviro, device);
+
+        Assert.True(await fenviro.ExecuteOperation(7, new PelmeRia.Manager.FentevoOperationSetTime(new DateTime(2031, 2, 3, 4, 5, 6, DateTimeKind.Utc), false), 10000));
+
+        // reader 0, function 0x0D (time sync), 31-02-03 04:05:06, Monday
+        Assert.Equal(new byte[] { 0, 0x0D, 31, 2, 3, 4, 5, 6, 1 }, device.Memory(5)[163904..163913]);
     }
 
     [Fact]

@@ -15,11 +15,16 @@ namespace PelmeRia.Controllers.V7
 {
     /// <summary>
     /// Controller class for Fentevo V7 controllers. Every exchange is a V7 command
-    /// (<see cref="FentevoV7Command"/>) on the communication stream, and the controller memory is
-    /// read and written at the emulated addresses of <see cref="FentevoV7Definitions"/>, with the
-    /// command codes that <see cref="FentevoVirtualControllerV7"/> answers. The records the V7
-    /// definitions leave without a layout or a command code (time, tables, macros, cards) are not
-    /// supported on this controller.
+    /// (<see cref="FentevoV7Command"/>) on the communication stream, with the command codes that
+    /// <see cref="FentevoVirtualControllerV7"/> answers: reset, status and events, memory read and
+    /// write. The controller memory is read and written at the emulated addresses of
+    /// <see cref="FentevoV7Definitions"/> in its record layouts: the setup and application records,
+    /// functions and display, the clock (DefSetTime with the time sync function), the users
+    /// (card, group, flags, name, PIN, valid till) and the card calls on them, time intervals,
+    /// commands, holidays, macros, event macros, texts and key types. What the definitions hold no
+    /// record for is not supported: MAC and WiFi settings, offline commands, Macro2 and smart
+    /// routines, counters by number, the event offset, firmware and files, alternative action,
+    /// copying access, screen keypads, protocol cards, fingerprints and sensors.
     /// </summary>
     public class FentevoV7Controller : CommonControllerBase, IFentevoController, IDisposable
     {
@@ -59,7 +64,10 @@ namespace PelmeRia.Controllers.V7
         public void Add(FentevoData settings)
         {
             Add_base(settings);
-            MaximumPayloadSize = settings.Get("MaximumPayloadSize", MaximumPayloadSize);
+            // A stored 0 (the line parameter's default) leaves the protocol's packet size.
+            int maximumPayloadSize = settings.Get("MaximumPayloadSize", 0);
+            if (maximumPayloadSize > 0)
+                MaximumPayloadSize = maximumPayloadSize;
             if (_CommunicationStream != null)
                 return;
 
@@ -267,6 +275,33 @@ namespace PelmeRia.Controllers.V7
         {
             var def = _Definitions.DefApplication;
             MemoryWrite(FentevoV7Definitions.ADDRESS_APPLICATION + def.GetAddressOf("PresentCounter"), new[] { (byte)(count >> 8), (byte)count });
+        }
+
+        /// <summary>
+        /// Sets the clock with the time sync function: the DefSetTime record, whose Const and Const2
+        /// are the reader (0) and the function of the function record, is written at
+        /// ADDRESS_FUNCTION with the year's last two digits. With checkLastSetTime the time is sent
+        /// only when TimeSetFrequency seconds have passed since it was last set.
+        /// </summary>
+        public void SetTime(DateTime now, bool checkLastSetTime)
+        {
+            if (checkLastSetTime && (now - LastSetTime).TotalSeconds < TimeSetFrequency)
+                return;
+            var time = TimeZoneInfo.ConvertTime(now, TimeZone);
+            var def = _Definitions.DefSetTime;
+            var record = new byte[def.GetRecordSize()];
+            def.FirstRecord();
+            def.SetValue(ref record, "Const", 0);
+            def.SetValue(ref record, "Const2", (int)FentevoV7Definitions.FentevoTerminalFunctions.FUNCTION_TIME_SYNC);
+            def.SetValue(ref record, "Year", time.Year % 100);
+            def.SetValue(ref record, "Month", time.Month);
+            def.SetValue(ref record, "Day", time.Day);
+            def.SetValue(ref record, "Hour", time.Hour);
+            def.SetValue(ref record, "Minute", time.Minute);
+            def.SetValue(ref record, "Second", time.Second);
+            def.SetValue(ref record, "DayOfWeek", (int)time.DayOfWeek);
+            MemoryWrite(FentevoV7Definitions.ADDRESS_FUNCTION, record);
+            LastSetTime = now;
         }
 
         public void WriteData(byte[] data, int address, TaskProgress progress = null)
@@ -515,6 +550,339 @@ namespace PelmeRia.Controllers.V7
 
         #endregion // Memory
 
+        #region Tables
+
+        /// <summary>
+        /// Sets the time, then writes the tables: the users (DefUser at ADDRESS_USERS, each with
+        /// the group of its readers and intervals), the commands that give each group and each
+        /// automatic function (group 0) its readers, function and intervals (DefStructure at
+        /// ADDRESS_STRUCTURES, followed by the numbers of its intervals and a 0) and the intervals
+        /// they name (SetTimeIntervals, numbered from 1). An empty record ends each table.
+        /// </summary>
+        public void SetData(ControllerSetDataOptions options, TaskProgress progress = null)
+        {
+            SetTime(DateTime.Now, false);
+
+            var optimizer = new StructureOptimizer();
+            var users = new List<byte>();
+            foreach (var user in options.Users)
+            {
+                optimizer.NewUser();
+                foreach (var interval in user.Intervals.Where(i => !i.DoNotSend))
+                    optimizer.Add(interval.Reader, interval.TimeInterval, interval.Function, interval.AlternativeFunction, interval.IntervalFunction, interval.OutputsOverride);
+                users.AddRange(ToUserRecord(user, optimizer.GetUserGroupId()));
+            }
+            if (optimizer.Groups.Count > 255)
+                throw new FentevoExceptionBadData("Too many user groups (" + optimizer.Groups.Count + " > 255)");
+
+            var intervals = new List<PelmeRiaTimeInterval>();
+            var numbers = new Dictionary<Tuple<int, int, int, int, int>, int>();
+            var commands = new List<byte>();
+            void AddCommand(int group, int readerFrom, int readerTo, int function, IEnumerable<Tuple<int, int, int, int, int>> intervalIds)
+            {
+                var def = _Definitions.DefStructure;
+                var record = new byte[def.GetRecordSize()];
+                def.FirstRecord();
+                def.SetValue(ref record, "GroupL", group & 0xFF);
+                def.SetValue(ref record, "GroupH", group >> 8);
+                def.SetValue(ref record, "ReaderL", readerFrom);
+                def.SetValue(ref record, "ReaderH", readerTo);
+                def.SetValue(ref record, "Function", function);
+                commands.AddRange(record);
+                foreach (var intervalId in intervalIds.Where(options.Intervals.ContainsKey))
+                {
+                    if (!numbers.TryGetValue(intervalId, out int number))
+                    {
+                        intervals.Add(options.Intervals[intervalId]);
+                        numbers.Add(intervalId, number = intervals.Count);
+                    }
+                    commands.Add((byte)number);
+                }
+                commands.Add(0);
+            }
+            foreach (var structure in optimizer.GetAllStructures())
+                AddCommand(structure.Group, structure.ReaderFrom, structure.ReaderTo, structure.Function, structure.IntervalIds);
+            // Reader 0 of an automatic function is written as reader 1.
+            foreach (var automaticFunction in options.AutomaticFunctions)
+                AddCommand(0, Math.Max(automaticFunction.Reader, 1), Math.Max(automaticFunction.Reader, 1), automaticFunction.Function, automaticFunction.Intervals);
+            if (intervals.Count > 255)
+                throw new FentevoExceptionBadData("Too many time intervals (" + intervals.Count + " > 255)");
+
+            users.AddRange(new byte[_Definitions.DefUser.GetRecordSize()]);
+            MemoryWrite(FentevoV7Definitions.ADDRESS_USERS, users.ToArray(), progress);
+            commands.AddRange(new byte[_Definitions.DefStructure.GetRecordSize()]);
+            MemoryWrite(FentevoV7Definitions.ADDRESS_STRUCTURES, commands.ToArray());
+            SetTimeIntervals(intervals);
+            progress?.Complete();
+        }
+
+        /// <summary>
+        /// The user record: the card in 3 bytes (lowest first), the group, the flags, the name (the
+        /// licence plate for a licence plate user), the PIN in 3 bytes and the valid-till date.
+        /// </summary>
+        private byte[] ToUserRecord(PelmeRiaUser user, int group)
+        {
+            var def = _Definitions.DefUser;
+            var record = new byte[def.GetRecordSize()];
+            def.FirstRecord();
+            def.SetValue(ref record, "Card", CardBytes(user.CardID));
+            def.SetValue(ref record, "Group", group);
+            def.SetValue(ref record, "Master", user.Master);
+            def.SetValue(ref record, "KeypadCard", user.Keypad);
+            def.SetValue(ref record, "Lost", user.LostCard);
+            def.SetValue(ref record, "InOut", user.AntiPassBackStatus);
+            def.SetValue(ref record, "LinkCode", user.LinkCode);
+            var name = new byte[def.GetLengthOf("Name")];
+            var text = Encoding.ASCII.GetBytes((user.LicensePlate ? user.LicensePlateNumber : user.Name) ?? "");
+            Array.Copy(text, name, Math.Min(text.Length, name.Length));
+            def.SetValue(ref record, "Name", name);
+            uint pin = string.IsNullOrEmpty(user.PIN) ? 0 : Convert.ToUInt32(user.PIN);
+            def.SetValue(ref record, "PINByte0", pin & 0xFF);
+            def.SetValue(ref record, "PINByte1", (pin >> 8) & 0xFF);
+            def.SetValue(ref record, "PINByte2", (pin >> 16) & 0xFF);
+            SetValidTill(ref record, user.ValidTill, user.Blocked);
+            return record;
+        }
+
+        private static byte[] CardBytes(string card)
+        {
+            ulong number = Convert.ToUInt64(card);
+            return new[] { (byte)number, (byte)(number >> 8), (byte)(number >> 16) };
+        }
+
+        /// <summary>
+        /// The valid-till date as a date word (ValidTillByte1 the high byte); DateValidation is set
+        /// while the date limits the card. A blocked card gets the first day the word holds.
+        /// </summary>
+        private void SetValidTill(ref byte[] record, DateTime date, bool blocked)
+        {
+            var def = _Definitions.DefUser;
+            bool limited = blocked || (date >= FirstDate && date <= LastDate);
+            ushort packed = PackDate(blocked ? FirstDate : limited ? date : LastDate);
+            def.SetValue(ref record, "ValidTillByte0", packed & 0xFF);
+            def.SetValue(ref record, "ValidTillByte1", packed >> 8);
+            def.SetValue(ref record, "DateValidation", limited);
+        }
+
+        // The first and last day a date word holds (its year is 7 bits from 2000).
+        private static readonly DateTime FirstDate = new DateTime(2000, 1, 1);
+        private static readonly DateTime LastDate = new DateTime(2127, 12, 31);
+
+        /// <summary>
+        /// A date as the controller's tables keep it: the year from 2000 in 7 bits, the month in 4
+        /// and the day in 5.
+        /// </summary>
+        private static ushort PackDate(DateTime date)
+        {
+            return (ushort)((date.Year - 2000) << 9 | date.Month << 5 | date.Day);
+        }
+
+        /// <summary>
+        /// Writes the intervals as DefInterval records at ADDRESS_TIMES, the first numbered 1: the
+        /// times as hour and minute bytes, the interval's function and its days as bits. An empty
+        /// record ends the table.
+        /// </summary>
+        public void SetTimeIntervals(List<PelmeRiaTimeInterval> times)
+        {
+            var def = _Definitions.DefInterval;
+            var records = new byte[def.GetRecordSize() * (times.Count + 1)];
+            def.FirstRecord();
+            foreach (var time in times)
+            {
+                def.SetValue(ref records, "From", time.From.Hour << 8 | time.From.Minute);
+                def.SetValue(ref records, "To", time.To.Hour << 8 | time.To.Minute);
+                def.SetValue(ref records, "Function", time.IntervalFunction);
+                def.SetValue(ref records, "Monday", time.Monday);
+                def.SetValue(ref records, "Tuesday", time.Tuesday);
+                def.SetValue(ref records, "Wednesday", time.Wednesday);
+                def.SetValue(ref records, "Thursday", time.Thursday);
+                def.SetValue(ref records, "Friday", time.Friday);
+                def.SetValue(ref records, "Saturday", time.Saturday);
+                def.SetValue(ref records, "Sunday", time.Sunday);
+                def.SetValue(ref records, "Holiday", time.Holiday);
+                def.NextRecord();
+            }
+            MemoryWrite(FentevoV7Definitions.ADDRESS_TIMES, records);
+        }
+
+        /// <summary>
+        /// Writes the holidays as DefHoliday records (the date word, high byte first) at
+        /// ADDRESS_HOLIDAYS. An empty record ends the table.
+        /// </summary>
+        public void SetHolidays(List<PelmeRiaHoliday> holidays)
+        {
+            var def = _Definitions.DefHoliday;
+            var records = new byte[def.GetRecordSize() * (holidays.Count + 1)];
+            def.FirstRecord();
+            foreach (var holiday in holidays)
+            {
+                ushort date = PackDate(holiday.Date);
+                def.SetValue(ref records, "Date", new[] { (byte)(date >> 8), (byte)date });
+                def.NextRecord();
+            }
+            MemoryWrite(FentevoV7Definitions.ADDRESS_HOLIDAYS, records);
+        }
+
+        /// <summary>
+        /// Writes the macros in order as DefMacro records at ADDRESS_MACROS; each item takes the
+        /// macro's member of its name (Reader: EventReader). An empty record ends the table.
+        /// </summary>
+        public void SetMacros(List<PelmeRiaMacro> macros)
+        {
+            var def = _Definitions.DefMacro;
+            var records = new byte[def.GetRecordSize() * (macros.Count + 1)];
+            def.FirstRecord();
+            foreach (var macro in macros)
+            {
+                foreach (var key in def.GetTableItems().Keys)
+                    def.SetValue(ref records, key, typeof(PelmeRiaMacro).GetProperty(key == "Reader" ? nameof(PelmeRiaMacro.EventReader) : key).GetValue(macro));
+                def.NextRecord();
+            }
+            MemoryWrite(FentevoV7Definitions.ADDRESS_MACROS, records);
+        }
+
+        /// <summary>
+        /// Writes the DefEventMacro record at ADDRESS_EVENT_MACROS: the macro and record level of
+        /// each event number.
+        /// </summary>
+        public void SetEventMacros(List<PelmeRiaEventMacro> eventMacros)
+        {
+            var def = _Definitions.DefEventMacro;
+            var record = new byte[def.GetRecordSize()];
+            def.FirstRecord();
+            foreach (var eventMacro in eventMacros)
+            {
+                def.SetValue(ref record, "Event" + eventMacro.EventId + "Macro", eventMacro.MacroId);
+                def.SetValue(ref record, "Event" + eventMacro.EventId + "RecordLevel", eventMacro.RecordLevel);
+            }
+            MemoryWrite(FentevoV7Definitions.ADDRESS_EVENT_MACROS, record);
+        }
+
+        /// <summary>
+        /// Writes the texts at ADDRESS_TEXTS, each ended by a 0, up to CONST_TEXTS_MAX_LENGTH bytes;
+        /// without texts (a controller with no screen gets none) nothing is written.
+        /// </summary>
+        public void WriteTexts(List<string> texts)
+        {
+            if (texts == null)
+                return;
+            var memory = texts.SelectMany(t => Encoding.ASCII.GetBytes(t ?? "").Append((byte)0)).Take(FentevoV7Definitions.CONST_TEXTS_MAX_LENGTH).ToArray();
+            MemoryWrite(FentevoV7Definitions.ADDRESS_TEXTS, memory);
+        }
+
+        /// <summary>
+        /// Writes the key types among the settings (KeyType_0 to KeyType_15) into the DefKeyTypes
+        /// record at ADDRESS_KEY_TYPES; other keys are left out, and without settings nothing is
+        /// written.
+        /// </summary>
+        public void SetKeyTypes(FentevoData settings)
+        {
+            if (settings == null)
+                return;
+            var def = _Definitions.DefKeyTypes;
+            var record = MemoryRead(FentevoV7Definitions.ADDRESS_KEY_TYPES, def.GetRecordSize());
+            def.FirstRecord();
+            foreach (var setting in settings.Where(s => def.ContainsKey(s.Key)))
+                def.SetValue(ref record, setting.Key, setting.Value);
+            MemoryWrite(FentevoV7Definitions.ADDRESS_KEY_TYPES, record);
+        }
+
+        /// <summary>
+        /// A V7 controller keeps its masters as users with the Master flag, in the users table that
+        /// SetData writes whole, so there is no master table to clear.
+        /// </summary>
+        public void ClearMasters()
+        {
+        }
+
+        /// <summary>
+        /// The V7 records hold no offline commands: only an empty list is taken.
+        /// </summary>
+        public void SetOfflineCommands(int systemId, List<PelmeRiaOfflineCommand> offlineCommands)
+        {
+            if (offlineCommands != null && offlineCommands.Count > 0)
+                throw NotSupported("Offline commands");
+        }
+
+        /// <summary>
+        /// The records of the users table, up to its empty record.
+        /// </summary>
+        private List<byte[]> ReadUsers()
+        {
+            int size = _Definitions.DefUser.GetRecordSize();
+            int count = Math.Max(MaximumPayloadSize / size, 1);
+            var users = new List<byte[]>();
+            for (int address = FentevoV7Definitions.ADDRESS_USERS; ; address += size * count)
+            {
+                var memory = MemoryRead(address, size * count);
+                for (int i = 0; i < count; i++)
+                {
+                    var record = FentevoByteTable.GetSubArray(memory, i * size, size);
+                    if (record.All(b => b == 0))
+                        return users;
+                    users.Add(record);
+                }
+            }
+        }
+
+        public List<FentevoData> GetUsers()
+        {
+            return ReadUsers().Select(record => ToData(_Definitions.DefUser, record)).ToList();
+        }
+
+        /// <summary>
+        /// The position of the card in the users table.
+        /// </summary>
+        public int FindCard(string code)
+        {
+            var card = CardBytes(code);
+            int position = ReadUsers().FindIndex(record => record.Take(card.Length).SequenceEqual(card));
+            if (position < 0)
+                throw new FentevoExceptionBadData("Card " + code + " is not in the users table.");
+            return position;
+        }
+
+        /// <summary>
+        /// Changes the card's record in the users table.
+        /// </summary>
+        private void UpdateUser(string card, Action<byte[]> change)
+        {
+            var def = _Definitions.DefUser;
+            int address = FentevoV7Definitions.ADDRESS_USERS + FindCard(card) * def.GetRecordSize();
+            var record = MemoryRead(address, def.GetRecordSize());
+            def.FirstRecord();
+            change(record);
+            MemoryWrite(address, record);
+        }
+
+        public void SetCardValidDate(string card, DateTime date)
+        {
+            UpdateUser(card, record => SetValidTill(ref record, date, false));
+        }
+
+        /// <summary>
+        /// A blocked card gets a valid-till date that has passed; an unblocked one the given date
+        /// (none: not limited).
+        /// </summary>
+        public void BlockUserCards(List<string> cards, bool block, DateTime? validTill = null, bool? isMasterCard = null)
+        {
+            foreach (var card in cards)
+                UpdateUser(card, record =>
+                {
+                    SetValidTill(ref record, validTill ?? DateTime.MaxValue, block);
+                    if (isMasterCard != null)
+                        _Definitions.DefUser.SetValue(ref record, "Master", isMasterCard.Value);
+                });
+        }
+
+        public void SetAntiPassbackStatus(List<string> cards, AntiPassbackStatus status)
+        {
+            foreach (var card in cards)
+                UpdateUser(card, record => _Definitions.DefUser.SetValue(ref record, "InOut", (int)status));
+        }
+
+        #endregion // Tables
+
         #region Not supported by the V7 records
 
         private FentevoException NotSupported(string what)
@@ -522,33 +890,19 @@ namespace PelmeRia.Controllers.V7
             return new FentevoException(what + " is not supported on V7 controller.");
         }
 
-        public List<FentevoData> GetUsers() => throw NotSupported("Reading users");
         public FentevoData GetMACSettings() => throw NotSupported("MAC settings");
         public void UpdateMACSettings(FentevoData settings) => throw NotSupported("MAC settings");
         public PhysicalAddress GetWiFiMacAddress() => throw NotSupported("WiFi");
         public string GetWiFiSsid() => throw NotSupported("WiFi");
         public List<AccessPoint> GetWiFiAccessPoints() => throw NotSupported("WiFi");
         public void UpdateWiFiSettings(FentevoData settings) => throw NotSupported("WiFi");
-        public void SetData(ControllerSetDataOptions options, TaskProgress progress = null) => throw NotSupported("Sending tables");
-        public void ClearMasters() => throw NotSupported("Masters");
-        public void SetOfflineCommands(int systemId, List<PelmeRiaOfflineCommand> offlineCommands) => throw NotSupported("Offline commands");
-        public void SetTimeIntervals(List<PelmeRiaTimeInterval> times) => throw NotSupported("Time intervals");
-        public void SetTime(DateTime now, bool checkLastSetTime) => throw NotSupported("Setting the time");
-        public void SetHolidays(List<PelmeRiaHoliday> holidays) => throw NotSupported("Holidays");
-        public void SetEventMacros(List<PelmeRiaEventMacro> eventMacros) => throw NotSupported("Event macros");
         public void SetSmartMacros2(List<PelmeRiaMacro2> smartMacros2) => throw NotSupported("Macro2");
         public void SetSmartRoutines(List<PelmeRiaSmartRoutines> smartRoutines) => throw NotSupported("Smart routines");
-        public void WriteTexts(List<string> texts) => throw NotSupported("Texts");
-        public void SetMacros(List<PelmeRiaMacro> macros) => throw NotSupported("Macros");
         public void SetCounterValue(ushort counterId, int counterValue) => throw NotSupported("Counters");
         public void SetEventOffset(int offset) => throw NotSupported("Event offset");
-        public int FindCard(string code) => throw NotSupported("Finding a card");
         public void FirmwareUpload(byte[] newFirmware, TaskProgress progress = null) => throw NotSupported("Firmware upload");
         public void UploadFile(byte[] data, byte table, TaskProgress progress = null) => throw NotSupported("File upload");
-        public void SetAntiPassbackStatus(List<string> cards, AntiPassbackStatus status) => throw NotSupported("Anti-passback status");
         public void SetAlternativeActionState(List<string> cards, bool isAlternativeActionActive) => throw NotSupported("Alternative action");
-        public void SetCardValidDate(string card, DateTime date) => throw NotSupported("Card validity");
-        public void BlockUserCards(List<string> cards, bool block, DateTime? validTill = null, bool? isMasterCard = null) => throw NotSupported("Blocking cards");
         public bool CopyUserAccess(string srcUserCard, string dstUserCard, string noaUserCard, DateTime? validFrom = null, DateTime? validTo = null, bool? isLost = null) => throw NotSupported("Copying user access");
         public void ResetScrKeypad(TaskProgress progress = null) => throw NotSupported("Screen keypad");
         public void SetScrKeypad(PelmeRiaScrKeypad keypad, TaskProgress progress = null) => throw NotSupported("Screen keypad");
@@ -566,7 +920,6 @@ namespace PelmeRia.Controllers.V7
         public void SaveFingerTemplates(List<PelmeRiaFingerTemplate> fingerTemplates, TaskProgress progress = null) => throw NotSupported("Fingerprints");
         public void DeleteFingerTemplate(int position) => throw NotSupported("Fingerprints");
         public void DeleteAllFingerTemplate() => throw NotSupported("Fingerprints");
-        public void SetKeyTypes(FentevoData settings) => throw NotSupported("Key types");
         public PelmeRiaSensorData GetSensorData(MeasuringQuantities table, int recOffset) => throw NotSupported("Sensors");
         public FentevoData GetSensorCurrentData() => throw NotSupported("Sensors");
 

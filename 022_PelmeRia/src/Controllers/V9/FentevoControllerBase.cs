@@ -14,10 +14,16 @@ namespace PelmeRia.Controllers.V9
 {
     /// <summary>
     /// Base of the V9 controller: the controller is reached through the SDK communication line
-    /// (<see cref="SDKCommunication"/>), whose tables and functions carry every exchange; the
-    /// records are those of <see cref="FentevoV9Definitions"/> and the V9 SDK tables. The records
-    /// the tree holds no layout for (MAC, WiFi, macros, cards, fingerprints, screen keypad) are not
-    /// supported.
+    /// (<see cref="SDKCommunication"/>), whose tables and functions carry every exchange. The
+    /// tables are read and written in the records of <see cref="FentevoV9Definitions"/> and the
+    /// V9 SDK tables: application, system setup, date and time, users (and the card calls that
+    /// find a card), time intervals, holidays, key types, screen text and events; the functions
+    /// carry reset, addressing, counters and macros. What the definitions give no record for, or
+    /// no way to fill from the data the calls take, is not supported: MAC and WiFi settings,
+    /// offline commands, macros and event macros (only an empty list is taken), Macro2 and smart
+    /// routines, texts (only none), the present counter, the event offset, writing memory by
+    /// address, firmware and files, the card calls that change a card, screen keypads, protocol
+    /// cards, fingerprints, sensors and the communication key.
     /// </summary>
     public abstract class FentevoControllerBase : CommonControllerBase
     {
@@ -441,6 +447,146 @@ namespace PelmeRia.Controllers.V9
 
         #endregion // Memory
 
+        #region Tables
+
+        /// <summary>
+        /// Writes the intervals into the time intervals table as DefTimeIntervals records, the first
+        /// numbered 1: the valid-from and valid-to dates as date words, the times as hour and minute
+        /// bytes, the days as bits, the interval's function, outputs override and button.
+        /// </summary>
+        public void SetTimeIntervals(List<PelmeRiaTimeInterval> times)
+        {
+            var def = _Definitions.DefTimeIntervals;
+            var records = new byte[def.GetRecordSize() * times.Count];
+            def.FirstRecord();
+            foreach (var time in times)
+            {
+                def.SetValue(ref records, "ValidFrom", PackDate(time.ValidFrom, fentevoNotUsedMinDate, false));
+                def.SetValue(ref records, "ValidTo", PackDate(time.ValidTo, fentevoNotUsedMaxDate, false));
+                def.SetValue(ref records, "From", time.From.Hour << 8 | time.From.Minute);
+                def.SetValue(ref records, "To", time.To.Hour << 8 | time.To.Minute);
+                def.SetValue(ref records, "Monday", time.Monday);
+                def.SetValue(ref records, "Tuesday", time.Tuesday);
+                def.SetValue(ref records, "Wednesday", time.Wednesday);
+                def.SetValue(ref records, "Thursday", time.Thursday);
+                def.SetValue(ref records, "Friday", time.Friday);
+                def.SetValue(ref records, "Saturday", time.Saturday);
+                def.SetValue(ref records, "Sunday", time.Sunday);
+                def.SetValue(ref records, "Holiday", time.Holiday);
+                def.SetValue(ref records, "Function", time.IntervalFunction);
+                def.SetValue(ref records, "OutputsOverride", time.OutputsOverride);
+                def.SetValue(ref records, "Button", time.Button);
+                def.NextRecord();
+            }
+            ClearTable(SDKV9Table.TABLE_TIME_INTERVALS);
+            MemoryWrite(SDKV9Table.TABLE_TIME_INTERVALS, 0, records);
+        }
+
+        /// <summary>
+        /// Writes the holidays into the holidays table as DefHolidays records: the date word, which
+        /// counts as a holiday.
+        /// </summary>
+        public void SetHolidays(List<PelmeRiaHoliday> holidays)
+        {
+            var def = _Definitions.DefHolidays;
+            var records = new byte[def.GetRecordSize() * holidays.Count];
+            def.FirstRecord();
+            foreach (var holiday in holidays)
+            {
+                def.SetValue(ref records, "Date", PackDate(holiday.Date, fentevoNotUsedMinDate, false));
+                def.SetValue(ref records, "Holiday", true);
+                def.NextRecord();
+            }
+            ClearTable(SDKV9Table.TABLE_HOLIDAYS);
+            MemoryWrite(SDKV9Table.TABLE_HOLIDAYS, 0, records);
+        }
+
+        /// <summary>
+        /// Writes the key types among the settings into the key types table (DefKeyTypes); other
+        /// keys are left out, and without settings nothing is written.
+        /// </summary>
+        public void SetKeyTypes(FentevoData settings)
+        {
+            if (settings == null)
+                return;
+            var def = _Definitions.DefKeyTypes;
+            var record = MemoryRead(SDKV9Table.TABLE_KEY_TYPES, 0, def.GetRecordSize());
+            def.FirstRecord();
+            foreach (var setting in settings.Where(s => def.ContainsKey(s.Key)))
+                def.SetValue(ref record, setting.Key, setting.Value);
+            MemoryWrite(SDKV9Table.TABLE_KEY_TYPES, 0, record);
+        }
+
+        /// <summary>
+        /// Shows the text in the screen text table (DefScreenText) for the given seconds, with the
+        /// buzzer.
+        /// </summary>
+        public void DisplayText(FentevoDisplayText displayData)
+        {
+            var def = _Definitions.DefScreenText;
+            var record = new byte[def.GetRecordSize()];
+            def.FirstRecord();
+            def.SetValue(ref record, "Seconds", Math.Min(Math.Max(displayData.Duration, 0), 255));
+            def.SetValue(ref record, "BuzzerPulse", displayData.BuzzerPulse);
+            def.SetValue(ref record, "BuzzerPause", displayData.BuzzerPause);
+            def.SetValue(ref record, "BuzzerRepeat", displayData.BuzzerRepeat);
+            var text = displayData.GetBytes(connectedControllerDescriptor ?? configuredControllerDescriptor, true, CommunicationProtocol.V9);
+            def.SetValue(ref record, "Text", text.Take(def.GetLengthOf("Text")).ToArray());
+            MemoryWrite(SDKV9Table.TABLE_SCREEN_TEXT, 0, record);
+        }
+
+        /// <summary>
+        /// The users table read as DefUsers records, up to the first record without a card.
+        /// </summary>
+        public List<FentevoData> GetUsers()
+        {
+            var def = _Definitions.DefUsers;
+            int size = def.GetRecordSize();
+            int count = Fentevo.SDK.V9.Constants.MAX_PACKET_LEN / size;
+            var users = new List<FentevoData>();
+            for (int offset = 0; ; offset += size * count)
+            {
+                var memory = MemoryRead(SDKV9Table.TABLE_USERS, offset, size * count);
+                def.FirstRecord();
+                for (int i = 0; i < count; i++, def.NextRecord())
+                {
+                    if (Convert.ToUInt32(def.GetValue(memory, "Card")) == 0)
+                        return users;
+                    users.Add(ToData(def, FentevoByteTable.GetSubArray(memory, i * size, size)));
+                }
+            }
+        }
+
+        /// <summary>
+        /// The V9 definitions give no layout for the macros in the data the call takes: only an
+        /// empty list is taken. The same holds for event macros, offline commands and texts below.
+        /// </summary>
+        public void SetMacros(List<PelmeRiaMacro> macros)
+        {
+            if (macros != null && macros.Count > 0)
+                throw NotSupported("Macros");
+        }
+
+        public void SetEventMacros(List<PelmeRiaEventMacro> eventMacros)
+        {
+            if (eventMacros != null && eventMacros.Count > 0)
+                throw NotSupported("Event macros");
+        }
+
+        public void SetOfflineCommands(int systemId, List<PelmeRiaOfflineCommand> offlineCommands)
+        {
+            if (offlineCommands != null && offlineCommands.Count > 0)
+                throw NotSupported("Offline commands");
+        }
+
+        public void WriteTexts(List<string> texts)
+        {
+            if (texts != null && texts.Count > 0)
+                throw NotSupported("Texts");
+        }
+
+        #endregion // Tables
+
         #region Not supported by the V9 records
 
         private FentevoException NotSupported(string what)
@@ -448,22 +594,14 @@ namespace PelmeRia.Controllers.V9
             return new FentevoException(what + " is not supported on V9 controller.");
         }
 
-        public List<FentevoData> GetUsers() => throw NotSupported("Reading users");
         public FentevoData GetMACSettings() => throw NotSupported("MAC settings");
         public void UpdateMACSettings(FentevoData settings) => throw NotSupported("MAC settings");
         public PhysicalAddress GetWiFiMacAddress() => throw NotSupported("WiFi");
         public string GetWiFiSsid() => throw NotSupported("WiFi");
         public List<AccessPoint> GetWiFiAccessPoints() => throw NotSupported("WiFi");
         public void UpdateWiFiSettings(FentevoData settings) => throw NotSupported("WiFi");
-        public void SetOfflineCommands(int systemId, List<PelmeRiaOfflineCommand> offlineCommands) => throw NotSupported("Offline commands");
-        public void SetTimeIntervals(List<PelmeRiaTimeInterval> times) => throw NotSupported("Time intervals");
-        public void SetHolidays(List<PelmeRiaHoliday> holidays) => throw NotSupported("Holidays");
-        public void SetEventMacros(List<PelmeRiaEventMacro> eventMacros) => throw NotSupported("Event macros");
         public void SetSmartMacros2(List<PelmeRiaMacro2> smartMacros2) => throw NotSupported("Macro2");
         public void SetSmartRoutines(List<PelmeRiaSmartRoutines> smartRoutines) => throw NotSupported("Smart routines");
-        public void WriteTexts(List<string> texts) => throw NotSupported("Texts");
-        public void SetMacros(List<PelmeRiaMacro> macros) => throw NotSupported("Macros");
-        public void DisplayText(FentevoDisplayText displayData) => throw NotSupported("Display text");
         public void SetPresentCounter(int count) => throw NotSupported("Present counter");
         public void SetEventOffset(int offset) => throw NotSupported("Event offset");
         public void FirmwareUpload(byte[] newFirmware, TaskProgress progress = null) => throw NotSupported("Firmware upload");
@@ -489,7 +627,6 @@ namespace PelmeRia.Controllers.V9
         public void SaveFingerTemplates(List<PelmeRiaFingerTemplate> fingerTemplates, TaskProgress progress = null) => throw NotSupported("Fingerprints");
         public void DeleteFingerTemplate(int position) => throw NotSupported("Fingerprints");
         public void DeleteAllFingerTemplate() => throw NotSupported("Fingerprints");
-        public void SetKeyTypes(FentevoData settings) => throw NotSupported("Key types");
         public PelmeRiaSensorData GetSensorData(MeasuringQuantities table, int recOffset) => throw NotSupported("Sensors");
         public FentevoData GetSensorCurrentData() => throw NotSupported("Sensors");
         public bool SetCommCryptoKey(byte[] key, TaskProgress progress = null) => throw NotSupported("Communication key");
