@@ -23,6 +23,8 @@ namespace LanneNex
 
         internal static int ReadersPing(SDKCommunicationLine* line, byte address) => NotConnected;
 
+        internal static byte[] GetReplyData(SDKCommunicationLine* line, int commandId) => new byte[0];
+
         internal static int ExecuteFunc(SDKCommunicationLine* line, byte controllerAddress, byte reader, SDKV9Functions funct, byte param) => NotConnected;
 
         internal static int LockSetCounter(SDKCommunicationLine* line, byte controllerAddress, byte param, ushort counterId, int counterValue) => NotConnected;

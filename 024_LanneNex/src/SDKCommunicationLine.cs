@@ -66,6 +66,14 @@ namespace LanneNex
             commLine->HasCommKey = true;
         }
 
+        /// <summary>
+        /// The data of the reply to the command the id names (a ping's: the addresses that answered).
+        /// </summary>
+        public byte[] GetReplyData(int commandId)
+        {
+            return NativeMethods.GetReplyData(commLine, commandId);
+        }
+
         // Write table
         public int WriteTable(byte controllerAddress, SDKV9TableM table, uint offsetAddress, uint dataLength, byte[] data, ushort atr, byte param, uint tableKey)
         {

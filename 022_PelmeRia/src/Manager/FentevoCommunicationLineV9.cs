@@ -1,4 +1,7 @@
 using Fentevo.FentevoLib.Logger;
+using Fentevo.FentevoLib.Utils;
+using Fentevo.SDK.V9;
+using PelmeRia.Controllers.V9;
 using PelmeRia.Definitions;
 using System;
 using System.Linq;
@@ -13,13 +16,28 @@ namespace PelmeRia.Manager
 	/// </summary>
 	public class FentevoCommunicationLineV9 : FentevoCommunicationLineBase, IFentevoCommunicationLine
 	{
+		public event EventHandler<FentevoDeviceStatus> OnStatusChanged;
 		private SDKCommunicationLineM commLine;
 		private CommType commLineType;
+		private readonly object lineLocker = new object();
 		IMessageLog logger = null;
 
-		public FentevoCommunicationLineV9(FentevoData parameters) : base(parameters)
+		public FentevoCommunicationLineV9(int id, FentevoData parameters) : base(id, parameters)
 		{
+			Update(parameters);
+		}
+
+		/// <summary>
+		/// Opens a new SDK line for the parameters; the controllers are added again after an update.
+		/// </summary>
+		public void Update(FentevoData parameters)
+		{
+			base.Update(parameters);
+			foreach (var controller in Controllers.Values)
+				controller.Dispose();
+			Controllers.Clear();
 			logger = MessageLogFactory.GetMessageLogger();
+			Close();
 
 			Protocol = CommunicationProtocol.PROTOCOL_V9;
 
@@ -37,24 +55,24 @@ namespace PelmeRia.Manager
 
 			if (useKey)
 			{
-				logger.LogMessage(MessageV9.COMM_CUSTOMV9KEY, "Custom V9 CommKey enabled on CommId=" + CommLineId, "", "FentevoCommunicationLineV9");
+				logger.LogMessage(Message.FENVIROInfo, "Custom V9 CommKey enabled on CommId=" + Id, "", "FentevoCommunicationLineV9");
 			}
 			else
 			{
-				logger.LogMessage(MessageV9.COMM_CUSTOMV9KEY, "Custom V9 CommKey disabled on CommId=" + CommLineId, "", "FentevoCommunicationLineV9");
+				logger.LogMessage(Message.FENVIROInfo, "Custom V9 CommKey disabled on CommId=" + Id, "", "FentevoCommunicationLineV9");
 			}
 
 			switch (commLineType)
 			{
 				case CommType.SOCKET:
-					IPAddress = parameters.Get("Host");
+					Hostname = parameters.Get("Host");
 					SocketPort = parameters.Get("Port", SocketPort);
 					UInt16 comTo = Convert.ToUInt16(parameters.Get("ComCommunicationTimeout"));
 
 					if (useKey)
-						commLine = new SDKCommunicationLineM(CommLineId, IPAddress, (UInt16)SocketPort, comTo, true, key);
+						commLine = new SDKCommunicationLineM(Id, Hostname, (UInt16)SocketPort, comTo, true, key);
 					else
-						commLine = new SDKCommunicationLineM(CommLineId, IPAddress, (UInt16)SocketPort, comTo, true);
+						commLine = new SDKCommunicationLineM(Id, Hostname, (UInt16)SocketPort, comTo, true);
 
 					break;
 
@@ -89,55 +107,44 @@ namespace PelmeRia.Manager
 					// Serial timeouts are clamped up to 200 ms. For example, 150 becomes 200.
 					if (comTo < 200)
 					{
-						logger.LogMessage(MessageFTD.ERROR, "V9 Serial communication timeout below 200ms, using 200ms instead. CommId=" + CommLineId, "", "FentevoCommunicationLineV9");
+						logger.LogMessage(Message.Warning, "V9 Serial communication timeout below 200ms, using 200ms instead. CommId=" + Id, "", "FentevoCommunicationLineV9");
 						comTo = 200;
 					}
 
 					if (useKey)
-						commLine = new SDKCommunicationLineM(CommLineId, ComPort, baud, parity, stopb, comTo, key); // serial port
+						commLine = new SDKCommunicationLineM(Id, ComPort, baud, parity, stopb, comTo, key); // serial port
 					else
-						commLine = new SDKCommunicationLineM(CommLineId, ComPort, baud, parity, stopb, comTo); // serial port
+						commLine = new SDKCommunicationLineM(Id, ComPort, baud, parity, stopb, comTo); // serial port
 
 					break;
 			}
 		}
 
-		public void Add(ControllerContainer c)
+		/// <summary>
+		/// Attaches the controller's address to the SDK line. An address the SDK line refuses throws
+		/// its error (the SDK stand-in refuses every one: not connected); the V9 controller talks
+		/// through the SDK line of Fentevo.SDK.V9 (SDKCommunication), which this LanneNex line is not,
+		/// so an attached controller is refused too.
+		/// </summary>
+		public IFentevoController AddController(int id, FentevoData parameters)
 		{
-			int res = commLine.AddController(c.Controller.GetAddress());
+			var controller = new FentevoV9Controller(id, OnStatusChanged);
+			controller.Add(parameters);
+			int res = commLine.AddController(controller.Address);
 
 			// An address that is already attached is accepted, so adding the same controller again
 			// still registers it.
-			if (res == SDKV9ErrorsM.Success || res == SDKV9ErrorsM.ControllerAlreadyAttached)
+			if (res == SDKV9Errors.Success || res == SDKV9Errors.ControllerAlreadyAttached)
 			{
-				c.CommunicationLine = (IFentevoCommunicationLine)this;
-				this.Controllers.TryAdd(c.Controller.GetId(), c);
-
-				// Add protocol Readers
-				for (int i = 1; i <= 16; i++)
-				{
-					byte reader_address = c.Controller.GetProtocolReaderAddress(i);
-					if (reader_address > 0)
-					{
-						commLine.AddController(reader_address);
-					}
-				}
-
-				// The cast requires a V9 controller in the container.
-				if (commLine != null)
-				{
-					((PelmeRia.Controllers.V9.FentevoV9Controller)c.Controller).SetCommunicationLine(commLine);
-				}
-				else
-				{
-					throw new FentevoException("Can't add controller to communication line. Communication line missing.");
-				}
+				throw new FentevoException("Can't add controller to communication line. V9 controllers take an SDKCommunication line.");
 			}
+			FentevoControllerBase.CheckReply(res);
+			throw new FentevoException("Can't add controller to communication line. SDK reply " + res + ".");
 		}
 
 		public void Close()
 		{
-			logger.LogMessage(MessageFGA.DEBUG, "IN", "", "Close", null, 10);
+			logger.LogMessage(Message.MSG_DEBUG, "IN", "", "Close", null, 10);
 			// lineLocker serializes close against other users of the SDK line. The line is
 			// disposed only if it is currently connected.
 			lock (lineLocker)
@@ -145,9 +152,19 @@ namespace PelmeRia.Manager
 				if ((commLine != null) && (commLine.IsConnected())) 
 					commLine.Dispose();
 				else
-					logger.LogMessage(MessageFGA.DEBUG, "Line already closed or null", "", "Close", null, 10);
+					logger.LogMessage(Message.MSG_DEBUG, "Line already closed or null", "", "Close", null, 10);
 
 			}
+		}
+
+		public byte[] Ping(TaskProgress progress = null)
+		{
+			return Ping((byte)0);
+		}
+
+		public byte[] PingProtocolReaders(byte controllerAddress, TaskProgress progress = null)
+		{
+			return Ping(controllerAddress);
 		}
 
 		/// <summary>
@@ -155,7 +172,7 @@ namespace PelmeRia.Manager
 		/// </summary>
 		/// <param name="controllerAddress">8-bit controller address</param>
 		/// <returns>Controller status or null if no acknowledge received</returns>
-		public byte[] Ping(byte controllerAddress = 0)
+		private byte[] Ping(byte controllerAddress)
 		{
 			byte[] res;
 
@@ -163,10 +180,10 @@ namespace PelmeRia.Manager
 			{
 				// A failed reconnect is only logged, and the ping is still attempted.
 				int r = commLine.Reconnect();
-				if (r < SDKV9ErrorsM.Success)
+				if (r < SDKV9Errors.Success)
 				{
-					logger.LogMessage(MessageGA.COMMLINE_NOT_CONNECTED,
-						"Error opening communication line CommId=" + CommLineId + ". Error=" + r,
+					logger.LogMessage(Message.DebugError,
+						"Error opening communication line CommId=" + Id + ". Error=" + r,
 						"", "Ping");
 				}
 			}
@@ -196,13 +213,8 @@ namespace PelmeRia.Manager
 
 		public new void Dispose()
 		{
-			logger.LogMessage(MessageFGA.DEBUG, "Disposing communicatin line IN", "Dispose", CommLineId.ToString());
+			logger.LogMessage(Message.MSG_DEBUG, "Disposing communicatin line IN", "Dispose", Id.ToString());
             base.Dispose();
-            foreach (ControllerContainer c in this.Controllers.Values)
-			{
-				c.Dispose();
-			}
-			this.Controllers.Clear();
 			Close();
 		}
 

@@ -68,6 +68,9 @@ namespace PelmeRia.Manager
                 case CommunicationProtocol.StandaloneReader:
                     commLine = new FentevoCommunicationLine(id, parameters);
                     break;
+                case CommunicationProtocol.V9:
+                    commLine = new FentevoCommunicationLineV9(id, parameters);
+                    break;
                 case CommunicationProtocol.ZKProSDK:
                     commLine = new FentevoCommunicationLineZKProSDK(id, parameters);
                     break;
@@ -333,12 +336,88 @@ namespace PelmeRia.Manager
 
             logger.LogMessage(Message.FENVIROTrace, "IN", "Host=" + commLine.IP + " Address=" + commLine.Address, "FindControllersV9", null, 3);
             List<PelmeRiaDiscoveryController> discovery = new List<PelmeRiaDiscoveryController>();
-            // The V9 line (FentevoCommunicationLineV9, on the older line engine) is not in this
-            // build, so no V9 controller can be pinged: the search fails its progress and finds
-            // none. It runs on a background thread of FindControllers, where a throw would end the
-            // process.
-            logger.LogMessage(Message.DebugError, "FindControllersV9: V9 communication line is not available, no controllers searched", "Host=" + commLine.IP, "FindControllersV9");
-            progress?.Fail("V9 communication is not available.");
+
+            var parameters = new FentevoData();
+            parameters.Add("Transport", commLine.Transport.ToString());
+            parameters.Add("Address", commLine.Address.ToString());
+            parameters.Add("Host", commLine.IP);
+            parameters.Add("Port", commLine.Port.ToString());
+            parameters.Add("ComPort", commLine.ComPort);
+            parameters.Add("USBSerialNumber", commLine.UsbSerial);
+            // Fixed timeout for discovery traffic, in whatever unit the line reads it as.
+            parameters.Add("ComCommunicationTimeout", "2000");
+            parameters.Add("SerialBaud", ((UInt32)commLine.BaudRate).ToString());
+            parameters.Add("SerialParity", ((Byte)commLine.Parity).ToString());
+            parameters.Add("SerialStop", ((Byte)commLine.StopBits).ToString());
+            parameters.Add("Bus", commLine.Bus.ToString());
+            // A custom V9 key is passed only to the line used for pinging. The per-address
+            // controller parameters below do not include it.
+            if (commLine.customV9CommKey != null)
+            {
+                parameters.Add("KeyV9Current", Convert.ToBase64String(commLine.customV9CommKey));
+            }
+            //ищем линию
+            // A V9 line of the manager on the same port is used; otherwise a line of its own is
+            // made for the search and disposed after it.
+            var commLineV9 = CommLines.Values.FirstOrDefault(l => BelongsTo(l, commLine)) as FentevoCommunicationLineV9;
+            using var ownLine = commLineV9 == null ? new FentevoCommunicationLineV9(0, parameters) : null;
+            commLineV9 ??= ownLine;
+            // The line's own processing runs during the search, as a line's Dispose stops it.
+            ownLine?.StartOperationProcessing();
+
+            //1. взять все адреса в пинге
+            byte[] controllerAddresses = commLine.Address > 0 ? commLineV9.PingProtocolReaders(commLine.Address) : commLineV9.Ping();
+            
+            logger.LogMessage(Message.FENVIROInfo, "Ping responses count: " + controllerAddresses.Count(), "", "FindControllersV9", null, 6);
+            int i = 0;
+            foreach (var caddr in controllerAddresses)
+            {
+                logger.LogMessage(Message.FENVIROInfo, "Getting device info, addr: " + caddr, "", "FindControllersV9", null, 6);
+                var cParameters = new FentevoData();
+                cParameters.Add("Transport", commLine.Transport.ToString());
+                cParameters.Add("Address", caddr.ToString());
+                cParameters.Add("Host", commLine.IP);
+                cParameters.Add("Port", commLine.Port.ToString());
+                cParameters.Add("ComPort", commLine.ComPort);
+                cParameters.Add("USBSerialNumber", commLine.UsbSerial);
+                cParameters.Add("ComCommunicationTimeout", "2000");
+                cParameters.Add("SerialBaud", ((UInt32)commLine.BaudRate).ToString());
+                cParameters.Add("SerialParity", ((Byte)commLine.Parity).ToString());
+                cParameters.Add("SerialStop", ((Byte)commLine.StopBits).ToString());
+                cParameters.Add("Bus", commLine.Bus.ToString());
+
+                // A negative id, as the line gives no stored controller one; the controller is
+                // added only to read its settings.
+                int cId = int.MinValue + i;
+                try
+                {
+                    var controller = commLineV9.AddController(cId, cParameters);
+                    controller.GetSettings();
+                    var discoveryController = controller.ToDiscovery();
+                    if (!searchOnlyTerminals || discoveryController.Kind == ControllerKind.Terminal)
+                    {
+                        discovery.Add(discoveryController);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    logger.LogMessage(Message.DebugError, "FindControllersV9 Exception ", "", "FindControllersV9", ex);
+                }
+                finally
+                {
+                    i++;
+                    // Each probed controller is always removed again, even when GetSettings
+                    // throws, so discovery leaves no controllers on the line.
+                    commLineV9.RemoveController(cId);
+                }
+                
+                // Integer percentage of addresses handled so far, e.g. 2 of 3 gives 66. When Ping
+                // returns no addresses the loop body never runs, so there is no division by zero
+                // here.
+                progress?.Report(100 * i / controllerAddresses.Length);
+            }
+
+            progress?.Complete();
             return discovery;
         }
 

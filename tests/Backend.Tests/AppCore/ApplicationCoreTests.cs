@@ -151,6 +151,27 @@ public class ApplicationCoreTests
         Assert.Equal(OfflineCommandStatus.Finished, OfflineCommandsRepository.GetByCommandId(command.CommandId).Status);
     }
 
+    /// <summary>
+    /// A stored TCP line with the default parameters (protocol V9) becomes a V9 line; its
+    /// controller is refused, as the V9 SDK stand-in connects to no device.
+    /// </summary>
+    [Fact]
+    public async Task AStoredV9LineIsCreatedAsAV9Line()
+    {
+        InitializeDatabase();
+        CodeksConfigManager.Configure(false);
+        Communication line = HardwareRepository.AddCommunicationLine("V9 line", PelmeRia.CommType.TCP_IP);
+        HardwareRepository.AddCommunicationParameter(line.Id, "Host", "127.0.0.1");
+        HardwareRepository.AddController(line.Id, "Gate", PelmeRia.ControllerType.Focus7, [new ControllerParameter(0, "Address", "5"), new ControllerParameter(0, "InUse", "true")]);
+
+        await HardwareManager.Instance.InitCommunication(line.Id);
+
+        var commLine = HardwareManager.Instance.FENVIRO.GetCommLine(line.Id);
+        Assert.Equal(PelmeRia.CommunicationProtocol.V9, commLine.Protocol);
+        Assert.Empty(commLine.GetControllers());
+        HardwareManager.Instance.FENVIRO.RemoveCommLine(line.Id);
+    }
+
     [Fact]
     public void AutomaticEventsExportWritesTheEventsSinceItsLastRun()
     {
