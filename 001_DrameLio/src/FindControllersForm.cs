@@ -135,7 +135,9 @@ namespace DrameLio
             List<PelmeRiaDiscoveryController>
                 discoveredControllers
                     = hm.FENVIRO.FindControllers(
-                        hardwareDiscoveryCommunicationLine);
+                        hardwareDiscoveryCommunicationLine,
+                        true,
+                        new TaskProgress(state => OperationProgressDelegateMethodRef(new OperationProgress { Progress = state.Progress })));
             Application.DoEvents();
 
             pnlSearchProgress.Visible = false;
@@ -167,6 +169,8 @@ namespace DrameLio
         public void SearchProgressDelegateMethod(
             OperationProgress progress)
         {
+            searchProgressBar.Value = progress.Progress;
+            Application.DoEvents();
         }
  
         /// <summary>
