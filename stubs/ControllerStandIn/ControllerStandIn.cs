@@ -25,7 +25,7 @@ public sealed class ControllerStandIn : IDisposable
     const int SettingsAddress = 131080;   // the Address field of the setup record
     const int StatusLength = 7;
 
-    readonly TcpListener listener = new(IPAddress.Loopback, 0);
+    readonly TcpListener listener;
     readonly ConcurrentDictionary<byte, byte[]> memories = new();
     readonly ConcurrentDictionary<byte, ConcurrentQueue<byte[]>> events = new();
     readonly ConcurrentBag<NetworkStream> clients = new();
@@ -39,8 +39,16 @@ public sealed class ControllerStandIn : IDisposable
 
     public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
 
-    public ControllerStandIn(params byte[] addresses)
+    /// <summary>Every memory write: the controller's address, where and how many bytes.</summary>
+    public event Action<byte, int, int>? Written;
+
+    public ControllerStandIn(params byte[] addresses) : this(new IPEndPoint(IPAddress.Loopback, 0), addresses)
     {
+    }
+
+    public ControllerStandIn(IPEndPoint endPoint, params byte[] addresses)
+    {
+        listener = new TcpListener(endPoint);
         foreach (var address in addresses)
             AddController(address);
         listener.Start();
@@ -185,6 +193,7 @@ public sealed class ControllerStandIn : IDisposable
                     return Reply(counter, address, memory.AsSpan(at, length).ToArray());
                 if (data.Length < 6 + length) return null;
                 data.Slice(6, length).CopyTo(memory.AsSpan(at));
+                Written?.Invoke(address, at, length);
                 if (at <= SettingsAddress && SettingsAddress < at + length && memory[SettingsAddress] != address)
                     Readdress(address, memory[SettingsAddress]);
                 return ShortReply(counter, address);

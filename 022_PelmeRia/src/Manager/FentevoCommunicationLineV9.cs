@@ -122,9 +122,9 @@ namespace PelmeRia.Manager
 
 		/// <summary>
 		/// Attaches the controller's address to the SDK line. An address the SDK line refuses throws
-		/// its error (the SDK stand-in refuses every one: not connected); the V9 controller talks
-		/// through the SDK line of Fentevo.SDK.V9 (SDKCommunication), which this LanneNex line is not,
-		/// so an attached controller is refused too.
+		/// its error; the V9 controller talks through the SDK line of Fentevo.SDK.V9
+		/// (SDKCommunication), which this LanneNex line is not, so an attached controller is refused
+		/// too.
 		/// </summary>
 		public IFentevoController AddController(int id, FentevoData parameters)
 		{

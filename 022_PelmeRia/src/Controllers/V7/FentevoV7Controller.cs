@@ -743,14 +743,14 @@ namespace PelmeRia.Controllers.V7
 
         /// <summary>
         /// Writes the DefEventMacro record at ADDRESS_EVENT_MACROS: the macro and record level of
-        /// each event number.
+        /// each event number it holds (0 to 63); higher event numbers have no place in it.
         /// </summary>
         public void SetEventMacros(List<PelmeRiaEventMacro> eventMacros)
         {
             var def = _Definitions.DefEventMacro;
             var record = new byte[def.GetRecordSize()];
             def.FirstRecord();
-            foreach (var eventMacro in eventMacros)
+            foreach (var eventMacro in eventMacros.Where(m => def.ContainsKey("Event" + m.EventId + "Macro")))
             {
                 def.SetValue(ref record, "Event" + eventMacro.EventId + "Macro", eventMacro.MacroId);
                 def.SetValue(ref record, "Event" + eventMacro.EventId + "RecordLevel", eventMacro.RecordLevel);
