@@ -199,12 +199,14 @@ public class HttpController : FentevoWebApiControllerBase {
         return await HttpFileServer(@"assets\EventPictures\" + (thumbnail ? hardwareEvent.CameraImageThumb : hardwareEvent.CameraImage));
     }
 
-    [HttpGet("assets/GeneratedExports/{sessionType:required:alpha}/{id:required:int:min(0)}/{fileName:required}")]
+    // The session type segment is the name SessionType.ToString() gives (Session.DirectoryName), which for
+    // a value of several names may hold an underscore, so it is matched as a name of SessionTypes, not alpha.
+    [HttpGet("assets/GeneratedExports/{sessionType:required}/{id:required:int:min(0)}/{fileName:required}")]
     public async Task<IActionResult> HttpGetGeneratedExport(SessionTypes sessionType, int id, string fileName) {
         return await HttpGetGenerated("GeneratedExports", sessionType, id, fileName);
     }
 
-    [HttpGet("assets/GeneratedReports/{sessionType:required:alpha}/{id:required:int:min(0)}/{fileName:required}")]
+    [HttpGet("assets/GeneratedReports/{sessionType:required}/{id:required:int:min(0)}/{fileName:required}")]
     public async Task<IActionResult> HttpGetGeneratedReport(SessionTypes sessionType, int id, string fileName) {
         return await HttpGetGenerated("GeneratedReports", sessionType, id, fileName);
     }

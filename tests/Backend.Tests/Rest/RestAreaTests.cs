@@ -433,11 +433,11 @@ public partial class RestApiTests
     [Fact]
     public async Task SaldoTransfersAreListed()
     {
-        var user = new User { Firstname = "Nina", Lastname = "Bizjak", Username = "nina", IsTimeAttendance = true, IsLoginAllowed = true };
-        user.Password = Fentevo.FentevoLib.Utils.Hashing.SHA256Hash(CodeksConfigManager.SystemGUID + "nina" + "secret");
+        var user = new User { Firstname = "Neja", Lastname = "Bizjak", Username = "neja", IsTimeAttendance = true, IsLoginAllowed = true };
+        user.Password = Fentevo.FentevoLib.Utils.Hashing.SHA256Hash(CodeksConfigManager.SystemGUID + "neja" + "secret");
         FentevoObjectCollection<User>.Save(user);
         HttpClient client = host.NewClient();
-        await Post(client, "/addons/userlogin", new { Username = "nina", Password = "secret" });
+        await Post(client, "/addons/userlogin", new { Username = "neja", Password = "secret" });
 
         JsonElement response = await Post(client, "/access/saldotransferrequests/getall", new { });
 
