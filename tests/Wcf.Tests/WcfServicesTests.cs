@@ -66,6 +66,22 @@ namespace Wcf.Tests
         }
 
         [Fact]
+        public void AVisitorCardIsGivenAFrontDeskVisitorGroup()
+        {
+            HttpClient client = host.AdminClient();
+            int group = (int)PostXml(client, "/access/access/creategroup", new XElement("access_request",
+                new XElement("name", "Wcf visitors"), new XElement("accesscollectiontype", "FrontDeskVisitors"))).Element("id");
+            int card = (int)PostXml(client, "/access/users/add", UserRequest(new XElement("user",
+                new XAttribute("name", "Visitor"), new XAttribute("lastname", "Card 7"), new XAttribute("cardtype", "FrontDeskVisitorCard")))).Element("id");
+
+            XElement set = PostXml(client, "/access/users/setusersgroup", new XElement("UsersServiceRequest",
+                new XElement("group", group), new XElement("userid", card), new XElement("setgroup", true)));
+
+            Assert.Equal("0", (string)set.Element("status"));
+            Assert.Equal(group, Fentevo.Application.Repositories.AccessGroupsRepository.GetAccessCollectionsByUserId(card, System.DateTime.Now).Single().Id);
+        }
+
+        [Fact]
         public void UserIsAddedReadUpdatedAndDeleted()
         {
             HttpClient client = host.AdminClient();

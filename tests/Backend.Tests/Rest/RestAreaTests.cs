@@ -2,8 +2,10 @@ using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
 using Fentevo.Application.Managers;
+using Fentevo.Application.Repositories;
 using Fentevo.Domain;
 using Fentevo.DomainMapper;
+using Fentevo.FentevoLib.Utils;
 using Xunit;
 using static Backend.Tests.Rest.RestHost;
 
@@ -77,6 +79,33 @@ public partial class RestApiTests
         JsonElement response = await Post(await host.AdminClient(), "/access/timetables/getallintervals", new { });
 
         Assert.Contains(response.GetProperty("Intervals").EnumerateArray(), i => i.GetProperty("Name").GetString() == "Error");
+    }
+
+    /// <summary>
+    /// Runs a request with one more licence (an add-on's or an app's), as if the server held it.
+    /// </summary>
+    private static async Task<JsonElement> WithLicence(int application, int addon, Func<Task<JsonElement>> request)
+    {
+        List<LicenseData> licences = CodeksConfigManager.allLicenses;
+        CodeksConfigManager.allLicenses = [.. licences, new() { aNum = application, aVersion = addon, validTo = 1 }];
+        try { return Unwrap(await request()); }
+        finally { CodeksConfigManager.allLicenses = licences; }
+    }
+
+    /// <summary>
+    /// The front desk lets a visitor in under a front-desk visitor group.
+    /// </summary>
+    [Fact]
+    public async Task AVisitorIsAddedToAFrontDeskVisitorGroup()
+    {
+        var group = AccessGroupsRepository.Add("Visitors", AccessCollectionType.FrontDeskVisitors);
+        HttpClient client = await host.AdminClient();
+
+        JsonElement response = await WithLicence(FentevoApplicationNumber.CodeksAddons, FentevoAddonsNumber.CodeksAddonFrontDesk, () =>
+            Post(client, "/addons/frontdesk/addvisitor", new { VisitorType = "Visitor", Firstname = "Iva", Lastname = "Novak", visitto = "Reception", TimeIn = DateTime.Now.AddMinutes(-5), TimeOut = DateTime.Now.AddHours(2), Card = "0", AccessGroup = group.Id }));
+
+        Assert.Equal(0, response.GetProperty("Status").GetInt32());
+        Assert.Contains(Fentevo.DomainMaps.ActiveVisitorMap.SelectAll(), v => v.Lastname == "Novak" && v.AccessGroup == group.Id);
     }
 
     /// <summary>
