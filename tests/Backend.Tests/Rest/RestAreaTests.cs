@@ -82,6 +82,20 @@ public partial class RestApiTests
     }
 
     /// <summary>
+    /// createtimetable stores an access-control and a time and attendance timetable under their types.
+    /// </summary>
+    [Theory]
+    [InlineData(Timetable.TimetableType.AC)]
+    [InlineData(Timetable.TimetableType.TA)]
+    public async Task ATimetableIsCreatedWithItsType(Timetable.TimetableType type)
+    {
+        JsonElement response = await Post(await host.AdminClient(), "/access/timetables/createtimetable", new { Name = "Timetable " + type, Type = (int)type, Intervals = Array.Empty<object>() });
+
+        Assert.Equal(0, response.GetProperty("Status").GetInt32());
+        Assert.Equal(type, Fentevo.Application.Repositories.TimetablesRepository.Get(response.GetProperty("Id").GetInt32()).Type);
+    }
+
+    /// <summary>
     /// Runs a request with one more licence (an add-on's or an app's), as if the server held it.
     /// </summary>
     private static async Task<JsonElement> WithLicence(int application, int addon, Func<Task<JsonElement>> request)
@@ -90,6 +104,33 @@ public partial class RestApiTests
         CodeksConfigManager.allLicenses = [.. licences, new() { aNum = application, aVersion = addon, validTo = 1 }];
         try { return Unwrap(await request()); }
         finally { CodeksConfigManager.allLicenses = licences; }
+    }
+
+    /// <summary>
+    /// A user whose access to a reservation place runs through a reservations timetable reserves it.
+    /// </summary>
+    [Fact]
+    public async Task AUserReservesAPlaceThroughAReservationsTimetable()
+    {
+        var user = new User { Firstname = "Rok", Lastname = "Zorko", Username = "rok", IsLoginAllowed = true, AllowPlaceReservations = true };
+        user.Password = Hashing.SHA256Hash(CodeksConfigManager.SystemGUID + "rok" + "secret");
+        FentevoObjectCollection<User>.Save(user);
+        var place = new Place { Name = "Meeting room", isReservationLocation = true, reservationIntervalDuration = 60, reservationMinIntervalCount = 1, reservationMaxTimeBefore = 10080 };
+        PlacesRepository.UpdatePlace(place);
+        int timetableId = TimetablesRepository.Save(new Timetable(Timetable.TimetableType.Reservations) { Name = "Room hours" });
+        TimetablesRepository.CreateInterval(timetableId, new Interval { Type = IntervalTypes.Access, Name = "All day", Monday = true, Tuesday = true, Wednesday = true, Thursday = true, Friday = true, Saturday = true, Sunday = true, Holiday = true });
+        var revision = new AccessRevision { UserId = user.Id, RevisionDate = DateTime.Now.AddDays(-1) };
+        AccessRevisionsRepository.Save(revision);
+        AccessGroupsRepository.AddAccess(new Access { AccessRevisionId = revision.Id, UserId = user.Id, Place = place.Id, Timetable = timetableId });
+        HttpClient client = host.NewClient();
+        await Post(client, "/addons/userlogin", new { Username = "rok", Password = "secret" });
+        DateTime start = DateTime.Today.AddDays(1).AddHours(10);
+
+        JsonElement response = await WithLicence(FentevoApplicationNumber.CodeksAddons, FentevoAddonsNumber.CodeksAddonReservations, () =>
+            Post(client, "/json/AddReservation", new { placeReservation = new { locationId = place.Id, reservationStart = start, reservationEnd = start.AddHours(1) } }));
+
+        Assert.Equal(0, response.GetProperty("Status").GetInt32());
+        Assert.Single(AddonReservationsRepository.GetReservations(place.Id, start, start.AddHours(1)));
     }
 
     /// <summary>

@@ -291,7 +291,7 @@ namespace Fentevo.Rest.Services.AddonModules.Reservations
                 }
 
                 var tt = TimetablesRepository.Get(route.TimetableId);
-                if (tt?.Type != Timetable.TimetableType.NONE)
+                if (tt?.Type != Timetable.TimetableType.Reservations)
                 {
                     continue;
                 }
