@@ -106,6 +106,7 @@ namespace Fentevo.Application.Services
                 case IntervalTypes.Union:
                 case IntervalTypes.Send:
                 case IntervalTypes.CallAlarm:
+                case IntervalTypes.userInterval:
                 // this version's interval types: those a terminal offers or acts on are sent
                 case IntervalTypes.GeneralPurpose:
                 case IntervalTypes.Entry:

@@ -98,6 +98,21 @@ public class RepositoryTests
     }
 
     /// <summary>
+    /// A user interval, the one the collector builds for a user's own access (as in the tables
+    /// DrameLio sends), goes to the controller with the user-interval button.
+    /// </summary>
+    [Fact]
+    public void AUserIntervalIsSentToTheController()
+    {
+        OpenDatabase();
+
+        var sent = new Fentevo.Application.Services.CollectedInterval { Action = 1 }.ConvertToPelmeRiaTimeInterval(new Controller()).Single();
+
+        Assert.False(sent.DoNotSend);
+        Assert.Equal(255, sent.Button);
+    }
+
+    /// <summary>
     /// The users list shows the card types its filters ask for, each row coloured by its card type.
     /// </summary>
     [Fact]
