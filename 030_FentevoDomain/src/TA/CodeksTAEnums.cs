@@ -255,10 +255,10 @@ namespace Fentevo.Domain.TA
         Add,
         Change,
         Ignore,
-        Delete = 4,
-        Insert = 5,
-        Modify = 6,
-        Update = 7,
+        Delete = Ignore,
+        Insert = Add,
+        Modify = Change,
+        Update = Change,
     }
 
     public enum TADailySumRecordType

@@ -215,4 +215,21 @@ public class RepositoryJobsTests
         Assert.Equal(5, NotificationsRepository.Get(notification.Id).ConfirmedById);
         Assert.Contains(NotificationsRepository.GetForAdmin(5, false), n => n.Id == notification.Id);
     }
+
+    /// <summary>
+    /// Approving a TA correction records the event its Add detail asks for.
+    /// </summary>
+    [Fact]
+    public void AnApprovedTaCorrectionRecordsTheEventItAdds()
+    {
+        RepositoryTests.OpenDatabase();
+        var user = AddUser("Tina", "Mlakar");
+        var correction = new TaCorrection { UserId = user.Id, StartDay = DateTime.Today };
+        correction.Details.Add(new TaCorrectionDetail { Action = TaCorrectionDetailAction.Add, EventTime = DateTime.Today.AddHours(8) });
+        TaCorrectionsRepository.Insert(correction);
+
+        TaCorrectionsRepository.Approve(correction);
+
+        Assert.NotNull(Assert.Single(TaCorrectionsRepository.Select(correction.Id).Details).NewHardwareEventId);
+    }
 }
