@@ -163,12 +163,12 @@ namespace Fentevo.Domain.Lunch
             Codeks,
             Visitor,
             Unknown,
-            EMPLOYEE = 3,
-            Guest = 4,
-            NORMAL = 5,
-            User = 6,
+            EMPLOYEE = Codeks,
+            Guest = Visitor,
+            NORMAL = Codeks,
+            User = Codeks,
             VISITOR = Visitor,
-            VisitorUser = 7,
+            VisitorUser = Visitor,
             Internal = Codeks,
         }
     }

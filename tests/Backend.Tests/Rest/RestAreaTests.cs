@@ -150,6 +150,22 @@ public partial class RestApiTests
     }
 
     /// <summary>
+    /// A menu the administrator orders for an employee is read back among the employee's orders.
+    /// </summary>
+    [Fact]
+    public async Task AnOrderedMenuIsReadBack()
+    {
+        var user = new User { Firstname = "Nina", Lastname = "Kos", Username = "nina" };
+        FentevoObjectCollection<User>.Save(user);
+        var menu = new Fentevo.Domain.Lunch.LunchMenu { Date = DateTime.Today.AddDays(2), Title = "Soup", IntervalId = 1 };
+        FentevoObjectCollection<Fentevo.Domain.Lunch.LunchMenu>.Save(menu);
+
+        JsonElement response = await Post(await host.AdminClient(), "/apps/lunch/ordermenu", new { UserId = user.Id, MenuId = menu.Id, Date = menu.Date });
+
+        Assert.Equal(menu.Id, Assert.Single(response.GetProperty("OrderedMenuIds").EnumerateArray()).GetProperty("MenuId").GetInt32());
+    }
+
+    /// <summary>
     /// Monitor, polling, trace and the time and attendance screens: each reads its data and
     /// answers success.
     /// </summary>
