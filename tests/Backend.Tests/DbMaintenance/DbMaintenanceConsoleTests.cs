@@ -17,7 +17,7 @@ namespace Backend.Tests.DbMaintenance;
 public class DbMaintenanceConsoleTests : IDisposable
 {
     // AccessCollectionType values
-    const int TimeAttendance = 0, AccessControl = 2, UserGroup = 22;
+    const int TimeAttendance = 0, AccessControl = 2;
 
     readonly DbMaintenanceTool tool = new();
 
@@ -63,14 +63,14 @@ public class DbMaintenanceConsoleTests : IDisposable
     public void CopyTaGroupsFromRevisionAddsTheSourceRevisionsUserGroupsToTheTarget()
     {
         tool.CreateDatabase();
-        int team = Group("Team A", UserGroup), door = Group("Main door", AccessControl), garage = Group("Garage", AccessControl);
+        int team = Group("Team A", TimeAttendance), door = Group("Main door", AccessControl), garage = Group("Garage", AccessControl);
         int ana = User("Ana", "Novak");
         int source = Revision(ana, new DateTime(2020, 1, 1), team, garage);
         int target = Revision(ana, new DateTime(2021, 1, 1), door);
 
         AssertRan(tool.Run("--CopyTaGroupsFromRevision", "--SourceRevisionDate", "2020-01-01", "--TargetRevisionDate", "2021-01-01"));
 
-        // only user groups are copied, after the target's own
+        // only time and attendance groups are copied, after the target's own
         Assert.Equal(new[] { door, team }, GroupsOf(target));
         Assert.Equal(new[] { team, garage }, GroupsOf(source));
     }
@@ -79,7 +79,7 @@ public class DbMaintenanceConsoleTests : IDisposable
     public void CopyTaGroupsFromRevisionWithoutSourceDateChangesNothing()
     {
         tool.CreateDatabase();
-        int team = Group("Team A", UserGroup), door = Group("Main door", AccessControl);
+        int team = Group("Team A", TimeAttendance), door = Group("Main door", AccessControl);
         int ana = User("Ana", "Novak");
         Revision(ana, new DateTime(2020, 1, 1), team);
         int target = Revision(ana, DateTime.Today, door);
