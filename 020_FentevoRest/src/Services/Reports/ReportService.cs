@@ -455,7 +455,7 @@ namespace Fentevo.Rest.Services.Reports
                         reportType = typeof(WorkHourRecordReport);
                         break;
 
-                    case ReportTypes.OvertimeReport:             //127
+                    case ReportTypes.MonthlyOvertimeReport:      //127
                         var monthlyOvertimeReport = new MonthlyOvertimeReport(ReportCreator);
                         tmp = monthlyOvertimeReport.GenerateReport(users, request.FromTime, request.ToTime, request.OutputFormat);
                         reportType = typeof(MonthlyOvertimeReport);
