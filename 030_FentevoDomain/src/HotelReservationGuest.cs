@@ -92,8 +92,8 @@ namespace Fentevo.Domain
         {
             HotelGuest,
             FrontDeskGuest,
-            Present = 2,
-            TravellerInGroup = 3,
+            Present = FrontDeskGuest,
+            TravellerInGroup = FrontDeskGuest,
         }
         public enum GuestStatus
         {
@@ -101,12 +101,12 @@ namespace Fentevo.Domain
             Active,
             Left,
             Canceled,
-            ArrivalConfirmed = 4,
-            CheckedIn = 5,
-            New = 6,
-            NotArrived = 7,
-            NotArriving = 8,
-            Proccessed = 9,
+            ArrivalConfirmed = Active,
+            CheckedIn = Active,
+            New = Waiting,
+            NotArrived = Canceled,
+            NotArriving = Canceled,
+            Proccessed = Left,
         }
     }
 }

@@ -102,7 +102,7 @@ namespace Fentevo.Domain.AddonReservations
             CANCELED = 3,
             Canceled = CANCELED,
             Cancelled = CANCELED,
-            deleted = 5,
+            deleted = CANCELED,
             Sent = SENT,
         }
 

@@ -18,10 +18,10 @@ namespace Fentevo.Domain.Crm
         Email,
         External,
         Draft,
-        AddEmail = 5,
-        NapredekDelovneNaloge = 6,
-        WithContent = 7,
-        WorkTaskMessage = 8,
+        AddEmail = Email,
+        NapredekDelovneNaloge = Draft,
+        WithContent = Comment,
+        WorkTaskMessage = Comment,
     }
 
     public enum WorkTaskParticipantType
@@ -37,10 +37,10 @@ namespace Fentevo.Domain.Crm
         Undefined,
         Open,
         Closed,
-        Completed = 3,
-        DONE = 4,
-        Opened = 5,
-        TODO = 6,
+        Completed = Closed,
+        DONE = Closed,
+        Opened = Open,
+        TODO = Open,
     }
 
     public enum RecordedTimeSource

@@ -13,7 +13,7 @@ namespace Fentevo.Domain.Mail
         Processed,
         Canceled,
         Error,
-        New = 5,
-        Success = 6,
+        New = Pending,
+        Success = Processed,
     }
 }
