@@ -78,7 +78,8 @@ namespace Wcf.Tests
                 new XElement("group", group), new XElement("userid", card), new XElement("setgroup", true)));
 
             Assert.Equal("0", (string)set.Element("status"));
-            Assert.Equal(group, Fentevo.Application.Repositories.AccessGroupsRepository.GetAccessCollectionsByUserId(card, System.DateTime.Now).Single().Id);
+            XElement read = PostXml(client, "/access/users/get", new XElement("UsersServiceRequest", new XElement("user", new XAttribute("id", card))));
+            Assert.Equal(group, (int)read.Elements("item").Single().Elements("accessGroup").Single().Attribute("id"));
         }
 
         [Fact]
