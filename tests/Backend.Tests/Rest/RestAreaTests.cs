@@ -2,6 +2,7 @@ using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
 using Fentevo.Application.Managers;
+using Fentevo.Application.Repositories;
 using Fentevo.Domain;
 using Fentevo.Domain.TA;
 using Fentevo.DomainMapper;
@@ -79,6 +80,90 @@ public partial class RestApiTests
         JsonElement response = await Post(await host.AdminClient(), "/access/timetables/getallintervals", new { });
 
         Assert.Contains(response.GetProperty("Intervals").EnumerateArray(), i => i.GetProperty("Name").GetString() == "Error");
+    }
+
+    /// <summary>
+    /// createtimetable stores an access-control and a time and attendance timetable under their types.
+    /// </summary>
+    [Theory]
+    [InlineData(Timetable.TimetableType.AC)]
+    [InlineData(Timetable.TimetableType.TA)]
+    public async Task ATimetableIsCreatedWithItsType(Timetable.TimetableType type)
+    {
+        JsonElement response = await Post(await host.AdminClient(), "/access/timetables/createtimetable", new { Name = "Timetable " + type, Type = (int)type, Intervals = Array.Empty<object>() });
+
+        Assert.Equal(0, response.GetProperty("Status").GetInt32());
+        Assert.Equal(type, Fentevo.Application.Repositories.TimetablesRepository.Get(response.GetProperty("Id").GetInt32()).Type);
+    }
+
+    /// <summary>
+    /// Runs a request with one more licence (an add-on's or an app's), as if the server held it.
+    /// </summary>
+    private static async Task<JsonElement> WithLicence(int application, int addon, Func<Task<JsonElement>> request)
+    {
+        List<LicenseData> licences = CodeksConfigManager.allLicenses;
+        CodeksConfigManager.allLicenses = [.. licences, new() { aNum = application, aVersion = addon, validTo = 1 }];
+        try { return Unwrap(await request()); }
+        finally { CodeksConfigManager.allLicenses = licences; }
+    }
+
+    /// <summary>
+    /// A user whose access to a reservation place runs through a reservations timetable reserves it.
+    /// </summary>
+    [Fact]
+    public async Task AUserReservesAPlaceThroughAReservationsTimetable()
+    {
+        var user = new User { Firstname = "Rok", Lastname = "Zorko", Username = "rok", IsLoginAllowed = true, AllowPlaceReservations = true };
+        user.Password = Hashing.SHA256Hash(CodeksConfigManager.SystemGUID + "rok" + "secret");
+        FentevoObjectCollection<User>.Save(user);
+        var place = new Place { Name = "Meeting room", isReservationLocation = true, reservationIntervalDuration = 60, reservationMinIntervalCount = 1, reservationMaxTimeBefore = 10080 };
+        PlacesRepository.UpdatePlace(place);
+        int timetableId = TimetablesRepository.Save(new Timetable(Timetable.TimetableType.Reservations) { Name = "Room hours" });
+        TimetablesRepository.CreateInterval(timetableId, new Interval { Type = IntervalTypes.Access, Name = "All day", Monday = true, Tuesday = true, Wednesday = true, Thursday = true, Friday = true, Saturday = true, Sunday = true, Holiday = true });
+        var revision = new AccessRevision { UserId = user.Id, RevisionDate = DateTime.Now.AddDays(-1) };
+        AccessRevisionsRepository.Save(revision);
+        AccessGroupsRepository.AddAccess(new Access { AccessRevisionId = revision.Id, UserId = user.Id, Place = place.Id, Timetable = timetableId });
+        HttpClient client = host.NewClient();
+        await Post(client, "/addons/userlogin", new { Username = "rok", Password = "secret" });
+        DateTime start = DateTime.Today.AddDays(1).AddHours(10);
+
+        JsonElement response = await WithLicence(FentevoApplicationNumber.CodeksAddons, FentevoAddonsNumber.CodeksAddonReservations, () =>
+            Post(client, "/json/AddReservation", new { placeReservation = new { locationId = place.Id, reservationStart = start, reservationEnd = start.AddHours(1) } }));
+
+        Assert.Equal(0, response.GetProperty("Status").GetInt32());
+        Assert.Single(AddonReservationsRepository.GetReservations(place.Id, start, start.AddHours(1)));
+    }
+
+    /// <summary>
+    /// The front desk lets a visitor in under a front-desk visitor group.
+    /// </summary>
+    [Fact]
+    public async Task AVisitorIsAddedToAFrontDeskVisitorGroup()
+    {
+        var group = AccessGroupsRepository.Add("Visitors", AccessCollectionType.FrontDeskVisitors);
+        HttpClient client = await host.AdminClient();
+
+        JsonElement response = await WithLicence(FentevoApplicationNumber.CodeksAddons, FentevoAddonsNumber.CodeksAddonFrontDesk, () =>
+            Post(client, "/addons/frontdesk/addvisitor", new { VisitorType = "Visitor", Firstname = "Iva", Lastname = "Novak", visitto = "Reception", TimeIn = DateTime.Now.AddMinutes(-5), TimeOut = DateTime.Now.AddHours(2), Card = "0", AccessGroup = group.Id }));
+
+        Assert.Equal(0, response.GetProperty("Status").GetInt32());
+        Assert.Contains(Fentevo.DomainMaps.ActiveVisitorMap.SelectAll(), v => v.Lastname == "Novak" && v.AccessGroup == group.Id);
+    }
+
+    /// <summary>
+    /// A menu the administrator orders for an employee is read back among the employee's orders.
+    /// </summary>
+    [Fact]
+    public async Task AnOrderedMenuIsReadBack()
+    {
+        var user = new User { Firstname = "Nina", Lastname = "Kos", Username = "nina" };
+        FentevoObjectCollection<User>.Save(user);
+        var menu = new Fentevo.Domain.Lunch.LunchMenu { Date = DateTime.Today.AddDays(2), Title = "Soup", IntervalId = 1 };
+        FentevoObjectCollection<Fentevo.Domain.Lunch.LunchMenu>.Save(menu);
+
+        JsonElement response = await Post(await host.AdminClient(), "/apps/lunch/ordermenu", new { UserId = user.Id, MenuId = menu.Id, Date = menu.Date });
+
+        Assert.Equal(menu.Id, Assert.Single(response.GetProperty("OrderedMenuIds").EnumerateArray()).GetProperty("MenuId").GetInt32());
     }
 
     /// <summary>
