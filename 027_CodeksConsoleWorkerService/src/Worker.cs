@@ -186,8 +186,8 @@ public class Worker : BackgroundService
                     options.JsonSerializerOptions.PropertyNamingPolicy = null;
                     options.JsonSerializerOptions.IncludeFields = true;
                     // Enums are written and read as their names rather than numbers, which
-                    // CodeksService does not do.
-                    options.JsonSerializerOptions.Converters.Add(new JsonStringEnumConverter());
+                    // CodeksService does not do; a value with aliases is written as its first name.
+                    options.JsonSerializerOptions.Converters.Add(new DeclaredNameEnumConverter());
                 });
             builder.Services.AddEndpointsApiExplorer();
             builder.Services.AddSwaggerGen();

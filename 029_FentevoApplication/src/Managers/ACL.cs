@@ -77,7 +77,7 @@ namespace Fentevo.Application.Repositories
         {
             if (IsSuperAdmin) return true;
             if (!loaded) Update(administrator?.Id ?? 0);
-            string id = menuAction.ToString();
+            string id = ((int)menuAction).ToString();
             return dict.Keys.Any(k => k.EndsWith("_" + id));
         }
 
@@ -134,6 +134,8 @@ namespace Fentevo.Application.Repositories
 
         private static string GetKey(ObjectTypeEnum type, string id)
         {
+            // A menu item is kept by its number, so that each of its names (aliases) finds it.
+            if (System.Enum.TryParse(id, out MenuActions menu)) id = ((int)menu).ToString();
             return type.ToString() + "_" + id;
         }
     }

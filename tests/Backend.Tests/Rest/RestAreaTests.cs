@@ -83,17 +83,21 @@ public partial class RestApiTests
     }
 
     /// <summary>
-    /// createtimetable stores an access-control and a time and attendance timetable under their types.
+    /// createtimetable stores an access-control and a time and attendance timetable under their types,
+    /// which read back under the type's own name (not one of its aliases).
     /// </summary>
     [Theory]
-    [InlineData(Timetable.TimetableType.AC)]
-    [InlineData(Timetable.TimetableType.TA)]
-    public async Task ATimetableIsCreatedWithItsType(Timetable.TimetableType type)
+    [InlineData(Timetable.TimetableType.AC, "AC")]
+    [InlineData(Timetable.TimetableType.TA, "TA")]
+    public async Task ATimetableIsCreatedWithItsType(Timetable.TimetableType type, string name)
     {
-        JsonElement response = await Post(await host.AdminClient(), "/access/timetables/createtimetable", new { Name = "Timetable " + type, Type = (int)type, Intervals = Array.Empty<object>() });
+        HttpClient client = await host.AdminClient();
+        JsonElement response = await Post(client, "/access/timetables/createtimetable", new { Name = "Timetable " + name, Type = (int)type, Intervals = Array.Empty<object>() });
 
         Assert.Equal(0, response.GetProperty("Status").GetInt32());
         Assert.Equal(type, Fentevo.Application.Repositories.TimetablesRepository.Get(response.GetProperty("Id").GetInt32()).Type);
+        JsonElement read = await Post(client, "/access/timetables/gettimetable", new { Id = response.GetProperty("Id").GetInt32() });
+        Assert.Equal(name, read.GetProperty("Timetables")[0].GetProperty("Type").GetString());
     }
 
     /// <summary>
