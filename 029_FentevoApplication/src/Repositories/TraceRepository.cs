@@ -81,7 +81,7 @@ public class TraceRepository
             if (datatableFilters.Service != null)
             {
                 var filteredServiceIds = new List<ServiceIds>();
-                foreach (var serviceId in Enum.GetValues(typeof(ServiceIds)).Cast<ServiceIds>().ToList())
+                foreach (var serviceId in Enum.GetValues(typeof(ServiceIds)).Cast<ServiceIds>().Distinct().ToList())
                 {
                     if (serviceId.ToString().IndexOf(datatableFilters.Service, StringComparison.CurrentCultureIgnoreCase) >= 0)
                         filteredServiceIds.Add(serviceId);
@@ -102,7 +102,7 @@ public class TraceRepository
             if (datatableFilters.Action != null)
             {
                 var filteredActionIds = new List<TraceAction>();
-                foreach (var actionId in Enum.GetValues(typeof(TraceAction)).Cast<TraceAction>().ToList())
+                foreach (var actionId in Enum.GetValues(typeof(TraceAction)).Cast<TraceAction>().Distinct().ToList())
                 {
                     if (actionId.ToString().IndexOf(datatableFilters.Action, StringComparison.CurrentCultureIgnoreCase) >= 0)
                         filteredActionIds.Add(actionId);

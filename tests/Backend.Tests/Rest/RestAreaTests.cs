@@ -368,6 +368,19 @@ public partial class RestApiTests
     }
 
     /// <summary>
+    /// The trace service list names each service id once, though ServiceIds has aliases.
+    /// </summary>
+    [Fact]
+    public async Task TraceServicesListEachServiceOnce()
+    {
+        JsonElement response = Unwrap(await Post(await host.AdminClient(), "/access/trace/getservices", new { }));
+        var services = response.GetProperty("ObjectTypes").EnumerateArray().Select(e => e.GetString()).ToList();
+
+        Assert.Equal(Enum.GetValues<Fentevo.FentevoLib.Definitions.ServiceIds>().Distinct().Count(), services.Count);
+        Assert.Equal(services.Count, services.Distinct().Count());
+    }
+
+    /// <summary>
     /// A user allowed to log in gets a session from the user login; one who is not is refused as an
     /// unknown username or password.
     /// </summary>

@@ -25,7 +25,7 @@ namespace Fentevo.Rest.Services.Trace
             response.ObjectTypes = new List<string>();
             String objectTypeString = "";
 
-            var traceActions = Enum.GetValues(typeof(TraceAction)).Cast<TraceAction>().ToList();
+            var traceActions = Enum.GetValues(typeof(TraceAction)).Cast<TraceAction>().Distinct().ToList();
 
             foreach (TraceAction traceAction in traceActions)
             {
@@ -111,7 +111,7 @@ namespace Fentevo.Rest.Services.Trace
 
             response.ObjectTypes = new List<string>();
             String objectTypeString = "";
-            var traceObjectTypes = Enum.GetValues(typeof(ServiceIds)).Cast<ServiceIds>().ToList();
+            var traceObjectTypes = Enum.GetValues(typeof(ServiceIds)).Cast<ServiceIds>().Distinct().ToList();
             foreach (ServiceIds serviceId in traceObjectTypes)
             {
                 objectTypeString = ((int)serviceId).ToString() + "=" + Enum.GetName(typeof(ServiceIds), serviceId);

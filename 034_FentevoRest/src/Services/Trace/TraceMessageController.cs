@@ -51,7 +51,7 @@ namespace Fentevo.Rest.Services.Trace
             string returnString = "";
 
             // Add lookup array for trace action types
-            foreach (TraceAction denum in Enum.GetValues(typeof(TraceAction)).Cast<TraceAction>().ToList<TraceAction>())
+            foreach (TraceAction denum in Enum.GetValues(typeof(TraceAction)).Cast<TraceAction>().Distinct().ToList<TraceAction>())
             {
 
                 string? isEnabled = "false";
@@ -62,8 +62,8 @@ namespace Fentevo.Rest.Services.Trace
                     isEnabled = "true";
                 }
 
-                // Enum.GetName returns the first declared name when several names share one value,
-                // so aliases collapse to one name.
+                // Enum.GetName gives one name for a value that several names share; each value is
+                // listed once.
                 returnString = ((int)denum).ToString() + "=" + Enum.GetName(typeof(TraceAction), denum) + "=" + isEnabled;
                 response.ObjectTypes.Add(returnString);
             }
@@ -156,7 +156,7 @@ namespace Fentevo.Rest.Services.Trace
             string returnString = "";
 
             // Add lookup array for services
-            foreach (ServiceIds denum in Enum.GetValues(typeof(ServiceIds)).Cast<ServiceIds>().ToList<ServiceIds>())
+            foreach (ServiceIds denum in Enum.GetValues(typeof(ServiceIds)).Cast<ServiceIds>().Distinct().ToList<ServiceIds>())
             {
                 // Each entry has the form "value=name", one for every declared service id.
                 returnString = ((int)denum).ToString() + "=" + Enum.GetName(typeof(ServiceIds), denum);
