@@ -44,8 +44,8 @@ namespace Fentevo.Application.Managers
         public Timetable Timetable { get; private set; }
 
         /// <summary>
-        /// The TA day the event belongs to: the day the user's open stay began, else the event's
-        /// day (an event before the NewDay time belongs to the day before).
+        /// The TA day the event belongs to: the event's own day, or the day before for an event
+        /// before the NewDay time, or before the NightWorkNewDay time in a night shift.
         /// </summary>
         public DateTime StartDay { get; private set; }
         public bool IsHoliday { get; private set; }
@@ -124,8 +124,13 @@ namespace Fentevo.Application.Managers
             else
                 Timetable = TimetablesRepository.GetTimetableOrDefault(Access?.Timetable ?? 0);
 
-            DateTime eventDay = hardwareEvent.EventTime.TimeOfDay < TASettings.NewDay ? hardwareEvent.EventTime.Date.AddDays(-1) : hardwareEvent.EventTime.Date;
-            StartDay = userStatus != null && userStatus.StartDay > DateTime.MinValue ? userStatus.StartDay.Date : eventDay;
+            bool inNightShift = userStatus != null && userStatus.isInNightShift && hardwareEvent.EventTime.TimeOfDay < TASettings.NightWorkNewDay;
+            DateTime eventDay = hardwareEvent.EventTime.TimeOfDay < TASettings.NewDay || inNightShift ? hardwareEvent.EventTime.Date.AddDays(-1) : hardwareEvent.EventTime.Date;
+            // A status still on an earlier day is closed at the event's time, as the NewDay timer
+            // closes it in real time (a recalculation replays events with no timer between them).
+            if (isTimeAttendance && userStatus != null && !userStatus.IsFirstEvent && userStatus.StartDay.Date < eventDay)
+                TAUtils.SetUserStatusNEWDAY(userStatus, navigator, hardwareEvent.EventTime, hardwareEvent.EventTime, 0, IsRealTime);
+            StartDay = eventDay;
 
             IsHoliday = IsHolidayOn(hardwareEvent.EventTime.Date);
             IsRestday = IsRestdayOn(hardwareEvent.EventTime.Date);

@@ -517,6 +517,40 @@ public partial class RestApiTests
     }
 
     /// <summary>
+    /// A period recalculation replays the clockings of four days: each day keeps its own pair and
+    /// minutes (the day before is closed when the next day's first clocking comes), and so does a
+    /// recalculation of one of the days afterwards.
+    /// </summary>
+    [Fact]
+    public async Task APeriodRecalculationGivesEachDayItsOwnPair()
+    {
+        var user = new User { Firstname = "Ana", Lastname = "Zupan", Username = "ana", Card = "5151", CardType = UserCardType.Card, IsTimeAttendance = true };
+        FentevoObjectCollection<User>.Save(user);
+        int timetableId = TimetablesRepository.Save(new Timetable(Timetable.TimetableType.TA) { Name = "Day shift" });
+        foreach (IntervalTypes type in new[] { IntervalTypes.Entry, IntervalTypes.Exit })
+            TimetablesRepository.CreateInterval(timetableId, new Interval { Type = type, Name = type.ToString(), StartMin = 360, StopMin = 1200, IsTA = true, CloseOpenInterval = true,
+                Monday = true, Tuesday = true, Wednesday = true, Thursday = true, Friday = true, Saturday = true, Sunday = true }, true);
+        var group = new AccessesCollection { Name = "Day staff", Type = AccessCollectionType.UserGroup };
+        FentevoObjectCollection<AccessesCollection>.Save(group);
+        var revision = new AccessRevision { UserId = user.Id, TimetableId = timetableId, RevisionDate = new DateTime(2026, 1, 1) };
+        AccessRevisionsRepository.Save(revision);
+        Fentevo.DomainMaps.UserAccessGroupMap.Insert(new UserAccessGroup { Uid = user.Id, Aid = group.Id, AccessRevisionId = revision.Id });
+        HttpClient client = await host.AdminClient();
+        var day = new DateTime(2026, 12, 7);
+        foreach (DateTime time in new[] { day.AddHours(8), day.AddHours(16), day.AddHours(31.5), day.AddHours(39.5), day.AddHours(56), day.AddHours(64), day.AddHours(80).AddMinutes(20), day.AddHours(88) })
+            await Post(client, "/ta/taeventseditor/tauserstats/addhardwareevent", new { UserId = user.Id, EventType = time.Hour < 12 ? 1 : 2, EventTime = time, EventSource = "Manual" });
+
+        await Post(client, "/ta/taeventseditor/tauserstats/recalculateperiodevents", new { UserIds = new[] { user.Id }, DateFrom = day, DateTo = day.AddDays(3), skipManual = true, ChangeInfo = new { Notes = "test" } });
+        await Post(client, "/ta/taeventseditor/tauserstats/recalculatedayevents", new { ForUserId = user.Id, startDate = day.AddDays(1), skipManual = true, ChangeInfo = new { Notes = "test" } });
+
+        JsonElement stats = await Post(client, "/ta/taeventseditor/tauserstats/gettauserstats", new { ForUserId = user.Id, DateFrom = day, DateTo = day.AddDays(3) });
+        var days = stats.GetProperty("UserAttendanceData").GetProperty("WorkIntervals").EnumerateArray()
+            .Select(w => (Day: w.GetProperty("startDay").GetDateTime(), In: w.GetProperty("InTime").GetDateTime(), Minutes: w.GetProperty("sumtime").GetInt32())).ToList();
+        Assert.Equal([(day, day.AddHours(8), 480), (day.AddDays(1), day.AddHours(31.5), 480), (day.AddDays(2), day.AddHours(56), 480), (day.AddDays(3), day.AddHours(80).AddMinutes(20), 460)], days);
+        Assert.Equal(1900, days.Sum(d => d.Minutes));
+    }
+
+    /// <summary>
     /// An employee lists the saldo transfers: read under the read lock, traced under the write lock.
     /// </summary>
     [Fact]
