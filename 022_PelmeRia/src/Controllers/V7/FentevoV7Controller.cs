@@ -348,7 +348,17 @@ namespace PelmeRia.Controllers.V7
         public List<PelmeRiaDiscoveryController> FindControllers(ControllerKind[] kinds, TaskProgress progress = null)
         {
             var found = new List<PelmeRiaDiscoveryController>();
-            foreach (var address in _CommunicationStream.Scan(1, 254, progress))
+            byte[] addresses = [];
+            try
+            {
+                addresses = _CommunicationStream.Scan(1, 254, progress);
+            }
+            catch (Exception e)
+            {
+                // No reply on the line (an empty bus, a port nobody listens on) is no controller found.
+                Logger.LogMessage(Message.DebugError, "Scanning the line failed", DeviceId, "FindControllers", e);
+            }
+            foreach (var address in addresses)
             {
                 Address = address;
                 connectedControllerDescriptor = null;
