@@ -519,9 +519,9 @@ namespace PelmeRia
             catch (SocketException ex)
             {
                 Log(Message.CommunicationFailedWrite, "Socket write failed", ToString(), "Write", ex);
-                // Winsock 10060 (timed out) and 10057 (not connected) become TimeoutException.
+                // Timed out (Winsock 10060) and not connected (10057) become TimeoutException.
                 // Other socket errors are only logged, and Write returns 0.
-                if(ex.ErrorCode == 10060 || ex.ErrorCode == 10057)
+                if(ex.SocketErrorCode == SocketError.TimedOut || ex.SocketErrorCode == SocketError.NotConnected)
                     throw new TimeoutException(ex.Message, ex);
             }
             catch (Exception ex)
@@ -564,7 +564,7 @@ namespace PelmeRia
             catch (SocketException ex)
             {
                 Log(Message.CommunicationFailedWrite, "Socket read failed", ToString(), "Read", ex);
-                if (ex.ErrorCode == 10060 || ex.ErrorCode == 10057)
+                if (ex.SocketErrorCode == SocketError.TimedOut || ex.SocketErrorCode == SocketError.NotConnected)
                     throw new TimeoutException(ex.Message, ex);
             }
             catch (Exception ex)
