@@ -203,12 +203,24 @@ public sealed partial class HardwareManager
     }
 
     /// <summary>
-    /// The controllers that answer on the communication line.
+    /// The controllers (with searchOnlyTerminals the terminals, readers with their own address)
+    /// that answer on the communication line. The line's processing is stopped for the search, as
+    /// DrameLio stops the hardware before its search: its polls would take the find replies.
     /// </summary>
-    public List<PelmeRiaDiscoveryController> DiscoverControllers(int communicationId)
+    public List<PelmeRiaDiscoveryController> DiscoverControllers(int communicationId, bool searchOnlyTerminals = false)
     {
         var communication = HardwareRepository.GetCommunicationById(communicationId);
-        return FENVIRO.FindControllers(HardwareRepository.CommunicationToDiscovery(communication));
+        // With communication disabled the lines are stopped already.
+        var line = CodeksConfigManager.DisableCommunication ? null : FENVIRO.GetCommLine(communicationId);
+        line?.StopOperationProcessing();
+        try
+        {
+            return FENVIRO.FindControllers(HardwareRepository.CommunicationToDiscovery(communication), searchOnlyTerminals);
+        }
+        finally
+        {
+            line?.StartOperationProcessing();
+        }
     }
 
     /// <summary>
@@ -216,8 +228,7 @@ public sealed partial class HardwareManager
     /// </summary>
     public List<PelmeRiaDiscoveryController> DiscoverReaders(int communicationId)
     {
-        var communication = HardwareRepository.GetCommunicationById(communicationId);
-        return FENVIRO.FindControllers(HardwareRepository.CommunicationToDiscovery(communication), true);
+        return DiscoverControllers(communicationId, true);
     }
 
     /// <summary>
