@@ -463,6 +463,66 @@ public partial class RestApiTests
         Assert.Equal(line.Id, FentevoObjectCollection<Controller>.Get(response.GetProperty("Id").GetInt32()).Parent);
     }
 
+    /// <summary>
+    /// A V7 line on the controller stand-in, with a controller on each of the addresses, as
+    /// HardwareManager starts it: its controllers are added and polled.
+    /// </summary>
+    private static async Task<Communication> PolledV7Line(int port, params byte[] addresses)
+    {
+        Communication line = HardwareRepository.AddCommunicationLine("Search", PelmeRia.CommType.TcpIp);
+        HardwareRepository.AddCommunicationParameter(line.Id, "Protocol", "V7");
+        HardwareRepository.AddCommunicationParameter(line.Id, "Host", "127.0.0.1");
+        HardwareRepository.AddCommunicationParameter(line.Id, "Port", port.ToString());
+        foreach (byte address in addresses)
+            HardwareRepository.AddController(line.Id, "Door " + address, PelmeRia.ControllerType.Focus7, [new ControllerParameter(0, "Address", address.ToString()), new ControllerParameter(0, "InUse", "true")]);
+        await HardwareManager.Instance.InitCommunication(line.Id);
+        return line;
+    }
+
+    /// <summary>
+    /// The controller search on a line that is polled finds the line's controllers, and the line
+    /// polls them again after it.
+    /// </summary>
+    [Fact]
+    public async Task ASearchOnAPolledLineFindsItsControllersAndThePollGoesOn()
+    {
+        using var device = new ControllerStandIn.ControllerStandIn(3, 6);
+        Communication line = await PolledV7Line(device.Port, 3, 6);
+        try
+        {
+            JsonElement response = await Post(await host.AdminClient(), "/access/hardware/discovercontrollers", new { Id = line.Id });
+
+            Assert.Equal(new[] { 3, 6 }, response.GetProperty("DiscoveredControllers").EnumerateArray().Select(c => c.GetProperty("Address").GetInt32()));
+            int polls = device.StatusRequests;
+            await Task.Delay(1500);
+            Assert.True(device.StatusRequests > polls, "the line polls no more after the search");
+        }
+        finally
+        {
+            HardwareManager.Instance.FENVIRO.RemoveCommLine(line.Id);
+        }
+    }
+
+    /// <summary>
+    /// The controller search on a line nobody answers on answers an empty list, and the server
+    /// goes on answering.
+    /// </summary>
+    [Fact]
+    public async Task ASearchWithNoReplyAnswersAnEmptyList()
+    {
+        var closed = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+        closed.Start();
+        int port = ((IPEndPoint)closed.LocalEndpoint).Port;
+        closed.Stop();
+        Communication line = await PolledV7Line(port);
+        HttpClient client = await host.AdminClient();
+
+        JsonElement response = await Post(client, "/access/hardware/discovercontrollers", new { Id = line.Id });
+
+        Assert.Empty(response.GetProperty("DiscoveredControllers").EnumerateArray());
+        await Post(client, "/access/hardware/all", new { });
+    }
+
     [Fact]
     public async Task SupportedControllerTypesAreListed()
     {
