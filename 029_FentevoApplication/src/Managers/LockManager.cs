@@ -16,52 +16,58 @@ namespace Fentevo.Application.Managers
     /// <summary>
     /// A reader-writer lock held by a flow of work (a request, a timer job) and by the tasks that
     /// flow starts while it holds the lock, such as the workers of a Parallel.ForEach, rather than
-    /// by one thread. Many flows read at once; an upgradeable reader or a writer holds it alone.
+    /// by one thread. Many flows read at once, beside one upgradeable reader; a writer holds it
+    /// alone, and an upgradeable reader that goes on to write waits for the readers to leave.
     /// A flow that holds it enters again at once in the same or a weaker mode; a reader that goes
-    /// on to write gives its read up while it waits for the other readers, so two readers that
+    /// on to an upgradeable read or a write gives its read up while it waits, so two readers that
     /// both write take turns.
     /// </summary>
     public sealed class FlowLock
     {
+        internal const int Read = 0, Upgradeable = 1, Write = 2;
+
         private sealed class Hold
         {
-            public bool Shared;
+            public int Mode;
             public volatile bool Released;
         }
 
         private readonly AsyncLocal<Hold> flow = new AsyncLocal<Hold>();
         private readonly object gate = new object();
-        private Hold owner;
+        private Hold upgrader;
+        private Hold writer;
         private int readers;
-        private int waitingOwners;
+        private int waitingWriters;
 
         /// <summary>
         /// Enters the lock for the current flow and returns what leaves it, or null when the flow
         /// holds it already.
         /// </summary>
-        internal Action Enter(bool shared)
+        internal Action Enter(int mode)
         {
             Hold held = flow.Value;
             if (held != null && held.Released)
                 held = null;
-            if (held != null && (shared || !held.Shared))
+            if (held != null && held.Mode >= mode)
                 return null;
 
-            Hold entered = new Hold { Shared = shared };
+            Hold entered = new Hold { Mode = mode };
             lock (gate)
             {
-                if (held != null)
+                if (held != null && held.Mode == Read)
                     readers--;
-                if (!shared)
-                    waitingOwners++;
-                while (owner != null || (shared ? waitingOwners > 0 : readers > 0))
+                if (mode == Write)
+                    waitingWriters++;
+                while (writer != null || (mode == Read ? waitingWriters > 0 : mode == Upgradeable ? upgrader != null : (upgrader != null && upgrader != held) || readers > 0))
                     Monitor.Wait(gate);
-                if (shared)
+                if (mode == Read)
                     readers++;
+                else if (mode == Upgradeable)
+                    upgrader = entered;
                 else
                 {
-                    waitingOwners--;
-                    owner = entered;
+                    waitingWriters--;
+                    writer = entered;
                 }
             }
             flow.Value = entered;
@@ -71,11 +77,13 @@ namespace Fentevo.Application.Managers
                 lock (gate)
                 {
                     entered.Released = true;
-                    if (shared)
+                    if (mode == Read)
                         readers--;
+                    else if (mode == Upgradeable)
+                        upgrader = null;
                     else
-                        owner = null;
-                    if (held != null)
+                        writer = null;
+                    if (held != null && held.Mode == Read)
                         readers++;
                     Monitor.PulseAll(gate);
                 }
@@ -107,17 +115,17 @@ namespace Fentevo.Application.Managers
 
         public static IDisposable ReadLock(this FlowLock rwls)
         {
-            return new Disposable(rwls.Enter(true));
+            return new Disposable(rwls.Enter(FlowLock.Read));
         }
 
         public static IDisposable UpgradableReadLock(this FlowLock rwls)
         {
-            return new Disposable(rwls.Enter(false));
+            return new Disposable(rwls.Enter(FlowLock.Upgradeable));
         }
 
         public static IDisposable WriteLock(this FlowLock rwls)
         {
-            return new Disposable(rwls.Enter(false));
+            return new Disposable(rwls.Enter(FlowLock.Write));
         }
     }
 }

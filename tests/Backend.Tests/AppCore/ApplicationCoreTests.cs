@@ -91,6 +91,26 @@ public class ApplicationCoreTests
         }
     }
 
+    /// <summary>
+    /// A route that holds the shared lock as an upgradeable reader (a controller search) lets
+    /// readers in beside it (the poll routes), and keeps writers out.
+    /// </summary>
+    [Fact]
+    public async Task AnUpgradeableReaderLetsReadersInAndKeepsWritersOut()
+    {
+        var held = new TaskCompletionSource();
+        var release = new TaskCompletionSource();
+        Task holder = Task.Run(async () => { using (LockManager.Locker.UpgradableReadLock()) { held.SetResult(); await release.Task; } });
+        await held.Task;
+
+        Assert.True(Task.Run(() => { using (LockManager.Locker.ReadLock()) { } }).Wait(5000), "a reader waits for the upgradeable reader");
+        Task writer = Task.Run(() => { using (LockManager.Locker.WriteLock()) { } });
+        Assert.False(writer.Wait(300), "a writer enters beside the upgradeable reader");
+        release.SetResult();
+        await holder;
+        await writer.WaitAsync(TimeSpan.FromSeconds(5));
+    }
+
     [Fact]
     public void ConfigureReadsTheSettingsAndTheLicenceCheckRefuses()
     {
