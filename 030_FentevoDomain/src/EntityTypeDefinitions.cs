@@ -987,11 +987,11 @@ namespace Fentevo.Domain
         WORK_HOURS_HOME_WORK,
         WORK_HOURS_YES_NO_DRIVE,
         WORK_HOURS_YES_NO_LUNCH,
-        Calculate = 20,
-        Holiday = 21,
-        IntervalType = 22,
-        Leave = 23,
-        OldLeave = 24,
+        Calculate = WORK_HOURS_NO,
+        Holiday = WORK_HOURS_MUST_PLUS,
+        IntervalType = WORK_HOURS_YES,
+        Leave = WORK_HOURS_HOLIDAY,
+        OldLeave = WORK_HOURS_OLD_HOLIDAY,
     }
 
     /// <summary>
