@@ -943,7 +943,7 @@ namespace Fentevo.Domain
         OnlyEntry = OnlyEntry_E001,
         OnlyExit = OnlyExit_E003,
         Private = SysPrivate,
-        Skipp = 27,
+        Skipp = NotPresent_E000,
         StrongAbsence300 = 28,
         SysError = Error_E002,
         SysHoliday = Holiday_PR,
