@@ -137,8 +137,10 @@ namespace Fentevo.Application.TA
 
         /// <summary>
         /// Gives the day records of startDay..endDay that have no statistic set by hand (all of
-        /// them with overwriteManual) their day's statistic again and recomputes their sums.
-        /// Returns true when any statistic changed; the daily sums of firstDay..lastDay are then
+        /// them with overwriteManual) their day's statistic again and recomputes their sums. A day
+        /// with clockings keeps the statistic they gave it unless the day's statistic comes from
+        /// more than its timetable (an automatic statistic, an announce or a command). Returns
+        /// true when any statistic changed; the daily sums of firstDay..lastDay are then
         /// recomputed.
         /// </summary>
         private static bool RecomputeStatisticsInternal(TAWorktimesNavigator worktimesNavigator, DateTime firstDay, DateTime lastDay, DateTime startDay, DateTime endDay, HashSet<DateTime> deletedDays, bool overwriteManual)
@@ -149,8 +151,8 @@ namespace Fentevo.Application.TA
                 if (dayMaster.StatChanged && !overwriteManual && !deletedDays.Contains(dayMaster.startDay.Date))
                     continue;
 
-                Statistic statistic = worktimesNavigator.GetStatistic(dayMaster.EventInPlaceId, dayMaster.startDay);
-                if (statistic == null || statistic.Id == dayMaster.StatId)
+                Statistic statistic = worktimesNavigator.GetStatistic(dayMaster.EventInPlaceId, dayMaster.startDay, null, out WorktimesDataSource dataSource);
+                if (statistic == null || statistic.Id == dayMaster.StatId || dataSource == WorktimesDataSource.Timetable && (dayMaster.HasInTime || dayMaster.HasOutTime))
                     continue;
 
                 dayMaster.StatId = statistic.Id;
