@@ -532,7 +532,8 @@ public partial class RestApiTests
     /// <summary>
     /// A period recalculation replays the clockings of four days: each day keeps its own pair and
     /// minutes (the day before is closed when the next day's first clocking comes), and so does a
-    /// recalculation of one of the days afterwards.
+    /// recalculation of one of the days afterwards; the days count as work time and the period sum
+    /// is their total.
     /// </summary>
     [Fact]
     public async Task APeriodRecalculationGivesEachDayItsOwnPair()
@@ -557,10 +558,13 @@ public partial class RestApiTests
         await Post(client, "/ta/taeventseditor/tauserstats/recalculatedayevents", new { ForUserId = user.Id, startDate = day.AddDays(1), skipManual = true, ChangeInfo = new { Notes = "test" } });
 
         JsonElement stats = await Post(client, "/ta/taeventseditor/tauserstats/gettauserstats", new { ForUserId = user.Id, DateFrom = day, DateTo = day.AddDays(3) });
-        var days = stats.GetProperty("UserAttendanceData").GetProperty("WorkIntervals").EnumerateArray()
+        JsonElement attendance = stats.GetProperty("UserAttendanceData");
+        var days = attendance.GetProperty("WorkIntervals").EnumerateArray()
             .Select(w => (Day: w.GetProperty("startDay").GetDateTime(), In: w.GetProperty("InTime").GetDateTime(), Minutes: w.GetProperty("sumtime").GetInt32())).ToList();
         Assert.Equal([(day, day.AddHours(8), 480), (day.AddDays(1), day.AddHours(31.5), 480), (day.AddDays(2), day.AddHours(56), 480), (day.AddDays(3), day.AddHours(80).AddMinutes(20), 460)], days);
-        Assert.Equal(1900, days.Sum(d => d.Minutes));
+        Assert.Equal(1900, attendance.GetProperty("periodSum").GetInt32());
+        Assert.Equal([("WorkTime_0001", 1900)], attendance.GetProperty("StatisticSums").EnumerateArray()
+            .Select(s => (s.GetProperty("Statistic").GetProperty("Alias").GetString(), s.GetProperty("StatSum").GetInt32())));
     }
 
     /// <summary>
