@@ -547,12 +547,13 @@ namespace PelmeRia.Controllers.V9
             for (int offset = 0; ; offset += size * count)
             {
                 var memory = MemoryRead(SDKV9Table.TABLE_USERS, offset, size * count);
-                def.FirstRecord();
-                for (int i = 0; i < count; i++, def.NextRecord())
+                for (int i = 0; i < count; i++)
                 {
-                    if (Convert.ToUInt32(def.GetValue(memory, "Card")) == 0)
+                    // ToData moves the table to its first record, so each record is read from its own bytes
+                    var user = ToData(def, FentevoByteTable.GetSubArray(memory, i * size, size));
+                    if (user.Get("Card") == "0")
                         return users;
-                    users.Add(ToData(def, FentevoByteTable.GetSubArray(memory, i * size, size)));
+                    users.Add(user);
                 }
             }
         }
