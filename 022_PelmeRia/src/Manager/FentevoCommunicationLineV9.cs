@@ -6,7 +6,6 @@ using PelmeRia.Definitions;
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using LanneNex;
 
 namespace PelmeRia.Manager
 {
@@ -17,7 +16,7 @@ namespace PelmeRia.Manager
 	public class FentevoCommunicationLineV9 : FentevoCommunicationLineBase, IFentevoCommunicationLine
 	{
 		public event EventHandler<FentevoDeviceStatus> OnStatusChanged;
-		private SDKCommunicationLineM commLine;
+		private SDKCommunication commLine;
 		private CommType commLineType;
 		private readonly object lineLocker = new object();
 		IMessageLog logger = null;
@@ -70,9 +69,9 @@ namespace PelmeRia.Manager
 					UInt16 comTo = Convert.ToUInt16(parameters.Get("ComCommunicationTimeout"));
 
 					if (useKey)
-						commLine = new SDKCommunicationLineM(Id, Hostname, (UInt16)SocketPort, comTo, true, key);
+						commLine = new SDKCommunication(Id, Hostname, (UInt16)SocketPort, comTo, true, key);
 					else
-						commLine = new SDKCommunicationLineM(Id, Hostname, (UInt16)SocketPort, comTo, true);
+						commLine = new SDKCommunication(Id, Hostname, (UInt16)SocketPort, comTo, true);
 
 					break;
 
@@ -112,19 +111,18 @@ namespace PelmeRia.Manager
 					}
 
 					if (useKey)
-						commLine = new SDKCommunicationLineM(Id, ComPort, baud, parity, stopb, comTo, key); // serial port
+						commLine = new SDKCommunication(Id, ComPort, baud, parity, stopb, comTo, key); // serial port
 					else
-						commLine = new SDKCommunicationLineM(Id, ComPort, baud, parity, stopb, comTo); // serial port
+						commLine = new SDKCommunication(Id, ComPort, baud, parity, stopb, comTo); // serial port
 
 					break;
 			}
 		}
 
 		/// <summary>
-		/// Attaches the controller's address to the SDK line. An address the SDK line refuses throws
-		/// its error; the V9 controller talks through the SDK line of Fentevo.SDK.V9
-		/// (SDKCommunication), which this LanneNex line is not, so an attached controller is refused
-		/// too.
+		/// Attaches the controller's address to the SDK line, then the addresses of its protocol
+		/// readers, and hands the line to the controller. An address the SDK line refuses throws its
+		/// error.
 		/// </summary>
 		public IFentevoController AddController(int id, FentevoData parameters)
 		{
@@ -136,7 +134,20 @@ namespace PelmeRia.Manager
 			// still registers it.
 			if (res == SDKV9Errors.Success || res == SDKV9Errors.ControllerAlreadyAttached)
 			{
-				throw new FentevoException("Can't add controller to communication line. V9 controllers take an SDKCommunication line.");
+				this.Controllers.TryAdd(id, controller);
+
+				// Add protocol Readers
+				for (int i = 1; i <= 16; i++)
+				{
+					byte reader_address = controller.GetProtocolReaderAddress(i);
+					if (reader_address > 0)
+					{
+						commLine.AddController(reader_address);
+					}
+				}
+
+				controller.SetCommunicationLine(commLine);
+				return controller;
 			}
 			FentevoControllerBase.CheckReply(res);
 			throw new FentevoException("Can't add controller to communication line. SDK reply " + res + ".");
@@ -200,7 +211,9 @@ namespace PelmeRia.Manager
 			if (cmdId > 0)
 			{
 				// Zero bytes are filtered out of the reply, leaving only the non-zero addresses.
-				res = commLine.GetReplyData(cmdId).Where(a => a > 0).ToArray();
+				byte[] data = new byte[0];
+				commLine.GetReplyData(cmdId, ref data);
+				res = data.Where(a => a > 0).ToArray();
 			}
 			else
 			{

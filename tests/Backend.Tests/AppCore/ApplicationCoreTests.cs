@@ -152,8 +152,8 @@ public class ApplicationCoreTests
     }
 
     /// <summary>
-    /// A stored TCP line with the default parameters (protocol V9) becomes a V9 line; its
-    /// controller is refused, as the V9 SDK stand-in connects to no device.
+    /// A stored TCP line with the default parameters (protocol V9) becomes a V9 line, which holds
+    /// its controller (on the V9 SDK stand-in).
     /// </summary>
     [Fact]
     public async Task AStoredV9LineIsCreatedAsAV9Line()
@@ -168,7 +168,7 @@ public class ApplicationCoreTests
 
         var commLine = HardwareManager.Instance.FENVIRO.GetCommLine(line.Id);
         Assert.Equal(PelmeRia.CommunicationProtocol.V9, commLine.Protocol);
-        Assert.Empty(commLine.GetControllers());
+        Assert.Single(commLine.GetControllers());
         HardwareManager.Instance.FENVIRO.RemoveCommLine(line.Id);
     }
 

@@ -1,6 +1,8 @@
+using Fentevo.SDK.V9;
 using PelmeRia;
 using PelmeRia.Base;
 using PelmeRia.Controllers.StandaloneReader;
+using PelmeRia.Controllers.V9;
 using PelmeRia.Definitions;
 using PelmeRia.Manager;
 using Xunit;
@@ -119,6 +121,40 @@ public class CommunicationLineTests
 
         // reader 0, function 0x0D (time sync), 31-02-03 04:05:06, Monday
         Assert.Equal(new byte[] { 0, 0x0D, 31, 2, 3, 4, 5, 6, 1 }, device.Memory(5)[163904..163913]);
+    }
+
+    /// <summary>
+    /// A RexV9 controller at address 1 on a V9 line, whose SDK is the stand-in stubs/JantarSDK:
+    /// sending tables writes the users' cards into its users table and setting the time writes its
+    /// date and time table, where the controller reads them back.
+    /// </summary>
+    [Fact]
+    public async Task V9ControllerTakesTheUsersAndTheTime()
+    {
+        using var fenviro = new PelmeRiaManager();
+        var line = fenviro.AddCommLine(1, Data(0, "V9"));   // the SDK stand-in opens no socket
+        var controller = (FentevoV9Controller)line.AddController(7, Data(0, "V9", ("Address", "1"), ("ControllerType", "RexV9"), ("TimeZone", TimeZoneInfo.Utc.ToSerializedString())));
+        controller.MemoryWrite(SDKV9Table.TABLE_APPLICATION, 0x20, "2A4\0"u8.ToArray());   // the model of a RexV9
+        line.StartOperationProcessing();
+        var send = new FentevoOperationSetData(new ControllerSetDataOptions
+        {
+            Users = [new PelmeRiaUser { CardID = "1193046", Name = "Ana Novak" }, new PelmeRiaUser { CardID = "42", Name = "Jan Novak" }],
+            Intervals = [], AutomaticFunctions = [], OfflineCommands = [], Holidays = [], Macros = [], EventMacros = [],
+        });
+
+        Assert.True(await fenviro.ExecuteOperation(7, send, 20000));
+        Assert.True(send.IsCompleted, send.Message);
+        Assert.True(await fenviro.ExecuteOperation(7, new PelmeRia.Manager.FentevoOperationSetTime(new DateTime(2031, 2, 3, 4, 5, 6, DateTimeKind.Utc), false), 10000));
+        // read back while the line's own processing (its event polls) is stopped
+        line.StopOperationProcessing();
+        var cards = controller.GetUsers().Select(u => u.Get("Card")).ToList();
+        var time = controller.MemoryRead(SDKV9Table.TABLE_DATE_TIME, 0, 8);
+        line.StartOperationProcessing();
+
+        Assert.Equal(["42", "1193046"], cards);
+        // 2031 (a word), 2, 3, 04:05:06, Monday
+        Assert.Equal(new byte[] { 0xEF, 0x07, 2, 3, 4, 5, 6, 1 }, time);
+        Assert.True(fenviro.IsControllerConnected(7));
     }
 
     [Fact]

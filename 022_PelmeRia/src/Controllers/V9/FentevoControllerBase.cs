@@ -107,6 +107,17 @@ namespace PelmeRia.Controllers.V9
             Add_base(data);
         }
 
+        /// <summary>
+        /// The bus address of the protocol reader at the reader number (the Tag of a reader of the
+        /// protocol card type), or 0 when that reader is no protocol reader.
+        /// </summary>
+        public byte GetProtocolReaderAddress(int reader)
+        {
+            if (InitSettings.Get("Reader" + reader + "CardType", 0) != FentevoDevices.GetReaderType(ReaderType.Protocol))
+                return 0;
+            return (byte)InitSettings.Get("Reader" + reader + "Tag", 0);
+        }
+
         public void SetCommunicationLine(SDKCommunication line)
         {
             _CommunicationLine = line;
