@@ -7,7 +7,9 @@
  * so a line opened again to the same place finds them: what is written reads back, and what was
  * never written reads as zeros (in the events table as empty records: no event is there). A ping
  * answers the addresses of the controllers there (a controller's reader bus answers none), and
- * functions, wake-up checks and keep-alives succeed. What a call answers with data (a table read,
+ * functions, wake-up checks and keep-alives succeed. A controller's application table names the
+ * model the device is, at its Model field (0x20): JANTARSDK_MODEL from the environment, else 2A4
+ * (a RexV9), as a controller reports its own model. What a call answers with data (a table read,
  * a ping) is handed back by V9CommLine_GetReplyData2, as SDKCommunication.GetReplyData fetches it.
  * Only the entry points SDKCommunication calls on the server's paths are here; results are
  * SDKV9Errors.
@@ -30,6 +32,9 @@
 #define USER_CARD 4
 /* SDKV9Table.TABLE_EVENTS: an empty event record is all 0xFF (TblEvents.HasEventData) */
 #define TABLE_EVENTS 18
+/* SDKV9Table.TABLE_APPLICATION: the model, 4 bytes at 0x20 (FentevoV9Definitions.DefApplication) */
+#define TABLE_APPLICATION 13
+#define APPLICATION_MODEL 0x20
 
 struct table {
     int number;
@@ -124,6 +129,30 @@ int V9CommLine_IsConnected(struct line *line)
     return line->open;
 }
 
+/* The controller's table, made empty the first time it is asked for. */
+static struct table *table_of(struct controller *controller, int number)
+{
+    struct table *table;
+    for (table = controller->tables; table; table = table->next)
+        if (table->number == number)
+            return table;
+    table = calloc(1, sizeof *table);
+    table->number = number;
+    table->next = controller->tables;
+    controller->tables = table;
+    return table;
+}
+
+/* The device's model in its application table. */
+static void write_model(struct controller *controller)
+{
+    const char *model = getenv("JANTARSDK_MODEL");
+    struct table *table = table_of(controller, TABLE_APPLICATION);
+    table->size = APPLICATION_MODEL + 4;
+    table->data = calloc(1, table->size);
+    strncpy((char *)table->data + APPLICATION_MODEL, model && *model ? model : "2A4", 4);
+}
+
 int V9CommLine_AddController(struct line *line, unsigned char controllerAddress)
 {
     int result = CONTROLLER_ALREADY_ATTACHED;
@@ -134,6 +163,7 @@ int V9CommLine_AddController(struct line *line, unsigned char controllerAddress)
         controller->address = controllerAddress;
         controller->next = controllers;
         controllers = controller;
+        write_model(controller);
     }
     if (!line->added[controllerAddress]) {
         line->added[controllerAddress] = 1;
@@ -151,20 +181,6 @@ static int reach(struct line *line, unsigned char address, struct controller **c
         return COMMUNICATION_NOT_CONNECTED;
     *controller = line->added[address] ? find(line, address) : NULL;
     return *controller ? SUCCESS : NO_CONTROLLER_WITH_ADDRESS;
-}
-
-/* The controller's table, made empty the first time it is asked for. */
-static struct table *table_of(struct controller *controller, int number)
-{
-    struct table *table;
-    for (table = controller->tables; table; table = table->next)
-        if (table->number == number)
-            return table;
-    table = calloc(1, sizeof *table);
-    table->number = number;
-    table->next = controller->tables;
-    controller->tables = table;
-    return table;
 }
 
 static void set_reply(struct line *line, unsigned int length, int fill)

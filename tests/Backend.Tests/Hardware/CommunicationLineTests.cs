@@ -134,12 +134,11 @@ public class CommunicationLineTests
         using var fenviro = new PelmeRiaManager();
         var line = fenviro.AddCommLine(1, Data(0, "V9"));   // the SDK stand-in opens no socket
         var controller = (FentevoV9Controller)line.AddController(7, Data(0, "V9", ("Address", "1"), ("ControllerType", "RexV9"), ("TimeZone", TimeZoneInfo.Utc.ToSerializedString())));
-        controller.MemoryWrite(SDKV9Table.TABLE_APPLICATION, 0x20, "2A4\0"u8.ToArray());   // the model of a RexV9
         line.StartOperationProcessing();
         var send = new FentevoOperationSetData(new ControllerSetDataOptions
         {
             Users = [new PelmeRiaUser { CardID = "1193046", Name = "Ana Novak" }, new PelmeRiaUser { CardID = "42", Name = "Jan Novak" }],
-            Intervals = [], AutomaticFunctions = [], OfflineCommands = [], Holidays = [], Macros = [], EventMacros = [],
+            Intervals = [], AutomaticFunctions = [], OfflineCommands = [], Holidays = [], Macros = [], EventMacros = [new PelmeRiaEventMacro { EventId = 3, MacroId = 2 }],
         });
 
         Assert.True(await fenviro.ExecuteOperation(7, send, 20000));

@@ -571,7 +571,7 @@ namespace PelmeRia.Controllers.V9
 
         /// <summary>
         /// The V9 definitions give no layout for the macros in the data the call takes: only an
-        /// empty list is taken. The same holds for event macros, offline commands and texts below.
+        /// empty list is taken. The same holds for offline commands below.
         /// </summary>
         public void SetMacros(List<PelmeRiaMacro> macros)
         {
@@ -579,10 +579,18 @@ namespace PelmeRia.Controllers.V9
                 throw NotSupported("Macros");
         }
 
+        /// <summary>
+        /// Writes the event macros table (DefEventMacros): a byte for each event number, laid out as
+        /// the V7 event macro record that V9 controllers emulate at the same address
+        /// (FentevoV7Definitions.V9_ADDRESS_EVENT_MACROS): the record level in bits 5-7, the macro
+        /// in bits 0-4.
+        /// </summary>
         public void SetEventMacros(List<PelmeRiaEventMacro> eventMacros)
         {
-            if (eventMacros != null && eventMacros.Count > 0)
-                throw NotSupported("Event macros");
+            var record = new byte[_Definitions.DefEventMacros.GetRecordSize()];
+            foreach (var eventMacro in eventMacros.Where(m => m.EventId >= 0 && m.EventId < record.Length))
+                record[eventMacro.EventId] = (byte)((eventMacro.RecordLevel << 5) | (eventMacro.MacroId & 0x1F));
+            MemoryWrite(SDKV9Table.TABLE_EVENT_MACROS, 0, record);
         }
 
         public void SetOfflineCommands(int systemId, List<PelmeRiaOfflineCommand> offlineCommands)
@@ -591,10 +599,17 @@ namespace PelmeRia.Controllers.V9
                 throw NotSupported("Offline commands");
         }
 
+        /// <summary>
+        /// Writes the texts table as the V7 texts that V9 controllers emulate
+        /// (FentevoV7Definitions.V9_ADDRESS_TEXTS): each text ended by a 0, up to
+        /// CONST_TEXTS_MAX_LENGTH bytes; without texts nothing is written.
+        /// </summary>
         public void WriteTexts(List<string> texts)
         {
-            if (texts != null && texts.Count > 0)
-                throw NotSupported("Texts");
+            if (texts == null)
+                return;
+            var memory = texts.SelectMany(t => System.Text.Encoding.ASCII.GetBytes(t ?? "").Append((byte)0)).Take(V7.FentevoV7Definitions.CONST_TEXTS_MAX_LENGTH).ToArray();
+            MemoryWrite(SDKV9Table.TABLE_TEXT, 0, memory);
         }
 
         #endregion // Tables
