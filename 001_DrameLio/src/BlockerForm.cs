@@ -648,7 +648,8 @@ namespace DrameLio
 
         /// <summary>
         /// Checking a place in the group context menu grants the selected group access to it on the
-        /// program's timetable. Unchecking removes every access the group has to that place.
+        /// program's timetable, under the group's current revision (where the table send reads
+        /// group accesses). Unchecking removes every access the group has to that place.
         /// </summary>
         void ToolStripMenuItem1_CheckedChanged(object sender, EventArgs e)
 		{
@@ -659,6 +660,7 @@ namespace DrameLio
 			{
 				Access access = new Access();
 				access.AccessGroup = group.Id;
+				access.AccessRevisionId = AccessRevisionsRepository.GetCurrentByGroupId(group.Id, DateTime.Now).Id;
 				access.PlaceId = p.Id;
 				access.TimetableId = BlockerTimetable.Id;
 				access.Action = 1;

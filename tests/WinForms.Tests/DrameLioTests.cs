@@ -2,7 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Windows.Forms;
 using DrameLio;
+using Fentevo.Application.Services;
+using Fentevo.CustomComponents;
 using Fentevo.Application.Repositories;
 using Fentevo.Domain;
 using Fentevo.DomainMapper;
@@ -114,6 +119,48 @@ namespace WinForms.Tests
             Controller controller = BlockerRepository.AddControllerAndReader("7", "FOC1", "1.0.0", "Front", line.Id, rootId);
 
             Assert.Equal(new[] { "FrontReader 1", "FrontReader 2" }, HardwareRepository.GetReaders(controller.Id).OrderBy(r => r.ReaderNumber).Select(r => PlacesRepository.GetPlace(r.ConnectedPlaceId).Name));
+        }
+
+        /// <summary>
+        /// Checking a passage in a group's context menu (the window's handler, on its group list and
+        /// timetable) gives the group's users access there: "Send tables" collects them for the
+        /// passage's controller; unchecking takes them off again.
+        /// </summary>
+        [Fact]
+        public void UsersOfAGroupWhosePlaceIsCheckedAreSentToTheController()
+        {
+            TestDatabase.Open();
+            Communication line = HardwareRepository.AddCommunicationLine("Fentevo Blocker Communication", CommType.TcpIp, null);
+            int rootId = PlacesRepository.Add(new Place("Blocker building") { Type = PlaceTypes.Building });
+            Controller controller = BlockerRepository.AddControllerAndReader("1", "FOC1", "1.0.0", "FOC1 [1]", line.Id, rootId, "Main door");
+            AccessesCollection group = AccessGroupsRepository.Add("Office", AccessCollectionType.Standard);
+            BlockerRepository.AddBlockerUser("Ana", "Novak", "1234", group, false);
+            BlockerRepository.AddBlockerUser("Marko", "Horvat", "5678", group, false);
+
+            var blocker = (Blocker)FormatterServices.GetUninitializedObject(typeof(Blocker));
+            var groups = new ListViewEx();
+            groups.CreateControl();
+            groups.Items.Add(new ListViewItem(group.Name) { Tag = group }).Selected = true;
+            typeof(Blocker).GetField("lstGroups", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(blocker, groups);
+            typeof(Blocker).GetField("BlockerTimetable", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(blocker, new Timetable { Id = TimetablesRepository.Save(new Timetable { Name = "Blocker" }) });
+            var passage = new ToolStripMenuItem { Tag = PlacesRepository.GetPlace(HardwareRepository.GetReaders(controller.Id).First().ConnectedPlaceId) };
+            MethodInfo checkedChanged = typeof(Blocker).GetMethod("ToolStripMenuItem1_CheckedChanged", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            passage.Checked = true;
+            checkedChanged.Invoke(blocker, new object[] { passage, EventArgs.Empty });
+            Assert.Equal(2, UsersSentTo(controller.Id));
+
+            passage.Checked = false;
+            checkedChanged.Invoke(blocker, new object[] { passage, EventArgs.Empty });
+            Assert.Equal(0, UsersSentTo(controller.Id));
+        }
+
+        private static int UsersSentTo(int controllerId)
+        {
+            Controller controller = HardwareRepository.GetController(controllerId);
+            var setup = new HardwareDataCollector();
+            setup.CollectHardwareDataForPlaces(new List<Controller> { controller }, DateTime.Now, false);
+            return setup.Users[controller].Count;
         }
 
         /// <summary>
