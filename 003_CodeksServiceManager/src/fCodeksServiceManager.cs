@@ -1099,6 +1099,8 @@ namespace CodeksServiceManager
 			{
 				// Next's upper bound is exclusive, so code is 1–63.
 				int code = _random.Next(1, 64) ;
+				// The password is made from the system GUID, which is read when the database is opened.
+				InitializeActiveRecord(this.language);
 				CodeksConfigManager.EnableLocalAdmin(code);
 
 				using (NamedPipeClientStream pipeClient = new NamedPipeClientStream(".",NamedPipesListener._pipeName, PipeDirection.Out))
