@@ -4,6 +4,7 @@ using Fentevo.DAL;
 using Fentevo.Domain;
 using Fentevo.DomainMapper;
 using Fentevo.FentevoLib.Definitions;
+using Fentevo.FentevoLib.Utils;
 using Fentevo.Rest.Shared.Responses;
 using System;
 using System.Collections.Generic;
@@ -343,11 +344,11 @@ namespace Fentevo.Rest.Services.Departments
                                     r.ClientMessage.Add(new MessageToTranslate("csm_because", false));
                                     r.ClientMessage.Add(new MessageToTranslate(parentDepartment.Name, true));
                                     r.ClientMessage.Add(new MessageToTranslate("csm_type_is", false));
-                                    r.ClientMessage.Add(new MessageToTranslate(parentDepartment.Type.ToString(), true));
+                                    r.ClientMessage.Add(new MessageToTranslate(parentDepartment.Type.DeclaredName(), true));
                                     r.ClientMessage.Add(new MessageToTranslate("csm_and", false));
                                     r.ClientMessage.Add(new MessageToTranslate(currentDepartment.Name, true));
                                     r.ClientMessage.Add(new MessageToTranslate("csm_type_is", false));
-                                    r.ClientMessage.Add(new MessageToTranslate(currentDepartment.Type.ToString(), true));
+                                    r.ClientMessage.Add(new MessageToTranslate(currentDepartment.Type.DeclaredName(), true));
                                }
                             }
                         }

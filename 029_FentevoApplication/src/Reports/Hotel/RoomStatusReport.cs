@@ -51,7 +51,7 @@ public class RoomStatusReport : ReportBase
             {
                 HotelRoomStatus status = statuses.TryGetValue(room.Id, out HotelRoomStatus s) ? s : HotelRoomStatus.Available;
                 WriteData(room.Name, currentWsRow, 0);
-                WriteData(TranslationManager.Translate("hotel_status_" + status.ToString().ToLowerInvariant(), status.ToString(), reportLang), currentWsRow, 1);
+                WriteData(TranslationManager.Translate("hotel_status_" + status.DeclaredName().ToLowerInvariant(), status.DeclaredName(), reportLang), currentWsRow, 1);
                 currentWsRow++;
             }
 

@@ -110,7 +110,7 @@ namespace Fentevo.Application.Reports.TA
                     WriteData((object)la.Recipients, currentWsRow, index++);
                     // The key is built from the lower-cased enum name, so a status named Approved
                     // would look up "am_stat_approved".
-                    WriteData((object)TranslationManager.Translate("am_stat_" + la.Status.ToString().ToLowerInvariant(), null, reportLang), currentWsRow, index++);
+                    WriteData((object)TranslationManager.Translate("am_stat_" + la.Status.DeclaredName().ToLowerInvariant(), null, reportLang), currentWsRow, index++);
                     WriteData((object)(la.PLastname + " " + la.PFirstname), currentWsRow, index++);
                     if (isPDF)
                     {

@@ -138,7 +138,7 @@ namespace Fentevo.Application.Reports.TA
                         WriteData(oa.ProcessedComment, currentWsRow, c++, 0);
 
                         //Status
-                        WriteData(TranslationManager.Translate("am_stat_" + oa.Status.ToString().ToLowerInvariant(), null, reportLang), currentWsRow, c++, 0);
+                        WriteData(TranslationManager.Translate("am_stat_" + oa.Status.DeclaredName().ToLowerInvariant(), null, reportLang), currentWsRow, c++, 0);
 
                         if (isPDF)
                             SetTableDataStyle(workSheet.Rows[currentWsRow]);

@@ -166,7 +166,7 @@ namespace Fentevo.Application.Reports.TA
 
                         // The key is built from the lowercased enum name. For example, a status
                         // named Approved looks up am_stat_approved.
-                        WriteData($"{TranslationManager.Translate($"am_stat_{permit.Status.ToString().ToLowerInvariant()}", null, reportLang)}", currentWsRow, currentCol++);
+                        WriteData($"{TranslationManager.Translate($"am_stat_{permit.Status.DeclaredName().ToLowerInvariant()}", null, reportLang)}", currentWsRow, currentCol++);
 
                         WriteData($"{permit.PLastname} {permit.PFirstname}", currentWsRow, currentCol++);
 

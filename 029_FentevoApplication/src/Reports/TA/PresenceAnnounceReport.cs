@@ -148,7 +148,7 @@ namespace Fentevo.Application.Reports.TA
                     WriteData($"{presence.Recipients}", currentWsRow, currentCol++);
                     // The key is built from the lowercased enum name. For example, a status named
                     // Approved looks up am_stat_approved.
-                    WriteData($"{TranslationManager.Translate($"am_stat_{presence.Status.ToString().ToLowerInvariant()}", null, reportLang)}", currentWsRow, currentCol++);
+                    WriteData($"{TranslationManager.Translate($"am_stat_{presence.Status.DeclaredName().ToLowerInvariant()}", null, reportLang)}", currentWsRow, currentCol++);
 
                     WriteData($"{presence.PLastname} {presence.PFirstname}", currentWsRow, currentCol++);
 

@@ -708,7 +708,7 @@ namespace Fentevo.Rest.Services.AddonModules.Permits
                 if (typeOfAbsence != null)
                     text += TranslationManager.Translate("am_permit_exit_reason", "Type of absence", language) + ": " + typeOfAbsence.KeyCode.ToString() + typeOfAbsenceString + "<br>";
 
-                text += TranslationManager.Translate("am_permit_status", "Status", language) + ": " + TranslationManager.Translate("am_stat_" + permit.Status.ToString().ToLower(), "?", language) + "<br>";
+                text += TranslationManager.Translate("am_permit_status", "Status", language) + ": " + TranslationManager.Translate("am_stat_" + permit.Status.DeclaredName().ToLower(), "?", language) + "<br>";
 
                 // Comment and notes are typed in by users and HTML-encoded because the mail body
                 // is sent as HTML.
@@ -745,7 +745,7 @@ namespace Fentevo.Rest.Services.AddonModules.Permits
             // so that audit entries read the same.
             string traceMessage = string.Join(
                 " ",
-                TranslationManager.Translate("am_permit_" + permit.Status.ToString().ToLower(), CodeksConfigManager.codeksDefaultLanguage),
+                TranslationManager.Translate("am_permit_" + permit.Status.DeclaredName().ToLower(), CodeksConfigManager.codeksDefaultLanguage),
                 TimetablesRepository.GetKeypadButtonByKeyCode(permit.KeyCode) ?.ToString() ?? permit.KeyCode.ToString(),
                 TranslationManager.Translate("mm_from", CodeksConfigManager.codeksDefaultLanguage).ToLower(),
                 permit.fromTime.ToString(CodeksConfigManager.defaultDateTimeFormats.LongTimePattern),

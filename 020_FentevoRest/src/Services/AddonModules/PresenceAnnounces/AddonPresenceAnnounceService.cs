@@ -827,7 +827,7 @@ namespace Fentevo.Rest.Services.AddonModules.PresenceAnnounces
         message += TranslationManager.Translate("am_presence_reason", "Type of presence", defLang) + ": " + statString + "<br>";
         // The status text is looked up by a key built from the lower-cased enum name, with "?"
         // when no translation exists.
-        message += TranslationManager.Translate("am_stat_status", "Status", defLang) + ": " + TranslationManager.Translate("am_stat_" + presenceAnnounce.Status.ToString().ToLower(), "?", defLang) + "<br>";
+        message += TranslationManager.Translate("am_stat_status", "Status", defLang) + ": " + TranslationManager.Translate("am_stat_" + presenceAnnounce.Status.DeclaredName().ToLower(), "?", defLang) + "<br>";
         // Free-text fields are HTML-encoded because the body is sent as HTML. Translated labels
         // and the user name are inserted as they are.
         if (!String.IsNullOrWhiteSpace(presenceAnnounce.AnnounceComment))
@@ -861,7 +861,7 @@ namespace Fentevo.Rest.Services.AddonModules.PresenceAnnounces
     {
       // Trace text always uses the system default language, not the recipient's. If the statistic
       // is missing, its numeric id is shown instead.
-      string message = TranslationManager.Translate("am_stat_" + presenceAnnounce.Status.ToString().ToLower(), CodeksConfigManager.codeksDefaultLanguage) + " " +
+      string message = TranslationManager.Translate("am_stat_" + presenceAnnounce.Status.DeclaredName().ToLower(), CodeksConfigManager.codeksDefaultLanguage) + " " +
                        (StatisticsRepository.GetById(presenceAnnounce.StatisticId)?.ToString() ?? presenceAnnounce.StatisticId.ToString()) + " " +
                        TranslationManager.Translate("mm_from", CodeksConfigManager.codeksDefaultLanguage).ToLower() + " " +
                        presenceAnnounce.DateFrom.ToString(CodeksConfigManager.defaultDateTimeFormats.ShortDatePattern) + " " +

@@ -1093,7 +1093,7 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
 
                 stringWriter.WriteLine();
                 stringWriter2?.WriteLine();
-                str = TranslationManager.Translate("am_stat_status", "Status", defaultLanguage) + ": " + TranslationManager.Translate("am_stat_" + leaveAnnounce.Status.ToString().ToLower(), "?", defaultLanguage);
+                str = TranslationManager.Translate("am_stat_status", "Status", defaultLanguage) + ": " + TranslationManager.Translate("am_stat_" + leaveAnnounce.Status.DeclaredName().ToLower(), "?", defaultLanguage);
                 stringWriter.WriteLine(str);
                 stringWriter2?.WriteLine(str);
                 if (!isOriginalAnnounceEmail)
@@ -1215,7 +1215,7 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                 Statistic byId = StatisticsRepository.GetById(leaveAnnounce.StatisticId);
                 text = (byId?.ToString() ?? leaveAnnounce.StatisticId.ToString());
             }
-            string text2 = string.Join(" ", TranslationManager.Translate("am_stat_" + leaveAnnounce.Status.ToString().ToLower(), CodeksConfigManager.codeksDefaultLanguage), text, TranslationManager.Translate("mm_from", CodeksConfigManager.codeksDefaultLanguage).ToLower(), leaveAnnounce.DateFrom.ToString(CodeksConfigManager.defaultDateTimeFormats.ShortDatePattern), TranslationManager.Translate("mm_to", CodeksConfigManager.codeksDefaultLanguage).ToLower(), leaveAnnounce.DateTo.ToString(CodeksConfigManager.defaultDateTimeFormats.ShortDatePattern));
+            string text2 = string.Join(" ", TranslationManager.Translate("am_stat_" + leaveAnnounce.Status.DeclaredName().ToLower(), CodeksConfigManager.codeksDefaultLanguage), text, TranslationManager.Translate("mm_from", CodeksConfigManager.codeksDefaultLanguage).ToLower(), leaveAnnounce.DateFrom.ToString(CodeksConfigManager.defaultDateTimeFormats.ShortDatePattern), TranslationManager.Translate("mm_to", CodeksConfigManager.codeksDefaultLanguage).ToLower(), leaveAnnounce.DateTo.ToString(CodeksConfigManager.defaultDateTimeFormats.ShortDatePattern));
             if (deletedDays?.Count < (dateTo.Date - dateFrom.Date).Days + 1)
             {
                 List<DateTime> list = new List<DateTime>();

@@ -653,7 +653,7 @@ namespace Fentevo.Rest.Services.AddonModules.TaCorrections
                     TranslationManager.Translate("mm_user", language: language) + " " + System.Net.WebUtility.HtmlEncode(user.LastAndFirstName) + " " + TranslationManager.Translate("csm_has_requested_ta_correction", language: language) +".",
                     TranslationManager.Translate("am_permit_date_requested", language: language) + ": " + taCorrection.RequestedAt.ToString(CodeksConfigManager.defaultDateTimeFormats.LongTimePattern),
                     TranslationManager.Translate("mm_date", language: language) + ": " + taCorrection.StartDay.ToString(CodeksConfigManager.defaultDateTimeFormats.ShortDatePattern),
-                    TranslationManager.Translate("am_permit_status", language: language) + ": " + TranslationManager.Translate("am_stat_" + taCorrection.Status.ToString().ToLowerInvariant(), language: language)
+                    TranslationManager.Translate("am_permit_status", language: language) + ": " + TranslationManager.Translate("am_stat_" + taCorrection.Status.DeclaredName().ToLowerInvariant(), language: language)
                 });
                 
                 if (!string.IsNullOrWhiteSpace(taCorrection.RequestedComment)) 
@@ -687,7 +687,7 @@ namespace Fentevo.Rest.Services.AddonModules.TaCorrections
         {
             var message = string.Join(" ", new[]
                 {
-                    TranslationManager.Translate("am_stat_" + taCorrection.Status.ToString().ToLowerInvariant(), CodeksConfigManager.codeksDefaultLanguage),
+                    TranslationManager.Translate("am_stat_" + taCorrection.Status.DeclaredName().ToLowerInvariant(), CodeksConfigManager.codeksDefaultLanguage),
                     TranslationManager.Translate("mm_date", CodeksConfigManager.codeksDefaultLanguage).ToLowerInvariant(),
                     taCorrection.StartDay.ToString(CodeksConfigManager.defaultDateTimeFormats.LongTimePattern)
                 });

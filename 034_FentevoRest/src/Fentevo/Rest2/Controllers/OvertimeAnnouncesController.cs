@@ -839,7 +839,7 @@ namespace Fentevo.Rest2.Controllers
                 }
 
                 mailMessage += "<br>";
-                mailMessage += TranslationManager.Translate("am_permit_status", "Status", language) + ": " + TranslationManager.Translate("am_stat_" + overtimeAnnounce.Status.ToString().ToLower(), "?", language) + "<br>";
+                mailMessage += TranslationManager.Translate("am_permit_status", "Status", language) + ": " + TranslationManager.Translate("am_stat_" + overtimeAnnounce.Status.DeclaredName().ToLower(), "?", language) + "<br>";
                 
                 if (!isOriginalAnnounceEmail)
                 {
@@ -884,7 +884,7 @@ namespace Fentevo.Rest2.Controllers
             var traceSeparator = " ";
             var traceMessage = string.Join(traceSeparator, new string[]
             {
-                TranslationManager.Translate("am_permit_" + overtimeAnnounce.Status.ToString().ToLower(), CodeksConfigManager.codeksDefaultLanguage),
+                TranslationManager.Translate("am_permit_" + overtimeAnnounce.Status.DeclaredName().ToLower(), CodeksConfigManager.codeksDefaultLanguage),
                 TimetablesRepository.GetKeypadButtonByKeyCode(overtimeAnnounce.KeyCode)?.ToString() ?? overtimeAnnounce.KeyCode.ToString(),
                 TranslationManager.Translate("mm_from", CodeksConfigManager.codeksDefaultLanguage).ToLower(),
                 overtimeAnnounce.FromTime.ToString(CodeksConfigManager.defaultDateTimeFormats.LongTimePattern),

@@ -710,7 +710,7 @@ namespace Fentevo.Rest.Services.AddonModules.Permits {
                 icsDescriptionWriter?.WriteLine();
                 // The status text is looked up by "am_stat_" plus the lower-case status name, with
                 // "?" when that key has no translation.
-                string statusTranslation = TranslationManager.Translate("am_permit_status", "Status", codeksLanguage) + ": " + TranslationManager.Translate("am_stat_" + permit.Status.ToString().ToLower(), "?", codeksLanguage);
+                string statusTranslation = TranslationManager.Translate("am_permit_status", "Status", codeksLanguage) + ": " + TranslationManager.Translate("am_stat_" + permit.Status.DeclaredName().ToLower(), "?", codeksLanguage);
                 emailMessageWriter.WriteLine(statusTranslation);
                 icsDescriptionWriter?.WriteLine(statusTranslation);
 
@@ -785,7 +785,7 @@ namespace Fentevo.Rest.Services.AddonModules.Permits {
             // The trace is always written in the default language, independent of the caller's
             // language.
             string traceMessage = string.Join(seperator,
-                TranslationManager.Translate("am_permit_" + permit.Status.ToString().ToLower(), CodeksConfigManager.codeksDefaultLanguage),
+                TranslationManager.Translate("am_permit_" + permit.Status.DeclaredName().ToLower(), CodeksConfigManager.codeksDefaultLanguage),
                 Fentevo.Application.Repositories.TimetablesRepository.GetKeypadButtonByKeyCode(permit.KeyCode)?.ToString() ?? permit.KeyCode.ToString(),
                 TranslationManager.Translate("mm_from", CodeksConfigManager.codeksDefaultLanguage).ToLower(),
                 permit.fromTime.ToString(CodeksConfigManager.defaultDateTimeFormats.LongTimePattern),

@@ -892,7 +892,7 @@ namespace Fentevo.Rest.Services.AddonModules.PresenceAnnounces
                 stringWriter.WriteLine();
                 icsStringWriter?.WriteLine();
 
-                text = TranslationManager.Translate("am_stat_status", "Status", messageLanguage) + ": " + TranslationManager.Translate("am_stat_" + presenceAnnounce.Status.ToString().ToLower(), "?", messageLanguage);
+                text = TranslationManager.Translate("am_stat_status", "Status", messageLanguage) + ": " + TranslationManager.Translate("am_stat_" + presenceAnnounce.Status.DeclaredName().ToLower(), "?", messageLanguage);
                 stringWriter.WriteLine(text);
                 icsStringWriter?.WriteLine(text);
 
@@ -986,7 +986,7 @@ namespace Fentevo.Rest.Services.AddonModules.PresenceAnnounces
                 presenceAbsenceName = StatisticsRepository.GetById(presenceAnnounce.StatisticId)?.ToString() ?? presenceAnnounce.StatisticId.ToString();
             }
 
-            var message = String.Join(" ", TranslationManager.Translate("am_stat_" + presenceAnnounce.Status.ToString().ToLower(), CodeksConfigManager.codeksDefaultLanguage),
+            var message = String.Join(" ", TranslationManager.Translate("am_stat_" + presenceAnnounce.Status.DeclaredName().ToLower(), CodeksConfigManager.codeksDefaultLanguage),
                                       presenceAbsenceName, TranslationManager.Translate("mm_from", CodeksConfigManager.codeksDefaultLanguage).ToLower(),
                                       presenceAnnounce.DateFrom.ToString(CodeksConfigManager.defaultDateTimeFormats.ShortDatePattern),
                                       TranslationManager.Translate("mm_to", CodeksConfigManager.codeksDefaultLanguage).ToLower(),

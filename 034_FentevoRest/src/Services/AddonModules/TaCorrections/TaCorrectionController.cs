@@ -809,7 +809,7 @@ namespace Fentevo.Rest.Services.AddonModules.TaCorrections
                     message += $"{TranslationManager.Translate("am_announced_for", "Announced for", recipientsLanguage)}: {user.LastAndFirstName}<br>";
                 }
                 message += $"<br>";
-                message += $"{TranslationManager.Translate("am_permit_status", null, recipientsLanguage)}: {TranslationManager.Translate("am_stat_" + taCorrection.Status.ToString().ToLowerInvariant(), null, recipientsLanguage)}<br>";
+                message += $"{TranslationManager.Translate("am_permit_status", null, recipientsLanguage)}: {TranslationManager.Translate("am_stat_" + taCorrection.Status.DeclaredName().ToLowerInvariant(), null, recipientsLanguage)}<br>";
 
                 if (!isOriginalAnnounceEmail)
                 {
@@ -848,7 +848,7 @@ namespace Fentevo.Rest.Services.AddonModules.TaCorrections
         private void SaveTraceMessage(ServiceIds serviceId, TaCorrection taCorrection)
         {
             string notes = $"{string.Join(" ", 
-                        TranslationManager.Translate("am_stat_" + taCorrection.Status.ToString().ToLowerInvariant(), CodeksConfigManager.codeksDefaultLanguage), 
+                        TranslationManager.Translate("am_stat_" + taCorrection.Status.DeclaredName().ToLowerInvariant(), CodeksConfigManager.codeksDefaultLanguage), 
                         TranslationManager.Translate("mm_date", CodeksConfigManager.codeksDefaultLanguage).ToLowerInvariant(),
                         taCorrection.StartDay.ToString(CodeksConfigManager.defaultDateTimeFormats.LongTimePattern))}";
 
