@@ -5,6 +5,7 @@ using System.Linq;
 using Fentevo.Application.Repositories;
 using Fentevo.Domain;
 using Fentevo.FentevoLib.Translations;
+using Fentevo.FentevoLib.Utils;
 
 using Siberix.Report;
 using Siberix.Report.Grid;
@@ -147,7 +148,7 @@ namespace Fentevo.Application.Reports
                 rowCounter++;
                 row = grid.AddRow();
                 AddCellToRow(row, rowCounter, message.Time.ToShortDateString() + " - " + message.Time.ToShortTimeString(), HorizontalAlignment.Center, VerticalAlignment.Middle, null);
-                AddCellToRow(row, rowCounter, message.Action.ToString(), HorizontalAlignment.Center, VerticalAlignment.Middle, null);
+                AddCellToRow(row, rowCounter, message.Action.DeclaredName(), HorizontalAlignment.Center, VerticalAlignment.Middle, null);
                 AddCellToRow(row, rowCounter, message.ObjectType, HorizontalAlignment.Center, VerticalAlignment.Middle, null);
                 AddCellToRow(row, rowCounter, message.ObjectName, HorizontalAlignment.Center, VerticalAlignment.Middle, null);
                 // The message text is used as a translation key; when no translation exists,

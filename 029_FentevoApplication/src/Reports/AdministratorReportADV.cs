@@ -121,7 +121,7 @@ namespace Fentevo.Application.Reports
             {
                 currentWsCol = 0;
                 WriteData(tmsg.Time.ToShortDateString() + " - " + tmsg.Time.ToShortTimeString(), currentWsRow, currentWsCol++);
-                WriteData(tmsg.Action.ToString(), currentWsRow, currentWsCol++);
+                WriteData(tmsg.Action.DeclaredName(), currentWsRow, currentWsCol++);
                 WriteData(tmsg.ObjectType, currentWsRow, currentWsCol++);
                 WriteData(tmsg.ObjectName, currentWsRow, currentWsCol++);
                 // The stored message is used as a translation key, with a fixed fallback when no

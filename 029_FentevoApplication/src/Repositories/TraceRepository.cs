@@ -7,6 +7,7 @@ using Fentevo.DomainMapper;
 using Fentevo.DomainMaps;
 using FentevoLib.Definitions;
 using FentevoLib.Logger;
+using FentevoLib.Utils;
 
 public class TraceRepository
 {
@@ -83,7 +84,7 @@ public class TraceRepository
                 var filteredServiceIds = new List<ServiceIds>();
                 foreach (var serviceId in Enum.GetValues(typeof(ServiceIds)).Cast<ServiceIds>().Distinct().ToList())
                 {
-                    if (serviceId.ToString().IndexOf(datatableFilters.Service, StringComparison.CurrentCultureIgnoreCase) >= 0)
+                    if (serviceId.DeclaredName().IndexOf(datatableFilters.Service, StringComparison.CurrentCultureIgnoreCase) >= 0)
                         filteredServiceIds.Add(serviceId);
                 }
 
@@ -104,7 +105,7 @@ public class TraceRepository
                 var filteredActionIds = new List<TraceAction>();
                 foreach (var actionId in Enum.GetValues(typeof(TraceAction)).Cast<TraceAction>().Distinct().ToList())
                 {
-                    if (actionId.ToString().IndexOf(datatableFilters.Action, StringComparison.CurrentCultureIgnoreCase) >= 0)
+                    if (actionId.DeclaredName().IndexOf(datatableFilters.Action, StringComparison.CurrentCultureIgnoreCase) >= 0)
                         filteredActionIds.Add(actionId);
                 }
 

@@ -9,6 +9,7 @@ using Fentevo.Domain;
 using Fentevo.DomainMaps;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.ExtentionMethods;
+using Fentevo.FentevoLib.Utils;
 
 namespace Fentevo.Application.Repositories
 {
@@ -349,7 +350,7 @@ namespace Fentevo.Application.Repositories
                         // The search text is matched against enum names as a case-insensitive
                         // substring. For example "doc" selects every action whose name contains
                         // "DOC".
-                        if (action.ToString().ToUpper().Contains(columnFilter.ToUpper())) traceActions.Add(action);
+                        if (action.DeclaredName().ToUpper().Contains(columnFilter.ToUpper())) traceActions.Add(action);
                     }
                     if (traceActions.Count > 0) filter+="TraceAction IN (" + string.Join(", ", traceActions.Select(a => (int)a)) + ")";
                     else filter += "TraceAction <> TraceAction";

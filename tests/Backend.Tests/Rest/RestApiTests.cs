@@ -224,6 +224,24 @@ public partial class RestApiTests : IClassFixture<RestHost>
         Assert.Equal(0, types.GetProperty("Status").GetInt32());
     }
 
+    /// <summary>
+    /// The trace filtered by the action "Create" holds the row of an administrator just created, and
+    /// the action list names each value by its first-declared name (4=Create, 1=Read).
+    /// </summary>
+    [Fact]
+    public async Task TheTraceFilterCreateFindsACreatedAdministrator()
+    {
+        HttpClient client = await host.AdminClient();
+        JsonElement created = await Post(client, "/access/admins/create", new { Admin = new { Username = "tracy", Password = "secret" } });
+        JsonElement trace = await Post(client, "/Access/Trace/GetTrace", new { Type = "History", DatatableFilters = new { Action = "Create" } });
+        JsonElement types = await Post(client, "/access/trace/gettraceactiontypes", new { });
+
+        Assert.Contains(trace.GetProperty("aaData").EnumerateArray(), row => row[4].GetString() == "Create" && row[7].GetString() == "Created administrator with id: " + created.GetProperty("Id").GetInt32());
+        var actions = types.GetProperty("ObjectTypes").EnumerateArray().Select(e => e.GetString()).ToList();
+        Assert.Contains("4=Create=true", actions);
+        Assert.Contains("1=Read=false", actions);
+    }
+
     [Fact]
     public async Task ClientFilesNeedASessionOrGoToTheLoginPage()
     {

@@ -203,11 +203,15 @@ public partial class RestApiTests
     }
 
     [Fact]
-    public async Task StatisticsHoldTheWorkTimeStatistic()
+    public async Task StatisticsHoldTheWorkTimeStatisticAndListEachCountTypeOnce()
     {
-        JsonElement response = await Post(await host.AdminClient(), "/ta/statistics/getall", new { });
+        HttpClient client = await host.AdminClient();
+        JsonElement response = await Post(client, "/ta/statistics/getall", new { });
+        JsonElement types = await Post(client, "/ta/statistics/gethourcalctypes", new { });
 
         Assert.Contains(response.GetProperty("Statistics").EnumerateArray(), s => s.GetProperty("Description").GetString() == "Work Time");
+        var countTypes = types.GetProperty("StatCalcTypes").EnumerateArray().Select(t => t.GetRawText()).ToList();
+        Assert.Equal(countTypes.Count, countTypes.Distinct().Count());
     }
 
     [Fact]

@@ -5,6 +5,7 @@ using Fentevo.Application.Services.DataTypes;
 using Fentevo.DAL;
 using Fentevo.Domain;
 using Fentevo.FentevoLib.Definitions;
+using Fentevo.FentevoLib.Utils;
 using Fentevo.Rest.Shared.Responses;
 using System;
 using System.Collections.Generic;
@@ -41,7 +42,7 @@ namespace Fentevo.Rest.Services.Trace
                             break;
                         }
                 }
-                objectTypeString = ((int)traceAction).ToString() + "=" + Enum.GetName(typeof(TraceAction), traceAction) + "=" + translate;
+                objectTypeString = ((int)traceAction).ToString() + "=" + traceAction.DeclaredName() + "=" + translate;
 
                 response.ObjectTypes.Add(objectTypeString);
             }
@@ -114,7 +115,7 @@ namespace Fentevo.Rest.Services.Trace
             var traceObjectTypes = Enum.GetValues(typeof(ServiceIds)).Cast<ServiceIds>().Distinct().ToList();
             foreach (ServiceIds serviceId in traceObjectTypes)
             {
-                objectTypeString = ((int)serviceId).ToString() + "=" + Enum.GetName(typeof(ServiceIds), serviceId);
+                objectTypeString = ((int)serviceId).ToString() + "=" + serviceId.DeclaredName();
                 response.ObjectTypes.Add(objectTypeString);
             }
             SaveTraceMessage(ServiceIds.TraceServiceGetServices, TraceAction.Read, typeof(ServiceIds));
@@ -173,8 +174,8 @@ namespace Fentevo.Rest.Services.Trace
                      t.Time.ToString("yyyy-MM-dd")
                     ,t.Time.ToString("HH:mm")
                     ,t.Username
-                    ,t.ServiceId.ToString()
-                    ,t.Action.ToString()
+                    ,t.ServiceId.DeclaredName()
+                    ,t.Action.DeclaredName()
                     ,t.ObjectType
                     ,t.ObjectName
                     ,t.Message

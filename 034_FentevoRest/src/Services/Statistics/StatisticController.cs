@@ -336,7 +336,7 @@ namespace Fentevo.Rest.Services.Statistics
                 var result = new StatHourCountTypesResponse();
 
                 result.StatCalcTypes =
-                    Enum.GetValues(typeof(StatHoursCountType)).Cast<StatHoursCountType>()
+                    Enum.GetValues(typeof(StatHoursCountType)).Cast<StatHoursCountType>().Distinct()
                     .Where(t => t != StatHoursCountType.AskHoursCName).ToList();
 
                 result.StatMaxTimeTypes =
@@ -348,7 +348,7 @@ namespace Fentevo.Rest.Services.Statistics
                     .Where(t => t != StatPeriodMaxOverflowType.FundInHours && t != StatPeriodMaxOverflowType.FundAdd).ToList();
 
                 result.StatHoursCounterTypes =
-                    Enum.GetValues(typeof(StatHoursType)).Cast<StatHoursType>().ToList();
+                    Enum.GetValues(typeof(StatHoursType)).Cast<StatHoursType>().Distinct().ToList();
 
                 result.StatRoundTypes =
                     Enum.GetValues(typeof(StatPeriodRoundType)).Cast<StatPeriodRoundType>().ToList();

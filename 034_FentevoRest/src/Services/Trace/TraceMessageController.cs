@@ -2,6 +2,7 @@ using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Domain;
 using Fentevo.FentevoLib.Definitions;
+using Fentevo.FentevoLib.Utils;
 using Fentevo.Rest.Controllers;
 using Fentevo.Rest.Services;
 using Fentevo.Rest.Shared.Responses;
@@ -62,9 +63,8 @@ namespace Fentevo.Rest.Services.Trace
                     isEnabled = "true";
                 }
 
-                // Enum.GetName gives one name for a value that several names share; each value is
-                // listed once.
-                returnString = ((int)denum).ToString() + "=" + Enum.GetName(typeof(TraceAction), denum) + "=" + isEnabled;
+                // Each value is listed once, under the name declared first.
+                returnString = ((int)denum).ToString() + "=" + denum.DeclaredName() + "=" + isEnabled;
                 response.ObjectTypes.Add(returnString);
             }
 
@@ -159,7 +159,7 @@ namespace Fentevo.Rest.Services.Trace
             foreach (ServiceIds denum in Enum.GetValues(typeof(ServiceIds)).Cast<ServiceIds>().Distinct().ToList<ServiceIds>())
             {
                 // Each entry has the form "value=name", one for every declared service id.
-                returnString = ((int)denum).ToString() + "=" + Enum.GetName(typeof(ServiceIds), denum);
+                returnString = ((int)denum).ToString() + "=" + denum.DeclaredName();
                 response.ObjectTypes.Add(returnString);
             }
 
@@ -233,7 +233,7 @@ namespace Fentevo.Rest.Services.Trace
             output.iTotalRecords = foundTraces.All;                 // number of all records
             // Each row is a fixed list of ten strings in column order, so the client columns must
             // keep the same order.
-            output.aaData = foundTraces.Traces.Select(t => new List<string>() { t.Time.ToString("yyyy-MM-dd"), t.Time.ToString("HH:mm"), t.Username, t.ServiceId.ToString(), t.Action.ToString(), t.ObjectType, t.ObjectName, t.Message, t.Id.ToString(), t.HasTraceMessageDetail.ToString() }).ToList();
+            output.aaData = foundTraces.Traces.Select(t => new List<string>() { t.Time.ToString("yyyy-MM-dd"), t.Time.ToString("HH:mm"), t.Username, t.ServiceId.DeclaredName(), t.Action.DeclaredName(), t.ObjectType, t.ObjectName, t.Message, t.Id.ToString(), t.HasTraceMessageDetail.ToString() }).ToList();
 
             // Save trace of self
             IEnumerable<int> adminTrace = foundTraces.Traces.Where(t => t.AdminId != 0).Select(t => t.AdminId).Distinct();
