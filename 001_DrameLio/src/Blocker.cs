@@ -767,6 +767,7 @@ namespace DrameLio
 		private void FillReaderTypeDdList()
 		{
 			ddlReaderType.Items.Clear();
+			ddlReaderType.Format += (sender, e) => e.Value = ((ReaderType)e.ListItem).DeclaredName();
 			ddlReaderType.Items.Add(ReaderType.Wiegand);
 			ddlReaderType.Items.Add(ReaderType.Magnetic);
 			ddlReaderType.Items.Add(ReaderType.Proximity);

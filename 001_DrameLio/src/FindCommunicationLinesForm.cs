@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Fentevo.Application.Managers;
 using PelmeRia.Manager;
 using Fentevo.FentevoLib.Translations;
+using Fentevo.FentevoLib.Utils;
  
  
 namespace DrameLio
@@ -97,7 +98,7 @@ namespace DrameLio
                      in discoveredLines)
             {
                 ListViewItem li
-                    = new ListViewItem(commLine.Transport.ToString());
+                    = new ListViewItem(commLine.Transport.DeclaredName());
 
                 // The Address column shows the USB serial number for USB lines and the IP for
                 // every other transport.

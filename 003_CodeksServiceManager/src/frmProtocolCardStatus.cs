@@ -5,6 +5,7 @@ using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
 using Fentevo.Domain;
 using Fentevo.FentevoLib.Translations;
+using Fentevo.FentevoLib.Utils;
 
 namespace CodeksServiceManager
 {
@@ -71,7 +72,7 @@ namespace CodeksServiceManager
             using (LockManager.Locker.ReadLock())
             {
                 foreach (ProtocolCardStatus card in UsersRepository.GetProtocolCardStatus(statusFilters[0].Checked, statusFilters[1].Checked, statusFilters[2].Checked, statusFilters[3].Checked, statusFilters[4].Checked))
-                    dgvCards.Rows.Add(card.LastAndFirstName, card.Card, card.Status, card.ChangedAt.ToString("s"));
+                    dgvCards.Rows.Add(card.LastAndFirstName, card.Card, card.Status.DeclaredName(), card.ChangedAt.ToString("s"));
             }
         }
     }

@@ -1,6 +1,7 @@
 using System.Xml;
 
 using Fentevo.FentevoLib.Definitions;
+using Fentevo.FentevoLib.Utils;
 using System.Net.NetworkInformation;
 using System.Net;
 using System.Net.Sockets;
@@ -1290,7 +1291,7 @@ public class ParameterDefaults
         // name. Any type that takes the default branch comes back typed as itself, not as RegisH
         // or Populus4, and the basic form loses its "PopulusX". A template without a type
         // attribute would make the indexer return null, and this line would throw.
-        rootNode.Attributes["type"].Value = type.ToString();
+        rootNode.Attributes["type"].Value = type.DeclaredName();
 
         return document;
     }
@@ -2217,7 +2218,7 @@ public class ParameterDefaults
        int min, int max, SettingParamLevel level, string description, string defaultValue)
     {
         XmlNode node = doc.CreateElement("param");
-        SetNodeAttribute(ref doc, ref node, "type", paramType.ToString());
+        SetNodeAttribute(ref doc, ref node, "type", paramType.DeclaredName());
         SetNodeAttribute(ref doc, ref node, "keyword", keyword);
         SetNodeAttribute(ref doc, ref node, "label", label);
         SetNodeAttribute(ref doc, ref node, "minimum", min.ToString());

@@ -1,6 +1,8 @@
 using System.Linq;
 using System.Net.Http;
 using System.Xml.Linq;
+using Fentevo.Domain;
+using Fentevo.DomainMapper;
 using Xunit;
 using static Wcf.Tests.WcfHost;
 
@@ -8,7 +10,7 @@ namespace Wcf.Tests
 {
     /// <summary>
     /// The jobs only the WCF layer offers, through the services TorlaTia opens: places, access groups and the users'
-    /// records, cards, passwords and details, the finger template upload and the ANPR camera events.
+    /// records, cards, passwords and details, the finger template upload, the ANPR camera events and a controller on its line.
     /// </summary>
     [Collection("wcf")]
     public class WcfServicesTests
@@ -181,6 +183,24 @@ namespace Wcf.Tests
 
             string unknown = Post(client, "/json/UploadFingerTemplate", upload.Replace("\"userId\":" + id, "\"userId\":999999"), "application/json").Content.ReadAsStringAsync().Result;
             Assert.Contains("\"Status\":-5", unknown);
+        }
+
+        [Fact]
+        public void AV7ControllerIsAddedToAV7Line()
+        {
+            HttpClient client = host.AdminClient();
+            XElement line = PostXml(client, "/access/hardware/addcommline", new XElement("hardware_request",
+                new XElement("restartFENVIRO", false), new XElement("name", "Wcf V7 line"), new XElement("type", "TcpIp"),
+                new XElement("keyword", "Host"), new XElement("keyword", "Port"), new XElement("keyword", "Protocol"),
+                new XElement("value", "127.0.0.1"), new XElement("value", "10007"), new XElement("value", "V7")));
+            Assert.Equal("0", (string)line.Element("status"));
+
+            XElement added = PostXml(client, "/access/hardware/addcontroller", new XElement("hardware_request",
+                new XElement("restartFENVIRO", false), new XElement("id", (int)line.Element("id")), new XElement("name", "Wcf door"),
+                new XElement("type", "Focus7"), new XElement("keyword", "Address"), new XElement("value", "1")));
+
+            Assert.Equal("0", (string)added.Element("status"));
+            Assert.Equal((int)line.Element("id"), FentevoObjectCollection<Controller>.Get((int)added.Element("id")).Parent);
         }
 
         [Fact]

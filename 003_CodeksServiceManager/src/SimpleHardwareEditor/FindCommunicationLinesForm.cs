@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 using Fentevo.Application.Managers;
+using Fentevo.FentevoLib.Utils;
 using PelmeRia.Manager;
 
 namespace CodeksServiceManager.SimpleHardwareEditor
@@ -72,7 +73,7 @@ namespace CodeksServiceManager.SimpleHardwareEditor
             int numNetLines = 0;
             foreach (PelmeRiaDiscoveryCommunicationLine dcl in discoveredLines)
             {
-                ListViewItem item = new ListViewItem(dcl.Transport.ToString()); //Transport type is always on the first column.
+                ListViewItem item = new ListViewItem(dcl.Transport.DeclaredName()); //Transport type is always on the first column.
 
                 switch (dcl.Transport)
                 {

@@ -256,6 +256,7 @@ namespace CodeksServiceManager.SimpleHardwareEditor {
 
         private void FillControllerTypeDdList() {
             ddlCtrlType.Items.Clear();
+            ddlCtrlType.Format += (sender, e) => e.Value = ((ControllerType)e.ListItem).DeclaredName();
             var ctrlTypes = HardwareDefaultsRepository.GetSupportedControllerTypes();
             foreach (ControllerType ct in ctrlTypes) {
                 ddlCtrlType.Items.Add(ct);

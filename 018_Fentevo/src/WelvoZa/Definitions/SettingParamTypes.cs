@@ -6,13 +6,6 @@ namespace Fentevo.FentevoLib.Definitions
     /// </summary>
     public enum SettingParamTypes
     {
-        // the names the WCF login service (020) gives the settings parameters
-        TEXT = input,
-        PASSWORD = password,
-        SELECT = select,
-        CHECKBOX = checkbox,
-        TRIGGER_PERIOD = timespan,
-        FIXED_TIMES = timelist,
         input = 0,
         ipinput = 1,
         numeric,
@@ -28,6 +21,13 @@ namespace Fentevo.FentevoLib.Definitions
         timespan,
         textarea,
         timelist,
+        // the names the WCF login service (020) gives the settings parameters
+        TEXT = input,
+        PASSWORD = password,
+        SELECT = select,
+        CHECKBOX = checkbox,
+        TRIGGER_PERIOD = timespan,
+        FIXED_TIMES = timelist,
         CheckBox = checkbox,
         Email = mailinput,
         Function = button,

@@ -10,6 +10,7 @@ using Fentevo.DomainMapper;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.ExtentionMethods;
 using Fentevo.FentevoLib.Translations;
+using Fentevo.FentevoLib.Utils;
 using Fentevo.Rest.Shared.Responses;
 using PelmeRia;
 using PelmeRia.Controllers.V9;
@@ -472,7 +473,7 @@ namespace Fentevo.Rest.Services.Hardware
                     && controllerType != ControllerType.EncoderV7
                     && controllerType != ControllerType.GeneralV7)
                 {
-                    if (comm.GetParameterValue("Protocol") != CommunicationProtocol.V7.ToString())
+                    if (comm.GetParameterValue("Protocol") != CommunicationProtocol.V7.DeclaredName())
                     {
                         response.Status = (int)ServiceStatusValues.COMM_PROP_SETTNG_V7_ON_V9_CONTROLLER;
                         response.Message = "csm_V7ctrl_onV9_comm";
@@ -1836,7 +1837,7 @@ namespace Fentevo.Rest.Services.Hardware
                 {
                     response.SupportedControllerTypes.AddRange(FentevoDevices.GetAllForControllerType(type));
                 }
-                response.SupportedControllerTypes = response.SupportedControllerTypes.OrderBy(sct => sct.controllerType.ToString()).ToList();
+                response.SupportedControllerTypes = response.SupportedControllerTypes.OrderBy(sct => sct.controllerType.DeclaredName()).ToList();
 
                 SaveTraceMessage(ServiceIds.GetSupportedControllerTypes, TraceAction.RETRIEVE, typeof(Communication), 0);
                 return response;
