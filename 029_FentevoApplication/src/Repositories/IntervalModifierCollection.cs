@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Fentevo.Application.Managers;
 using Fentevo.Domain;
+using Fentevo.FentevoLib.Utils;
 
 namespace Fentevo.Application.Repositories
 {
@@ -74,8 +75,8 @@ namespace Fentevo.Application.Repositories
                 // A new action list on each rebuild stops repeated calls from piling up actions on
                 // the shared modifier objects.
                 StartAtModifier.modifier = new List<ModifierAction>();
-                // modifierName is the enum member's name as produced by ToString, so renaming an
-                // enum member changes this text.
+                // modifierName is the value's first-declared member name, the one an interval's
+                // JSON gives; where ToString would give an alias instead, it comes from DeclaredName.
                 StartAtModifier.modifier.Add(new ModifierAction
                 {
                     modifierName = StartAtModifierType.ACTUAL_TIME.ToString(),
@@ -83,7 +84,7 @@ namespace Fentevo.Application.Repositories
                 });
                 StartAtModifier.modifier.Add(new ModifierAction
                 {
-                    modifierName = StartAtModifierType.FIXED_TIME.ToString(),
+                    modifierName = StartAtModifierType.FIXED_TIME.DeclaredName(),
                     modifierDescription = FentevoTranslationKeywords.MM_USE_FIXED_TIME
                 });
                 StartAtModifier.modifier.Add(new ModifierAction
@@ -93,7 +94,7 @@ namespace Fentevo.Application.Repositories
                 });
                 StartAtModifier.modifier.Add(new ModifierAction
                 {
-                    modifierName = StartAtModifierType.SUBSTRACT_MINUTES.ToString(),
+                    modifierName = StartAtModifierType.SUBSTRACT_MINUTES.DeclaredName(),
                     modifierDescription = FentevoTranslationKeywords.MM_SUBSTRACT_MINUTES
                 });
                 StartAtModifier.modifier.Add(new ModifierAction
@@ -103,7 +104,7 @@ namespace Fentevo.Application.Repositories
                 });
                 StartAtModifier.modifier.Add(new ModifierAction
                 {
-                    modifierName = StartAtModifierType.ROUND_DOWN_TIME.ToString(),
+                    modifierName = StartAtModifierType.ROUND_DOWN_TIME.DeclaredName(),
                     modifierDescription = FentevoTranslationKeywords.MM_ROUND_DOWN_TIME
                 });
 
@@ -117,7 +118,7 @@ namespace Fentevo.Application.Repositories
                 });
                 StopAtModifier.modifier.Add(new ModifierAction
                 {
-                    modifierName = StopAtModifierType.FIXED_TIME.ToString(),
+                    modifierName = StopAtModifierType.FIXED_TIME.DeclaredName(),
                     modifierDescription = FentevoTranslationKeywords.MM_USE_FIXED_TIME
                 });
                 StopAtModifier.modifier.Add(new ModifierAction
@@ -127,7 +128,7 @@ namespace Fentevo.Application.Repositories
                 });
                 StopAtModifier.modifier.Add(new ModifierAction
                 {
-                    modifierName = StopAtModifierType.SUBSTRACT_MINUTES.ToString(),
+                    modifierName = StopAtModifierType.SUBSTRACT_MINUTES.DeclaredName(),
                     modifierDescription = FentevoTranslationKeywords.MM_SUBSTRACT_MINUTES
                 });
                 StopAtModifier.modifier.Add(new ModifierAction
@@ -137,7 +138,7 @@ namespace Fentevo.Application.Repositories
                 });
                 StopAtModifier.modifier.Add(new ModifierAction
                 {
-                    modifierName = StopAtModifierType.ROUND_DOWN_TIME.ToString(),
+                    modifierName = StopAtModifierType.ROUND_DOWN_TIME.DeclaredName(),
                     modifierDescription = FentevoTranslationKeywords.MM_ROUND_DOWN_TIME
                 });
 
@@ -167,7 +168,7 @@ namespace Fentevo.Application.Repositories
 
                 MaxDurationModifier.modifier = new List<ModifierAction>();
                 // With only the advanced licence, max duration offers this single action.
-                MaxDurationModifier.modifier.Add(new ModifierAction { modifierName = MaxDurationModifierType.SUM_DURATION.ToString(), modifierDescription = FentevoTranslationKeywords.MM_SUM_DURATIONS });
+                MaxDurationModifier.modifier.Add(new ModifierAction { modifierName = MaxDurationModifierType.SUM_DURATION.DeclaredName(), modifierDescription = FentevoTranslationKeywords.MM_SUM_DURATIONS });
 
 
                 // With only the advanced licence, the action counts are: start at 6, stop at 6,
@@ -197,8 +198,8 @@ namespace Fentevo.Application.Repositories
                     modifierName = StartAtModifierType.ROUND_DEFINED_TIME_DOWN.ToString(),
                     modifierDescription = FentevoTranslationKeywords.MM_ROUND_DOWN_DEFINED_TIME
                 });
-                StartAtModifier.modifier.Add(new ModifierAction { modifierName = StartAtModifierType.ROUND_ADD_MINUTES.ToString(), modifierDescription = FentevoTranslationKeywords.MM_ROUND_UP_MINUTES });
-                StartAtModifier.modifier.Add(new ModifierAction { modifierName = StartAtModifierType.ROUND_SUB_MINUTES.ToString(), modifierDescription = FentevoTranslationKeywords.MM_ROUND_DOWN_MINUTES });
+                StartAtModifier.modifier.Add(new ModifierAction { modifierName = StartAtModifierType.ROUND_ADD_MINUTES.DeclaredName(), modifierDescription = FentevoTranslationKeywords.MM_ROUND_UP_MINUTES });
+                StartAtModifier.modifier.Add(new ModifierAction { modifierName = StartAtModifierType.ROUND_SUB_MINUTES.DeclaredName(), modifierDescription = FentevoTranslationKeywords.MM_ROUND_DOWN_MINUTES });
 
                 StopAtModifier.modifier.Add(new ModifierAction
                 {
@@ -210,36 +211,36 @@ namespace Fentevo.Application.Repositories
                     modifierName = StopAtModifierType.ROUND_DEFINED_TIME_DOWN.ToString(),
                     modifierDescription = FentevoTranslationKeywords.MM_ROUND_DOWN_DEFINED_TIME
                 });
-                StopAtModifier.modifier.Add(new ModifierAction { modifierName = StopAtModifierType.ROUND_ADD_MINUTES.ToString(), modifierDescription = FentevoTranslationKeywords.MM_ROUND_UP_MINUTES });
-                StopAtModifier.modifier.Add(new ModifierAction { modifierName = StopAtModifierType.ROUND_SUB_MINUTES.ToString(), modifierDescription = FentevoTranslationKeywords.MM_ROUND_DOWN_MINUTES });
+                StopAtModifier.modifier.Add(new ModifierAction { modifierName = StopAtModifierType.ROUND_ADD_MINUTES.DeclaredName(), modifierDescription = FentevoTranslationKeywords.MM_ROUND_UP_MINUTES });
+                StopAtModifier.modifier.Add(new ModifierAction { modifierName = StopAtModifierType.ROUND_SUB_MINUTES.DeclaredName(), modifierDescription = FentevoTranslationKeywords.MM_ROUND_DOWN_MINUTES });
 
                 // Auto from and auto to each gain four actions. They share the two day-work-time
                 // entries and differ in the last two.
-                AutoFromModifier.modifier.Add(new ModifierAction { modifierName = AutoFromModifierType.DAY_WORK_TIME.ToString(), modifierDescription = FentevoTranslationKeywords.MM_SET_DAY_WORK_TIME });
+                AutoFromModifier.modifier.Add(new ModifierAction { modifierName = AutoFromModifierType.DAY_WORK_TIME.DeclaredName(), modifierDescription = FentevoTranslationKeywords.MM_SET_DAY_WORK_TIME });
                 AutoFromModifier.modifier.Add(new ModifierAction { modifierName = AutoFromModifierType.DAY_WORK_TIME_TO_WORKOBLIGATION.ToString(), modifierDescription = FentevoTranslationKeywords.MM_SET_DAY_WORK_TIME_TO_WO });
                 AutoFromModifier.modifier.Add(new ModifierAction { modifierName = AutoFromModifierType.DEFINED_TIME.ToString(), modifierDescription = FentevoTranslationKeywords.MM_SET_INTERVAL_FIXED_TIME });
                 AutoFromModifier.modifier.Add(new ModifierAction { modifierName = AutoFromModifierType.DURATION.ToString(), modifierDescription = FentevoTranslationKeywords.MM_SET_INTERVAL_DURATION });
 
-                AutoToModifier.modifier.Add(new ModifierAction { modifierName = AutoToModifierType.DAY_WORK_TIME.ToString(), modifierDescription = FentevoTranslationKeywords.MM_SET_DAY_WORK_TIME });
+                AutoToModifier.modifier.Add(new ModifierAction { modifierName = AutoToModifierType.DAY_WORK_TIME.DeclaredName(), modifierDescription = FentevoTranslationKeywords.MM_SET_DAY_WORK_TIME });
                 AutoToModifier.modifier.Add(new ModifierAction { modifierName = AutoToModifierType.DAY_WORK_TIME_TO_WORKOBLIGATION.ToString(), modifierDescription = FentevoTranslationKeywords.MM_SET_DAY_WORK_TIME_TO_WO });
-                AutoToModifier.modifier.Add(new ModifierAction { modifierName = AutoToModifierType.DURATION_BY_HOUR.ToString(), modifierDescription = FentevoTranslationKeywords.MM_SET_DURATION_NO_RETURN_BY_HOUR });
-                AutoToModifier.modifier.Add(new ModifierAction { modifierName = AutoToModifierType.DURATION_IN_TIME.ToString(), modifierDescription = FentevoTranslationKeywords.MM_SET_DURATION_NO_RETURN_IN_TIME });
+                AutoToModifier.modifier.Add(new ModifierAction { modifierName = AutoToModifierType.DURATION_BY_HOUR.DeclaredName(), modifierDescription = FentevoTranslationKeywords.MM_SET_DURATION_NO_RETURN_BY_HOUR });
+                AutoToModifier.modifier.Add(new ModifierAction { modifierName = AutoToModifierType.DURATION_IN_TIME.DeclaredName(), modifierDescription = FentevoTranslationKeywords.MM_SET_DURATION_NO_RETURN_IN_TIME });
 
                 // Max duration gains nine actions here. The counts with the plain licence are
                 // then: start at 10, stop at 10, auto from 6, auto to 6, max duration 10.
-                MaxDurationModifier.modifier.Add(new ModifierAction { modifierName = MaxDurationModifierType.CLEAR_AFTER_INTERVAL.ToString(), modifierDescription = FentevoTranslationKeywords.MM_CLEAR_AFTER_EACH_INTERVAL });
+                MaxDurationModifier.modifier.Add(new ModifierAction { modifierName = MaxDurationModifierType.CLEAR_AFTER_INTERVAL.DeclaredName(), modifierDescription = FentevoTranslationKeywords.MM_CLEAR_AFTER_EACH_INTERVAL });
 
-                MaxDurationModifier.modifier.Add(new ModifierAction { modifierName = MaxDurationModifierType.ROUND_TO_WORKOBLIGATION.ToString(), modifierDescription = FentevoTranslationKeywords.MM_ROUND_INTERVAL_SUM_DOWN_TO_WO });
+                MaxDurationModifier.modifier.Add(new ModifierAction { modifierName = MaxDurationModifierType.ROUND_TO_WORKOBLIGATION.DeclaredName(), modifierDescription = FentevoTranslationKeywords.MM_ROUND_INTERVAL_SUM_DOWN_TO_WO });
                 MaxDurationModifier.modifier.Add(new ModifierAction { modifierName = MaxDurationModifierType.ROUND_DOWN.ToString(), modifierDescription = FentevoTranslationKeywords.MM_ROUND_INTERVAL_SUM_DOWN });
 
-                MaxDurationModifier.modifier.Add(new ModifierAction { modifierName = MaxDurationModifierType.DAY_WORK_TIME.ToString(), modifierDescription = FentevoTranslationKeywords.MM_LIMIT_DAY_WORK_TIME });
-                MaxDurationModifier.modifier.Add(new ModifierAction { modifierName = MaxDurationModifierType.DAY_WORK_TIME_TO_WORKOBLIGATION.ToString(), modifierDescription = FentevoTranslationKeywords.MM_LIMIT_DAY_WORK_TIME_TO_WO });
+                MaxDurationModifier.modifier.Add(new ModifierAction { modifierName = MaxDurationModifierType.DAY_WORK_TIME.DeclaredName(), modifierDescription = FentevoTranslationKeywords.MM_LIMIT_DAY_WORK_TIME });
+                MaxDurationModifier.modifier.Add(new ModifierAction { modifierName = MaxDurationModifierType.DAY_WORK_TIME_TO_WORKOBLIGATION.DeclaredName(), modifierDescription = FentevoTranslationKeywords.MM_LIMIT_DAY_WORK_TIME_TO_WO });
 
-                MaxDurationModifier.modifier.Add(new ModifierAction { modifierName = MaxDurationModifierType.SUM_DURATION_TO_IN_END.ToString(), modifierDescription = FentevoTranslationKeywords.MM_SUM_DUR_TO_IN__END });
-                MaxDurationModifier.modifier.Add(new ModifierAction { modifierName = MaxDurationModifierType.SET_DAY_WORK_TIME.ToString(), modifierDescription = FentevoTranslationKeywords.MM_SET_DAY_WORK_TIME });
-                MaxDurationModifier.modifier.Add(new ModifierAction { modifierName = MaxDurationModifierType.SET_DAY_WORK_TIME_TO_WORKOBLIGATION.ToString(), modifierDescription = FentevoTranslationKeywords.MM_SET_DAY_WORK_TIME_TO_WO });
+                MaxDurationModifier.modifier.Add(new ModifierAction { modifierName = MaxDurationModifierType.SUM_DURATION_TO_IN_END.DeclaredName(), modifierDescription = FentevoTranslationKeywords.MM_SUM_DUR_TO_IN__END });
+                MaxDurationModifier.modifier.Add(new ModifierAction { modifierName = MaxDurationModifierType.SET_DAY_WORK_TIME.DeclaredName(), modifierDescription = FentevoTranslationKeywords.MM_SET_DAY_WORK_TIME });
+                MaxDurationModifier.modifier.Add(new ModifierAction { modifierName = MaxDurationModifierType.SET_DAY_WORK_TIME_TO_WORKOBLIGATION.DeclaredName(), modifierDescription = FentevoTranslationKeywords.MM_SET_DAY_WORK_TIME_TO_WO });
                 //JIT-4020
-                MaxDurationModifier.modifier.Add(new ModifierAction { modifierName = MaxDurationModifierType.SUM_DURATION_PER_LOCATION.ToString(), modifierDescription = FentevoTranslationKeywords.MM_SUM_DURATION_PER_LOCATION });
+                MaxDurationModifier.modifier.Add(new ModifierAction { modifierName = MaxDurationModifierType.SUM_DURATION_PER_LOCATION.DeclaredName(), modifierDescription = FentevoTranslationKeywords.MM_SUM_DURATION_PER_LOCATION });
             }
         }
 

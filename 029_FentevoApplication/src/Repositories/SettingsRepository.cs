@@ -1636,7 +1636,7 @@ namespace Fentevo.Application.Repositories
 
                 if (CodeksConfigManager.haveLicense(5, 0))
                 {
-                    setting = GetSetting("taLunchCountMode", Convert.ToString(Timetable.LunchCountModeType.Standard).ToLower());
+                    setting = GetSetting("taLunchCountMode", Timetable.LunchCountModeType.Standard.DeclaredName().ToLower());
                     param = new SettingParam(SettingParamTypes.SelectBox, setting.Key, "ta_timetable_lunch_count_mode", setting.Value, "");
 
                     param.SelectItems = new List<SettingParamSelectValue>();
@@ -1649,7 +1649,7 @@ namespace Fentevo.Application.Repositories
                     grid.SettingParams.Add(param);
 
                     //drive settings
-                    setting = GetSetting("taDriveCountMode", Convert.ToString(Timetable.DriveCountModeType.Standard).ToLower());
+                    setting = GetSetting("taDriveCountMode", Timetable.DriveCountModeType.Standard.DeclaredName().ToLower());
                     param = new SettingParam(SettingParamTypes.SelectBox, setting.Key, "ta_drive_count_mode", setting.Value, "");
                     param.SelectItems = new List<SettingParamSelectValue>();
                     param.SelectItems.Add(new SettingParamSelectValue("ta_standard", "0"));
@@ -3180,7 +3180,7 @@ namespace Fentevo.Application.Repositories
             Setting? setting = GetSetting("DefaultKeyManagerStatusView", 0.ToString());
             SettingParam param1 = new SettingParam(SettingParamTypes.SelectBox, setting.Key, "km_keys_status", setting.Value, "");
             param1.SelectItems = new List<SettingParamSelectValue>();
-            param1.SelectItems.Add(new SettingParamSelectValue("ta_standard", SettingDefaultKeyManagerStatusView.Simple.ToString()));
+            param1.SelectItems.Add(new SettingParamSelectValue("ta_standard", SettingDefaultKeyManagerStatusView.Simple.DeclaredName()));
             param1.SelectItems.Add(new SettingParamSelectValue("mm_extended", SettingDefaultKeyManagerStatusView.Extended.ToString()));
             kmStatus.SettingParams.Add(param1);
             return kmStatus;
@@ -3295,14 +3295,14 @@ namespace Fentevo.Application.Repositories
             {
                 // Labels are "lcd_content_" plus the member name, for example
                 // "lcd_content_DateAndTime", and the stored value is the member's number.
-                selectItems.Add(new SettingParamSelectValue($"lcd_content_{lcdLineContentValue}", $"{(int)lcdLineContentValue}"));
+                selectItems.Add(new SettingParamSelectValue($"lcd_content_{lcdLineContentValue.DeclaredName()}", $"{(int)lcdLineContentValue}"));
             }
 
             foreach (LcdLineContentInterval lcdLineContentIntervalValue in GetLcdLineContentIntervalValues())
             {
-                string settingName = $"ta{lcdLineContentIntervalValue}LcdContentLine";
+                string settingName = $"ta{lcdLineContentIntervalValue.DeclaredName()}LcdContentLine";
 
-                SettingsGrid grid = new($"ta_displayed_data_registration_{lcdLineContentIntervalValue}");
+                SettingsGrid grid = new($"ta_displayed_data_registration_{lcdLineContentIntervalValue.DeclaredName()}");
                 for (int i = 8, lineCount = TASettings.LcdLineContentCount, line = 1; line <= i; line++)
                 {
                     string lineSettingName = settingName + line;

@@ -13,6 +13,7 @@ using Fentevo.Application.Repositories;
 using Fentevo.Application.Repositories.TA;
 using Fentevo.Application.Services.ChangedControllerMarkers;
 using Fentevo.FentevoLib.Translations;
+using Fentevo.FentevoLib.Utils;
 using Microsoft.AspNetCore.Http;
 using Fentevo.DAL;
 using System.Runtime.Serialization.Json;
@@ -1683,7 +1684,7 @@ namespace Fentevo.Rest.Controllers
                 response.LcdLineContentOptions = new List<KeyValuePair<string, LcdLineContent>>();
                 foreach (var item in SettingsRepository.GetLcdLineContentValues())
                 {
-                    KeyValuePair<string, LcdLineContent> keyValue = new KeyValuePair<string, LcdLineContent>(item.ToString(), item);
+                    KeyValuePair<string, LcdLineContent> keyValue = new KeyValuePair<string, LcdLineContent>(item.DeclaredName(), item);
                     response.LcdLineContentOptions.Add(keyValue);
                 }
 

@@ -101,6 +101,29 @@ public partial class RestApiTests
     }
 
     /// <summary>
+    /// The timetable editor's modifier list (getintervaltypes, with the T&amp;A licence) names the
+    /// modifiers as an interval's own JSON does. The test builds the list (PrepareModifierList),
+    /// as the server's start does not.
+    /// </summary>
+    [Fact]
+    public async Task TheModifierListNamesModifiersAsAnIntervalsJson()
+    {
+        int timetableId = TimetablesRepository.Save(new Timetable(Timetable.TimetableType.TA) { Name = "Modifiers" });
+        TimetablesRepository.CreateInterval(timetableId, new Interval { Type = IntervalTypes.Entry, Name = "Modified", StartAtModifier = StartAtModifierType.SUBSTRACT_MINUTES, StopAtModifier = StopAtModifierType.FIXED_TIME }, true);
+        IntervalModifierCollection.Instance.PrepareModifierList();
+        HttpClient client = await host.AdminClient();
+
+        JsonElement interval = (await Post(client, "/access/timetables/getallintervals", new { })).GetProperty("Intervals").EnumerateArray().Single(i => i.GetProperty("Name").GetString() == "Modified");
+        JsonElement modifiers = (await Post(client, "/access/timetables/getintervaltypes", new { })).GetProperty("Modifier");
+        var names = modifiers.EnumerateArray().SelectMany(m => m.GetProperty("modifier").EnumerateArray()).Select(a => a.GetProperty("modifierName").GetString()).ToList();
+
+        Assert.Equal("SubtractMinutes", interval.GetProperty("StartAtModifier").GetString());
+        Assert.Contains(interval.GetProperty("StartAtModifier").GetString(), names);
+        Assert.Contains(interval.GetProperty("StopAtModifier").GetString(), names);
+        Assert.DoesNotContain("FIXED_TIME", names);
+    }
+
+    /// <summary>
     /// Runs a request with one more licence (an add-on's or an app's), as if the server held it.
     /// </summary>
     private static async Task<JsonElement> WithLicence(int application, int addon, Func<Task<JsonElement>> request)

@@ -8,6 +8,7 @@ using Fentevo.Domain.TA;
 using Fentevo.DomainMapper;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Translations;
+using Fentevo.FentevoLib.Utils;
 using IntervalTypesCollection = Fentevo.Application.Repositories.IntervalTypesCollection;
 using IntervalModifierCollection = Fentevo.Application.Repositories.IntervalModifierCollection;
 using Fentevo.Rest.Shared.Responses;
@@ -1661,14 +1662,14 @@ namespace Fentevo.Rest.Services.Timetables
         response.LcdLineContentIntervals = new List<KeyValuePair<string, LcdLineContentInterval>>();
         foreach (LcdLineContentInterval interval in SettingsRepository.GetLcdLineContentIntervalValues())
         {
-          KeyValuePair<string, LcdLineContentInterval> item = new KeyValuePair<string, LcdLineContentInterval>(interval.ToString(), interval);
+          KeyValuePair<string, LcdLineContentInterval> item = new KeyValuePair<string, LcdLineContentInterval>(interval.DeclaredName(), interval);
           response.LcdLineContentIntervals.Add(item);
         }
 
         response.LcdLineContentOptions = new List<KeyValuePair<string, LcdLineContent>>();
         foreach (LcdLineContent option in SettingsRepository.GetLcdLineContentValues())
         {
-          KeyValuePair<string, LcdLineContent> item = new KeyValuePair<string, LcdLineContent>(option.ToString(), option);
+          KeyValuePair<string, LcdLineContent> item = new KeyValuePair<string, LcdLineContent>(option.DeclaredName(), option);
           response.LcdLineContentOptions.Add(item);
         }
 

@@ -8,6 +8,7 @@ using Fentevo.Domain.TA;
 using Fentevo.DomainMapper;
 using Fentevo.DomainMaps;
 using Fentevo.FentevoLib.Translations;
+using Fentevo.FentevoLib.Utils;
 using Fentevo.Models;
 
 namespace Fentevo.Application.Repositories.TA
@@ -107,7 +108,7 @@ namespace Fentevo.Application.Repositories.TA
 
         public static string GetSettingSumTypeName(TADailySumType sumType, string language)
         {
-            return TranslationManager.Translate("ta_sum_type_" + sumType.ToString().ToLowerInvariant(), sumType.ToString(), language);
+            return TranslationManager.Translate("ta_sum_type_" + sumType.DeclaredName().ToLowerInvariant(), sumType.DeclaredName(), language);
         }
 
         #endregion

@@ -514,7 +514,7 @@ namespace Fentevo.Application.Repositories.TA
                 // For each interval read all 5 settings
                 for (int l = 1; l <= LcdLineContentCount; l++)
                 {
-                    string lcdContentLineKey = String.Format("ta{0}LcdContentLine{1}", i.ToString(), l.ToString());
+                    string lcdContentLineKey = String.Format("ta{0}LcdContentLine{1}", i.DeclaredName(), l.ToString());
                     // A missing key gives LcdLineContent.Empty, so no array slot is ever left
                     // unassigned.
                     result[i][l - 1] = SettingsRepository.GetValue<LcdLineContent>(lcdContentLineKey, LcdLineContent.Empty);

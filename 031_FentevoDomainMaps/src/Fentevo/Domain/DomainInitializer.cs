@@ -2396,7 +2396,7 @@ namespace Fentevo.Domain
             int lcdLines = 8;
             foreach (LcdLineContentInterval interval in Enum.GetValues(typeof(LcdLineContentInterval)))
             {
-                string key = "ta" + interval.ToString() + "LcdContentLine";
+                string key = "ta" + interval.DeclaredName() + "LcdContentLine";
                 for (int i = 1; i <= lcdLines; i++)
                 {
                     string keyWithLineNumber = key + i;
@@ -2472,7 +2472,7 @@ namespace Fentevo.Domain
             int lcdLines = 8;
             foreach (LcdLineContentInterval interval in Enum.GetValues(typeof(LcdLineContentInterval)))
             {
-                string key = "ta" + interval.ToString() + "LcdContentLine";
+                string key = "ta" + interval.DeclaredName() + "LcdContentLine";
                 for (int i = 1; i <= lcdLines; i++)
                 {
                     var currentLcdLineData = new LcdLinesContentData();
