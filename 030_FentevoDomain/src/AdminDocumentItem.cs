@@ -2,6 +2,7 @@ using System;
 using System.Runtime.Serialization;
 using System.Text.Json.Serialization;
 using Fentevo.FentevoLib.Definitions;
+using Fentevo.FentevoLib.Utils;
 
 namespace Fentevo.Domain
 {
@@ -36,7 +37,7 @@ namespace Fentevo.Domain
         /// that is not defined.
         /// </summary>
         [JsonPropertyName("Status")]
-        public string StatusJSON { get => Status.ToString(); set => Status = (UserDocumentStatus)Enum.Parse(typeof(UserDocumentStatus), value); }
+        public string StatusJSON { get => Status.DeclaredName(); set => Status = (UserDocumentStatus)Enum.Parse(typeof(UserDocumentStatus), value); }
 
         [JsonIgnore]
         public UserDocumentProcessingStatus ProcessingStatus { get; set; }
@@ -47,7 +48,7 @@ namespace Fentevo.Domain
         [JsonPropertyName("ProcessingStatus")]
         public string ProcessingStatusJSON
         {
-            get => ProcessingStatus.ToString();
+            get => ProcessingStatus.DeclaredName();
             set => ProcessingStatus = (UserDocumentProcessingStatus)Enum.Parse(typeof(UserDocumentProcessingStatus), value);
         }
 

@@ -3,6 +3,7 @@ using Fentevo.FentevoLib.Definitions;
 using System;
 using System.Runtime.Serialization;
 using System.Text.Json.Serialization;
+using Fentevo.FentevoLib.Utils;
 
 namespace Fentevo.Domain
 {
@@ -32,7 +33,7 @@ namespace Fentevo.Domain
         {
             get
             {
-                return TraceAction.ToString();
+                return TraceAction.DeclaredName();
             }
             set
             {
@@ -87,7 +88,7 @@ namespace Fentevo.Domain
         {
             get
             {
-                return TraceType.ToString();
+                return TraceType.DeclaredName();
             }
             set
             {

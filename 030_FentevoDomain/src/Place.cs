@@ -5,6 +5,7 @@ using System.Xml.Serialization;
 using PelmeRia;
 using System.Text.Json.Serialization;
 using Fentevo.DomainMapper;
+using Fentevo.FentevoLib.Utils;
 
 namespace Fentevo.Domain
 {
@@ -40,7 +41,7 @@ namespace Fentevo.Domain
         [XmlAttribute("type")]
         public string PlaceType
         {
-            get { return this.Type.ToString(); }
+            get { return this.Type.DeclaredName(); }
             set
             {
                 PlaceTypes type;

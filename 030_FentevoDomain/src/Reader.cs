@@ -9,6 +9,7 @@ using System.Linq;
 using System.Reflection; 
 using Fentevo.FentevoLib.ExtentionMethods;
 using System.Text.Json.Serialization;
+using Fentevo.FentevoLib.Utils;
 
 namespace Fentevo.Domain
 {
@@ -376,7 +377,7 @@ namespace Fentevo.Domain
             {
                 Id = controllerId,
                 ExternalReaderId = this.Id,
-                Name = this.Name + " (" + this.Type.ToString() + ")",
+                Name = this.Name + " (" + this.Type.DeclaredName() + ")",
                 Parent = busId,
                 Type = controllerType,
                 Parameters = controllerParameters,

@@ -4,6 +4,7 @@ using System.Runtime.Serialization;
 using Fentevo.DomainMapper;
 using Fentevo.FentevoLib.Definitions;
 using System.Text.Json.Serialization;
+using Fentevo.FentevoLib.Utils;
 
 namespace Fentevo.Domain
 {
@@ -47,7 +48,7 @@ namespace Fentevo.Domain
 		[JsonPropertyName("Status")]
 		public string StatusJSON { 
 			get {
-				return this.Status.ToString();
+				return this.Status.DeclaredName();
 			}
 			set {
 				// Enum.Parse throws on null or an unknown name, so incoming JSON must carry an
@@ -62,7 +63,7 @@ namespace Fentevo.Domain
 		[JsonPropertyName("ProcessingStatus")]
 		public string ProcessingStatusJSON { 
 			get {
-				return this.ProcessingStatus.ToString();
+				return this.ProcessingStatus.DeclaredName();
 			}
 			set {
 				this.ProcessingStatus = (UserDocumentProcessingStatus)Enum.Parse(typeof(UserDocumentProcessingStatus), value);

@@ -1,4 +1,5 @@
 using System.Runtime.Serialization;
+using Fentevo.FentevoLib.Utils;
 
 namespace Fentevo.Application.EventProcessors
 {
@@ -58,7 +59,7 @@ namespace Fentevo.Application.EventProcessors
     /// incoming values.
     /// </summary>
     [DataMember]
-    public string TrapStateName { get { return TrapState.ToString(); } set {} }
+    public string TrapStateName { get { return TrapState.DeclaredName(); } set {} }
 
     [DataMember]
     public int TrapPlaceId { get; set; }

@@ -10,6 +10,7 @@ using PelmeRia.Manager;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Fentevo.FentevoLib.Utils;
 
 namespace Fentevo.Application.Reports
 {
@@ -256,7 +257,7 @@ namespace Fentevo.Application.Reports
                 int currentHwSheetCol = 4;
 
                 WriteData(TypeTranslation, hwSheetRow, currentHwSheetCol++, 0, leftAlignStyle.Name);
-                WriteData(com.Type.ToString(), hwSheetRow, currentHwSheetCol++, 0, leftAlignStyle.Name);
+                WriteData(com.Type.DeclaredName(), hwSheetRow, currentHwSheetCol++, 0, leftAlignStyle.Name);
 
                 WriteData(HostTranslation, hwSheetRow, currentHwSheetCol++, 0, leftAlignStyle.Name);
                 // A host value is shown only for TCPClient lines. For any other type the value
@@ -319,7 +320,7 @@ namespace Fentevo.Application.Reports
                 int currentHwSheetCol = 4;
 
                 WriteData(TypeTranslation, hwSheetRow, currentHwSheetCol++, 0, leftAlignStyle.Name);
-                WriteData(ctr.Type.ToString(), hwSheetRow, currentHwSheetCol++, 0, leftAlignStyle.Name);
+                WriteData(ctr.Type.DeclaredName(), hwSheetRow, currentHwSheetCol++, 0, leftAlignStyle.Name);
 
                 WriteData(AddressTranslation, hwSheetRow, currentHwSheetCol++, 0, leftAlignStyle.Name);
                 var keyword = ctr.Parameters.FirstOrDefault(cp => cp.Keyword.Equals("Address"));
@@ -377,7 +378,7 @@ namespace Fentevo.Application.Reports
                 int currentHwSheetCol = 4;
 
                 WriteData(TypeTranslation, hwSheetRow, currentHwSheetCol++, 0, leftAlignStyle.Name);
-                WriteData(rdr.Type.ToString(), hwSheetRow, currentHwSheetCol++, 0, leftAlignStyle.Name);
+                WriteData(rdr.Type.DeclaredName(), hwSheetRow, currentHwSheetCol++, 0, leftAlignStyle.Name);
 
                 WriteData(ReaderNumberTranslation, hwSheetRow, currentHwSheetCol++, 0, leftAlignStyle.Name);
                 WriteData(rdr.ReaderNumber.ToString(), hwSheetRow, currentHwSheetCol++, 0, leftAlignStyle.Name);

@@ -130,7 +130,7 @@ namespace Fentevo.Application.Reports
 
             var userName = status.LastAndFirstName;
             var card = status.Card;
-            var statusString = status.Status.ToString();
+            var statusString = status.Status.DeclaredName();
 
 
             var changedAt = string.Empty;

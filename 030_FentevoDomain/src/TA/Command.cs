@@ -2,6 +2,7 @@ using System;
 using System.Xml.Serialization;
 using Fentevo.DomainMapper;
 using System.Runtime.Serialization;
+using Fentevo.FentevoLib.Utils;
 
 namespace Fentevo.Domain.TA
 {
@@ -108,7 +109,7 @@ namespace Fentevo.Domain.TA
         public void SetStatus(ImportCommandResult newStatus)
         {
             // Stores the member name, e.g. a result name, so GetStatus can parse it back.
-            Status = newStatus.ToString();
+            Status = newStatus.DeclaredName();
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using Fentevo.DomainMapper;
 using Fentevo.FentevoLib.Definitions;
 using System.Runtime.Serialization;
 using System;
+using Fentevo.FentevoLib.Utils;
 
 namespace Fentevo.Domain.TA
 {
@@ -120,7 +121,7 @@ namespace Fentevo.Domain.TA
             // values.
             get
             {
-                return Status.ToString();
+                return Status.DeclaredName();
             }
             set
             {

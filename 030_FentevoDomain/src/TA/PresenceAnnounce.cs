@@ -3,6 +3,7 @@ using Fentevo.FentevoLib.Definitions;
 using System.Runtime.Serialization;
 using System;
 using System.Text.Json.Serialization;
+using Fentevo.FentevoLib.Utils;
 
 namespace Fentevo.Domain.TA
 {
@@ -80,7 +81,7 @@ namespace Fentevo.Domain.TA
             get
             {
                 // Status is exchanged as the enum member name.
-                return Status.ToString();
+                return Status.DeclaredName();
             }
             set
             {

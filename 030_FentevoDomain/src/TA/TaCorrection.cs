@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using Fentevo.DomainMapper;
+using Fentevo.FentevoLib.Utils;
 
 namespace Fentevo.Domain.TA
 {
@@ -201,7 +202,7 @@ namespace Fentevo.Domain.TA
         public String StatusJSON
         {
             // Exchanged by enum member name, matching the status strings listed in the summary.
-            get { return Status.ToString(); }
+            get { return Status.DeclaredName(); }
             // Case-sensitive parse that throws on unknown names or null.
             set { Status = (AnnounceStatus)Enum.Parse(typeof(AnnounceStatus), value); }
         }

@@ -2,6 +2,7 @@ using Fentevo.Application.Repositories;
 using Fentevo.Application.Repositories.Crm;
 using Fentevo.Application.Repositories.Hotel;
 using Fentevo.Application.Repositories.TA;
+using Fentevo.Application.Services.ImportCommands;
 using Fentevo.Domain;
 using Fentevo.Domain.Crm;
 using Fentevo.Domain.Mail;
@@ -231,5 +232,23 @@ public class RepositoryJobsTests
         TaCorrectionsRepository.Approve(correction);
 
         Assert.NotNull(Assert.Single(TaCorrectionsRepository.Select(correction.Id).Details).NewHardwareEventId);
+    }
+
+    /// <summary>
+    /// A command row holding "Parsed", the first commit's status name, is picked up again by the
+    /// import (SQLite compares the status case-sensitively), and SetStatus stores that name.
+    /// </summary>
+    [Fact]
+    public void AParsedCommandIsPickedUpAgainByTheImport()
+    {
+        RepositoryTests.OpenDatabase();
+        var command = new Command { Operation = "NO_SUCH_OPERATION", Input_Date = DateTime.Today, Execution_Date = DateTime.Today, Status = "Parsed" };
+        ImportCommandsRepository.Save(command);
+
+        new CommandImporter().ImportNewCommands();
+
+        Assert.Equal(ImportCommandResult.ERR_UNKNOWN_COMMAND, ImportCommandsRepository.Get(command.Rec)!.GetStatus());
+        command.SetStatus(ImportCommandResult.PARSED);
+        Assert.Equal("Parsed", command.Status);
     }
 }

@@ -244,16 +244,17 @@ public partial class RestApiTests
     }
 
     /// <summary>
-    /// With the presence announces licence, a user allowed to process their own presence approves
-    /// their pending announce under the default confirmation action for manual changes.
+    /// With the presence announces licence, a user allowed to process their own presence sees their
+    /// announce as "Pending" (the first commit's name) and approves it under the default
+    /// confirmation action for manual changes.
     /// </summary>
     [Fact]
-    public async Task APresenceAnnounceIsApprovedWithTheDefaultConfirmationAction()
+    public async Task APresenceAnnounceIsPendingThenApprovedWithTheDefaultConfirmationAction()
     {
         var user = new User { Firstname = "Nina", Lastname = "Golob", Username = "nina", IsTimeAttendance = true, IsLoginAllowed = true, ProcessOwnPresence = true };
         user.Password = Fentevo.FentevoLib.Utils.Hashing.SHA256Hash(CodeksConfigManager.SystemGUID + "nina" + "secret");
         FentevoObjectCollection<User>.Save(user);
-        var announce = new PresenceAnnounce { UserId = user.Id, DateFrom = DateTime.Today.AddDays(1), DateTo = DateTime.Today.AddDays(1), Status = AnnounceStatus.Pending };
+        var announce = new PresenceAnnounce { UserId = user.Id, DateFrom = DateTime.Today.AddDays(1), DateTo = DateTime.Today.AddDays(1), DateRequested = DateTime.Today, Status = AnnounceStatus.Pending };
         Fentevo.Application.Repositories.TA.PresenceAnnounceRepository.Insert(announce);
         List<LicenseData> licences = CodeksConfigManager.allLicenses;
         CodeksConfigManager.allLicenses = [.. licences, new LicenseData { aNum = FentevoApplicationNumber.CodeksAddons, aVersion = FentevoAddonsNumber.CodeksAddonTAUserStats, validTo = 1 }];
@@ -261,6 +262,8 @@ public partial class RestApiTests
         {
             HttpClient client = host.NewClient();
             Assert.Equal(0, (await Post(client, "/addons/userlogin", new { Username = "nina", Password = "secret" })).GetProperty("Status").GetInt32());
+            JsonElement own = await Post(client, "/Addon/PresenceAnnounce/PresenceAnnounceStatus", new { });
+            Assert.Equal("Pending", own.GetProperty("PresenceAnnounces").EnumerateArray().Single(a => a.GetProperty("Id").GetInt32() == announce.Id).GetProperty("Status").GetString());
 
             JsonElement response = await Post(client, "/Addon/PresenceAnnounce/ProcessPresenceAnnounce", new { PresenceAnnounceId = announce.Id, Action = "Approved" });
 

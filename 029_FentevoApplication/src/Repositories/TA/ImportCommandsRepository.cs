@@ -4,6 +4,7 @@ using Fentevo.Domain.TA;
 using Fentevo.DomainMaps;
 using Fentevo.FentevoLib.Logger;
 using System.Data;
+using Fentevo.FentevoLib.Utils;
 
 namespace Fentevo.Application.Repositories.TA
 {
@@ -50,7 +51,7 @@ namespace Fentevo.Application.Repositories.TA
             // as its own parameter statusParameter0 to statusParameterN-1.
             if (allowedResults != null && allowedResults.Count > 0)
             {
-                var allowedResultsStrings = allowedResults.Select(ar => ar.ToString()).ToList();
+                var allowedResultsStrings = allowedResults.Select(ar => ar.DeclaredName()).ToList();
                 var prameterStrings = new List<string>();
 
                 for (int i = 0; i < allowedResultsStrings.Count; i++)

@@ -5,6 +5,7 @@ using System.Runtime.Serialization;
 using Fentevo.Domain;
 using Fentevo.FentevoLib.Definitions;
 using System.Xml.Serialization;
+using Fentevo.FentevoLib.Utils;
 
 namespace Fentevo.Application.Services.DataTypes
 {
@@ -18,7 +19,7 @@ namespace Fentevo.Application.Services.DataTypes
         public AdminDashboardItem(AdminDashboardItemType type)
         {
             this.Type = type;
-            this.Name = type.ToString();
+            this.Name = type.DeclaredName();
         }
 
         [DataMember()]

@@ -9,6 +9,7 @@ using Fentevo.DAL;
 using Fentevo.Domain.TA;
 using Fentevo.DomainMaps;
 using Fentevo.Domain;
+using Fentevo.FentevoLib.Utils;
 
 namespace Fentevo.Application.Services.ImportCommands
 {
@@ -18,7 +19,7 @@ namespace Fentevo.Application.Services.ImportCommands
 		public void ImportNewCommands() {
 			var param = new List<DbMapParameter> {
 				new DbMapParameter() { Name = "status", ParamType = DbType.String, Value = ImportCommandResult.READY.ToString() },
-				new DbMapParameter() { Name = "status1", ParamType = DbType.String, Value = ImportCommandResult.PARSED.ToString() }
+				new DbMapParameter() { Name = "status1", ParamType = DbType.String, Value = ImportCommandResult.PARSED.DeclaredName() }
 			};
 			var importCommands = CommandMap.SelectAllWhere("WHERE Status =:status or Status =:status1", param);
 			var now = DateTime.Now;
