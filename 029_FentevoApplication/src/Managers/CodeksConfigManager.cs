@@ -312,8 +312,9 @@ namespace Fentevo.Application.Managers
 
             Check.LicenseServerUrl = SettingsRepository.GetValue("LicenseServerUrl", Check.LicenseServerUrl);
             LoadLicenses();
-            // the interval types the licences allow (the timetable editor, the reports and the LCD texts of TA events)
+            // the interval types and modifiers the licences allow (the timetable editor, the reports and the LCD texts of TA events)
             Repositories.IntervalTypesCollection.Instance.PrepareIntervalsList();
+            Repositories.IntervalModifierCollection.Instance.PrepareModifierList();
 
             codeksDefaultLanguage = SettingsRepository.GetValue("DefaultLanguage", "en");
             try

@@ -102,8 +102,8 @@ public partial class RestApiTests
 
     /// <summary>
     /// The timetable editor's modifier list (getintervaltypes, with the T&amp;A licence) names the
-    /// modifiers as an interval's own JSON does. The test builds the list (PrepareModifierList),
-    /// as the server's start does not.
+    /// modifiers as an interval's own JSON does. The test builds the list again (PrepareModifierList)
+    /// for the licence it set, as Configure builds it for the licences loaded.
     /// </summary>
     [Fact]
     public async Task TheModifierListNamesModifiersAsAnIntervalsJson()
