@@ -416,15 +416,15 @@ namespace DrameLio
 				{
 					User u = (User)lstUsers.SelectedItem;
 
-					u.Firstname = txtUserFirstName.Text;
-					u.Lastname = txtUserLastName.Text;
-					u.Card = mtxtUserCard.Text;
-                    u.UseKeypad = ckbKeypadCode.Checked;
-
                     // The update is saved only if the card is unused or already belongs to this
                     // user.
                     if (userByCardNumber == null || userByCardNumber.Id == u.Id)
                     {
+					    u.Firstname = txtUserFirstName.Text;
+					    u.Lastname = txtUserLastName.Text;
+					    u.Card = mtxtUserCard.Text;
+                        u.UseKeypad = ckbKeypadCode.Checked;
+
                         // A user is kept in at most one group, the one chosen in ddlInGroup. With
                         // no selection the list is empty.
                         List<int> gg = new List<int>();
@@ -579,10 +579,11 @@ namespace DrameLio
 			    if (e.Item.Tag == null)
 			    {
 				    e.Item.Remove();
-
-				    LastAdminAction = AdminActions.None;
-				    SetUsersTabButtons();
                 }
+
+			    grbUserData.Enabled = lstUsers.SelectedItem is User;
+			    LastAdminAction = AdminActions.None;
+			    SetUsersTabButtons();
             }
         }
 
@@ -750,7 +751,7 @@ namespace DrameLio
 
 					int errorCounter = 0;
 					string err_names = string.Empty;
-					while (busyTasks > 0)
+					do
 					{
 						Translations.TranslationManager.Translate("blk_sending_tables_operations_in_progress", "Sending tables... Operations in progress:", language);
 						UpdateStatusText(Translations.TranslationManager.Translate("blk_sending_tables_operations_in_progress", "Sending tables... Operations in progress:", language) + " " + busyTasks);
@@ -771,7 +772,7 @@ namespace DrameLio
 								err_names += r.Name + "\r\n";
 							}
 						}
-					}
+					} while (busyTasks > 0);
 
 					this.Cursor = Cursors.Default;
 
