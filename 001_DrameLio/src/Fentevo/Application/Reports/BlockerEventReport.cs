@@ -107,11 +107,9 @@ namespace Fentevo.Application.Reports
                 
                 #endregion
 
-                // The name uses only year, month and the current millisecond, so two reports
-                // created in the same month share a name whenever their milliseconds match.
-                FileName = "BlockerEventReport_" + DateTime.Now.Year + "_" + DateTime.Now.Month + "_" + DateTime.Now.Millisecond + ".pdf";
-                // A failed save is only logged; the method still returns the file name even though
-                // no file was written.
+                // The name uses year, month and a unique suffix, so every report gets its own name.
+                FileName = "BlockerEventReport_" + DateTime.Now.Year + "_" + DateTime.Now.Month + "_" + Guid.NewGuid().ToString("N") + ".pdf";
+                // A failed save is logged and the method returns null.
                 try
                 {
                     spreadsheetDoc.Save(Path.Combine(outputPath, FileName));
@@ -119,14 +117,15 @@ namespace Fentevo.Application.Reports
                 catch (Exception ex)
                 {
                     Log(Message.REPORT_ERROR, reportName, "Error saving report: " + ex.Message, ex);
+                    return null;
                 }
 
             }
             catch (Exception ex)
             {
                 Log(Message.REPORT_ERROR, reportName, ex.Message, ex);
-                // Null tells the caller that building the report failed; a failed save alone does
-                // not return null.
+                // Null tells the caller that building the report failed; a failed save also
+                // returns null.
                 return null;
             }
 
