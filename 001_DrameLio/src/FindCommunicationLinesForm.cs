@@ -144,8 +144,13 @@ namespace DrameLio
             MouseEventArgs e)
         {
        
-            // MultiSelect is off, so at most one item is read. With no selection, selectedLine
-            // keeps its earlier value while the result is still OK.
+            // MultiSelect is off, so at most one item is read. With no selection, the dialog
+            // stays open and selectedLine is left as it was.
+            if (lstDiscoveredCommLines.SelectedItems.Count == 0)
+            {
+                DialogResult = DialogResult.None;
+                return;
+            }
             foreach (ListViewItem li in lstDiscoveredCommLines.SelectedItems)
             {
                 selectedLine
