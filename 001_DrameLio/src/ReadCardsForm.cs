@@ -136,6 +136,7 @@ namespace DrameLio
 					txtReadCardsList.AppendText(TranslationManager.Translate("txt_cardx", "", language) + ": " + TranslationManager.Translate("mm_card", "Card", language) + " " + TranslationManager.Translate("csm_is_already_used_by", "is already used by", language) + " " + uTmp.LastAndFirstName + "\r\n");
 					// Resets the colour so later lines are not red.
 					txtReadCardsList.SelectionColor = Color.Black;
+					timerCheckCards.Enabled = true;
 				}
 
 			}
