@@ -553,7 +553,9 @@ namespace CodeksCleaner
                 log.LogMessage(Message.Debug, "StopService returned " + serviceWasStopped.ToString(), "", "Clean", null, -1);
             }
             // The steps run in this fixed order. An exception in any step ends the pass before the
-            // later steps, and before the service is restarted.
+            // later steps, but the service is still restarted.
+            try
+            {
             if (cleanOldReports)
                 CleanOldReports();
 
@@ -589,11 +591,14 @@ namespace CodeksCleaner
 
             if (cleanCrmMailContent)
                 CleanCrmMailContent();
-
+            }
+            finally
+            {
             // The service is started again only when this tool stopped it.
             if ((stopService & serviceWasStopped))
             {
                 Fentevo.CodeksServiceManager.Utils.CodeksServiceController.StartService();
+            }
             }
         }
 
