@@ -362,10 +362,10 @@ namespace CodeksServiceManager.SimpleHardwareEditor {
                         // An empty stored port falls back to 100, which is the same as the port
                         // field's designer default.
                         if (portValue == string.Empty) { portValue = "100"; }
-                        // Convert.ToInt16 throws above 32767, even though the port field allows up
-                        // to 64000. The catch below then logs the error, and the panel visibility
+                        // The port is read as a 32-bit value, because the port field allows up to
+                        // 64000. On an error the catch below logs it, and the panel visibility
                         // lines are skipped.
-                        nudTCPPort.Value = Convert.ToInt16(portValue);
+                        nudTCPPort.Value = Convert.ToInt32(portValue);
                         break;
                     case CommType.RS485:
                         rdoSerial.Checked = true;
