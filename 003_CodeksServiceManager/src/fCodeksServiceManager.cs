@@ -570,6 +570,8 @@ namespace CodeksServiceManager
 						{
 							if (!unbindStatus)
 								MessageBox.Show(unbindMessage, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+							else
+								frmCertificates.BindToPort(uri.Port, thumbPrints[0], out _);
 
 							MessageBox.Show(bindMessage, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 							textBoxServerPort.Text = uri.Port.ToString();
@@ -635,9 +637,11 @@ namespace CodeksServiceManager
 				buttonChangePort.Text = "Change port";
 				buttonChangePort.Enabled = true;
 			}
-			catch (UnauthorizedAccessException ex)
+			catch (Exception ex)
 			{
 				MessageBox.Show(ex.Message, "Failed to update configuration", MessageBoxButtons.OK, MessageBoxIcon.Error);
+				buttonChangePort.Text = "Change port";
+				buttonChangePort.Enabled = true;
 				DisplayServicePort();
 			}
 		}
@@ -653,7 +657,7 @@ namespace CodeksServiceManager
 				ManagementObject obj = new ManagementObject(path);
 				String oldStartmode;
 				ManagementBaseObject inParams = obj.GetMethodParameters("ChangeStartMode");
-				oldStartmode = inParams["startmode"].ToString();
+				oldStartmode = inParams["startmode"]?.ToString();
 				inParams["startmode"] = startMode;
 				ManagementBaseObject result = obj.InvokeMethod("ChangeStartMode", inParams, null);
 				// The ChangeStartMode return code is read but not acted on, and any failure is
