@@ -251,9 +251,9 @@ namespace Fentevo.DAL
                         "LIKE " + DbParamChar + "searchQuery_" + index));
 
                     //Makes condition: (searching without spaces) AND (searching by splited part with spaces)
-                    var condition = searchQuery;
+                    var condition = searchQuery.ToLower();
                     if (!generalSearch.Exact)
-                        condition = "%" + condition.ToLower() + "%";
+                        condition = "%" + condition + "%";
 
                     dbParameters.Add(new DbMapParameter() {
                         Name = "searchQuery_" + index,
