@@ -121,9 +121,9 @@ namespace Fentevo.DAL.DbHelper
                 using(var cmd = DBManager.dbHelper.CreateCommand())
                 {
                     // Has to run before any transaction uses the Snapshot level from
-                    // GetDbIsolationLevel. The database name is added to the statement without
-                    // quoting.
-                    cmd.CommandText = "ALTER DATABASE " + conn.Database + " SET ALLOW_SNAPSHOT_ISOLATION ON";
+                    // GetDbIsolationLevel. The database name is added to the statement as a
+                    // bracket-quoted identifier.
+                    cmd.CommandText = "ALTER DATABASE [" + conn.Database.Replace("]", "]]") + "] SET ALLOW_SNAPSHOT_ISOLATION ON";
                     cmd.ExecuteNonQuery();
                 }
                 // Schema tables are loaded once, while the connection is open. Later checks filter
