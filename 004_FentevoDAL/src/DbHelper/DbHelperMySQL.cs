@@ -102,10 +102,12 @@ namespace Fentevo.DAL.DbHelper
 
         public string AddOffsetLimitClauses(string sql, int limit, int offset)
         {
-            // MySQL allows LIMIT without OFFSET. An offset with no limit adds OFFSET alone, which
-            // MySQL does not accept without a LIMIT.
+            // MySQL allows LIMIT without OFFSET. An offset with no limit gets the largest LIMIT
+            // value, because MySQL does not accept OFFSET without a LIMIT.
             if (limit > 0)
                 sql += " LIMIT " + limit.ToString();
+            else if (offset > 0)
+                sql += " LIMIT 18446744073709551615";
             if (offset > 0)
                 sql += " OFFSET " + offset.ToString();
 
