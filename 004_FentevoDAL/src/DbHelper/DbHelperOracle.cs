@@ -56,14 +56,14 @@ namespace Fentevo.DAL.DbHelper
             base.Initialize(pConnectionString, pTables);
 
             List<string> parts = connectionString.Split(';').ToList();
-            string s = parts.Find(x => x.Contains("User ID="));
+            string s = parts.Find(x => x.IndexOf("User ID=", StringComparison.OrdinalIgnoreCase) >= 0);
             if (!string.IsNullOrWhiteSpace(s))
             {
-                // Takes everything after the nine characters of "User ID=" and upper-cases it,
+                // Takes everything after "User ID=" and upper-cases it,
                 // because Oracle stores unquoted owner names in upper case. For example "User
-                // ID=scott" gives "SCOTT". Any space before the key shifts the offset, and a key
-                // like "Proxy User ID=" also matches the Contains test.
-                schemaOwner = s.Substring(9).ToUpper();
+                // ID=scott" gives "SCOTT". A key
+                // like "Proxy User ID=" also matches the case-insensitive search.
+                schemaOwner = s.Substring(s.IndexOf("User ID=", StringComparison.OrdinalIgnoreCase) + "User ID=".Length).ToUpper();
             }
         }
 
@@ -183,12 +183,14 @@ namespace Fentevo.DAL.DbHelper
 
         public void PrepareParameter(ref DbParameter parameter)
         {
-            // Booleans are stored as 0/1 numbers, which matches GetDbBoolType. A null Value makes
-            // the cast throw.
+            // Booleans are stored as 0/1 numbers, which matches GetDbBoolType. A null Value is
+            // passed as a database null.
             if (parameter.DbType == System.Data.DbType.Boolean)
             {
                 parameter.DbType = System.Data.DbType.Int32;
-                parameter.Value = (bool)parameter.Value ? 1 : 0;
+                parameter.Value = (parameter.Value == null || parameter.Value == DBNull.Value)
+                    ? (object)DBNull.Value
+                    : ((bool)parameter.Value ? 1 : 0);
             }
         }
 
