@@ -75,12 +75,14 @@ namespace Fentevo.DAL.DbHelper
         }
 
         /// <summary>
-        /// A zero or negative limit or offset adds no clause. With limit 0 and offset 20 the result
-        /// is "... OFFSET 20", which contains no LIMIT clause.
+        /// A zero or negative offset adds no clause; a zero or negative limit adds none unless an
+        /// offset is given. With limit 0 and offset 20 the result is "... LIMIT -1 OFFSET 20",
+        /// since SQLite accepts OFFSET only after a LIMIT clause.
         /// </summary>
         public string AddOffsetLimitClauses(string sql, int limit, int offset)
         {
             if (limit > 0) sql += " LIMIT " + limit.ToString();
+            else if (offset > 0) sql += " LIMIT -1";
             if (offset > 0) sql += " OFFSET " + offset.ToString();
 
             return sql;
