@@ -64,15 +64,15 @@ namespace Fentevo.DAL.DbHelper
         {
             base.Initialize(pConnectionString, pDatabaseTimeout, pExtendedDatabaseTimeout, pTables);
 
-            // Takes the first segment that contains "User ID=" and drops its first nine
-            // characters, so "Data Source=x; User ID=scott" yields " User ID=scott" and then
+            // Takes the first segment that contains "User ID=" and keeps the text after
+            // "User ID=", so "Data Source=x; User ID=scott" yields " User ID=scott" and then
             // "SCOTT". With no such segment the owner stays empty, and every later schema lookup
             // filters on that empty owner.
             List<string> connectionStringParams = connectionString.Split(';').ToList();
             string userID = connectionStringParams.Find(x => x.Contains("User ID="));
             if (!string.IsNullOrWhiteSpace(userID))
             {
-                schemaOwner = userID.Substring(9).ToUpper();
+                schemaOwner = userID.Substring(userID.IndexOf("User ID=") + 8).ToUpper();
             }
         }
 
@@ -164,7 +164,7 @@ namespace Fentevo.DAL.DbHelper
                 "(",
                 sql,
                 ") a",
-                "where rownum <= " + (offset + limit),
+                limit > 0 ? "where rownum <= " + (offset + limit) : "",
                 ")",
                 "where rnum > " + offset);
             return result;
