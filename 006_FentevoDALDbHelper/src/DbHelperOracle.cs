@@ -69,10 +69,10 @@ namespace Fentevo.DAL.DbHelper
             // "SCOTT". With no such segment the owner stays empty, and every later schema lookup
             // filters on that empty owner.
             List<string> connectionStringParams = connectionString.Split(';').ToList();
-            string userID = connectionStringParams.Find(x => x.Contains("User ID="));
+            string userID = connectionStringParams.Find(x => x.IndexOf("User ID=", StringComparison.OrdinalIgnoreCase) >= 0);
             if (!string.IsNullOrWhiteSpace(userID))
             {
-                schemaOwner = userID.Substring(userID.IndexOf("User ID=") + 8).ToUpper();
+                schemaOwner = userID.Substring(userID.IndexOf("User ID=", StringComparison.OrdinalIgnoreCase) + 8).ToUpper();
             }
         }
 
@@ -185,15 +185,17 @@ namespace Fentevo.DAL.DbHelper
         }
 
         /// <summary>
-        /// Booleans are sent as 0/1 Int32, matching GetDbBoolType. Value must be a bool here;
-        /// DBNull or null fails the cast.
+        /// Booleans are sent as 0/1 Int32, matching GetDbBoolType. A null Value is passed as a
+        /// database null.
         /// </summary>
         public void PrepareParameter(ref DbParameter parameter)
         {
             if (parameter.DbType == DbType.Boolean)
             {
                 parameter.DbType = DbType.Int32;
-                parameter.Value = (bool)parameter.Value ? 1 : 0;
+                parameter.Value = (parameter.Value == null || parameter.Value == DBNull.Value)
+                    ? (object)DBNull.Value
+                    : ((bool)parameter.Value ? 1 : 0);
             }
         }
 
