@@ -25,6 +25,7 @@ namespace Fentevo.DomainMapper
         public static bool Loaded = false;
         private static object Locker = new object();
         private static object AddingLocker = new Object();
+        private static readonly object NullKey = new object();
 
         private static DbObjectData objectData;
 
@@ -174,6 +175,8 @@ namespace Fentevo.DomainMapper
             if (id == 0)
                 return null;
 
+            lock (Locker)
+            {
             if (cacheObjectDict)
             {
                // A soft-deleted object is still returned, and only an unknown Id throws.
@@ -194,6 +197,7 @@ namespace Fentevo.DomainMapper
             }
             else
                 return DbSelectProcedure(id);
+            }
 
         }
 
@@ -201,7 +205,8 @@ namespace Fentevo.DomainMapper
         {
             Require();
             // This is a copy, so callers can change the list without touching the cache.
-            return new List<T>(Dict.Values);
+            lock (Locker)
+                return new List<T>(Dict.Values);
         }
 
         // for cache db search it just gets the item from the hashtable
@@ -209,12 +214,15 @@ namespace Fentevo.DomainMapper
         {
             Require();
             // Unlike Get, this gives null for an unknown Id and does not throw.
+            lock (Locker)
+            {
             if (Dict.ContainsKey(id))
                 return Dict[id];
             else if (DeletedDict.ContainsKey(id))
                 return DeletedDict[id];
             else
                 return null;
+            }
         }
 
         public static List<T> GetByProperty(string name, object value)
@@ -224,7 +232,7 @@ namespace Fentevo.DomainMapper
                Require();
                // An unknown value throws KeyNotFoundException, and the copy protects the index
                // list.
-               return new List<T>(GetIndex(name)[value]);
+               return new List<T>(GetIndex(name)[value ?? NullKey]);
             }
         }
 
@@ -259,8 +267,8 @@ namespace Fentevo.DomainMapper
             {
                Require();
                var dict = GetIndex(name);
-               if (dict.ContainsKey(value))
-                   return new List<T>(dict[value]);
+               if (dict.ContainsKey(value ?? NullKey))
+                   return new List<T>(dict[value ?? NullKey]);
                else
                    return new List<T>();
             }
@@ -303,8 +311,8 @@ namespace Fentevo.DomainMapper
                Log("creating index for " + name);
                foreach (KeyValuePair<int, T> pair in Dict)
                {
-                   // A null property value throws, because Dictionary does not accept a null key.
-                   object key = prop.GetValue(pair.Value, null);
+                   // A null property value is stored under NullKey, because Dictionary does not accept a null key.
+                   object key = prop.GetValue(pair.Value, null) ?? NullKey;
                    if (!index.ContainsKey(key))
                        index[key] = new List<T>();
                    index[key].Add(pair.Value);
@@ -409,15 +417,20 @@ namespace Fentevo.DomainMapper
                 bool autoReindex = AutoReindex;
                 AutoReindex = false;
 
+                try
+                {
                 foreach(T obj in list)
                     InternalDelete(obj, purge);
-
-                // An exception inside the loop skips this line and leaves AutoReindex false.
+                }
+                finally
+                {
+                // The saved value is restored even when the loop throws.
                 AutoReindex = autoReindex;
 
                 // rebuild all indexes
                 if (AutoReindex)
                     UpdateIndexes(null);
+                }
             }
         }
     }
