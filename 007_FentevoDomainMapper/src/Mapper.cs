@@ -84,7 +84,8 @@ namespace Fentevo.DomainMapper
             // mapped.
             foreach (DbObjectData tableData in tables.Values)
             {
-                SetTableProperties(tableData);
+                if (!tableData.TablePropertiesAlreadySet)
+                    SetTableProperties(tableData);
             }
             return tables;
         }
@@ -619,7 +620,7 @@ namespace Fentevo.DomainMapper
                         default:
                             throw new Exception("Unsupported database type");
                     }
-                    property.DbType = DbType.String;
+                    property.DbType = DbType.Binary;
                     break;
                 default:
                     throw new Exception("Unsupported propery type: " + property.ColumnType);
@@ -754,9 +755,12 @@ namespace Fentevo.DomainMapper
                 }
             }
             // Every column, key and inline constraint line ends with a comma, so removing the last
-            // comma in the buffer drops the trailing separator before the closing parenthesis.
-            int lastIndex = sb.ToString().LastIndexOf(',');
-            sb.Remove(lastIndex, 1);
+            // comma in the buffer, when only whitespace follows it, drops the trailing separator
+            // before the closing parenthesis.
+            string createText = sb.ToString();
+            int lastIndex = createText.LastIndexOf(',');
+            if (lastIndex >= 0 && createText.Substring(lastIndex + 1).Trim().Length == 0)
+                sb.Remove(lastIndex, 1);
             sb.AppendLine(")");
 
             List<string> result = new List<string>();
@@ -948,7 +952,7 @@ namespace Fentevo.DomainMapper
             string fullForeignTableName = GetFullTableName(dependentTable, shema);
             string foreignColumnName = PrepareColumnName(dependentTable.GetPrimaryKey());
 
-            DbObjectData table = tables[propertyData.Property.DeclaringType];
+            DbObjectData table = tables[propertyData.Property.ReflectedType];
             string fullTableName = GetFullTableName(table, shema);
             string columnName = PrepareColumnName(propertyData);
 
@@ -976,7 +980,7 @@ namespace Fentevo.DomainMapper
             string fullForeignTableName = GetFullTableName(dependentTable, shema);
             string foreignColumnName = PrepareColumnName(dependentTable.GetPrimaryKey());
 
-            DbObjectData table = tables[propertyData.Property.DeclaringType];
+            DbObjectData table = tables[propertyData.Property.ReflectedType];
             string fullTableName = GetFullTableName(table, shema);
             string columnName = PrepareColumnName(propertyData);
 
