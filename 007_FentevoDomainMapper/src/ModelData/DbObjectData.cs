@@ -43,10 +43,10 @@ namespace Fentevo.DomainMapper.ModelData
             this.indexes = new List<IndexData>();
             this.foreignKeys = new List<PropertyData>();
             tableAttribute = ((DBTableAttribute)System.Attribute.GetCustomAttribute(type, typeof(DBTableAttribute)));
-            // An explicit table name wins; otherwise "s" is added to the type name, so Customer
-            // maps to Customers.
+            // An explicit table name wins; otherwise "s" is added to the type name when
+            // pluralizeTableNames is set, so Customer maps to Customers.
             if (tableAttribute?.Table != null) this.tableName = tableAttribute.Table;
-            else this.tableName = typeName + "s";
+            else this.tableName = pluralizeTableNames ? typeName + "s" : typeName;
             if (tableAttribute?.ReservedKeyword != null) this.reservedKeyword = tableAttribute.ReservedKeyword;
             // On Oracle the name is upper-cased unless it is marked as a reserved keyword, so
             // Customers becomes CUSTOMERS.
