@@ -331,8 +331,9 @@ namespace Fentevo.SDK.V9
             for (var i = 0; i < wholePackets; i++)
             {
                 packetBytes = MemoryPacketRead(controllerAddress, table, offset + i * packetLength, packetLength, retry, atr, param);
-                // MemoryPacketRead returns null when every attempt fails, so this Write would
-                // throw.
+                // MemoryPacketRead returns null when every attempt fails, and so does this read.
+                if (packetBytes == null)
+                    return null;
                 memoryStream.Write(packetBytes, 0, packetBytes.Length);
             }
 
@@ -340,6 +341,8 @@ namespace Fentevo.SDK.V9
             {
                 packetBytes = MemoryPacketRead(controllerAddress, table, offset + wholePackets * packetLength, length % packetLength, retry
                     , atr, param);
+                if (packetBytes == null)
+                    return null;
                 memoryStream.Write(packetBytes, 0, packetBytes.Length);
             }
 
