@@ -29,7 +29,10 @@ namespace Fentevo.FentevoLib.Utils
         {
             base.TrimExcess();
             // After trimming, the next Enqueue drops the oldest item.
-            capacity = Count;
+            if (Count > 0)
+            {
+                capacity = Count;
+            }
         }
     }
 }
