@@ -27,7 +27,7 @@ namespace Fentevo.FentevoLib.Utils
                 UInt64 dataui = (UInt64)plainint;
                 UInt64 titestchar = RSA_MODEXP(dataui, eksponent, modulus, true);
                 
-                if (titestchar == 0) { return null;}
+                if (titestchar == 0 && BitConverter.ToUInt64(modulus, 0) == 0) { return null;}
 
                 byte[] outsequence = BitConverter.GetBytes(titestchar);
                 Array.Copy(outsequence, 0, ret, u * 8, outsequence.Length);
