@@ -135,8 +135,8 @@ namespace Fentevo.FentevoLib.Utils
 
         public static string FormatLeave(double minutes, int dayMinutes)
         {
-            double timeperiod = minutes / dayMinutes;
-            double hour = (minutes % dayMinutes) / 60;
+            double timeperiod = Math.Truncate(minutes / dayMinutes);
+            double hour = Math.Truncate((minutes % dayMinutes) / 60);
             double minute = (minutes % dayMinutes) % 60;
             string result = timeperiod.ToString("F0");
             if (hour != 0)
@@ -186,7 +186,7 @@ namespace Fentevo.FentevoLib.Utils
         public static long GetUTCTimeInMiliseconds()
         {
             DateTime start = new DateTime(1970, 1, 1);
-            return (DateTime.Now.Ticks - start.Ticks) / 10000;
+            return (DateTime.UtcNow.Ticks - start.Ticks) / 10000;
         }
 
         public static double MinutesToExcelTime(int minutes)
