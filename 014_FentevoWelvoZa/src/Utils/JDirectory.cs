@@ -27,6 +27,7 @@ namespace Fentevo.FentevoLib.Utils
             string rslt = Path.GetFullPath(Path.Combine(root, Path.Combine(paths)));
 
             if (!rslt.StartsWith(root.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar)
+                && rslt != root.TrimEnd(Path.DirectorySeparatorChar)
                 && !rslt.StartsWith(FentevoCommonConfigDirectory) && !rslt.StartsWith(FentevoCommonConfigDirectoryMobile))
             {
                 throw new ArgumentException("Combined path is outside of root directory! Path: " + rslt);
