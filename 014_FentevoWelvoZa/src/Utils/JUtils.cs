@@ -293,9 +293,9 @@ namespace Fentevo.FentevoLib.Utils
                 var split = key.Split('_');
                 if (split[0].StartsWith("sSearch"))
                 {
-                    // A key such as "sSearch" with no underscore has no split[1], so this lookup
-                    // throws IndexOutOfRangeException.
-                    if (allParameters.ContainsKey("mDataProp_" + split[1]))
+                    // A key such as "sSearch" with no underscore has no split[1], so it is kept
+                    // under its own name.
+                    if (split.Length > 1 && allParameters.ContainsKey("mDataProp_" + split[1]))
                         searchParameters.Add(allParameters["mDataProp_" + split[1]], allParameters[key]);
                     else
                         searchParameters.Add(key, allParameters[key]);
