@@ -177,7 +177,7 @@ namespace Fentevo.FentevoLib.Utils
 
         public void ExportPublicToPem(FileInfo publicKeyFile)
         {
-            if (!publicKeyFile.Exists) throw new ArgumentNullException("Key container file does not exist");
+            if (publicKeyFile.Directory == null || !publicKeyFile.Directory.Exists) throw new ArgumentNullException("Key container folder does not exist");
             if (!JDirectory.IsValidFileName(publicKeyFile.Name)) throw new ArgumentException("Invalid file name");
             var pemKey = ExportPublicToPem();
             System.IO.File.WriteAllText(publicKeyFile.FullName, pemKey);
@@ -205,7 +205,7 @@ namespace Fentevo.FentevoLib.Utils
 
         public byte[] Decrypt(string data)
         {
-            return Decrypt(System.Text.Encoding.ASCII.GetBytes(data));
+            return Decrypt(Convert.FromBase64String(data));
         }
 
         /// <summary>
