@@ -147,7 +147,7 @@ namespace Fentevo.FentevoLib.Utils
 
 
             // Weighted mod-11 checksum: digits 0-5 and 6-11 are each weighted 7,6,5,4,3,2. The
-            // check digit must equal 11 minus the remainder, or the remainder must be zero.
+            // check digit must equal 11 minus the remainder, or be 0 when the remainder is zero.
             int sum = 0;
             sum += ((EMSOString[0] - '0') * 7);
             sum += ((EMSOString[1] - '0') * 6);
@@ -165,7 +165,7 @@ namespace Fentevo.FentevoLib.Utils
 
             // Non-digit characters are not rejected and simply add their offset from '0' into the
             // sum.
-            if ((11 - (sum % 11)) == (EMSOString[12] - '0') || (sum % 11) == 0)
+            if ((11 - (sum % 11)) == (EMSOString[12] - '0') || ((sum % 11) == 0 && EMSOString[12] == '0'))
                 return true;
             else
                 return false;
