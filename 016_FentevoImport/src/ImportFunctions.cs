@@ -705,7 +705,7 @@ namespace Fentevo.Import
                     XmlNode readerList = node.SelectSingleNode("ReadersList");
                     // Readers are imported even when the controller failed. They then get the
                     // unsaved controller's Id as parent.
-                    ImportReadersFromXML(readerList, kontroler);
+                    if (readerList != null) ImportReadersFromXML(readerList, kontroler);
                     Application.DoEvents();
                 }
 		    }
@@ -2472,6 +2472,7 @@ namespace Fentevo.Import
                                         subunit = new Subunit();
                                         subunit.Id = 0;
                                         subunit.Code = userData["SubunitCode"];
+                                        subunit.Name = userData["SubunitName"].Trim();
                                     }
                                     subunit.DepartmentId = idDept;                         // update department id if subunit exists in another department
                                     SubunitsRepository.UpdateSave(subunit);                // create new subunit or update department in case of existing
