@@ -698,13 +698,12 @@ namespace Fentevo.Import
                         {
                             t.Rollback();
                             logger.LogMessage(Message.IMPORT_USER_UPDATE, "Failed to import controller on line:" + pKomunikacija.Name, "", "ImportControlersFromXML", ex);
+                            continue;
                         }
                     }
                     Application.DoEvents();
 
                     XmlNode readerList = node.SelectSingleNode("ReadersList");
-                    // Readers are imported even when the controller failed. They then get the
-                    // unsaved controller's Id as parent.
                     if (readerList != null) ImportReadersFromXML(readerList, kontroler);
                     Application.DoEvents();
                 }
@@ -3409,11 +3408,10 @@ namespace Fentevo.Import
             // v1.66 - started using V6 double to time format  8.5 instead of 8:30
             if (Int32.TryParse(num, out result)) return true;
 
-            // Both comma and dot are accepted as the decimal mark. The parse still uses the
-            // current culture.
+            // Both comma and dot are accepted as the decimal mark.
             num = num.Replace(",", ".");
             double realResult;
-            if (double.TryParse(num, out realResult))
+            if (double.TryParse(num, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out realResult))
             {
                 // Rounding to the nearest minute: 1.333 hours × 60 = 79.98, which rounds to 80.
                 result = (int)Math.Round(realResult * 60);
