@@ -93,6 +93,8 @@ namespace Fentevo.Import
             // turn the buttons back on.
             enableDisableButtons();
 
+            try
+            {
             Cursor = Cursors.WaitCursor;
    
             Boolean clear = chbClearTables.Checked;
@@ -422,6 +424,14 @@ namespace Fentevo.Import
             Department root = DepartmentsRepository.Get(1);
 
             if (root != null) DepartmentsRepository.Update(root, true);
+            }
+            catch (Exception)
+            {
+                listViewEnabled(true);
+                Cursor = Cursors.Default;
+                enableDisableButtons();
+                throw;
+            }
 
             listViewEnabled(true);
             Cursor = Cursors.Default;
@@ -700,7 +710,7 @@ namespace Fentevo.Import
             // The preview has an extra Lastname column when the rows carry a Lastname key. Column
             // width is computed for that extra column, while the loop count stays the same because
             // position 0 adds two headers.
-            if (csvData != null && csvData[0].ContainsKey("Lastname"))
+            if (csvData != null && csvData.Length > 0 && csvData[0].ContainsKey("Lastname"))
             {
                 columnWidth++;
                 namesin2Cols = true;
@@ -1047,11 +1057,11 @@ namespace Fentevo.Import
             }
             else
             {
-                // When only one position matched a key and the other equals MaxCSVDataColumns (the
-                // "Ignore column" entry), the matched column is blanked in every row instead of
-                // swapped.
-                if (column1 == ImportFunctions.MaxCSVDataColumns) eraseColumn(temp2);
-                else if (column2 == ImportFunctions.MaxCSVDataColumns) eraseColumn(temp1);
+                // When only one position matched a key and the other equals the number of listed
+                // columns (the "Ignore column" entry), the matched column is blanked in every row
+                // instead of swapped.
+                if (column1 == listViewCsvData.Columns.Count) eraseColumn(temp2);
+                else if (column2 == listViewCsvData.Columns.Count) eraseColumn(temp1);
                     }
 
                 }
