@@ -23,7 +23,7 @@ namespace Fentevo.FentevoLib.Definitions
         /// <summary>
         /// A change to the address or port also changes this Uri, built at type initialization.
         /// </summary>
-        public static readonly Uri mqttBrokerUri = new Uri(mqttBrokerAddress + ":" + mqttBrokerPort);
+        public static readonly Uri mqttBrokerUri = new Uri("mqtts://" + mqttBrokerAddress + ":" + mqttBrokerPort);
 
         /// <summary>
         /// Fixed byte lengths used for MQTT client ids, Unix timestamps and GUID payloads; a GUID
