@@ -72,6 +72,11 @@ namespace Fentevo.Listeners.UdpDiscovery
                 throw new Exception("Already started, stop first");
             }
 
+            if (_udpDiscoveryState == UdpDiscoveryStates.Closing)
+            {
+                _udpDiscoveryState = UdpDiscoveryStates.Undefined;
+            }
+
             StartListening();
         }
 
@@ -115,15 +120,20 @@ namespace Fentevo.Listeners.UdpDiscovery
 
             _udpLockMutex.WaitOne();
 
-            udp = new UdpClient(PORT_NUMBER);
+            try
+            {
+                udp = new UdpClient(PORT_NUMBER);
 
-            logger.LogMessage(Message.DomainCloudService_MethodStartLine, "Created Udp client", "", "StartListening");
+                logger.LogMessage(Message.DomainCloudService_MethodStartLine, "Created Udp client", "", "StartListening");
 
-            udp.BeginReceive(ReceiveCallback, new object());
+                udp.BeginReceive(ReceiveCallback, new object());
 
-            _udpDiscoveryState = UdpDiscoveryStates.Listening;
-
-            _udpLockMutex.ReleaseMutex();
+                _udpDiscoveryState = UdpDiscoveryStates.Listening;
+            }
+            finally
+            {
+                _udpLockMutex.ReleaseMutex();
+            }
 
             logger.LogMessage(Message.DomainCloudService_MethodStartLine, "Started listening", "", "StartListening");
         }
@@ -173,6 +183,11 @@ namespace Fentevo.Listeners.UdpDiscovery
             catch (Exception e)
             {
                 logger.LogMessage(Message.DomainCloudService_MethodStartLine, "udp is null. Exception: " + e.Message.ToString(), "", "ReceiveCallback");
+                _udpDiscoveryState = modeBeforeProcessing;
+                if (e is SocketException && modeBeforeProcessing == UdpDiscoveryStates.Listening)
+                {
+                    udp.BeginReceive(ReceiveCallback, new object());
+                }
                 _udpLockMutex.ReleaseMutex();
                 return;
             }
@@ -253,7 +268,7 @@ namespace Fentevo.Listeners.UdpDiscovery
                     var discoveryMessage = JsonSerializer.Deserialize<UdpDiscoveryMessage>(decryptedStrData);
                     if (discoveryMessage == null)
                     {
-                        return;
+                        continue;
                     }
 
                     // Skip local
@@ -300,9 +315,11 @@ namespace Fentevo.Listeners.UdpDiscovery
                 catch (Exception ex)
                 {
                     logger.LogMessage(Message.DomainCloudService_MethodStartLine, ex.ToString(), "", "ProcessReceivedPackets", ex);
-                    return;
+                    continue;
                 }
             }
+
+            _receivedData.Clear();
 
             if (modeBeforeProcessing == UdpDiscoveryStates.Listening)
             {
@@ -316,22 +333,33 @@ namespace Fentevo.Listeners.UdpDiscovery
             // Send on every network interface
             _udpLockMutex.WaitOne();
 
-            foreach (var ip in _localIps)
+            try
             {
-                var broacastAddr = ip.Address.GetBroadcastAddress(ip.IPv4Mask);
+                foreach (var ip in _localIps)
+                {
+                    var broacastAddr = ip.Address.GetBroadcastAddress(ip.IPv4Mask);
 
-                var udp = new UdpClient();
-                udp.EnableBroadcast = true;
+                    var udp = new UdpClient();
+                    try
+                    {
+                        udp.EnableBroadcast = true;
 
-                IPEndPoint ep = new IPEndPoint(broacastAddr, PORT_NUMBER);
+                        IPEndPoint ep = new IPEndPoint(broacastAddr, PORT_NUMBER);
 
-                logger.LogMessage(Message.DomainCloudService_MethodStartLine, "Broadcast on: " + ep.ToString(), "", "Send");
+                        logger.LogMessage(Message.DomainCloudService_MethodStartLine, "Broadcast on: " + ep.ToString(), "", "Send");
 
-                udp.Send(message, message.Length, ep);
-                udp.Close();
+                        udp.Send(message, message.Length, ep);
+                    }
+                    finally
+                    {
+                        udp.Close();
+                    }
+                }
             }
-
-            _udpLockMutex.ReleaseMutex();
+            finally
+            {
+                _udpLockMutex.ReleaseMutex();
+            }
         }
 
         public void Discover(ServerDiscoveredDelegate serverDiscoveredCallback)
