@@ -79,6 +79,8 @@ namespace Fentevo.Rest
                 // Entries are keyed by path only, so query strings do not create separate entries.
                 // A later request to the same path overwrites the stored request text.
                 string AbsolutePath = request.Headers.To.AbsolutePath;
+                lock (DocDict)
+                {
                 if (DocDict.ContainsKey(AbsolutePath))
                 {
                     DocDict[AbsolutePath].Request = request.ToString();
@@ -92,6 +94,7 @@ namespace Fentevo.Rest
                 }
                 // The returned DocItem comes back as correlationState in BeforeSendReply.
                 return DocDict[AbsolutePath];
+                }
             }
             else
             {
