@@ -94,6 +94,7 @@ namespace Fentevo.Rest
                 Application.Managers.HardwareManager.Instance.Shutdown();
                 System.Threading.Thread.Sleep(2000);
                 sh.Close();
+                shJason.Close();
                 success = true;
                 isRunning = false;
 
@@ -108,7 +109,10 @@ namespace Fentevo.Rest
                 // Abort tears the host down without waiting for calls in progress. It runs only
                 // after a failed stop.
                 if (!success)
+                {
                     sh.Abort();
+                    shJason.Abort();
+                }
             }
         }
     }
