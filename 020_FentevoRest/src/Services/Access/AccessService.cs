@@ -235,6 +235,16 @@ namespace Fentevo.Rest.Services.Access
             using (DBManager.dbHelper.GetConnection())
             using (var tran = DBManager.dbHelper.BeginTransaction())
             {
+                var rightsToCheck = new List<AdminRight>()
+                {
+                    new AdminRight(AdminRight.ObjectTypeEnum.OTE_MENU,AdminRight.ActionsEnum.AE_UPDATE, AdminRight.MenuActions.MI_ACCESS.ToString())
+                };
+                if (!checkAdminAnyRights(rightsToCheck))
+                {
+                    InsufficientAccessRights(ref response, AdminRight.ObjectTypeEnum.OTE_MENU, AdminRight.ActionsEnum.AE_UPDATE, AdminRight.MenuActions.MI_ACCESS.ToString());
+                    return response;
+                }
+
                 var accessGroup = AccessGroupsRepository.GetAccessCollection(request.Id);
                 if (accessGroup == null)
                 {
