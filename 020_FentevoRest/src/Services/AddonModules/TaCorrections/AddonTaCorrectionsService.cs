@@ -197,6 +197,13 @@ namespace Fentevo.Rest.Services.AddonModules.TaCorrections
                             return response;
                         }
 
+                        // An existing event must belong to the employee.
+                        if (hardwareEvent.UserId != user.Id)
+                        {
+                            response.SetMessageArgumentOutOfRange((int)ClockServiceStatus.OUT_OF_RANGE, nameof(taCorrectionDetail.OldHardwareEventId), taCorrectionDetail.OldHardwareEventId);
+                            return response;
+                        }
+
                         // An existing event must lie within the correction day's working window.
                         // That window runs from StartDay plus NewDay up to, but not including, the
                         // next day plus NightWorkNewDay, so night-shift events after midnight
