@@ -68,8 +68,8 @@ namespace Fentevo.Rest.Services.Apps.Crm
         }
 
         /// <summary>
-        /// Saves an address. Id 0 means a new record and needs the Create right; a positive Id
-        /// needs Update. A negative Id passes without any rights check.
+        /// Saves an address. Id 0 means a new record and needs the Create right; any other Id
+        /// needs Update.
         /// </summary>
         public PartnerAddressServiceResponse SavePartnerAddress(PartnerAddress PartnerAddress)
         {
@@ -80,9 +80,9 @@ namespace Fentevo.Rest.Services.Apps.Crm
             {
                 try
                 {
-                    // && binds tighter than ||, so this reads as (Id>0 and no Update right) or
+                    // && binds tighter than ||, so this reads as (Id!=0 and no Update right) or
                     // (Id==0 and no Create right).
-                    if (PartnerAddress.Id > 0 && !CheckCRMRights(ref response, ActionsEnum.Update) || PartnerAddress.Id == 0 && !CheckCRMRights(ref response, ActionsEnum.Create))
+                    if (PartnerAddress.Id != 0 && !CheckCRMRights(ref response, ActionsEnum.Update) || PartnerAddress.Id == 0 && !CheckCRMRights(ref response, ActionsEnum.Create))
                         return response;
 
                     TraceAction action = TraceAction.Update;
