@@ -289,10 +289,11 @@ namespace Fentevo.Rest.Services.Apps.Crm
             newOngoing.WorkTaskId = recordedTime.WorkTaskId;
             newOngoing.RecordedTimeSource = recordedTime.RecordedTimeSource;
             newOngoing.Ongoing = true;
+            newOngoing.RecordedStart = DateTime.Now;
 
-            // The new entry sets no RecordedStart or RecordedEnd and keeps its default Id. The
-            // trace below refers to the paused entry's Id.
-            Fentevo.DomainMaps.RecordedTimeMap.Insert(newOngoing);
+            // The new entry starts now, sets no RecordedEnd and takes the Id the insert returns.
+            // The trace below refers to the paused entry's Id.
+            newOngoing.Id = Fentevo.DomainMaps.RecordedTimeMap.Insert(newOngoing);
             SaveTraceMessage(ServiceIds.saveRecordedTime, TraceAction.Update, typeof(RecordedTime), recordedTime.Id, "Paused recorded time with id: " + recordedTime.Id.ToString());
             return newOngoing;
         }
