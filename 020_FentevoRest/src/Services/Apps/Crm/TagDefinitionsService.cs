@@ -40,8 +40,7 @@ namespace Fentevo.Rest.Services.Apps.Crm
         }
 
         /// <summary>
-        /// Id above 0 is an edit and needs Edit. Id 0 is new and needs Add. A negative Id fails
-        /// both tests and goes on to save without any rights check.
+        /// Id above 0 is an edit and needs Edit. Id 0 or below is new and needs Add.
         /// </summary>
         public TagDefinitionsServiceResponse SaveTagDefinition(TagDefinition tag)
         {
@@ -50,7 +49,7 @@ namespace Fentevo.Rest.Services.Apps.Crm
             // Check if this is edit or new:
             if (
                 (tag.Id > 0 && !CheckCRMRights(ref response, AdminRight.ActionsEnum.Edit)) || 
-                (tag.Id == 0 && !CheckCRMRights(ref response, AdminRight.ActionsEnum.Add))
+                (tag.Id <= 0 && !CheckCRMRights(ref response, AdminRight.ActionsEnum.Add))
             )
                 return response;
 
