@@ -116,6 +116,12 @@ namespace Fentevo.Rest.Services.Apps.Crm
                     // record to.
                     if (recordedTime != null)
                     {
+						if (recordedTime.Id != 0)
+						{
+							var existingTime = Application.Repositories.Crm.RecordedTimesRepository.Get(recordedTime.Id);
+							if (existingTime != null && (existingTime.UserId != sessionData.User.Id || (existingTime.WorkTaskMessageId > 0 && existingTime.WorkTaskMessageId != workTaskMessage.Id)))
+								recordedTime.Id = 0;
+						}
 						recordedTime.WorkTaskMessageId = workTaskMessage.Id;
 						recordedTime.WorkTaskId = taskId;
 						recordedTime.UserId = sessionData.User.Id;
@@ -166,6 +172,8 @@ namespace Fentevo.Rest.Services.Apps.Crm
             // sent.
             if (to != null && to.Count > 0 && string.IsNullOrWhiteSpace(subject))
             {
+                response.Status = -1;
+                response.Message = "Subject must not be empty!";
                 return response;
             }
             if (to != null)
@@ -384,6 +392,18 @@ namespace Fentevo.Rest.Services.Apps.Crm
                             response.Message = "Recorded time already connected to a WorkTaskMessage";
                             return response;
                         }
+                        if (workTaskMessage.RecordedTimeId > 0 && workTaskMessage.RecordedTimeId != recordedTimeId)
+                        {
+                            var previousTime = Application.Repositories.Crm.RecordedTimesRepository.Get(workTaskMessage.RecordedTimeId);
+                            if (previousTime != null)
+                            {
+                                previousTime.WorkTaskMessageId = 0;
+                                Application.Repositories.Crm.RecordedTimesRepository.Save(previousTime);
+                            }
+                        }
+                        recordedTime.WorkTaskMessageId = workTaskMessage.Id;
+                        Application.Repositories.Crm.RecordedTimesRepository.Save(recordedTime);
+                        workTaskMessage.RecordedTimeId = recordedTimeId;
 					}
                     else if (workTaskMessage.RecordedTimeId > 0)
                     {
