@@ -44,10 +44,10 @@ namespace Fentevo.Rest.Services.Apps.Crm
         {
             var response = new WorkTaskTypesServiceResponse();
 
-            // Id above zero means an existing row and needs CHANGE, Id zero means a new row and
-            // needs CREATE; a negative Id passes neither test, so no rights check runs for it.
+            // Id above zero means an existing row and needs CHANGE, any other Id means a new row and
+            // needs CREATE.
             bool missingChangeRights = workTaskType.Id > 0 && !CheckCRMRights(ref response, AdminRight.ActionsEnum.CHANGE);
-            bool missingCreateRights = workTaskType.Id == 0 && !CheckCRMRights(ref response, AdminRight.ActionsEnum.CREATE);
+            bool missingCreateRights = workTaskType.Id <= 0 && !CheckCRMRights(ref response, AdminRight.ActionsEnum.CREATE);
             if (missingChangeRights || missingCreateRights)
             {
                 return response;
