@@ -88,10 +88,10 @@ namespace Fentevo.Rest.Services.Apps.EPurseSetCard
             if (CodeksConfigManager.haveLicense(8, 3) == true)
             {
                 var requiredRights = new System.Collections.Generic.List<AdminRight>();
-                requiredRights.Add(new AdminRight(AdminRight.ObjectTypeEnum.Controller, AdminRight.ActionsEnum.READ, request.ControllerId.ToString()));
+                requiredRights.Add(new AdminRight(AdminRight.ObjectTypeEnum.Controller, AdminRight.ActionsEnum.UPDATE, request.ControllerId.ToString()));
                 if (!checkAdminAnyRights(requiredRights))
                 {
-                    InsufficientEPurseRights(ref r, AdminRight.ObjectTypeEnum.Controller, AdminRight.ActionsEnum.READ, request.ControllerId.ToString());
+                    InsufficientEPurseRights(ref r, AdminRight.ObjectTypeEnum.Controller, AdminRight.ActionsEnum.UPDATE, request.ControllerId.ToString());
                     return r;
                 }
 
