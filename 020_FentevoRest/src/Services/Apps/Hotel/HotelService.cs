@@ -372,7 +372,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel
                             if (
                                 ((request.ValidFrom <= timeIn && timeIn <= request.ValidTo) ||
                                 (request.ValidFrom <= timeOut && timeOut <= request.ValidTo) ||
-                                (timeIn < request.ValidFrom && request.ValidTo < timeOut)) && request.ReservationId != av.ReservationId
+                                (timeIn < request.ValidFrom && request.ValidTo < timeOut)) && (request.ReservationId == 0 || request.ReservationId != av.ReservationId)
                                 )
                             {
                                 // Room is booked
@@ -1009,9 +1009,9 @@ namespace Fentevo.Rest.Services.Apps.Hotel
                             Rooms = RoomsString,
                         };
 
-                        // Throws if a reservation references a room id that is missing from
-                        // GetAllHotelRooms.
-                        hotelReservationRoomDict[hotelResRoom.RoomId].HotelReservationDetails.Add(detail);
+                        // Rooms that are missing from GetAllHotelRooms are skipped.
+                        if (hotelReservationRoomDict.TryGetValue(hotelResRoom.RoomId, out var roomEntry))
+                            roomEntry.HotelReservationDetails.Add(detail);
                     }
                 }
 
@@ -1072,6 +1072,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel
 
                 foreach (var guest in request.ReservationGuests)
                 {
+                    guest.ReservationId = hotelReservation.Id;
                     HotelReservationGuestMap.Insert(guest);
                 }
 
