@@ -953,9 +953,8 @@ namespace Fentevo.Rest.Services.Apps.Hotel
             // A missing date is written as null rather than as the "s" text of DateTime.MinValue,
             // so the JSON form can tell an unset date apart from a real one.
             get { return DateFrom.HasValue ? DateFrom.Value.ToString("s") : null; }
-            // Parse throws on null, so sending null for DateFrom does not give back an empty
-            // DateFrom; a client has to leave the member out to keep it unset.
-            set { DateFrom = DateTime.Parse(value); }
+            // A null value leaves DateFrom unset, matching what the getter writes for it.
+            set { DateFrom = value == null ? (DateTime?)null : DateTime.Parse(value); }
         }
 
         [IgnoreDataMember]
@@ -964,8 +963,8 @@ namespace Fentevo.Rest.Services.Apps.Hotel
         public string DateToJSON
         {
             get { return DateTo.HasValue ? DateTo.Value.ToString("s") : null; }
-            // Same rule as DateFromJSON: null input throws instead of clearing DateTo.
-            set { DateTo = DateTime.Parse(value); }
+            // Same rule as DateFromJSON: a null value leaves DateTo unset.
+            set { DateTo = value == null ? (DateTime?)null : DateTime.Parse(value); }
         }
 
         /// <summary>
