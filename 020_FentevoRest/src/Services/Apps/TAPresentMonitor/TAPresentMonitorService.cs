@@ -45,9 +45,33 @@ namespace Fentevo.Rest.Services.Apps.TAPresentMonitor
             {
                 if (CodeksConfigManager.haveLicense(8, 4))
                 {
+                    int sessionUserId = 0;
+
+                    if (CurrentSessionType == FentevoLib.Definitions.SessionTypes.None)
+                    {
+                        return response;
+                    }
+                    else if (CurrentSessionType == FentevoLib.Definitions.SessionTypes.Admin)
+                    {
+                        List<AdminRight> rights = new List<AdminRight>();
+                        rights.Add(new AdminRight(AdminRight.ObjectTypeEnum.Panel, AdminRight.ActionsEnum.View, MenuActions.MonitorPrisustva.ToString()));
+                        if (!checkAdminAnyRights(rights))
+                        {
+                            return response;
+                        }
+                    }
+                    else if (CurrentSessionType == FentevoLib.Definitions.SessionTypes.User)
+                    {
+                        sessionUserId = sessionData.User.Id;
+                    }
+
                     response.PresentStatuses = new List<TAPresentMonitorItem>();
 
                     List<User> taUsers = UsersRepository.GetTAUsers(0, 0);
+                    if (sessionUserId != 0)
+                    {
+                        taUsers = taUsers.Where(u => u.Id == sessionUserId).ToList();
+                    }
                     List<TAPresentMonitorItem> presentMonitorList = new List<TAPresentMonitorItem>();
 
                     DateTime today = DateTime.Today;
