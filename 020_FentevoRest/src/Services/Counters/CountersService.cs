@@ -447,6 +447,14 @@ namespace Fentevo.Rest.Services.Counters
                 {
                     if(request.CounterOnChangeCondition.CounterId == 0)
                     {
+                        List<AdminRight> ars = new List<AdminRight> {
+                            new AdminRight(AdminRight.ObjectTypeEnum.Menu, AdminRight.ActionsEnum.Create, AdminRight.MenuActions.CounterManagement.ToString())
+                        };
+                        if (!checkAdminAnyRights(ars))
+                        {
+                            InsufficientCounterRights(ref response, AdminRight.ObjectTypeEnum.Menu, AdminRight.ActionsEnum.Create, AdminRight.MenuActions.CounterManagement.ToString());
+                            return response;
+                        }
                         CountersRepository.Create(request.Counter);
                         response.Id = request.Counter.Id;
                         request.CounterOnChangeCondition.CounterId = response.Id;
