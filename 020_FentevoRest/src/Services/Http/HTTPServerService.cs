@@ -22,9 +22,9 @@ namespace Fentevo.Rest.Services.Http
 {
     public class HTTPServerService : ServiceBase, IHttpServerService
     {
-        private static readonly HashSet<string> DocumentFileExtensions = new HashSet<string> { ".ods", ".xls", ".xlsx" };
-        private static readonly HashSet<string> ImageFileExtensions = new HashSet<string> { ".bmp", ".gif", ".ico", ".jpeg", ".jpg", ".png" };
-        private static readonly HashSet<string> SoundFileExtensions = new HashSet<string>{ ".raw", ".wav" };
+        private static readonly HashSet<string> DocumentFileExtensions = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { ".ods", ".xls", ".xlsx" };
+        private static readonly HashSet<string> ImageFileExtensions = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { ".bmp", ".gif", ".ico", ".jpeg", ".jpg", ".png" };
+        private static readonly HashSet<string> SoundFileExtensions = new HashSet<string>(StringComparer.OrdinalIgnoreCase){ ".raw", ".wav" };
 
         private static readonly Dictionary<string, HashSet<string>> UploadFolders = new Dictionary<string,HashSet<string>>
         {
@@ -689,7 +689,7 @@ namespace Fentevo.Rest.Services.Http
                             new string[] { folderName, fileName });
                         
                         //Changing image to png or jpeg
-                        switch (Path.GetExtension(filename))
+                        switch (Path.GetExtension(filename).ToLower())
                         {
                             case ".jpeg":
                             case ".jpg":
