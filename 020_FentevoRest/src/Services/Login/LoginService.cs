@@ -275,21 +275,22 @@ namespace Fentevo.Rest.Services.Login
             {
                 string traceMessage = string.Empty;                
                 Setting oldSetting = oldSettings.Find(s => s.Key == setting.Key);
+                bool hideValues = setting.Key == "mail_password";
                 if (oldSetting != null)
                 {
                     if (oldSetting.Value != setting.Value)
                     {
-                        traceMessage = traceMessage + setting.Key + " " + oldSetting.Value  + "->" + setting.Value;
+                        traceMessage = traceMessage + setting.Key + " " + (hideValues ? "***" : oldSetting.Value)  + "->" + (hideValues ? "***" : setting.Value);
                     }
                     if (oldSetting.ExtendedValue != setting.ExtendedValue)
                     {
-                        traceMessage = traceMessage + setting.Key + "-extended " + oldSetting.ExtendedValue + "->" + setting.ExtendedValue;
+                        traceMessage = traceMessage + setting.Key + "-extended " + (hideValues ? "***" : oldSetting.ExtendedValue) + "->" + (hideValues ? "***" : setting.ExtendedValue);
                     }
                 }
                 else
                 {
-                    traceMessage = traceMessage + setting.Key + "->" + setting.Value;
-                    traceMessage = traceMessage + setting.Key + "-extended->" + setting.ExtendedValue;
+                    traceMessage = traceMessage + setting.Key + "->" + (hideValues ? "***" : setting.Value);
+                    traceMessage = traceMessage + setting.Key + "-extended->" + (hideValues ? "***" : setting.ExtendedValue);
                 }
                 if (!string.IsNullOrEmpty(traceMessage))
                 {                    
