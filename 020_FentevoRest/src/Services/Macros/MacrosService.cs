@@ -166,9 +166,14 @@ namespace Fentevo.Rest.Services.Macros
                     }
                 }
 
-                // The Update result is not used; the trace is written and success returned either
-                // way.
+                // When Update reports that nothing was changed, a fault is raised and no trace is
+                // written.
                 bool isExecuted = MacrosRepository.Update(request.MacroItem);
+
+                if (!isExecuted)
+                {
+                    throw new FaultException("Macro with id: " + request.MacroItem.Id.ToString() + " was not updated");
+                }
 
                 SaveTraceMessage(ServiceIds.MacroUpdate, TraceAction.Update, typeof(Macro), request.MacroItem.Id, "Updated macro with id: " + request.MacroItem.Id.ToString());
 
