@@ -429,11 +429,11 @@ namespace Fentevo.Rest.Services.Monitor
 
 
                 List<AdminRight> rights = new List<AdminRight>();
-                rights.Add(new AdminRight(AdminRight.ObjectTypeEnum.Menu, AdminRight.ActionsEnum.View, AdminRight.MenuActions.Events.ToString()));
+                rights.Add(new AdminRight(AdminRight.ObjectTypeEnum.Menu, AdminRight.ActionsEnum.Update, AdminRight.MenuActions.Events.ToString()));
 
                 if (!checkAdminAnyRights(rights))
                 {
-                    InsufficientMonitorRights(ref r, AdminRight.ObjectTypeEnum.Menu, AdminRight.ActionsEnum.View, AdminRight.MenuActions.Events.ToString());
+                    InsufficientMonitorRights(ref r, AdminRight.ObjectTypeEnum.Menu, AdminRight.ActionsEnum.Update, AdminRight.MenuActions.Events.ToString());
                     return r;
                 }
                 int error = EventTypesRepository.Update(request.Id, request.Name, request.Code, request.showOnMap, request.ShowNotification, request.Macro, request.FuncGroup, request.RecordLevel, request.Sound, request.emailRecipients, request.IsTaEvent, request.ShowInMonitor);
@@ -520,7 +520,6 @@ namespace Fentevo.Rest.Services.Monitor
                 }
 
                 r.sEcho = sEcho;
-                SetAllowedObjetIds(PlaceIds, UserIds);
                 var pagingParams = JUtils.SplitStringParameter(parameters);
 
                 DateTime fromtime = new DateTime();
@@ -547,6 +546,7 @@ namespace Fentevo.Rest.Services.Monitor
                 {
                     UserIds = FentevoObjectCollection<UserListMember>.GetAll().Where(userlm => userlm.UserListId == int.Parse(pagingParams["filterByListId"])).Select(ulm => ulm.UserId).ToList();
                 }
+                SetAllowedObjetIds(PlaceIds, UserIds);
                 int count = 0;
 
                 var events = HardwareEventsRepository.FindEvents(fromtime, totime, allowedPlaceIds, EventTypes, allowedUserIds, ReaderIds, ControllerIds, ref count, betweenfromtime, betweenEndTime, true, null, false, iDisplayStart, iDisplayLength, null, parameters, sessionData.Language);
