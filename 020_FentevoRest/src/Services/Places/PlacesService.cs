@@ -273,7 +273,7 @@ namespace Fentevo.Rest.Services.Places
                                 PlacesRepository.ChangePlaceParent(request.Id, parent, request_parent.Position + 1);
                             }
 
-                            if (p.IsAssemblyPoint && request.AssemblyPointSettings.Count > 0)
+                            if (p.IsAssemblyPoint && request.AssemblyPointSettings != null && request.AssemblyPointSettings.Count > 0)
                             {
                                 foreach (Domain.Setting setting in request.AssemblyPointSettings)
                                 {
