@@ -148,6 +148,10 @@ namespace Fentevo.Rest.Services.Polling
         public PollServiceResponse CancelBackgroundTask(PollServiceRequest request)
         {
             var response = new PollServiceResponse();
+            var session = sessionData;
+
+            if (session == null || session.SessionType != FentevoLib.Definitions.SessionTypes.Server /* the server-to-server (sync) session */)
+                return response;
 
             BackgroundTaskManager.CancelTask(request.Id);
 
