@@ -787,11 +787,11 @@ namespace Fentevo.Rest.Services.Reports
                             serializer.Serialize(stringWriter, request.LunchReportDefinition);
                             request.AutoReportDefinition.ReportDefinition = stringWriter.ToString();
                         }
-
-                        AutomaticReportRepository.Save(request.AutoReportDefinition);
-                        response.AutomaticReports = new List<AutomaticReport>();
-                        response.AutomaticReports.Add(request.AutoReportDefinition);
                     }
+
+                    AutomaticReportRepository.Save(request.AutoReportDefinition);
+                    response.AutomaticReports = new List<AutomaticReport>();
+                    response.AutomaticReports.Add(request.AutoReportDefinition);
                 }
 
                 SaveTraceMessage(ServiceIds.SaveAutomaticReport, TraceAction.Modified, typeof(AutomaticReport), request.AutoReportDefinition.Id, "Saved automatic report with id: " + request.AutoReportDefinition.Id);
@@ -901,6 +901,14 @@ namespace Fentevo.Rest.Services.Reports
         public ReportServiceResponse GetReportData(ReportServiceRequest request)
         {
             var response = new ReportServiceResponse();
+            string respStatMsg;
+            int respStatId;
+            if (!CheckPermitedUsers(request, out respStatId, out respStatMsg))
+            {
+                response.Status = respStatId;
+                response.Message = respStatMsg;
+                return response;
+            }
             var users = UsersRepository.GetUsers(request.UserIds);
             var errorReport = new ErrorReportADV(ReportCreator);
             errorReport.GetErrorReportLines(request.FromTime, request.ToTime, users, request.ErrorFilters);
@@ -1045,7 +1053,7 @@ namespace Fentevo.Rest.Services.Reports
                         {
                             List<int> ids = validPlaces.Select(ap => ap.Id).ToList();
                             var filteredIds = new List<int>();
-                            foreach (var id in request.PlaceIds)
+                            foreach (var id in request.PlaceIds ?? ids)
                             {
                                 if (ids.Contains(id))
                                     filteredIds.Add(id);
