@@ -154,9 +154,14 @@ namespace Fentevo.Rest.Services.SaldoTransferRequests
                 return response;
             }
 
-            using (RWLSExtension.ReadLock(LockManager.Locker))
+            using (RWLSExtension.UpgradableReadLock(LockManager.Locker))
             {
-                response.SaldoTransferRequest = Application.Repositories.TA.SaldoTransferRequestRepository.GetAll();
+                List<int> userIds =
+                    Application.Repositories.UsersRepository.GetUsersForDepartmentManager(
+                        this.sessionData.User.Id, false, ObjectTypeEnum.USER).Select(u => u.Id).ToList();
+
+                response.SaldoTransferRequest = Application.Repositories.TA.SaldoTransferRequestRepository.GetAll()
+                    .Where(str => userIds.Contains(str.UserId)).ToList();
 
                 this.SaveTraceMessage(
                     ServiceIds.SaldoTransferRequestServiceGetAllSaldoTransferRequest,
