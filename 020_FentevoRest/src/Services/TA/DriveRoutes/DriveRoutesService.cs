@@ -234,6 +234,7 @@ namespace Fentevo.Rest.Services.TA.DriveRoutes {
             if (!CheckRight(response, ObjectTypeEnum.DriveRoutes, ActionsEnum.Add, user.DepartmentId.ToString()) && !CheckSessionUser(response, document.UserId)) return response;
             using (MemoryStream attachmentData = new MemoryStream()) {
                 stream.CopyTo(attachmentData);
+                attachmentData.Position = 0;
                 if (!TryGetDocumentType(response, attachmentData, out FentevoLib.Definitions.DocumentFileType type)) return response;
                 using (LockManager.Locker.WriteLock())
                 using (DBManager.dbHelper.GetConnection()) {
