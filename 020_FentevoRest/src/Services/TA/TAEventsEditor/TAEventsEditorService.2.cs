@@ -353,8 +353,8 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                     var operationData = new OperationParallelData(CodeksConfigManager.MaxParallelThreads);
                     // Employees are processed in parallel up to MaxParallelThreads. Each gets its
                     // own lock, connection and transaction, so one employee's failure leaves the
-                    // others' commits in place. The shared response is written by several threads
-                    // without synchronisation.
+                    // others' commits in place. The shared response is written by several threads;
+                    // its message list is built under a lock.
                     memberOperationResult = Parallel.ForEach(memberIds, operationData.parallelOptions, userId =>
                     {
                         if (userId <= 0)
@@ -384,13 +384,16 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                                     // locked employee sets the status and header.
                                     if (sessionData.CheckMonthLocking && TAUtils.IsEditingLocked(user1.Id, request.startDate))
                                     {
-                                        if (response.ClientMessage == null)
+                                        lock (response)
                                         {
-                                            response.Status = ResultCodes.TA_DATE_LOCKED;
-                                            response.ClientMessage = new List<MessageToTranslate>();
-                                            response.AddMessagePart(new MessageToTranslate("Period locked for users:" + Environment.NewLine, true));
+                                            if (response.ClientMessage == null)
+                                            {
+                                                response.Status = ResultCodes.TA_DATE_LOCKED;
+                                                response.ClientMessage = new List<MessageToTranslate>();
+                                                response.AddMessagePart(new MessageToTranslate("Period locked for users:" + Environment.NewLine, true));
+                                            }
+                                            response.AddMessagePart(new MessageToTranslate(user1.LastAndFirstName + Environment.NewLine, true));
                                         }
-                                        response.AddMessagePart(new MessageToTranslate(user1.LastAndFirstName + Environment.NewLine, true));
                                         return;
                                     }
                                     TAChangeInfo changeInfo = FillBasicChangeInfo(request, user1);
@@ -428,7 +431,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                                                 {
                                                     ChangedProperty = TaChangeProperties.Timetable,
                                                     OldValue = oldTimetable?.Name,
-                                                    NewValue = newTimetable.Name,
+                                                    NewValue = newTimetable?.Name,
                                                 };
                                                 changeInfo.Details.Add(detail);
                                             }
@@ -438,13 +441,16 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                                             //user has no shift for this date - if has timetableId - its ERROR
                                             if (request.TimetableId > 0)
                                             {
-                                                if (response.ClientMessage == null)
+                                                lock (response)
                                                 {
-                                                    response.Status = ResultCodes.ERROR_NO_INDIVIDUAL_SHIFT;
-                                                    response.ClientMessage = new List<MessageToTranslate>();
-                                                    response.AddMessagePart(new MessageToTranslate("ta_users_without_individual_shift", false));
+                                                    if (response.ClientMessage == null)
+                                                    {
+                                                        response.Status = ResultCodes.ERROR_NO_INDIVIDUAL_SHIFT;
+                                                        response.ClientMessage = new List<MessageToTranslate>();
+                                                        response.AddMessagePart(new MessageToTranslate("ta_users_without_individual_shift", false));
+                                                    }
+                                                    response.AddMessagePart(new MessageToTranslate(Environment.NewLine + user1.LastAndFirstName, true));
                                                 }
-                                                response.AddMessagePart(new MessageToTranslate(Environment.NewLine + user1.LastAndFirstName, true));
 
                                                 return;
                                             }
@@ -492,7 +498,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                                             // An exit earlier in the day than the entry is treated
                                             // as the next day. For example, 22:00 to 06:00 gives
                                             // 22:00 on day D and 06:00 on D+1.
-                                            if (entryTimeMinutes > exitTimeMinutes) addExitTime = addExitTime.AddDays(1);
+                                            if (entryTimeMinutes > exitTimeMinutes && addExitTime != defDateTime) addExitTime = addExitTime.AddDays(1);
 
                                             DateTime toDateTime = request.DateTo;
                                             while (addEntryTime.Date <= toDateTime.Date)
@@ -505,7 +511,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                                                 // onlyLateInExistingInterval is taken from
                                                 // startDate's durations, not from each day's own, so
                                                 // duration can be null on a day with no lateness.
-                                                if (request.AddLateness && onlyLateInExistingInterval)
+                                                if (request.AddLateness && onlyLateInExistingInterval && duration != null)
                                                 {
                                                     dateTimeEx = duration.InTime;
                                                     dateTimeExEx = duration.OutTime;
