@@ -28,6 +28,12 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
 				return response;
 
 			var worktime = WorktimesRepository.GetWorktime(request.WorktimeId.FirstOrDefault());
+			if (worktime == null)
+			{
+				response.Status = -1;
+				response.Message = "Worktime not found";
+				return response;
+			}
 			if (!checkRights(ref response, ActionsEnum.Edit, (worktime != null ? worktime.startDay : request.DateFrom), worktime.UserId))
 				return response;
 
