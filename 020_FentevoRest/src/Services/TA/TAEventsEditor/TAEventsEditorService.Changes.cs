@@ -167,7 +167,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                 OperationParallelData operationData = new OperationParallelData(CodeksConfigManager.MaxParallelThreads);
                 // Users are processed in parallel, each in its own connection and transaction. A
                 // failure or lock for one user does not roll back the others. The shared response
-                // object is written from several threads without synchronisation.
+                // object is written from several threads; its message list is built under a lock.
                 Parallel.ForEach(userList, operationData.parallelOptions, user =>
                 {
                     using (user.Locker.ObjectWriteLock())
@@ -183,13 +183,16 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                                 // first skipped user creates the message header.
                                 if (sessionData.CheckMonthLocking && TAUtils.IsEditingLocked(user.Id, request.DateFrom))
                                 {
-                                    if (response.ClientMessage == null)
+                                    lock (response)
                                     {
-                                        response.Status = -37; //EditingWorktimesLocked
-                                        response.ClientMessage = new List<MessageToTranslate>();
-                                        response.AddMessagePart(new MessageToTranslate("Period locked for users:" + Environment.NewLine, true));
+                                        if (response.ClientMessage == null)
+                                        {
+                                            response.Status = -37; //EditingWorktimesLocked
+                                            response.ClientMessage = new List<MessageToTranslate>();
+                                            response.AddMessagePart(new MessageToTranslate("Period locked for users:" + Environment.NewLine, true));
+                                        }
+                                        response.AddMessagePart(new MessageToTranslate(user.LastAndFirstName + Environment.NewLine, true));
                                     }
-                                    response.AddMessagePart(new MessageToTranslate(user.LastAndFirstName + Environment.NewLine, true));
                                     return;
                                 }
 
