@@ -179,7 +179,14 @@ namespace Fentevo.Rest.Services.Timetables
           foreach (TimetablesServiceRequest interval in request.Intervals)
           {
             interval.ParentId = t.Id;
-            CreateInterval(interval);
+            TimetablesServiceResponse intervalResponse = CreateInterval(interval);
+            if (intervalResponse.Status != 0)
+            {
+              response.Status = intervalResponse.Status;
+              response.Message = intervalResponse.Message;
+              response.Translated = intervalResponse.Translated;
+              response.ClientMessage = intervalResponse.ClientMessage;
+            }
           }
           response.Id = t.Id;
           SaveTraceMessage(ServiceIds.Timetables_CreateTimetable, TraceAction.ADD, typeof(Timetable), response.Id, "Created Timetable with id: " + response.Id.ToString());
@@ -384,7 +391,7 @@ namespace Fentevo.Rest.Services.Timetables
             default:
               response.Status = -19;
               response.Message = "Timetable must have selected type";
-              break;
+              return response;
           }
 
           if (CodeksConfigManager.haveLicense(6, 0) ||
@@ -675,6 +682,15 @@ namespace Fentevo.Rest.Services.Timetables
       using (RWLSExtension.WriteLock(LockManager.Locker))
       {
         TimetablesServiceResponse response = new TimetablesServiceResponse();
+
+        // Check admin rights
+        List<AdminRight> adminRights = new List<AdminRight>();
+        adminRights.Add(new AdminRight(AdminRight.ObjectTypeEnum.System, AdminRight.ActionsEnum.DELETE, AdminRight.MenuActions.Intervals.ToString()));
+        if (!checkAdminAnyRights(adminRights))
+        {
+          InsufficientTimetablesRights(ref response, AdminRight.ObjectTypeEnum.System, AdminRight.ActionsEnum.DELETE, AdminRight.MenuActions.Intervals.ToString());
+          return response;
+        }
 
         // In DeleteTimtetable we delete also all the references
         // in access groups.
@@ -1357,6 +1373,15 @@ namespace Fentevo.Rest.Services.Timetables
       using (RWLSExtension.WriteLock(LockManager.Locker))
       {
         TimetablesServiceResponse response = new TimetablesServiceResponse();
+
+        // Check admin rights
+        List<AdminRight> adminRights = new List<AdminRight>();
+        adminRights.Add(new AdminRight(AdminRight.ObjectTypeEnum.System, AdminRight.ActionsEnum.ADD, AdminRight.MenuActions.Intervals.ToString()));
+        if (!checkAdminAnyRights(adminRights))
+        {
+          InsufficientTimetablesRights(ref response, AdminRight.ObjectTypeEnum.System, AdminRight.ActionsEnum.ADD, AdminRight.MenuActions.Intervals.ToString());
+          return response;
+        }
         Interval interval = TimetablesRepository.GetInterval(request.Id);
         if (interval != null)
         {
