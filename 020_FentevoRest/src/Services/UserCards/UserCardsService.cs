@@ -98,8 +98,18 @@ namespace Fentevo.Rest.Services.UserCards
 			using (LockManager.Locker.UpgradableReadLock())
 			{
 				UserCardsServiceResponse response = new UserCardsServiceResponse();
-				string publicKeyXML = CodeksConfigManager.TokenToRSAKey[request.UserCardToken];
-				int userCardId = CodeksConfigManager.TokenToUserCard[request.UserCardToken];
+				string publicKeyXML;
+				int userCardId;
+
+				if (string.IsNullOrEmpty(request.UserCardToken)
+					|| !CodeksConfigManager.TokenToRSAKey.TryGetValue(request.UserCardToken, out publicKeyXML)
+					|| !CodeksConfigManager.TokenToUserCard.TryGetValue(request.UserCardToken, out userCardId))
+				{
+					response.Status = UserCardsServiceResponse.StatusUserNotFound;
+					response.Message = "No UserCard with token " + request.UserCardToken + " found";
+
+					return response;
+				}
 				UserCard userCard = UserCardsRepository.GetById(userCardId);
 
 				RSACryptoServiceProvider RSA = new RSACryptoServiceProvider();
