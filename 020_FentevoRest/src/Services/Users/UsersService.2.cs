@@ -104,6 +104,12 @@ namespace Fentevo.Rest.Services.Users
                     if (request.Confirm)
                     {
                         var selectedUser = UsersRepository.GetUser(request.UserId);
+                        if (selectedUser == null)
+                        {
+                            response.Status = (int)CGMessage.UnknownUser.Name;
+                            response.Message = CGMessage.UnknownUser.Message;
+                            return response;
+                        }
                         var currentRevision = AccessRevisionsRepository.GetCurrentByUserId(selectedUser.Id, forDate);
                         var oldGroups = AccessGroupsRepository.GetAccessCollectionsByUserId(selectedUser.Id, selectedUser.Card, (DateTime)currentRevision.RevisionDate);
                         response.ClientMessage = new List<MessageToTranslate>();
@@ -365,6 +371,12 @@ namespace Fentevo.Rest.Services.Users
                     var selectedUser = UsersRepository.GetUser(request.UserId);
                     if (request.Confirm)
                     {
+                        if (selectedUser == null)
+                        {
+                            response.Status = (int)CGMessage.UnknownUser.Name;
+                            response.Message = CGMessage.UnknownUser.Message;
+                            return response;
+                        }
                         response.ClientMessage = new List<MessageToTranslate>();
                         response.Status = (int)CGMessage.Confirm.Name;
                         response.Message = "confirm";
