@@ -69,9 +69,9 @@ namespace Fentevo.Rest.Services.Users
 
                 // postojeće revizije pravo pristupa
                 var accessRevisionCurrent = AccessRevisionsRepository.GetLastByUserId(user.Id, forDate);
-                // Distinct list of the places the current admin may READ. It limits both which
+                // Distinct list of the places the current admin may READ_WRITE. It limits both which
                 // accesses are read here and which are rewritten later.
-                var defaultPlaceIds = ACL.FilterList(ObjectTypeEnum.PLACE, ActionsEnum.READ, PlacesRepository.All()).Select(p => p.Id).Distinct().ToList();
+                var defaultPlaceIds = ACL.FilterList(ObjectTypeEnum.PLACE, ActionsEnum.READ_WRITE, PlacesRepository.All()).Select(p => p.Id).Distinct().ToList();
 
                 // Computed once, before the loop, so changes made for one user do not affect the
                 // template copied to the rest.
@@ -247,7 +247,7 @@ namespace Fentevo.Rest.Services.Users
                         }
 
                         // Only accesses on the places in defaultPlaceIds are passed, the places
-                        // this admin may READ, so this write is limited to those places.
+                        // this admin may READ_WRITE, so this write is limited to those places.
                         AccessGroupsRepository.UpdateAccesses(accessRevision.Id, accesses, defaultPlaceIds);
 
                         SaveTraceMessage(TraceAction.EDIT, typeof(Access));
