@@ -173,7 +173,7 @@ namespace Fentevo.Rest.Services.UsersSaldo
         using (user.Locker.ObjectWriteLock())
         {
           var sum = MonthlyStatisticSumRepository.GetMonthlyStatisticSumById(request.FondId);
-          if (sum != null)
+          if (sum != null && sum.UserId == user.Id && sum.Year == request.Year && sum.Month == request.Month)
           {
             sum.IsHandFromPrevious = false;
             sum.HandFromPrevious = 0;
@@ -229,7 +229,7 @@ namespace Fentevo.Rest.Services.UsersSaldo
         foreach (var stat in request.StatisticSums)
         {
           var sum = MonthlyStatisticSumRepository.GetMonthlyStatisticSumById(stat.Id);
-          if (sum != null)
+          if (sum != null && sum.UserId == user.Id)
           {
             if (sum.IsHandFromPrevious != stat.IsHandFromPrevious) 
             {
