@@ -119,7 +119,7 @@ namespace PelmeRia.Controllers.FaceAPI
                 var delimiter = string.Empty;
                 foreach (var key in PSPparameters.Keys)
                 {
-                    parameters += delimiter + key + "=" + PSPparameters.Get((string)key);
+                    parameters += delimiter + key + "=" + Uri.EscapeDataString(PSPparameters.Get((string)key) ?? string.Empty);
                     delimiter = "&";
                 }
             }
