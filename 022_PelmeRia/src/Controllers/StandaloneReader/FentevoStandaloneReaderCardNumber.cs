@@ -72,9 +72,9 @@ namespace PelmeRia.Controllers.StandaloneReader
                             return false;
 
                         byte[] cd3 = new byte[8];
-                        // Data between the two leading bytes and the two trailing bytes is
-                        // right-aligned into eight bytes. With 13 bytes, bytes 2 to 9 fill all
-                        // eight slots; with 5 bytes, only one byte at index 2 is copied.
+                        // Data between the two leading bytes and the unused byte before the
+                        // header is right-aligned into eight bytes. With 13 bytes, bytes 2 to 9
+                        // fill all eight slots; with 5 bytes, nothing is copied.
                         Array.Copy(data, 2, cd3, cd3.Length - data.Length + 5, data.Length - 5);
 
                         byte command = data[0];
