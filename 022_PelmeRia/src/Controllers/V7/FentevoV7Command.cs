@@ -408,7 +408,7 @@ namespace PelmeRia.Controllers.V7
                     
                     if (!IsReplyComplete(stream))
                     {
-                        int dataLen = Convert.ToInt32(_DefReply.GetValue(_Reply, "DataLen"));
+                        int dataLen = _ReplyMode == ReplyMode.FastStatus ? _Reply[1] + 2 - _ReplyLen : Convert.ToInt32(_DefReply.GetValue(_Reply, "DataLen"));
                        
                         _ReplyLen += stream.Read(ref _Reply, _ReplyLen, dataLen);
                     }
@@ -474,7 +474,8 @@ namespace PelmeRia.Controllers.V7
             _Reply = new byte[MAX_REPLY_LEN];
             // Each find response is taken as 4 bytes, so the read asks for 4 bytes per expected
             // controller.
-            int maxsize = 4 * numberOfResponses;
+            // A count of 0 stands for the full range of 256 addresses, which wraps in a byte.
+            int maxsize = 4 * (numberOfResponses == 0 ? 256 : numberOfResponses);
 
             _ReplyLen += stream.Read(ref _Reply, _ReplyLen, maxsize - _ReplyLen);
 
