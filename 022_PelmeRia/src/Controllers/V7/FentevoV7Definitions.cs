@@ -373,7 +373,7 @@ namespace PelmeRia.Controllers.V7
 
 			// terminal network settings
 			DefTerminalNetSettings.Add("IPAddress", Typed(0, "byte", 4));
-			DefTerminalNetSettings.Add("Netmask", Typed(0, "byte", 4));
+			DefTerminalNetSettings.Add("Netmask", Typed(4, "byte", 4));
 
 			// status
 			AddStatusBits(DefStatus, 0, "Input", 8);
