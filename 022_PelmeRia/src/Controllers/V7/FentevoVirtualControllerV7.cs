@@ -66,8 +66,8 @@ namespace PelmeRia.Controllers.V7
                     TcpClient client = _Server.AcceptTcpClient();
                     Console.WriteLine("Connected!"); 
                     data = null;
-                    // The inner loop never leaves for a new client. A read timeout only prints a
-                    // star and keeps polling the same stream.
+                    // A read timeout only prints a star and keeps polling the same stream. Any other
+                    // read error closes the client and goes back to wait for a new connection.
                     while(true)
                     {
                         try
@@ -118,7 +118,13 @@ namespace PelmeRia.Controllers.V7
                         {
                             Console.Write("*");
                         }
+                        catch (Exception ex)
+                        {
+                            Console.WriteLine("Client disconnected: {0}", ex.Message);
+                            break;
+                        }
                     }
+                    client.Close();
                 }
             }
             catch (SocketException e)
