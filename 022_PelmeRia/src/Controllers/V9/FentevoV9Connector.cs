@@ -27,22 +27,34 @@ namespace PelmeRia.Controllers.V9
             {
                 communication = new SDKCommunicationLineM(0, host, port, readTimeout, spider);
             }
-            // Address 0 means unknown, so the line is pinged and construction fails unless exactly
-            // one controller answers.
-            if (address == 0)
+            try
             {
-                address = Ping();
-            }
-            communication.AddController(address);
-            FentevoData data = new FentevoData();
-            data.Add("Address", address.ToString());
+                // Address 0 means unknown, so the line is pinged and construction fails unless exactly
+                // one controller answers.
+                if (address == 0)
+                {
+                    address = Ping();
+                }
+                communication.AddController(address);
+                FentevoData data = new FentevoData();
+                data.Add("Address", address.ToString());
 
-            Controller = new FentevoV9Controller(0);
-            Controller.SetCommunicationLine(communication);
-            Controller.Add(data);
-            // Runs last, after the line and address are attached, so the controller can be
-            // reached.
-            Controller.GetApplicationSettings();
+                Controller = new FentevoV9Controller(0);
+                Controller.SetCommunicationLine(communication);
+                Controller.Add(data);
+                // Runs last, after the line and address are attached, so the controller can be
+                // reached.
+                Controller.GetApplicationSettings();
+            }
+            catch
+            {
+                communication.Dispose();
+                if (Controller != null)
+                {
+                    Controller.Dispose();
+                }
+                throw;
+            }
         }
 
         /// <summary>
