@@ -149,6 +149,7 @@ namespace PelmeRia
             {
                 // Status errors thrown above are wrapped a second time here, so the message
                 // contains the inner exception text.
+                Close();
                 throw new FentevoExceptionCommunication("USB port open error " + ex.ToString());
             }
 
