@@ -107,7 +107,7 @@ namespace PelmeRia
                 item.Keyword = kvp.Key;
                 // Remove any null chars that obstruction the transfer of string
                 // (would cut the string the wrong way when transferring to device)
-                item.Value = kvp.Value.Replace("\0", "");
+                item.Value = kvp.Value == null ? null : kvp.Value.Replace("\0", "");
                 list.Add(item);
             }
             return list;
