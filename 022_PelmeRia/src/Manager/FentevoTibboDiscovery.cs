@@ -250,12 +250,16 @@ namespace PelmeRia.Manager
                 {
                     // Get IP
                     result = SendReceiveSingleUDP("GIP", networkIPAddress, macAddress, 2);
-                    // This stores the raw reply, including its leading status character, and it is
-                    // stored even when the GIP reply is not "A".
-                    IPAddress = result;
+                    // The address is stored without its leading status character, and only when
+                    // the GIP reply starts with "A".
+                    bool found = result.Length > 1 && result.First() == 'A';
+                    if (found)
+                    {
+                        IPAddress = result.Substring(1);
+                    }
                     // Release
                     SendReceiveSingleUDP("O", networkIPAddress, macAddress, 2);
-                    return true;
+                    return found;
                 }
             }
             return false;
@@ -548,7 +552,7 @@ namespace PelmeRia.Manager
         /// <param name="networkIPAddress"></param>
         /// <param name="newTibboIpAddress"></param>
         /// <returns>true if SET is OK</returns>
-        public static bool changeIpOfTibboDeviceToDHCPByMac(string macAddress, string networkIPAddress, string newTibboIpAddress)
+        public static bool changeIpOfTibboDeviceToDHCPByMac(string macAddress, string networkIPAddress, ref string newTibboIpAddress)
         {
             // Check SAPP
             string result = SendReceiveSingleUDP("W" + macAddress, networkIPAddress, macAddress, 2);
@@ -599,9 +603,10 @@ namespace PelmeRia.Manager
                     {
                         // Get IP
                         result = SendReceiveSingleUDP("GIP", networkIPAddress, macAddress, 2);
-                        // The new address goes only into the local parameter, which is passed by
-                        // value. The caller never sees it, and O is not sent on this path.
-                        newTibboIpAddress = result.Substring(1);
+                        // The new address goes back to the caller through the ref parameter.
+                        newTibboIpAddress = result.Length > 1 ? result.Substring(1) : string.Empty;
+                        // Release
+                        SendReceiveSingleUDP("O", networkIPAddress, macAddress, 2);
 
                         return true;
                     }
