@@ -138,7 +138,7 @@ public class TCPConnection
             {
                 // Restores the base timeout whether the send succeeded or failed.
                 Socket.SendTimeout = Timeout;
-                if (DelayStopwatch.IsRunning)
+                if (Delay > 0)
                 {
                     DelayStopwatch.Restart();
                 }
@@ -183,7 +183,7 @@ public class TCPConnection
             finally
             {
                 Socket.ReceiveTimeout = Timeout;
-                if (DelayStopwatch.IsRunning)
+                if (Delay > 0)
                 {
                     DelayStopwatch.Restart();
                 }
