@@ -9,6 +9,7 @@ using System.IO;
 using System.Text.RegularExpressions;
 using System.Data;
 using System.Data.SqlTypes;
+using System.Globalization;
 using Fentevo.Domain;
 using Fentevo.DomainMapper;
 using Fentevo.DomainMaps;
@@ -179,9 +180,9 @@ namespace Fentevo.Import
                                 {
                                     if (UsersRepository.FindByCardNumber(card) == null)
                                     {
-                                        // The stored card is the raw XML text, not the normalised
-                                        // number that was checked for duplicates.
-                                        User.Card = childNode["card"].InnerText;
+                                        // The stored card is the normalised number that was
+                                        // checked for duplicates.
+                                        User.Card = card;
                                     }
                                     else
                                     {
@@ -249,9 +250,8 @@ namespace Fentevo.Import
                                     User.CustomField1 = nodeSubunit.InnerText;                                    
                                 }
 
-                                // A failed Add is only logged. userId then keeps the previous
-                                // user's id, and the saldo and code map below run against it
-                                // before the commit.
+                                // A failed Add is logged and rethrown, so this row is rolled
+                                // back before the saldo and code map below run.
                                 try
                                 {
                                     userId = UsersRepository.Add(User, null, null, null, null);
@@ -262,6 +262,7 @@ namespace Fentevo.Import
                                 {
                                     AddLog("Failed to add user: " + childNode["code"].InnerText
                                         + " " + User.Lastname + " " + User.Firstname + "\n Exception: " + ex.ToString());
+                                    throw;
                                 }
                                 Application.DoEvents();
 
@@ -520,8 +521,8 @@ namespace Fentevo.Import
         }
 
         /// <summary>
-        /// Controllers are committed one by one. A controller's readers are imported even if the
-        /// controller failed, and then they use its unsaved Id.
+        /// Controllers are committed one by one. A controller's readers are imported only after
+        /// the controller itself succeeded.
         /// </summary>
         private void ImportControlersFromXML(XmlNode pKontrolerListNode, Communication pKomunikacija)
         {
@@ -614,6 +615,7 @@ namespace Fentevo.Import
                             {
                                 transaction.Rollback();
                                 logger.LogMessage(Message.CSM_ERR_CRITICAL, "Failed to import controller on line:" + pKomunikacija.Name, "", "ImportControlersFromXML", exception, 10);
+                                continue;
                             }
                         }
                     }
@@ -630,7 +632,8 @@ namespace Fentevo.Import
         {
             int message = 0;
 
-            // A controller without a ReadersList passes null here, and SelectNodes then throws.
+            // A controller without a ReadersList passes null here and has no readers to import.
+            if (pReaderListNode == null) return message;
             XmlNodeList Readers = pReaderListNode.SelectNodes("Reader");
             log = "";
             foreach (XmlNode childNode in Readers)
@@ -2109,10 +2112,9 @@ namespace Fentevo.Import
                                 int cloneId = clone.Id;
 
                                 StatisticsRepository.UpdateSaveStatistic(clone);
-                                // The key here is the existing statistic's own id, not the id from
-                                // the file. References to the file id are then found only if the
-                                // two ids are equal.
-                                Statistics2Id.Add(cloneId.ToString(), clone.Id);
+                                // The key here is the id from the file, so references to it map to
+                                // the existing statistic.
+                                Statistics2Id[stat.Id.ToString()] = clone.Id;
                             }
                         }
                         else
@@ -2642,8 +2644,8 @@ namespace Fentevo.Import
                                     User user = null;
                                     // An UpdateFieldIdentifier outside these three values matches
                                     // no user, so every row is logged and skipped. Matching takes
-                                    // the first user with an equal value, which includes an empty
-                                    // value matching a user whose field is also empty.
+                                    // the first user with an equal value; an empty value is
+                                    // treated as no match.
                                     switch (options.UpdateFieldIdentifier)
                                     {
                                         case "PersonalId":
@@ -2660,7 +2662,7 @@ namespace Fentevo.Import
                                             break;                                            
                                     }
 
-                                    if (user == null)
+                                    if (user == null || string.IsNullOrEmpty(UserIdentifier))
                                     {
                                         AddLog("User not found in database - skipping line");
                                         // The continue leaves the transaction uncommitted, but
@@ -3320,10 +3322,10 @@ namespace Fentevo.Import
                 double hours;
                 num = num.Replace(",", ".");
 
-                if (double.TryParse(num, out hours))
+                if (double.TryParse(num, NumberStyles.Float, CultureInfo.InvariantCulture, out hours))
                 {
                     // Decimal input is read as hours: "2.25" becomes round(2.25 * 60) = 135
-                    // minutes. The parse uses the current culture after commas are turned into
+                    // minutes. The parse uses the invariant culture after commas are turned into
                     // dots.
                     result = (int)Math.Round(hours * 60.0f);
                     return true;
