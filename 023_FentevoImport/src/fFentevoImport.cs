@@ -146,6 +146,8 @@ namespace Fentevo.Import
 				AddLog(TranslationManager.Translate("csm_import_data_from", "Import data from", this.language) + " " + openFileDialog1.FileName);
 				log.LogMessage(Message.MESS_INFO, "Import data from " + openFileDialog1.FileName);
 
+				try
+				{
 				// XmlResolver is set to null so that external entities and DTD references in the
 				// file are not resolved while the document loads.
 				XmlTextReader reader = new XmlTextReader(FileName);
@@ -226,8 +228,8 @@ namespace Fentevo.Import
 					}
 				}
 				// Users, places and hardware run outside any transaction here, so a failure part
-				// way through leaves the rows already written, and an exception from them is not
-				// caught by this method.
+				// way through leaves the rows already written, and an exception from them is caught
+				// only by the handler around the whole XML import.
 				if (checkBoxUsers.Checked)
 				{
 					AddLog(TranslationManager.Translate("csm_importing_users", "Importing users", this.language) + " " + TranslationManager.Translate("csm_started", "started", this.language));
@@ -348,6 +350,12 @@ namespace Fentevo.Import
 				doc = null;
                 reader = null;
 				AddLog(TranslationManager.Translate("csm_importing_finished", "Importing finished!", this.language));
+				}
+				catch (Exception xmlExp)
+				{
+					AddLog(TranslationManager.Translate("mm_error", "Error", this.language) + ": " + xmlExp.Message);
+					log.LogMessage(Message.MESS_ERROR_QUEUE_DATA, "Failed to import data from XML", "", "button_importXML_Click", xmlExp);
+				}
 
 			}
 			else if (csvData != null && (mode == ImportModes.csv || mode == ImportModes.excel))
@@ -812,7 +820,7 @@ namespace Fentevo.Import
 
 		/// <summary>
 		/// This preselects the field whose name equals the data key, when such a combo exists. The
-		/// position is recorded only when that combo exists, yet it still advances, so the next key
+		/// position is recorded and advanced whether or not that combo exists, so the next key
 		/// takes the next column.
 		/// </summary>
 		private int AddDataColumnWithHeader(string key, int pos)
@@ -822,10 +830,10 @@ namespace Fentevo.Import
 			{
 				ComboBox cb = (ComboBox)pnlColumnDataComboSelectors.Controls[controlKey];
 				cb.SelectedItem = key;
-				// Dictionary.Add throws on a repeated key; displayData checks Contains before
-				// calling this for rows after the first.
-				dataColumnPositions.Add(key, pos);
 			}
+			// Dictionary.Add throws on a repeated key; displayData checks Contains before
+			// calling this for rows after the first.
+			dataColumnPositions.Add(key, pos);
 			pos++;
 			return pos;
 		}
