@@ -80,13 +80,13 @@ namespace LanneNex
 	//compativel antigo construtor
         public SDKCommunicationLineM(int id, string hostName, ushort port, ushort readTimeout, [MarshalAs(UnmanagedType.U1)] bool spider, byte[] commKey)
         {
-            SocketLineInit(id, hostName, port, readTimeout, true);
+            SocketLineInit(id, hostName, port, readTimeout, spider);
             SetCommKey(commKey);
         }
 
         public SDKCommunicationLineM(int id, string hostName, ushort port, ushort readTimeout, [MarshalAs(UnmanagedType.U1)] bool spider)
         {
-            SocketLineInit(id, hostName, port, readTimeout, true);
+            SocketLineInit(id, hostName, port, readTimeout, spider);
         }
 	
         // Open communication
