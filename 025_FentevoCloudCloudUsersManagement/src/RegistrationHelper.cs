@@ -42,7 +42,14 @@ namespace Fentevo.Cloud.CloudUsersManagement.Client
             // has been imported yet.
             if (string.IsNullOrEmpty(_fentevoCloudPublicKey.KeyName))
             {
-                await EnsureFentevoCloudPubliKey();
+                try
+                {
+                    await EnsureFentevoCloudPubliKey();
+                }
+                catch (Exception ex)
+                {
+                    return new UserRegistrationRequestResult(Responses.NotConnected, "Unexpected exception: " + ex.Message);
+                }
             }
 
             // Registration builds its envelope by hand, unlike the other requests, which use
