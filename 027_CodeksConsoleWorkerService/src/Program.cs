@@ -23,23 +23,22 @@ namespace CodeksConsoleWorkerService
                     {
                         // The same executable is registered as the service binary, so starting the
                         // service runs Main with no arguments and reaches the host below.
-                        string binPath = Path.Combine(AppContext.BaseDirectory, "CodeksConsoleWorkerService.exe"); // service path
+                        string binPath = "\"" + Path.Combine(AppContext.BaseDirectory, "CodeksConsoleWorkerService.exe") + "\""; // service path
 
                         switch (arg)
                         {
                             case "-install":
-                                // The sc calls are started without being awaited, so they may run
-                                // concurrently and their validation failures are not observed
-                                // here.
+                                // The sc calls run one after another; each is waited on, so a
+                                // validation failure surfaces here.
                                 Cli.Wrap("sc")
                                 .WithArguments(new[] { "create", ServiceName, "binPath=", binPath, "DisplayName=", ServiceDisplayName, "start=", "auto" })
                                 .WithValidation(CommandResultValidation.ZeroExitCode)
-                                .ExecuteAsync();
+                                .ExecuteAsync().Task.Wait();
 
                                 Cli.Wrap("sc")
                                 .WithArguments(new[] { "description", ServiceName, ServiceDisplayName })
                                 .WithValidation(CommandResultValidation.ZeroExitCode)
-                                .ExecuteAsync();
+                                .ExecuteAsync().Task.Wait();
 
                                 // Restarts the service 60000 ms (one minute) after a first
                                 // failure; the failure count resets after 86400 seconds, that is
@@ -47,7 +46,7 @@ namespace CodeksConsoleWorkerService
                                 Cli.Wrap("sc")
                                 .WithArguments(new[] { "failure", ServiceName, "reset=", "86400", "actions=", "restart/60000////" })
                                 .WithValidation(CommandResultValidation.ZeroExitCode)
-                                .ExecuteAsync();
+                                .ExecuteAsync().Task.Wait();
 
                                 break;
 
