@@ -52,7 +52,7 @@ public class Worker : BackgroundService
     public override async Task StartAsync(CancellationToken cancellationToken)
     {
         // The base call starts ExecuteAsync first; StartCodeksServices below then runs inside
-        // StartAsync and holds it open until the web host stops.
+        // StartAsync and returns once the web host has started.
         await base.StartAsync(cancellationToken);
         _logger.LogInformation("Start Async started");
         if (OperatingSystem.IsWindows())
@@ -225,8 +225,8 @@ public class Worker : BackgroundService
 
             hm = HardwareManager.Instance;
             await hm.Init();
-            // The synchronous Run blocks this thread until the application stops.
-            app.Run();
+            // StartAsync returns once the web host is listening; StopCodeksService stops it.
+            await app.StartAsync();
         }
         catch (Exception e)
         {
