@@ -189,7 +189,7 @@ namespace Fentevo.Application.Exports.TA
                                 // nothing.
                                 if (string.IsNullOrEmpty(addonsInfoType))
                                     continue;
-                                if (wtStat.InfoType.Trim() == addonsInfoType)
+                                if (wtStat.InfoType != null && wtStat.InfoType.Trim() == addonsInfoType)
                                 {
                                     if (!addonsStatDatas.ContainsKey(wt.StatId))
                                     {
