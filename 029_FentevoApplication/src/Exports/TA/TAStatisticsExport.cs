@@ -44,9 +44,8 @@ public class TAStatisticsExport
                 TADailySumRepository.GetTimetableSettings();
             wrapper.CustomReportWrapper.listCustomReports = CustomReportsRepository.GetAll();
 
-            // This name ends in the millisecond of the current second, 0 to 999. FileMode.Create
-            // replaces any file of the same name.
-            fileName = $"TATimetablesIntervalsStatisticsExport_{DateTime.Now.Millisecond}.xml";
+            // This name ends in the current UTC time in milliseconds, like the name above.
+            fileName = $"TATimetablesIntervalsStatisticsExport_{DateTimeUtils.GetUTCTimeInMiliseconds()}.xml";
         }
 
         var fullFilePath =
