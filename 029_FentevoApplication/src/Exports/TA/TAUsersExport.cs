@@ -362,7 +362,7 @@ namespace Fentevo.Application.Exports.TA
                     for (int ind = 0; ind < destIds.Count; ind++)
                     {
                         string placeCode = PlacesRepository.GetPlace(destIds[ind])?.PlaceCode;
-                        if (string.IsNullOrWhiteSpace(placeCode)) continue;
+                        if (string.IsNullOrWhiteSpace(placeCode) || !driveRouteSummarys.ContainsKey(placeCode)) continue;
                         var itemsForDestId = uad.UserDrivesSummary.Routes.FindAll(x => x.PlaceId == destIds[ind])?.ToList();
                         if (itemsForDestId != null)
                         {
