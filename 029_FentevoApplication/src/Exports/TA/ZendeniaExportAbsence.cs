@@ -254,7 +254,7 @@ namespace Fentevo.Application.Exports.TA
                 AbsenceDateTo.ToString("dd.MM.yyyy"),
                 AbsenceAmount.ToString("000.00", ni),
                 AbsenceContinue ? "D" : "N",
-                ChangedAt.ToString("dd.MM.yyyy hh:mm:ss")
+                ChangedAt.ToString("dd.MM.yyyy HH:mm:ss")
             };
 
             var line = string.Join("\t", dataFields);
