@@ -136,7 +136,7 @@ namespace Fentevo.Application.Exports.TA
                 OvertimeCode.Truncate(4),
                 OvertimeDate.ToString("dd.MM.yyyy"),
                 OvertimeAmount.ToString("000.00", ni),
-                ChangedAt.ToString("dd.MM.yyyy hh:mm:ss")
+                ChangedAt.ToString("dd.MM.yyyy HH:mm:ss")
             };
 
             var line = string.Join("\t", dataFields);
