@@ -35,10 +35,9 @@ namespace Fentevo.Application.Exports
         /// </summary>
         public string Generate(List<string> selectedTables)
         {
-            // Only the millisecond component of the current time goes into the name, so there are
-            // at most 1000 distinct names (0 to 999). For example, an export at 14:02:05.437 is
-            // named "TableExport_437.xml".
-            string fileName = "TableExport_" + DateTime.Now.Millisecond.ToString() + ".xml";
+            // A new GUID goes into the name, so each export gets its own file, for example
+            // "TableExport_3f2b9c0e4d7a4b1e9c6f0a2d5e8b7c41.xml".
+            string fileName = "TableExport_" + Guid.NewGuid().ToString("N") + ".xml";
             string filePath = JDirectory.SafePathCombine(Managers.CodeksConfigManager.GeneratedExportsDirectory, fileName);
 
             FentevoImportWrapper importWrapper = new FentevoImportWrapper();
@@ -502,14 +501,15 @@ namespace Fentevo.Application.Exports
             }
             catch (Exception e)
             {
-                // A failure here is recorded only at debug level and does not reach the caller.
-                // The stream is still closed and the name still returned, even though the file may
-                // then be empty or cut short.
+                // A failure here is logged at debug level and then passed on to the caller.
                 log.LogMessage(Message.DEBUG, "Error serializingData", e);
+                throw;
             }
-            // This runs after both a successful write and a logged failure, because the catch
-            // above does not rethrow.
-            fs.Close();
+            finally
+            {
+                // This runs after both a successful write and a failure.
+                fs.Close();
+            }
             return fileName;
         }
     }
