@@ -49,7 +49,10 @@ namespace Fentevo.CustomCryptoKeys
 
         internal static bool GetKeyFromXML(System.Xml.XmlDocument xmlDoc, KeyTypes keyType, ref FentevoCryptoKey key)
         {
-            System.Xml.XmlNode root = xmlDoc.SelectSingleNode("//AllKeys/" + keyType.ToString());
+            System.Xml.XmlNode root = xmlDoc.SelectSingleNode("//AllKeys/" + keyType.ToString() +
+                "[@Status='" + KeyStatus.CurrentKey.ToString() + "']");
+            if (root == null)
+                root = xmlDoc.SelectSingleNode("//AllKeys/" + keyType.ToString());
             if (root != null)
             {
                 string encryptedBase64 = root.InnerText;
