@@ -129,6 +129,10 @@ namespace Fentevo.Application.Managers
                         }
                     } catch (Exception)
                     {
+                        this.Report.TaskStatus = BackgroundTaskReport.Status.Failed;
+                        this.Report.Message = this.MessageFailed;
+                        this.Failed();
+                        return;
                     }
                     break;
                 default:
