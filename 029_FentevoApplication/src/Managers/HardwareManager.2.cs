@@ -76,7 +76,7 @@ namespace Fentevo.Application.Managers
                     keymanagers.ForEach(km => keymanagerTimeMagnetTimeValues.Add(km.GetParameterValue("TimeMagnetTime")));
                     // The timeout stays 10 when there are no keymanager controllers. Otherwise it
                     // comes from their TimeMagnetTime values plus 2.
-                    fifoStateTimeout = Convert.ToInt32(keymanagerTimeMagnetTimeValues.Max()) + 2;
+                    fifoStateTimeout = keymanagerTimeMagnetTimeValues.Max(v => Convert.ToInt32(v)) + 2;
                 }
                 
                 // Detect all FIFO appliances
