@@ -69,9 +69,9 @@ public sealed partial class HardwareManager
 
             if (parameter.Keyword.StartsWith("KeyType_"))
             {
-                // This conversion has no try block, so a non-numeric KeyType_ value throws out of
-                // the method.
-                iTmp = Convert.ToInt16(parameter.Value);
+                // A non-numeric or out-of-range KeyType_ value is read as 0 and skipped.
+                Int16.TryParse(parameter.Value, out Int16 keyTypeMacro);
+                iTmp = keyTypeMacro;
 
                 if (iTmp > 0 && !usedMacros.Contains(iTmp))
                     usedMacros.Add(iTmp);
@@ -255,24 +255,24 @@ public sealed partial class HardwareManager
             hwMacro.Input14Condition = m.Input14Condition;
             hwMacro.Input15Condition = m.Input15Condition;
 
-            // The indexer throws KeyNotFoundException for any referenced id that is absent from
-            // macroIndex. An unset slot (0) resolves to 0.
-            hwMacro.Input0Macro = macroIndex[m.Input0Macro];
-            hwMacro.Input1Macro = macroIndex[m.Input1Macro];
-            hwMacro.Input2Macro = macroIndex[m.Input2Macro];
-            hwMacro.Input3Macro = macroIndex[m.Input3Macro];
-            hwMacro.Input4Macro = macroIndex[m.Input4Macro];
-            hwMacro.Input5Macro = macroIndex[m.Input5Macro];
-            hwMacro.Input6Macro = macroIndex[m.Input6Macro];
-            hwMacro.Input7Macro = macroIndex[m.Input7Macro];
-            hwMacro.Input8Macro = macroIndex[m.Input8Macro];
-            hwMacro.Input9Macro = macroIndex[m.Input9Macro];
-            hwMacro.Input10Macro = macroIndex[m.Input10Macro];
-            hwMacro.Input11Macro = macroIndex[m.Input11Macro];
-            hwMacro.Input12Macro = macroIndex[m.Input12Macro];
-            hwMacro.Input13Macro = macroIndex[m.Input13Macro];
-            hwMacro.Input14Macro = macroIndex[m.Input14Macro];
-            hwMacro.Input15Macro = macroIndex[m.Input15Macro];
+            // Any referenced id that is absent from macroIndex resolves to 0, the same as an
+            // unset slot (0).
+            hwMacro.Input0Macro = macroIndex.GetValueOrDefault(m.Input0Macro);
+            hwMacro.Input1Macro = macroIndex.GetValueOrDefault(m.Input1Macro);
+            hwMacro.Input2Macro = macroIndex.GetValueOrDefault(m.Input2Macro);
+            hwMacro.Input3Macro = macroIndex.GetValueOrDefault(m.Input3Macro);
+            hwMacro.Input4Macro = macroIndex.GetValueOrDefault(m.Input4Macro);
+            hwMacro.Input5Macro = macroIndex.GetValueOrDefault(m.Input5Macro);
+            hwMacro.Input6Macro = macroIndex.GetValueOrDefault(m.Input6Macro);
+            hwMacro.Input7Macro = macroIndex.GetValueOrDefault(m.Input7Macro);
+            hwMacro.Input8Macro = macroIndex.GetValueOrDefault(m.Input8Macro);
+            hwMacro.Input9Macro = macroIndex.GetValueOrDefault(m.Input9Macro);
+            hwMacro.Input10Macro = macroIndex.GetValueOrDefault(m.Input10Macro);
+            hwMacro.Input11Macro = macroIndex.GetValueOrDefault(m.Input11Macro);
+            hwMacro.Input12Macro = macroIndex.GetValueOrDefault(m.Input12Macro);
+            hwMacro.Input13Macro = macroIndex.GetValueOrDefault(m.Input13Macro);
+            hwMacro.Input14Macro = macroIndex.GetValueOrDefault(m.Input14Macro);
+            hwMacro.Input15Macro = macroIndex.GetValueOrDefault(m.Input15Macro);
             hwMacro.Output0 = m.Output0;
             hwMacro.Output1 = m.Output1;
             hwMacro.Output2 = m.Output2;
@@ -309,10 +309,10 @@ public sealed partial class HardwareManager
             hwMacro.Time1Duration = m.Time1Duration;
             hwMacro.Time2Duration = m.Time2Duration;
             hwMacro.Time3Duration = m.Time3Duration;
-            hwMacro.Time0Macro = macroIndex[m.Time0Macro];
-            hwMacro.Time1Macro = macroIndex[m.Time1Macro];
-            hwMacro.Time2Macro = macroIndex[m.Time2Macro];
-            hwMacro.Time3Macro = macroIndex[m.Time3Macro];
+            hwMacro.Time0Macro = macroIndex.GetValueOrDefault(m.Time0Macro);
+            hwMacro.Time1Macro = macroIndex.GetValueOrDefault(m.Time1Macro);
+            hwMacro.Time2Macro = macroIndex.GetValueOrDefault(m.Time2Macro);
+            hwMacro.Time3Macro = macroIndex.GetValueOrDefault(m.Time3Macro);
             hwMacro.Type = (MacroType)m.Type;
 
             // The skip runs before the switch, but the counter only advances in the default
@@ -379,7 +379,7 @@ public sealed partial class HardwareManager
             {
                 PelmeRiaEventMacro evm = eventMacros.FirstOrDefault(evm => evm.EventId == et.Code);
 
-                if (evm != null)
+                if (evm != null && macroIndex.ContainsKey(mc.Macro))
                 {
                     evm.MacroId = macroIndex[mc.Macro];
                 }
@@ -388,7 +388,7 @@ public sealed partial class HardwareManager
             {
                 PelmeRiaEventMacro evm = new PelmeRiaEventMacro();
                 evm.RecordLevel = et.RecordLevel;
-                evm.MacroId = macroIndex[mc.Macro];
+                evm.MacroId = macroIndex.GetValueOrDefault(mc.Macro);
                 evm.EventId = et.Code;
 
                 eventMacros.Add(evm);
