@@ -138,6 +138,11 @@ namespace Fentevo.Application.Managers
             }
 
             Session session = UserLogin(user);
+            if (session == null)
+            {
+                log.LogMessage(Message.DEBUG3, "MQTT login not allowed");
+                return null;
+            }
             session.UsersRsa = usersRsa;
             session.IsMqttSession = true;
 
