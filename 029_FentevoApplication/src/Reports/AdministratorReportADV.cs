@@ -82,7 +82,7 @@ namespace Fentevo.Application.Reports
                 // is not zero-padded.
                 filename = $"AdministratorReport_{DateTime.Now.Year}_{DateTime.Now.Month}_{DateTimeUtils.GetUTCTimeInMiliseconds()}.{FileFormat.PDF.ToString()}";
 
-                // A save failure is only logged, and the filename is still returned.
+                // A save failure is logged and null is returned.
                 try
                 {
                     Save(filename, FileFormat.PDF);
@@ -91,6 +91,7 @@ namespace Fentevo.Application.Reports
                 catch (Exception ex)
                 {
                     Log(Message.ReportGenerationError, reportName, "Error saving report: " + ex.Message, ex);
+                    return null;
                 }
             }
             catch (Exception e)
