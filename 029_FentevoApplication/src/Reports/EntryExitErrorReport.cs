@@ -113,8 +113,8 @@ namespace Fentevo.Application.Reports
                 // The month is not zero-padded. The UTC milliseconds keep names distinct within a
                 // month, and the extension is the format's enum name.
                 fileName = "EntryExitErrorReport_" + DateTime.Now.Year.ToString() + "_" + DateTime.Now.Month.ToString() + "_" + DateTimeUtils.GetUTCTimeInMiliseconds().ToString() + "." + OutputFormat.ToString();
-                // A failed save is only logged and the file name is still returned. Any earlier
-                // failure returns null.
+                // A failed save is logged and returns null. Any earlier failure returns null as
+                // well.
                 try
                 {
                     Save(fileName, OutputFormat);
@@ -123,6 +123,7 @@ namespace Fentevo.Application.Reports
                 catch (Exception e)
                 {
                     Log(Message.Error, reportName, "Error saving report: " + e.Message, e);
+                    return null;
                 }
             }
             catch (Exception e)
@@ -276,7 +277,7 @@ namespace Fentevo.Application.Reports
                                 // An IN while an entry is still pending is reported as an entry
                                 // without an exit, using this IN's time. The new IN then becomes
                                 // the pending entry.
-                                if (ShowEntryExitErrors && locationsList[location.Key].Entry != DateTime.MinValue)
+                                if (ShowEntryExitErrors && locationsList[location.Key].Entry != DateTime.MinValue && locationsList[location.Key].Exit == DateTime.MinValue)
                                 {
                                     if (!isFirstRowPassed)
                                     {
@@ -367,9 +368,9 @@ namespace Fentevo.Application.Reports
                                 base.WriteData(locationName, row, LOCATION_COLUMN, 0, null);
                                 base.WriteData(entry.ToString(), row, TIME_IN_COLUMN, 0, null);
                                 base.WriteData(exit.ToString(), row, TIME_OUT_COLUMN, 0, null);
-                                // Hours is the part within a day, so a 1 day 2:05 stay shows as
-                                // 02:05:00.
-                                string difference = string.Format("{0:00}:{1:00}:{2:00}", (int)timeDifference.Hours, (int)timeDifference.Minutes, (int)timeDifference.Seconds);
+                                // Hours include whole days, so a 1 day 2:05 stay shows as
+                                // 26:05:00.
+                                string difference = string.Format("{0:00}:{1:00}:{2:00}", (int)timeDifference.TotalHours, (int)timeDifference.Minutes, (int)timeDifference.Seconds);
                                 base.WriteData(difference, row, TIME_DIFFERENCE_COLUMN, 0, null);
 
                                 RowDataError(row, TIME_DIFFERENCE_COLUMN);
