@@ -124,6 +124,7 @@ namespace Fentevo.Application.Reports
                 catch (Exception e)
                 {
                     Log(Message.Error, reportName, "Error saving report: " + e.Message, e);
+                    return null;
                 }
             }
             catch (Exception e)
