@@ -175,14 +175,15 @@ namespace Fentevo.Application.Reports
 					{
 						log.LogMessage(Message.Error, "EventsCallback", ex);
 						Console.WriteLine(ex.Message);
+						operationProgress.ExitCode = -1;
 					}
 				}
 				catch (Exception ex)
 				{
 					log.LogMessage(Message.Error, "EventsCallback", ex);
 					Console.WriteLine(ex.Message);
-					// Only failures outside the inner try reach this handler and mark the run as
-					// failed.
+					// Only failures outside the inner try reach this handler; it also marks the run
+					// as failed.
 					operationProgress.ExitCode = -1;
 				}
 			}
