@@ -116,7 +116,7 @@ namespace Fentevo.Application.Reports
 
                 // Save Excel document.
                 fileName = "FirstLastReport" + "_" + DateTime.Now.Year.ToString() + "_" + DateTime.Now.Month.ToString() + "_" + DateTimeUtils.GetUTCTimeInMiliseconds() + "." + OutputFormat.ToString();
-                // A failed save is only logged, and the file name is still returned.
+                // A failed save is logged, and no file name is returned.
                 try
                 {
                     Save(fileName, OutputFormat);
@@ -125,6 +125,7 @@ namespace Fentevo.Application.Reports
                 catch (Exception exSave)
                 {
                     Log(Message.JLS_EXCEPTION, reportName, "Error saving report: " + exSave.Message, exSave);
+                    return null;
                 }
             }
             catch (Exception ex)
