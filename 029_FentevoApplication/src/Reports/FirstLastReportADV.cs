@@ -109,10 +109,9 @@ namespace Fentevo.Application.Reports
                 HardwareEventsRepository.UsersFirstLastEvent(dateFrom, dateTo, placeIds, userIds, false, out eventsForReport, timeFrom, timeTo, 0, 10000);
 
                 this.AddReportEventsData(eventsForReport);
-                // The name uses only year, month and the millisecond of the current time, for
-                // example FirstLastReport_2024_3_417.xlsx. Two runs in the same month can
-                // therefore produce the same name.
-                pathfilename = "FirstLastReport_" + DateTime.Now.Year + "_" + DateTime.Now.Month + "_" + DateTime.Now.Millisecond + "." + OutputFormat.ToString();
+                // The name uses year, month and a unique identifier, for example
+                // FirstLastReport_2024_3_<id>.xlsx, so every run gets its own name.
+                pathfilename = "FirstLastReport_" + DateTime.Now.Year + "_" + DateTime.Now.Month + "_" + Guid.NewGuid().ToString("N") + "." + OutputFormat.ToString();
                 string reportPath = JReport.GetReportPath();
                 try
                 {
@@ -122,6 +121,7 @@ namespace Fentevo.Application.Reports
                 catch (Exception e)
                 {
                    Log(Message.EXCEPTION,reportName, "Error saving report: " + e.Message, e);
+                   return null;
                 }
             }
             catch (Exception e)
