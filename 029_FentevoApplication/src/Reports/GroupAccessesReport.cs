@@ -115,6 +115,7 @@ namespace Fentevo.Application.Reports
                 catch (Exception exSave)
                 {
                     Log(Message.JLS_EXCEPTION, reportName, "Error saving report: " + exSave.Message, exSave);
+                    return null;
                 }
 
             }
@@ -172,6 +173,8 @@ namespace Fentevo.Application.Reports
                         // The post-increment moves to a new row after each access.
                         WriteData(a.ToString(true, false), wsRow++, wsCol);
                     }
+                    if (accesses.Count == 0)
+                        wsRow++;
                 }
             }
 
