@@ -171,8 +171,8 @@ namespace Fentevo.Application.Reports
                 // The extension is the enum member name of OutputFormat.
                 path = $"{reportName}_{DateTime.Now.Year}_{DateTime.Now.Month}_{DateTime.Now.Millisecond}.{OutputFormat.ToString()}";
 
-                // Save errors are caught here and only logged. The outer catch and its null return
-                // handle only failures while building the sheets.
+                // Save errors are caught here, logged and answered with a null return, as the outer
+                // catch does for failures while building the sheets.
                 try
                 {
                     Save(path, OutputFormat);
@@ -181,6 +181,7 @@ namespace Fentevo.Application.Reports
                 catch (Exception ex)
                 {
                     Log(FentevoLib.Logger.Message.Error, reportName, $"Error saving report: {ex.Message}", ex);
+                    return null;
                 }
             }
             catch (Exception ex)
