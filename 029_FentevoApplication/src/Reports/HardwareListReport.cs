@@ -167,9 +167,9 @@ namespace Fentevo.Application.Reports
                     workSheet.PrintOptions.FitWorksheetWidthToPages = 1;
                 }
 
-                // Only the year, the month and the millisecond part of the clock go into the name.
+                // The year, the month and a unique identifier go into the name.
                 // The extension is the enum member name of OutputFormat.
-                path = $"{reportName}_{DateTime.Now.Year}_{DateTime.Now.Month}_{DateTime.Now.Millisecond}.{OutputFormat.ToString()}";
+                path = $"{reportName}_{DateTime.Now.Year}_{DateTime.Now.Month}_{Guid.NewGuid():N}.{OutputFormat.ToString()}";
 
                 // Save errors are caught here, logged and answered with a null return, as the outer
                 // catch does for failures while building the sheets.
