@@ -123,8 +123,8 @@ namespace Fentevo.Application.Reports.Hotel
 				// Save report file as PDF
 				creatorInfoFileName = reportName + "_" + DateTime.Now.Year.ToString() + "_" + DateTime.Now.Month.ToString() + "_" + DateTimeUtils.GetUTCTimeInMiliseconds().ToString() + ".pdf";
 
-				// A save failure is only logged, and the file name is still returned. Failures
-				// before this point return null.
+				// A save failure is logged and returns null, as do failures before this
+				// point.
 				try
 				{
 					Save(creatorInfoFileName, FileFormat.Pdf);
@@ -135,6 +135,7 @@ namespace Fentevo.Application.Reports.Hotel
 				{
 					// Save report to file was not successfull, log this error
 					Log(Message.ERROR, reportName, "Error saving report: " + ex.Message, ex);
+					return null;
 				}
 			}
 			catch (Exception ex)
