@@ -365,6 +365,7 @@ namespace Fentevo.Application.Reports
                 catch (Exception ex)
                 {
                     Log(Message.REPORT_ERROR, reportName, "Error saving report: " + ex.Message, ex);
+                    return null;
                 }
             }
             catch (Exception e)
