@@ -410,6 +410,7 @@ namespace Fentevo.Application.Reports.Lunch
                 catch (Exception ex)
                 {
                     Log(Message.Error, reportName, $"Error saving report: {ex.Message}", ex);
+                    return null;
                 }
 
             }
@@ -533,6 +534,7 @@ namespace Fentevo.Application.Reports.Lunch
         /// </summary>
         private void NewRow()
         {
+            currentRowTopOffset += workSheet.Rows[currentWsRow].Height;
             coloffset = 0;
             currentWsRow++;
         }
