@@ -283,10 +283,10 @@ namespace Fentevo.Application.Reports.Lunch
 								MinimalUser temp = new MinimalUser(user.Id, user.Firstname, user.Lastname);
 								temp.DepartmentName = DepartmentsRepository.GetName(user.DepartmentId);
 
-								this.PrintUser(temp, allMenus, selectedMenus, date, intervalId, intervalSummation, detailedView, LunchUserType.Internal);
+								this.PrintUser(temp, allMenus, daySelectedMenus, date, intervalId, intervalSummation, detailedView, LunchUserType.Internal);
 
 								// Then print guest users:
-								List<int> visitorIds = selectedMenus.Where(sm => sm.UserId == userId && sm.Date == date && sm.IntervalId == intervalId && sm.UserType == LunchUserType.Guest).Select(sm => sm.VisitorId).ToList();
+								List<int> visitorIds = daySelectedMenus.Where(sm => sm.UserId == userId && sm.Date == date && sm.IntervalId == intervalId && sm.UserType == LunchUserType.Guest).Select(sm => sm.VisitorId).ToList();
 
 								foreach (int visitorId in visitorIds)
 								{
@@ -300,7 +300,7 @@ namespace Fentevo.Application.Reports.Lunch
 									temp = new MinimalUser(user.Id, visitor.Firstname, visitor.Lastname);
 									temp.DepartmentName = "";
 
-									this.PrintUser(temp, allMenus, selectedMenus, date, intervalId, intervalSummation, detailedView, LunchUserType.Guest, visitor.Id);
+									this.PrintUser(temp, allMenus, daySelectedMenus, date, intervalId, intervalSummation, detailedView, LunchUserType.Guest, visitor.Id);
 								}
 							}
 
@@ -381,7 +381,7 @@ namespace Fentevo.Application.Reports.Lunch
 
 							//remove last 
 
-							if (dateSummation.Values.Count > 0) { this.currentWsRow--; }
+							if (isPDF && dateSummation.Values.Count > 0) { this.currentWsRow--; }
 						}
 
 						if (isPDF)
@@ -489,8 +489,7 @@ namespace Fentevo.Application.Reports.Lunch
 				actualId = tempMeal.ActualMenuId;
 			}
 
-			// Guest rows are read from the full selectedMenus list, so a zero order can still
-			// reach this point.
+			// Rows with no ordered menu are skipped here as well.
 			if (orderedId == 0)
 			{
 				//No meal
