@@ -428,7 +428,7 @@ namespace Fentevo.Application.Reports.Lunch
 				// Generate file
 				fileName = this.reportName + "_" + DateTime.Now.ToString("yyyyMMddHHmmssFF") + "." + OutputFormat;
 
-				// A failed save is only logged, and the method still returns the file name.
+				// A failed save is logged and the method returns null.
 				try
 				{
 					this.Save(fileName, OutputFormat);
@@ -437,6 +437,7 @@ namespace Fentevo.Application.Reports.Lunch
 				catch (Exception fileEx)
 				{
 					this.log.LogMessage(Message.Run_data_out_Report_Generate, "Error saving report: " + fileEx.Message, fileEx);
+					return null;
 				}
 			}
 			catch (Exception ex)
