@@ -266,12 +266,14 @@ namespace Fentevo.Application.Reports.Lunch
                         if (userDepartment == null)
                         {
                             // A user whose department can't be loaded is grouped under a
-                            // placeholder with Id 0 and empty names. It maps to root 0 without a
-                            // root lookup.
+                            // placeholder with the user's department Id and empty names. It maps
+                            // to root 0 without a root lookup.
                             userDepartment = new Department();
-                            userDepartment.Id = 0;
+                            userDepartment.Id = item;
                             userDepartment.Name = "";
                             userDepartment.FullName = "";
+                            departmentRootMapping.Add(userDepartment, 0);
+                            continue;
                         }
 
                         if (!departmentRootMapping.Keys.Contains(userDepartment))
@@ -634,17 +636,10 @@ namespace Fentevo.Application.Reports.Lunch
             }
 
             // With no meals in non-detailed view, the only rows written are those repeated by a
-            // page break. One more row is removed than in the detailed branch, because that branch
-            // already removed two.
+            // page break. Every row written since this user started is removed.
             if (page_break)
             {
-                workSheet.Rows.Remove(currentWsRow - 3);
-                workSheet.Rows.Remove(currentWsRow - 4);
-                workSheet.Rows.Remove(currentWsRow - 5);
-                if (!detailedView)
-                {
-                    workSheet.Rows.Remove(currentWsRow - 6);
-                }
+                workSheet.Rows.Remove(startingRowTopOffset, currentWsRow - startingRowTopOffset);
 
                 RemovePageBreak();
                 currentRowTopOffset = previusRowTopOffset;
