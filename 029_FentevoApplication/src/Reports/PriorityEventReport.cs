@@ -56,7 +56,7 @@ namespace Fentevo.Application.Reports
 
         /// <summary>
         /// A FilterByListId above 0 replaces any UserIds passed in with the members of that user
-        /// list. Returns the file name, or null if building the sheet throws.
+        /// list. Returns the file name, or null if building or saving the sheet throws.
         /// </summary>
         public string GenerateReport(List<int> UserIds, List<int> Passages, DateTime FromTime, DateTime ToTime, List<int> EventCodes,
             int BetweenFromTime, int BetweenToTime, int FilterByListId, string parameters, FileFormat OutputFormat)
@@ -138,6 +138,7 @@ namespace Fentevo.Application.Reports
                 catch (Exception ex)
                 {
                     Log(Message.ER_DataBindingError, reportName, "Error saving report: " + ex.Message, ex);
+                    return null;
                 }
             }
             catch (Exception ex)
