@@ -102,8 +102,9 @@ namespace Fentevo.Application.Reports
                 }
                 catch (System.Exception ex)
                 {
-                    // A save failure is only logged, and the name built above is still returned.
+                    // A save failure is logged and returns null instead of a file name.
                     Log(Message.ReportGeneratorError, reportName, "Error saving report: " + ex.Message, ex);
+                    return null;
                 }
                
 
