@@ -96,6 +96,7 @@ namespace Fentevo.Application.Reports
                 catch (Exception ex)
                 {
                     lm.LogMessage(Message.ErrorGenerateReport, "GenerateReport", ex);
+                    return null;
                 }
             }
             catch (Exception ex)
