@@ -152,6 +152,7 @@ namespace Fentevo.Application.Reports
                 catch (Exception ex)
                 {
                     Log(Message.ErrorGenerateReport, reportName, "Error saving report: " + ex.Message, ex);
+                    return null;
                 }
 
             }
