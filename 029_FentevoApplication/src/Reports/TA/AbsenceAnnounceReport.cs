@@ -146,6 +146,7 @@ namespace Fentevo.Application.Reports.TA
                 catch (Exception inner2)
                 {
                     Log(Message.App_Error, reportName, "Error saving report: " + inner2.Message, inner2);
+                    return null;
                 }
             }
             catch (Exception e)
