@@ -29,7 +29,7 @@ namespace Fentevo.Application.Reports.TA
 
         /// <summary>
         /// Returns the generated file name, or null if building the sheet throws. A failure inside
-        /// Save is only logged, and the name is still returned.
+        /// Save is logged, and null is returned.
         /// </summary>
         public string GenerateReport(DateTime fromTime, FileFormat exportFormat)
         {
@@ -79,6 +79,7 @@ namespace Fentevo.Application.Reports.TA
                 catch (Exception exc)
                 {
                     Log(Message.ERROR, reportName, $"Error saving report: {exc.Message}", exc);
+                    return null;
                 }
             }
             catch (Exception ex)
