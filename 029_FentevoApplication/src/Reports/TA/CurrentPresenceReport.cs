@@ -169,6 +169,7 @@ namespace Fentevo.Application.Reports.TA
                 catch (Exception exc)
                 {
                     Log(Message.ERROR, reportName, $"Error saving report: {exc.Message}", exc);
+                    return null;
                 }
             }
             catch (Exception ex)
