@@ -293,9 +293,9 @@ namespace Fentevo.Application.Reports.TA
             {
                 // FileMode.Create overwrites an existing file of the same name.
                 reportFileStream = new FileStream(saveFile, FileMode.Create);
-                // The text writer exists only when the format is not XML and no XSLT is set. The
-                // finally block tests the same condition before closing it.
-                if (reportFormat != ReportFormatType.XML && string.IsNullOrWhiteSpace(xslt))
+                // The text writer is skipped only for XML with an XSLT set. The finally block
+                // tests the same condition before closing it.
+                if (reportFormat != ReportFormatType.XML || string.IsNullOrWhiteSpace(xslt))
                     report = new StreamWriter(reportFileStream, exportEncoding);
             }
 
@@ -376,7 +376,7 @@ namespace Fentevo.Application.Reports.TA
             {
                 if (reportFormat != ReportFormatType.Spreadsheet)
                 {
-                    if (reportFormat != ReportFormatType.XML && string.IsNullOrWhiteSpace(xslt)) report.Close();
+                    if (reportFormat != ReportFormatType.XML || string.IsNullOrWhiteSpace(xslt)) report.Close();
                     reportFileStream.Close();
                 }
             }
@@ -574,7 +574,7 @@ namespace Fentevo.Application.Reports.TA
                         }
                         slXMLColumnsOrder.Add("DriveRoute_PTCost");
                         statLineFormats["DriveRoute_PTCost"] = "{DISTANCE()8.3}";
-                        slXMLColumnsOrder.Add("DriveRoute_Total_CNT");
+                        slXMLColumnsOrder.Add("DriveRoute_Count_Total");
                         statLineFormats["DriveRoute_Count_Total"] = "{DAYS()3.0}";
                         statFormulasDict["DriveRoute_Count_Total"] = "{SUM()+DriveRoute_Total;}";
                         slXMLColumnsOrder.Add("DriveRoute_Total");
@@ -1023,7 +1023,7 @@ namespace Fentevo.Application.Reports.TA
             {
                 List<string> tmparts = slXMLColumnsOrder;
                 parts = tmparts;
-                slXMLColumnsOrder.ForEach(x => partLines.Add(statLineFormats[x]));
+                slXMLColumnsOrder.ForEach(x => partLines.Add(GetExportLine(x, defaultLine)));
             }
             else
             {
@@ -1374,7 +1374,6 @@ namespace Fentevo.Application.Reports.TA
                 for (DateTime day = periodStart; day <= periodEnd; day = day.AddDays(1))
                 {
                     currentUserColumnIndex = 0;
-                    AddDriveRouteSummariesToUserStats();
                     currentUserTAData = TAUtils.GetUserAttendanceData(userData, day, day, predictWorktime, currentUserTANavigator, passageIds, ExportStatsIntervalsWithEBol);
                     currentUserLunchData = LunchUserSelectedMealsRepository.GetLunchDataForUser(day, day, ((Fentevo.DomainMapper.FentevoObject)userData).Id, this.reportLang);
 
@@ -1401,6 +1400,7 @@ namespace Fentevo.Application.Reports.TA
                     formulaCalculator.currentUserLunchData = currentUserLunchData;
 
                     dictUsersStatSums = formulaCalculator.PrepareStatsDictionary(inWT, outWT, currentUserTANavigator, currentUserTAData, currentUserLunchData);
+                    AddDriveRouteSummariesToUserStats();
 
                     usersChoosedFormulasCalculatedValues = formulaCalculator.CalculateStatisticDictFormulas(ref dictUsersStatSums, null,this.reportMode == ReportModeType.Day, ref currentUserReportStatSums);
 
@@ -1851,8 +1851,9 @@ namespace Fentevo.Application.Reports.TA
                 }
                 if (xmlMaxUsersPerPage > 1 && xmlUsersPerPageCount >= xmlMaxUsersPerPage)
                 {
-                    // With several users per page, the break goes below the lowest shared sum row.
-                    brindex = xmlSumRows.Values.Select(kvp => kvp.Key).Max() + 1;
+                    // With several users per page, the break goes below the lowest shared sum row,
+                    // or at the next free row when there are no sum rows.
+                    brindex = xmlSumRows.Count > 0 ? xmlSumRows.Values.Select(kvp => kvp.Key).Max() + 1 : XMLRowCount;
                     workSheet.HorizontalPageBreaks.Add(brindex);
                 }
             }
