@@ -352,8 +352,6 @@ namespace Fentevo.Application.Reports.TA
                         // the label below.
                         eeee = worktime.Id == 0 ? Sum : Absent;
 
-                        Siberix.Report.Grid.IRow r = grid.AddRow();
-
                         // A not-present record with no time is written with placeholders and the
                         // default label. The statistic lookup is skipped for it.
                         if (worktime.sumtime == 0 && worktime.StatId == NotPresent)
