@@ -426,13 +426,14 @@ namespace Fentevo.Application.Reports.TA
                             WriteData(day_total, row, colOffset++);
                             WriteData(string.Empty, row, colOffset++);
 
-                            // These indexes follow the PDF layout. In spreadsheet output the day
-                            // summary sits in columns 0 to 7 (day, date, start, blank, end, blank,
-                            // total, blank).
+                            // Start is in column 2 in both layouts. End is in column 5 in PDF. In
+                            // spreadsheet output the day summary sits in columns 0 to 7 (day, date,
+                            // start, blank, end, blank, total, blank), so end is in column 4.
+                            int dayEndCol = isPDF ? 5 : 4;
                             workSheet.Cells[row, 2].GetCharacters(0, day_start.Length).Font.Weight = 700;
-                            workSheet.Cells[row, 5].GetCharacters(0, day_end.Length).Font.Weight = 700;
+                            workSheet.Cells[row, dayEndCol].GetCharacters(0, day_end.Length).Font.Weight = 700;
                             workSheet.Cells[row, 2].GetCharacters(0, day_start.Length).Font.Color = SpreadsheetColor.FromName(ColorName.Blue);
-                            workSheet.Cells[row, 5].GetCharacters(0, day_end.Length).Font.Color = SpreadsheetColor.FromName(ColorName.Blue);
+                            workSheet.Cells[row, dayEndCol].GetCharacters(0, day_end.Length).Font.Color = SpreadsheetColor.FromName(ColorName.Blue);
 
                             row++;
                             currentWsTableHeight += ROW_HEIGHT;
@@ -491,10 +492,11 @@ namespace Fentevo.Application.Reports.TA
                         WriteData(total, row, colOffset++);
                         WriteData(stat, row, colOffset, dataMergeStatistic); colOffset += dataMergeStatistic;
 
+                        int endCol = isPDF ? 5 : 4;
                         workSheet.Cells[row, 2].GetCharacters(0, start.Length).Font.Weight = 700;
-                        workSheet.Cells[row, 5].GetCharacters(0, end.Length).Font.Weight = 700;
-                        workSheet.Cells[row, 2].GetCharacters(0, total.Length).Font.Color = SpreadsheetColor.FromName(ColorName.Blue);
-                        workSheet.Cells[row, 5].GetCharacters(0, stat.Length).Font.Color = SpreadsheetColor.FromName(ColorName.Blue);
+                        workSheet.Cells[row, endCol].GetCharacters(0, end.Length).Font.Weight = 700;
+                        workSheet.Cells[row, 2].GetCharacters(0, start.Length).Font.Color = SpreadsheetColor.FromName(ColorName.Blue);
+                        workSheet.Cells[row, endCol].GetCharacters(0, end.Length).Font.Color = SpreadsheetColor.FromName(ColorName.Blue);
                         row++;
                     }
                     else
