@@ -89,7 +89,7 @@ namespace Fentevo.Application.Reports.TA
 
                 // Called before the table header, which then begins on the row this leaves in
                 // currentWsRow.
-                CreateHeader(dateTo, dateTo);
+                CreateHeader(dateFrom, dateTo);
                 CreateFooter();
 
                 // Must run after printPersonalId is set, because it decides which fixed header
