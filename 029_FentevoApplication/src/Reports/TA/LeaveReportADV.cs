@@ -198,8 +198,8 @@ namespace Fentevo.Application.Reports.TA
                 if (isPDF)
                 {
                     // Printable width in points: the page width minus the left and right margins.
-                    double totalWidth = LengthUnitConverter.Convert(workSheet.PrintOptions.PageWidth, LengthUnit.Millimeter, LengthUnit.Point);
-                    totalWidth -= LengthUnitConverter.Convert(workSheet.PrintOptions.LeftMargin + workSheet.PrintOptions.RightMargin, LengthUnit.Millimeter, LengthUnit.Point);
+                    double totalWidth = LengthUnitConverter.Convert(workSheet.PrintOptions.PageWidth, LengthUnit.Inch, LengthUnit.Point);
+                    totalWidth -= LengthUnitConverter.Convert(workSheet.PrintOptions.LeftMargin + workSheet.PrintOptions.RightMargin, LengthUnit.Inch, LengthUnit.Point);
 
                     for (int col = 0; col < columnsWidth.Count; col++)
                     {
