@@ -93,8 +93,8 @@ namespace Fentevo.Application.Reports.TA
 
                 if (isPDF)
                 {
-                    double totalWidth = LengthUnitConverter.Convert(workSheet.PrintOptions.PageWidth, LengthUnit.Millimeter, LengthUnit.Point);
-                    totalWidth -= LengthUnitConverter.Convert(workSheet.PrintOptions.LeftMargin + workSheet.PrintOptions.RightMargin, LengthUnit.Millimeter, LengthUnit.Point);
+                    double totalWidth = LengthUnitConverter.Convert(workSheet.PrintOptions.PageWidth, LengthUnit.Inch, LengthUnit.Point);
+                    totalWidth -= LengthUnitConverter.Convert(workSheet.PrintOptions.LeftMargin + workSheet.PrintOptions.RightMargin, LengthUnit.Inch, LengthUnit.Point);
 
                     for (int i = 0; i < columnPercentage.Length; i++)
                     {
