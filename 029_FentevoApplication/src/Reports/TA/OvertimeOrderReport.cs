@@ -219,7 +219,7 @@ namespace Fentevo.Application.Reports.TA
                 // runs.
                 reportFile = reportName + "_" + DateTime.Now.Year + "_" + DateTime.Now.Month + "_" + DateTimeUtils.GetUTCTimeInMiliseconds() + ".pdf";
 
-                // A failed save is only logged, and the file name is still returned.
+                // A failed save is logged and returns null.
                 try
                 {
                     Save(reportFile, FileFormat.PDF);
@@ -228,6 +228,7 @@ namespace Fentevo.Application.Reports.TA
                 catch (Exception ex)
                 {
                     Log(Message.SERVER_ERROR, reportName, "Error saving report: " + ex.Message, ex);
+                    return null;
                 }
             }
             catch(Exception ex)
@@ -258,7 +259,7 @@ namespace Fentevo.Application.Reports.TA
             workSheet.Rows[currentWsRow].Style.FillPattern.SetSolid(SpreadsheetColor.FromArgb(230, 230, 230));
             workSheet.Rows[currentWsRow].Style.VerticalAlignment = VerticalAlignmentStyle.Center;
             workSheet.Rows[currentWsRow].Style.HorizontalAlignment = HorizontalAlignmentStyle.Center;
-            workSheet.Rows[currentWsRow].SetHeight(TABLE_HEADER_ROW_HEIGHT, LengthUnit.Centimeter);
+            workSheet.Rows[currentWsRow].SetHeight(TABLE_HEADER_ROW_HEIGHT, LengthUnit.Point);
             workSheet.Rows[currentWsRow].Style.Font.Size = TABLE_HEADER_FONT_SIZE;
             workSheet.Rows[currentWsRow].Style.Font.Weight = ExcelFont.BoldWeight;
 
