@@ -268,6 +268,7 @@ namespace Fentevo.Application.Reports.TA {
                     Log(Message.Report_GenerateStarted, reportName, "Generation successfully finished");
                 } catch (Exception ex) {
                     Log(Message.Report_Error, reportName, "Error saving report: " + ex.Message, ex);
+                    return null;
                 }
             } catch (Exception ex) {
                 // Any failure before saving returns null instead of a file name.
@@ -550,6 +551,7 @@ namespace Fentevo.Application.Reports.TA {
                     }
 
                 }
+                col = defaultoffset;
             }
             #endregion
 
