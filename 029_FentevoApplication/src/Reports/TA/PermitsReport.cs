@@ -208,6 +208,8 @@ namespace Fentevo.Application.Reports.TA
                     catch (Exception ex)
                     {
                         Log(Message.ERROR_REPORT_FILESAVING, reportName, $"Error saving report: {ex.Message}", ex);
+
+                        return null;
                     }
                 }
             }
