@@ -190,6 +190,8 @@ namespace Fentevo.Application.Reports.TA
                 catch (Exception ex)
                 {
                     Log(Message.ERROR_REPORT_FILESAVING, reportName, $"Error saving report: {ex.Message}", ex);
+
+                    return null;
                 }
             }
             catch (Exception ex)
