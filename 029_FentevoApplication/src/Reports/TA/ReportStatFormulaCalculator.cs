@@ -129,15 +129,16 @@ namespace Fentevo.Application.Reports.TA
             //statData from value stored
             //builds list of calculated statistic using formulas
             List<UserStatisticSum> statSumsList = new List<UserStatisticSum>(statSumsDict.Values);
-            // Each statistic's formula reads its inputs from statSumsList, while its result
-            // replaces the entry in statSumsDict only. statSumsList keeps the objects it was built
-            // from, and those same objects are what gets sorted and returned.
-            foreach (UserStatisticSum statSum in statSumsList)
+            // Each statistic's formula reads its inputs from statSumsList, and its result
+            // replaces the entry in both statSumsDict and statSumsList, so later formulas and the
+            // sorted list that is returned see the calculated objects.
+            foreach (UserStatisticSum statSum in new List<UserStatisticSum>(statSumsList))
             {
                 //--
                 int previousStatSum = statSumsDict[statSum.Name].StatSum;
                 //--
                 statSumsDict[statSum.Name] = CalculateStatFormula(statSum, ref statSumsList);
+                statSumsList[statSumsList.FindIndex(x => ReferenceEquals(x, statSum))] = statSumsDict[statSum.Name];
                 //--
                 if ((updateEntryExitTimes) && (dayWtFirst != null) && (dayWtFirst.StatId == statSum.StatisticId))
                 {
@@ -407,7 +408,7 @@ namespace Fentevo.Application.Reports.TA
                         }
                         else if (tmpFs.StartsWith("NOT0CONST"))//NOT0CONST(360,0,0.0) - const only if value is not 0
                         {
-                            if ((tmpStatSum > 0) || (tmpStatCount > 0))
+                            if ((statSum.StatSum > 0) || (statSum.StatCount > 0))
                                 ParseFormulaConst(tmpFs, ref tmpStatSum, ref tmpStatCount, ref tmpDistance);
                         }
                         #endregion
