@@ -513,7 +513,7 @@ namespace Fentevo.Application.Reports.TA
             DateTime dateTime = new DateTime(time);
             string fileName = "ShiftTimetableReport_" + dateTime.Year+"_"+dateTime.Month+"_"+dateTime.Day+"_"+ time+"."+fileFormat.ToString();
 
-            // A save failure is only logged. The file name is still returned to the caller.
+            // A save failure is logged and an empty string is returned to the caller.
             try
             {
                 Save(fileName, fileFormat);
@@ -522,6 +522,7 @@ namespace Fentevo.Application.Reports.TA
             catch (Exception ex)
             {
                 Log(Message.ERROR_MESSAGE, reportName, "Error saving report: " + ex.Message, ex);
+                return string.Empty;
             }
 
             return fileName;
