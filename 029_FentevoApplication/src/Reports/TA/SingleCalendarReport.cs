@@ -38,8 +38,8 @@ namespace Fentevo.Application.Reports.TA
         { }
 
         /// <summary>
-        /// Returns null if anything before saving throws. A failed save is only logged, so the file
-        /// name is still returned in that case.
+        /// Returns null if anything before saving throws. A failed save is logged and also returns
+        /// null.
         /// </summary>
         public string GenerateReport(DateTime fromTime, FileFormat exportFormat, int CalendarId)
         {
@@ -110,6 +110,7 @@ namespace Fentevo.Application.Reports.TA
                 catch (Exception ex)
                 {
                     Log(Message.REPORTERROR, reportName, "Error saving report: " + ex.Message, ex);
+                    return null;
                 }
                 #endregion
             }
@@ -192,8 +193,8 @@ namespace Fentevo.Application.Reports.TA
             if (dayOfWeek == 0)
                 dayOfWeek = 7;
             double daysInMonth = DateTime.DaysInMonth(fromTime.Year, fromTime.Month);
-            // For example, a Wednesday start (3) with 31 days gives ceil(34 / 7) = 5 week rows.
-            int weeks = (int)Math.Ceiling((dayOfWeek + daysInMonth) / 7d);
+            // For example, a Wednesday start (3) with 31 days gives ceil(33 / 7) = 5 week rows.
+            int weeks = (int)Math.Ceiling((dayOfWeek - 1 + daysInMonth) / 7d);
             int currentWeekRow = currentWsRow;
 
             int week = CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(fromTime, CalendarWeekRule.FirstDay, DayOfWeek.Monday);
