@@ -183,9 +183,9 @@ namespace Fentevo.Application.Reports.TA
                 case "MINUTES": HandlerData = FormatDouble(Minutes, formatiniBuffer); break;
                 case "HOUR_MINUTES":
                     // Takes the fractional hour back to minutes. For example, 135 gives 15. For
-                    // negative Minutes, Math.Floor makes this 60 minus the remainder: -135 gives
+                    // negative Minutes, this is 60 minus the remainder: -135 gives
                     // 45.
-                    HandlerData = FormatDouble(Math.Floor((((double)Minutes / 60) - Math.Floor((double)Minutes / 60)) * 60), formatiniBuffer);
+                    HandlerData = FormatDouble(((Minutes % 60) + 60) % 60, formatiniBuffer);
                     break;
                 case "DATE":
                     HandlerData = Date.ToString(formatiniBuffer);
