@@ -235,10 +235,9 @@ namespace Fentevo.Application.Reports.TA
                 dl = Fentevo.FentevoLib.Utils.JDirectory.IncludeTrailingPathSeparator(dl);
             }
 
-            // The millisecond value only ranges from 0 to 999. Two reports published in the same
-            // millisecond get the same name, and the publish error is then logged as a duplicate
+            // A new GUID gives each report its own name. A publish error is logged as a duplicate
             // PDF file.
-            string fn = "StatisticReport_" + System.DateTime.Now.Millisecond + ".pdf";
+            string fn = "StatisticReport_" + Guid.NewGuid().ToString("N") + ".pdf";
             try
             {
                 report.Publish(Path.Combine(dl, fn), FileFormat.Pdf);
