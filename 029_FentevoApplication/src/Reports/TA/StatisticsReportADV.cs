@@ -165,6 +165,7 @@ namespace Fentevo.Application.Reports.TA {
 					Log(Message.RapportGeneratorGenerateSuccess, reportName, "Generation successfully finished", null);
 				} catch (Exception x) {
 					Log(Message.RapportGeneratorError, reportName, "Error saving report: " + x.Message, x);
+					return null;
 				}
 			} catch (Exception x) {
 				Log(Message.RapportGeneratorError, reportName, x.Message, x);
