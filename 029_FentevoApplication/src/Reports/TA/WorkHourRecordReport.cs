@@ -539,7 +539,7 @@ namespace Fentevo.Application.Reports.TA {
             bool showOvertimeHeader = false;
             bool showPlusHeader = false;
             bool showMinusHeader = false;
-            UserWorkHoursItem summaryItem = new UserWorkHoursItem() { UserId = user.Id, FullName = user.Firstname + " " + user.Lastname, PeriodStartSaldo = workTimeSaldoStart, PeriodEndSaldo = workTimeSaldoEnd };
+            UserWorkHoursItem summaryItem = new UserWorkHoursItem() { UserId = user.Id, FullName = user.Firstname + " " + user.Lastname, PeriodStartSaldo = workTimeSaldoStart == int.MinValue ? 0 : workTimeSaldoStart, PeriodEndSaldo = workTimeSaldoEnd == int.MinValue ? 0 : workTimeSaldoEnd };
 
             foreach (UserDayTotalItem dayItem in userTableDataForDualVerification) {
                 userTotalWorkObligation += dayItem.WorkObligation;                
@@ -589,8 +589,8 @@ namespace Fentevo.Application.Reports.TA {
                 this.baseWorkObligation = userTotalWorkObligation;
 
             // Company-wide balances are plain sums of every user's start and end balance.
-            this.SummaryStartSaldo += workTimeSaldoStart;
-            this.SummaryEndSaldo += workTimeSaldoEnd;
+            this.SummaryStartSaldo += summaryItem.PeriodStartSaldo;
+            this.SummaryEndSaldo += summaryItem.PeriodEndSaldo;
             this.WorkHoursPerUser.Add(summaryItem);
 
             this.LeftTableSummary(summaryRow, summaryItem);
