@@ -320,7 +320,7 @@ namespace Fentevo.Application.Reports.TA
                         // Example: the template at index 4 with three statistics records "5" → 2,
                         // so a later "=SUM(C5)" becomes "=SUM(C5:C7)". A duplicate row number
                         // makes Add throw, which ends the report with null.
-                        addedRowsOnRowName.Add((findRow + 1).ToString(), statistics.Count-1);
+                        addedRowsOnRowName.Add((findRow + 1).ToString(), Math.Max(0, statistics.Count-1));
 
                         // Rows were inserted, so the used range is taken again before the next
                         // search.
@@ -387,6 +387,10 @@ namespace Fentevo.Application.Reports.TA
 
                             handler.Line = cellValue.Substring(endIndex2 + 1);
                             workSheet.Cells[findRow, findCol].Value = handler.FillData();
+                        }
+                        else
+                        {
+                            workSheet.Cells[findRow, findCol].Value = cellValue.Substring(endIndex2 + 1);
                         }
                     }
 
@@ -489,7 +493,7 @@ namespace Fentevo.Application.Reports.TA
                 workSheet.Calculate();
 
                 returnValue = $"WorkPlanPrintout_{DateTime.Now.Hour}{DateTime.Now.Minute}{DateTimeUtils.GetUTCTimeInMiliseconds()}.{fileFormat}";
-                Save(returnValue, FileFormat.XLSM);
+                Save(returnValue, fileFormat);
 
             }
             catch (Exception ex)
