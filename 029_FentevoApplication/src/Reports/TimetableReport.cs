@@ -185,9 +185,8 @@ namespace Fentevo.Application.Reports
                 {
                     reportPath = JDirectory.IncludeTrailingPathSeparator(reportPath);
                 }
-                // Only the millisecond part of the clock goes into the name, so the suffix is
-                // always between 0 and 999.
-                string fileName = "TimetableReport_" + DateTime.Now.Millisecond + ".pdf";
+                // A new GUID goes into the name, so each report gets its own file.
+                string fileName = "TimetableReport_" + Guid.NewGuid().ToString("N") + ".pdf";
                 // This inner catch keeps a publish failure from reaching the outer handler. The
                 // name is therefore still returned even when no file was written.
                 try
