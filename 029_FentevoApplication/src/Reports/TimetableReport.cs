@@ -61,8 +61,8 @@ namespace Fentevo.Application.Reports
         }
 
         /// <summary>
-        /// Returns the file name only, without the directory. Returns null if building the report
-        /// throws before publishing. A failed publish is logged but still returns the name.
+        /// Returns the file name only, without the directory. Returns null if building or
+        /// publishing the report throws.
         /// </summary>
         public string GenerateReport(int timetableId)
         {
@@ -187,8 +187,7 @@ namespace Fentevo.Application.Reports
                 }
                 // A new GUID goes into the name, so each report gets its own file.
                 string fileName = "TimetableReport_" + Guid.NewGuid().ToString("N") + ".pdf";
-                // This inner catch keeps a publish failure from reaching the outer handler. The
-                // name is therefore still returned even when no file was written.
+                // A publish failure is logged and gives null, as the outer handler does.
                 try
                 {
                     report.Publish(System.IO.Path.Combine(reportPath, fileName), FileFormat.PDF);
@@ -196,6 +195,7 @@ namespace Fentevo.Application.Reports
                 catch (Exception e)
                 {
                     lm.LogMessage(Message.ERROR, "GenerateReport", e);
+                    return null;
                 }
 
                 result = fileName;
