@@ -212,6 +212,7 @@ public class TravelOrderReport : ReportBase
             catch (Exception ex)
             {
                 Log(Message.REPORT_ERROR, REPORT_NAME, $"Error saving report: {ex.Message}", ex);
+                return null;
             }
 
         }
