@@ -72,9 +72,9 @@ namespace Fentevo.Application.Reports
                     // show one entry per line in the PDF.
                     this.workSheet.Cells.Style.WrapText = true;
                 }
-                // Page width is converted from centimetres to inches so each column gets
+                // Page width is already in inches so each column gets
                 // maxTableWidth times its share, e.g. 8.27 * 0.125 ≈ 1.03 inches.
-                maxTableWidth = LengthUnitConverter.Convert(workSheet.PrintOptions.PageWidth, LengthUnit.Centimeter, LengthUnit.Inch);
+                maxTableWidth = workSheet.PrintOptions.PageWidth;
 
                 // document metadata
                 this.spreadsheetDoc.DocumentProperties.BuiltIn[BuiltInDocumentProperties.Author] = "Examplesoft Access";
