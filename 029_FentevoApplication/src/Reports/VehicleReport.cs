@@ -225,8 +225,7 @@ namespace Fentevo.Application.Reports
 									+ $"{DateTime.Now.Month}_"
 									+ $"{DateTimeUtils.GetUTCTimeInMiliseconds()}."
 									+ $"{outputFormat.ToString()}";
-				// If saving fails, the error is logged and the method still returns the name built
-				// above.
+				// If saving fails, the error is logged and the method returns null.
 				try
 				{
 					Save(fileName, outputFormat);
@@ -237,6 +236,7 @@ namespace Fentevo.Application.Reports
 				catch (Exception ex)
 				{
 					Log(Message.EXCEPTION, REPORT_NAME, "Error saving report: " + ex.Message, ex);
+					fileName = null;
 				}
 			}
 			catch (Exception ex)
