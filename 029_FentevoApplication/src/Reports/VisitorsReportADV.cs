@@ -80,6 +80,7 @@ namespace Fentevo.Application.Reports
                 catch (Exception ex)
                 {
                     Log(Message.App_Error, reportName, "Error saving report: " + ex.Message, ex);
+                    return null;
                 }
             }
             catch (Exception e)
