@@ -865,6 +865,19 @@ namespace Fentevo.Application.Repositories
                 "FROM UserAccessGroup ug",
                 "JOIN Accesses a",
                 "    ON a.AccessGroup = ug.aid",
+                "JOIN AccessRevisions rg",
+                "    ON rg.Id = a.AccessRevisionId",
+                "JOIN (",
+                "    SELECT GroupId,",
+                "           UserId,",
+                "           MAX(RevisionDate) AS RevisionDate",
+                "    FROM AccessRevisions",
+                "    WHERE RevisionDate <= :revisionDate",
+                "    GROUP BY GroupId, UserId",
+                ") dg",
+                "    ON dg.GroupId = rg.GroupId",
+                "    AND dg.UserId = rg.UserId",
+                "    AND dg.RevisionDate = rg.RevisionDate",
                 "JOIN AccessRevisions r",
                 "    ON r.Id = ug.AccessRevisionId",
                 "    AND r.GroupId = 0",
@@ -1256,7 +1269,7 @@ namespace Fentevo.Application.Repositories
                 return;
             }
 
-            UserAccessGroupMap.DeleteAllWhere("Id IN (" + string.Join(",", userGroupIds) + ")");
+            UserAccessGroupMap.DeleteAllWhere("where Id IN (" + string.Join(",", userGroupIds) + ")");
         }
 
         /// <summary>
