@@ -89,6 +89,11 @@ namespace Fentevo.Application.Repositories
                     }
                 }
 
+                if (filteredCards.Count == 0)
+                {
+                    return new List<ActiveVisitor>();
+                }
+
                 where += " and av.Card in (";
                 bool first = true;
                 int card_index = 1;
@@ -410,7 +415,7 @@ namespace Fentevo.Application.Repositories
                                 // Access groups are matched by case-insensitive substring of their
                                 // name, and their ids are inlined.
                                 int[] groups = FentevoObjectCollection<AccessesCollection>.GetAll().Where(g => g.Name.IndexOf(search, StringComparison.OrdinalIgnoreCase) >= 0).Select(g => g.Id).ToArray();
-                                where = where + " and AccessGroup IN (" + string.Join(",", groups) + ")";
+                                where = where + (groups.Length > 0 ? " and AccessGroup IN (" + string.Join(",", groups) + ")" : " and 1 = 0");
                                 break;
                             }
                             else break;
@@ -418,7 +423,7 @@ namespace Fentevo.Application.Repositories
                             // Only names in sortableVisitorColumns are concatenated into the SQL
                             // text. Each filter binds its own parameter, suffixed with the column
                             // index, so several filters can coexist.
-                            if (sortableVisitorColumns.Contains(columnName))
+                            if (!string.IsNullOrEmpty(search) && sortableVisitorColumns.Contains(columnName))
                             {
                                 var columnFilter = "%" + search + "%";
                                 where = where + " and " + columnName + " LIKE " + DBManager.DbParamChar + "columnFilter" + col;
@@ -428,6 +433,8 @@ namespace Fentevo.Application.Repositories
                     }
                 }
             }
+
+            string countWhere = where;
 
             if (iSortingCols > 0)
             {
@@ -454,7 +461,7 @@ namespace Fentevo.Application.Repositories
 
             aResults = ActiveVisitorMap.SlicedSelectAllWhere(where, parameters, Limit,Offset).ToArray();
 
-            filteredCount = ActiveVisitorMap.Count("where 1=1");
+            filteredCount = ActiveVisitorMap.Count(countWhere, parameters);
         }
 
         public static List<Place> GetFrontDeskLocations()
