@@ -88,7 +88,7 @@ namespace Fentevo.Application.Repositories
                 // character-width units, so wrapped text fills the page.
                 double maxWidthInPoints = sheet.PrintOptions.PageWidth - sheet.PrintOptions.LeftMargin - sheet.PrintOptions.RightMargin;
                 int maxWidth = (int)LengthUnitConverter.Convert(maxWidthInPoints, LengthUnit.Point, LengthUnit.ZeroCharacterWidth);
-                sheet.Columns[0].Width = maxWidth;
+                sheet.Columns[0].Width = maxWidth * 256;
                 int row = 0;
                 int column = 0;
                 ExcelCell cell;
@@ -151,6 +151,7 @@ namespace Fentevo.Application.Repositories
                 {
                     PdfSaveOptions options = new PdfSaveOptions() { SelectionType = SelectionType.EntireFile };
                     doc.Save(rv, options);
+                    rv.Position = 0;
                 }
                 catch (Exception ex)
                 {
