@@ -160,9 +160,9 @@ namespace Fentevo.Application.Repositories
         /// <param name="conditionActions">Condition actions to update for given conditions</param>
         public static void UpdateConditionActions(Condition condition, List<ConditionAction> conditionActions)
         {
-            // Only actions with ConditionResult true are compared, so actions for the false result
-            // are never removed here.
-            List<ConditionAction> existingActions = GetConditionActions(condition, true);
+            // Actions for both ConditionResult values are compared, so actions for either result
+            // may be removed here.
+            List<ConditionAction> existingActions = GetAllConditionActions(condition);
             List<ConditionAction> actionsToRemove = new List<ConditionAction>();
 
             List<int> existingActionIds = existingActions.Select(ea => ea.Id).ToList();
