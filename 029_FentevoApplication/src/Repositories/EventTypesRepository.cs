@@ -21,9 +21,9 @@ namespace Fentevo.Application.Repositories
 
         private static List<Domain.EventType> internalListOfevents = new List<Domain.EventType>();
         /// <summary>
-        /// Code-to-event lookup used by updateSave for duplicate checks. It is filled only by
-        /// GetAll, so GetAll must run before Add or Update. If two records share a code, the later
-        /// one replaces the earlier entry.
+        /// Code-to-event lookup used by updateSave for duplicate checks. It is filled by GetAll,
+        /// which updateSave runs first if needed, and each save adds its record. If two records
+        /// share a code, the later one replaces the earlier entry.
         /// </summary>
         static Dictionary<int, Domain.EventType> Dict;
 
@@ -137,6 +137,9 @@ namespace Fentevo.Application.Repositories
         {         
             int ret = EventTypeWrongMacroId;
 
+            if (Dict == null)
+                GetAll();
+
             if(et.Code <= 0)
             {
                 ret = EventTypeCodeSmallerThenZero;
@@ -156,6 +159,7 @@ namespace Fentevo.Application.Repositories
             else
             {
                 ret = FentevoObjectCollection<Domain.EventType>.Save(et);
+                Dict[et.Code] = et;
             }
 
             // Runs after every attempt, including rejected ones.
