@@ -279,9 +279,12 @@ namespace Fentevo.Application.Repositories
                     case Fentevo.FentevoLib.Definitions.SupportedDatabases.ORACLE:
                         columnName = "TO_CHAR(EventTime, 'HH24:MI')";
                         break;
+                    case Fentevo.FentevoLib.Definitions.SupportedDatabases.SQLite:
+                        columnName = "time(EventTime)";
+                        break;
                     case Fentevo.FentevoLib.Definitions.SupportedDatabases.MSSQL:
                     default:
-                        columnName = "time(EventTime)";
+                        columnName = "CAST(EventTime AS time)";
                         break;
                 }
 
@@ -410,8 +413,8 @@ namespace Fentevo.Application.Repositories
 
             if (UserTokens != null && UserTokens.Count > 0)
             {
-                SQL_where.Add($"AND UserToken IN ({DBManager.DbParamChar}userTokens)");
-                DbParams.Add(new DbMapParameter { Name = "userTokens", ParamType = System.Data.DbType.String, Value = string.Join(",", UserTokens) });
+                SQL_where.Add($"AND UserToken IN ({string.Join(", ", UserTokens.Select((t, i) => $"{DBManager.DbParamChar}userTokens{i}"))})");
+                DbParams.AddRange(UserTokens.Select((t, i) => new DbMapParameter { Name = "userTokens" + i, ParamType = System.Data.DbType.String, Value = t }));
             }
             if (EventTypes != null && EventTypes.Count > 0)
             {
