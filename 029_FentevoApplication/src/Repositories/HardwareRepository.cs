@@ -924,7 +924,7 @@ namespace Fentevo.Application.Repositories
 				if (replace || param == null)
 				{
 					ReaderParameter newRp = new ReaderParameter(readerId, rp.Keyword, value);
-					SaveReaderParameter(newRp);
+					SaveReaderParameter(newRp, rp.Keyword == "AnprPassword" && (param == null || value != param.Value));
 				}
 				else
 				{
