@@ -657,9 +657,8 @@ namespace DrameLio
 					case CommType.Socket:
 						rdoTcpIP.Checked = true;
 						txtIPAddress.Text = scl.IP;
-						// Convert.ToInt16 throws for ports above 32767, and the control's range
-						// can reject the value as well.
-						nudTCPPort.Value = Convert.ToInt16(scl.Port);
+						// The control's range can reject the value.
+						nudTCPPort.Value = Convert.ToInt32(scl.Port);
 						break;
 					case CommType.Serial:
 						// The port list is re-read because the found port may not have existed
