@@ -846,7 +846,7 @@ public class LicensesListForm : Form
       CellRange absolute = worksheet.Cells.GetSubrangeAbsolute(dataStartRow, col, row - 1, col);
       absolute.Style.Borders.SetBorders(MultipleBorders.Outside, SpreadsheetColor.FromName(ColorName.Black), LineStyle.Thin);
       absolute.Style.Font.Name = "Courier New";
-      string fileName = reportName + "_" + DateTime.Now.Year.ToString() + "_" + DateTime.Now.Month.ToString() + "_" + DateTime.Now.Millisecond.ToString() + ".pdf";
+      string fileName = reportName + "_" + DateTime.Now.Year.ToString() + "_" + DateTime.Now.Month.ToString() + "_" + Guid.NewGuid().ToString("N") + ".pdf";
       string filePath = JDirectory.SafePathCombine(path, fileName);
       try
       {
