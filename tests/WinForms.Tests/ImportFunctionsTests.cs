@@ -53,6 +53,23 @@ namespace WinForms.Tests
             Assert.Null(AccessGroupsRepository.FindAccessCollectionByName("Workshop"));
         }
 
+        [Fact]
+        public void ANewSubunitIsSavedWithTheNameGivenInTheFile()
+        {
+            TestDatabase.Open();
+            Dictionary<string, string> user = ImportFunctions.CreateSingleUserData();
+            user["Name"] = "Ana Novak";
+            user["Card"] = "1234";
+            user["SubunitCode"] = "S1";
+            user["SubunitName"] = "Sales";
+            var options = new TAImportOptions { NamesStyle = TAImportOptions.NameOrderStyles.First_Last };
+            options.SelectedColumns.AddRange(new[] { ImportFunctions.ImportColumns.Name, ImportFunctions.ImportColumns.Card, ImportFunctions.ImportColumns.SubunitCode, ImportFunctions.ImportColumns.SubunitName });
+
+            new ImportFunctions().ImportUsersFromData(new[] { user }, options);
+
+            Assert.Equal("Sales", SubunitsRepository.GetSubunitByCode("S1").Name);
+        }
+
         /// <summary>
         /// The initial-data files that CodeksServiceManager's first run imports, in its order.
         /// </summary>
