@@ -155,6 +155,29 @@ namespace WinForms.Tests
             Assert.Equal(0, UsersSentTo(controller.Id));
         }
 
+        /// <summary>
+        /// "Read cards": a card read for a user that another user already holds is refused, and
+        /// reading goes on for this user.
+        /// </summary>
+        [Fact]
+        public void AfterACardOfAnotherUserIsReadCardsAreStillRead()
+        {
+            TestDatabase.Open();
+            BlockerRepository.AddBlockerUser("Ana", "Novak", "1234", null, false);
+            User marko = BlockerRepository.AddBlockerUser("Marko", "Horvat", "5678", null, false);
+            using (var form = new ReadCardsForm { currentUser = marko })
+            {
+                var timer = (System.Windows.Forms.Timer)typeof(ReadCardsForm).GetField("timerCheckCards", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                ((TextBox)typeof(ReadCardsForm).GetField("txtCard", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Text = "1234";
+                // the timer stops when it reads a card
+                timer.Enabled = false;
+
+                typeof(ReadCardsForm).GetMethod("btnSave_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+
+                Assert.True(timer.Enabled);
+            }
+        }
+
         private static int UsersSentTo(int controllerId)
         {
             Controller controller = HardwareRepository.GetController(controllerId);
