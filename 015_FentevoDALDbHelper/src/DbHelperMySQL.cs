@@ -101,8 +101,9 @@ namespace Fentevo.DAL.DbHelper
     public string AddOffsetLimitClauses(string sql, int limit, int offset)
     {
       // Zero or negative values mean no clause. MySQL rejects OFFSET without LIMIT, so an offset
-      // with limit 0 produces invalid SQL.
+      // with limit 0 gets the largest LIMIT value.
       if (limit > 0) sql += " LIMIT " + limit.ToString();
+      else if (offset > 0) sql += " LIMIT 18446744073709551615";
       if (offset > 0) sql += " OFFSET " + offset.ToString();
 
       return sql;
