@@ -88,7 +88,7 @@ namespace Fentevo.Application.Repositories.Crm
                 for (int i = 0; i < words.Length; i++)
                 {
                     string name = "taskSearch_" + i;
-                    parameters.Add(Param(name, DbType.String, search.Exact ? words[i] : "%" + words[i].ToLower() + "%"));
+                    parameters.Add(Param(name, DbType.String, search.Exact ? words[i].ToLower() : "%" + words[i].ToLower() + "%"));
                     var alternatives = new List<string> { "lower(" + DBManager.dbHelper.CreateConcat(searchableColumns.Select(Text).ToArray()) + ") LIKE " + P(name) };
                     if (tables.Contains("WorkTaskMessages", StringComparer.OrdinalIgnoreCase))
                         alternatives.Add("EXISTS (SELECT 1 FROM " + Table(typeof(WorkTaskMessage)) + " m WHERE m.WorkTaskId = " + Table(typeof(WorkTask)) + ".Id AND lower("
