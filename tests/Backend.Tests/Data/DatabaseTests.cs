@@ -95,6 +95,25 @@ public class DatabaseTests
         Assert.Equal((FifoSlotStatuses.Issued, (int?)user, slot.LastChange), (readSlot.Status, readSlot.LastUserId, readSlot.LastChange));
     }
 
+    /// <summary>
+    /// A page from an offset with no limit holds every row after the offset.
+    /// </summary>
+    [Fact]
+    public void SensorReadingsArePagedFromAnOffsetWithoutALimit()
+    {
+        string folder = Directory.CreateTempSubdirectory("backend-data-").FullName;
+        Environment.CurrentDirectory = AppContext.BaseDirectory;
+        new DomainInitializer(WriteConfig(folder, "NHibernate.Dialect.SQLiteDialect", "Data Source=" + Path.Combine(folder, "Codeks.db")), null, "en", false, null);
+
+        var place = new Place { Name = "Store" };
+        PlacesRepository.UpdatePlace(place);
+        int variable = FentevoObjectCollection<SmartVariable>.Save(new SmartVariable { Name = "Temperature" });
+        for (int i = 0; i < 3; i++)
+            SensorDataMap.Insert(new SensorData { ConnectedPlaceId = place.Id, Timestamp = new DateTime(2026, 3, 2, 8 + i, 0, 0), Value = 20 + i, VariableId = variable });
+
+        Assert.Equal(new[] { 21f, 22f }, SensorDataMap.SlicedSelectAllWhere("ORDER BY Timestamp", null, 0, 1).Select(r => r.Value));
+    }
+
     private static void InitializeAndWriteAndReadBack(string config)
     {
         // DBManager loads the helper assembly from the working directory, where the programs keep it.
