@@ -2,7 +2,9 @@ using Fentevo.Application.Exports;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Reports;
 using Fentevo.Application.Repositories;
+using Fentevo.Application.Repositories.Crm;
 using Fentevo.Domain;
+using Fentevo.Domain.Crm;
 using Fentevo.DomainMapper;
 using Fentevo.DomainMaps;
 using Fentevo.FentevoLib.Definitions;
@@ -152,6 +154,18 @@ public class RepositoryTests
         production.Name = "Manufacturing";
         DepartmentsRepository.Update(production, true);
         Assert.Equal("Manufacturing\\Assembly\\Line 1", DepartmentMap.Select(bottom).FullName);
+    }
+
+    [Fact]
+    public void APartnerContactIsFoundByPhoneWhileOtherContactsHaveNone()
+    {
+        OpenDatabase();
+
+        int partner = PartnersRepository.Save(new Partner { FullName = "Acme" });
+        PartnerContactsRepository.Save(new PartnerContact { PartnerId = partner, FirstName = "Eva" });
+        int jan = PartnerContactsRepository.Save(new PartnerContact { PartnerId = partner, FirstName = "Jan", Phone = "+38640111222" });
+
+        Assert.Equal(jan, PartnerContactsRepository.GetPartnerContactByPhoneNumber("+38640111222").Id);
     }
 
     [Fact]
