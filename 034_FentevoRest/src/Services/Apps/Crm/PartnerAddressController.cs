@@ -117,9 +117,8 @@ namespace Fentevo.Rest.Services.Apps.Crm
 
                     try
                     {
-                        // Id above zero is treated as an update and zero as a create; a negative
-                        // Id passes neither check and goes on to save with no rights checked.
-                        if ((PartnerAddress.Id > 0 && !this.CheckCRMRights(ref response, ActionsEnum.Update)) ||
+                        // Id zero is treated as a create and any other Id as an update.
+                        if ((PartnerAddress.Id != 0 && !this.CheckCRMRights(ref response, ActionsEnum.Update)) ||
                             (PartnerAddress.Id == 0 && !this.CheckCRMRights(ref response, ActionsEnum.Create)))
                             return response;
 
