@@ -278,8 +278,7 @@ namespace Fentevo.Rest.Services.Apps.Crm
 
         /// <summary>
         /// Pausing splits the time: the current entry is closed (or deleted if it has no start),
-        /// and a new ongoing entry is created on the same task. The new entry has no RecordedStart,
-        /// so it stays at DateTime.MinValue until later set.
+        /// and a new ongoing entry, starting now, is created on the same task.
         /// </summary>
         private RecordedTime Pause(RecordedTime recordedTime)
         {
@@ -290,7 +289,8 @@ namespace Fentevo.Rest.Services.Apps.Crm
                 UserId = sessionData.User.Id,
                 WorkTaskId = recordedTime.WorkTaskId,
                 RecordedTimeSource = recordedTime.RecordedTimeSource,
-                Ongoing = true
+                Ongoing = true,
+                RecordedStart = DateTime.Now
             };
 
             // The Id returned by Insert is not assigned to newRecordedTime here.
