@@ -280,8 +280,8 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 								|| request.ValidFrom <= visitorStatusOut && visitorStatusOut <= request.ValidTo
 								|| (visitorStatusIn < request.ValidFrom && request.ValidTo < visitorStatusOut)) {
 								// Guests checked in under the reservation being edited do not
-								// block their own room.
-								if(request.ReservationId != av.ReservationId) {
+								// block their own room; walk-in guests (reservation id 0) always do.
+								if(request.ReservationId == 0 || request.ReservationId != av.ReservationId) {
 									roomState.CurrentRoomStatus = HotelRoomStatus.Occupied;
 									break;
 								}
@@ -713,9 +713,10 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 							LastName = reservation.Lastname,
 							Rooms = singleReservationRooms
 						};
-						// Every reserved room id must be one of the rooms loaded above. The
-						// dictionary indexer throws KeyNotFoundException for any other id.
-						mySortedStructure[hrr.RoomId].HotelReservationDetails.Add(hd);
+						// Rooms that are missing from the rooms loaded above are skipped.
+						if(mySortedStructure.TryGetValue(hrr.RoomId, out var roomEntry)) {
+							roomEntry.HotelReservationDetails.Add(hd);
+						}
 					}
 				}
 				foreach(var kv in mySortedStructure) {
@@ -756,7 +757,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 					HotelReservationRoomMap.Insert(rr);
 				}
 				foreach(HotelReservationGuest rg in request.ReservationGuests) {
-					// Guests are inserted as sent, without setting ReservationId here.
+					rg.ReservationId = hr.Id;
 					HotelReservationGuestMap.Insert(rg);
 				}
 				r.SingleReservation = hr;
