@@ -126,6 +126,12 @@ namespace Fentevo.Rest.Services.Apps.Crm
 
 					if (recordedTime != null)
 					{
+						if (recordedTime.Id != 0)
+						{
+							RecordedTime existingTime = RecordedTimesRepository.Get(recordedTime.Id);
+							if (existingTime != null && (existingTime.UserId != sessionData.User.Id || (existingTime.WorkTaskMessageId > 0 && existingTime.WorkTaskMessageId != draft.Id)))
+								recordedTime.Id = 0;
+						}
 						recordedTime.WorkTaskMessageId = draft.Id;
 						recordedTime.WorkTaskId = workTaskId;
 						recordedTime.UserId = sessionData.User.Id;
@@ -422,6 +428,18 @@ namespace Fentevo.Rest.Services.Apps.Crm
 							response.Message = "Recorded time already connected to a WorkTaskMessage";
 							return response;
 						}
+						if (workTaskMessage.RecordedTimeId > 0 && workTaskMessage.RecordedTimeId != recordedTimeId)
+						{
+							RecordedTime previousTime = RecordedTimesRepository.Get(workTaskMessage.RecordedTimeId);
+							if (previousTime != null)
+							{
+								previousTime.WorkTaskMessageId = 0;
+								RecordedTimesRepository.Save(previousTime);
+							}
+						}
+						recordedTime.WorkTaskMessageId = workTaskMessage.Id;
+						RecordedTimesRepository.Save(recordedTime);
+						workTaskMessage.RecordedTimeId = recordedTimeId;
 					}
 					else
 					{
