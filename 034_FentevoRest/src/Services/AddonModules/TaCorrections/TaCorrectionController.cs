@@ -249,6 +249,15 @@ namespace Fentevo.Rest.Services.AddonModules.TaCorrections
                                 taCorrectionDetail.OldHardwareEventId);
                             return response;
                         }
+
+                        // An existing event must belong to the employee.
+                        if (hardwareEvent.UserId != user.Id)
+                        {
+                            response.SetMessageArgumentOutOfRange((int)ServiceResponseCodes.InvalidArgument,
+                                nameof(taCorrectionDetail.OldHardwareEventId),
+                                taCorrectionDetail.OldHardwareEventId);
+                            return response;
+                        }
                         
                         if (hardwareEvent.EventTime < request.StartDay.Add(TASettings.NewDay) ||
                             hardwareEvent.EventTime >= request.StartDay.AddDays(1)
