@@ -552,6 +552,13 @@ namespace Fentevo.Rest.Services.Counters
 			{
 				if (request.CounterOnChangeCondition.CounterId == 0)
 				{
+					List<AdminRight> rights = new List<AdminRight>();
+					rights.Add(new AdminRight(ObjectTypeEnum.OT_USERS, ActionsEnum.ACT_CREATE, MenuActions.MENU_LOCAL_USERS_MANAGEMENT_LOCATION_COUNTER_MANAGEMENT.ToString()));
+					if (!checkAdminAnyRights(rights))
+					{
+						InsufficientCounterRights(ref response, ObjectTypeEnum.OT_USERS, ActionsEnum.ACT_CREATE, MenuActions.MENU_LOCAL_USERS_MANAGEMENT_LOCATION_COUNTER_MANAGEMENT.ToString());
+						return response;
+					}
 					CountersRepository.Create(request.Counter);
 					response.Id = request.Counter.Id;
 					request.CounterOnChangeCondition.CounterId = response.Id;
