@@ -34,9 +34,28 @@ namespace Fentevo.Rest.Services.Apps.TAPresentMonitor
             {
                 if (CodeksConfigManager.haveLicense((int)CodeksExtensionsHwd.ExtensionTypes.TAPresentMonitor, (int)Licences.Version))
                 {
+                    int userId = 0;
+
+                    if (CurrentSessionType == SessionTypes.None)
+                        return result;
+
+                    if (CurrentSessionType == SessionTypes.Administrator)
+                    {
+                        var rights = new List<AdminRight>();
+                        rights.Add(new AdminRight(AdminRight.ObjectTypeEnum.Menu, AdminRight.ActionsEnum.Read, AdminRight.MenuActions.Menu_Presence.ToString()));
+                        if (!checkAdminAnyRights(rights))
+                            return result;
+                    }
+                    else if (CurrentSessionType == SessionTypes.User)
+                    {
+                        userId = sessionData.User.Id;
+                    }
+
                     result.PresentStatuses = new List<TAPresentMonitorItem>();
 
                     var users = UsersRepository.GetTAUsers();
+                    if (userId != 0)
+                        users = users.Where(u => u.Id == userId).ToList();
 
                     DateTime currentDay = DateTime.Today;
 
