@@ -315,6 +315,19 @@ public partial class RestApiTests
         Assert.Equal(JsonValueKind.Array, response.GetProperty("DisplayData").ValueKind);
     }
 
+    [Fact]
+    public async Task ANewHotelReservationKeepsItsGuests()
+    {
+        JsonElement response = await Post(await host.AdminClient(), "/apps/hotel/addhotelreservation", new
+        {
+            TimeIn = new DateTime(2024, 3, 1, 14, 0, 0), TimeOut = new DateTime(2024, 3, 3, 10, 0, 0), Firstname = "Ana", Lastname = "Novak",
+            NumberOfRooms = 0, ReservedRoomId = new int[0], ReservationGuests = new[] { new { Firstname = "Ana", Lastname = "Guest" } },
+        });
+
+        int id = response.GetProperty("SingleReservation").GetProperty("Id").GetInt32();
+        Assert.Contains(Fentevo.DomainMaps.HotelReservationGuestMap.SelectAll(), g => g.Lastname == "Guest" && g.ReservationId == id);
+    }
+
     /// <summary>
     /// The add-ons, apps and modules with licences of their own refuse without them, each with its
     /// own status and message.
