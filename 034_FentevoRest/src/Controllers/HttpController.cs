@@ -28,13 +28,13 @@ public class HttpController : FentevoWebApiControllerBase {
     {
     }
 
-    private static readonly HashSet<string> DocumentFileExtensions = new() { ".ods", ".xls", ".xlsx" };
-    private static readonly HashSet<string> ImageFileExtensions = new() { ".bmp", ".gif", ".ico", ".jpeg", ".jpg", ".png" };
-    private static readonly HashSet<string> SoundFileExtensions = new() { ".raw", ".wav" };
+    private static readonly HashSet<string> DocumentFileExtensions = new(StringComparer.OrdinalIgnoreCase) { ".ods", ".xls", ".xlsx" };
+    private static readonly HashSet<string> ImageFileExtensions = new(StringComparer.OrdinalIgnoreCase) { ".bmp", ".gif", ".ico", ".jpeg", ".jpg", ".png" };
+    private static readonly HashSet<string> SoundFileExtensions = new(StringComparer.OrdinalIgnoreCase) { ".raw", ".wav" };
     
     /// <summary>
     /// Maps each folder accepted by both upload endpoints to its allowed extensions. The dictionary
-    /// and the sets use the default case-sensitive comparer, so "layouts" or ".PNG" are rejected.
+    /// uses the default case-sensitive comparer, so "layouts" is rejected; the sets ignore case.
     /// </summary>
     private static readonly Dictionary<string, HashSet<string>> UploadFolders = new() {
         { "KeypadImages", ImageFileExtensions },
