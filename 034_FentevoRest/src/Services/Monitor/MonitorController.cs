@@ -659,10 +659,6 @@ namespace Fentevo.Rest.Services.Monitor
 
                 r.sEcho = sEcho;
 
-                // this method uses checks if allowed objects are already defined - in simple request we can't define as we are ignoring session type  
-                // - asumption for now - operators can see events only for non root objects (third parameter - true). If need we can change this for allowed objects
-                SetAllowedObjetIds(placeIds, userIds);
-
                 // START
                 Dictionary<string, string> pagingParams = JUtils.SplitStringParameter(parameters);
 
@@ -685,6 +681,10 @@ namespace Fentevo.Rest.Services.Monitor
                 if (pagingParams.ContainsKey("filterByListId")) {
                     userIds = FentevoObjectCollection<UserListMember>.GetAll().Where(userlm => userlm.UserListId == int.Parse(pagingParams["filterByListId"])).Select(ulm => ulm.UserId).ToList();
                 }
+
+                // this method uses checks if allowed objects are already defined - in simple request we can't define as we are ignoring session type  
+                // - asumption for now - operators can see events only for non root objects (third parameter - true). If need we can change this for allowed objects
+                SetAllowedObjetIds(placeIds, userIds);
 
                 int eventsLeft = 0;
                 List<Domain.HardwareEvent> e1 = HardwareEventsRepository.FindEvents(fromTime, toTime, allowedPlaceIds, eventTypes, allowedUserIds, readerIds, controllerIds,
