@@ -188,6 +188,9 @@ namespace Fentevo.Rest.Services.Polling
         {
             PollServiceResponse response = new PollServiceResponse();
 
+            if (sessionData?.SessionType != SessionTypes.Admin)
+                return response;
+
             BackgroundTaskManager.CancelTask(request.Id);
 
             return response;
