@@ -1204,10 +1204,10 @@ namespace Fentevo.Rest.Services.Reports
 							lunchSerializer.Serialize(writer, request.LunchReportDefinition);
 							request.AutoReportDefinition.ReportDefinition = writer.ToString();
 						}
-						AutomaticReportRepository.Save(request.AutoReportDefinition);
-						response.AutomaticReports = new List<AutomaticReport>();
-						response.AutomaticReports.Add(request.AutoReportDefinition);
 					}
+					AutomaticReportRepository.Save(request.AutoReportDefinition);
+					response.AutomaticReports = new List<AutomaticReport>();
+					response.AutomaticReports.Add(request.AutoReportDefinition);
 				}
 
 				SaveTraceMessage(ServiceIds.AutoReportSave, TraceAction.Modified, typeof(AutomaticReport), request.AutoReportDefinition.Id, "Saved automatic report with id: " + request.AutoReportDefinition.Id);
@@ -1340,6 +1340,12 @@ namespace Fentevo.Rest.Services.Reports
 		public ReportServiceResponse GetReportData(ReportServiceRequest request)
 		{
 			ReportServiceResponse response = new ReportServiceResponse();
+			if (!CheckPermitedUsers(request, out int respStatId, out string respStatMsg))
+			{
+				response.Status = respStatId;
+				response.Message = respStatMsg;
+				return response;
+			}
 			List<User> users = UsersRepository.GetUsers(request.UserIds);
 
 			ErrorReportADV errorRep = new ErrorReportADV(ReportCreator);
@@ -1476,7 +1482,7 @@ namespace Fentevo.Rest.Services.Reports
 							List<int> locPLaceIds = resLocations.Select(pl => pl.Id).ToList();
 
 							var extractedPlaceIds = new List<int>();
-							foreach (int placeid in request.PlaceIds)
+							foreach (int placeid in request.PlaceIds ?? locPLaceIds)
 							{
 								if (locPLaceIds.Contains(placeid))
 								{
