@@ -162,9 +162,11 @@ namespace Fentevo.Rest.Services.SaldoTransferRequests
 				return response;
 			}
 
-			using (LockManager.Locker.ReadLock())
+			using (LockManager.Locker.UpgradableReadLock())
 			{
-				response.SaldoTransferRequest = SaldoTransferRequestRepository.GetAll();
+				var userIds = UsersRepository.GetUsersForDepartmentManager(sessionData.User.Id, false, Domain.AdminRight.ObjectTypeEnum.SaldoTransferRequestProcess).Select(u => u.Id).ToList();
+
+				response.SaldoTransferRequest = SaldoTransferRequestRepository.GetAll().Where(str => userIds.Contains(str.UserId)).ToList();
 
 				SaveTraceMessage(ServiceIds.GetAllSaldoTransferRequest, Fentevo.FentevoLib.Definitions.TraceAction.DATA_READ, typeof(Fentevo.Domain.TA.SaldoTransferRequest), 0, null, null, null, null, null, null);
 			}
