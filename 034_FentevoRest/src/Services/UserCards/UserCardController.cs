@@ -92,8 +92,14 @@ namespace Fentevo.Rest.Services.UserCards
             using (LockManager.Locker.UpgradableReadLock())
             {
                 var response = new UserCardsServiceResponse();
-                var rsakey = CodeksConfigManager.TokenToRSAKey[request.UserCardToken];
-                var userCardId = CodeksConfigManager.TokenToUserCard[request.UserCardToken];
+                if (string.IsNullOrEmpty(request.UserCardToken)
+                    || !CodeksConfigManager.TokenToRSAKey.TryGetValue(request.UserCardToken, out var rsakey)
+                    || !CodeksConfigManager.TokenToUserCard.TryGetValue(request.UserCardToken, out var userCardId))
+                {
+                    response.Status = -4;
+                    response.Message = "No UserCard with token " + request.UserCardToken + " found";
+                    return response;
+                }
                 var userCard = UserCardsRepository.GetById(userCardId);
 
                 var key2048 = new RSACryptoServiceProvider();
