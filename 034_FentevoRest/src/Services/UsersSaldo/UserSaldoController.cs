@@ -206,7 +206,7 @@ namespace Fentevo.Rest.Services.UsersSaldo
                 {
                     var dbFond = MonthlyStatisticSumRepository.GetMonthlyStatisticSumById(request.FondId);
 
-                    if (dbFond != null)
+                    if (dbFond != null && dbFond.UserId == user.Id && dbFond.Year == request.Year && dbFond.Month == request.Month)
                     {
                         dbFond.IsHandFromPrevious = false;
                         dbFond.HandFromPrevious = 0;
@@ -262,7 +262,7 @@ namespace Fentevo.Rest.Services.UsersSaldo
                     foreach (var newFond in request.StatisticSums)
                     {
                         var dbFond = MonthlyStatisticSumRepository.GetMonthlyStatisticSumById(newFond.Id);
-                        if (dbFond != null)
+                        if (dbFond != null && dbFond.UserId == user.Id)
                         {
                             if ((dbFond.IsHandFromPrevious != newFond.IsHandFromPrevious) || (dbFond.IsHandFromPrevious == newFond.IsHandFromPrevious && dbFond.HandFromPrevious != newFond.HandFromPrevious))
                             {
