@@ -153,7 +153,14 @@ namespace Fentevo.Rest.Controllers
                     foreach (var intReq in request.Intervals)
                     {
                         intReq.ParentId = tcr.Id;
-                        CreateInterval(intReq);
+                        TimetablesServiceResponse intervalResponse = CreateInterval(intReq);
+                        if (intervalResponse.Status != 0)
+                        {
+                            response.Status = intervalResponse.Status;
+                            response.Message = intervalResponse.Message;
+                            response.Translated = intervalResponse.Translated;
+                            response.ClientMessage = intervalResponse.ClientMessage;
+                        }
                     }
 
                     response.Id = tcr.Id;
@@ -1325,6 +1332,17 @@ namespace Fentevo.Rest.Controllers
             using (LockManager.Locker.WriteLock())
             {
                 TimetablesServiceResponse response = new TimetablesServiceResponse();
+
+                List<AdminRight> rights = new List<AdminRight>
+                {
+                    new AdminRight(AdminRight.ObjectTypeEnum.Timetables, AdminRight.ActionsEnum.Create, AdminRight.MenuActions.Timetables.ToString())
+                };
+
+                if (!checkAdminAnyRights(rights))
+                {
+                    InsufficientTimetablesRights(ref response, AdminRight.ObjectTypeEnum.Timetables, AdminRight.ActionsEnum.Create, AdminRight.MenuActions.Timetables.ToString());
+                    return response;
+                }
 
                 Interval checkInterval = TimetablesRepository.GetInterval(request.Id);
                 if (checkInterval != null)
