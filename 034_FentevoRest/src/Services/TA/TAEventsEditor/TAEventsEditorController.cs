@@ -429,13 +429,16 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                                         // continue.
                                         if (sessionData.CheckMonthLocking && TAUtils.IsEditingLocked(user.Id, request.startDate))
                                         {
-                                            if (response.ClientMessage == null)
+                                            lock (response)
                                             {
-                                                response.Status = FentevoService.SoapStatus.EditingAlreadyLocked;
-                                                response.ClientMessage = new List<MessageToTranslate>();
-                                                response.AddMessagePart(new MessageToTranslate("Period locked for users:" + Environment.NewLine, true, 0));
+                                                if (response.ClientMessage == null)
+                                                {
+                                                    response.Status = FentevoService.SoapStatus.EditingAlreadyLocked;
+                                                    response.ClientMessage = new List<MessageToTranslate>();
+                                                    response.AddMessagePart(new MessageToTranslate("Period locked for users:" + Environment.NewLine, true, 0));
+                                                }
+                                                response.AddMessagePart(new MessageToTranslate(user.LastAndFirstName + Environment.NewLine, true, 0));
                                             }
-                                            response.AddMessagePart(new MessageToTranslate(user.LastAndFirstName + Environment.NewLine, true, 0));
 
                                             return;
                                         }
@@ -485,13 +488,16 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                                                 // in the response.
                                                 if (request.TimetableId > 0)
                                                 {
-                                                    if (response.ClientMessage == null)
+                                                    lock (response)
                                                     {
-                                                        response.Status = FentevoService.SoapStatus.TimetableOperationRequiresShiftScheduleForEMP;
-                                                        response.ClientMessage = new List<MessageToTranslate>();
-                                                        response.AddMessagePart(new MessageToTranslate("ta_users_without_individual_shift", false, 0));
+                                                        if (response.ClientMessage == null)
+                                                        {
+                                                            response.Status = FentevoService.SoapStatus.TimetableOperationRequiresShiftScheduleForEMP;
+                                                            response.ClientMessage = new List<MessageToTranslate>();
+                                                            response.AddMessagePart(new MessageToTranslate("ta_users_without_individual_shift", false, 0));
+                                                        }
+                                                        response.AddMessagePart(new MessageToTranslate(Environment.NewLine + user.LastAndFirstName, true, 0));
                                                     }
-                                                    response.AddMessagePart(new MessageToTranslate(Environment.NewLine + user.LastAndFirstName, true, 0));
                                                     return;
                                                 }
 
@@ -554,7 +560,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                                                 DateTime sxE = DateTime.Compare(request.ExitTime, minDateTime) == 0 ? minDateTime : request.DateFrom.AddMinutes(xMinutes);
 
                                                 // cross day, plus one day
-                                                if (eMinutes > xMinutes)
+                                                if (eMinutes > xMinutes && sxE != minDateTime)
                                                     sxE = sxE.AddDays(1);
 
                                                 DateTime lastDay = request.DateTo;
@@ -577,7 +583,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                                                     // this day. addLateness was decided once, from the
                                                     // start day's sub-intervals, and is not rechecked
                                                     // per day.
-                                                    if (request.AddLateness && addLateness)
+                                                    if (request.AddLateness && addLateness && firstInterval != null)
                                                     {
                                                         calcEntryDateTime = firstInterval.InTime;
                                                         calcExitDateTime = firstInterval.OutTime;
