@@ -175,19 +175,22 @@ public partial class TAEventsEditorController : FentevoWebApiControllerBase
                         // range is left to RecalculateSum, which receives the same locking flag.
                         if (sessionData.CheckMonthLocking && TAUtils.IsEditingLocked(user.Id, request.DateFrom))
                         {
-                            if (response.ClientMessage == null)
+                            lock (response)
                             {
-                                response.Status = -37;
-                                response.ClientMessage = new List<MessageToTranslate>();
-                                response.AddMessagePart(new MessageToTranslate("Period locked for users:" + Environment.NewLine));
-                            }
-                            else if (response.Status != -37)
-                            {
-                                response.Status = -37;
-                                response.AddMessagePart(new MessageToTranslate("Period locked for users:" + Environment.NewLine));
-                            }
+                                if (response.ClientMessage == null)
+                                {
+                                    response.Status = -37;
+                                    response.ClientMessage = new List<MessageToTranslate>();
+                                    response.AddMessagePart(new MessageToTranslate("Period locked for users:" + Environment.NewLine));
+                                }
+                                else if (response.Status != -37)
+                                {
+                                    response.Status = -37;
+                                    response.AddMessagePart(new MessageToTranslate("Period locked for users:" + Environment.NewLine));
+                                }
 
-                            response.AddMessagePart(new MessageToTranslate(user.LastAndFirstName + Environment.NewLine));
+                                response.AddMessagePart(new MessageToTranslate(user.LastAndFirstName + Environment.NewLine));
+                            }
                             // Returning here leaves the using blocks without committing, so
                             // nothing for this user is saved.
                             return;
