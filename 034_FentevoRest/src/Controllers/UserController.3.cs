@@ -92,6 +92,12 @@ namespace Fentevo.Rest.Controllers
 
                     if (request.Confirm)
                     {
+                        if (user == null)
+                        {
+                            ret.Status = ResponseStatus.UnknownUser;
+                            ret.Message = "UnknownUser";
+                            return ret;
+                        }
                         ret.ClientMessage = new List<MessageToTranslate>();
                         ret.Status = ResponseStatus.WaitingConfirm;
                         ret.Message = "confirm";
