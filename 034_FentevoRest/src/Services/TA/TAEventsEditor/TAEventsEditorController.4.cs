@@ -173,13 +173,16 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                         {
                             if (sessionData.CheckMonthLocking && TAUtils.IsEditingLocked(userId, request.DateFrom))
                             {
-                                if (response.ClientMessage == null)
+                                lock (response)
                                 {
-                                    response.Status = (int)ResponseStatusType.TA_EditingAlreadyLocked;
-                                    response.ClientMessage = new List<MessageToTranslate>();
-                                    response.AddMessagePart(new MessageToTranslate("Period locked for users:" + Environment.NewLine));
+                                    if (response.ClientMessage == null)
+                                    {
+                                        response.Status = (int)ResponseStatusType.TA_EditingAlreadyLocked;
+                                        response.ClientMessage = new List<MessageToTranslate>();
+                                        response.AddMessagePart(new MessageToTranslate("Period locked for users:" + Environment.NewLine));
+                                    }
+                                    response.AddMessagePart(new MessageToTranslate(forUser.LastAndFirstName + Environment.NewLine));
                                 }
-                                response.AddMessagePart(new MessageToTranslate(forUser.LastAndFirstName + Environment.NewLine));
                                 return;
                             }
 
