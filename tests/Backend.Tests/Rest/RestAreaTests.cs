@@ -67,6 +67,16 @@ public partial class RestApiTests
     }
 
     [Fact]
+    public async Task AMobileCardWithATokenNeverHandedOutIsRefused()
+    {
+        JsonElement response = await Post(new HttpClient { BaseAddress = host.BaseAddress }, "/Access/UserCards/SetEncryptedUserCard",
+            new { UserCardToken = "no-such-token", CardEncrypted = "AAAA" });
+
+        // UserCardsServiceResponse.StatusUserNotFound
+        Assert.Equal(-4, response.GetProperty("Status").GetInt32());
+    }
+
+    [Fact]
     public async Task AccessRevisionsOfAMissingUserAreRefused()
     {
         JsonElement response = await Post(await host.AdminClient(), "/Access/Revisions/GetAllForUser", new { UserId = 987654 });
