@@ -2,6 +2,7 @@ using Fentevo.SDK.V9;
 using PelmeRia;
 using PelmeRia.Base;
 using PelmeRia.Controllers.StandaloneReader;
+using PelmeRia.Controllers.V7;
 using PelmeRia.Controllers.V9;
 using PelmeRia.Definitions;
 using PelmeRia.Manager;
@@ -121,6 +122,23 @@ public class CommunicationLineTests
 
         // reader 0, function 0x0D (time sync), 31-02-03 04:05:06, Monday
         Assert.Equal(new byte[] { 0, 0x0D, 31, 2, 3, 4, 5, 6, 1 }, device.Memory(5)[163904..163913]);
+    }
+
+    [Fact]
+    public void TcpLineWaitsItsDelayBeforeTheNextExchange()
+    {
+        using var device = new ControllerStandIn.ControllerStandIn(5);
+        using var stream = new FentevoSocketCommunicationStream(Data(device.Port, "V7", ("ComDelay", "300")));
+        var command = new FentevoV7Command();
+        command.Build(5, new byte[] { 6, 0, 0, 0, 0, 4 });   // memory read of 4 bytes at 0
+        command.SendAndReceive(stream);
+
+        var watch = System.Diagnostics.Stopwatch.StartNew();
+        command.Build(5, new byte[] { 6, 0, 0, 0, 0, 4 });
+        command.SendAndReceive(stream);
+
+        Assert.True(watch.ElapsedMilliseconds >= 250, "the second exchange took " + watch.ElapsedMilliseconds + " ms");
+        Assert.Equal(4, command.GetReplyData().Length);
     }
 
     /// <summary>
