@@ -222,4 +222,20 @@ public class RepositoryTests
         Assert.Contains("Novak", xml);
         Assert.Contains("100200", xml);
     }
+
+    [Fact]
+    public void EventsAreFoundForEachOfSeveralUserTokens()
+    {
+        OpenDatabase();
+        var place = new Place { Name = "Main entrance" };
+        PlacesRepository.UpdatePlace(place);
+        HardwareEventMap.Insert(new HardwareEvent { PlaceId = place.Id, EventId = EventNumbers.Entry, EventTime = new DateTime(2026, 3, 2, 8, 0, 0), UserToken = "token-a" });
+        HardwareEventMap.Insert(new HardwareEvent { PlaceId = place.Id, EventId = EventNumbers.Entry, EventTime = new DateTime(2026, 3, 2, 9, 0, 0), UserToken = "token-b" });
+
+        int count = 0;
+        var found = HardwareEventsRepository.FindEvents(new DateTime(2026, 3, 1), new DateTime(2026, 3, 3), null, null, null, null, null, ref count, 0, 0,
+            UserTokens: new List<string> { "token-a", "token-b" });
+
+        Assert.Equal(2, found.Count);
+    }
 }
