@@ -238,4 +238,14 @@ public class RepositoryTests
 
         Assert.Equal(2, found.Count);
     }
+
+    [Fact]
+    public void ASecondEventTypeWithTheSameCodeIsRefused()
+    {
+        OpenDatabase();
+        EventTypesRepository.GetAll();
+
+        Assert.True(EventTypesRepository.Add("Gate alarm", 240, false, false, 0, 0, 0, 0) > 0);
+        Assert.Equal(EventTypesRepository.EventTypeCodeAlreadyUsed, EventTypesRepository.Add("Gate alarm again", 240, false, false, 0, 0, 0, 0));
+    }
 }
