@@ -105,13 +105,13 @@ namespace Fentevo.Application.Reports {
 
 				// Gives e.g. "Card_issuing_<year>_<month>_<ms>.pdf". Month is not zero-padded.
 				outputFileName = reportName.Replace(" ", "_") + "_" + DateTime.Now.Year + "_" + DateTime.Now.Month + "_" + DateTimeUtils.GetUTCTimeInMiliseconds() + "." + OutputFormat.ToString();
-				// A failed save is only logged, and the file name is still returned. Only earlier
-				// failures return null.
+				// A failed save is logged and returns null, as earlier failures do.
 				try {
 					this.Save(outputFileName, OutputFormat);
 					this.Log(Message.UIGeneratingReport, reportName, "Generation successfully finished", null);
 				} catch (Exception e) {
 					this.Log(Message.UIAppError, reportName, "Error saving report: " + e.Message, e);
+					return null;
 				}
 			} catch (Exception e) {
 				this.Log(Message.UIAppError, reportName, e.Message, e);
