@@ -147,6 +147,7 @@ namespace Fentevo.Application.Reports {
 				}
 				catch (Exception e) {
 					this.Log(Message.UIAppError, reportName, "Error saving report: " + e.Message, e);
+					return null;
 				}
 			}
 			catch (Exception e) {
