@@ -40,7 +40,7 @@ namespace Fentevo.Application.Reports
 
         /// <summary>
         /// An empty placeIds means every reservation location. Returns the file name, or null if
-        /// building the sheet throws.
+        /// building or saving the sheet throws.
         /// </summary>
         public string GenerateReport(List<int> placeIds, DateTime start, DateTime stop, FileFormat OutputFormat)
         {
@@ -104,8 +104,7 @@ namespace Fentevo.Application.Reports
 
                 // Save the document
                 result = reportName + "_" + DateTime.Now.Year + "_" + DateTime.Now.Month + "_" + DateTimeUtils.GetUTCTimeInMiliseconds() + "." + OutputFormat.ToString();
-                // A save failure is only logged here and the file name is still returned. Only
-                // failures before this point give null.
+                // A save failure is logged and gives null, as failures before this point do.
                 try
                 {
                     Save(result, OutputFormat);
@@ -114,6 +113,7 @@ namespace Fentevo.Application.Reports
                 catch (Exception ex)
                 {
                     Log(Message.ER_DataBindingError, reportName, "Error saving report: " + ex.Message, ex);
+                    return null;
                 }
             }
             catch (Exception ex)
