@@ -163,6 +163,7 @@ namespace Fentevo.Application.Reports
                 catch (Exception ex)
                 {
                     Log(Message.ER_DataBindingError, reportName, "Error saving report: " + ex.Message, ex);
+                    return null;
                 }
 
             }
