@@ -65,8 +65,7 @@ namespace Fentevo.Application.Reports
         }
 
         /// <summary>
-        /// Returns the file name, or null if anything fails while the sheet is built. A failure
-        /// during saving is only logged, and the name is still returned.
+        /// Returns the file name, or null if anything fails while the sheet is built or saved.
         /// </summary>
         public string GenerateReport(int timetableId)
         {
@@ -137,6 +136,7 @@ namespace Fentevo.Application.Reports
             catch (Exception ex)
             {
                 Log(Message.ERROR, reportName, "Error saving report: " + ex.Message, ex);
+                return null;
             }
             return filename;
         }
