@@ -108,8 +108,7 @@ namespace Fentevo.Application.Reports
                 // within a month, and the extension is the format's enum name.
                 ret = "UserAccessesReport_" + DateTime.Now.Year + "_" + DateTime.Now.Month + "_" + DateTimeUtils.GetUTCTimeInMiliseconds() + "." + OutputFormat;
 
-                // A save failure is only logged, and the file name is still returned. Any other
-                // failure returns null.
+                // A save failure is logged and returns null, as any other failure does.
                 try
                 {
                     Save(ret, OutputFormat);
@@ -118,6 +117,7 @@ namespace Fentevo.Application.Reports
                 catch (Exception ex)
                 {
                     Log(translationID_RPT_Error, reportName, "Error saving report: " + ex.Message, ex);
+                    return null;
                 }
             }
             catch (Exception ex)
