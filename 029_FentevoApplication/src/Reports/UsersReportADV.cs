@@ -163,6 +163,7 @@ namespace Fentevo.Application.Reports
                 catch (Exception ex)
                 {
                     Log(translationID_RPT_Error, reportName, "Error saving report: " + ex.Message, ex);
+                    return null;
                 }
             }
             catch (Exception ex)
