@@ -81,6 +81,7 @@ public class HotelReservationsReport : ReportBase
             catch (Exception e)
             {
                 Log(Message.ExceptionWarning, reportName, "Error saving report: " + e.Message, e);
+                return null;
             }
         }
         catch (Exception e)
