@@ -104,8 +104,9 @@ public class HotelVisitorsReport : ReportBase
             }
             catch (Exception e)
             {
-                // A save failure is only logged, and the filename is still returned.
+                // A save failure is logged and null is returned.
                 Log(Message.ExceptionWarning, reportName, "Error saving report: " + e.Message, e);
+                return null;
             }
         }
         catch (Exception e)
