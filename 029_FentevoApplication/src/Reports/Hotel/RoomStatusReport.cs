@@ -67,6 +67,7 @@ public class RoomStatusReport : ReportBase
             catch (Exception e)
             {
                 Log(Message.ExceptionWarning, reportName, "Error saving report: " + e.Message, e);
+                return null;
             }
         }
         catch (Exception e)
