@@ -502,17 +502,18 @@ namespace Fentevo.Application.Reports
         /// <returns></returns>
         protected string PublishReport(Report report, string reportName)
         {
-            // The file name holds the year, month and current millisecond, e.g.
-            // "Absences_<year>_3_517.pdf". It is relative to the generated reports directory.
-            string path = reportName + "_" + DateTime.Now.Year + "_" + DateTime.Now.Month + "_" + DateTime.Now.Millisecond + ".pdf";
+            // The file name holds the year, month and a unique identifier, e.g.
+            // "Absences_<year>_3_<id>.pdf". It is relative to the generated reports directory.
+            string path = reportName + "_" + DateTime.Now.Year + "_" + DateTime.Now.Month + "_" + Guid.NewGuid().ToString("N") + ".pdf";
             try
             {
-                // A publishing failure is only logged, and the file name is returned either way.
+                // A publishing failure is logged and gives null.
                 report.Publish(JDirectory.SafePathCombine(CodeksConfigManager.GeneratedReportsDirectory, path));
             }
             catch (Exception ex)
             {
                 Log(Message.EXCLAMATION, reportName, ex.Message, ex);
+                return null;
             }
 
 
