@@ -210,6 +210,19 @@ public class RepositoryTests
     }
 
     [Fact]
+    public void AReportThatCannotBeSavedGivesNoFileName()
+    {
+        OpenDatabase();
+        CodeksConfigManager.Configure(false);
+        Directory.CreateDirectory(CodeksConfigManager.GeneratedReportsDirectory);
+        // a file stands where the creator's report folder goes, so the report cannot be saved
+        string folder = "blocked-" + Guid.NewGuid().ToString("N");
+        File.WriteAllText(Path.Combine(CodeksConfigManager.GeneratedReportsDirectory, folder), "");
+
+        Assert.Null(new HardwareListReport(new ReportCreatorInfo("en", null, folder, false, true)).GenerateReport(FileFormat.xlsx));
+    }
+
+    [Fact]
     public void TableExportWritesTheUsersTable()
     {
         OpenDatabase();
