@@ -210,6 +210,23 @@ public class RepositoryTests
     }
 
     [Fact]
+    public void GroupAccessesReportListsGroupsWithoutAccesses()
+    {
+        OpenDatabase();
+        CodeksConfigManager.Configure(false);
+        Directory.CreateDirectory(CodeksConfigManager.GeneratedReportsDirectory);
+        AccessGroupsRepository.Add("Cleaners", AccessCollectionType.Advanced, 0, 0);
+        AccessGroupsRepository.Add("Drivers", AccessCollectionType.Advanced, 0, 0);
+
+        string fileName = new GroupAccessesReport(new ReportCreatorInfo("en")).GenerateReport(DateTime.Today, DateTime.Today, null, FileFormat.xlsx);
+
+        var sheet = GemBox.Spreadsheet.ExcelFile.Load(Path.Combine(CodeksConfigManager.GeneratedReportsDirectory, fileName)).Worksheets[0];
+        var texts = sheet.Cells.Select(c => c.StringValue).ToList();
+        Assert.Contains("Cleaners", texts);
+        Assert.Contains("Drivers", texts);
+    }
+
+    [Fact]
     public void AReportThatCannotBeSavedGivesNoFileName()
     {
         OpenDatabase();
