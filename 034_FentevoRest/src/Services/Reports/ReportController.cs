@@ -194,6 +194,13 @@ namespace Fentevo.Rest.Services.Reports
 						break;
 				}
 
+				if (string.IsNullOrEmpty(reportFile))
+				{
+					response.Status = -7;
+					response.Message = "ReportNotGenerated";
+					return response;
+				}
+
 				response.Filename = reportFile.Replace(Path.DirectorySeparatorChar, '/');
 				response.Message = "ReportGenerated";
 				response.Status = 0;
