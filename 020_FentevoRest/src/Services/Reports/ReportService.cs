@@ -140,6 +140,13 @@ namespace Fentevo.Rest.Services.Reports
                         break;
                 }
 
+                if (string.IsNullOrEmpty(generatedReport))
+                {
+                    response.Status = -7;
+                    response.Message = "ReportNotGenerated";
+                    return response;
+                }
+
                 response.Filename = generatedReport.Replace(Path.DirectorySeparatorChar, '/');
                 response.Message = "ReportGenerated";
                 response.Status = 0;
@@ -480,6 +487,13 @@ namespace Fentevo.Rest.Services.Reports
                 }
 
                 SaveTraceMessage(ServiceIds.GenerateReport, TraceAction.Export, reportType, 0, "Generated report: " + tmp);
+
+                if (string.IsNullOrEmpty(tmp))
+                {
+                    response.Status = -7;
+                    response.Message = "ReportNotGenerated";
+                    return response;
+                }
 
                 response.Filename = tmp.Replace(Path.DirectorySeparatorChar, '/');
                 response.Message = "ReportGenerated";
