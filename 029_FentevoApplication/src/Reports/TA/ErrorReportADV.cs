@@ -179,8 +179,8 @@ namespace Fentevo.Application.Reports.TA
                 // share of it, and the sheet is fitted to one page wide.
                 if (isPDF)
                 {
-                    double pageWidth = LengthUnitConverter.Convert(workSheet.PrintOptions.PageWidth, LengthUnit.Millimeter, LengthUnit.Point);
-                    pageWidth -= LengthUnitConverter.Convert(workSheet.PrintOptions.LeftMargin + workSheet.PrintOptions.RightMargin, LengthUnit.Millimeter, LengthUnit.Point);
+                    double pageWidth = LengthUnitConverter.Convert(workSheet.PrintOptions.PageWidth, LengthUnit.Inch, LengthUnit.Point);
+                    pageWidth -= LengthUnitConverter.Convert(workSheet.PrintOptions.LeftMargin + workSheet.PrintOptions.RightMargin, LengthUnit.Inch, LengthUnit.Point);
 
                     for (int c = 0; c < columnPercentage.Length; c++)
                     {
