@@ -229,7 +229,7 @@ namespace Fentevo.Application.Reports.TA
                         SetRowDataStyle(workSheet.Rows[i], maxColumnIndex - 1);
 
                     // Column sizing
-                    double totalWidth = LengthUnitConverter.Convert(workSheet.PrintOptions.PageWidth - workSheet.PrintOptions.LeftMargin - workSheet.PrintOptions.RightMargin, LengthUnit.Millimeter, LengthUnit.Point);
+                    double totalWidth = LengthUnitConverter.Convert(workSheet.PrintOptions.PageWidth - workSheet.PrintOptions.LeftMargin - workSheet.PrintOptions.RightMargin, LengthUnit.Inch, LengthUnit.Point);
                     double user = totalWidth * 0.1;
                     double department = totalWidth * 0.14;
                     double absenceDays = totalWidth * 0.06;
