@@ -393,8 +393,8 @@ namespace Fentevo.Application.Reports
                 case "HOUR_MINUTES":
 
                     // These are the minutes past the whole hour, so 135 gives 15. For negatives
-                    // Math.Floor rounds down, so -135 gives 45.
-                    result.Value = FormatNumber(Math.Floor(((((double)this.Minutes / 60) - Math.Floor((double)this.Minutes / 60)) * 60)), iniFormater);
+                    // this is 60 minus the remainder, so -135 gives 45.
+                    result.Value = FormatNumber(((this.Minutes % 60) + 60) % 60, iniFormater);
                     break;
 
                 case "DATE":
@@ -805,7 +805,7 @@ namespace Fentevo.Application.Reports
 
                 case "HOUR_MINUTES":
 
-                    result = FormatDouble(Math.Floor(((double)this.Minutes / 60 - Math.Floor((double)this.Minutes / 60)) * 60), iniFormater);
+                    result = FormatDouble(((this.Minutes % 60) + 60) % 60, iniFormater);
                     break;
 
                 case "DATE":
