@@ -278,4 +278,20 @@ public class RepositoryTests
         Assert.True(EventTypesRepository.Add("Gate alarm", 240, false, false, 0, 0, 0, 0) > 0);
         Assert.Equal(EventTypesRepository.EventTypeCodeAlreadyUsed, EventTypesRepository.Add("Gate alarm again", 240, false, false, 0, 0, 0, 0));
     }
+
+    [Fact]
+    public void AFormulaStatisticReadsTheResultOfAnotherFormula()
+    {
+        var formulas = new Dictionary<string, string> { ["Paid"] = "{SUM()+Work;+Lunch;}", ["Total"] = "{SUM()+Paid;}" };
+        var sums = new Dictionary<string, Fentevo.Application.TA.DataTypes.UserStatisticSum>();
+        foreach (var (name, minutes) in new[] { ("Work", 450), ("Lunch", 30), ("Paid", 0), ("Total", 0) })
+            sums[name] = new Fentevo.Application.TA.DataTypes.UserStatisticSum { Name = name, StatSum = minutes };
+        var reportSums = new Dictionary<string, Fentevo.Application.TA.DataTypes.UserStatisticSum>();
+
+        var calculated = new Fentevo.Application.Reports.TA.ReportStatFormulaCalculator(formulas, new Dictionary<string, string>(), new List<string>())
+            .CalculateStatisticDictFormulas(ref sums, null, false, ref reportSums);
+
+        Assert.Equal(480, sums["Total"].StatSum);
+        Assert.Equal(480, calculated.Single(s => s.Name == "Paid").StatSum);
+    }
 }
