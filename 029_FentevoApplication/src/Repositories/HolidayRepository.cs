@@ -196,19 +196,24 @@ namespace Fentevo.Application.Repositories
                         // A past recurring holiday first moves to this year's occurrence. Example:
                         // on 20 March, a holiday stored as 5 May of an earlier year becomes 5 May
                         // this year.
-                        holidayDate = new DateTime(now.Year, holidayDate.Month, holidayDate.Day);
+                        holidayDate = holidayDate.AddYears(now.Year - holidayDate.Year);
                         // If this year's occurrence has already passed, next year's is used.
                         // Example: stored as 10 January and seen on 20 March, it becomes 10
                         // January next year. Today itself does not count as passed.
                         if (holidayDate < now.Date)
                         {
-                            holidayDate = new DateTime(now.Year + 1, holidayDate.Month, holidayDate.Day);
+                            holidayDate = h.HolidayDate.Date.AddYears(now.Year + 1 - h.HolidayDate.Year);
                         }
                     }                        
                     else
                     {
                         continue;
                     }
+                }
+                // A recurring 29 February has no occurrence in other years (as in Holiday.IsValid).
+                if (holidayDate.Day != h.HolidayDate.Day)
+                {
+                    continue;
                 }
                 ret.Add(holidayDate);
             }
