@@ -168,7 +168,7 @@ namespace Fentevo.Application.Repositories.Hotel
                                 // Devices are keyed by controller address. A Bluetooth place and a
                                 // WiFi place on the same controller therefore end up as one entry,
                                 // listing both communication types and all their door outputs.
-                                var d = devices.FirstOrDefault(d => d.ControllerAddress.Equals(controllerAddr));
+                                var d = devices.FirstOrDefault(d => d.ControllerAddress == controllerAddr);
                                 if (d == null)
                                 {
                                     d = new HotelDevice()
