@@ -76,7 +76,7 @@ public partial class HotelGuestRepository
             }
             else
             {
-                additionalCardsToAdd.Remove(additionalCardsToAdd.First(x => x.CardNumber == card.CardNumber));
+                additionalCardsToAdd.Remove(additionalCardsToAdd.FirstOrDefault(x => x.CardNumber == card.CardNumber));
             }
         }
         foreach (ActiveVisitorsAdditionalCards card in additionalCardsToAdd)
@@ -88,7 +88,7 @@ public partial class HotelGuestRepository
         }
 
         List<HotelReservationGuestCards> guestCards = HotelReservationGuestCardsRepository.GetReservationGuestsCardsByGuestId(guest.Id);
-        List<HotelReservationGuestCards> guestCardsToAdd = new List<HotelReservationGuestCards>(guestCards);
+        List<HotelReservationGuestCards> guestCardsToAdd = additionalCards.Select(x => new HotelReservationGuestCards { CardNumber = x.CardNumber }).ToList();
         foreach (HotelReservationGuestCards card in guestCards)
         {
             if (!additionalCards.Select(x => x.CardNumber).Contains(card.CardNumber) && !cardNumbers.Contains(card.CardNumber))
@@ -97,7 +97,7 @@ public partial class HotelGuestRepository
             }
             else
             {
-                guestCardsToAdd.Remove(guestCardsToAdd.First(x => x.CardNumber == card.CardNumber));
+                guestCardsToAdd.Remove(guestCardsToAdd.FirstOrDefault(x => x.CardNumber == card.CardNumber));
             }
         }
         foreach (HotelReservationGuestCards card in guestCardsToAdd)
