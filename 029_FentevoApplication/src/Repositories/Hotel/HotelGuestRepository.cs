@@ -83,7 +83,7 @@ public partial class HotelGuestRepository
                     ActiveVisitorServiceMap.SelectAllWhere("WHERE ActiveVisitorId = " + resVisitor.Id);
             }
 
-            if (singleRecordPerGroupReservation)
+            if (singleRecordPerGroupReservation && grId > 0)
             {
                 result.Add(resVisitors[0]);
             }
@@ -339,7 +339,7 @@ public partial class HotelGuestRepository
         {
             ActiveVisitor = GetActiveHotelGuestById(GuestId);
 
-            if (string.IsNullOrEmpty(ActiveVisitor.Email))
+            if (ActiveVisitor == null || string.IsNullOrEmpty(ActiveVisitor.Email))
                 return;
 
             // With a linked reservation, the greeting uses the reservation holder's first name.
