@@ -25,8 +25,8 @@ namespace Fentevo.Application.Repositories.Hotel
             // Format s is sortable ISO style without offset, e.g. 2024-03-05T14:30:00; null stays
             // null.
             get { return DateFrom?.ToString("s"); }
-            // Parse throws on null or malformed text, so a sent DateFrom must be a valid date.
-            set { DateFrom = DateTime.Parse(value); }
+            // Null stays null; Parse throws on malformed text, so a sent DateFrom must be null or a valid date.
+            set { DateFrom = value == null ? (DateTime?)null : DateTime.Parse(value); }
         }
 
         [IgnoreDataMember]
@@ -35,8 +35,8 @@ namespace Fentevo.Application.Repositories.Hotel
         public string DateToJSON
         {
             get { return DateTo?.ToString("s"); }
-            // Same as DateFrom: a null or unparsable DateTo throws during deserialization.
-            set { DateTo = DateTime.Parse(value); }
+            // Same as DateFrom: null stays null, an unparsable DateTo throws during deserialization.
+            set { DateTo = value == null ? (DateTime?)null : DateTime.Parse(value); }
         }
 
         [DataMember]
