@@ -228,8 +228,8 @@ public static class HotelReportsRepository
 					}
 					else if (filters.ShowCurrentGuests && filters.ShowDepartingGuests) {
 						if (fromDate.Date == data.TimeOut.Date)
-							guestStatus = 0;
-						else guestStatus = (int)GuestStatus.DepartingGuest;
+							guestStatus = (int)GuestStatus.DepartingGuest;
+						else guestStatus = 0;
 						data.GuestStatus = guestStatus;
 					}
 				}
