@@ -182,9 +182,8 @@ namespace Fentevo.Application.Repositories.Lunch
             && lus.UserType == Domain.Lunch.LunchUserSelectedMeal.LunchUserType.User)
                 .ToList();
 
-            // The bound compares full DateTime values, so a dateTo with an earlier time of day
-            // than dateFrom drops the last day.
-            for(DateTime dt = dateFrom; dt <= dateTo; dt = dt.AddDays(1))
+            // The bound compares dates only, so the time of day of either end does not matter.
+            for(DateTime dt = dateFrom.Date; dt <= dateTo.Date; dt = dt.AddDays(1))
             {
                 int chosenLunchId = 0;
                 switch (type)
@@ -227,9 +226,9 @@ namespace Fentevo.Application.Repositories.Lunch
                                     .ToList();
                                 chosenLunchId = dateMenus[0].Id;
                                 break;
-                            // This picks the same menu as code 1: the lowest Id.
+                            // This picks the menu with the lowest sequence number.
                             case 5: //Default - menu on the first position
-                                dateMenus = dateMenus.OrderBy(dm => dm.Id)
+                                dateMenus = dateMenus.OrderBy(dm => dm.MenuSequenceNumber).ThenBy(dm => dm.Id)
                                     .ToList();
                                 chosenLunchId = dateMenus[0].Id;
                                 break;
