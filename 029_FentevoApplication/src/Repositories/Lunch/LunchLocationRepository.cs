@@ -108,10 +108,11 @@ public class LunchLocationRepository {
         List<Setting> list = new List<Setting>();
         string keySearch = "LunchPlace";
         if (placeId != 0) {
-            keySearch += placeId.ToString();
+            keySearch += placeId.ToString() + "-";
         }
 
-        // Placeid 0 matches every key containing "LunchPlace", ignoring case. CardNumberLength is
+        // Placeid 0 matches every key containing "LunchPlace", ignoring case. A place's keys read
+        // LunchPlace<id>-<setting>, so place 1 leaves out place 10's. CardNumberLength is
         // always included whatever the place.
         list = SettingsRepository.All().Where(s => s.Key.IndexOf(keySearch, StringComparison.OrdinalIgnoreCase) > -1 || s.Key=="CardNumberLength").ToList();
         return list;
