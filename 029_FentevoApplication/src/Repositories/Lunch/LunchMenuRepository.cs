@@ -139,8 +139,8 @@ namespace Fentevo.Application.Repositories.Lunch
         {
             // With placeId 0 this gives seven consecutive days from startDate. Otherwise it keeps
             // the first seven days that ShowLunchDay accepts, so the span can exceed a week. The
-            // loop ends only after seven days are accepted, so the location's intervals must
-            // enable at least one weekday.
+            // loop ends only after seven days are accepted; if the location's intervals enable no
+            // weekday, the result is empty.
             log.LogMessage(Message.IN, "IN startDate = " + startDate.ToString("s"));
             List<DateTime> result = new List<DateTime>();
             DateTime tempDate = startDate;
@@ -159,6 +159,8 @@ namespace Fentevo.Application.Repositories.Lunch
             // Example: with Monday to Friday intervals and a Saturday start, the result is Mon,
             // Tue, Wed, Thu, Fri, then the next Mon and Tue.
             List<Interval> intervals = LunchLocationRepository.GetIntervalsForLocation(placeId);
+            if (!intervals.Any(iv => iv.Monday || iv.Tuesday || iv.Wednesday || iv.Thursday || iv.Friday || iv.Saturday || iv.Sunday))
+                return result;
             int i2 = 0;
             while (i2 < 7)
             {
