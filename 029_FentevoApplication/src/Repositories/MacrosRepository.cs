@@ -62,7 +62,7 @@ namespace Fentevo.Application.Repositories
             List<Macro> ms = FentevoObjectCollection<Macro>.GetAll();
             foreach (Macro m in ms)
             {
-                // Input and time slots that pointed at the deleted macro are set to 0 in memory.
+                // Input and time slots that pointed at the deleted macro are set to 0 and saved.
                 if (m.Input0Macro == id) m.Input0Macro = 0;
                 if (m.Input1Macro == id) m.Input1Macro = 0;
                 if (m.Input2Macro == id) m.Input2Macro = 0;
@@ -76,6 +76,8 @@ namespace Fentevo.Application.Repositories
                 if (m.Time1Macro == id) m.Time1Macro = 0;
                 if (m.Time2Macro == id) m.Time2Macro = 0;
                 if (m.Time3Macro == id) m.Time3Macro = 0;
+
+                FentevoObjectCollection<Macro>.Save(m);
             }
             
             return true;
