@@ -88,7 +88,9 @@ namespace Fentevo.Application.Repositories
             OfflineCommand lastEraseAll = all.OrderByDescending(c => (uint)c.CommandId).FirstOrDefault(c => c.Type == OfflineCommandType.EraseAllUsers && (c.Status == OfflineCommandStatus.Created || c.Status == OfflineCommandStatus.Enqueued || c.Status == OfflineCommandStatus.Dequeued || c.Status == OfflineCommandStatus.Executed) && c.CardNumber == cardNumber);
             if (lastEraseAll == null)
             {
-                lastEraseAll = CreateCommand(OfflineCommandType.EraseAllUsers, 0, 0, 0, 0, 0, cardNumber);
+                // With no matching erase-all, an unsaved placeholder with CommandId zero stands in,
+                // so the stored add counts as newer and a DeleteUser is created for it.
+                lastEraseAll = new OfflineCommand(SettingsRepository.CodeksSystemId, 0, OfflineCommandType.EraseAllUsers, 0, 0, 0, 0, 0, cardNumber);
             }
 
             // No new command is created when nothing is on record for this card and controller,
