@@ -334,7 +334,7 @@ public class PlacesRepository
 
     public static List<Place> GetReservationLocations()
     {
-        var ss = "WHERE isReservationLocation = 1";
+        var ss = "WHERE Deleted = 0 AND isReservationLocation = 1";
         List<Place> places = PlaceMap.SelectAllWhere(ss);
         places = places.Select(p =>
         {
