@@ -121,6 +121,7 @@ namespace Fentevo.Application.Repositories
                 var bi = buttons.FirstOrDefault(b => b.Id == buttonInDb.Id);
                 if (bi == null)
                 {
+                    buttonInDb.Actions = FentevoObjectCollection<ScrKeypadButtonAction>.GetByPropertyIfSet("Parent", buttonInDb.Id) ?? new List<ScrKeypadButtonAction>();
                     FentevoObjectCollection<ScrKeypadButtonAction>.Delete(buttonInDb.Actions);
                     FentevoObjectCollection<ScrKeypadButton>.Delete(buttonInDb);
                 }
@@ -144,7 +145,7 @@ namespace Fentevo.Application.Repositories
             // Returns false for an id of 0 or less, or for an unknown keypad.
             if (id > 0)
             {
-                ScrKeypad keyp = FentevoObjectCollection<ScrKeypad>.GetIfSet(id);
+                ScrKeypad keyp = Get(id);
                 if (keyp != null)
                 {
                     foreach (var button in keyp.Buttons)
