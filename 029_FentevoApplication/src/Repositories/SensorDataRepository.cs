@@ -17,7 +17,7 @@ namespace Fentevo.Application.Repositories
     /// </summary>
     public static class SensorDataRepository
     {
-        private static readonly ConcurrentDictionary<(int PlaceId, PelmeRia.MeasuringQuantities MeasuringQuantitie, int VariableId, DateTime Timestamp), SensorData> LastRecords = new();
+        private static readonly ConcurrentDictionary<(int PlaceId, PelmeRia.MeasuringQuantities MeasuringQuantitie, int VariableId), SensorData> LastRecords = new();
 
         /// <summary>
         /// Fills the cache with records from the start of the previous day up to now. At 10:30 this
@@ -37,19 +37,20 @@ namespace Fentevo.Application.Repositories
 
             foreach (var item in result)
             {
-                var key = (item.ConnectedPlaceId, item.MeasuringQuantity, item.VariableId, item.Timestamp);
+                var key = (item.ConnectedPlaceId, item.MeasuringQuantity, item.VariableId);
 
-                LastRecords[key] = item;
+                if (!LastRecords.TryGetValue(key, out var previous) || previous.Timestamp <= item.Timestamp)
+                    LastRecords[key] = item;
             }
         }
 
         public static void SaveMeasurement(PelmeRia.MeasuringQuantities measuringQuantitie, DateTime timestamp, float value, int placeId, int variableId)
         {
-            // Rounding to minutes gives readings within the same minute the same key, and a repeat
-            // for that minute is dropped.
+            // The key holds one last record per sensor. Rounding to minutes makes a repeat in the
+            // minute that record started equal to it, and that repeat is dropped.
             timestamp = DateTimeUtils.RoundTimeToMinutes(timestamp);
 
-            var key = (placeId, measuringQuantitie, variableId, timestamp);
+            var key = (placeId, measuringQuantitie, variableId);
             if (LastRecords.TryGetValue(key, out var existing))
             {
                 if (existing.Timestamp.Equals(timestamp)) return;
