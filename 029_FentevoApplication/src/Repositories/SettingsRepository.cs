@@ -944,7 +944,7 @@ namespace Fentevo.Application.Repositories
             }
 
             SettingsGrid grid = new SettingsGrid("takit_language");
-            Setting? setting = GetSetting("DefaultLanguage");
+            Setting? setting = GetSetting("DefaultLanguage", "en");
             SettingParam param = new SettingParam(SettingParamTypes.SelectBox, setting.Key, "takit_language", setting.Value, "", 0, 0, 0);
             param.SelectItems = new List<SettingParamSelectValue>();
             foreach (KeyValuePair<string, string> pair in TranslationManager.supportedLanguages)
