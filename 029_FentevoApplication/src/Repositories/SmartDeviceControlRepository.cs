@@ -131,6 +131,7 @@ namespace Fentevo.Application.Repositories
         {
             SmartControTimetableRepository.UpdateAddSmartDeviceControlTimetables(smartDeviceControl.Id, new List<SmartControlTimetable>());
             SmartControlIoPlaceRepository.UpdateAddSmartControlIoPlaces(smartDeviceControl.Id, new List<SmartControlIoPlace>());
+            SmartControlViewObjectRepository.UpdateAddSmartControlViewObject(smartDeviceControl.Id, new List<ViewObject>());
             
             foreach (var item in smartDeviceControl.Macro2s)
             {
