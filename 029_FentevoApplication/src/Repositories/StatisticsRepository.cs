@@ -313,7 +313,7 @@ namespace Fentevo.Application.Repositories
                 statGroup.Name = paramStatGroup.Name;
                 statGroup.Description = paramStatGroup.Description;
             }
-            return FentevoObjectCollection<StatisticsGroup>.Save(paramStatGroup);
+            return FentevoObjectCollection<StatisticsGroup>.Save(statGroup);
         }
 
         /// <summary>
