@@ -27,7 +27,7 @@ namespace Fentevo.Application.Repositories.TA
 				customReport.ReportDefinition = customReport.ReportDefinition.Substring(0, maxSize);
 
 			// Traži [Report] prileko da omogući serijske reportove
-			if (!customReport.ReportDefinition.Contains("[Report]"))
+			if (customReport.ReportDefinition != null && !customReport.ReportDefinition.Contains("[Report]"))
 			{
 				// If [Report] exists with different letter casing, normalize it in place
 				int index = customReport.ReportDefinition.IndexOf("[Report]", StringComparison.OrdinalIgnoreCase);
