@@ -168,9 +168,14 @@ namespace Fentevo.Application.Repositories.TA
                 // values the mapper produced.
                 switch (ula.Status)
                 {
+                    case AnnounceStatus.PendingHandledToTA:
+                        // Only the middle addressee may approve or reject, and it cannot be cancelled.
+                        ula.CanApprove = (ula.MiddleAddresseeId == user.Id) && (ula.DateFrom >= dateLocked);
+                        ula.CanReject = ula.MiddleAddresseeId == user.Id;
+                        ula.CanCancel = false;
+                        break;
                     case AnnounceStatus.Pending:
                     case AnnounceStatus.ProcessingReplacement:
-                    case AnnounceStatus.PendingHandledToTA:
                         // Approval is also barred for requests starting in the locked period, but
                         // rejection is not.
                         ula.CanApprove = user.ProcessOwnAbsences && (ula.DateFrom >= dateLocked);
