@@ -240,6 +240,7 @@ namespace Fentevo.Application.Repositories.TA
                     // Notify users with expired requests
                     foreach (var str in expiredRequests)
                     {
+                        str.Status = SaldoTransferRequestStatus.Expired;
                         sendUserNotificationMail(str, 0, true);
                     }
 
