@@ -324,14 +324,14 @@ public class TaCorrectionsRepository
                     // both must stay in step.
                     tac.Id = reader.GetInt32(0);
                     tac.UserId = reader.IsDBNull(1) ? 0 : reader.GetInt32(1);
-                    tac.ThirdAddresseeId = reader.IsDBNull(2) ? 0 : reader.GetInt32(2);
+                    tac.ThirdAddresseeId = reader.IsDBNull(2) ? (int?)null : reader.GetInt32(2);
                     tac.StartDay = reader.IsDBNull(3) ? DateTime.MinValue : reader.GetDateTime(3);
                     tac.Status = reader.IsDBNull(4) ? 0 : (AnnounceStatus)reader.GetInt32(4);
-                    tac.RequestedBy = reader.IsDBNull(5) ? 0 : reader.GetInt32(5);
+                    tac.RequestedBy = reader.IsDBNull(5) ? (int?)null : reader.GetInt32(5);
                     tac.RequestedAt = reader.IsDBNull(6) ? DateTime.MinValue : reader.GetDateTime(6);
                     tac.RequestedComment = reader.IsDBNull(7) ? string.Empty : reader.GetString(7);
                     tac.RequestedRecipients = reader.IsDBNull(8) ? string.Empty : reader.GetString(8);
-                    tac.ProcessedBy = reader.IsDBNull(9) ? 0 : reader.GetInt32(9);
+                    tac.ProcessedBy = reader.IsDBNull(9) ? (int?)null : reader.GetInt32(9);
                     tac.ProcessedAt = reader.IsDBNull(10) ? DateTime.MinValue : reader.GetDateTime(10);
                     tac.ProcessedComment = reader.IsDBNull(11) ? string.Empty : reader.GetString(11);
                     tac.ProcessedRecipients = reader.IsDBNull(12) ? string.Empty : reader.GetString(12);
