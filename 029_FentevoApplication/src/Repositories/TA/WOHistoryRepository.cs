@@ -164,9 +164,10 @@ namespace Fentevo.Application.Repositories.TA
         {
             int count = 0;
 
-            // Entries already on the target day are removed first, so moving the rows for date
-            // onto value does not leave two sets on the same day.
-            count -= DeleteForUserOnDate(userId, value);
+            // When the target day differs from date, entries already on it are removed first, so
+            // moving the rows for date onto value does not leave two sets on the same day.
+            if (value.Date != date.Date)
+                count -= DeleteForUserOnDate(userId, value);
 
             if (Managers.CodeksConfigManager.haveLicense((int)CodeksLicensingIndex.TaWorkObligations))
             {
