@@ -291,7 +291,8 @@ public static class WorkPlanRepository
                     if (functionCall.Parameters.ContainsKey("default"))
                         value = functionCall.Parameters["default"];
 
-                    customKeys.Add(new Tuple<string, string>(functionCall.Parameters["valueId"], value));
+                    if (!customKeys.Any(k => k.Item1 == functionCall.Parameters["valueId"]))
+                        customKeys.Add(new Tuple<string, string>(functionCall.Parameters["valueId"], value));
                 }
             }
             myWorksheet.Cells[cmdRow, cmdCol].Clear();
