@@ -181,7 +181,9 @@ namespace Fentevo.Application.Repositories
             newTimetable.Id = FentevoObjectCollection<Timetable>.Save(newTimetable);
 
             var intervalsIds = new Dictionary<int, int>();
-            foreach (var i in newTimetable.Intervals)
+            // Copies of the source's intervals, so the cached originals keep their ids.
+            var intervals = timetable.Intervals.Select(i => i.Clone()).ToList();
+            foreach (var i in intervals)
             {
                 var oldId = i.Id;
 
@@ -193,12 +195,13 @@ namespace Fentevo.Application.Repositories
                 intervalsIds.Add(oldId, i.Id);
             }
 
-            foreach (var i in newTimetable.Intervals)
+            foreach (var i in intervals)
             {
                 TimetableInterval ti = new TimetableInterval
                 {
-                    IntervalId = intervalsIds[i.Id],
+                    IntervalId = i.Id,
                     TimetableId = newTimetable.Id,
+                    Position = i.Position,
                     Deleted = false
                 };
 
@@ -1041,7 +1044,7 @@ namespace Fentevo.Application.Repositories
             if (timatableInterval.Position < 1) timatableInterval.Position = 1;
 
             var intTimetable = FentevoObjectCollection<TimetableInterval>.GetByPropertyIfSet("TimetableId", timatableInterval.TimetableId);
-            oldpos = intTimetable[0].Position;
+            oldpos = intTimetable.First(t => t.IntervalId == timatableInterval.IntervalId).Position;
             Mincurpos = Math.Min(oldpos, timatableInterval.Position);
             Maxcurpos = Math.Max(oldpos, timatableInterval.Position);
             // Moving to a lower position adds one to links in [new, old); moving to a higher one
