@@ -174,7 +174,7 @@ namespace Fentevo.Application.Repositories
             // tests on startDay compare whole days.
             cmd.AddParameter("dateFrom", DBManager.DbDateType, dateFrom.Date);
             cmd.AddParameter("dateTo", DBManager.DbDateType, dateTo.Date);
-            cmd.AddParameter("dateTransfer", DBManager.DbDateType, dateTransfer);
+            cmd.AddParameter("dateTransfer", DBManager.DbDateType, dateTransfer.Date);
 
             var userInfos = new List<WorkScheduleUserInfo>();
             using (var reader = cmd.ExecuteReader())
