@@ -281,6 +281,7 @@ $@"UPDATE HardwareEvents
                     try
                     {
                         Anonymize(user);
+                        tran.Commit();
                     }
                     catch (Exception)
                     {
