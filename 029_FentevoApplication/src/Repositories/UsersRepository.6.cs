@@ -368,7 +368,7 @@ namespace Fentevo.Application.Repositories
 
         public static User FindByEmail(string mail)
         {
-            var user = FentevoObjectCollection<User>.GetAll().FirstOrDefault(u => u.Email.Equals(mail, StringComparison.OrdinalIgnoreCase));
+            var user = FentevoObjectCollection<User>.GetAll().FirstOrDefault(u => u.Email != null && u.Email.Equals(mail, StringComparison.OrdinalIgnoreCase));
 
             return user;
         }
