@@ -57,7 +57,8 @@ namespace Fentevo.Application.Repositories
                 {
                     // Each column name adds its parameters under a fixed name, such as timeFrom or
                     // messageFilter, so one column name is expected at most once in pagingParams.
-                    filters.Add(GetColumnFilterSql(sqlParameters, columnFilterName, columnFilter));
+                    string columnFilterSql = GetColumnFilterSql(sqlParameters, columnFilterName, columnFilter);
+                    if (!string.IsNullOrEmpty(columnFilterSql)) filters.Add(columnFilterSql);
                 }
             }
 
