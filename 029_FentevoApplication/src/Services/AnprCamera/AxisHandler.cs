@@ -116,7 +116,7 @@ namespace Fentevo.Application.Services.AnprCamera
 
                 // Events timed more than 20 seconds before receipt are rejected; one 25 s old is
                 // rejected, one 15 s old is kept.
-                bool isOldEvent = eventTime < timestamp.AddSeconds(-20);
+                bool isOldEvent = eventTime < TimeZoneInfo.ConvertTime(timestamp, timeZone).AddSeconds(-20);
                 if (isOldEvent)
                 {
                     log.LogMessage(Message.Error, "Anpr event older than 20 sec - ignoring", "", "RegisterEvent");
