@@ -13,6 +13,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace Fentevo.Application.Services
@@ -29,6 +30,7 @@ namespace Fentevo.Application.Services
         private List<ActiveVisitor> hotelActiveVisitorGuests;
         private List<ActiveVisitorsAdditionalCards> hotelActiveVisitorGuestsCards;
         private ConcurrentDictionary<int, Interval> UserValidityIntervals;
+        private int tempIntervalListId;
 
         public ConcurrentDictionary<Controller, List<PelmeRiaHoliday>> Holidays { get; set; }
 
@@ -167,6 +169,7 @@ namespace Fentevo.Application.Services
             Intervals = new ConcurrentDictionary<Controller, List<CollectedInterval>>();
             HotelDefaultIntervals = new ConcurrentDictionary<int, Interval>();
             UserValidityIntervals = new ConcurrentDictionary<int, Interval>();
+            tempIntervalListId = TimetablesRepository.GetMaxIntervalId();
             hotelActiveVisitorGuestsCards = new List<ActiveVisitorsAdditionalCards>();
             PlaceReservations = new ConcurrentDictionary<int, List<PlaceReservation>>(); // rezervacije sa mjesta na  kojim je vezan controller 
             PlaceIntervalsWithoutReservation = new ConcurrentDictionary<int, List<CollectedInterval>>();
@@ -333,8 +336,7 @@ namespace Fentevo.Application.Services
             var templateNumbersPerReaderDictionary = new Dictionary<int, Queue<int>>();
             // Temporary ids for reservation pieces, free place intervals and hotel intervals start
             // above the highest stored interval id, so they cannot match an interval read from the
-            // timetables. Each call starts again from the same value.
-            var tempIntervalListId = TimetablesRepository.GetMaxIntervalId() + 1;
+            // timetables. The counter is shared by all controllers of one run.
 
             // ID-evi mjesta spojenih na ovaj controller.
             var placeIds = new List<int>();
@@ -398,7 +400,7 @@ namespace Fentevo.Application.Services
                             while (nextDate < reservation.reservationEnd)
                             {
                                 var split = reservation.Clone();
-                                split.Id = tempIntervalListId++;
+                                split.Id = Interlocked.Increment(ref tempIntervalListId);
                                 split.reservationStart = daterunner;
                                 split.reservationEnd = nextDate;
                                 daterunner = nextDate;
@@ -408,7 +410,7 @@ namespace Fentevo.Application.Services
                             }
 
                             var dummy = reservation.Clone();
-                            dummy.Id = tempIntervalListId++;
+                            dummy.Id = Interlocked.Increment(ref tempIntervalListId);
                             dummy.reservationStart = daterunner;
                             dummy.reservationEnd = nextDate;
                             splittedReservations.Add(dummy);
@@ -440,7 +442,7 @@ namespace Fentevo.Application.Services
                                     {
                                         var justReservation = new PlaceReservation
                                         {
-                                            Id = tempIntervalListId++,
+                                            Id = Interlocked.Increment(ref tempIntervalListId),
                                             locationId = place.Id,
                                             reservationStart = newmidnightd,
                                             reservationEnd = res.reservationStart.AddMinutes(-1)
@@ -459,7 +461,7 @@ namespace Fentevo.Application.Services
                                 // dodaj interval uzduz cijelog dana, ili od zadnjeg intervala do ponoci
                                 var justReservation = new PlaceReservation
                                 {
-                                    Id = tempIntervalListId++,
+                                    Id = Interlocked.Increment(ref tempIntervalListId),
                                     locationId = place.Id,
                                     reservationStart = newmidnightd,
                                     reservationEnd = day.Date.AddDays(1).AddMilliseconds(-1)
@@ -829,7 +831,7 @@ namespace Fentevo.Application.Services
                             {
                                 var interval = new Interval
                                 {
-                                    Id = tempIntervalListId++,
+                                    Id = Interlocked.Increment(ref tempIntervalListId),
                                     Type = IntervalTypes.ButtonAlwaysOpen,
                                     Monday = true,
                                     Tuesday = true,
@@ -860,7 +862,7 @@ namespace Fentevo.Application.Services
                                 {
                                     var defaultInterval = new Interval
                                     {
-                                        Id = tempIntervalListId++,
+                                        Id = Interlocked.Increment(ref tempIntervalListId),
                                         Monday = true,
                                         Tuesday = true,
                                         Wednesday = true,
@@ -898,6 +900,12 @@ namespace Fentevo.Application.Services
                                         existingGuestUser.Readers.AddRange(readersForUserAccessByCardNumber);
                                         existingGuestUser.Readers = existingGuestUser.Readers.Distinct().ToList();
                                         existingGuestUser.ValidityIntervals.Add(UserValidityIntervals[user.Id]);
+                                        existingGuestUser.RequiresValidation = true;
+                                        existingGuestUser.HotelUser = true;
+                                        if (standardAccessExists && HotelDefaultIntervals.ContainsKey(controller.Id))
+                                        {
+                                            existingGuestUser.DefaultHotelInterval = HotelDefaultIntervals[controller.Id];
+                                        }
                                     }
                                 }
                                 else
@@ -1030,7 +1038,11 @@ namespace Fentevo.Application.Services
 
                     if ((intervals == null || intervals.Count == 0) && user.HotelUser)
                     {
-                        intervals.Add(HotelDefaultIntervals[controller.Id]);
+                        intervals = new List<Interval>();
+                        if (HotelDefaultIntervals.TryGetValue(controller.Id, out var hotelDefaultInterval))
+                        {
+                            intervals.Add(hotelDefaultInterval);
+                        }
                     }
 
 
