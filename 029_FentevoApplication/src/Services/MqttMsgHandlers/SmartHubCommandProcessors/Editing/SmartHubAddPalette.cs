@@ -54,8 +54,10 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
                         // is stripped and the rest parsed, giving -1 if it is not a number. For
                         // example, "SmartHousePaletteName-12" gives 12.
                         int variableId = paletteRequest.Setting.Key.Replace("SmartHousePaletteName-", "").ToString().ToInteger(-1);
-                        // Only numbers above 30 are refused, so "-31" fails while "-30" is stored.
-                        // A key that does not parse gives -1 and is stored.
+                        // Numbers above 30 are refused, so "-31" fails while "-30" is stored.
+                        // A key without the prefix, or one that does not parse, is refused.
+                        if (!paletteRequest.Setting.Key.StartsWith("SmartHousePaletteName-", StringComparison.Ordinal) || variableId < 0)
+                            throw new Exception("Invalid color key.");
                         if (variableId > 30)
                             throw new Exception("Only 30 colors are allowed.");
 
