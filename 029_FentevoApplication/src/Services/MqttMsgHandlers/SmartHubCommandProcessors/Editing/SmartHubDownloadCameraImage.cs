@@ -65,12 +65,13 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
                         client.Dispose();
                         client = new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(25) };
                     }
+                    using HttpClient ownedClient = client;
                     if (!Uri.TryCreate(downloadCameraUrl, UriKind.Absolute, out Uri? uriToImage))
                     {
                         throw new Exception("Camera URL for camera " + smartControl.CameraIPAddress + " is wrong. Got - " + uriToImage?.ToString());
                     }
                     DateTime currentCameraRequestDate = DateTime.Now;
-                    HttpResponseMessage response = await client.GetAsync(downloadCameraUrl);
+                    using HttpResponseMessage response = await client.GetAsync(downloadCameraUrl);
                     if (response.IsSuccessStatusCode)
                     {
                         byte[] bytesBase64 = await response.Content.ReadAsByteArrayAsync();
