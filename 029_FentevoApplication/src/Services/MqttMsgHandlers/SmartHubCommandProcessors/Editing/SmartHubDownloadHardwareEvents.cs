@@ -33,7 +33,17 @@ public class SmartHubDownloadHardwareEvents : SmartHubCommandProcessorBase, ISma
         writer.Write(this.request?.Payload);
         writer.Flush();
         ms.Position = 0;
-        var downloadHardwareEventsRequest = JsonSerializer.Deserialize<DownloadHardwareEventsRequest>(ms);
+        DownloadHardwareEventsRequest? downloadHardwareEventsRequest;
+        try
+        {
+            downloadHardwareEventsRequest = JsonSerializer.Deserialize<DownloadHardwareEventsRequest>(ms);
+        }
+        catch (Exception e)
+        {
+            log.LogMessage(Message.BeginFunctionInvoke, "Failed to download notifications: " + e.Message, "", nameof(ProcessCommandAsync), null, msgDebugLevel: 1);
+            PublishProgress(TaskProgressStatus.Error, 100, "Smart Hub: unable to download notifications");
+            return;
+        }
 
         // Without a response topic there is nowhere to send the answer, so the command ends with
         // an error status.
