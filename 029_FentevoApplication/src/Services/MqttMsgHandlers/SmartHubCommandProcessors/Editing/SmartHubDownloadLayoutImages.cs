@@ -36,10 +36,19 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
             writer.Write(request?.Payload);
             writer.Flush();
             stream.Position = 0;
-            var downloadLayoutImagesRequest = JsonSerializer.Deserialize<DownloadLayoutImagesRequest>(stream);
+            DownloadLayoutImagesRequest downloadLayoutImagesRequest;
+            try
+            {
+                downloadLayoutImagesRequest = JsonSerializer.Deserialize<DownloadLayoutImagesRequest>(stream);
+            }
+            catch (JsonException ex)
+            {
+                log.LogMessage(Message.EXCEPTION, "Failed to read layout image request: " + ex.Message);
+                downloadLayoutImagesRequest = null;
+            }
             // A request with no view ids ends here as a fatal error rather than sending an empty
             // result.
-            if (downloadLayoutImagesRequest == null || downloadLayoutImagesRequest.ViewIds.Length == 0)
+            if (downloadLayoutImagesRequest?.ViewIds == null || downloadLayoutImagesRequest.ViewIds.Length == 0)
             {
                 PublishProgress(TaskProgressStatus.stoppedFatalError, 100, "Smart Hub: No Layout Images were present");
                 return;
