@@ -196,11 +196,10 @@ public class SmartHubEditRoutine : SmartHubCommandProcessorBase, ISmartHubComman
                             if (newSmartRoutineControl.SmartDeviceControlId > 0 &&
                             existingRoutineControlsIds.Contains(newSmartRoutineControl.SmartDeviceControlId))
                             {
-                                // The lookup uses the RoutineId from the payload, which is
-                                // overwritten only for inserted steps. An update therefore finds
-                                // its row only when the payload carries the edited routine's Id.
+                                // The lookup uses the edited routine's Id rather than the
+                                // RoutineId carried in the payload.
                                 var dbMapParameters = new List<DbMapParameter>(2){
-                                        new DbMapParameter() { Name = "RoutineId", ParamType = System.Data.DbType.Int32, Value = newSmartRoutineControl.RoutineId },
+                                        new DbMapParameter() { Name = "RoutineId", ParamType = System.Data.DbType.Int32, Value = editRoutineRequest.Id },
                                         new DbMapParameter() { Name = "SmartDeviceControlId", ParamType = System.Data.DbType.Int32, Value = newSmartRoutineControl.SmartDeviceControlId }
                                     };
 
@@ -211,7 +210,7 @@ public class SmartHubEditRoutine : SmartHubCommandProcessorBase, ISmartHubComman
                             else if (newSmartRoutineControl.RoutineIdToExecute > 0 && existingRoutineRoutinesIds.Contains(newSmartRoutineControl.RoutineIdToExecute))
                             {
                                 var dbMapParameters = new List<DbMapParameter>(2){
-                                        new DbMapParameter() { Name = "RoutineId", ParamType = System.Data.DbType.Int32, Value = newSmartRoutineControl.RoutineId },
+                                        new DbMapParameter() { Name = "RoutineId", ParamType = System.Data.DbType.Int32, Value = editRoutineRequest.Id },
                                         new DbMapParameter() { Name = "RoutineIdToExecute", ParamType = System.Data.DbType.Int32, Value = newSmartRoutineControl.RoutineIdToExecute }
                                     };
 
