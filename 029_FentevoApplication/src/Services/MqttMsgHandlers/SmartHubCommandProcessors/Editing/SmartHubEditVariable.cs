@@ -47,7 +47,8 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
 				{
 					try
 					{
-						if (SmartVariableRepository.GetAllActiveVariables().Count >= 30)
+						// The edited variable itself is not counted, so an edit that keeps the count is allowed.
+						if (variableRequest.SmartVariable.IsActive && SmartVariableRepository.GetAllActiveVariables().Count(v => v.Id != variableRequest.SmartVariable.Id) >= 30)
 						{
 							throw new Exception("Only 30 variables are allowed.");
 						}
