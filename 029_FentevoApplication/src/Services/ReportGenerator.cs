@@ -315,7 +315,7 @@ namespace Fentevo.Application.Services
                 case ReportType.MonthlyHours:
                     var report39 = new MonthlyHours(reportCreator);
                     reportPath = report39.GenerateReport(users, request.FromTime, request.ToTime, request.OutputFormat);
-                    reportType = typeof(MonthlySaldo);
+                    reportType = typeof(MonthlyHours);
                     break;
                 case ReportType.UnconfirmedTAReport:
                     var report40 = new UnconfirmedTAReport(reportCreator);
