@@ -224,7 +224,7 @@ namespace Fentevo.Application.Services
                 {
                     try
                     {
-                        using var fileStream = new FileStream(filePath, FileMode.Open);
+                        using var fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
                         using var encryptionStream = ScrKeypadImportHandler.Decrypt(fileStream);
 
                         ScrKeypad obj = ScrKeypadImportHandler.Deserialize(encryptionStream);
