@@ -14,9 +14,13 @@ namespace Fentevo.Application.Services
         public static WorkTaskAttachment SaveAttachment(WorkTaskAttachment attachment)
         {
             // With no content, only a record with an empty name and empty content is saved; no
-            // file is written.
+            // file is written. An attachment whose file already exists in the task folder is left as it is.
             if (attachment.Content == null)
             {
+                var storedTask = WorkTasksRepository.Get(attachment.WorkTaskId);
+                if (storedTask.StoragePath != null && !string.IsNullOrEmpty(attachment.FileName)
+                    && File.Exists(GetPathInStorage(storedTask.StoragePath, attachment.FileName)))
+                    return attachment;
                 attachment.FileName = "";
                 attachment.Content = new byte[0];
                 WorkTaskAttachmentsRepository.Save(attachment);
