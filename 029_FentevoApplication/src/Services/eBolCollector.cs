@@ -488,9 +488,20 @@ namespace Fentevo.Application.Services
             {
                 using (MemoryStream stream = item_1.GetDocumentStream())
                 {
-                    if (StornoPotrdilaOZadrzanostiOdDela.TryDeserialize(stream, ref res))
+                    string docId = null;
+                    if (item_1.DocumentType == UserDocumentTitle.PrekinitevDarovanjaEBOL)
                     {
-                        string docId = res.StevilkaPotrdilaOZadrzanostiOdDela.ToString();
+                        StornoPotrdilaODarovanjuKrvi resKrvi = null;
+                        if (StornoPotrdilaODarovanjuKrvi.TryDeserialize(stream, ref resKrvi))
+                            docId = resKrvi.StevilkaPotrdilaOZadrzanostiOdDela.ToString();
+                    }
+                    else if (StornoPotrdilaOZadrzanostiOdDela.TryDeserialize(stream, ref res))
+                    {
+                        docId = res.StevilkaPotrdilaOZadrzanostiOdDela.ToString();
+                    }
+
+                    if (docId != null)
+                    {
                         UserDocument absenceDocument = UserDocumentsRepository.GetByDocumentId(docId);
 
                         if (absenceDocument != null)
