@@ -138,9 +138,9 @@ namespace Fentevo.Application.TA.DataTypes
             if (compareUserStatSum.StatisticId == 0) return 1;
             if (this.StatisticId == 0 && compareUserStatSum.StatisticId > 0) return -1;
 
-            if (this.Statistic?.PrintPosition > compareUserStatSum?.Statistic.PrintPosition)
+            if (this.Statistic?.PrintPosition > compareUserStatSum?.Statistic?.PrintPosition)
                 return 1;
-            if (this.Statistic?.PrintPosition < compareUserStatSum?.Statistic.PrintPosition)
+            if (this.Statistic?.PrintPosition < compareUserStatSum?.Statistic?.PrintPosition)
                 return -1;
             return 0;
         }
