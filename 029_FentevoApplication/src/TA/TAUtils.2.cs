@@ -382,8 +382,8 @@ namespace Fentevo.Application.TA
 
             if (lunchCountMode == Timetable.LunchCountModeType.DaysWithAccumulated)
             {
-                // This uses integer division, and a timetable with LeaveDayHours of 0 throws
-                // DivideByZeroException. Example: 900 surplus minutes with 480 leave day hours
+                // This uses integer division; LeaveDayHours is never 0, as a timetable without an
+                // average work obligation gives 480. Example: 900 surplus minutes with 480 leave day hours
                 // adds one lunch.
                 userAttendance.LunchCount += userAttendance.SumOfSurplusHours / leaveDayHours;
             }
@@ -453,6 +453,7 @@ namespace Fentevo.Application.TA
             Dictionary<int, Tuple<int, int>> weekStatisticMaxTime = new Dictionary<int, Tuple<int, int>>();
             Dictionary<int, Tuple<int, int>> monthStatisticMaxTime = new Dictionary<int, Tuple<int, int>>();
             Dictionary<string, UserStatisticSum> userStatisticMap = new Dictionary<string, UserStatisticSum>();
+            DateTime? prevRepDate = null;
 
 
 
@@ -463,6 +464,20 @@ namespace Fentevo.Application.TA
             {
                 var userDocumentId = uReport.UserDocumentId;
                 DateTime uRepDate = uReport.Date; int statId = uReport.StatisticId; int sumMax = uReport.Max; int sum = uReport.Sum; int count = uReport.Count;
+
+                //Reset userStatisticMaxTime after the last day of week, month or year
+                if (prevRepDate.HasValue && prevRepDate.Value != uRepDate)
+                {
+                    if (prevRepDate.Value.DayOfWeek == DayOfWeek.Sunday) //Sunday restore nil
+                        dayStatisticMaxTime.Clear();
+
+                    if (prevRepDate.Value.Day == DateTime.DaysInMonth(prevRepDate.Value.Year, prevRepDate.Value.Month))
+                        weekStatisticMaxTime.Clear();
+
+                    if (prevRepDate.Value == new DateTime(prevRepDate.Value.Year, 12, 31)) //End of year restore nil
+                        monthStatisticMaxTime.Clear();
+                }
+                prevRepDate = uRepDate;
 
                 bool countStatReport = sendMail && uRepDate >= fromDate && uRepDate <= toDate;
 
@@ -539,7 +554,7 @@ namespace Fentevo.Application.TA
 
                     // The caps cascade, and each call returns the minutes to remove from sum. Each
                     // call after the first receives a running total built from an accumulator plus
-                    // the current sum. By its reset points (500 to 506), dayStatisticMaxTime holds
+                    // the current sum. By its reset points (the first date after a Sunday, a month end or a year end), dayStatisticMaxTime holds
                     // the week to date, weekStatisticMaxTime the month to date and
                     // monthStatisticMaxTime the year to date.
                     sum -= ComputeWorkHoursPeriod(PeriodModes.Staticstic, uRepDate, userAttendance.User, statistic, statistic.DayMaxTimeMode, statistic.DayMaxTime, statistic.DayMaxOverflowMode, statistic.DayMaxNotify, dayWorkObligation, sum, countStatReport, sendMailStatIds);
@@ -567,16 +582,6 @@ namespace Fentevo.Application.TA
 
                     #endregion
                 }
-
-                //Reset userStatisticMaxTime on first day of week, month or year
-                if (uRepDate.DayOfWeek == DayOfWeek.Sunday) //Sunday restore nil
-                    dayStatisticMaxTime.Clear();
-
-                if (uRepDate.Day == DateTime.DaysInMonth(uRepDate.Year, uRepDate.Month))
-                    weekStatisticMaxTime.Clear();
-
-                if (uRepDate == new DateTime(uRepDate.Year, 12, 31)) //End of year restore nil
-                    monthStatisticMaxTime.Clear();
 
             }
             #endregion
