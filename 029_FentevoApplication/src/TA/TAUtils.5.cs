@@ -481,11 +481,11 @@ namespace Fentevo.Application.TA
 
             // Nothing runs unless NewDay is earlier than NightWorkNewDay, and each pass runs at
             // most once per calendar day.
-            if (TASettings.NewDay < TASettings.NightWorkNewDay && TASettings.LastNightWorkNewDay.Date < thisDay)
+            if (TASettings.NewDay < TASettings.NightWorkNewDay)
             {
                 // The night-work pass returns at once, so on a call where both times have passed,
                 // the regular pass waits for a later call.
-                if (newDayTimeNWD < now)
+                if (TASettings.LastNightWorkNewDay.Date < thisDay && newDayTimeNWD < now)
                 {
 
                     SystemTraceRepository.SaveTraceMessage(SystemTraceAction.NewDayNWDWork);
