@@ -743,7 +743,7 @@ namespace Fentevo.Application.TA
                             {
                                 result.OutTime = inTime;
                                 result.Lateness = duration;
-                                result.Excess = unitCount - interval.MaxCount + 1;
+                                result.Excess = unitCount - parentPlace.AllowedIntervalCount + 1;
                             }
                             else if (parentPlace.AllowedIntervalDuration > 0 && duration + summaryDuration > parentPlace.AllowedIntervalDuration)
                             {
