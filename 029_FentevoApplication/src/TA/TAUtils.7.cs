@@ -570,7 +570,10 @@ namespace Fentevo.Application.TA
             if (forYear > AccessRevision.InitialRevisionDate.Year)
                 log.LogMessage(Message.TADebug, "IN " + forYear.ToString() + " user " + user.LastAndFirstName, "", "SetNewYearLeaveAndSaldo", null, 10);
             else
+            {
                 log.LogMessage(Message.TAWarning, "SetNewYearLeaveAndSaldo rejected for too old period" + forYear.ToString() + " user " + user.LastAndFirstName, "", "SetNewYearLeaveAndSaldo");
+                return;
+            }
 
             UserSaldo saldo = UserSaldoRepository.GetUserSaldoForMonth(user.Id, forYear, 0, false, false);
             DateTime lastMonth = new DateTime(forYear - 1, 12, 1);
