@@ -2204,6 +2204,7 @@ namespace Fentevo.Application.TA
                     }
                 case StatHoursCountType.CompleteToWorkObligation:
                     {
+                        presentTime = worktime.sumtime;
                         if (worktime.sumtime < workObligation)
                             workObligationTime = workObligation - worktime.sumtime;
 
