@@ -17,6 +17,9 @@ public class TotpAuthenticationProvider : ITwoFactorAuthenticationProvider
     private readonly ConcurrentDictionary<int, byte[]> userSecretsUsers = new();
     private readonly ConcurrentDictionary<int, byte[]> userSecretsAdmins = new();
 
+    private readonly ConcurrentDictionary<int, long> lastUsedStepsUsers = new();
+    private readonly ConcurrentDictionary<int, long> lastUsedStepsAdmins = new();
+
     public TotpAuthenticationProvider()
     {
     }
@@ -149,6 +152,22 @@ public class TotpAuthenticationProvider : ITwoFactorAuthenticationProvider
         // with Otp.NET's default 30-second step.
         var totp = new OtpNet.Totp(userSecret);
         // Allow a small drift window
-        return totp.VerifyTotp(code, out _, new OtpNet.VerificationWindow(1, 1));
+        if (!totp.VerifyTotp(code, out long timeStepMatched, new OtpNet.VerificationWindow(1, 1)))
+            return false;
+
+        // A time step is accepted at most once, and never one older than the last accepted step.
+        var usedSteps = isAdmin ? lastUsedStepsAdmins : lastUsedStepsUsers;
+        while (true)
+        {
+            if (usedSteps.TryGetValue(userId, out long lastStep))
+            {
+                if (timeStepMatched <= lastStep)
+                    return false;
+                if (usedSteps.TryUpdate(userId, timeStepMatched, lastStep))
+                    return true;
+            }
+            else if (usedSteps.TryAdd(userId, timeStepMatched))
+                return true;
+        }
     }
 }
