@@ -59,6 +59,8 @@ namespace Fentevo.Domain
 
         public static T Get(int id)
         {
+            lock (Locker)
+            {
             Require();
 
 			// Id 0 returns null before lookup, since an unsaved record has Id 0.
@@ -79,6 +81,7 @@ namespace Fentevo.Domain
 			}
             
 			return Dict[id];
+            }
         }
 
         public static List<T> GetAll()
@@ -86,7 +89,10 @@ namespace Fentevo.Domain
             Require();
 
             // A copy, so callers can change the list without touching the cache.
-            return new List<T>(Dict.Values);
+            lock (Locker)
+            {
+                return new List<T>(Dict.Values);
+            }
         }
 
 		/// <summary>
@@ -320,6 +326,7 @@ namespace Fentevo.Domain
 				else
 				{
 					ActiveRecordMediator<T>.Delete(obj);
+					DeletedDict.Remove(obj.Id);
 				}
                 if (Dict.ContainsKey(obj.Id)) Dict.Remove(obj.Id);
                 if (AutoReindex) UpdateIndexes(obj);
@@ -352,6 +359,7 @@ namespace Fentevo.Domain
 				{
 						ActiveRecordMediator<T>.Delete(obj);
                         if (Dict.ContainsKey(obj.Id)) Dict.Remove(obj.Id);
+                        DeletedDict.Remove(obj.Id);
 				}
 				}
                 
