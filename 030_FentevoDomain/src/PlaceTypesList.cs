@@ -167,7 +167,7 @@ public class PlaceTypesList
             },
               new PlaceTypes[]
             {
-                PlaceTypes.KeyManagerLocker, PlaceTypes.Passage
+                PlaceTypes.KeyManagerUnit, PlaceTypes.Passage
             }
         ));
          placeTypesData.Add(PlaceTypes.KeyManagerUnit, new PlaceTypeInfo(
