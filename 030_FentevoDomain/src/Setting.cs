@@ -50,7 +50,7 @@ namespace Fentevo.Domain
         {
             // For a password key, null is written out, so the extended value never leaves the
             // object.
-            get => IsProtected(null) ? null : ExtendedValue;
+            get => IsProtected("******") ? null : ExtendedValue;
             set => ExtendedValue = IsProtected(value) ? ExtendedValue : value;
         }
 
