@@ -189,7 +189,7 @@ namespace Fentevo.DomainMaps
         {
           // In the SQL text the parameter name carries the provider prefix from DbParamChar. The
           // parameter object itself is named plain "deleted".
-          sql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+          sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
           var dbPar = command.CreateParameter();
           dbPar.ParameterName = "deleted";
           dbPar.DbType = System.Data.DbType.Boolean;
