@@ -120,7 +120,7 @@ namespace Fentevo.DomainMaps
         // in the SQL text. This parameter is added ahead of any caller parameters.
         if (!includeDeleted)
         {
-          sql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+          sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
           DbParameter param = command.CreateParameter();
           param.ParameterName = "deleted";
           param.DbType = DbType.Boolean;
