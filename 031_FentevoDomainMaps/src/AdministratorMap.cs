@@ -133,14 +133,14 @@ namespace Fentevo.DomainMaps
 
             using (var command = DBManager.dbHelper.CreateCommand())
             {
-                // The soft-delete filter adds its own "where", so combining it with a non-null
-                // cacheWhereClause that already holds a where clause produces two where keywords.
+                // The soft-delete filter adds its own "where", or joins with "and" when a non-null
+                // cacheWhereClause already holds a where clause.
                 if (!includeDeleted)
                 {
                     // The parameter name in the SQL is prefixed with DbParamChar while the
                     // parameter object itself is named just "deleted"; PrepareParameter is relied
                     // on to reconcile the two for the provider.
-                    sqlCommand += " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    sqlCommand += (cacheWhereClause != null && cacheWhereClause.IndexOf("where", StringComparison.OrdinalIgnoreCase) >= 0 ? " and" : " where") + " Deleted=" + DBManager.DbParamChar + "deleted";
                     var pm = command.CreateParameter();
                     pm.ParameterName = "deleted";
                     pm.DbType = DbType.Boolean;
