@@ -132,7 +132,7 @@ namespace Fentevo.DomainMaps
 		}
 		/// <summary>
 		/// The cache clause goes in before the soft-delete filter. If it already contains a WHERE
-		/// and includeDeleted is false, the statement ends up with a second WHERE.
+		/// and includeDeleted is false, the filter is joined to it with AND.
 		/// </summary>
 		public static List<Communication> SelectAll(bool includeDeleted, string cacheWhereClause = null, List<DbMapParameter> dbParams = null)
 		{
@@ -145,7 +145,8 @@ namespace Fentevo.DomainMaps
 				{
 					// This uses the provider's parameter prefix, so the placeholder matches the
 					// "deleted" parameter below without the prefix being hard-coded.
-					sql += " where Deleted="+$"{DBManager.DbParamChar}" + "deleted";
+					bool hasWhere = cacheWhereClause != null && cacheWhereClause.IndexOf("where", StringComparison.OrdinalIgnoreCase) >= 0;
+					sql += (hasWhere ? " and" : " where") + " Deleted="+$"{DBManager.DbParamChar}" + "deleted";
 					DbParameter isDeletedParam = command.CreateParameter();
 					isDeletedParam.ParameterName = "deleted";
 					isDeletedParam.DbType = DbType.Boolean;
