@@ -123,21 +123,23 @@ namespace Fentevo.DomainMaps
 			return SelectAll(includeDeleted, null, null);
 		}
 		/// <summary>
-		/// The cache clause is appended before the soft-delete filter. If it already holds a WHERE
-		/// and includeDeleted is false, the statement gets a second WHERE.
+		/// The soft-delete filter is applied in a derived table named like the table, so the cache
+		/// clause may hold its own WHERE or ORDER BY.
 		/// </summary>
 		public static List<CommunicationParameter> SelectAll(bool includeDeleted, string cacheWhereClause = null, List<DbMapParameter> dbParams = null)
 		{
-			string sql ="SELECT " + SelectProperties + " FROM " + DBManager.IQC + TableName + DBManager.IQC;
+			string fromSource = DBManager.IQC + TableName + DBManager.IQC;
+			// The placeholder is built from the provider's prefix so that it binds to the
+			// "deleted" parameter created below.
+			if (!includeDeleted)
+				fromSource = "(SELECT * FROM " + fromSource + " where Deleted=" + $"{DBManager.DbParamChar}" + "deleted) " + fromSource;
+			string sql ="SELECT " + SelectProperties + " FROM " + fromSource;
 			if (cacheWhereClause != null)
 				sql += " " + cacheWhereClause;
 			using (FentevoCommand command = DBManager.dbHelper.CreateCommand()) 
 			{
 				if (!includeDeleted)
 				{
-					// The placeholder is built from the provider's prefix so that it binds to the
-					// "deleted" parameter created below.
-					sql += " where Deleted="+$"{DBManager.DbParamChar}" + "deleted";
 					DbParameter isDeletedParam = command.CreateParameter();
 					isDeletedParam.ParameterName = "deleted";
 					isDeletedParam.DbType = DbType.Boolean;
