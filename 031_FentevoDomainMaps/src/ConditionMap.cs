@@ -149,7 +149,7 @@ namespace Fentevo.DomainMaps
                     // DbParamChar supplies the provider's placeholder prefix, so the same text
                     // works on each supported database. The parameter name "deleted" is given
                     // without that prefix.
-                    sql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
                     DbParameter paramDeleted = cmd.CreateParameter();
                     paramDeleted.ParameterName = "deleted";
                     paramDeleted.DbType = DbType.Boolean;
