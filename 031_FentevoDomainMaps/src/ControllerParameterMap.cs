@@ -173,7 +173,7 @@ namespace Fentevo.DomainMaps
                 {
                     // Rows are filtered with a bound false value under the parameter name
                     // "deleted", and not with a literal in the SQL text.
-                    sql += (" where Deleted=" + DBManager.DbParamChar + "deleted");
+                    sql += ((string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted");
                     DbParameter dbParamDeleted = command.CreateParameter();
                     dbParamDeleted.ParameterName = "deleted";
                     dbParamDeleted.DbType = DbType.Boolean;
