@@ -146,8 +146,8 @@ namespace Fentevo.DomainMaps
 		}
 		
 		/// <summary>
-		/// cacheWhereClause is appended as written. If it already contains a WHERE, adding the
-		/// soft-delete filter below gives a second WHERE.
+		/// cacheWhereClause is appended as written. If it already contains a WHERE, the
+		/// soft-delete filter below is joined to it with AND.
 		/// </summary>
 		public static List<CounterOnChangeCondition> SelectAll(bool includeDeleted, string cacheWhereClause = null, List<DbMapParameter> dbParams = null)
 		{
@@ -162,7 +162,8 @@ namespace Fentevo.DomainMaps
 					
 					// Leaves out soft-deleted rows through a bound parameter, named with the
 					// provider's prefix character.
-					sqlSelectAll += " where Deleted=" + DBManager.DbParamChar + "deleted"; 
+					var hasWhere = cacheWhereClause != null && cacheWhereClause.IndexOf("where", StringComparison.OrdinalIgnoreCase) >= 0;
+					sqlSelectAll += (hasWhere ? " and" : " where") + " Deleted=" + DBManager.DbParamChar + "deleted"; 
 					var param = command.CreateParameter();
 					param.ParameterName = "deleted";
 					param.DbType = DbType.Boolean;
