@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using System.Text.RegularExpressions;
 
 using Fentevo.DAL;
 using Fentevo.DomainMapper;
@@ -123,7 +124,7 @@ namespace Fentevo.DomainMaps
 			{
 				if (!includeDeleted)
 				{
-					sql += " where Deleted=" + DBManager.DbParamChar +"deleted";
+					sql += (cacheWhereClause != null && Regex.IsMatch(cacheWhereClause, @"\bwhere\b", RegexOptions.IgnoreCase) ? " and" : " where") + " Deleted=" + DBManager.DbParamChar +"deleted";
 
 					var parDeleted = command.CreateParameter();
 					parDeleted.ParameterName = "deleted";
