@@ -140,11 +140,10 @@ namespace Fentevo.DomainMaps
 			{
 				if (!includeDeleted)
 				{
-					// This filter is appended after cacheWhereClause, so a non-null
-					// cacheWhereClause together with includeDeleted set to false produces two
-					// WHERE clauses in one statement. The parameter name is built with DbParamChar
+					// This filter is appended after cacheWhereClause and is joined to it with AND
+					// when that clause is present. The parameter name is built with DbParamChar
 					// in the SQL text, but is added without it to the parameter collection.
-					sql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+					sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
 					DbParameter par = command.CreateParameter();
 					par.ParameterName = "deleted";
 					par.DbType = DbType.Boolean;
