@@ -110,7 +110,7 @@ namespace Fentevo.DomainMaps
         {
             var sql = "SELECT " + SelectProperties + " FROM " + DBManager.IQC + TableName + DBManager.IQC;
             // The cache clause is appended before the Deleted filter below. If both are given, the
-            // SQL ends up with the cache clause followed by " where Deleted=...".
+            // Deleted filter is joined to the cache clause with " and Deleted=...".
             if (cacheWhereClause != null)
                 sql += " " + cacheWhereClause;
 
@@ -121,7 +121,7 @@ namespace Fentevo.DomainMaps
                     // The parameter marker comes from DbParamChar, while the parameter name is
                     // plain "deleted". The caller's dbParams are added after this one, so they
                     // must not reuse the name "deleted".
-                    sql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where Deleted=" : " and Deleted=") + DBManager.DbParamChar + "deleted";
 
                     var param = command.CreateParameter();
                     param.ParameterName = "deleted";
