@@ -191,12 +191,11 @@ namespace Fentevo.DomainMaps
             {
                 if (!includeDeleted)
                 {
-                    // This filter is appended after cacheWhereClause, so a caller's clause must
-                    // not contain its own WHERE or end in something that cannot be followed by "
-                    // where". The caller's clause may refer to the "deleted" parameter added here,
-                    // but only when includeDeleted is false; otherwise that parameter is never
-                    // added.
-                    sql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    // This filter is appended after cacheWhereClause, joined to it with "and" when
+                    // that clause is given. The caller's clause may refer to the "deleted" parameter
+                    // added here, but only when includeDeleted is false; otherwise that parameter is
+                    // never added.
+                    sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
 
                     DbParameter dbParamIncDel = command.CreateParameter();
                     dbParamIncDel.ParameterName = "deleted";
