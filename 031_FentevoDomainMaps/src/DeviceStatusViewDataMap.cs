@@ -99,9 +99,8 @@ namespace Fentevo.DomainMaps
         }
         public static List<DeviceStatusViewData> SelectAll(bool includeDeleted) { return SelectAll(includeDeleted, null, null); }
         /// <summary>
-        /// cacheWhereClause is placed before the Deleted filter's own "where". If both are given,
-        /// the SQL has two WHERE keywords, so a non-null clause is only usable with includeDeleted
-        /// true.
+        /// cacheWhereClause is placed before the Deleted filter. If both are given, the filter is
+        /// joined to the caller's WHERE clause with "and" instead of starting its own "where".
         /// </summary>
         public static List<DeviceStatusViewData> SelectAll(bool includeDeleted, string cacheWhereClause = null, List<DbMapParameter> dbParams = null)
         {
@@ -114,7 +113,7 @@ namespace Fentevo.DomainMaps
                 {
                     // The filter compares against false, so rows whose Deleted column is NULL are
                     // not returned either.
-                    strSQL += " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    strSQL += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
                     var par_Deleted = command.CreateParameter();
                     par_Deleted.ParameterName = "deleted";
                     par_Deleted.DbType = DbType.Boolean;
