@@ -192,7 +192,7 @@ namespace Fentevo.DomainMaps
                 if (!includeDeleted)
                 {
                     //Filter out deleted entities
-                    query += " where Deleted=" + Fentevo.DAL.DBManager.DbParamChar + "deleted";
+                    query += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + Fentevo.DAL.DBManager.DbParamChar + "deleted";
                     DbParameter param = command.CreateParameter();
                     param.ParameterName = "deleted";
                     param.DbType = System.Data.DbType.Boolean;
