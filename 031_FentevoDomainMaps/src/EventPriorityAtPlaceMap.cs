@@ -137,7 +137,7 @@ public static string SelectPropertiesWithAlias(string alias)
             {
                 // This filter is appended after any cacheWhereClause. The SQL uses the provider
                 // prefix from DbParamChar, while the parameter itself is named plain "deleted".
-                sql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+                sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where " : " and ") + "Deleted=" + DBManager.DbParamChar + "deleted";
                 DbParameter p = cmd.CreateParameter();
                 p.ParameterName = "deleted";
                 p.DbType = DbType.Boolean;
