@@ -120,8 +120,8 @@ public class FuncGroupMap
 		return SelectAll(includeDeleted, null, null);
 	}
 	/// <summary>
-	/// The soft-delete filter brings its own "where", which clashes with any WHERE already in
-	/// cacheWhereClause.
+	/// The soft-delete filter is joined with "and" when cacheWhereClause is given, which then
+	/// carries its own WHERE.
 	/// </summary>
 	public static List<FuncGroup> SelectAll(bool includeDeleted, string cacheWhereClause = null, List<DbMapParameter> dbParams = null)
 	{
@@ -134,7 +134,7 @@ public class FuncGroupMap
 		{
 			if (!includeDeleted)
 			{
-				sql +=$" where Deleted={DBManager.DbParamChar}deleted";
+				sql += (!string.IsNullOrWhiteSpace(cacheWhereClause) ? " and" : " where") + $" Deleted={DBManager.DbParamChar}deleted";
 				DbParameter deleted = command.CreateParameter();
 				deleted.ParameterName = "deleted";
 				deleted.DbType = DbType.Boolean;
