@@ -141,8 +141,8 @@ namespace Fentevo.DomainMaps
         {
             string sql = "SELECT " + SelectProperties + " FROM " + DBManager.IQC  + TableName + DBManager.IQC;
 			// The cache clause is raw SQL text and is placed before the deleted filter, so
-			// combining it with includeDeleted false yields a second "where" in the same
-			// statement.
+			// with includeDeleted false the filter is joined to it with "and" instead of a
+			// second "where".
 			if (cacheWhereClause != null)
 				sql += " " + cacheWhereClause;
 
@@ -151,7 +151,7 @@ namespace Fentevo.DomainMaps
                 if (!includeDeleted) {
 					// Soft-deleted rows are hidden by comparing Deleted with a false boolean
 					// parameter instead of a literal.
-					sql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+					sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
 					DbParameter dbparamDeleted = dbCommand.CreateParameter("deleted", DbType.Boolean, false);
 					DBManager.dbHelper.PrepareParameter (ref dbparamDeleted);
 					dbCommand.Parameters.Add (dbparamDeleted);
