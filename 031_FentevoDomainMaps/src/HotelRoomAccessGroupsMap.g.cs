@@ -147,7 +147,7 @@ namespace Fentevo.DomainMaps
 			{
 				if (!includeDeleted)
 				{
-					strSql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+					strSql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
 					DbParameter deletedParameter = command.CreateParameter();
 					deletedParameter.ParameterName = "deleted";
 					deletedParameter.DbType = DbType.Boolean;
