@@ -124,7 +124,7 @@ namespace Fentevo.DomainMaps
 				// returned.
 				if (includeDeleted == false)
 				{
-					psql = psql + " where Deleted=" + DBManager.DbParamChar + "deleted";
+					psql = psql + (String.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
 					DbParameter deletedParameter = selectCommand.CreateParameter();
 					deletedParameter.ParameterName = "deleted";
 					deletedParameter.DbType = DbType.Boolean;
