@@ -174,12 +174,13 @@ namespace Fentevo.DomainMaps
 
 			using (FentevoCommand dbCmd = DBManager.dbHelper.CreateCommand())
 			{
-				// Excluding deleted rows appends its own "where Deleted=" condition after any
-				// cacheWhereClause text. The two filters must be written so the combined SQL stays
-				// valid.
+				// Excluding deleted rows appends a "Deleted=" condition, joined with "and" after a
+				// non-empty cacheWhereClause and with "where" otherwise. The two filters must be
+				// written so the combined SQL stays valid.
 				if (includeDeleted == false)
 				{
-					sql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+					sql += (String.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") +
+						" Deleted=" + DBManager.DbParamChar + "deleted";
 
 					DbParameter tIDPar = dbCmd.CreateParameter();
 					// The name has no DbParamChar prefix even though the SQL text uses one. The
