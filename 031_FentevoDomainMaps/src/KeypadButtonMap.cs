@@ -139,7 +139,7 @@ namespace Fentevo.DomainMaps
 
         /// <summary>
         /// When includeDeleted is false, the soft-delete filter is appended with its own "where".
-        /// If cacheWhereClause already holds a where clause, the SQL then contains two of them.
+        /// If cacheWhereClause already holds a where clause, the filter is joined to it with "and".
         /// </summary>
         public static List<KeypadButton> SelectAll(bool includeDeleted, string cacheWhereClause = null, List<DbMapParameter> dbParams = null)
         {
@@ -155,7 +155,8 @@ namespace Fentevo.DomainMaps
                 {
                     // DbParamChar supplies the provider's parameter prefix, so the name
                     // placeholder matches the "deleted" parameter added below.
-                    sql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and")
+                        + " Deleted=" + DBManager.DbParamChar + "deleted";
                     DbParameter param = command.CreateParameter();
                     param.ParameterName = "deleted";
                     param.DbType = DbType.Boolean;
