@@ -137,9 +137,9 @@ namespace Fentevo.DomainMaps
             {
                 if (!includeDeleted)
                 {
-                    // Adds its own "where", which clashes with a cacheWhereClause that already has
-                    // one.
-                    sql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    // Joins a non-empty cacheWhereClause with "and"; otherwise adds its own "where".
+                    sql += (String.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted="
+                        + DBManager.DbParamChar + "deleted";
 
                     DbParameter pDeleted = command.CreateParameter();
 
