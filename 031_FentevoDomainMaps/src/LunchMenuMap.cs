@@ -157,7 +157,8 @@ namespace Fentevo.DomainMaps
                 {
                     // The condition is appended after cacheWhereClause, so the final text depends
                     // on what that clause already holds.
-                    sql = sql + " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    bool hasWhere = cacheWhereClause != null && cacheWhereClause.TrimStart().StartsWith("where", StringComparison.OrdinalIgnoreCase);
+                    sql = sql + (hasWhere ? " and " : " where ") + "Deleted=" + DBManager.DbParamChar + "deleted";
 
                     DbParameter par_Deleted = command.CreateParameter();
                     par_Deleted.ParameterName = "deleted";
