@@ -132,7 +132,7 @@ public class Macro2Map
     {
         var sqlString = "SELECT " + SelectProperties + " FROM " + DBManager.IQC + TableName + DBManager.IQC;
         // A non-null cacheWhereClause is appended before the Deleted filter, which is added after
-        // it with its own "where".
+        // it with "and", or with its own "where" when the clause is empty.
         if (cacheWhereClause != null)
             sqlString = sqlString + " " + cacheWhereClause;
 
@@ -142,7 +142,8 @@ public class Macro2Map
             {
                 // This soft-delete filter keeps only rows whose Deleted column is false. Passing
                 // includeDeleted as true returns every row.
-                sqlString = sqlString + " where Deleted=" + DBManager.DbParamChar + "deleted";
+                sqlString = sqlString + (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") +
+                            " Deleted=" + DBManager.DbParamChar + "deleted";
 
                 DbParameter deletedParameter = cmd.CreateParameter();
                 deletedParameter.ParameterName = "deleted";
