@@ -165,7 +165,7 @@ namespace Fentevo.DomainMaps
 					// The parameter marker comes from DBManager.DbParamChar, so the placeholder
 					// follows the active provider's syntax. The parameter name is given without
 					// that marker.
-					select += " where Deleted=" + DBManager.DbParamChar + "deleted";
+					select += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
 					DbParameter deleted = command.CreateParameter();
 					deleted.ParameterName = "deleted";
 					deleted.DbType = DbType.Boolean;
