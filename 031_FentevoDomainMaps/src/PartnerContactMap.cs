@@ -117,10 +117,9 @@ namespace Fentevo.DomainMaps
 			{
 				if (!includeDeleted)
 				{
-					// This WHERE is appended after cacheWhereClause, so passing both yields two
-					// WHERE keywords in one statement; callers that want a filter together with
-					// the Deleted check must pick one of the two.
-					str += " where Deleted=" + DbParamChar + "deleted";
+					// When cacheWhereClause is given, the Deleted check is joined to it with AND
+					// instead of starting a second WHERE.
+					str += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where " : " and ") + "Deleted=" + DbParamChar + "deleted";
 
 					DbParameter parameter;
 					parameter = command.CreateParameter();
