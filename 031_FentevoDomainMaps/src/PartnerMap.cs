@@ -150,9 +150,6 @@ namespace Fentevo.DomainMaps
         {
             string sql = "SELECT " + SelectProperties + " FROM " + DBManager.IQC + TableName + DBManager.IQC;
 
-            if (cacheWhereClause != null)
-                sql += " " + cacheWhereClause;
-
 
             using (var cmd = DBManager.dbHelper.CreateCommand())
             {
@@ -171,6 +168,14 @@ namespace Fentevo.DomainMaps
 
                     DBManager.dbHelper.PrepareParameter(ref delParam);
                     cmd.Parameters.Add(delParam);
+                }
+
+                if (cacheWhereClause != null)
+                {
+                    string extra = cacheWhereClause.TrimStart();
+                    if (includeDeleted == false && extra.StartsWith("where ", StringComparison.OrdinalIgnoreCase))
+                        extra = "and " + extra.Substring(6);
+                    sql += " " + extra;
                 }
 
                 // Caller parameters are added after the deleted flag. Their names must not clash
