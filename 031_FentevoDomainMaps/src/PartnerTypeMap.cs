@@ -124,7 +124,8 @@ namespace Fentevo.DomainMaps
 				{
                     // This filter is appended after any cacheWhereClause text, and its parameter
                     // is added before the caller's dbParams.
-                    sql = sql + " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    bool hasWhere = cacheWhereClause != null && cacheWhereClause.IndexOf("where", StringComparison.OrdinalIgnoreCase) >= 0;
+                    sql = sql + (hasWhere ? " and " : " where ") + "Deleted=" + DBManager.DbParamChar + "deleted";
 					var param_deleted = c.CreateParameter();
 					param_deleted.ParameterName = "deleted";
                     param_deleted.DbType = DbType.Boolean;
