@@ -164,7 +164,7 @@ namespace Fentevo.DomainMaps {
                     // The placeholder prefix comes from DbParamChar, while the parameter name
                     // stays bare as "deleted". PrepareParameter is expected to reconcile the two
                     // for the provider.
-                    sql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
                     DbParameter parDeleted = dbCommand.CreateParameter();
                     parDeleted.ParameterName = "deleted";
                     parDeleted.DbType = System.Data.DbType.Boolean;
