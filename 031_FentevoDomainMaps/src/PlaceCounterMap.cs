@@ -120,10 +120,9 @@ namespace Fentevo.DomainMaps
             {
                 if (!includeDeleted)
                 {
-                    // This appends a WHERE of its own, so combining it with a non-null
-                    // cacheWhereClause that already contains WHERE yields two WHERE keywords in
-                    // one statement. Callers passing a clause must take that into account.
-                    sql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    // A non-blank cacheWhereClause is expected to contain WHERE already, so the
+                    // flag filter is joined to it with AND; otherwise it starts its own WHERE.
+                    sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
                     DbParameter dbParameter = command.CreateParameter();
                     dbParameter.ParameterName = "deleted";
                     dbParameter.DbType = DbType.Boolean;
