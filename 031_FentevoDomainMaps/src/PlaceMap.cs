@@ -172,7 +172,8 @@ namespace Fentevo.DomainMaps
                 {
                     // DbParamChar is the provider's parameter prefix, so the text reads like
                     // Deleted=@deleted or Deleted=:deleted, depending on the helper.
-                    sql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    bool hasWhere = (cacheWhereClause != null) && (cacheWhereClause.IndexOf("where", StringComparison.OrdinalIgnoreCase) >= 0);
+                    sql += (hasWhere ? " and Deleted=" : " where Deleted=") + DBManager.DbParamChar + "deleted";
                     DbParameter prm = command.CreateParameter();
                     prm.ParameterName = "deleted"; prm.DbType = DbType.Boolean; prm.Value = false;
                     // PrepareParameter is given the parameter by ref and may change it for the
