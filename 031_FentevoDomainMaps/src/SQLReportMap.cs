@@ -128,7 +128,7 @@ namespace Fentevo.DomainMaps
 	        {
 		        if (!includeDeleted)
 		        {
-			        selectSQL = selectSQL + " where Deleted=" + DBManager.DbParamChar + "deleted";
+			        selectSQL = selectSQL + (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
 			        DbParameter paramSelect = command.CreateParameter();
 			        paramSelect.ParameterName = "deleted";
 			        paramSelect.DbType = DbType.Boolean;
