@@ -152,7 +152,7 @@ namespace Fentevo.DomainMaps
 		        if (includeDeleted == false)
 		        {
 		            // The soft-delete filter is appended after any cacheWhereClause text.
-		            selectCommand +=  " where Deleted=" + Fentevo.DAL.DBManager.DbParamChar + "deleted";
+		            selectCommand +=  (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + Fentevo.DAL.DBManager.DbParamChar + "deleted";
 		            DbParameter delParam = command.CreateParameter();
 		            delParam.ParameterName = "deleted";
 		            delParam.DbType = System.Data.DbType.Boolean;
