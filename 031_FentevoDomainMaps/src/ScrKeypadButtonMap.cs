@@ -172,7 +172,7 @@ namespace Fentevo.DomainMaps
                     // When deleted rows are excluded, the filter compares against a bound false
                     // value. The "deleted" parameter name must keep the DbParamChar prefix in the
                     // SQL text.
-                    sql = sql + " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    sql = sql + (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
                     DbParameter dbp_deleted = command.CreateParameter();
                     dbp_deleted.ParameterName = "deleted";
                     dbp_deleted.DbType = System.Data.DbType.Boolean;
