@@ -133,7 +133,7 @@ namespace Fentevo.DomainMaps
                 // Passing true skips this filter and returns deleted records as well.
                 if (!includeDeleted)
                 {
-                    selectStr += $" where Deleted={DBManager.DbParamChar}deleted";
+                    selectStr += $" {(string.IsNullOrWhiteSpace(cacheWhereClause) ? "where" : "and")} Deleted={DBManager.DbParamChar}deleted";
                     DbParameter dbParDeleted = cmdSelect.CreateParameter();
                     dbParDeleted.ParameterName = "deleted";
                     dbParDeleted.DbType = DbType.Boolean;
