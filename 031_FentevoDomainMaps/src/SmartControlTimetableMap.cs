@@ -164,7 +164,8 @@ public class SmartControlTimetableMap
             // providers that bind by position.
             if (includeDeleted == false)
             {
-                cmd = $"{cmd} where Deleted={DBManager.DbParamChar}deleted";
+                string joiner = string.IsNullOrWhiteSpace(cacheWhereClause) ? "where" : "and";
+                cmd = $"{cmd} {joiner} Deleted={DBManager.DbParamChar}deleted";
                 DbParameter p = command.CreateParameter();
                 p.ParameterName = "deleted";
                 p.DbType = DbType.Boolean;
