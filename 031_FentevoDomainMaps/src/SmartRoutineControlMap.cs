@@ -171,7 +171,7 @@ namespace Fentevo.DomainMaps
                 {
                     // Only rows whose Deleted flag is false are returned when includeDeleted is
                     // false. DbParamChar supplies the parameter prefix the provider expects.
-                    sql = sql + " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    sql = sql + (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
 
                     DbParameter delParameter = objCommand.CreateParameter();
                     delParameter.ParameterName = "deleted";
