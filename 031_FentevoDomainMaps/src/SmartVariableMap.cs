@@ -129,8 +129,8 @@ namespace Fentevo.DomainMaps {
         }
 
         /// <summary>
-        /// cacheWhereClause is appended before the Deleted filter, so it must leave the statement
-        /// open for the "where Deleted=..." text added after it.
+        /// cacheWhereClause is appended before the Deleted filter, which is then joined to it with
+        /// "and" instead of "where".
         /// </summary>
         public static List<SmartVariable> SelectAll( bool includeDeleted, string cacheWhereClause = null, List<DbMapParameter> dbParams = null ) {
             string sql = "SELECT " + SelectProperties + " FROM " + DBManager.IQC + TableName + DBManager.IQC;
@@ -142,7 +142,7 @@ namespace Fentevo.DomainMaps {
                 if ( !includeDeleted ) {
                     // The SQL uses DbParamChar plus "deleted", while the parameter is registered
                     // under the bare name "deleted".
-                    sql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    sql += ( string.IsNullOrWhiteSpace( cacheWhereClause ) ? " where" : " and" ) + " Deleted=" + DBManager.DbParamChar + "deleted";
                     DbParameter deletedParam = command.CreateParameter();
                     deletedParam.ParameterName = "deleted";
                     // Uses DbType.Boolean here. Writes through AddParameters use
