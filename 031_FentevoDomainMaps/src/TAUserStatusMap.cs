@@ -143,7 +143,7 @@ namespace Fentevo.DomainMaps
                 // is relied on to reconcile the two.
                 if (!includeDeleted)
                 {
-                    sql += $" where Deleted={DBManager.DbParamChar}deleted";
+                    sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + $" Deleted={DBManager.DbParamChar}deleted";
                     var paramDeleted = command.CreateParameter();
                     paramDeleted.ParameterName = "deleted";
                     paramDeleted.DbType = DbType.Boolean;
