@@ -178,7 +178,7 @@ namespace Fentevo.DomainMaps
 				{
 					// The deleted filter is bound as a Boolean parameter set to false, so only
 					// rows not marked deleted are returned.
-					sql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+					sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
 					DbParameter param = command.CreateParameter();
 					param.ParameterName = "deleted";
 					param.DbType = DbType.Boolean;
