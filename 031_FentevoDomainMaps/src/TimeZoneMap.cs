@@ -124,7 +124,7 @@ public class TimeZoneMap {
             if (!includeDeleted) {
                 // The SQL placeholder carries the provider's parameter prefix, while the parameter
                 // itself is named without it.
-                sql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+                sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
                 var parDeleted = command.CreateParameter();
                 parDeleted.ParameterName = "deleted";
                 parDeleted.DbType = DbType.Boolean;
