@@ -118,8 +118,8 @@ namespace Fentevo.DomainMaps
             return SelectAll(includeDeleted, null, null);
         }
         /// <summary>
-        /// With both cacheWhereClause and includeDeleted false, a second "where" is appended after
-        /// the caller's clause, so the two must be combined with care.
+        /// With both cacheWhereClause and includeDeleted false, the Deleted filter is joined to
+        /// the caller's clause with "and".
         /// </summary>
         public static List<UserAccessGroup> SelectAll(bool includeDeleted, string cacheWhereClause = null, List<DbMapParameter> dbParams = null)
         {
@@ -135,7 +135,8 @@ namespace Fentevo.DomainMaps
                 {
                     // The filter parameter is named "deleted". Callers must not pass a dbParams
                     // entry with the same name.
-                    sql = sql + " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    sql = sql + (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and")
+                        + " Deleted=" + DBManager.DbParamChar + "deleted";
                     DbParameter parameter = command.CreateParameter();
                     parameter.ParameterName = "deleted";
                     parameter.DbType = DbType.Boolean;
