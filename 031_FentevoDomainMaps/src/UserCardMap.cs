@@ -106,9 +106,9 @@ public class UserCardMap   {
         return SelectAll(includeDeleted, null, null);
     }
     /// <summary>
-    /// When both filters are given, the cache clause goes in first and " where Deleted=..." is
-    /// appended after it. A cache clause that already has its own WHERE would therefore produce two
-    /// WHERE keywords.
+    /// When both filters are given, the cache clause goes in first and the Deleted filter is
+    /// appended after it, joined with "and" when the cache clause already starts with WHERE and
+    /// with "where" otherwise.
     /// </summary>
     static public List<UserCard> SelectAll(bool includeDeleted, string cacheWhereClause = null, List<DbMapParameter> dbParams = null) {
         string sql = "SELECT " + SelectProperties + " FROM " + DBManager.IQC + TableName + DBManager.IQC ;
@@ -118,7 +118,8 @@ public class UserCardMap   {
             if(includeDeleted == false) {
                 // Only rows whose Deleted column is false are kept. Passing includeDeleted true
                 // returns soft-deleted cards as well.
-                sql = sql + " where Deleted=" + DBManager.DbParamChar + "deleted";
+                bool hasWhere = cacheWhereClause != null && cacheWhereClause.TrimStart().StartsWith("where", StringComparison.OrdinalIgnoreCase);
+                sql = sql + (hasWhere ? " and" : " where") + " Deleted=" + DBManager.DbParamChar + "deleted";
                 DbParameter paramDeleted = command.CreateParameter();
                 // This parameter name has no prefix while the text uses DbParamChar before
                 // "deleted". Any adjustment to that name depends on PrepareParameter.
