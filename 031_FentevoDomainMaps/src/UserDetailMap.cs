@@ -159,7 +159,11 @@ namespace Fentevo.DomainMaps
 				if (!includeDeleted)
 				{
 					// modify where clause to exclude deleted records
-					sql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+					if (cacheWhereClause == null)
+						sql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+					else
+						sql = "SELECT * FROM (SELECT " + SelectProperties + " FROM " + DBManager.IQC + TableName + DBManager.IQC +
+							" where Deleted=" + DBManager.DbParamChar + "deleted) " + DBManager.IQC + TableName + DBManager.IQC + " " + cacheWhereClause;
 					var parameter = command.CreateParameter();
 					parameter.ParameterName = "deleted";
 					parameter.DbType = DbType.Boolean;
