@@ -137,8 +137,7 @@ namespace Fentevo.DomainMaps
 		public static List<UserList> SelectAll(bool includeDeleted, string cacheWhereClause = null, List<DbMapParameter> dbParams = null)
 		{
 			// The cache where clause is appended before the Deleted filter below. If both are
-			// given, the text has two WHERE keywords unless cacheWhereClause is written to allow
-			// it.
+			// given, the Deleted filter is joined to the cache where clause with AND.
 			string sqlCommand = "SELECT " + SelectProperties + " FROM " + DBManager.IQC + TableName + DBManager.IQC;
 			if (cacheWhereClause != null)
 				sqlCommand += " " + cacheWhereClause;
@@ -149,7 +148,7 @@ namespace Fentevo.DomainMaps
 				{
 					// The Deleted filter is added as a parameter named "deleted", built from
 					// DbParamChar, instead of a literal.
-					sqlCommand += " where Deleted=" + DBManager.DbParamChar + "deleted";
+					sqlCommand += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
 
 					//key
 					DbParameter parameter = command.CreateParameter();
