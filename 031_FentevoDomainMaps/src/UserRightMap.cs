@@ -154,9 +154,9 @@ namespace Fentevo.DomainMaps
             {
                 if (!includeDeleted)
                 {
-                    // Always appends its own " where". A cacheWhereClause that already has a WHERE
-                    // would produce invalid SQL.
-                    sql +=" where Deleted=" + DBManager.DbParamChar + "deleted";
+                    // Appends its own " where" when there is no cacheWhereClause, otherwise joins
+                    // the caller's clause with " and".
+                    sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
                     var parDeleted = command.CreateParameter();
                     parDeleted.ParameterName = "deleted";
                     parDeleted.DbType = DbType.Boolean;
