@@ -116,7 +116,7 @@ namespace Fentevo.DomainMaps {
 
 	/// <summary>
 	/// cacheWhereClause is appended first, after a single space. When includeDeleted is false, the
-	/// Deleted filter is appended after it as a new where condition.
+	/// Deleted filter is appended after it, joined to a given clause with "and".
 	/// </summary>
 	public static List<UserSaldo> SelectAll(bool includeDeleted, string? cacheWhereClause = null, List<DbMapParameter>? dbParams = null) {
 		string sqlSelect =
@@ -124,7 +124,7 @@ namespace Fentevo.DomainMaps {
 		if (cacheWhereClause != null) { sqlSelect += $" {cacheWhereClause}"; }
 		using (FentevoCommand command = DBManager.dbHelper.CreateCommand()) {
 			if (!includeDeleted) {
-				sqlSelect += $" where Deleted=" + DBManager.DbParamChar + "deleted";
+				sqlSelect += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
 				DbParameter pdeleted = command.CreateParameter();
 				// The filter value is always false, so only rows not flagged as deleted come back.
 				pdeleted.ParameterName = "deleted"; pdeleted.DbType = DbType.Boolean; pdeleted.Value = false;
