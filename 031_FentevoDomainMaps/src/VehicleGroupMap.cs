@@ -129,7 +129,8 @@ static public List<VehicleGroup> SelectAll(bool includeDeleted, string cacheWher
         {
             // Oracle requires a colon before the parameter name in the where clause.
             // Note that the DbParamChar is not needed when used as the name in the parameter objects below.
-            command += " where Deleted=" + DBManager.DbParamChar + "deleted";
+            bool hasWhere = cacheWhereClause != null && cacheWhereClause.IndexOf("where", StringComparison.OrdinalIgnoreCase) >= 0;
+            command += (hasWhere ? " and" : " where") + " Deleted=" + DBManager.DbParamChar + "deleted";
            
             DbParameter parDeleted = c.CreateParameter();
             parDeleted.ParameterName = "deleted";
