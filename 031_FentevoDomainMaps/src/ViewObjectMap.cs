@@ -150,7 +150,7 @@ namespace Fentevo.DomainMaps
 			{				
 				if (!includeDeleted)
 				{
-					selectSql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+					selectSql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
 	
 					DbParameter deletedParam = command.CreateParameter();
 					deletedParam.ParameterName = "deleted";
