@@ -126,7 +126,7 @@ namespace Fentevo.DomainMaps
 		public static List<UserListMember> SelectAll(bool includeDeleted, string cacheWhereClause = null, List<DbMapParameter> dbParams = null)
 		{
 			// The cache clause comes before the Deleted filter that follows. If both are used, the
-			// combined text must still be valid SQL.
+			// Deleted filter is joined to the cache clause with "and".
 			string sqlCommand = "SELECT " + SelectProperties + " FROM " + DBManager.IQC + TableName + DBManager.IQC;
 			if (cacheWhereClause != null)
 				sqlCommand += " " + cacheWhereClause;
@@ -136,7 +136,7 @@ namespace Fentevo.DomainMaps
 				if (includeDeleted == false)
 				{
 					// Filters out soft-deleted members through a parameter named "deleted".
-					sqlCommand += " where Deleted=" + DBManager.DbParamChar + "deleted";
+					sqlCommand += (String.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
 
 					//key
 					DbParameter parameter = command.CreateParameter();
