@@ -162,9 +162,9 @@ namespace Fentevo.Application.TA.DataTypes
                 return 1;
             else if (StatisticId == 0 && compareUserStatSum.StatisticId > 0)
                 return -1;
-            else if (this.Statistic?.PrintPosition > compareUserStatSum?.Statistic.PrintPosition)
+            else if (this.Statistic?.PrintPosition > compareUserStatSum?.Statistic?.PrintPosition)
                 return 1;
-            else if (this.Statistic?.PrintPosition < compareUserStatSum?.Statistic.PrintPosition)
+            else if (this.Statistic?.PrintPosition < compareUserStatSum?.Statistic?.PrintPosition)
                 return -1;
             else
                 return 0;
