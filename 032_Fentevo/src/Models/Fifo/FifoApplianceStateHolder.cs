@@ -196,12 +196,15 @@ namespace Fentevo.Models.Fifo
         /// </summary>
         public void ReSetState()
         {
-            log.LogMessage((Message)1006, "Reset state", "", "ReSetState", null, 10);
-            StopStateTimeoutTimer();
-            lastUser = null;
-            lastUserButton = -1;
-            returningKey = null;
-            SetState(FifoApplianceStates.Ready);
+            lock (stateMutex)
+            {
+                log.LogMessage((Message)1006, "Reset state", "", "ReSetState", null, 10);
+                StopStateTimeoutTimer();
+                lastUser = null;
+                lastUserButton = -1;
+                returningKey = null;
+                SetState(FifoApplianceStates.Ready);
+            }
         }
 
         public void SetState(FifoApplianceStates newState)
@@ -435,8 +438,9 @@ namespace Fentevo.Models.Fifo
                 if (!slotInfos.Values.Any(si => si.Status == FifoSlotStatuses.Ready))
                     return nextSlotInfos;
 
-                // Peek only; the slot leaves the queue when KeyTaken runs.
-                if (!slotsQueue.TryPeek(out FifoSlotStateHolder? slotHolder) || slotHolder == null)
+                // Peek only at the first Ready slot; the slot leaves the queue when KeyTaken runs.
+                FifoSlotStateHolder? slotHolder = slotsQueue.FirstOrDefault(si => si.Status == FifoSlotStatuses.Ready);
+                if (slotHolder == null)
                     nextSlotInfos = new List<FifoSlotStateHolder>();
                 else
                 {
@@ -485,11 +489,16 @@ namespace Fentevo.Models.Fifo
 
                 StateUpdater(slotInfos[placeId].SlotData);
 
-                // Removes the queue head, which is assumed to be the slot just taken; a failure is
-                // only logged.
-                if (!slotsQueue.TryDequeue(out FifoSlotStateHolder? key))
+                // Removes the slot just taken from the queue, keeping the order of the rest; a slot
+                // not in the queue is only logged.
+                FifoSlotStateHolder takenSlot = slotInfos[placeId];
+                if (!slotsQueue.Contains(takenSlot))
                 {
                     log.LogMessage((Message)1002, $"Failed to dequeue slot after key taken for place {placeId}", "", "KeyTaken", null, 10);
+                }
+                else
+                {
+                    slotsQueue = new ConcurrentQueue<FifoSlotStateHolder>(slotsQueue.Where(s => s != takenSlot));
                 }
 
                 return slotInfos[placeId].BelongingKeyTagUserId;
