@@ -12,7 +12,9 @@ public class HotelReportFilters
     public HotelReportType ReportType { get; set; }
 
     // Datetime object for filtering the report in range
+    [DataMember]
     public DateTime? DateFrom { get; set; }
+    [DataMember]
     public DateTime? DateTo { get; set; }
 
     // Show or don't show arriving guests into hotel
