@@ -32,8 +32,28 @@ public class InputOutputInfo
     /// An entry can hold further entries of the same type, so a reference chain forms a tree; a
     /// cycle would recurse without end during serialization.
     /// </summary>
-    [XmlElement("InputOutputReference")]
+    [XmlIgnore]
     public SortedDictionary<int, InputOutputInfo> ListInputOutputReference { get; set; }
+
+    /// <summary>
+    /// XML form of ListInputOutputReference; entries are keyed again by their Key when read.
+    /// </summary>
+    [XmlElement("InputOutputReference")]
+    public InputOutputInfo[] InputOutputReferenceItems
+    {
+        get => new List<InputOutputInfo>(this.ListInputOutputReference.Values).ToArray();
+        set
+        {
+            this.ListInputOutputReference = new SortedDictionary<int, InputOutputInfo>();
+            if (value != null)
+            {
+                foreach (var item in value)
+                {
+                    this.ListInputOutputReference[item.Key] = item;
+                }
+            }
+        }
+    }
     /// <summary>
     /// Unlike the references above, this list keeps insertion order and allows the same entry more
     /// than once.
