@@ -41,9 +41,11 @@ public class ReportDisplayData
     public string RoomName { get; set; }
 
     // Arriving date time
+    [DataMember]
     public DateTime TimeIn { get; set; }
 
     // Date time when guest leaves hotel
+    [DataMember]
     public DateTime TimeOut { get; set; }
 
     // Visitor hotel status (from HotelVisitorStatus)
