@@ -30,10 +30,10 @@ namespace Fentevo.Rest.Services.AddonModules.FrontDesk
         public ActiveVisitor[] aaData
         {
             // Moves unset dates from MinValue to its UTC form before they are serialized. This
-            // mutates the stored visitors, and it throws if the array was never set.
+            // mutates the stored visitors.
             get
             {
-                foreach (ActiveVisitor av in visitors)
+                foreach (ActiveVisitor av in visitors ?? new ActiveVisitor[0])
                 {
                     if (av.BirthDate == DateTime.MinValue)
                         av.BirthDate = DateTime.MinValue.ToUniversalTime();
