@@ -25,6 +25,8 @@ namespace Fentevo.Rest.Controllers
         private readonly ILogger<LoginController> _logger;
 
         private static readonly ConcurrentDictionary<string, string> _pendingEmailAuthentications = new ConcurrentDictionary<string, string>();
+
+        private static readonly ConcurrentDictionary<string, bool> _pendingTotpAuthentications = new ConcurrentDictionary<string, bool>();
         
         public LoginController(ILogger<LoginController> logger, IHttpContextAccessor httpContextAccessor) : base(typeof(LoginController),httpContextAccessor)
         {
@@ -140,6 +142,7 @@ namespace Fentevo.Rest.Controllers
                                         string.Empty; //user hasn't submitted any 2FA codes yet
                                 }
                                 response.AuthenticationRequestId = "TOTP";
+                                _pendingTotpAuthentications[admin.Id.ToString()] = true;
                             }
 
                             return response;
@@ -234,7 +237,8 @@ namespace Fentevo.Rest.Controllers
                             }
                             else if (TwoFactorAuthenticationManager.Provider is Fentevo.Application._2FAProviders.TotpAuthenticationProvider totpAuthenticationProvider)
                             {
-                                if (!totpAuthenticationProvider.VerifyCode(request.UserId.ToString(), request.AuthenticationCode, true))
+                                if (!_pendingTotpAuthentications.ContainsKey(request.UserId.ToString())
+                                    || !totpAuthenticationProvider.VerifyCode(request.UserId.ToString(), request.AuthenticationCode, true))
                                 {
                                     log.LogMessage(Message.INFO_LOGIN,
                                         "Administrator " + admin.Username +
@@ -246,6 +250,7 @@ namespace Fentevo.Rest.Controllers
                                     response.Status = ServiceResponseBase.ReturnCodeAuthenticationError;
                                     return response;
                                 }
+                                _pendingTotpAuthentications.TryRemove(request.UserId.ToString(), out bool _);
                                 if (request.AuthenticationRequestId == "TOTP_REGISTRATION")
                                 {
                                     totpAuthenticationProvider.saveUserSecret(request.UserId, true);
