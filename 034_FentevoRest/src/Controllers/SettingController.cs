@@ -120,8 +120,7 @@ public class SettingController : FentevoWebApiControllerBase
 
                         Administrator existingAdmin = AdminsRepository.Get(request.Admin.Id);
 
-                        if (existingAdmin.SuperHero && request.Admin != null)
-                            request.Admin.SuperHero = true;
+                        request.Admin.SuperHero = existingAdmin.SuperHero;
 
                         AdminsRepository.CheckPassword(ref request.Admin);
                         AdminsRepository.Update(request.Admin);
