@@ -284,9 +284,9 @@ namespace Fentevo.Rest.Controllers
                                 }
                             }
 
-                            // Email is trimmed and checked only when login is allowed, and it must
-                            // then be non-null.
-                            request.User.Email = request.User.Email.Trim();
+                            // Email is trimmed and checked only when login is allowed; a missing
+                            // email counts as empty.
+                            request.User.Email = request.User.Email?.Trim() ?? "";
                             if (request.User.Email != "")//email is not required
                             {
                                 if (!Fentevo.FentevoLib.Utils.Validators.IsValidMailAddress(request.User.Email))
