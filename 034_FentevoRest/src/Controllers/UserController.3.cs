@@ -86,7 +86,7 @@ namespace Fentevo.Rest.Controllers
                     groupsMessage = string.Join(", ", groups.Select(g => g.Name));
                 }
 
-                if (request.UserIds.Count == 0 && request.UserId > 0)
+                if ((request.UserIds == null || request.UserIds.Count == 0) && request.UserId > 0)
                 {
                     User user = UsersRepository.GetUser(request.UserId);
 
