@@ -97,11 +97,11 @@ namespace Fentevo.Rest.Controllers
                     bool getDriveRouteData;
                     // The null-conditional makes a missing User compare as null > 0, which is
                     // false. A request with no user, or with id 0, therefore falls through to the
-                    // list branches.
-                    if (request.User?.Id > 0)
+                    // list branches, unless the session is self-service.
+                    if (userId > 0 || request.User?.Id > 0)
                     {
                         // Get one specified user
-                        var user = UsersRepository.GetUser(request.User.Id);
+                        var user = UsersRepository.GetUser(userId > 0 ? userId : request.User.Id);
                         if (user == null)
                         {
                             response.Status = ResponseStatus.UnknownUser;
@@ -112,7 +112,7 @@ namespace Fentevo.Rest.Controllers
                         // A user found outside the allowed departments is not reported as missing.
                         // The response simply holds an empty list, so an id the caller may not see
                         // looks the same as an empty result.
-                        if (allowedDepartments.Contains(user.DepartmentId))
+                        if (user.Id == userId || allowedDepartments.Contains(user.DepartmentId))
                             userList.Add(user);
 
                         traceMessage = "Read user";
