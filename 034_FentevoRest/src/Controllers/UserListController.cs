@@ -96,7 +96,8 @@ namespace Fentevo.Rest.Controllers
             using (LockManager.Locker.WriteLock())
             {
                 UserListServiceResponse response = new UserListServiceResponse();
-                UserListsRepository.Delete(getUserListId(request));
+                if (canModifyUserList(getUserListId(request)))
+                    UserListsRepository.Delete(getUserListId(request));
                 return response;
             }
         }
@@ -111,6 +112,8 @@ namespace Fentevo.Rest.Controllers
                 if (CodeksConfigManager.haveLicense(4) || CodeksConfigManager.haveLicense(5))
                 {
                     int userListId = getUserListId(request);
+                    if (!canModifyUserList(userListId))
+                        return response;
                     foreach (int userId in request.ChangedUsersIds)
                     {
                         UserListsRepository.AddMember(userListId, userId);
@@ -136,10 +139,22 @@ namespace Fentevo.Rest.Controllers
                         userListId = request.UserList.Id;
                     else
                         userListId = request.Id;
-                    UserListsRepository.RemoveMembers(userListId, request.ChangedUsersIds);
+                    if (canModifyUserList(userListId))
+                        UserListsRepository.RemoveMembers(userListId, request.ChangedUsersIds);
                 }
                 return response;
             }
+        }
+
+        private bool canModifyUserList(int userListId)
+        {
+            Administrator administrator = sessionData.Admin;
+            if (administrator == null)
+                return false;
+            if (administrator.SuperHero)
+                return true;
+            UserList list = UserListsRepository.Get(userListId, false);
+            return list != null && list.Owner == administrator.Id;
         }
 
         private int getUserListId(UserListServiceRequest request)
