@@ -119,6 +119,7 @@ namespace Fentevo.Rest2.Controllers
                     // when users before this one were already inserted in earlier iterations.
                     if (announcedDuration.TotalMinutes < request.Duration)
                     {
+                        response.Status = (int)RequestStatus.InvalidTimeIntervalError;
                         response.Message = "am_overtime_alert_invalid_interval";
                         response.Translated = false;
                         return response;
@@ -126,6 +127,7 @@ namespace Fentevo.Rest2.Controllers
 
                     if (request.Duration <= 0)
                     {
+                        response.Status = (int)RequestStatus.InvalidTimeIntervalError;
                         response.Message = "Please enter a valid duration for the overtime work!";
                         return response;
                     }
