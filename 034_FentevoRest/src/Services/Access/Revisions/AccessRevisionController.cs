@@ -239,6 +239,10 @@ namespace Fentevo.Rest.Services.Access.Revisions
                 accessRevision.UserId = request.UserId;
                 accessRevision.RevisionDate = request.RevisionDate;
                 accessRevision.RevisionMessage = request.RevisionMessage;
+                accessRevision.TimetableId = request.TimetableId;
+                accessRevision.CalendarId = request.CalendarId;
+                accessRevision.RegionId = request.RegionId;
+                accessRevision.ShiftId = request.ShiftId;
                 AccessRevisionsRepository.Save(accessRevision);
                 // Controllers are flagged only when the revision's "current" state flips across
                 // the save. For example, moving a future revision to a past date makes it current,
