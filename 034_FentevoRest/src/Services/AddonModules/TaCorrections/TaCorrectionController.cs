@@ -814,7 +814,7 @@ namespace Fentevo.Rest.Services.AddonModules.TaCorrections
                 }
                 else
                 {
-                    message += $"{TranslationManager.Translate("am_announced_by", "Announced by", recipientsLanguage)}: {requestedByUser.LastAndFirstName}<br>";
+                    message += $"{TranslationManager.Translate("am_announced_by", "Announced by", recipientsLanguage)}: {requestedByUser?.LastAndFirstName ?? $"{taCorrection.RequestedLastname} {taCorrection.RequestedFirstname}"}<br>";
                     message += $"{TranslationManager.Translate("am_announced_for", "Announced for", recipientsLanguage)}: {user.LastAndFirstName}<br>";
                 }
                 message += $"<br>";
