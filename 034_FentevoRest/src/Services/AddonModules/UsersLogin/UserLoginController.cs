@@ -18,6 +18,7 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -33,6 +34,9 @@ public partial class UserLoginController : FentevoWebApiControllerBase
 		httpContextAccessor)
 	{
 	}
+
+	// 2FA logins that passed the password step, waiting for the second factor
+	private static readonly ConcurrentDictionary<string, string> pending2FALogins = new ConcurrentDictionary<string, string>();
 
 
 	[HttpPost("addons/userlogin")]
@@ -105,6 +109,8 @@ public partial class UserLoginController : FentevoWebApiControllerBase
 								if (!string.IsNullOrWhiteSpace(user.Email))
 								{
 									response.AuthenticationRequestId = authenticationProvider.GenerateAndSendCodeAsync(user.LastAndFirstName, user.Email, user.Language).GetAwaiter().GetResult();
+									if (response.AuthenticationRequestId != null)
+										pending2FALogins[response.AuthenticationRequestId] = user.Id.ToString();
 								}
 								else
 								{
@@ -126,6 +132,7 @@ public partial class UserLoginController : FentevoWebApiControllerBase
 								}
 
 								response.AuthenticationRequestId = "TOTP";
+								pending2FALogins["TOTP:" + user.Id] = user.Id.ToString();
 							}
 
 							return response;
@@ -193,7 +200,9 @@ public partial class UserLoginController : FentevoWebApiControllerBase
 						{
 							if (TwoFactorAuthenticationManager.Provider is EmailAuthenticationProvider authenticationProvider)
 							{
-								if (!authenticationProvider.VerifyCode(request.AuthenticationRequestId,
+								if (!pending2FALogins.TryGetValue(request.AuthenticationRequestId, out var pendingUserId) ||
+								    pendingUserId != request.UserId.ToString() ||
+								    !authenticationProvider.VerifyCode(request.AuthenticationRequestId,
 									    request.AuthenticationCode, false))
 								{
 									response.Message = "mm_2fa_code_doesnt_match";
@@ -204,10 +213,13 @@ public partial class UserLoginController : FentevoWebApiControllerBase
 										string.Empty, nameof(this.AuthenticateUserLogin));
 									return response;
 								}
+
+								pending2FALogins.TryRemove(request.AuthenticationRequestId, out _);
 							}
 							else if (TwoFactorAuthenticationManager.Provider is TotpAuthenticationProvider authProvider)
 							{
-								if (!authProvider.VerifyCode(request.UserId.ToString(),
+								if (!pending2FALogins.ContainsKey("TOTP:" + request.UserId) ||
+								    !authProvider.VerifyCode(request.UserId.ToString(),
 									    request.AuthenticationCode, false))
 								{
 									response.Message = "mm_2fa_code_doesnt_match";
@@ -218,6 +230,7 @@ public partial class UserLoginController : FentevoWebApiControllerBase
 										string.Empty, nameof(this.AuthenticateUserLogin));
 									return response;
 								}
+								pending2FALogins.TryRemove("TOTP:" + request.UserId, out _);
 								
 								if (request.AuthenticationRequestId ==
 								    "TOTP_REGISTRATION")
