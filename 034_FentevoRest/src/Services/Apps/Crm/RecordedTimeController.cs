@@ -293,8 +293,8 @@ namespace Fentevo.Rest.Services.Apps.Crm
                 RecordedStart = DateTime.Now
             };
 
-            // The Id returned by Insert is not assigned to newRecordedTime here.
-            RecordedTimeMap.Insert(newRecordedTime);
+            // The Id returned by Insert is assigned to newRecordedTime here.
+            newRecordedTime.Id = RecordedTimeMap.Insert(newRecordedTime);
             // The trace refers to the paused entry's id, not the new entry's id.
             SaveTraceMessage(ServiceIds.SaveRecordedTime, TraceAction.UPDATE, typeof(RecordedTime), recordedTime.Id, "Paused recorded time with id: " + recordedTime.Id.ToString());
             return newRecordedTime;
