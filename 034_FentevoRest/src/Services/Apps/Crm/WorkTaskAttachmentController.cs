@@ -26,7 +26,7 @@ public class WorkTaskAttachmentController(IHttpContextAccessor httpContextAccess
         {
             Response.Clear();
             Response.StatusCode = 403;
-            return new FileStreamResult(null, "");
+            return new FileStreamResult(Stream.Null, "application/octet-stream");
         }
 
         // A read lock is enough here because the attachment is only fetched, never changed.
@@ -51,7 +51,7 @@ public class WorkTaskAttachmentController(IHttpContextAccessor httpContextAccess
             // Status 404 is set by hand for the same reason as the 403 above.
             Response.Clear();
             Response.StatusCode = 404;
-            return new FileStreamResult(null, "");
+            return new FileStreamResult(Stream.Null, "application/octet-stream");
         }
     }
 
