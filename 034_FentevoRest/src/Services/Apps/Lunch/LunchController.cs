@@ -1097,7 +1097,7 @@ namespace Fentevo.Rest.Services.Apps.Lunch
 
             using (LockManager.Locker.UpgradableReadLock())
             {
-                if (!HasRightForAllUsers(request.UserIds, ObjectTypeEnum.LunchChanges, ActionsEnum.View))
+                if (!HasRightForAllUsers(request.UserIds, ObjectTypeEnum.LunchChanges, ActionsEnum.Edit))
                 {
                     response.Status = -5;
                     response.Message = "User doesn't have edit right for one or more users";
