@@ -181,6 +181,12 @@ namespace Fentevo.Rest.Services.Departments {
         public DepartmentsServiceResponse UpdateSubuint(DepartmentsServiceRequest request) {
             using( LockManager.Locker.WriteLock() ) {
                 DepartmentsServiceResponse r = new DepartmentsServiceResponse(  );
+                List<AdminRight> reqRights = new List<AdminRight>();
+                reqRights.Add(new AdminRight(AdminRight.ObjectTypeEnum.APPLICATION, AdminRight.ActionsEnum.UPDATE, AdminRight.MenuActions.MAN_DEPARTMENT.ToString()));
+                if(!checkAdminAnyRights(reqRights)) {
+                    InsufficientDepartmentRights( ref r, AdminRight.ObjectTypeEnum.APPLICATION, AdminRight.ActionsEnum.UPDATE, AdminRight.MenuActions.MAN_DEPARTMENT.ToString() );
+                    return r;
+                }
                 if( request.Subunit != null ) {
                     int id;
                     if( ( id = SubunitsRepository.UpdateSave( request.Subunit ) ) > 0 ) {
@@ -203,6 +209,12 @@ namespace Fentevo.Rest.Services.Departments {
         public DepartmentsServiceResponse UpdateCompany(DepartmentsServiceRequest request) {
             using( LockManager.Locker.WriteLock() ) {
                 DepartmentsServiceResponse r = new DepartmentsServiceResponse(  );
+                List<AdminRight> reqRights = new List<AdminRight>();
+                reqRights.Add(new AdminRight(AdminRight.ObjectTypeEnum.APPLICATION, AdminRight.ActionsEnum.UPDATE, AdminRight.MenuActions.MAN_DEPARTMENT.ToString()));
+                if(!checkAdminAnyRights(reqRights)) {
+                    InsufficientDepartmentRights( ref r, AdminRight.ObjectTypeEnum.APPLICATION, AdminRight.ActionsEnum.UPDATE, AdminRight.MenuActions.MAN_DEPARTMENT.ToString() );
+                    return r;
+                }
                 if( request.Company != null ) {
                     int id;
                     if( ( id = CompanysRepository.UpdateSave( request.Company ) ) > 0 ) {
@@ -252,6 +264,13 @@ namespace Fentevo.Rest.Services.Departments {
             using( LockManager.Locker.WriteLock() ) {
                 using( FentevoTransaction t = DBManager.dbHelper.BeginTransaction() ) {
                     DepartmentsServiceResponse r = new DepartmentsServiceResponse(  );
+                    List<AdminRight> reqRights = new List<AdminRight>();
+                    reqRights.Add(new AdminRight(AdminRight.ObjectTypeEnum.APPLICATION, AdminRight.ActionsEnum.UPDATE, AdminRight.MenuActions.MAN_DEPARTMENT.ToString()));
+                    reqRights.Add(new AdminRight(AdminRight.ObjectTypeEnum.DEPARTMENT, AdminRight.ActionsEnum.UPDATE, request.Id.ToString()));
+                    if(!checkAdminAllRights(reqRights)) {
+                        InsufficientDepartmentRights( ref r, AdminRight.ObjectTypeEnum.APPLICATION, AdminRight.ActionsEnum.UPDATE, AdminRight.MenuActions.MAN_DEPARTMENT.ToString() );
+                        return r;
+                    }
                     Department dep = DepartmentsRepository.Get( request.Id );
                     if( dep != null ) {
                         dep.ParentId = request.ParentId;
