@@ -288,6 +288,7 @@ namespace Fentevo.Rest.Services.Imports {
                 using (var memoryStream = new MemoryStream()) {
                     // Buffers the upload so GemBox can load it from a seekable stream.
                     fileField.CopyTo(memoryStream);
+                    memoryStream.Position = 0;
 
                     var file = ExcelFile.Load(memoryStream);
                     // The sheet name must match exactly, including case.
