@@ -133,7 +133,7 @@ namespace Fentevo.Rest.Services.Monitor
                 MonitorServiceResponse r = new MonitorServiceResponse();
                 HashSet<int> controllerIds = new HashSet<int>();
                 if (request.PlaceIds.Count == 0)
-                    controllerIds = new HashSet<int>(HardwareManager.Instance.FENVIRO.GetControllers().Select(c => c.DeviceStatus.ControllerId));
+                    controllerIds = new HashSet<int>(ACL.FilterList(AdminRight.ObjectTypeEnum.Controller, AdminRight.ActionsEnum.Control, HardwareManager.Instance.FENVIRO.GetControllers().Select(c => c.DeviceStatus.ControllerId).ToList()));
                 else
                     foreach (int placeId in request.PlaceIds)
                     {
@@ -1048,6 +1048,13 @@ namespace Fentevo.Rest.Services.Monitor
             using (LockManager.Locker.UpgradableReadLock())
             {
                 MonitorServiceResponse r = new MonitorServiceResponse();
+                List<AdminRight> rights = new List<AdminRight>();
+                rights.Add(new AdminRight(AdminRight.ObjectTypeEnum.Menu, AdminRight.ActionsEnum.View, AdminRight.MenuActions.MONITOR.ToString()));
+                if (!checkAdminAllRights(rights))
+                {
+                    InsufficientMonitorRights(ref r, AdminRight.ObjectTypeEnum.Menu, AdminRight.ActionsEnum.View, AdminRight.MenuActions.MONITOR.ToString());
+                    return r;
+                }
                 HardwareManager.Instance.FENVIRO.ClearControllersStatusData();
                 SaveTraceMessage(ServiceIds.MonitorClearStatusData, TraceAction.Execute, typeof(Domain.Controller));
                 return r;
