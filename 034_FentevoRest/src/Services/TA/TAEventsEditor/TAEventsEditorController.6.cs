@@ -37,7 +37,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                     using (var transaction = dbHelper.BeginTransaction())
                     {
                         var worktimeUserNote = WorktimeUserNoteRepository.Get(request.WorktimeUserNote.Id);
-                        if (worktimeUserNote != null)
+                        if (worktimeUserNote != null && worktimeUserNote.UserId == request.ForUserId)
                         {
                             WorktimeUserNoteRepository.Delete(worktimeUserNote);
                         }
