@@ -251,6 +251,13 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
 
                 response.HardwareEventId = request.HardwareEventId;
 
+                if (hardwareEvent == null)
+                {
+                    response.Status = (int)ResultStatus.InvalidRequestData;
+                    response.Message = "Unknown HardwareEvent: " + request.HardwareEventId;
+                    return response;
+                }
+
                 if (request.RequiresComment)
                 {
                     if (string.IsNullOrEmpty(hardwareEvent.Notes))
