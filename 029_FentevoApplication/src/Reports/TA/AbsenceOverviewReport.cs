@@ -309,7 +309,7 @@ namespace Fentevo.Application.Reports.TA
                 }
 
                 // Marks logged in user holiday
-                if (loggedInUserHolidays.Any(h => d.Date == new DateTime(h.Recurring ? d.Year : h.HolidayDate.Year, h.HolidayDate.Month, h.HolidayDate.Day)))
+                if (loggedInUserHolidays.Any(h => h.IsValid(d)))
                 {
                     // This runs after the weekend fill, so a holiday that falls on a weekend shows
                     // the holiday colour.
