@@ -1064,7 +1064,7 @@ namespace Fentevo.Rest.Services.Login
 
                     SettingsGrid languages = new SettingsGrid("mm_supported_languages");
 
-                    oneSetting = SettingsRepository.GetSetting("DefaultLanguage");
+                    oneSetting = SettingsRepository.GetSetting("DefaultLanguage", "en");
                     settingParam = new SettingParam(SettingParamTypes.SELECT, oneSetting.Key, "takit_language", oneSetting.Value);
                     settingParam.SelectItems = new List<SettingParamSelectValue>();
                     foreach (System.Collections.Generic.KeyValuePair<string, string> language in TranslationManager.supportedLanguages)
