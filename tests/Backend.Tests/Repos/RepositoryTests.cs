@@ -115,6 +115,21 @@ public class RepositoryTests
     }
 
     /// <summary>
+    /// The hardware gets a recurring holiday stored on 29 February in leap years only; in other
+    /// years the holiday list still holds the other holidays.
+    /// </summary>
+    [Fact]
+    public void ARecurringLeapDayHolidayLeavesTheHardwareHolidayListWhole()
+    {
+        OpenDatabase();
+        HolidayRepository.Add(new DateTime(2024, 2, 29), "Leap day", true);
+        HolidayRepository.Add(new DateTime(2024, 12, 25), "Christmas", true);
+
+        Assert.Equal(new[] { new DateTime(2025, 12, 25) }, HolidayRepository.GetCurrentForHardware(new DateTime(2025, 1, 10), 0));
+        Assert.Equal(new[] { new DateTime(2027, 12, 25), new DateTime(2028, 2, 29) }, HolidayRepository.GetCurrentForHardware(new DateTime(2027, 3, 10), 0));
+    }
+
+    /// <summary>
     /// The users list shows the card types its filters ask for, each row coloured by its card type.
     /// </summary>
     [Fact]
