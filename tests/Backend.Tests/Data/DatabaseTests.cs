@@ -114,6 +114,27 @@ public class DatabaseTests
         Assert.Equal(new[] { 21f, 22f }, SensorDataMap.SlicedSelectAllWhere("ORDER BY Timestamp", null, 0, 1).Select(r => r.Value));
     }
 
+    /// <summary>
+    /// A sensor's next reading that barely differs from its last one extends that record to an
+    /// interval instead of adding a row.
+    /// </summary>
+    [Fact]
+    public void ANearlyEqualSensorReadingExtendsTheLastRecord()
+    {
+        string folder = Directory.CreateTempSubdirectory("backend-data-").FullName;
+        Environment.CurrentDirectory = AppContext.BaseDirectory;
+        new DomainInitializer(WriteConfig(folder, "NHibernate.Dialect.SQLiteDialect", "Data Source=" + Path.Combine(folder, "Codeks.db")), null, "en", false, null);
+
+        var place = new Place { Name = "Store" };
+        PlacesRepository.UpdatePlace(place);
+        int variable = FentevoObjectCollection<SmartVariable>.Save(new SmartVariable { Name = "Temperature" });
+        SensorDataRepository.SaveMeasurement(PelmeRia.MeasuringQuantities.TEMPERATURE, new DateTime(2026, 3, 3, 8, 0, 0), 21.5f, place.Id, variable);
+        SensorDataRepository.SaveMeasurement(PelmeRia.MeasuringQuantities.TEMPERATURE, new DateTime(2026, 3, 3, 8, 5, 0), 21.52f, place.Id, variable);
+
+        SensorData reading = Assert.Single(SensorDataRepository.GetData(PelmeRia.MeasuringQuantities.TEMPERATURE, place.Id, new DateTime(2026, 3, 3), new DateTime(2026, 3, 4)));
+        Assert.Equal((true, new DateTime(2026, 3, 3, 8, 5, 0)), (reading.IsInterval, reading.IntervalEnd));
+    }
+
     private static void InitializeAndWriteAndReadBack(string config)
     {
         // DBManager loads the helper assembly from the working directory, where the programs keep it.
