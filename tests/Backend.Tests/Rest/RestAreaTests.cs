@@ -204,6 +204,21 @@ public partial class RestApiTests
     }
 
     /// <summary>
+    /// A lunch location whose timetable enables no weekday shows no dates, and the request ends.
+    /// </summary>
+    [Fact]
+    public async Task ALunchLocationWithoutLunchDaysShowsNoDates()
+    {
+        var place = new Place { Name = "Canteen", isLunchLocation = true };
+        PlacesRepository.UpdatePlace(place);
+
+        JsonElement response = await Post(await host.AdminClient(), "/apps/lunch/getlunchdates", new { startDate = new DateTime(2026, 3, 2), PlaceId = place.Id });
+
+        Assert.Equal(0, response.GetProperty("Status").GetInt32());
+        Assert.Empty(response.GetProperty("StringDates").EnumerateArray());
+    }
+
+    /// <summary>
     /// Monitor, polling, trace and the time and attendance screens: each reads its data and
     /// answers success.
     /// </summary>
