@@ -81,6 +81,21 @@ public class RepositoryTests
     }
 
     /// <summary>
+    /// A deleted user's names are replaced in the database, so later runs pass the user by.
+    /// </summary>
+    [Fact]
+    public void ADeletedUserIsAnonymizedInTheDatabase()
+    {
+        OpenDatabase();
+        var user = AddUser("Ana", "Novak", "100300");
+        UsersRepository.Delete(user.Id);
+
+        UsersRepository.AnonymizeDeletedUsers();
+
+        Assert.Equal("User_" + user.Id, UserMap.Select(user.Id).Lastname);
+    }
+
+    /// <summary>
     /// An access interval, the only kind an access-control timetable takes, is one the hardware gets:
     /// it is created in the timetable with its door function and macro kept.
     /// </summary>
