@@ -115,6 +115,28 @@ public class RepositoryTests
     }
 
     /// <summary>
+    /// A duplicated timetable holds its own copies of the source's intervals, in the same order,
+    /// and the source keeps its own.
+    /// </summary>
+    [Fact]
+    public void ADuplicatedTimetableHoldsCopiesOfItsIntervals()
+    {
+        OpenDatabase();
+        CodeksConfigManager.Configure();
+        int timetableId = TimetablesRepository.Save(new Timetable(Timetable.TimetableType.AC) { Name = "Doors" });
+        int morning = TimetablesRepository.CreateInterval(timetableId, new Interval { Type = IntervalTypes.Access, Name = "Morning", StartMin = 420, StopMin = 720, Action = 1 });
+        int afternoon = TimetablesRepository.CreateInterval(timetableId, new Interval { Type = IntervalTypes.Access, Name = "Afternoon", StartMin = 780, StopMin = 1020, Action = 1 });
+
+        int copyId = TimetablesRepository.Duplicate(TimetablesRepository.Get(timetableId));
+
+        var copied = FentevoObjectCollection<Timetable>.Get(copyId).Intervals;
+        Assert.Equal(new[] { "Morning", "Afternoon" }, copied.Select(i => i.Name));
+        Assert.Equal(new[] { 1, 2 }, TimetablesRepository.GetIntervalsForTimetable(copyId).Select(t => t.Position));
+        Assert.DoesNotContain(copied, i => i.Id == morning || i.Id == afternoon);
+        Assert.Equal(new[] { morning, afternoon }, FentevoObjectCollection<Timetable>.Get(timetableId).Intervals.Select(i => i.Id));
+    }
+
+    /// <summary>
     /// A user interval, the one the collector builds for a user's own access (as in the tables
     /// DrameLio sends), goes to the controller with the user-interval button.
     /// </summary>
