@@ -198,6 +198,21 @@ public class RepositoryJobsTests
         Assert.Equal(1, total);
     }
 
+    /// <summary>
+    /// The eBol trace page asks with an empty search for each column, the date columns too.
+    /// </summary>
+    [Fact]
+    public void TheEBolTraceListIsPagedWithEmptyColumnSearches()
+    {
+        RepositoryTests.OpenDatabase();
+        EVemTraceMap.Insert(new EVemTrace { Time = new DateTime(2026, 3, 2, 9, 0, 0), TraceType = ServiceTraceTypes.Summary, Message = "Documents sent" });
+        var search = new Dictionary<string, string> { ["mDataProp_0"] = "Time", ["sSearch_0"] = "", ["mDataProp_1"] = "Message", ["sSearch_1"] = "" };
+
+        var traces = eVemTraceRepository.GetPaged(0, 10, 2, search, out int total, out int filtered);
+        Assert.Equal("Documents sent", Assert.Single(traces).Message);
+        Assert.Equal((1, 1), (total, filtered));
+    }
+
     [Fact]
     public void NotificationsForAdministratorsAreListedCountedAndConfirmed()
     {
