@@ -212,8 +212,8 @@ namespace Fentevo.Application.Repositories.TA
 					List<OvertimeAnnounce> list = new List<OvertimeAnnounce>();
 					while (reader.HasRows && reader.Read())
 					{
-						// These ordinals must follow the SELECT column order. NULLs become 0, an
-						// empty string or default(DateTime).
+						// These ordinals must follow the SELECT column order. NULLs become 0 (null
+						// for the requesting and processing users), an empty string or default(DateTime).
 						int id = reader.IsDBNull(0) ? 0 : reader.GetInt32(0);
 						int userId = reader.IsDBNull(1) ? 0 : reader.GetInt32(1);
 						string firstname = reader.IsDBNull(2) ? string.Empty : reader.GetString(2);
@@ -225,11 +225,11 @@ namespace Fentevo.Application.Repositories.TA
 						string processedComment = reader.IsDBNull(8) ? string.Empty : reader.GetString(8);
 						AnnounceStatus status = (AnnounceStatus)(reader.IsDBNull(9) ? 0 : reader.GetInt32(9));
 						DateTime requestedAt = reader.IsDBNull(10) ? default(DateTime) : reader.GetDateTime(10);
-						int requestedBy = reader.IsDBNull(11) ? 0 : reader.GetInt32(11);
+						int? requestedBy = reader.IsDBNull(11) ? (int?)null : reader.GetInt32(11);
 						string requestedFirstname = reader.IsDBNull(12) ? string.Empty : reader.GetString(12);
 						string requestedLastname = reader.IsDBNull(13) ? string.Empty : reader.GetString(13);
 						DateTime processedAt = reader.IsDBNull(14) ? default(DateTime) : reader.GetDateTime(14);
-						int processedBy = reader.IsDBNull(15) ? 0 : reader.GetInt32(15);
+						int? processedBy = reader.IsDBNull(15) ? (int?)null : reader.GetInt32(15);
 						string processedFirstname = reader.IsDBNull(16) ? string.Empty : reader.GetString(16);
 						string processedLastname = reader.IsDBNull(17) ? string.Empty : reader.GetString(17);
 						string recipients = reader.IsDBNull(18) ? string.Empty : reader.GetString(18);
