@@ -59,7 +59,12 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
                         // fallback value.
                         var paletteId = paletteRequest.Setting.Key.Replace("SmartHousePaletteName-", "").ToString().ToInteger(-1);
                         // Ids above 30 throw into the catch, so nothing is stored. Ids of 30 and
-                        // below pass this check.
+                        // below pass this check; a key without the prefix, or one that does not
+                        // parse, is refused.
+                        if (!paletteRequest.Setting.Key.StartsWith("SmartHousePaletteName-", StringComparison.Ordinal) || paletteId < 0)
+                        {
+                            throw new Exception("Invalid color key.");
+                        }
                         if (paletteId > 30)
                         {
                             throw new Exception("Only 30 colors are allowed.");
