@@ -73,7 +73,7 @@ namespace Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors
                         var finalPath = JDirectory.SafePathCombine(CodeksConfigManager.AssetsDirectory, "Layouts", view.File);
                         if (File.Exists(finalPath))
                         {
-                            using var file = new FileStream(finalPath, FileMode.Open);
+                            using var file = new FileStream(finalPath, FileMode.Open, FileAccess.Read);
                             using var memoryStream = new MemoryStream();
                             await file.CopyToAsync(memoryStream);
                             var imageString = memoryStream.ToArray();
