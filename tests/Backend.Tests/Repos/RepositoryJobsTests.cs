@@ -2,6 +2,7 @@ using Fentevo.Application.Repositories;
 using Fentevo.Application.Repositories.Crm;
 using Fentevo.Application.Repositories.Hotel;
 using Fentevo.Application.Repositories.TA;
+using Fentevo.Application.Services;
 using Fentevo.Application.Services.ImportCommands;
 using Fentevo.Domain;
 using Fentevo.Domain.Crm;
@@ -211,6 +212,25 @@ public class RepositoryJobsTests
         var traces = eVemTraceRepository.GetPaged(0, 10, 2, search, out int total, out int filtered);
         Assert.Equal("Documents sent", Assert.Single(traces).Message);
         Assert.Equal((1, 1), (total, filtered));
+    }
+
+    /// <summary>
+    /// An attachment saved to its task is kept as a file in the task's folder; a message that lists
+    /// it again leaves it linked to that file.
+    /// </summary>
+    [Fact]
+    public void AnAttachmentListedAgainKeepsItsFile()
+    {
+        RepositoryTests.OpenDatabase();
+        var gate = new WorkTask { Name = "Fix the gate", CreatedOn = DateTime.Now };
+        WorkTasksRepository.Save(gate);
+        var attachment = WorkTaskFileHandler.SaveAttachment(new WorkTaskAttachment { WorkTaskId = gate.Id, FileName = "plan.txt", Content = "gate plan"u8.ToArray() });
+
+        WorkTaskFileHandler.SaveAttachmentsByIdList(new List<int> { attachment.Id });
+
+        var stored = WorkTaskAttachmentsRepository.GetAttachment(attachment.Id);
+        Assert.Equal(attachment.FileName, stored.FileName);
+        Assert.Equal("gate plan"u8.ToArray(), WorkTaskFileHandler.GetAttachmentContent(stored));
     }
 
     [Fact]
