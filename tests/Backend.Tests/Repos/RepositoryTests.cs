@@ -3,11 +3,13 @@ using Fentevo.Application.Managers;
 using Fentevo.Application.Reports;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.Repositories.Crm;
+using Fentevo.Application.Services;
 using Fentevo.Domain;
 using Fentevo.Domain.Crm;
 using Fentevo.DomainMapper;
 using Fentevo.DomainMaps;
 using Fentevo.FentevoLib.Definitions;
+using PelmeRia;
 using Xunit;
 
 namespace Backend.Tests.Repos;
@@ -164,6 +166,45 @@ public class RepositoryTests
 
         Assert.Equal(new[] { new DateTime(2025, 12, 25) }, HolidayRepository.GetCurrentForHardware(new DateTime(2025, 1, 10), 0));
         Assert.Equal(new[] { new DateTime(2027, 12, 25), new DateTime(2028, 2, 29) }, HolidayRepository.GetCurrentForHardware(new DateTime(2027, 3, 10), 0));
+    }
+
+    /// <summary>
+    /// A hotel guest whose room group opens the room without a timetable and the pool with one is
+    /// collected for the controller of both doors, with the guest's card and stay.
+    /// </summary>
+    [Fact]
+    public void AHotelGuestWithATimedAndAnUntimedAccessIsCollected()
+    {
+        OpenDatabase();
+        CodeksConfigManager.Configure();
+        var line = HardwareRepository.AddCommunicationLine("Hotel line", CommType.TcpIp);
+        var controller = HardwareRepository.AddController(line.Id, "Hotel doors", ControllerType.Focus);
+        var group = AccessGroupsRepository.Add("Room 7 guests", AccessCollectionType.Standard);
+        int revisionId = AccessRevisionsRepository.GetByGroupId(group.Id).Single().Id;
+        int timetableId = TimetablesRepository.Save(new Timetable(Timetable.TimetableType.AC) { Name = "Pool hours" });
+        TimetablesRepository.CreateInterval(timetableId, new Interval { Type = IntervalTypes.Access, Name = "Day", StartMin = 420, StopMin = 1260, Action = 1 });
+        var places = new List<Place>();
+        foreach (var (name, timetable) in new[] { ("Room 7", 0), ("Pool", timetableId) })
+        {
+            var place = new Place { Name = name, Type = PlaceTypes.Passage };
+            PlacesRepository.UpdatePlace(place);
+            PlacesRepository.UpdateReaders(place.Id, HardwareRepository.AddReader(controller.Id, ReaderType.R1D, name, places.Count + 1).Id);
+            AccessGroupsRepository.AddAccess(new Access { AccessRevisionId = revisionId, AccessGroup = group.Id, PlaceId = place.Id, Timetable = timetable, Action = 1 });
+            places.Add(place);
+        }
+        var room = new HotelRoom { Name = "7", PlaceId = places[0].Id, Description = "" };
+        FentevoObjectCollection<HotelRoom>.Save(room);
+        FentevoObjectCollection<HotelRoomAccessGroups>.Save(new HotelRoomAccessGroups { HotelRoomId = room.Id, AccessGroupId = group.Id });
+        var guest = new ActiveVisitor { Firstname = "Ana", Lastname = "Novak", VisitorType = ActiveVisitorType.HotelGuest, PresentStatus = true, GuestRoomId = room.Id, TimeIn = DateTime.Now.AddHours(-1), TimeOut = DateTime.Now.AddDays(2) };
+        ActiveVisitorMap.Insert(guest);
+        ActiveVisitorsAdditionalCardsMap.Insert(new ActiveVisitorsAdditionalCards { ActiveVisitorId = guest.Id, Card = "700100", CardType = GuestCardTypes.Card });
+
+        var collector = new HardwareDataCollector();
+        collector.CollectHardwareDataForPlaces(new List<Controller> { HardwareRepository.GetController(controller.Id) }, DateTime.Now, false);
+
+        var collected = Assert.Single(collector.Users.Single().Value, u => u.Card == "700100");
+        Assert.True(collected.RequiresValidation);
+        Assert.Equal(guest.TimeOut, Assert.Single(collected.ValidityIntervals).SeasonEndDate);
     }
 
     /// <summary>
