@@ -579,7 +579,7 @@ namespace Fentevo.Application.TA
                             if (parentPlace.AllowedIntervalCount > 0 && unitCount >= parentPlace.AllowedIntervalCount)
                             {
                                 result.OutTime = inTime;
-                                result.Excess = unitCount - interval.MaxCount + 1;
+                                result.Excess = unitCount - parentPlace.AllowedIntervalCount + 1;
                             }
                             else if (parentPlace.AllowedIntervalDuration > 0 && duration + summaryDuration > parentPlace.AllowedIntervalDuration)
                             {
