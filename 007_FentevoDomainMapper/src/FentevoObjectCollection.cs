@@ -369,12 +369,10 @@ namespace Fentevo.DomainMapper
             }
             else
             {
-                // A purge removes the row, and DeletedDict is only refreshed when the object was
-                // already soft-deleted.
+                // A purge removes the row, and the object leaves DeletedDict too.
                 DbDeleteProcedure(obj);
                 if (cacheObjectDict)
-                    if (DeletedDict.ContainsKey(obj.Id))
-                        DeletedDict[obj.Id] = obj;
+                    DeletedDict.Remove(obj.Id);
             }
 
             // Removing the object makes Get fall back to DeletedDict or throw.
