@@ -27,9 +27,7 @@ namespace Fentevo.Rest.Services.AddonModules.FrontDesk
             // serialization can differ in Kind from the values assigned.
             get
             {
-                // A null visitor array throws here, so it must be assigned before the response is
-                // serialized.
-                foreach (ActiveVisitor visitor in visitors)
+                foreach (ActiveVisitor visitor in visitors ?? new ActiveVisitor[0])
                 {
 
                     // DateTime.MinValue has Unspecified kind; turning it into UTC gives it UTC
