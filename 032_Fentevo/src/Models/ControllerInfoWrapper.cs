@@ -12,13 +12,23 @@ public class ControllerInfoWrapper
     [XmlElement("ControllerInfo")]
     public List<ControllerInfo> ListControllerInfo { get; set; }
 
+    [XmlIgnore]
+    public SortedDictionary<int, InputOutputInfo> ListInputOutputInfo { get; set; }
+
     /// <summary>
-    /// XmlSerializer cannot serialize a dictionary type, so serializing this class fails while this
-    /// property keeps its XmlElement mapping; exclude it or map it to a list before the type is
-    /// serialized.
+    /// XML form of ListInputOutputInfo; entries are keyed again by their Key when read.
     /// </summary>
     [XmlElement("ControllerInputInfo")]
-    public SortedDictionary<int, InputOutputInfo> ListInputOutputInfo { get; set; }
+    public InputOutputInfo[] ListInputOutputInfoItems
+    {
+        get => new List<InputOutputInfo>(this.ListInputOutputInfo.Values).ToArray();
+        set
+        {
+            this.ListInputOutputInfo = new SortedDictionary<int, InputOutputInfo>();
+            foreach (var item in value ?? new InputOutputInfo[0])
+                this.ListInputOutputInfo[item.Key] = item;
+        }
+    }
 
     public ControllerInfoWrapper()
     {
