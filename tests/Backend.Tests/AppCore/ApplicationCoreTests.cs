@@ -92,6 +92,23 @@ public class ApplicationCoreTests
     }
 
     /// <summary>
+    /// A day whose statistic completes the worked time to the obligation counts the whole
+    /// obligation: 300 worked minutes against 480 give a day total of 480.
+    /// </summary>
+    [Fact]
+    public void AStatisticThatCompletesToTheObligationCountsTheWholeObligation()
+    {
+        InitializeDatabase();
+        int user = UsersRepository.Add(new User { Firstname = "Iza", Lastname = "Kos", IsTimeAttendance = true });
+        var navigator = new Fentevo.Application.TA.TAWorktimesNavigator(user, DateTime.Today);
+        var day = new Fentevo.Domain.TA.Worktime { sumtime = 300 };
+
+        navigator.SetDayStatistic(day, new Statistic { HourCountMode = StatHoursCountType.CompleteToWorkObligation, CountWorkHours = 1 }, new Timetable(Timetable.TimetableType.TA), 480);
+
+        Assert.Equal(480, day.DayTotal);
+    }
+
+    /// <summary>
     /// A route that holds the shared lock as an upgradeable reader (a controller search) lets
     /// readers in beside it (the poll routes), and keeps writers out.
     /// </summary>
