@@ -165,6 +165,26 @@ public class ApplicationCoreTests
         Assert.Equal(now.Date, SettingsRepository.GetValue("LastNightWorkNewDay", DateTime.MinValue).Date);
     }
 
+    /// <summary>
+    /// Where the first tick of a day comes after both new-day times, the night-work pass runs on it
+    /// and the regular new-day pass on the next tick.
+    /// </summary>
+    [Fact]
+    public async Task TheRegularNewDayRunsOnTheTickAfterTheNightWorkNewDay()
+    {
+        InitializeDatabase();
+        CodeksConfigManager.Configure(false);
+        DateTime now = DateTime.Today.AddHours(13);
+        SettingsRepository.SetValue("LastNightWorkNewDay", now.AddDays(-1));
+        SettingsRepository.SetValue("LastNewDay", now.AddDays(-1));
+        TASettings.Load();
+
+        await TimerManager.MinuteTickAsync(now);
+        await TimerManager.MinuteTickAsync(now.AddMinutes(1));
+
+        Assert.Equal(now.Date, SettingsRepository.GetValue("LastNewDay", DateTime.MinValue).Date);
+    }
+
     [Fact]
     public async Task HardwareEventPassesThroughTheProcessorsIntoTheDatabase()
     {
