@@ -124,10 +124,8 @@ namespace Fentevo.DomainMaps
 			{
 				if (!includeDeleted)
 				{
-					// This appends its own "where", so it cannot be combined with a
-					// cacheWhereClause that already holds a WHERE; the two together would give two
-					// WHERE keywords.
-					sql = sql + " where Deleted=" + DBManager.DbParamChar + "deleted";
+					// Joined with "and" to a given cacheWhereClause, which holds the WHERE.
+					sql = sql + (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
 					DbParameter parameter = command.CreateParameter();
 					parameter.ParameterName = "deleted";
 					parameter.DbType = System.Data.DbType.Boolean;
