@@ -134,10 +134,9 @@ public class AutomaticReportMap
 		{
 			if(!includeDeleted)
 			{
-				// This appends a second WHERE after any cacheWhereClause, so the two only combine
-				// if cacheWhereClause does not itself start a WHERE clause (for example a join).
+				// Joined with "and" to a given cacheWhereClause, which holds the WHERE.
 				// Deleted rows are filtered out only when includeDeleted is false.
-				string and = " where Deleted=" + DBManager.DbParamChar + "deleted";
+				string and = (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
 				sql += and;
 				DbParameter parameter = command.CreateParameter();
 				parameter.ParameterName = "deleted";
