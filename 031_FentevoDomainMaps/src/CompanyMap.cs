@@ -139,9 +139,8 @@ namespace Fentevo.DomainMaps
         public static List<Company?> SelectAll(bool includeDeleted, string? cacheWhereClause = null, List<DbMapParameter>? dbParams = null)
         {
             string sql = "SELECT " + SelectProperties + " FROM " + DBManager.IQC + TableName + DBManager.IQC;
-            // The extra clause is placed before the deleted filter below. When includeDeleted is
-            // false a " where Deleted=..." is also added, so a cacheWhereClause that already
-            // contains WHERE would give two WHERE keywords.
+            // The extra clause is placed before the deleted filter below, which is joined to it
+            // with "and".
             if (cacheWhereClause is not null)
                 sql += " " + cacheWhereClause;
 
@@ -151,7 +150,7 @@ namespace Fentevo.DomainMaps
                 {
                     // Compares against a false parameter rather than a literal so the flag works
                     // whatever boolean representation the provider uses.
-                    sql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
                     DbParameter par = command.CreateParameter();
                     par.ParameterName = "deleted";
                     par.DbType = DbType.Boolean;
