@@ -141,10 +141,8 @@ namespace Fentevo.DomainMaps
         }
 
         /// <summary>
-        /// The cache clause is appended before the Deleted filter. If includeDeleted is false and
-        /// the cache clause already has a WHERE, the result has two WHERE keywords, so callers
-        /// combining both must account for that. dbParams are bound whether or not a clause uses
-        /// them.
+        /// The cache clause is appended before the Deleted filter, which is joined to it with
+        /// "and". dbParams are bound whether or not a clause uses them.
         /// </summary>
         public static List<ConditionAction> SelectAll(bool includeDeleted, string cacheWhereClause = null, List<DbMapParameter> dbParams = default)
         {
@@ -159,7 +157,7 @@ namespace Fentevo.DomainMaps
                 {
                     // The value is bound as a parameter rather than written into the text, so the
                     // database's boolean literal form does not matter.
-                    sql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
                     var deletedParameter = cmd.CreateParameter();
                     deletedParameter.ParameterName = "deleted";
                     deletedParameter.DbType = DbType.Boolean;
