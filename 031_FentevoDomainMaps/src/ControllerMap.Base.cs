@@ -133,10 +133,9 @@ namespace Fentevo.DomainMaps
             {
                 if (!includeDeleted)
                 {
-                    // The deleted filter is appended after any cacheWhereClause and always starts
-                    // with its own "where". If a cache clause is also given, it therefore has to
-                    // end in a way that lets this second "where" still make valid SQL.
-                    globalCommandText = globalCommandText + " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    // The deleted filter is appended after any cacheWhereClause, joined to it with
+                    // "and".
+                    globalCommandText = globalCommandText + (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
                     DbParameter dbParam_deleted = command.CreateParameter();
                     dbParam_deleted.ParameterName = "deleted"; dbParam_deleted.DbType = System.Data.DbType.Boolean; dbParam_deleted.Value = false;
                     DBManager.dbHelper.PrepareParameter(ref dbParam_deleted);
