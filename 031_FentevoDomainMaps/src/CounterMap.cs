@@ -121,11 +121,8 @@ namespace Fentevo.DomainMaps
             {
                 if (!includeDeleted)
                 {
-					// This appends its own WHERE after cacheWhereClause, so a cacheWhereClause
-					// that already holds a WHERE yields two WHERE keywords when includeDeleted is
-					// false; pass includeDeleted true in that case or include the Deleted filter
-					// in the clause.
-					selectClause += " where Deleted=" + DBManager.DbParamChar + "deleted";
+					// Joined with "and" to a given cacheWhereClause, which holds the WHERE.
+					selectClause += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
 					//add parameters
 					DbParameter _parameter = command.CreateParameter();
                     _parameter.ParameterName = "deleted";
