@@ -135,8 +135,7 @@ namespace Fentevo.DomainMaps
 		}
 		
 		/// <summary>
-		/// The soft-delete filter is added after cacheWhereClause as a new "where" clause, so the
-		/// two must not both be present.
+		/// The soft-delete filter is added after cacheWhereClause, joined to it with "and".
 		/// </summary>
 		public static List<Country> SelectAll(bool includeDeleted, string cacheWhereClause = null, List<DbMapParameter> dbParams = null)
 		{
@@ -149,7 +148,7 @@ namespace Fentevo.DomainMaps
 				if (includeDeleted == false)
 				{
 					
-					sqlSelectAll += " where Deleted=" + DBManager.DbParamChar + "deleted"; 
+					sqlSelectAll += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted"; 
 					var param = command.CreateParameter();
 					param.ParameterName = "deleted";
 					param.DbType = DbType.Boolean;
