@@ -163,9 +163,8 @@ namespace Fentevo.DomainMaps
             string fullSelect = "SELECT " + SelectProperties + " FROM " +
                                     DBManager.IQC + TableName + DBManager.IQC;
 
-            // This clause is placed before the soft-delete filter. If it already holds a WHERE,
-            // adding the "where Deleted" text below yields a second WHERE, so callers should
-            // combine it with includeDeleted true.
+            // This clause is placed before the soft-delete filter, which is joined to it with
+            // "and".
             if (cacheWhereClause != null)
                 fullSelect += " " + cacheWhereClause;
 
@@ -175,7 +174,7 @@ namespace Fentevo.DomainMaps
                 {
                     // The parameter name is written with the provider's prefix in the SQL but
                     // added without it to the collection.
-                    fullSelect += " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    fullSelect += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
 
                     DbParameter parameter1 = command.CreateParameter();
                     {
