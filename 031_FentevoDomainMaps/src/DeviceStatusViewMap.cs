@@ -91,8 +91,8 @@ namespace Fentevo.DomainMaps
         }
         public static List<DeviceStatusView> SelectAll(bool includeDeleted) { return SelectAll(includeDeleted, null, null); }
         /// <summary>
-        /// The Deleted filter appends its own "where" after cacheWhereClause, so only one of the
-        /// two can contribute a WHERE keyword.
+        /// The Deleted filter is joined with "and" to a given cacheWhereClause, which holds the
+        /// WHERE.
         /// </summary>
         public static List<DeviceStatusView> SelectAll(bool includeDeleted, string cacheWhereClause = null, List<DbMapParameter> dbParams = null)
         {
@@ -104,7 +104,7 @@ namespace Fentevo.DomainMaps
                 if (includeDeleted == false)
                 {
                     // Rows with a NULL Deleted value fail this equality test and are left out.
-                    strSQL += " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    strSQL += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
                     var par_Deleted = command.CreateParameter();
                     par_Deleted.ParameterName = "deleted";
                     par_Deleted.DbType = DbType.Boolean;
