@@ -122,11 +122,9 @@ public class EventTypeMap
 		{
 			if (!includeDeleted)
 			{
-				// This filter always opens with "where". If a cacheWhereClause was already
-				// appended, which itself must start with "where ", the statement holds two WHERE
-				// keywords, so passing a clause together with includeDeleted false does not
-				// combine them.
-				sql = sql + " where Deleted=" + DBManager.DbParamChar + "deleted";
+				// This filter opens with "where", or with "and" after a cacheWhereClause, which
+				// itself must start with "where ".
+				sql = sql + (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
 				DbParameter par = command.CreateParameter();
 				par.ParameterName = "deleted";
 				par.DbType = DbType.Boolean;
