@@ -167,8 +167,7 @@ namespace Fentevo.DomainMaps
                 "SELECT " + SelectProperties +
                 " FROM " + DBManager.IQC + TableName + DBManager.IQC
                 ;
-            // The clause is appended before the Deleted filter is added, so it must not contain
-            // its own WHERE when includeDeleted is false, or the SQL will hold two WHERE keywords.
+            // The clause is appended before the Deleted filter, which is joined to it with "and".
             if (cacheWhereClause != null)
                 sql += " " + cacheWhereClause;
 
@@ -178,7 +177,7 @@ namespace Fentevo.DomainMaps
                 {
                     // DbParamChar is the provider's parameter prefix. The parameter itself is
                     // named without it and is normalised by PrepareParameter.
-                    sql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
 
                     DbParameter param = command.CreateParameter();
                     param.ParameterName = "deleted";
