@@ -116,10 +116,8 @@ public class FrequentDestinationMap
 		{
 			if (!includeDeleted)
 			{
-				// The filter is appended after any cacheWhereClause. If that clause already holds
-				// a WHERE, the result has two WHERE keywords, so callers passing a clause should
-				// pass includeDeleted true.
-				capturedQuery += " where Deleted=" + DBManager.DbParamChar + "deleted";
+				// The filter is appended after any cacheWhereClause, joined to it with "and".
+				capturedQuery += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
 				var dbParamDeleted = cmd.CreateParameter();
 				dbParamDeleted.ParameterName = "deleted";
 				dbParamDeleted.DbType = DbType.Boolean;
