@@ -126,8 +126,8 @@ public class FuncGroupItemMap
 		return SelectAll(includeDeleted, null, null);
 	}
 	/// <summary>
-	/// When includeDeleted is false the soft-delete filter is appended with its own "where", so it
-	/// cannot be combined with a non-null cacheWhereClause that already holds a WHERE.
+	/// When includeDeleted is false the soft-delete filter is appended with its own "where", or
+	/// with "and" after a cacheWhereClause, which then holds the WHERE.
 	/// </summary>
 	public static List<FuncGroupItem> SelectAll(bool includeDeleted, string cacheWhereClause = null, List<DbMapParameter> dbParams = null)
 	{
@@ -140,7 +140,7 @@ public class FuncGroupItemMap
 		{
 			if (!includeDeleted)
 			{
-				sql +=$" where Deleted={DBManager.DbParamChar}deleted";
+				sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + $" Deleted={DBManager.DbParamChar}deleted";
 				DbParameter deleted = command.CreateParameter();
 				deleted.ParameterName = "deleted";
 				deleted.DbType = DbType.Boolean;
