@@ -122,8 +122,8 @@ namespace Fentevo.DomainMaps
         }
 
         /// <summary>
-        /// The soft-delete filter adds its own "where", so cacheWhereClause must not already
-        /// contain one when deleted rows are excluded.
+        /// The soft-delete filter adds its own "where", or "and" after a cacheWhereClause, which
+        /// then holds the WHERE.
         /// </summary>
         public static List<KeypadButtonText> SelectAll(bool includeDeleted, string cacheWhereClause = null, List<DbMapParameter> dbParams = null)
         {
@@ -138,7 +138,7 @@ namespace Fentevo.DomainMaps
                 if (!includeDeleted)
                 {
                     // DbParamChar prefixes the placeholder so it matches the "deleted" parameter.
-                    sql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
                     DbParameter param = command.CreateParameter();
                     param.ParameterName = "deleted";
                     param.DbType = DbType.Boolean;
