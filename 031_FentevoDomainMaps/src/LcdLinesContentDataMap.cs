@@ -149,9 +149,8 @@ namespace Fentevo.DomainMaps
             {
                 if (!includeDeleted)
                 {
-                    // This appends its own "where", so combining it with a cacheWhereClause that
-                    // already contains a WHERE would give two WHERE keywords.
-                    sql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    // Joins a non-empty cacheWhereClause with "and"; otherwise adds its own "where".
+                    sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
 
                     DbParameter pDeleted = command.CreateParameter();
 
