@@ -111,9 +111,7 @@ public static List<LeaveAnnounce>? SelectAll(bool includeDeleted)
 public static List<LeaveAnnounce>? SelectAll(bool includeDeleted, string? cacheWhereClause = null, List<DbMapParameter>? dbParams = null)
 {
     string csqlCode = "SELECT "+SelectProperties+" FROM "+DBManager.IQC+TableName+DBManager.IQC;
-    // The caller's clause is appended before the Deleted filter. If it already contains a WHERE,
-    // the added " where Deleted=" produces a second WHERE, so callers that pass a clause should
-    // also pass includeDeleted = true.
+    // The caller's clause is appended before the Deleted filter, which is joined to it with "and".
     if(cacheWhereClause != null)
         csqlCode += " "+cacheWhereClause;
     using (var objCommand = DBManager.dbHelper.CreateCommand())
@@ -122,7 +120,7 @@ public static List<LeaveAnnounce>? SelectAll(bool includeDeleted, string? cacheW
                 {
                     // The placeholder is built with DbParamChar, but the parameter name "deleted"
                     // is added without it; the prefix is left to PrepareParameter.
-                    csqlCode += " where Deleted="+DBManager.DbParamChar+"deleted";
+                    csqlCode += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted="+DBManager.DbParamChar+"deleted";
                     DbParameter objParam = objCommand.CreateParameter();
                     objParam.ParameterName = "deleted";
                     objParam.DbType = DbType.Boolean;
