@@ -128,10 +128,8 @@ namespace Fentevo.DomainMaps
 
 
         /// <summary>
-        /// When includeDeleted is false, the Deleted filter is added with a literal "where" after
-        /// any cacheWhereClause. A cacheWhereClause that already holds a WHERE therefore gives two
-        /// WHEREs. Only pass cacheWhereClause together with includeDeleted true, or give one that
-        /// has no WHERE.
+        /// When includeDeleted is false, the Deleted filter is added with "where", or with "and"
+        /// after a cacheWhereClause, which then holds the WHERE.
         /// </summary>
         public static List<LunchGuest> SelectAll(bool includeDeleted, string? cacheWhereClause = null, List<DbMapParameter>? dbParams = null)
         {
@@ -145,7 +143,7 @@ namespace Fentevo.DomainMaps
                 {
                     // The filter is a bound parameter set to false, so only rows whose Deleted
                     // value equals false are returned.
-                    selectCommand += " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    selectCommand += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
                     var param = command.CreateParameter();
                     // The name has no prefix here, while the SQL text uses DbParamChar.
                     // PrepareParameter is expected to adjust the name for the provider.
