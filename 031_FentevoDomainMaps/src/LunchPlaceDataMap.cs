@@ -135,9 +135,8 @@ namespace Fentevo.DomainMaps
             return SelectAll(includeDeleted, null, null);
         }
 		/// <summary>
-		/// When includeDeleted is false, the soft-delete filter is appended after cacheWhereClause.
-		/// Combining both would produce two WHERE keywords, so a cacheWhereClause should only be
-		/// given with includeDeleted true.
+		/// When includeDeleted is false, the soft-delete filter is appended after cacheWhereClause,
+		/// joined to it with "and".
 		/// </summary>
 		public static List<LunchPlaceData> SelectAll(bool includeDeleted, string cacheWhereClause = null, List<DbMapParameter> dbParams = null)
         {
@@ -154,7 +153,7 @@ namespace Fentevo.DomainMaps
                     // The placeholder prefix comes from DbParamChar, while the parameter itself is
                     // named "deleted" without a prefix. PrepareParameter is relied on to reconcile
                     // the two for the provider.
-                    sql = $"{sql} where Deleted={DBManager.DbParamChar}deleted";
+                    sql = $"{sql} {(string.IsNullOrWhiteSpace(cacheWhereClause) ? "where" : "and")} Deleted={DBManager.DbParamChar}deleted";
 					DbParameter pDeleted = cmd.CreateParameter();
                     pDeleted.ParameterName = "deleted";
 					// This parameter uses DbType.Boolean, whereas AddParameters uses
