@@ -114,10 +114,8 @@ namespace Fentevo.DomainMaps
             {
                 if (!includeDeleted)
                 {
-                    // Appended after any cache clause, so if that clause already holds a WHERE,
-                    // this gives a second WHERE; callers passing a clause must not also pass
-                    // includeDeleted false unless the SQL they build stays valid.
-                    sql += $" where Deleted={DBManager.DbParamChar}deleted";
+                    // Appended after any cache clause, joined to it with "and".
+                    sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + $" Deleted={DBManager.DbParamChar}deleted";
                     var dbDeleted = command.CreateParameter();
                     dbDeleted.ParameterName = "deleted";
                     dbDeleted.DbType = DbType.Boolean;
