@@ -142,10 +142,8 @@ namespace Fentevo.DomainMaps
 
 				if (!includeDeleted)
 				{
-					// This appends its own "where" after cacheWhereClause, so when includeDeleted
-					// is false the cacheWhereClause must not already contain a WHERE, or the
-					// statement gets two.
-					sqlCommandText += " where Deleted=" + DBManager.DbParamChar + "deleted";
+					// Joined with "and" to a given cacheWhereClause, which holds the WHERE.
+					sqlCommandText += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
 					DbParameter deletedPrm = command.CreateParameter();
 					deletedPrm.ParameterName = "deleted";
 					deletedPrm.DbType = System.Data.DbType.Boolean;
