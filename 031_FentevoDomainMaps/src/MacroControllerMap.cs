@@ -119,10 +119,8 @@ namespace Fentevo.DomainMaps
 			{
 				if (!includeDeleted)
 				{
-					// The filter is appended after any cacheWhereClause, so callers passing a
-					// clause of their own together with includeDeleted false get two WHERE
-					// keywords unless their clause is built to accept the trailing condition.
-					sqlSelect += $" where Deleted={DBManager.DbParamChar}deleted";
+					// The filter is appended after any cacheWhereClause, joined to it with "and".
+					sqlSelect += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + $" Deleted={DBManager.DbParamChar}deleted";
 					DbParameter paramDel = command.CreateParameter();
 					paramDel.ParameterName = "deleted";
 					paramDel.DbType = DbType.Boolean;
