@@ -150,10 +150,9 @@ namespace Fentevo.DomainMaps
 			{
 				if (!includeDeleted)
 				{
-					// The deleted filter is appended after cacheWhereClause, so includeDeleted
-					// false and a non-null cacheWhereClause together produce two WHERE keywords.
-					// Callers pass only one of the two.
-					sql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+					// The deleted filter is appended after cacheWhereClause, joined to it with
+					// "and".
+					sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
 					DbParameter dbParam_deleted = command.CreateParameter();
 					dbParam_deleted.ParameterName = "deleted";
 					dbParam_deleted.DbType = System.Data.DbType.Boolean;
