@@ -114,8 +114,7 @@ namespace Fentevo.DomainMaps
 
         /// <summary>
         /// cacheWhereClause is appended before the soft-delete filter, which begins with its own
-        /// "where". A clause that already contains WHERE will therefore collide with it when
-        /// includeDeleted is false, so callers passing a filtered clause normally also pass true.
+        /// "where", or with "and" after a clause that holds the WHERE.
         /// </summary>
         public static List<OfflineCommand> SelectAll(bool includeDeleted, string cacheWhereClause = null, List<DbMapParameter> dbParams = null)
         {
@@ -132,7 +131,7 @@ namespace Fentevo.DomainMaps
                 {
                     // Deleted rows are excluded through a parameter compared with false, so rows
                     // whose Deleted column is NULL are not returned by this filter either.
-                    sqlWhere += $" where Deleted={DBManager.DbParamChar}deleted";
+                    sqlWhere += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + $" Deleted={DBManager.DbParamChar}deleted";
                     DbParameter param = command.CreateParameter();
                     param.ParameterName = "deleted";
                     param.DbType = System.Data.DbType.Boolean;
