@@ -119,9 +119,8 @@ namespace Fentevo.DomainMaps
         /// </summary>
         public static List<PartnerAddress> SelectAll(bool includeDeleted) => SelectAll(includeDeleted, null, null);
         /// <summary>
-        /// When includeDeleted is false, a "where Deleted=" condition is appended after
-        /// cacheWhereClause. A caller who passes a clause while excluding deleted rows must make it
-        /// fit in front of that condition. dbParams bind placeholders used in cacheWhereClause.
+        /// When includeDeleted is false, a "Deleted=" condition is appended after cacheWhereClause,
+        /// joined to it with "and". dbParams bind placeholders used in cacheWhereClause.
         /// </summary>
         public static List<PartnerAddress> SelectAll(bool includeDeleted, string? cacheWhereClause = null, List<DbMapParameter>? dbParams = null)
         {
@@ -131,7 +130,7 @@ namespace Fentevo.DomainMaps
             {
                 if (!includeDeleted)
                 {
-                    sql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
                     var deletedParam = command.CreateParameter();
                     deletedParam.ParameterName = "deleted";
                     deletedParam.DbType = DbType.Boolean;
