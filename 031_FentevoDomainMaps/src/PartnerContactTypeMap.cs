@@ -116,9 +116,8 @@ namespace Fentevo.DomainMaps
         }
 
         /// <summary>
-        /// cacheWhereClause is appended to the SQL as given. When includeDeleted is false a second
-        /// " where Deleted=..." is also appended, so the two should not both be used unless the
-        /// caller's clause allows for that.
+        /// cacheWhereClause is appended to the SQL as given. When includeDeleted is false a
+        /// "Deleted=..." condition is joined to it with "and".
         /// </summary>
         public static List<PartnerContactType> SelectAll(bool includeDeleted, string cacheWhereClause = null, List<DbMapParameter> dbParams = null)
         {
@@ -133,7 +132,7 @@ namespace Fentevo.DomainMaps
                 {
                     // Only rows whose Deleted flag is false are returned unless includeDeleted is
                     // true.
-                    sqlSelect += " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    sqlSelect += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
                     DbParameter param = command.CreateParameter();
                     param.ParameterName = "deleted";
                     param.DbType = DbType.Boolean;
