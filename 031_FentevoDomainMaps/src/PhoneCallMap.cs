@@ -119,9 +119,8 @@ namespace Fentevo.DomainMaps
 		}
 
 		/// <summary>
-		/// When both cacheWhereClause and includeDeleted=false are given, " where Deleted=..." is
-		/// appended after the caller's clause, so a clause that already contains WHERE yields two
-		/// WHERE keywords; the caller's clause must fit that.
+		/// When both cacheWhereClause and includeDeleted=false are given, " and Deleted=..." is
+		/// appended after the caller's clause.
 		/// </summary>
 		public static List<PhoneCall> SelectAll(bool includeDeleted, string cacheWhereClause = null, List<DAL.DbMapParameter> dbParams = null)
 		{
@@ -133,7 +132,7 @@ namespace Fentevo.DomainMaps
 				{
 					// The deleted flag is passed as a parameter rather than a literal, so each
 					// database's boolean representation is left to PrepareParameter.
-					sql += " where Deleted=" + DAL.DBManager.DbParamChar + "deleted";
+					sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DAL.DBManager.DbParamChar + "deleted";
 					// parameter deleted
 					var parDeleted = command.CreateParameter();
 					parDeleted.ParameterName = "deleted";
