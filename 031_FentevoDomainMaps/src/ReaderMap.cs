@@ -140,7 +140,7 @@ namespace Fentevo.DomainMaps
                 {
                     // The placeholder prefix comes from DBManager.DbParamChar, so the text matches
                     // the active provider's parameter syntax.
-                    cmdText = cmdText + " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    cmdText = cmdText + (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
                     DbParameter parAll = command.CreateParameter();
                     parAll.ParameterName = "deleted";
                     parAll.DbType = DbType.Boolean;
