@@ -125,9 +125,8 @@ namespace Fentevo.DomainMaps
         }
 
         /// <summary>
-        /// cacheWhereClause is appended before the Deleted filter, which adds its own "where"; a
-        /// caller clause that already contains WHERE, combined with includeDeleted false, therefore
-        /// gives two WHERE keywords.
+        /// cacheWhereClause is appended before the Deleted filter, which adds its own "where", or
+        /// "and" after a given clause.
         /// </summary>
         public static List<ReaderParameter> SelectAll(bool includeDeleted, string cacheWhereClause = null, List<DbMapParameter> dbParams = null )
         {
@@ -142,7 +141,7 @@ namespace Fentevo.DomainMaps
                 {
                     // The placeholder prefix comes from DbParamChar so the same text works across
                     // engines.
-                    sql = sql + " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    sql = sql + (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
 
                     DbParameter parDeleted = command.CreateParameter();
                     parDeleted.ParameterName = "deleted";
