@@ -116,8 +116,8 @@ namespace Fentevo.DomainMaps
         }
 
         /// <summary>
-        /// When includeDeleted is false a "where Deleted" filter is added after any
-        /// cacheWhereClause, so that clause must not already contain WHERE.
+        /// When includeDeleted is false a Deleted filter is added after any cacheWhereClause,
+        /// joined to it with "and".
         /// </summary>
         public static List<RecalcSchedule> SelectAll(bool includeDeleted, string cacheWhereClause = null, List<DbMapParameter> dbParams = null )
         {
@@ -130,7 +130,7 @@ namespace Fentevo.DomainMaps
             {
                 if (includeDeleted == false)
                 {
-                    sql = sql + " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    sql = sql + (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
 
                     DbParameter parDeleted = command.CreateParameter();
                     parDeleted.ParameterName = "deleted";
