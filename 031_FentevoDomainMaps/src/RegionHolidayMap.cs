@@ -151,12 +151,10 @@ public class RegionHolidayMap
         
         using (FentevoCommand command = DBManager.dbHelper.CreateCommand())
         {
-            // The soft-delete filter is appended after cacheWhereClause as a second "where".
-            // Combining the two would produce two where keywords, so a cache clause only suits
-            // includeDeleted = true.
+            // The soft-delete filter is appended after cacheWhereClause, joined to it with "and".
             if (!includeDeleted)
             {
-                sql = sql + " where Deleted=" + DBManager.DbParamChar + "deleted";
+                sql = sql + (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
                 DbParameter par_deleted = command.CreateParameter();
                 par_deleted.ParameterName = "deleted";
                 // This filter uses DbType.Boolean, while AddParameters writes Deleted with
