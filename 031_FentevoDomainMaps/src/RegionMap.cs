@@ -135,10 +135,8 @@ namespace Fentevo.DomainMaps
             {
                 if (!includeDeleted)
                 {
-                    // The filter is appended after cacheWhereClause. If that clause already holds
-                    // a WHERE, the SQL ends up with two of them, so callers that pass a clause
-                    // should also pass includeDeleted true.
-                    sql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    // The filter is appended after cacheWhereClause, joined to it with "and".
+                    sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
                     DbParameter pardeleted = command.CreateParameter();
                     pardeleted.ParameterName = "deleted";
                     pardeleted.DbType = DbType.Boolean;
