@@ -140,9 +140,8 @@ namespace Fentevo.DomainMaps {
 		}
 
 		/// <summary>
-		/// When includeDeleted is false, a "where Deleted" condition is added after
-		/// cacheWhereClause. If cacheWhereClause already holds a WHERE, the SQL ends up with two
-		/// WHERE keywords. That makes the two options usable only one at a time.
+		/// When includeDeleted is false, a Deleted condition is added after cacheWhereClause,
+		/// joined to it with "and".
 		/// </summary>
 		public static List<ScrKeypad> SelectAll(bool includeDeleted, string cacheWhereClause = null, List<DbMapParameter> dbParams = null)
         {
@@ -154,7 +153,7 @@ namespace Fentevo.DomainMaps {
 				if (includeDeleted == false) {
 					// DbParamChar supplies the provider's parameter prefix. The parameter name
 					// itself is given without it.
-					sqlCommand = sqlCommand + " where Deleted=" + DBManager.DbParamChar + "deleted";
+					sqlCommand = sqlCommand + (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
 					var dbp = command.CreateParameter();
 					dbp.ParameterName = "deleted";
 					dbp.DbType = DbType.Boolean;
