@@ -160,11 +160,8 @@ namespace Fentevo.DomainMaps
             {
                 if (!includeDeleted)
                 {
-                    // This filter is appended after cacheWhereClause. If that clause already holds
-                    // a WHERE, the result contains two WHERE keywords. With includeDeleted false,
-                    // cacheWhereClause can therefore only be a clause that may be followed
-                    // directly by WHERE.
-                    strSQL += " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    // This filter is appended after cacheWhereClause, joined to it with "and".
+                    strSQL += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
                     DbParameter par = command.CreateParameter();
                     par.ParameterName = "deleted";
                     par.DbType = DbType.Boolean;
