@@ -149,10 +149,8 @@ namespace Fentevo.DomainMaps
             {
                 if (!includeDeleted)
                 {
-                    // Appends a bare "where". If cacheWhereClause already holds a WHERE, the
-                    // result contains two WHERE keywords, so callers combining both must plan for
-                    // that text.
-                    sqlSelectAll += $" where Deleted={DBManager.DbParamChar}deleted";
+                    // Appends a bare "where", or "and" after a given cacheWhereClause.
+                    sqlSelectAll += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + $" Deleted={DBManager.DbParamChar}deleted";
 
                     var param = dbCommand.CreateParameter();
                     param.ParameterName = "deleted";
