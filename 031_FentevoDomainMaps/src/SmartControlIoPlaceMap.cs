@@ -128,10 +128,8 @@ namespace Fentevo.DomainMaps
             {
                 if (includeDeleted == false)
                 {
-                    // Appended after any cacheWhereClause, so combining both yields two WHERE
-                    // keywords; callers wanting soft-deleted rows filtered should pass no clause
-                    // of their own.
-                    sql += " where Deleted=" + (DBManager.DbParamChar + "deleted");
+                    // Appended after any cacheWhereClause, joined to it with "and".
+                    sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + (DBManager.DbParamChar + "deleted");
                     DbParameter deleted = cmd.CreateParameter();
                     deleted.ParameterName = "deleted";
                     deleted.DbType = DbType.Boolean;
