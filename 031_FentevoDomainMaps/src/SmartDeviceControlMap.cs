@@ -186,14 +186,11 @@ namespace Fentevo.DomainMaps
             //execute command
             using (FentevoCommand command = DBManager.dbHelper.CreateCommand())
             {
-                // The Deleted filter adds its own " where" after any cacheWhereClause. If that
-                // clause already has a WHERE, the SQL ends up with two of them. Callers that pass
-                // a clause should therefore also pass includeDeleted = true, or write the Deleted
-                // condition themselves.
+                // The Deleted filter adds its own " where", or " and" after a given cacheWhereClause.
                 if (!includeDeleted)
                 {
                     //set whereclause and prepapae parameter
-                    sql += " where Deleted="  + DBManager.DbParamChar + "deleted";
+                    sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted="  + DBManager.DbParamChar + "deleted";
                     DbParameter par_Deleted = command.CreateParameter();
                     par_Deleted.ParameterName = "deleted";
                     par_Deleted.DbType = DbType.Boolean;
