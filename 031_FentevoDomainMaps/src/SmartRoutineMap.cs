@@ -136,9 +136,9 @@ namespace Fentevo.DomainMaps {
         }
 
         /// <summary>
-        /// Any cacheWhereClause goes in first, and the Deleted filter is appended after it, so the
-        /// caller's text must leave room for that appended "where Deleted=..." part. Parameters may
-        /// be added before CommandText is set, because the command only needs both at execution.
+        /// Any cacheWhereClause goes in first, and the Deleted filter is joined to it with "and".
+        /// Parameters may be added before CommandText is set, because the command only needs both at
+        /// execution.
         /// </summary>
         public static List<SmartRoutine> SelectAll( bool includeDeleted, string cacheWhereClause = null, List<DbMapParameter> dbParams = null ) {
             string sql = "SELECT " + SelectProperties + " FROM " + DBManager.IQC + TableName + DBManager.IQC;
@@ -151,7 +151,7 @@ namespace Fentevo.DomainMaps {
                     // The parameter name is composed from DbParamChar plus "deleted", while the
                     // parameter itself is named "deleted" without the prefix. The same pairing
                     // rule applies to the caller's dbParams.
-                    sql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
                     DbParameter deletedParam = command.CreateParameter();
                     deletedParam.ParameterName = "deleted";
                     // This filter uses DbType.Boolean, whereas AddParameters writes Deleted with
