@@ -184,14 +184,13 @@ namespace Fentevo.DomainMaps
 
       using (FentevoCommand dbCommand = DBManager.dbHelper.CreateCommand())
       {
-        // When deleted rows are excluded, this filter is appended after cacheWhereClause. The two
-        // texts are simple concatenation, so the caller's clause has to fit in front of " where
-        // Deleted=".
+        // When deleted rows are excluded, this filter is appended after cacheWhereClause, joined to
+        // it with " and".
         if (!includeDeleted)
         {
           // DbParamChar supplies the provider's placeholder prefix, so the SQL text and the
           // parameter name "deleted" refer to the same value on every supported provider.
-          sql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+          sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
           // Insert parameter
           DbParameter dbParam_Deleted = dbCommand.CreateParameter();
           dbParam_Deleted.ParameterName = "deleted";
