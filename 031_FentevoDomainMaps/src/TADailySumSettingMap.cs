@@ -118,9 +118,8 @@ namespace Fentevo.DomainMaps
 		}
 
 		/// <summary>
-		/// cacheWhereClause is inserted before the Deleted filter. If it already contains a WHERE,
-		/// the appended "where Deleted=" produces a second WHERE, so a caller combining both has to
-		/// pass includeDeleted true.
+		/// cacheWhereClause is inserted before the Deleted filter, which is then joined to it with
+		/// "and".
 		/// </summary>
 		public static List<TADailySumSetting> SelectAll(bool includeDeleted, string cacheWhereClause = null,
 			List<DbMapParameter> dbParams = null)
@@ -135,7 +134,7 @@ namespace Fentevo.DomainMaps
 				{
 					// Only rows with Deleted false are kept; the parameter name is prefixed with
 					// DBManager.DbParamChar in the SQL but not in ParameterName.
-					sql += " where Deleted=" + DBManager.DbParamChar + "deleted"; ;
+					sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted"; ;
 					DbParameter pr = command.CreateParameter();
 					pr.ParameterName = "deleted";
 					pr.DbType = DbType.Boolean;
