@@ -169,7 +169,7 @@ namespace Fentevo.DomainMaps
 				// without it. PrepareParameter handles the parameter for the current database.
 				if(!includeDeleted)
 				{
-					sql += " where Deleted="+DBManager.DbParamChar+"deleted";
+					sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted="+DBManager.DbParamChar+"deleted";
 					DbParameter deletedPar = cmd.CreateParameter();
 					deletedPar.ParameterName = "deleted";
 					deletedPar.DbType = System.Data.DbType.Boolean;
