@@ -133,8 +133,7 @@ namespace Fentevo.DomainMaps {
         }
         /// <summary>
         /// cacheWhereClause goes in as raw text ahead of the Deleted filter. When includeDeleted is
-        /// false a second " where" is appended, so a caller's clause that already holds WHERE gives
-        /// two of them.
+        /// false the filter is joined to a caller's clause with " and".
         /// </summary>
         public static List<TravelExpenseType> SelectAll(bool includeDeleted, string cacheWhereClause = null, List<DbMapParameter> dbParams = null)
         {
@@ -148,7 +147,7 @@ namespace Fentevo.DomainMaps {
                 {
                     // The placeholder is built from DBManager.DbParamChar and the name "deleted".
                     // The parameter added below must keep that same name to bind.
-                    selectCommand += @" where Deleted=" + DBManager.DbParamChar + "deleted";
+                    selectCommand += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + @" Deleted=" + DBManager.DbParamChar + "deleted";
                     var p0 = command.CreateParameter();
                     p0.ParameterName = "deleted";
                     p0.DbType = System.Data.DbType.Boolean;
