@@ -122,9 +122,8 @@ namespace Fentevo.DomainMaps
             return SelectAll(includeDeleted, null, null);
         }
         /// <summary>
-        /// When cacheWhereClause is given and includeDeleted is false, the code appends a second
-        /// "where" after the caller's clause. Callers combining the two must allow for that in the
-        /// clause they pass.
+        /// When cacheWhereClause is given and includeDeleted is false, the Deleted filter is joined
+        /// to the caller's clause with "and".
         /// </summary>
         public static List<TravelPurpose> SelectAll(bool includeDeleted, string cacheWhereClause = null, List<DbMapParameter> dbParams = null)
         {
@@ -140,7 +139,7 @@ namespace Fentevo.DomainMaps
                 {
                     // Soft-deleted rows are filtered by a parameter named "deleted", so a dbParams
                     // entry with that name would collide with it.
-                    sql = sql + " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    sql = sql + (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
                     DbParameter parameter = command.CreateParameter();
                     parameter.ParameterName = "deleted";
                     parameter.DbType = DbType.Boolean;
