@@ -160,7 +160,7 @@ namespace Fentevo.DomainMaps
                 // returned.
                 if (!includeDeleted)
                 {
-                    sqlCommand = sqlCommand + " where Deleted="+ DBManager.DbParamChar + "deleted";
+                    sqlCommand = sqlCommand + (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted="+ DBManager.DbParamChar + "deleted";
                     DbParameter par = command.CreateParameter();
                     par.ParameterName = "deleted";
                     par.DbType = DbType.Boolean;
