@@ -161,10 +161,8 @@ namespace Fentevo.DomainMaps
             {
                 if (!includeDeleted)
                 {
-                    // Always appends a " where" of its own. If cacheWhereClause already contains a
-                    // WHERE, the SQL ends up with two of them, so that clause should only hold
-                    // text that can come before a WHERE.
-                    sql +=" where Deleted=" + DBManager.DbParamChar + "deleted";
+                    // Appends a " where" of its own, or " and" after a given cacheWhereClause.
+                    sql +=(string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
                     var parDeleted = command.CreateParameter();
                     parDeleted.ParameterName = "deleted";
                     // DbType.Boolean is used here, while AddParameters uses DBManager.DbBoolType
