@@ -109,10 +109,8 @@ public class VehicleMap
         {
             if (!includeDeleted)
             {
-                // Adds its own "where", so combining this with a cacheWhereClause that already
-                // holds one gives two WHERE keywords. Callers that pass a clause should set
-                // includeDeleted to true or write the Deleted test themselves.
-                sql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+                // Adds its own "where", or "and" after a given cacheWhereClause.
+                sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
                 DbParameter parDeleted = command.CreateParameter();
                 parDeleted.ParameterName = "deleted";
                 parDeleted.DbType = DbType.Boolean;
