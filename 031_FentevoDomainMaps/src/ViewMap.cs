@@ -106,8 +106,8 @@ public class ViewMap
     public static System.Collections.Generic.List<Fentevo.Domain.View> SelectAll(bool includeDeleted, string? cacheWhereClause = null, System.Collections.Generic.List<Fentevo.DAL.DbMapParameter>? dbParams = null)
     {
         string sql = "SELECT " + SelectProperties + " FROM " + DAL.DBManager.IQC + TableName + DAL.DBManager.IQC;
-        // The caller's clause is placed before the Deleted filter, which always adds its own
-        // "where"; if both are given the clause must end so that this text still forms valid SQL.
+        // The caller's clause is placed before the Deleted filter, which is then joined to it with
+        // "and".
         if (cacheWhereClause != null)
             sql += " " + cacheWhereClause;
 
@@ -117,7 +117,7 @@ public class ViewMap
             // With includeDeleted false, only rows whose Deleted is false are returned.
             if (includeDeleted == false)
             {
-                sql = sql + " where Deleted=" + DAL.DBManager.DbParamChar + "deleted";
+                sql = sql + (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DAL.DBManager.DbParamChar + "deleted";
                 var p8 = cmd.CreateParameter();
                 p8.ParameterName = "deleted"; p8.DbType = System.Data.DbType.Boolean;
                 p8.Value = false;
