@@ -121,8 +121,7 @@ namespace Fentevo.DomainMaps
 
 		/// <summary>
 		/// Rows are filtered on Deleted = false unless includeDeleted is true. cacheWhereClause is
-		/// placed before that filter, so it must be text that can stand between the table name and
-		/// " where Deleted=".
+		/// placed before that filter, which is then joined to it with " and".
 		/// </summary>
 		public static List<WorkObligationCalendarData> SelectAll(bool includeDeleted, string cacheWhereClause = null, List<DbMapParameter> dbParams = null)
 		{
@@ -133,7 +132,7 @@ namespace Fentevo.DomainMaps
 			{
 				if (!includeDeleted)
 				{
-					sqlSelect += " where Deleted=" + DBManager.DbParamChar + "deleted";
+					sqlSelect += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
 					
 					var p = command.CreateParameter();
 					// The name has no prefix, while the SQL text uses DbParamChar + "deleted". The
