@@ -127,9 +127,8 @@ namespace Fentevo.DomainMaps
         }
 
         /// <summary>
-        /// The extra clause is appended before the soft-delete filter. If it holds its own WHERE,
-        /// the appended "where Deleted=" yields two WHERE keywords. Callers passing a clause
-        /// together with includeDeleted false must allow for that.
+        /// The extra clause is appended before the soft-delete filter, which is then joined to it
+        /// with "and".
         /// </summary>
         public static List<WorkObligationCalendar> SelectAll(Boolean includeDeleted, String cacheWhereClause = null, List<DbMapParameter> dbParams = null)
         {
@@ -143,7 +142,7 @@ namespace Fentevo.DomainMaps
                 {
                     // Excluding soft-deleted rows is done with a bound false value, not a literal,
                     // so the database's boolean form is left to the provider.
-                    commandString = commandString + " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    commandString = commandString + (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
                     DbParameter param = command.CreateParameter();
                     param.ParameterName = "deleted";
                     param.DbType = DbType.Boolean;
