@@ -201,10 +201,8 @@ namespace Fentevo.DomainMaps
 			{
                 if (!includeDeleted)
 				{
-					// This appends a second "where" after cacheWhereClause. Callers that also pass
-					// a clause while excluding deleted rows must write it so that the combined
-					// text is still valid SQL.
-					strSql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+					// This appends a "where", or "and" after a given cacheWhereClause.
+					strSql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
 
 					DbParameter parameter = command.CreateParameter();
 					parameter.ParameterName = "deleted";
