@@ -121,8 +121,8 @@ namespace Fentevo.DomainMaps
         }
 
         /// <summary>
-        /// With a cache clause and includeDeleted false, the appended " where Deleted=" follows the
-        /// cache clause, so the cache clause must leave the statement open for that text.
+        /// With a cache clause and includeDeleted false, the Deleted filter follows the cache clause,
+        /// joined to it with " and".
         /// </summary>
         public static List<WorkPlanTemplate> SelectAll(bool includeDeleted, string cacheWhereClause = null, List<DbMapParameter> dbParams = null)
         {
@@ -134,7 +134,7 @@ namespace Fentevo.DomainMaps
                 {
                     // Placeholder prefix comes from the provider, and the parameter name "deleted"
                     // must match the text without the prefix.
-                    sql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+                    sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
                     DbParameter param = command.CreateParameter();
                     param.ParameterName = "deleted";
                     param.DbType = DbType.Boolean;
