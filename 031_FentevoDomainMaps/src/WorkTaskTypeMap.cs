@@ -120,14 +120,13 @@ public partial class WorkTaskTypeMap
 
         using (FentevoCommand command = DBManager.dbHelper.CreateCommand())
         {
-            // The Deleted filter is appended after cacheWhereClause, so with includeDeleted false
-            // that clause must not already end in its own WHERE. The name "deleted" is taken, so
-            // dbParams must not reuse it.
+            // The Deleted filter is appended after cacheWhereClause, joined to it with "and". The name
+            // "deleted" is taken, so dbParams must not reuse it.
             if (!includeDeleted)
             {
                 // The placeholder prefix comes from DBManager.DbParamChar, so the text matches the
                 // provider's parameter syntax.
-                sql = sql + " where Deleted=" + DBManager.DbParamChar + "deleted";
+                sql = sql + (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
                 var dbParamDel = command.CreateParameter();
                 dbParamDel.ParameterName = "deleted";
                 dbParamDel.DbType = DbType.Boolean;
