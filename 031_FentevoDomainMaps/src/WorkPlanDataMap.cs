@@ -139,9 +139,8 @@ namespace Fentevo.DomainMaps
 		public static List<WorkPlanData> SelectAll(bool includeDeleted, string cacheWhereClause = null, List<DbMapParameter> dbParams = null)
 		{
 			string sql = "SELECT " + SelectProperties + " FROM " + DBManager.IQC + TableName + DBManager.IQC;
-			// The extra clause is placed before the Deleted filter, which then starts with its own
-			// WHERE, so a clause that already contains WHERE yields two of them when
-			// includeDeleted is false.
+			// The extra clause is placed before the Deleted filter, which is then joined to it with
+			// AND when includeDeleted is false.
 			if (cacheWhereClause != null) sql += " " + cacheWhereClause;
 			using (FentevoCommand command = DBManager.dbHelper.CreateCommand())
 			{
@@ -152,7 +151,7 @@ namespace Fentevo.DomainMaps
 					// The parameter is named "deleted" without the prefix character that is used
 					// in the SQL text; PrepareParameter is relied on to make the two match for the
 					// provider.
-					sql += " where Deleted=" + DBManager.DbParamChar + "deleted";
+					sql += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
 					DbParameter par = command.CreateParameter();
 					par.ParameterName = "deleted";
 					par.DbType = DbType.Boolean;
