@@ -152,7 +152,7 @@ namespace Fentevo.DomainMaps
 					// The soft-delete filter only keeps rows whose Deleted flag is false. Its
 					// parameter is named plain "deleted", so a dbParams entry with the same name
 					// would clash with it.
-					SQL += " where Deleted=" + DBManager.DbParamChar + "deleted";
+					SQL += (string.IsNullOrWhiteSpace(cacheWhereClause) ? " where" : " and") + " Deleted=" + DBManager.DbParamChar + "deleted";
 					DbParameter param = command.CreateParameter();
 
 					param.ParameterName = "deleted";
