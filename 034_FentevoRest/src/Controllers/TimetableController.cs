@@ -622,6 +622,17 @@ namespace Fentevo.Rest.Controllers
             {
                 TimetablesServiceResponse response = new TimetablesServiceResponse();
 
+                List<AdminRight> rights = new List<AdminRight>
+                {
+                    new AdminRight(AdminRight.ObjectTypeEnum.Timetables, AdminRight.ActionsEnum.Delete, AdminRight.MenuActions.Timetables.ToString())
+                };
+
+                if (!checkAdminAnyRights(rights))
+                {
+                    InsufficientTimetablesRights(ref response, AdminRight.ObjectTypeEnum.Timetables, AdminRight.ActionsEnum.Delete, AdminRight.MenuActions.Timetables.ToString());
+                    return response;
+                }
+
                 if (!checkDeleteTimetableRequest(request, ref response))
                 {
                     return response;
