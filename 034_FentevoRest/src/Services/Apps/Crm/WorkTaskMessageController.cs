@@ -177,7 +177,7 @@ namespace Fentevo.Rest.Services.Apps.Crm
 			// Use the explicit id first, then the id inside the posted recorded time, else 0. For
 			// example recordedTimeId 0 with a body whose Id is 7 gives 7, and 0 means no existing
 			// time is referenced.
-			int recordedTimeId = request?.recordedTimeId ?? recordedTime?.Id ?? 0;
+			int recordedTimeId = request.recordedTimeId != 0 ? request.recordedTimeId : recordedTime?.Id ?? 0;
 			var attachedFileIds = request.attachedFileIds;
 
 			WorkTaskMessagesServiceResponse response = new WorkTaskMessagesServiceResponse();
