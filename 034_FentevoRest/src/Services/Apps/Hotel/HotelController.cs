@@ -1664,7 +1664,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 					// The room's access group is found by the name "HotelRoomGroup" plus the place
 					// id, as it was created for new kits.
 					AccessesCollection group = AccessGroupsRepository.GetAccessCollectionsByName("HotelRoomGroup" + placeName.Id).FirstOrDefault();
-					int revision = AccessRevisionsRepository.GetCurrentByGroupId(group.Id, DateTime.Now)?.Id ?? 0;
+					int revision = group != null ? (AccessRevisionsRepository.GetCurrentByGroupId(group.Id, DateTime.Now)?.Id ?? 0) : 0;
 					if(group != null) {
 						List<User> currentAdditionalCards = UsersRepository.GetUsersForGroup(group.Id, DateTime.Now);
 						List<int> savedIds = currentAdditionalCards.Select(cac => cac.Id).ToList();
@@ -1727,7 +1727,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 							}
 						}
 					}
-					List<Access> currentGroupAccesses = AccessGroupsRepository.GetAccessesForGroup(group.Id, DateTime.Now);
+					List<Access> currentGroupAccesses = group != null ? AccessGroupsRepository.GetAccessesForGroup(group.Id, DateTime.Now) : new List<Access>();
 					// Only Passage children of removed common places lose their accesses in this
 					// group.
 					foreach(int place in placesToRemove) {
@@ -1744,6 +1744,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 					// added, and new common place accesses reuse it.
 					int timetableId = TimetablesRepository.All().FirstOrDefault(tt => tt.Name == "HotelRoomTimetable").Id;
 					foreach(int place in placesToAdd) {
+						if(group == null) break;
 						Place p = PlacesRepository.GetPlace(place);
 						foreach(Place passage in p.Places.Where(pl => pl.Type == PlaceTypes.Passage)) {
 							Access newAccess = new Access() {
