@@ -211,8 +211,7 @@ namespace Fentevo.Rest.Services.Login
 
                         Administrator admin = FentevoObjectCollection<Administrator>.Get(request.Admin.Id);
 
-                        if (admin.SuperHero && request.Admin != null)
-                            request.Admin.SuperHero = true;
+                        request.Admin.SuperHero = admin.SuperHero;
 
                         AdminsRepository.CheckPassword(ref request.Admin);
                         AdminsRepository.Update(request.Admin);
