@@ -282,7 +282,7 @@ namespace Fentevo.Rest.Services.Users
                             }
                         }
                     }
-                    request.User.Email = request.User.Email.Trim();
+                    request.User.Email = request.User.Email?.Trim() ?? "";
                     if (request.User.Email != "")
                     {
                         if (!Validators.IsValidMailAddress(request.User.Email))
