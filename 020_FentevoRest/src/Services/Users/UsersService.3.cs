@@ -79,7 +79,7 @@ namespace Fentevo.Rest.Services.Users
                 }
 
 
-                if (request.UserIds.Count == 0 && request.UserId > 0)
+                if ((request.UserIds == null || request.UserIds.Count == 0) && request.UserId > 0)
                 {
 
                     var user = UsersRepository.GetUser(request.UserId);
