@@ -97,7 +97,7 @@ namespace Fentevo.Rest.Services.Users
                 // A single user comes in through UserId with an empty UserIds list. After
                 // confirmation it is moved into UserIds so the single and multi-user cases share
                 // the loop below.
-                if (request.UserIds.Count == 0 && request.UserId > 0)
+                if ((request.UserIds == null || request.UserIds.Count == 0) && request.UserId > 0)
                 {
                     // Confirm makes this a dry run: it only builds the question for the client and
                     // returns. The client sends the request again without Confirm to apply it.
@@ -366,7 +366,7 @@ namespace Fentevo.Rest.Services.Users
 
                 // Unlike SetUsersGroup, the user is loaded before the Confirm check. The question
                 // always says "add", because existing groups stay.
-                if (request.UserIds.Count == 0 && request.UserId > 0)
+                if ((request.UserIds == null || request.UserIds.Count == 0) && request.UserId > 0)
                 {
                     var selectedUser = UsersRepository.GetUser(request.UserId);
                     if (request.Confirm)
