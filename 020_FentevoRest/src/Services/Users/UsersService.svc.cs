@@ -73,8 +73,8 @@ namespace Fentevo.Rest.Services.Users
                         List<int> allowedDepartments = sessionData.GetAllowedDepartmentIds();
 
                         // With no allowed departments a WEB admin gets an empty list. A TA session
-                        // still continues because aw_did holds its own id, though the department
-                        // filters below drop users outside the allowed departments.
+                        // still continues because aw_did holds its own id, and reads only its own
+                        // user below.
                         if (allowedDepartments.Count == 0 && aw_did == 0)
                         {
                             log.LogMessage(Message.EXCEPTION_ACCESS_DARA, "User has no rights on departments", "", MethodBase.GetCurrentMethod().Name);
@@ -86,9 +86,9 @@ namespace Fentevo.Rest.Services.Users
                         string description = "";
                         int objectId;
                         bool driveRoutes = false;
-                        if (request.User?.Id > 0)
+                        if (aw_did > 0 || request.User?.Id > 0)
                         {
-                            User user = UsersRepository.GetUser(request.User.Id);
+                            User user = UsersRepository.GetUser(aw_did > 0 ? aw_did : request.User.Id);
                             if (user == null)
                             {
                                 response.Status = Status.RESOURCE_DOES_NOT_EXISTS;
@@ -98,7 +98,7 @@ namespace Fentevo.Rest.Services.Users
                             // A user outside the allowed departments is not reported as unknown.
                             // The list just stays empty, so the caller cannot tell a forbidden
                             // user from one with no record.
-                            if (allowedDepartments.Contains(user.DepartmentId))
+                            if (user.Id == aw_did || allowedDepartments.Contains(user.DepartmentId))
                             {
                                 users.Add(user);
                             }
