@@ -112,7 +112,8 @@ namespace Fentevo.Rest.Services.UserList
             {
                 UserListServiceResponse response = new UserListServiceResponse();
 
-                UserListsRepository.Delete(getUserListId(request));
+                if (canModifyUserList(getUserListId(request)))
+                    UserListsRepository.Delete(getUserListId(request));
 
                 return response;
             }
@@ -128,6 +129,8 @@ namespace Fentevo.Rest.Services.UserList
                           || CodeksConfigManager.haveLicense(CodeksLicense.HardwareReaders, 0))
                 {
                     int id = getUserListId(request);
+                    if (!canModifyUserList(id))
+                        return response;
 
                     foreach (int userId in request.ChangedUsersIds)
                     {
@@ -160,11 +163,23 @@ namespace Fentevo.Rest.Services.UserList
                         id = request.Id;
                     }
 
-                    UserListsRepository.RemoveMembers(id, request.ChangedUsersIds);
+                    if (canModifyUserList(id))
+                        UserListsRepository.RemoveMembers(id, request.ChangedUsersIds);
                 }
 
                 return response;
             }
+        }
+
+        private bool canModifyUserList(int userListId)
+        {
+            Administrator admin = sessionData.Admin;
+            if (admin == null)
+                return false;
+            if (admin.SuperHero)
+                return true;
+            Fentevo.Domain.UserList list = UserListsRepository.Get(userListId, false);
+            return list != null && list.Owner == admin.Id;
         }
 
         private int getUserListId(UserListServiceRequest request)
