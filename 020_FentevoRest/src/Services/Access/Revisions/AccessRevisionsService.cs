@@ -448,6 +448,10 @@ namespace Fentevo.Rest.Services.Access.Revisions
                 accessRevision.UserId = request.UserId;
                 accessRevision.RevisionDate = request.RevisionDate;
                 accessRevision.RevisionMessage = request.RevisionMessage;
+                accessRevision.TimetableId = request.TimetableId;
+                accessRevision.CalendarId = request.CalendarId;
+                accessRevision.RegionId = request.RegionId;
+                accessRevision.ShiftId = request.ShiftId;
 
                 AccessRevisionsRepository.Save(accessRevision);
 
