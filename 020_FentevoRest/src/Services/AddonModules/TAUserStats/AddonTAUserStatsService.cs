@@ -92,6 +92,7 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                 {
                     return addonTAUserStatsResponse;
                 }
+                request.ForUserId = user.Id;
                 bool flag = true;
                 if (sessionData.User.Id == user.Id)
                 {
@@ -826,7 +827,7 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                             addonLeaveAnnounceResponse.Message = "User is not department manager.";
                             return addonLeaveAnnounceResponse;
                         }
-                        if (CodeksConfigManager.RemoveLunchOrdersOnAbsencePresence)
+                        if (CodeksConfigManager.RemoveLunchOrdersOnAbsencePresence && request.action != AnnounceStatus.Rejected && request.action != AnnounceStatus.CanceledRejected && request.action != AnnounceStatus.MiddleAddresseeRejected)
                         {
                             List<Fentevo.Domain.Lunch.LunchUserSelectedMeal> list = LunchUserSelectedMealsRepository.GetOrderedMenues(user.Id, leaveAnnounce.DateFrom, leaveAnnounce.DateTo);
                             if (list != null && list.Count > 0)
@@ -952,7 +953,7 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                         if (leaveAnnounce.MiddleAddresseeId != 0)
                         {
                             request.action = AnnounceStatus.MiddleAddresseeRequired;
-                            validAction = true;
+                            validAction = leaveAnnounce.Status == AnnounceStatus.ReplacementRequired;
                         }
                         else
                         {
@@ -1070,7 +1071,7 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                 if (!string.IsNullOrEmpty(leaveAnnounce.PermitComment))
                 {
                     str = TranslationManager.Translate("am_permit_comment", "Comment", defaultLanguage) + ": " + leaveAnnounce.PermitComment;
-                    stringWriter.WriteLine(str);
+                    stringWriter.WriteLine(System.Net.WebUtility.HtmlEncode(str));
                     stringWriter2?.WriteLine(str);
                 }
 
@@ -1106,7 +1107,7 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                 if (!string.IsNullOrEmpty(leaveAnnounce.Notes))
                 {
                     str = TranslationManager.Translate("am_permit_notes", "Notes", defaultLanguage) + ": " + leaveAnnounce.Notes;
-                    stringWriter.WriteLine(str);
+                    stringWriter.WriteLine(System.Net.WebUtility.HtmlEncode(str));
                     stringWriter2?.WriteLine(str);
                 }
 
