@@ -196,9 +196,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel
                     // The room's permanent access group is found by the fixed name
                     // "HotelRoomGroup" + place id, the same name the create branch gives it.
                     var group = AccessGroupsRepository.GetAccessCollectionsByName(groupName).FirstOrDefault();
-                    // group.Id is read here before the null check below, and again after that
-                    // block; the code as written assumes the group always exists.
-                    var revision = AccessRevisionsRepository.GetCurrentByGroupId(group.Id, DateTime.Now)?.Id ?? 0;
+                    var revision = group != null ? (AccessRevisionsRepository.GetCurrentByGroupId(group.Id, DateTime.Now)?.Id ?? 0) : 0;
 
                     if(group != null)
                     {
@@ -313,7 +311,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel
 
                     // Accesses are loaded once. Removed entries are also taken out of this local
                     // list so that it stays consistent during the loop.
-                    var currentGroupAccesses = AccessGroupsRepository.GetAccessesForGroup(group.Id, DateTime.Now);
+                    var currentGroupAccesses = group != null ? AccessGroupsRepository.GetAccessesForGroup(group.Id, DateTime.Now) : new List<Domain.Access>();
 
                     // Remove deleted passages accesses
                     foreach(var place in placesToRemove)
@@ -342,6 +340,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel
                     // Add new passages to accesses
                     foreach (var place in placesToAdd)
                     {
+                        if (group == null) break;
                         Place p = PlacesRepository.GetPlace(place);
 
                         foreach(var passage in p.Places.Where(pl => pl.Type == PlaceTypes.Passage))
