@@ -56,6 +56,24 @@ public partial class RestApiTests
         Assert.Equal(0, lists.GetProperty("Status").GetInt32());
     }
 
+    /// <summary>
+    /// An employee's session reads its own user, without rights on departments.
+    /// </summary>
+    [Fact]
+    public async Task AnEmployeeReadsItsOwnUser()
+    {
+        var employee = new User { Firstname = "Maja", Lastname = "Bizjak", Username = "maja", IsLoginAllowed = true };
+        employee.Password = Fentevo.FentevoLib.Utils.Hashing.SHA256Hash(CodeksConfigManager.SystemGUID + "maja" + "secret");
+        FentevoObjectCollection<User>.Save(employee);
+        HttpClient client = host.NewClient();
+        Assert.Equal(0, (await Post(client, "/addons/userlogin", new { Username = "maja", Password = "secret" })).GetProperty("Status").GetInt32());
+
+        JsonElement response = await Post(client, "/access/users/get", new { });
+
+        Assert.Equal(0, response.GetProperty("Status").GetInt32());
+        Assert.Equal(employee.Id, response.GetProperty("Users").EnumerateArray().Single().GetProperty("Id").GetInt32());
+    }
+
     [Fact]
     public async Task CardsOfferTheFirstUnusedNumber()
     {
