@@ -102,6 +102,35 @@ public partial class RestApiTests
         Assert.Equal(-5, response.GetProperty("Status").GetInt32());
     }
 
+    /// <summary>
+    /// Updating a user's access revision stores the timetable it is given.
+    /// </summary>
+    [Fact]
+    public async Task AnAccessRevisionIsUpdatedWithItsTimetable()
+    {
+        var user = new User { Firstname = "Rok", Lastname = "Mlakar", Username = "rok" };
+        FentevoObjectCollection<User>.Save(user);
+        var revision = new AccessRevision { UserId = user.Id, RevisionDate = DateTime.Today.AddDays(10) };
+        AccessRevisionsRepository.Save(revision);
+        int timetableId = TimetablesRepository.Save(new Timetable(Timetable.TimetableType.TA) { Name = "Revision shift" });
+        bool enabled = CodeksConfigManager.EnableAccessRevisions;
+        CodeksConfigManager.EnableAccessRevisions = true;
+        try
+        {
+            JsonElement response = await Post(await host.AdminClient(), "/Access/Revisions/Update", new
+            {
+                revision.Id, UserId = user.Id, TimetableId = timetableId, revision.RevisionDate, RevisionMessage = "shift"
+            });
+
+            Assert.Equal(0, response.GetProperty("Status").GetInt32());
+            Assert.Equal(timetableId, AccessRevisionsRepository.Get(revision.Id).TimetableId);
+        }
+        finally
+        {
+            CodeksConfigManager.EnableAccessRevisions = enabled;
+        }
+    }
+
     [Fact]
     public async Task TimetablesListTheIntervalsDomainInitializerCreates()
     {
