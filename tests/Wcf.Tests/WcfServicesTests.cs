@@ -120,6 +120,18 @@ namespace Wcf.Tests
         }
 
         [Fact]
+        public void UserAllowedToLogInIsAddedWithoutAnEmail()
+        {
+            HttpClient client = host.AdminClient();
+
+            XElement added = PostXml(client, "/access/users/add", UserRequest(new XElement("user",
+                new XAttribute("name", "Maks"), new XAttribute("lastname", "Novak"), new XAttribute("cardtype", "Card"),
+                new XAttribute("username", "maks"), new XAttribute("password", "secret"), new XAttribute("isloginallowed", "true"))));
+
+            Assert.Equal("0", (string)added.Element("status"));
+        }
+
+        [Fact]
         public void UserCardIsAddedAndPasswordChangedByTheUser()
         {
             HttpClient admin = host.AdminClient();
