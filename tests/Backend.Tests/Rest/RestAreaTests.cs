@@ -318,6 +318,25 @@ public partial class RestApiTests
     }
 
     /// <summary>
+    /// An employee's own T&amp;A stats, asked for without a user id, hold the employee's notes.
+    /// </summary>
+    [Fact]
+    public async Task AnEmployeesOwnStatsHoldItsNotes()
+    {
+        var user = new User { Firstname = "Tina", Lastname = "Kos", Username = "tina", IsTimeAttendance = true, TAStartDate = DateTime.Today.AddYears(-1), IsLoginAllowed = true, ViewOwnTimeAndAttendance = true };
+        user.Password = Fentevo.FentevoLib.Utils.Hashing.SHA256Hash(CodeksConfigManager.SystemGUID + "tina" + "secret");
+        FentevoObjectCollection<User>.Save(user);
+        DateTime from = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
+        Fentevo.Application.Repositories.TA.WorktimeUserNoteRepository.Save(new WorktimeUserNote { UserId = user.Id, startDay = from, LastChanged = DateTime.Now, Note = "Doctor" });
+        HttpClient client = host.NewClient();
+        Assert.Equal(0, (await Post(client, "/addons/userlogin", new { Username = "tina", Password = "secret" })).GetProperty("Status").GetInt32());
+
+        JsonElement response = await Post(client, "/addons/tauserstats/gettauserstats", new { DateFrom = from, DateTo = from.AddMonths(1).AddDays(-1) });
+
+        Assert.Contains(response.GetProperty("WorktimeUserNotes").EnumerateArray(), n => n.GetProperty("Note").GetString() == "Doctor");
+    }
+
+    /// <summary>
     /// An export asked for by its stored ExportType number reaches its generator, which writes the
     /// file: the statistics (5), the TA users (1) and, with its add-on licence, the BAAN export (8).
     /// </summary>
