@@ -1509,6 +1509,14 @@ namespace Fentevo.Rest.Services.Reports
 					}
 				}
 
+				if (request.ReportType == (int)Fentevo.Domain.ReportTypes.AdministratorReport && sessionData.SessionType != SessionTypes.Admin)
+				{
+					resultId = -5;
+					resultMsg = "Insuficient rights to access administrator data";
+					log.LogMessage(LogMessageDefinition.NoRights, resultMsg, "", "CheckPermitedUsers");
+					return false;
+				}
+
 				if (request.UserIds == null || request.UserIds.Count == 0)
 				{
 					if (request.ReportType == (int)Fentevo.Domain.ReportTypes.AdministratorReport)
