@@ -1085,6 +1085,14 @@ namespace Fentevo.Rest.Services.Reports
                     }
                 }
 
+                if (request.ReportType == (int)ReportTypes.AdministratorReport && sessionData.SessionType != SessionTypes.Admin)
+                {
+                    resultId = -5;
+                    resultMsg = "Insuficient rights to access administrator data";
+                    log.LogMessage(Message.UserNotAllowedToAccessRequestedResource, resultMsg, "", "CheckPermitedUsers", null, 1);
+                    return false;
+                }
+
                 // if no user is specified take all user in session,
                 // if user is specified, check if we have rights to access it's data
                 if (request.UserIds == null || request.UserIds.Count == 0) // take all users
