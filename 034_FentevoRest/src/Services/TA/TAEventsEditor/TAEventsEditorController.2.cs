@@ -336,12 +336,16 @@ public partial class TAEventsEditorController : FentevoWebApiControllerBase
                         }
 
                         // Status -16 signals that existing statistics were overwritten. The
-                        // message lists lines such as "1.3.2024: Old -> New". Parallel users
-                        // overwrite each other's message, so only one user's list may remain.
+                        // message lists lines such as "1.3.2024: Old -> New". Lists of parallel
+                        // users are appended, and a -6 or -37 status is kept.
                         if (changedStats.Count > 0)
                         {
-                            response.Status = -16;
-                            response.Message = string.Join("\n", changedStats);
+                            lock (response)
+                            {
+                                if (response.Status != -6 && response.Status != -37)
+                                    response.Status = -16;
+                                response.Message = string.IsNullOrEmpty(response.Message) ? string.Join("\n", changedStats) : response.Message + "\n" + string.Join("\n", changedStats);
+                            }
                         }
 
                         SaveTraceMessage(ServiceIds._26009_TA_USERSTATS, TraceAction.Edit, typeof(User), user.Id, traceMessage, traceType: TA_AUTOMATIC_MESSAGE, dateParamFrom: request.DateFrom, dateParamTo: request.DateTo);
