@@ -363,13 +363,16 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                                 }
                                 #endregion
 
-                                // -16 reports that existing statistics were overwritten. With
-                                // parallel users, the last user with overwrites decides the
-                                // message.
+                                // -16 reports that existing statistics were overwritten. The
+                                // lists of parallel users are appended, and a -37 status is kept.
                                 if (result.Count > 0)
                                 {
-                                    response.Status = -16; //EventsEditor_ChangesApplied
-                                    response.Message = string.Join("\n", result);
+                                    lock (response)
+                                    {
+                                        if (response.Status != -37)
+                                            response.Status = -16; //EventsEditor_ChangesApplied
+                                        response.Message = string.IsNullOrEmpty(response.Message) ? string.Join("\n", result) : response.Message + "\n" + string.Join("\n", result);
+                                    }
                                 }
 
                                 SaveTraceMessage(ServiceIds.TAEventsEditor, TraceAction.Add, typeof(User), user.Id, traceMessage, ServiceTraceTypes.EventsEditorAddNewWorktime, request.DateFrom, request.DateTo);
