@@ -212,6 +212,13 @@ namespace Fentevo.Rest.Services.Departments
             using (LockManager.Locker.WriteLock())
             {
                 DepartmentsServiceResponse r = new DepartmentsServiceResponse();
+                List<AdminRight> adminRights = new List<AdminRight>();
+                adminRights.Add(new AdminRight(AdminRight.ObjectTypeEnum.ManagementPage, AdminRight.ActionsEnum.UPDATE, AdminRight.MenuActions.Departments.ToString()));
+                if (checkAdminAnyRights(adminRights) == false)
+                {
+                    InsufficientDepartmentRights(ref r, AdminRight.ObjectTypeEnum.ManagementPage, AdminRight.ActionsEnum.UPDATE, AdminRight.MenuActions.Departments.ToString());
+                    return r;
+                }
 
                 if (request.Subunit != null)
                 {
@@ -241,6 +248,13 @@ namespace Fentevo.Rest.Services.Departments
             using (LockManager.Locker.WriteLock())
             {
                 DepartmentsServiceResponse r = new DepartmentsServiceResponse();
+                List<AdminRight> adminRights = new List<AdminRight>();
+                adminRights.Add(new AdminRight(AdminRight.ObjectTypeEnum.ManagementPage, AdminRight.ActionsEnum.UPDATE, AdminRight.MenuActions.Departments.ToString()));
+                if (checkAdminAnyRights(adminRights) == false)
+                {
+                    InsufficientDepartmentRights(ref r, AdminRight.ObjectTypeEnum.ManagementPage, AdminRight.ActionsEnum.UPDATE, AdminRight.MenuActions.Departments.ToString());
+                    return r;
+                }
 
                 if (request.Company != null)
                 {
@@ -307,6 +321,14 @@ namespace Fentevo.Rest.Services.Departments
                     using (FentevoTransaction tr = DBManager.dbHelper.BeginTransaction())
                     {
                         DepartmentsServiceResponse r = new DepartmentsServiceResponse();
+                        List<AdminRight> adminRights = new List<AdminRight>();
+                        adminRights.Add(new AdminRight(AdminRight.ObjectTypeEnum.ManagementPage, AdminRight.ActionsEnum.UPDATE, AdminRight.MenuActions.Departments.ToString()));
+                        adminRights.Add(new AdminRight(AdminRight.ObjectTypeEnum.Department, AdminRight.ActionsEnum.UPDATE, request.Id.ToString()));
+                        if (checkAdminAllRights(adminRights) == false)
+                        {
+                            InsufficientDepartmentRights(ref r, AdminRight.ObjectTypeEnum.ManagementPage, AdminRight.ActionsEnum.UPDATE, AdminRight.MenuActions.Departments.ToString());
+                            return r;
+                        }
 
                         Department currentDepartment = DepartmentsRepository.Get(request.Id);
 
