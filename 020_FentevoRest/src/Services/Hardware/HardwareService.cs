@@ -756,6 +756,10 @@ namespace Fentevo.Rest.Services.Hardware
         public ServiceResponseBase TempControllerDisconnect(HardwareServiceRequest request)
         {
             ServiceResponseBase response = new();
+            if (!CheckControllerEditRights(request.Id, response))
+            {
+                return response;
+            }
             HardwareManager.Instance.TempControllerDisconnect(request.Id);
             SaveTraceMessage(ServiceIds.TempControllerDisconnect, TraceAction.EXECUTE, typeof(Controller), request.Id, "Temporary disconnect controller");
             return response;
@@ -764,9 +768,35 @@ namespace Fentevo.Rest.Services.Hardware
         public ServiceResponseBase ReconnectController(HardwareServiceRequest request)
         {
             ServiceResponseBase response = new();
+            if (!CheckControllerEditRights(request.Id, response))
+            {
+                return response;
+            }
             HardwareManager.Instance.ReconnectController(request.Id);
             SaveTraceMessage(ServiceIds.ReconnectController, TraceAction.EXECUTE, typeof(Controller), request.Id, "Reconnect controller");
             return response;
+        }
+
+        private bool CheckControllerEditRights(int controllerId, ServiceResponseBase response)
+        {
+            using (LockManager.Locker.ReadLock())
+            {
+                Controller ctrl = FentevoObjectCollection<Controller>.Get(controllerId);
+                List<AdminRight> rights = new() {
+                   new AdminRight(AdminRight.ObjectTypeEnum.MENU, AdminRight.ActionsEnum.EDIT, AdminRight.MenuActions.HW_SETTINGS.ToString()),
+                   new AdminRight(AdminRight.ObjectTypeEnum.COMM_LINE, AdminRight.ActionsEnum.EDIT, FentevoObjectCollection<Communication>.Get(ctrl.Parent).Id.ToString())
+                };
+                if (checkAdminAllRights(rights))
+                {
+                    return true;
+                }
+            }
+            HardwareServiceResponse errorResponse = new();
+            InsufficientHardwareRights(ref errorResponse, AdminRight.ObjectTypeEnum.MENU, AdminRight.ActionsEnum.EDIT, AdminRight.MenuActions.HW_SETTINGS.ToString());
+            response.Status = errorResponse.Status;
+            response.Message = errorResponse.Message;
+            response.Translated = errorResponse.Translated;
+            return false;
         }
 
         private bool CheckReaderChangeRequest(HardwareServiceRequest request, ref HardwareServiceResponse response, bool isUpdate)
