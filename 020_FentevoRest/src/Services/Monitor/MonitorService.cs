@@ -109,7 +109,7 @@ namespace Fentevo.Rest.Services.Monitor
                 HashSet<int> controllerIds = new HashSet<int>();
                 if (request.PlaceIds.Count == 0)
                 {
-                    controllerIds = new HashSet<int>(HardwareManager.Instance.FENVIRO.GetControllers().Select(c=>c.DeviceStatus.ControllerId).ToList());
+                    controllerIds = new HashSet<int>(ACL.FilterList(AdminRight.ObjectTypeEnum.Controller, AdminRight.ActionsEnum.Manage, HardwareManager.Instance.FENVIRO.GetControllers().Select(c=>c.DeviceStatus.ControllerId).ToList()));
                 }
                 else
                 {
@@ -885,6 +885,13 @@ namespace Fentevo.Rest.Services.Monitor
             using (LockManager.Locker.UpgradableReadLock())
             {
                 MonitorServiceResponse r = new MonitorServiceResponse();
+                List<AdminRight> rights = new List<AdminRight>();
+                rights.Add(new AdminRight(AdminRight.ObjectTypeEnum.Menu, AdminRight.ActionsEnum.Set, AdminRight.MenuActions.Monitor.ToString()));
+                if (!checkAdminAllRights(rights))
+                {
+                    InsufficientMonitorRights(ref r, AdminRight.ObjectTypeEnum.Menu, AdminRight.ActionsEnum.Set, AdminRight.MenuActions.Monitor.ToString());
+                    return r;
+                }
 
                 HardwareManager.Instance.FENVIRO.ClearControllersStatusData();
                 SaveTraceMessage(ServiceIds.CLEAR_STATUS_DATA, TraceAction.TraceSET, typeof(Controller));
