@@ -437,7 +437,8 @@ namespace Fentevo.Rest.Services.Statistics
 
             var adminRights = new List<AdminRight>()
             {
-                new AdminRight(AdminRight.ObjectTypeEnum.TA_Settings, AdminRight.ActionsEnum.Delete, AdminRight.MenuActions.MenuTA_Settings_Statistics.ToString())
+                new AdminRight(AdminRight.ObjectTypeEnum.TA_Settings, AdminRight.ActionsEnum.Update, AdminRight.MenuActions.MenuTA_Settings_Statistics.ToString()),
+                new AdminRight(AdminRight.ObjectTypeEnum.TA_Settings, AdminRight.ActionsEnum.Insert, AdminRight.MenuActions.MenuTA_Settings_Statistics.ToString())
             };
 
             if (!checkAdminAnyRights(adminRights))
@@ -508,10 +509,25 @@ namespace Fentevo.Rest.Services.Statistics
 
         public StatisticsServiceEBolResponse AddSaveEBolReasonStatistics(StatisticsServiceEBolRequest request)
         {
+            var result = new StatisticsServiceEBolResponse();
+
+            if (!ValidateSession(result)) return result;
+
+            if (!IsAdminSession(result)) return result;
+
+            var adminRights = new List<AdminRight>()
+            {
+                new AdminRight(AdminRight.ObjectTypeEnum.TA_Settings, AdminRight.ActionsEnum.Update, AdminRight.MenuActions.MenuTA_Settings_Statistics.ToString())
+            };
+
+            if (!checkAdminAnyRights(adminRights))
+            {
+                result.SetMessageInsufficientRights(-2, AdminRight.ObjectTypeEnum.TA_Settings.ToString(), AdminRight.ActionsEnum.Update.ToString(), AdminRight.MenuActions.MenuTA_Settings_Statistics.ToString());
+                return result;
+            }
+
             using (LockManager.Locker.WriteLock())
             {
-                var result = new StatisticsServiceEBolResponse();
-
                 if (request.ReasonStatistics != null && request.ReasonStatistics.Count > 0)
                 {
                     EBolReasonStatisticsRepository.AddUpdateReasonStatisticMaps(request.ReasonStatistics);
