@@ -493,7 +493,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
               }
               request.WorktimeUserNote.LastChanged = DateTime.Now;
               Fentevo.Application.Repositories.TA.WorktimeUserNoteRepository.Save (request.WorktimeUserNote);
-            } else {
+            } else if (note.UserId == request.ForUserId) {
               if (IsAdminSession ()) {
                 note.AdminId = sessionData.Admin.Id;
                 note.UserAdminId = 0;
