@@ -109,6 +109,34 @@ public partial class RestApiTests : IClassFixture<RestHost>
         Assert.Equal(0, login.GetProperty("Status").GetInt32());
     }
 
+    /// <summary>
+    /// A client logged in as a new administrator, created through admins/create, who has no rights.
+    /// </summary>
+    private async Task<HttpClient> AdministratorWithoutRights(string username)
+    {
+        await Post(await host.AdminClient(), "/access/admins/create", new { Admin = new { Username = username, Password = "secret" } });
+        HttpClient client = host.NewClient();
+        Assert.Equal(0, (await Post(client, "/access/login", new { Username = username, Password = "secret" })).GetProperty("Status").GetInt32());
+        return client;
+    }
+
+    /// <summary>
+    /// An administrator without the department rights saves no subunit or company and moves no
+    /// department under another: each answers the missing right.
+    /// </summary>
+    [Fact]
+    public async Task AnAdministratorWithoutDepartmentRightsChangesNoSubunitCompanyOrParent()
+    {
+        int sales = Fentevo.Application.Repositories.DepartmentsRepository.Add("Sales", "S", 0, 0, 0, DepartmentType.Sector, 0, false, false, 0);
+        int hall = Fentevo.Application.Repositories.DepartmentsRepository.Add("Hall", "H", 0, 0, 0, DepartmentType.Sector, 0, false, false, 0);
+        HttpClient client = await AdministratorWithoutRights("dora");
+
+        Assert.Equal(Fentevo.Rest.Services.Departments.DepartmentsServiceResponse.InsufficientRights, (await Post(client, "/access/departments/updatesubunit", new { Subunit = new { Name = "Team A" } })).GetProperty("Status").GetInt32());
+        Assert.Equal(Fentevo.Rest.Services.Departments.DepartmentsServiceResponse.InsufficientRights, (await Post(client, "/access/departments/updatecompany", new { Company = new { Name = "Fentevo" } })).GetProperty("Status").GetInt32());
+        Assert.Equal(Fentevo.Rest.Services.Departments.DepartmentsServiceResponse.InsufficientRights, (await Post(client, "/access/departments/changeparent", new { Id = hall, ParentId = sales })).GetProperty("Status").GetInt32());
+        Assert.Equal(0, Fentevo.Application.Repositories.DepartmentsRepository.Get(hall).ParentId);
+    }
+
     [Fact]
     public async Task TheTestMailGoesThroughTheServerOfTheSettingsSent()
     {
