@@ -611,6 +611,21 @@ public partial class RestApiTests
     }
 
     /// <summary>
+    /// An administrator without the hardware settings rights neither disconnects nor reconnects a
+    /// controller: each answers the missing right.
+    /// </summary>
+    [Fact]
+    public async Task AnAdministratorWithoutHardwareRightsDisconnectsNoController()
+    {
+        Communication line = HardwareRepository.AddCommunicationLine("Gate", PelmeRia.CommType.TcpIp);
+        Controller controller = HardwareRepository.AddController(line.Id, "Gate", PelmeRia.ControllerType.Focus7, [new ControllerParameter(0, "Address", "1")]);
+        HttpClient client = await AdministratorWithoutRights("hugo");
+
+        foreach (string path in new[] { "/access/hardware/tempcontrollerdisconnect", "/access/hardware/reconnectcontroller" })
+            Assert.Equal(Fentevo.Rest.Services.Hardware.HardwareServiceResponse.InsufficientRights, (await Post(client, path, new { Id = controller.Id })).GetProperty("Status").GetInt32());
+    }
+
+    /// <summary>
     /// A V7 line on the controller stand-in, with a controller on each of the addresses, as
     /// HardwareManager starts it: its controllers are added and polled.
     /// </summary>
