@@ -349,7 +349,7 @@ public class SettingController : FentevoWebApiControllerBase
                 basicSettings.SettingGrids.Add(grid2);
 
                 SettingsGrid langGrid = new SettingsGrid("takit_language");
-                Setting languageSetting = SettingsRepository.GetSetting("DefaultLanguage");
+                Setting languageSetting = SettingsRepository.GetSetting("DefaultLanguage", "en");
                 param1 = new SettingParam(SettingParamTypes.select, languageSetting.Key, "takit_language", languageSetting.Value);
                 param1.SelectItems = new List<SettingParamSelectValue>();
 
