@@ -672,7 +672,7 @@ namespace Fentevo.Rest.Services.Reports
 							request.FromTime,
 							request.ToTime,
 							request.OutputFormat);
-						reportType = typeof(MonthlySaldo);
+						reportType = typeof(MonthlyHours);
 						break;
 
 					case (int)ReportTypes.UnconfirmedTA:
