@@ -1084,7 +1084,7 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                 }
                 else
                 {
-                    str = TranslationManager.Translate("am_announced_by", "Announced by", defaultLanguage) + ": " + user2.LastAndFirstName;
+                    str = TranslationManager.Translate("am_announced_by", "Announced by", defaultLanguage) + ": " + user2?.LastAndFirstName;
                     stringWriter.WriteLine(str);
                     stringWriter2?.WriteLine(str);
                     str = TranslationManager.Translate("am_announced_for", "Announced for", defaultLanguage) + ": " + user.LastAndFirstName;
