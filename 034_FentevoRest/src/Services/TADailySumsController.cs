@@ -194,17 +194,17 @@ namespace Fentevo.Rest.Services
                 TraceAction traceAction;
                 Domain.AdminRight.ActionsEnum accessType;
                 // A missing setting makes this comparison false, so the request is checked as a
-                // change with read rights. It is then rejected as not found below. An Id of 0
-                // means insert and needs only the NoReading level.
+                // change with modify rights. It is then rejected as not found below. An Id of 0
+                // means insert and needs the ModifyData level as well.
                 if (request.TADailySumSetting?.Id == 0)
                 {
                     traceAction = TraceAction.Insert;
-                    accessType = Domain.AdminRight.ActionsEnum.NoReading;
+                    accessType = Domain.AdminRight.ActionsEnum.ModifyData;
                 }
                 else
                 {
                     traceAction = TraceAction.Change;
-                    accessType = Domain.AdminRight.ActionsEnum.ReadData;
+                    accessType = Domain.AdminRight.ActionsEnum.ModifyData;
                 }
 
                 if (!this.CheckLicenseAndRights(out var response, Domain.AdminRight.ObjectTypeEnum.Service, accessType, Domain.AdminRight.MenuActions.ta_manage_statistical_tasks))
@@ -487,7 +487,7 @@ namespace Fentevo.Rest.Services
 
         /// <summary>
         /// Validates a period request in this order: licence, period, its setting, its user, then
-        /// the caller's time-attendance read right on that user. Out values not yet found stay null
+        /// the caller's time-attendance modify right on that user. Out values not yet found stay null
         /// when it returns false.
         /// </summary>
         private bool CheckLicenseAndRights(out TADailySumResponse response, [NotNullWhen(true)] out Domain.User user, [NotNullWhen(true)] out Domain.TA.TADailySumSetting dailySumSetting, [NotNullWhen(true)] out Domain.TA.TADailySumPeriod dailySumPeriod, TADailySumRequest request)
@@ -528,9 +528,9 @@ namespace Fentevo.Rest.Services
 
             // The right is checked against the employee who owns the period, not against a menu
             // action as the administrative calls do.
-            if (!HasTimeAttendanceRight(user, Domain.AdminRight.ActionsEnum.ReadData))
+            if (!HasTimeAttendanceRight(user, Domain.AdminRight.ActionsEnum.ModifyData))
             {
-                return response.SetMessageInsufficientRights((int)ServiceErrorStatuses.MissingRight, nameof(Domain.User), Domain.AdminRight.ActionsEnum.ReadData.ToString(), user.Id.ToString());
+                return response.SetMessageInsufficientRights((int)ServiceErrorStatuses.MissingRight, nameof(Domain.User), Domain.AdminRight.ActionsEnum.ModifyData.ToString(), user.Id.ToString());
             }
 
             return true;
