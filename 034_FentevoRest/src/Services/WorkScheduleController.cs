@@ -112,10 +112,16 @@ namespace Fentevo.Rest.Services
                 if (!CheckSaveWorkSchedules(request, response))
                     return response;
 
+                var recalcSchedules = request.WorkSchedules
+                    .Where(ws => ws.Id != 0)
+                    .Select(ws => WorkScheduleRepository.Select(ws.Id))
+                    .Concat(request.WorkSchedules)
+                    .ToList();
+
                 foreach (var workSchedule in request.WorkSchedules)
                     WorkScheduleRepository.Save(workSchedule);
 
-                AddRecalcSchedule(request.WorkSchedules);
+                AddRecalcSchedule(recalcSchedules);
 
                 SaveTraceMessage(ServiceIds.SaveWorkSchedules, TraceAction.Update, typeof(Place), request.PlaceId);
 
@@ -154,7 +160,8 @@ namespace Fentevo.Rest.Services
                 foreach (var workSchedule in request.WorkSchedules)
                     WorkScheduleRepository.Delete(workSchedule);
 
-                // Recalculation ranges come from the times in the request's schedule objects.
+                // Recalculation ranges come from the stored times, which the check copied into the
+                // request's schedule objects.
                 AddRecalcSchedule(request.WorkSchedules);
 
                 SaveTraceMessage(ServiceIds.DeleteWorkSchedules, TraceAction.Delete, typeof(Place), request.PlaceId);
@@ -337,9 +344,11 @@ namespace Fentevo.Rest.Services
 
                 // Any stored schedule of this user returned for the new interval counts as an
                 // overlap. The schedule being edited is excluded by its Id. A new schedule has Id
-                // 0, so nothing is excluded for it.
+                // 0, so nothing is excluded for it. An earlier schedule of the same user in the
+                // batch counts as well.
                 var overlappingSchedules = WorkScheduleRepository.GetAll(workSchedule.UserId, workSchedule.StartTime, workSchedule.EndTime);
-                if (overlappingSchedules.Any(ws => ws.Id != workSchedule.Id))
+                if (overlappingSchedules.Any(ws => ws.Id != workSchedule.Id)
+                    || request.WorkSchedules.TakeWhile(ws => !ReferenceEquals(ws, workSchedule)).Any(ws => ws.UserId == workSchedule.UserId && ws.StartTime < workSchedule.EndTime && ws.EndTime > workSchedule.StartTime))
                     return response.SetMessageArgumentOutOfRange(-6, "StartTime..EndTime", workSchedule.StartTime.ToString("s") + ".." + workSchedule.EndTime.ToString("s"));
 
                 // Accesses are grouped by place. A place counts only if it is in placeIds and none
@@ -371,12 +380,18 @@ namespace Fentevo.Rest.Services
                 var storedSchedule = WorkScheduleRepository.Select(workSchedule.Id);
                 if (storedSchedule is null)
                     return response.SetMessageObjectNotFound(-5, "WorkSchedule", workSchedule.Id);
+                workSchedule.UserId = storedSchedule.UserId;
+                workSchedule.StartTime = storedSchedule.StartTime;
+                workSchedule.EndTime = storedSchedule.EndTime;
 
                 var user = UsersRepository.GetUser(storedSchedule.UserId);
                 if (user is null)
                     return response.SetMessageObjectNotFound(-5, "User", storedSchedule.UserId);
                 if (!HasDepartmentRight(user))
                     return response.SetMessageInsufficientRights(-4, "User", ActionsEnum.Change.ToString(), user.Id.ToString());
+
+                if (sessionData.CheckMonthLocking && TAUtils.IsEditingLocked(user.Id, storedSchedule.StartTime, storedSchedule.StartTime))
+                    return response.SetMessage(-6, "csm_editing_already_locked", false);
 
                 // The stored place is compared, not the one sent by the client, so a delete cannot
                 // name another place to pass the rights check.
