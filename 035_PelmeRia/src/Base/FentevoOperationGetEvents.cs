@@ -37,8 +37,11 @@ public class FentevoOperationGetEvents : FentevoOperationBase
 			return false;
 
 		fentevoEvent.IsSaved = true;
-		if (Events.All(e => e.IsSaved))
-			EventsSavedSemaphore.Release();
+		lock (EventsSavedSemaphore)
+		{
+			if (Events.All(e => e.IsSaved) && EventsSavedSemaphore.CurrentCount == 0)
+				EventsSavedSemaphore.Release();
+		}
 		return true;
 	}
 
