@@ -340,7 +340,8 @@ public abstract class FentevoCommunicationLineBase
         GetEventsTimer.Dispose();
 		// Processing must be stopped before CompleteAdding, because StopOperationProcessing queues
 		// the null stop item.
-		StopOperationProcessing();
+		if (OperationProcessingSemaphore.CurrentCount > 0)
+			StopOperationProcessing();
         Operations.CompleteAdding();
 		// Waits up to the save timeout per pending batch before controllers are disposed.
 		ClearGetEvents(); // If event operations aren't cleared, their semaphores are left open
