@@ -57,8 +57,7 @@ namespace PelmeRia.Definitions
             interval.DoNotSend = DoNotSend;
             interval.Button = Button;
             interval.OutputsOverride = OutputsOverride;
-            // isValidationInterval is not copied, so a clone always has it set to false even when
-            // the source has it set to true.
+            interval.isValidationInterval = isValidationInterval;
             interval.isSmartHouseInterval = isSmartHouseInterval;
             interval.SmartHouseFunction = SmartHouseFunction;
             interval.SmartHouseTimetableGroup = SmartHouseTimetableGroup;
