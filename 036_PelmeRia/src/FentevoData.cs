@@ -599,7 +599,7 @@ namespace PelmeRia
 			// decimal.TryParse and the plain ToString in Add(decimal) both use the current
 			// culture. A value written under one decimal separator may not parse under another and
 			// falls back to the default.
-			if (!decimal.TryParse(strValue, out var result))
+			if (!decimal.TryParse(strValue, NumberStyles.Number & ~NumberStyles.AllowThousands, CultureInfo.CurrentCulture, out var result))
 				result = defaultvalue;
 			return result;
 		}
