@@ -116,12 +116,12 @@ namespace PelmeRia
                 return 0;
             }
             TimeZoneInfo.AdjustmentRule[] rules = timeZone.GetAdjustmentRules();
-            // Returns the first rule's delta regardless of which rule covers dateTime; zones whose
-            // delta changed over the years may get the wrong one.
+            // Returns the delta of the rule whose date range covers dateTime.
             for (int i = 0; i < rules.Length; i++)
             {
                 TimeZoneInfo.AdjustmentRule r = rules[i];
-                return (int)r.DaylightDelta.TotalMinutes;
+                if (dateTime.Date >= r.DateStart && dateTime.Date <= r.DateEnd)
+                    return (int)r.DaylightDelta.TotalMinutes;
             }
             return 0;
         }
