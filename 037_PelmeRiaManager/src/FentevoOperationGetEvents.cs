@@ -41,11 +41,12 @@ namespace PelmeRia.Manager
             // left unchanged.
             if (!Events.Contains(fentevoEvent)) return false;
 
+            bool wasSaved = fentevoEvent.IsSaved;
             fentevoEvent.IsSaved = true;
 
-            // Checked after every call, so setting an already-saved event again can release a
-            // second time.
-            if (Events.All(e => e.IsSaved))
+            // Checked only when this call saves a previously unsaved event, so an already-saved
+            // event does not release again.
+            if (!wasSaved && Events.All(e => e.IsSaved))
                 EventsSavedSemaphore.Release();
 
             return true;
