@@ -104,14 +104,14 @@ namespace Fentevo.SDK.V9.Tables
         {
             get
             {
-                // Seconds are the 5-bit field doubled plus the low bit from bit 7 of byte 12. For
+                // Seconds are the 5-bit field doubled plus the low bit from bit 7 of byte 14. For
                 // example, field 23 with bit set gives 23*2 + 1 = 47. The result can reach 63.
                 byte sec = (byte)(this.GetByte(thisType, "eventTimeSecond") << 1);
                 sec += this.eventTimeSecondLower;
                 return sec;
             }
         } // bit 0-4 and bit 8
-        [SdkProperty(Offset = 12, DataType = SDKV9TablePropertyTypes.Byte, Mask = 0x80, BitShift = 7)]
+        [SdkProperty(Offset = 14, DataType = SDKV9TablePropertyTypes.Byte, Mask = 0x80, BitShift = 7)]
         private byte eventTimeSecondLower { get { return this.GetByte(thisType, "eventTimeSecondLower"); } }
         /// <summary>
         /// The DateTime constructor throws ArgumentOutOfRangeException for month or day 0, hour
