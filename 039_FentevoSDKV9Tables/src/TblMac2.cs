@@ -173,6 +173,6 @@ public class TblMac2 : SdkTableBase, ISDKTable
 	/// <summary>
 	/// Checksum
 	/// </summary>
-	[SdkProperty(Offset = networkPropertiesOffset + _recordSize - sizeof(ushort), DataType = SDKV9TablePropertyTypes.UINT16)]
+	[SdkProperty(Offset = _recordSize - sizeof(ushort), DataType = SDKV9TablePropertyTypes.UINT16)]
     ushort bcc { get => GetUInt16(thisType); }
 }
