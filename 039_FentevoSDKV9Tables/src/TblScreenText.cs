@@ -3,14 +3,13 @@ using System;
 namespace Fentevo.SDK.V9.Tables
 {
     /// <summary>
-    /// The attribute names TblScreenText while the Table property returns TblScreen, so code that
-    /// looks the table up through the attribute and code that reads Table can see different
-    /// identifiers.
+    /// The attribute and the Table property both name TblScreenText, so code that looks the table
+    /// up through the attribute and code that reads Table see the same identifier.
     /// </summary>
     [SdkTableAttribute(Table = SDKV9Table.TblScreenText)]
     public class TblScreenText : SdkTableBase, ISDKTable
     {
-        private const SDKV9Table table = SDKV9Table.TblScreen;
+        private const SDKV9Table table = SDKV9Table.TblScreenText;
         override public SDKV9Table Table { get { return table; } }
 
         static private System.Type thisType;
