@@ -17,9 +17,9 @@ public class TblSystem2 : SdkTableBase, ISDKTable
 	private const SDKV9Table table = SDKV9Table.SYSTEM_V2;
     private static Type thisType;
     /// <summary>
-    /// The system record is 16 bytes (0x10).
+    /// The system record is 80 bytes (0x50).
     /// </summary>
-    private const int _recordSize = 0x10;
+    private const int _recordSize = 0x50;
 
 	/// <inheritdoc/>
 	public override SDKV9Table Table => SDKV9Table.SYSTEM_V2;
@@ -43,10 +43,10 @@ public class TblSystem2 : SdkTableBase, ISDKTable
     /// <summary>
     /// Constructor
     /// </summary>
-    /// <param name="_data">First 0x10 bytes are used for reading properties</param>
+    /// <param name="_data">First 0x50 bytes are used for reading properties</param>
     public TblSystem2(byte[] _data) : this()
     {
-        // LoadData starts at byte 0 of the array, which should hold at least 0x10 bytes.
+        // LoadData starts at byte 0 of the array, which should hold at least 0x50 bytes.
         LoadData(_data, 0);
     }
 
