@@ -19,7 +19,7 @@ namespace Fentevo.SDK.V9.Tables
         /// </summary>
         private const int _recordSize = 496;
         private static Dictionary<string, SdkPropertyAttribute> tableInfo = null;
-        private const SDKV9Table table = SDKV9Table.TblLanNetwork;
+        private const SDKV9Table table = SDKV9Table.TblSystem2Info;
         private static Type thisType;
 
         /// <summary>
@@ -38,7 +38,7 @@ namespace Fentevo.SDK.V9.Tables
         /// </summary>
         public static int TableRecordSize() { return _recordSize; }
 
-        public override SDKV9Table Table { get { return SDKV9Table.TblLanNetwork; } }
+        public override SDKV9Table Table { get { return SDKV9Table.TblSystem2Info; } }
         static TblSystem2Info()
         {
             // Captured once per type and passed to every accessor with the property's own name. A
