@@ -56,8 +56,8 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                     // the same request are then not processed.
                     if (request.IgnoreEventRequests.Count > 0)
                     {
-                        // The lock check uses only ForUserId and the start day, even though events
-                        // of other listed users may be changed.
+                        // The lock check uses ForUserId and the start day; each event's own user
+                        // and day are checked in the loop below.
                         if (sessionData.CheckMonthLocking && TAUtils.IsEditingLocked(request.ForUserId, request.startDate))
                         {
                             response.Status = FentevoService.SoapStatus.EditingAlreadyLocked;
@@ -87,6 +87,13 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                                         response.Status = FentevoService.SoapStatus.InvalidKey;
                                         response.Message = "Unknown HardwareEvent, can't change ignore: " + ignoreRequest.Id;
                                         log.LogMessage(Message.Error, response.Message);
+                                        continue;
+                                    }
+                                    if (sessionData.CheckMonthLocking && TAUtils.IsEditingLocked(hardEvent.UserId, hardEvent.EventTime))
+                                    {
+                                        response.Status = FentevoService.SoapStatus.EditingAlreadyLocked;
+                                        response.Message = "csm_editing_already_locked";
+                                        response.Translated = false;
                                         continue;
                                     }
                                     Log("Ignore event, UserId=" +  hardEvent.UserId + ", Id=" + ignoreRequest.Id + ", EventTime=" + hardEvent.EventTime);
