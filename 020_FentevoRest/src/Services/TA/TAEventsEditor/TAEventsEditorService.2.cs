@@ -69,9 +69,10 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                             {
                                 using (var transaction = DAL.DBManager.dbHelper.BeginTransaction())
                                 {
-                                    // An unknown event id does not abort the batch. It sets an
-                                    // error status and skips that event, and the remaining events
-                                    // are still updated and committed.
+                                    // An unknown event id, or an event in a locked month, does
+                                    // not abort the batch. It sets an error status and skips that
+                                    // event, and the remaining events are still updated and
+                                    // committed.
                                     foreach (TAEventsEditorIgnoreRequest ignoreRequest in request.IgnoreEventRequests)
                                     {
                                         HardwareEvent hardwareEvent = HardwareEventsRepository.Select(ignoreRequest.Id);
@@ -80,6 +81,13 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                                             response.Status = ResultCodes.UnknownHardwareEvent;
                                             response.Message = "Unknown HardwareEvent, can't change ignore: " + ignoreRequest.Id.ToString();
                                             log.LogMessage(Message.Exception, response.Message, "", "UpdateWorktime", null);
+                                            continue;
+                                        }
+                                        if (sessionData.CheckMonthLocking && TAUtils.IsEditingLocked(hardwareEvent.UserId, hardwareEvent.EventTime))
+                                        {
+                                            response.Status = ResultCodes.TA_DATE_LOCKED;
+                                            response.Message = "csm_editing_already_locked";
+                                            response.Translated = false;
                                             continue;
                                         }
                                         Log("Ignore event, UserId=" + hardwareEvent.UserId.ToString() + ", Id=" + ignoreRequest.Id.ToString() + ", EventTime=" + hardwareEvent.EventTime.ToString(), "", "");
