@@ -718,6 +718,45 @@ public partial class RestApiTests
     }
 
     /// <summary>
+    /// An ignore request for an event of another listed user in that user's approved (locked) month
+    /// leaves the event as it was.
+    /// </summary>
+    [Fact]
+    public async Task AnEventInAnotherListedUsersLockedMonthIsNotIgnored()
+    {
+        var forUser = new User { Firstname = "Luka", Lastname = "Golob", Username = "luka", IsTimeAttendance = true };
+        var other = new User { Firstname = "Nina", Lastname = "Golob", Username = "nina", IsTimeAttendance = true };
+        FentevoObjectCollection<User>.Save(forUser);
+        FentevoObjectCollection<User>.Save(other);
+        var hardwareEvent = new HardwareEvent { UserId = other.Id, EventId = EventNumbers.Entry, EventTime = new DateTime(2025, 3, 20, 8, 0, 0) };
+        HardwareEventsRepository.Insert(hardwareEvent);
+        SettingsRepository.SetValue("taPeriodWorktimeApproval", true);
+        SettingsRepository.SetValue("taWorktmeApprovalLocksEditing", true);
+        Fentevo.Application.Repositories.TA.TASettings.Load();
+        try
+        {
+            var march = Fentevo.Application.Repositories.TA.UserSaldoRepository.GetUserSaldoForMonth(other.Id, 2025, 3);
+            march.ApprovedByAdminId = 1;
+            march.ApprovalDate = new DateTime(2025, 4, 2);
+            Fentevo.Application.Repositories.TA.UserSaldoRepository.Update(march);
+
+            await Post(await host.AdminClient(), "/ta/taeventseditor/tauserstats/updateday", new
+            {
+                ForUserId = forUser.Id, UserIds = new[] { other.Id }, DateFrom = new DateTime(2025, 4, 10), startDate = new DateTime(2025, 4, 10),
+                IgnoreEventRequests = new[] { new { hardwareEvent.Id, IgnoreInTA = true } }, ChangeInfo = new { Notes = "test" }
+            });
+
+            Assert.False(HardwareEventsRepository.Select(hardwareEvent.Id).IgnoreInTA);
+        }
+        finally
+        {
+            SettingsRepository.SetValue("taPeriodWorktimeApproval", false);
+            SettingsRepository.SetValue("taWorktmeApprovalLocksEditing", false);
+            Fentevo.Application.Repositories.TA.TASettings.Load();
+        }
+    }
+
+    /// <summary>
     /// The period recalculation computes each user in parallel under the request's write lock; it
     /// returns a result for each, and the next login is answered.
     /// </summary>
