@@ -347,17 +347,17 @@ namespace Fentevo.Rest.Services
             {
                 TraceAction traceAction;
                 Domain.AdminRight.ActionsEnum accessType;
-                // Same insert-or-change rule as SaveSetting. An Id of 0 is an insert needing only
-                // NoReading.
+                // Same insert-or-change rule as SaveSetting. An Id of 0 is an insert needing the
+                // ModifyData level as well.
                 if (request.TimetableTADailySumSetting?.Id == 0)
                 {
                     traceAction = TraceAction.Insert;
-                    accessType = Domain.AdminRight.ActionsEnum.NoReading;
+                    accessType = Domain.AdminRight.ActionsEnum.ModifyData;
                 }
                 else
                 {
                     traceAction = TraceAction.Change;
-                    accessType = Domain.AdminRight.ActionsEnum.ReadData;
+                    accessType = Domain.AdminRight.ActionsEnum.ModifyData;
                 }
 
                 if (!this.CheckLicenseAndRights(out var response, Domain.AdminRight.ObjectTypeEnum.Service, accessType, Domain.AdminRight.MenuActions.ta_manage_statistical_tasks))
