@@ -851,6 +851,25 @@ public partial class RestApiTests
     }
 
     /// <summary>
+    /// An administrator who may only read the statistical tasks changes no daily-sum setting.
+    /// </summary>
+    [Fact]
+    public async Task AnAdministratorWhoOnlyReadsChangesNoDailySumSetting()
+    {
+        var setting = new TADailySumSetting { Name = "Overtime", SumType = TADailySumType.CustomSaving, PeriodType = TADailySumPeriodType.Yearly };
+        Fentevo.Application.Repositories.TA.TADailySumRepository.SaveSetting(setting);
+        int adminId = (await Post(await host.AdminClient(), "/access/admins/create", new { Admin = new { Username = "vida", Password = "secret" } })).GetProperty("Id").GetInt32();
+        FentevoObjectCollection<AdminRight>.Save(new AdminRight(AdminRight.ObjectTypeEnum.Service, AdminRight.ActionsEnum.Read, AdminRight.MenuActions.ta_manage_statistical_tasks.ToString()) { AdminId = adminId });
+        HttpClient client = host.NewClient();
+        await Post(client, "/access/login", new { Username = "vida", Password = "secret" });
+
+        JsonElement response = await Post(client, "/TADailySums/SaveSetting", new { TADailySumSetting = new { setting.Id, Name = "Changed", setting.SumType, setting.PeriodType } });
+
+        Assert.Equal((int)Fentevo.Rest.Services.ServiceErrorStatuses.MissingRight, response.GetProperty("Status").GetInt32());
+        Assert.Equal("Overtime", Fentevo.Application.Repositories.TA.TADailySumRepository.GetSetting(setting.Id).Name);
+    }
+
+    /// <summary>
     /// A generated report is stored in the administrator's folder its url names, and downloads.
     /// </summary>
     [Fact]
