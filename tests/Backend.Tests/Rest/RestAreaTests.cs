@@ -870,6 +870,41 @@ public partial class RestApiTests
     }
 
     /// <summary>
+    /// A time-attendance user and a place work schedules can be planned on.
+    /// </summary>
+    private static (User, Place) WorkSchedulable(string username)
+    {
+        var user = new User { Firstname = "Ana", Lastname = "Kos", Username = username, IsTimeAttendance = true, IsWorkSchedulable = true, TAStartDate = DateTime.Today.AddYears(-1) };
+        FentevoObjectCollection<User>.Save(user);
+        var place = new Place { Name = "Shop " + username, isTimeAttendance = true, IsWorkSchedulable = true };
+        PlacesRepository.UpdatePlace(place);
+        return (user, place);
+    }
+
+    /// <summary>
+    /// Two new schedules of one user that overlap are refused together, in one batch as well.
+    /// </summary>
+    [Fact]
+    public async Task TwoOverlappingWorkSchedulesInOneBatchAreRefused()
+    {
+        var (user, place) = WorkSchedulable("lana");
+        var revision = new AccessRevision { UserId = user.Id, RevisionDate = DateTime.Today.AddDays(-1) };
+        AccessRevisionsRepository.Save(revision);
+        int timetableId = TimetablesRepository.Save(new Timetable(Timetable.TimetableType.Cycle) { Name = "Shop shift" });
+        AccessGroupsRepository.AddAccess(new Access { AccessRevisionId = revision.Id, UserId = user.Id, Place = place.Id, Timetable = timetableId });
+        DateTime start = DateTime.Today.AddDays(1).AddHours(8);
+        HttpClient client = await host.AdminClient();
+
+        JsonElement response = await WithLicence(FentevoApplicationNumber.CodeksApps, FentevoAppsNumber.CodeksFlexibleWorkTimePlanner, () =>
+            Post(client, "/WorkSchedule/SaveWorkSchedules", new { PlaceId = place.Id, WorkSchedules = new[] {
+                new { UserId = user.Id, PlaceId = place.Id, StartTime = start, EndTime = start.AddHours(4) },
+                new { UserId = user.Id, PlaceId = place.Id, StartTime = start.AddHours(2), EndTime = start.AddHours(6) } } }));
+
+        Assert.Equal(-6, response.GetProperty("Status").GetInt32());
+        Assert.Empty(Fentevo.Application.Repositories.TA.WorkScheduleRepository.GetAll(user.Id, start, start.AddDays(1)));
+    }
+
+    /// <summary>
     /// A generated report is stored in the administrator's folder its url names, and downloads.
     /// </summary>
     [Fact]
