@@ -905,6 +905,30 @@ public partial class RestApiTests
     }
 
     /// <summary>
+    /// A work schedule on a day of a locked month is not deleted.
+    /// </summary>
+    [Fact]
+    public async Task AWorkScheduleInALockedMonthIsNotDeleted()
+    {
+        var (user, place) = WorkSchedulable("tina");
+        DateTime start = DateTime.Today.AddDays(1 - DateTime.Today.Day).AddMonths(-1).AddHours(8);
+        var schedule = new WorkSchedule { UserId = user.Id, PlaceId = place.Id, StartTime = start, EndTime = start.AddHours(8) };
+        Fentevo.Application.Repositories.TA.WorkScheduleRepository.Save(schedule);
+        DateTime locked = Fentevo.Application.Repositories.TA.TASettings.EditingLockMonth;
+        Fentevo.Application.Repositories.TA.TASettings.EditingLockMonth = start.AddMonths(1).AddDays(-1).Date;
+        HttpClient client = await host.AdminClient();
+        try
+        {
+            JsonElement response = await WithLicence(FentevoApplicationNumber.CodeksApps, FentevoAppsNumber.CodeksFlexibleWorkTimePlanner, () =>
+                Post(client, "/WorkSchedule/DeleteWorkSchedules", new { PlaceId = place.Id, WorkSchedules = new[] { new { schedule.Id } } }));
+
+            Assert.Equal(-6, response.GetProperty("Status").GetInt32());
+            Assert.NotNull(Fentevo.Application.Repositories.TA.WorkScheduleRepository.Select(schedule.Id));
+        }
+        finally { Fentevo.Application.Repositories.TA.TASettings.EditingLockMonth = locked; }
+    }
+
+    /// <summary>
     /// A generated report is stored in the administrator's folder its url names, and downloads.
     /// </summary>
     [Fact]
