@@ -207,6 +207,7 @@ namespace Fentevo.SDK.V9.Tables
       switch (sdkTablesInfo[sdkTableClass][memberName].DataType)
       {
         case SDKV9TablePropertyTypes.Flag:
+        case SDKV9TablePropertyTypes.Byte:
           val = GetByte(sdkTablesInfo[sdkTableClass][memberName].Offset);
           val = (byte)(val & sdkTablesInfo[sdkTableClass][memberName].Mask);
           // The mask is applied before the shift, so the mask is given in place within the byte.
@@ -214,11 +215,13 @@ namespace Fentevo.SDK.V9.Tables
           val >>= sdkTablesInfo[sdkTableClass][memberName].BitShift;
           return val;
         case SDKV9TablePropertyTypes.Word16:
+        case SDKV9TablePropertyTypes.UShort:
           ushort val16 = GetUInt16(sdkTablesInfo[sdkTableClass][memberName].Offset);
           val16 = (ushort)(val16 & sdkTablesInfo[sdkTableClass][memberName].Mask);
           val = (byte)(val16 >> sdkTablesInfo[sdkTableClass][memberName].BitShift);
           return val;
         case SDKV9TablePropertyTypes.Word32:
+        case SDKV9TablePropertyTypes.ULong:
           ulong val32 = GetUInt32(sdkTablesInfo[sdkTableClass][memberName].Offset);
           val32 = val32 & (sdkTablesInfo[sdkTableClass][memberName].Mask);
           // Only the low 8 bits of the shifted group survive the cast to byte, so a mask wider
@@ -248,6 +251,7 @@ namespace Fentevo.SDK.V9.Tables
         // Each case reads the whole container, changes only the masked group and writes it back,
         // so other fields sharing the byte or word keep their values.
         case SDKV9TablePropertyTypes.Flag:
+        case SDKV9TablePropertyTypes.Byte:
           // get current byte 
           byte current = GetByte(sdkTablesInfo[sdkTableClass][memberName].Offset);
           // clear bits
@@ -259,6 +263,7 @@ namespace Fentevo.SDK.V9.Tables
           SetByte(current, sdkTablesInfo[sdkTableClass][memberName].Offset);
           break;
         case SDKV9TablePropertyTypes.Word16:
+        case SDKV9TablePropertyTypes.UShort:
           ushort val16 = GetUInt16(sdkTablesInfo[sdkTableClass][memberName].Offset);
           ushort revert16 = (ushort)((~sdkTablesInfo[sdkTableClass][memberName].Mask) & 0xFFFF);
           val16 = (ushort)(((int)val16) & revert16);
@@ -267,6 +272,7 @@ namespace Fentevo.SDK.V9.Tables
           SetUInt16(val16, sdkTablesInfo[sdkTableClass][memberName].Offset);
           break;
         case SDKV9TablePropertyTypes.Word32:
+        case SDKV9TablePropertyTypes.ULong:
           uint val32 = GetUInt32(sdkTablesInfo[sdkTableClass][memberName].Offset);
           uint revert32 = ~sdkTablesInfo[sdkTableClass][memberName].Mask;
           val32 &= revert32;
