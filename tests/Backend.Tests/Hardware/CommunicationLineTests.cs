@@ -174,6 +174,23 @@ public class CommunicationLineTests
         Assert.True(fenviro.IsControllerConnected(7));
     }
 
+    /// <summary>
+    /// An event the V9 controller logged (here written into the stand-in's events table) is read
+    /// with its card, reader and time; the seconds' low bit is bit 7 of byte 14, beside the reader.
+    /// </summary>
+    [Fact]
+    public void V9ControllerReadsALoggedEvent()
+    {
+        using var fenviro = new PelmeRiaManager();
+        var line = fenviro.AddCommLine(1, Data(1, "V9"));
+        var controller = (FentevoV9Controller)line.AddController(7, Data(1, "V9", ("Address", "1"), ("ControllerType", "RexV9"), ("TimeZone", TimeZoneInfo.Utc.ToSerializedString())));
+        // card 42, event 3, date word 31 << 9 | 2 << 5 | 3, time word 4 << 11 | 5 << 5 | 46 / 2, reader 2
+        controller.MemoryWrite(SDKV9Table.TABLE_EVENTS, 0, [42, 0, 0, 0, 0, 0, 0, 0, 3, 0, 0x43, 0x3E, 0xB7, 0x20, 2, 0]);
+
+        var read = Assert.Single(controller.GetNewEvents());
+        Assert.Equal(("42", 2, new DateTime(2031, 2, 3, 4, 5, 46)), (read.UserToken, read.Reader, read.Time));
+    }
+
     [Fact]
     public async Task StandaloneReaderLinePollsTheCardItPushes()
     {
