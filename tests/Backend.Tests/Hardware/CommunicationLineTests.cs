@@ -191,6 +191,19 @@ public class CommunicationLineTests
         Assert.Equal(("42", 2, new DateTime(2031, 2, 3, 4, 5, 46)), (read.UserToken, read.Reader, read.Time));
     }
 
+    /// <summary>
+    /// With communication disabled the lines are stopped; shutting down then disposes them.
+    /// </summary>
+    [Fact]
+    public void StoppedLineIsDisposed()
+    {
+        using var device = new ControllerStandIn.ControllerStandIn(5);
+        var fenviro = new PelmeRiaManager();
+        V7Line(fenviro, device).StopOperationProcessing();
+
+        Assert.True(Task.Run(fenviro.Dispose).Wait(TimeSpan.FromSeconds(30)), "Dispose of a stopped line did not end");
+    }
+
     [Fact]
     public async Task StandaloneReaderLinePollsTheCardItPushes()
     {
