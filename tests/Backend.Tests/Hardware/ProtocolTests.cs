@@ -129,6 +129,14 @@ public class ProtocolTests
     }
 
     [Fact]
+    public void SummerEventTakesTheDaylightDeltaOfItsZone()
+    {
+        var ljubljana = TimeZoneInfo.FindSystemTimeZoneById("Europe/Ljubljana");
+
+        Assert.Equal(60, FentevoEvent.GetDSTDelta(ljubljana, new DateTime(2024, 7, 1, 12, 0, 0)));
+    }
+
+    [Fact]
     public void MemoryIsReadInPacketsOfTheMaximumPayload()
     {
         var memory = Enumerable.Range(0, 150).Select(i => (byte)i).ToArray();
@@ -158,6 +166,16 @@ public class ProtocolTests
         Assert.Equal(0x1234UL, four.CardNumber);
         Assert.Equal(0x01, four.CardHeader);
         Assert.False(FentevoStandaloneReaderCardNumber.TryParse(hex[..^2] + (xor ^ 1).ToString("X2"), out _));
+    }
+
+    [Fact]
+    public void EventMarkedSavedAgainIsAccepted()
+    {
+        var fetched = new FentevoEvent();
+        var operation = new PelmeRia.Base.FentevoOperationGetEvents { Events = [fetched] };
+
+        Assert.True(operation.SetEventSaved(fetched));
+        Assert.True(operation.SetEventSaved(fetched));
     }
 
     sealed class FailingOperation : FentevoOperationBase
