@@ -97,7 +97,7 @@ namespace Fentevo.Rest.Services.Conditions
 
         public void InsufficientConditionRights(ref ConditionsServiceResponse r, AdminRight.ObjectTypeEnum type, AdminRight.ActionsEnum action, string id)
         {
-            r.Status = (int)ConditionsServiceResponse.InsufficientRights;
+            r.Status = ConditionsServiceResponse.InsufficientRights;
             string s = "User does not have required right " + action.ToString() + " on object " + type.ToString() + " [" + id + "]";
             r.Message = s;
             r.Translated = true;

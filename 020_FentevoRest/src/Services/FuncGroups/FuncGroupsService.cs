@@ -49,7 +49,7 @@ namespace Fentevo.Rest.Services.FuncGroups
                         InsufficientFuncGroupRights(ref r, AdminRight.ObjectTypeEnum.FUNCTION, AdminRight.ActionsEnum.EXECUTE, AdminRight.MenuActions.ManageUser_def_funcs.ToString());
                         return r;
                     }
-                    r.FuncGroups = (List<FuncGroup>) this.ACL.GetAllowedFuncGroups(AdminRight.ActionsEnum.CREATE);
+                    r.FuncGroups = this.ACL.GetAllowedFuncGroups(AdminRight.ActionsEnum.CREATE);
 
                     foreach (FuncGroup fg in r.FuncGroups)
                     {

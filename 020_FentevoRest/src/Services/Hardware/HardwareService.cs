@@ -1784,7 +1784,7 @@ namespace Fentevo.Rest.Services.Hardware
                     types.Add(type);
 
 
-                response.DiscoveredCommLines = HardwareManager.Instance.FENVIRO.FindCommunicationLines((CommType[])types.ToArray());
+                response.DiscoveredCommLines = HardwareManager.Instance.FENVIRO.FindCommunicationLines(types.ToArray());
                 SaveTraceMessage(ServiceIds.DiscoverCommLines, TraceAction.RETRIEVE, typeof(Communication), 0);
                 return response;
             }

@@ -102,7 +102,7 @@ namespace Fentevo.Rest.Services.Http
                         {
                             User user = sessionData.User;
                             bool rightOnAnyDepartment = UsersRepository.HasRightOnAnyDepartment(user,
-                                        (Fentevo.Domain.AdminRight.ObjectTypeEnum)Fentevo.Domain.AdminRight.ObjectTypeEnum.AcktAnyDepartment);
+                                        Fentevo.Domain.AdminRight.ObjectTypeEnum.AcktAnyDepartment);
                             if (rightOnAnyDepartment)
                             {
                                 if (documentName.Equals("tapresencemonitor.js"))
@@ -202,7 +202,7 @@ namespace Fentevo.Rest.Services.Http
                         if (sessionData.SessionType == SessionTypes.User && 
                             (sessionData.User.AllowPlaceReservations || 
                             UsersRepository.HasRightOnAnyDepartment(sessionData.User, 
-                            (Fentevo.Domain.AdminRight.ObjectTypeEnum)Fentevo.Domain.AdminRight.ObjectTypeEnum.AcktUserAllowPlaceReservations)))
+                            Fentevo.Domain.AdminRight.ObjectTypeEnum.AcktUserAllowPlaceReservations)))
                             break;
                     }
                     else if (subfolderName.Equals("evem"))
@@ -240,7 +240,7 @@ namespace Fentevo.Rest.Services.Http
                                         return ThrowUnauthorizedAccess(folderName, subfolderName, documentName);
                                     
                                 case SessionTypes.User:
-                                    if (!(UsersRepository.HasRightOnAnyDepartment(sessionData.User, (Fentevo.Domain.AdminRight.ObjectTypeEnum)Fentevo.Domain.AdminRight.ObjectTypeEnum.AcktUserAllowCreditTransfer)))
+                                    if (!(UsersRepository.HasRightOnAnyDepartment(sessionData.User, Fentevo.Domain.AdminRight.ObjectTypeEnum.AcktUserAllowCreditTransfer)))
                                     {
                                         return ThrowUnauthorizedAccess(folderName, subfolderName, documentName);
                                     }
@@ -389,7 +389,7 @@ namespace Fentevo.Rest.Services.Http
                                 {
                                     if (sessionData.User.ViewOwnTimeAndAttendance ||
                                         UsersRepository.HasRightOnAnyDepartment(
-                                            sessionData.User, (Fentevo.Domain.AdminRight.ObjectTypeEnum)Fentevo.Domain.AdminRight.ObjectTypeEnum.AcktUserViewOwnTimeAndAttendance))
+                                            sessionData.User, Fentevo.Domain.AdminRight.ObjectTypeEnum.AcktUserViewOwnTimeAndAttendance))
                                     {
                                         break;
                                     }

@@ -66,7 +66,7 @@ namespace Fentevo.Rest.Services.UserCards
 
 				if (!CodeksConfigManager.TokenToUserCard.ContainsKey(userCard.CardToken))
 				{
-					CodeksConfigManager.TokenToUserCard.Add(userCard.CardToken, (int)userCard.Id);
+					CodeksConfigManager.TokenToUserCard.Add(userCard.CardToken, userCard.Id);
 				}
 
 				if (CodeksConfigManager.TokenToRSAKey.ContainsKey(userCard.CardToken))

@@ -111,7 +111,7 @@ namespace Fentevo.Rest.Services.Users
                             return response;
                         }
                         var currentRevision = AccessRevisionsRepository.GetCurrentByUserId(selectedUser.Id, forDate);
-                        var oldGroups = AccessGroupsRepository.GetAccessCollectionsByUserId(selectedUser.Id, selectedUser.Card, (DateTime)currentRevision.RevisionDate);
+                        var oldGroups = AccessGroupsRepository.GetAccessCollectionsByUserId(selectedUser.Id, selectedUser.Card, currentRevision.RevisionDate);
                         response.ClientMessage = new List<MessageToTranslate>();
                         response.Status = (int)CGMessage.Confirm.Name;
                         response.Message = "confirm";
@@ -226,7 +226,7 @@ namespace Fentevo.Rest.Services.Users
                     using (var transaction = DBManager.dbHelper.BeginTransaction())
                     {
                         var currentRevision = AccessRevisionsRepository.GetCurrentByUserId(user.Id, forDate);
-                        var oldGroups = AccessGroupsRepository.GetAccessCollectionsByUserId(user.Id, user.Card, (DateTime)currentRevision.RevisionDate);
+                        var oldGroups = AccessGroupsRepository.GetAccessCollectionsByUserId(user.Id, user.Card, currentRevision.RevisionDate);
 
                         // SequenceEqual depends on order, so the same groups in a different order
                         // count as a change and are saved again.
@@ -462,7 +462,7 @@ namespace Fentevo.Rest.Services.Users
                     using (var transaction = DBManager.dbHelper.BeginTransaction())
                     {
                         var currentRevision = AccessRevisionsRepository.GetCurrentByUserId(user.Id, forDate);
-                        var oldGroups = AccessGroupsRepository.GetAccessCollectionsByUserId(user.Id, user.Card, (DateTime)currentRevision.RevisionDate);
+                        var oldGroups = AccessGroupsRepository.GetAccessCollectionsByUserId(user.Id, user.Card, currentRevision.RevisionDate);
 
                         // Starts from a copy of the old groups so oldGroups stays unchanged for
                         // the count check and the trace message. New groups are appended by id,

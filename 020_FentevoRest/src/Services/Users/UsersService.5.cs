@@ -203,7 +203,7 @@ namespace Fentevo.Rest.Services.Users
                             // Each card is cloned before its Card field is replaced with
                             // CardProtected, so the objects returned by the repository keep their
                             // real numbers. Only the copies carry the masked values.
-                            UserCard nCard = card.Clone() as UserCard;
+                            UserCard nCard = card.Clone();
                             nCard.Card = nCard.CardProtected;
                             response.UserCards.Add(nCard);
                         }

@@ -132,7 +132,7 @@ namespace Fentevo.Rest.Services.Apps.Lunch
                                     UTCOffset = PelmeRia.FentevoEvent.GetUTCOffset(tz, served.TimeServed),
                                     DSTDelta = PelmeRia.FentevoEvent.GetDSTDelta(tz, served.TimeServed),
 
-                                    EventId = (int)EventNumbers.Entry, // an entry at the lunch location
+                                    EventId = EventNumbers.Entry, // an entry at the lunch location
                                     EventTime = DateTimeUtils.RoundTimeToSeconds(served.TimeServed),
                                     EventSource = EventSource.WegaFeedback                                 
                                 };
