@@ -48,9 +48,9 @@ namespace Fentevo.Rest.Services
         private string Referer;
         protected SessionTypes CurrentSessionType {
             get {
-                // (SessionTypes)(-1) stands for "no session". ValidateSession compares against it,
+                // SessionTypes.None stands for "no session". ValidateSession compares against it,
                 // and the trace code falls through to its last branch on it.
-                return sessionData?.SessionType ?? (SessionTypes)(-1);
+                return sessionData?.SessionType ?? SessionTypes.None;
             }
         }
         /// <summary>
@@ -106,7 +106,7 @@ namespace Fentevo.Rest.Services
         }
         public void ValidateSession()
         {
-            if (CurrentSessionType == (SessionTypes)(-1))
+            if (CurrentSessionType == SessionTypes.None)
             {
                 //  not a valid session:
                 //https://stackoverflow.com/questions/26024544/returning-unauthorised-http-status-code-401-in-wcf-method

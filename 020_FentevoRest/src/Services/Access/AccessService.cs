@@ -58,7 +58,7 @@ namespace Fentevo.Rest.Services.Access
 
                 if (CodeksConfigManager.haveLicense(8, 2))
                 {
-                    var keypads = FentevoObjectCollection<ScrKeypad>.GetByPropertyIfSet("DisplayRes", (ScreenResoluton)255);
+                    var keypads = FentevoObjectCollection<ScrKeypad>.GetByPropertyIfSet("DisplayRes", ScreenResoluton.Mobile);
                     if (keypads != null)
                         response.Keypads = keypads.Select(k => new AccessKeypad(k.Id, k.KeypadName)).ToList();
 
