@@ -93,25 +93,25 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                     return addonTAUserStatsResponse;
                 }
                 request.ForUserId = user.Id;
-                bool flag = true;
+                bool hasRight = true;
                 if (sessionData.User.Id == user.Id)
                 {
-                    flag = sessionData.User.ViewOwnTimeAndAttendance;
+                    hasRight = sessionData.User.ViewOwnTimeAndAttendance;
                 }
                 else
                 {
-                    flag = userACL.HasRight(ObjectTypeEnum.OTE_UserAttendance_ViewOthers, ActionsEnum.AE_Show, user.DepartmentId.ToString());
+                    hasRight = userACL.HasRight(ObjectTypeEnum.OTE_UserAttendance_ViewOthers, ActionsEnum.AE_Show, user.DepartmentId.ToString());
                 }
-                if (!flag)
+                if (!hasRight)
                 {
                     addonTAUserStatsResponse.Status = -2;
                     addonTAUserStatsResponse.Message = "User does not have right to read TA for user " + request.ForUserId;
                     return addonTAUserStatsResponse;
                 }
                 DateTime today = DateTime.Today;
-                DateTime dateTime = new DateTime(today.Year, today.Month, 1);
-                DateTime dateTime2 = dateTime.AddMonths(-TASettings.TaLimitUserTAHistory);
-                if (request.DateFrom < dateTime2)
+                DateTime monthStart = new DateTime(today.Year, today.Month, 1);
+                DateTime historyLimit = monthStart.AddMonths(-TASettings.TaLimitUserTAHistory);
+                if (request.DateFrom < historyLimit)
                 {
                     addonTAUserStatsResponse.Status = -10;
                     addonTAUserStatsResponse.Message = "ta_invalid_period";
@@ -286,15 +286,15 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                     List<Fentevo.Domain.Lunch.LunchUserSelectedMeal> list = LunchUserSelectedMealsRepository.GetOrderedMenues(user.Id, request.DateFrom, request.DateTo);
                     if (list != null && list.Count > 0)
                     {
-                        List<string> list4 = new List<string>();
-                        foreach (Fentevo.Domain.Lunch.LunchUserSelectedMeal item3 in list)
+                        List<string> orderedMealDates = new List<string>();
+                        foreach (Fentevo.Domain.Lunch.LunchUserSelectedMeal meal in list)
                         {
-                            if (item3.Status == Fentevo.Domain.Lunch.LunchUserSelectedMeal.LunchStatus.LUNCH_STATUS_ORDERED)
+                            if (meal.Status == Fentevo.Domain.Lunch.LunchUserSelectedMeal.LunchStatus.LUNCH_STATUS_ORDERED)
                             {
-                                list4.Add(item3.Date.ToShortDateString());
+                                orderedMealDates.Add(meal.Date.ToShortDateString());
                             }
                         }
-                        if (list4.Count > 0)
+                        if (orderedMealDates.Count > 0)
                         {
                             result.Status = 2;
                             result.Message = "lunch_selected_period_contains_orders_that_will_be_canceled";
@@ -303,36 +303,36 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                     }
                 }
                 List<Statistic> all = StatisticsRepository.GetAll();
-                List<int> list5 = all.Where((Statistic stat) => stat.isAbsent).Select((Statistic st) => st.Id).ToList();
-                List<int> list6 = all.Where((Statistic stat) => stat.IsPresenceAnnounce).Select((Statistic st) => st.Id).ToList();
-                bool flag = false;
-                bool flag2 = false;
-                List<string> list7 = new List<string>();
-                List<string> list8 = new List<string>();
+                List<int> absenceStatIds = all.Where((Statistic stat) => stat.isAbsent).Select((Statistic st) => st.Id).ToList();
+                List<int> presenceAnnounceStatIds = all.Where((Statistic stat) => stat.IsPresenceAnnounce).Select((Statistic st) => st.Id).ToList();
+                bool hasAbsences = false;
+                bool hasPresenceAnnounces = false;
+                List<string> absenceDays = new List<string>();
+                List<string> presenceAnnounceDays = new List<string>();
                 foreach (Worktime worktime in worktimesNavigator.GetWorktimes(request.DateFrom, request.DateTo))
                 {
-                    if (list5.Contains(worktime.StatId))
+                    if (absenceStatIds.Contains(worktime.StatId))
                     {
-                        flag = true;
-                        list7.Add(worktime.startDay.ToShortDateString() + " - " + StatisticsRepository.GetById(worktime.StatId).Description);
+                        hasAbsences = true;
+                        absenceDays.Add(worktime.startDay.ToShortDateString() + " - " + StatisticsRepository.GetById(worktime.StatId).Description);
                     }
-                    else if (list6.Contains(worktime.StatId))
+                    else if (presenceAnnounceStatIds.Contains(worktime.StatId))
                     {
-                        flag2 = true;
-                        list8.Add(worktime.startDay.ToShortDateString() + " - " + StatisticsRepository.GetById(worktime.StatId).Description);
+                        hasPresenceAnnounces = true;
+                        presenceAnnounceDays.Add(worktime.startDay.ToShortDateString() + " - " + StatisticsRepository.GetById(worktime.StatId).Description);
                     }
                 }
-                if (flag)
+                if (hasAbsences)
                 {
                     result.Status = -13;
-                    result.Message = TranslationManager.Translate("csm_period_contains_absences", "The selected period already contains an absence statistics:", user.Language) + " " + Environment.NewLine + string.Join(Environment.NewLine, list7);
+                    result.Message = TranslationManager.Translate("csm_period_contains_absences", "The selected period already contains an absence statistics:", user.Language) + " " + Environment.NewLine + string.Join(Environment.NewLine, absenceDays);
                     result.Translated = true;
                     return result;
                 }
-                if (flag2)
+                if (hasPresenceAnnounces)
                 {
                     result.Status = -13;
-                    result.Message = TranslationManager.Translate("csm_period_contains_presences", "The selected period already contains presence statistics:", user.Language) + " " + Environment.NewLine + string.Join(Environment.NewLine, list8);
+                    result.Message = TranslationManager.Translate("csm_period_contains_presences", "The selected period already contains presence statistics:", user.Language) + " " + Environment.NewLine + string.Join(Environment.NewLine, presenceAnnounceDays);
                     result.Translated = true;
                     return result;
                 }
@@ -598,8 +598,8 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                     return addonLeaveAnnounceResponse;
                 }
                 Session session = sessionData;
-                int num = (request.ForUserId > 0) ? request.ForUserId : session.User.Id;
-                User user = UsersRepository.GetUser(num);
+                int userId = (request.ForUserId > 0) ? request.ForUserId : session.User.Id;
+                User user = UsersRepository.GetUser(userId);
                 addonLeaveAnnounceResponse.LeaveAddressees = UsersRepository.GetUsersWithDepartmentRight(ObjectTypeEnum.OTE_LeaveAnnouncesThirdAddressee, user.DepartmentId).Where((User u) => u.Id != user.Id).Select((User u) => new LeaveAddressee(u.Id, u.Firstname, u.Lastname))
                     .ToList();
                 if (user.DepartmentId > 0)
@@ -618,7 +618,7 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                             .ToList();
                     }
                 }
-                SaveTraceMessage(ServiceIds.TAUserStatsGetThirdAddresseeList, TraceAction.Read, typeof(Fentevo.Domain.User), num);
+                SaveTraceMessage(ServiceIds.TAUserStatsGetThirdAddresseeList, TraceAction.Read, typeof(Fentevo.Domain.User), userId);
                 return addonLeaveAnnounceResponse;
             }
         }
@@ -791,9 +791,9 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                         TAWorktimesNavigator tAWorktimesNavigator = new TAWorktimesNavigator(leaveAnnounce.UserId, leaveAnnounce.DateFrom, leaveAnnounce.DateTo, true, true);
                         AbsenceConfirmationAction action = TASettings.LeaveAnnouncesConfirmationAction;
                         if (action == AbsenceConfirmationAction.AbsenceConfirmationActionAsk) action = request.Confirm.Action;
-                        bool flag = false;
-                        bool flag2 = false;
-                        bool flag3 = false;
+                        bool skipManual = false;
+                        bool overwriteManual = false;
+                        bool deleteManual = false;
                         switch (action)
                         {
                             case AbsenceConfirmationAction.AbsenceConfirmationActionAsk:
@@ -802,16 +802,16 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                                     addonLeaveAnnounceResponse.Status = 1;
                                     return addonLeaveAnnounceResponse;
                                 }
-                                flag = true;
+                                skipManual = true;
                                 break;
                             case AbsenceConfirmationAction.AbsenceConfirmationActionSkipManualChanges:
-                                flag = true;
+                                skipManual = true;
                                 break;
                             case AbsenceConfirmationAction.AbsenceConfirmationActionOverwriteManualChanges:
-                                flag2 = true;
+                                overwriteManual = true;
                                 break;
                             case AbsenceConfirmationAction.AbsenceConfirmationActionResetManualChanges:
-                                flag3 = true;
+                                deleteManual = true;
                                 break;
                             default:
                                 throw new ArgumentOutOfRangeException("Action", request.Confirm.Action, "Absence confirmation action not supported!");
@@ -832,28 +832,28 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                             List<Fentevo.Domain.Lunch.LunchUserSelectedMeal> list = LunchUserSelectedMealsRepository.GetOrderedMenues(user.Id, leaveAnnounce.DateFrom, leaveAnnounce.DateTo);
                             if (list != null && list.Count > 0)
                             {
-                                List<Place> list2 = new List<Place>();
-                                List<Interval> list3 = new List<Interval>();
-                                List<string> list4 = new List<string>();
-                                foreach (int item in list.Select((Fentevo.Domain.Lunch.LunchUserSelectedMeal lp) => lp.PlaceId).Distinct())
+                                List<Place> places = new List<Place>();
+                                List<Interval> intervals = new List<Interval>();
+                                List<string> orderedMealDates = new List<string>();
+                                foreach (int placeId in list.Select((Fentevo.Domain.Lunch.LunchUserSelectedMeal lp) => lp.PlaceId).Distinct())
                                 {
-                                    list2.Add(PlacesRepository.GetPlace(item));
+                                    places.Add(PlacesRepository.GetPlace(placeId));
                                 }
-                                foreach (int item2 in list.Select((Fentevo.Domain.Lunch.LunchUserSelectedMeal mfp) => mfp.IntervalId).Distinct())
+                                foreach (int intervalId in list.Select((Fentevo.Domain.Lunch.LunchUserSelectedMeal mfp) => mfp.IntervalId).Distinct())
                                 {
-                                    list3.Add(TimetablesRepository.GetInterval(item2));
+                                    intervals.Add(TimetablesRepository.GetInterval(intervalId));
                                 }
                                 foreach (Fentevo.Domain.Lunch.LunchUserSelectedMeal meal in list)
                                 {
                                     if (meal.Status == Fentevo.Domain.Lunch.LunchUserSelectedMeal.LunchStatus.LUNCH_STATUS_ORDERED)
                                     {
-                                        list4.Add(meal.Date.ToShortDateString());
+                                        orderedMealDates.Add(meal.Date.ToShortDateString());
                                     }
-                                    Place place = list2.FirstOrDefault((Place lp) => lp.Id == meal.PlaceId);
-                                    Interval interval = list3.FirstOrDefault((Interval li) => li.Id == meal.IntervalId);
+                                    Place place = places.FirstOrDefault((Place lp) => lp.Id == meal.PlaceId);
+                                    Interval interval = intervals.FirstOrDefault((Interval li) => li.Id == meal.IntervalId);
                                     LunchChangesRepository.ChangeUserLunch(meal.Date, place, interval, 0, new List<int> { user.Id });
                                 }
-                                if (list4.Count > 0)
+                                if (orderedMealDates.Count > 0)
                                 {
                                     addonLeaveAnnounceResponse.Status = 2;
                                 }
@@ -876,9 +876,9 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                                     CallerSessionData = sessionData,
                                     UserId = leaveAnnounce.UserId,
                                     TraceMasterId = 0,
-                                    SkipManual = flag,
-                                    OverwriteManual = flag2,
-                                    DeleteManual = flag3,
+                                    SkipManual = skipManual,
+                                    OverwriteManual = overwriteManual,
+                                    DeleteManual = deleteManual,
                                     CheckMonthLocking = true,
                                     StartDay = leaveAnnounce.DateFrom,
                                     EndDay = leaveAnnounce.DateTo,
@@ -997,19 +997,19 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                 log.LogMessage(Message.MESSAGE_CSENGINE_LOGIC_EMAIL_NO_RECIPIENTS, "No email recipients for " + user + ".", "Id = " + leaveAnnounce.Id, "SendEmail");
                 return true;
             }
-            string text;
+            string absenceName;
             if (leaveAnnounce.StatisticId == 0)
             {
-                text = TranslationManager.Translate("mm_leave", null, CodeksConfigManager.codeksDefaultLanguage);
+                absenceName = TranslationManager.Translate("mm_leave", null, CodeksConfigManager.codeksDefaultLanguage);
             }
             else
             {
                 Statistic byId = StatisticsRepository.GetById(leaveAnnounce.StatisticId);
-                text = (byId?.ToString() ?? leaveAnnounce.StatisticId.ToString());
+                absenceName = (byId?.ToString() ?? leaveAnnounce.StatisticId.ToString());
             }
-            bool paramValue1 = SettingsRepository.GetValue("mail_do_not_send_links", defaultValue: false);
-            bool paramValue2 = SettingsRepository.GetValue("mail_include_ics_calendar_attachement", defaultValue: true) && !string.IsNullOrEmpty(leaveAnnounce.IcsGuid) && leaveAnnounce.IcsSequence is not null;
-            if (paramValue2 && !SettingsRepository.GetValue("mail_ics_notify_pending_announcements", defaultValue: false))
+            bool doNotSendLinks = SettingsRepository.GetValue("mail_do_not_send_links", defaultValue: false);
+            bool attachIcs = SettingsRepository.GetValue("mail_include_ics_calendar_attachement", defaultValue: true) && !string.IsNullOrEmpty(leaveAnnounce.IcsGuid) && leaveAnnounce.IcsSequence is not null;
+            if (attachIcs && !SettingsRepository.GetValue("mail_ics_notify_pending_announcements", defaultValue: false))
             {
                 switch (leaveAnnounce.Status)
                 {
@@ -1019,19 +1019,19 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                     case AnnounceStatus.MiddleAddresseeRejected:
                         if (leaveAnnounce.IcsSequence == 0)
                         {
-                            paramValue2 = false;
+                            attachIcs = false;
                         }
                         break;
                     case AnnounceStatus.Approved:
                         if (leaveAnnounce.IcsSequence > 1)
                         {
-                            paramValue2 = false;
+                            attachIcs = false;
                         }
                         break;
                     case AnnounceStatus.CanceledApproved:
                         break;
                     default:
-                        paramValue2 = false;
+                        attachIcs = false;
                         break;
                 }
             }
@@ -1043,17 +1043,17 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                 {
                     defaultLanguage = grouping.Key.Item2;
                 }
-                string text2 = TranslationManager.Translate("am_menu_announce_absence", "Announce absence", defaultLanguage) + " (" + user.LastAndFirstName + ")";
-                string text3 = (paramValue2 ? (user.LastAndFirstName + " - " + TranslationManager.Translate("am_menu_announce_absence", "Announce absence", defaultLanguage)) : string.Empty);
-                string empty = string.Empty;
+                string subject = TranslationManager.Translate("am_menu_announce_absence", "Announce absence", defaultLanguage) + " (" + user.LastAndFirstName + ")";
+                string icsSummary = (attachIcs ? (user.LastAndFirstName + " - " + TranslationManager.Translate("am_menu_announce_absence", "Announce absence", defaultLanguage)) : string.Empty);
+                string link = string.Empty;
                 string str = TranslationManager.Translate("mm_user", "user", defaultLanguage) + " " + user.LastAndFirstName + " " + TranslationManager.Translate("csm_has_announced_absence", "has announced absence", defaultLanguage);
                 StringBuilder stringBuilder = new StringBuilder(str, 768);
-                StringBuilder stringBuilder2 = (paramValue2 ? new StringBuilder(str, 512) : null);
+                StringBuilder stringBuilder2 = (attachIcs ? new StringBuilder(str, 512) : null);
                 StringWriter stringWriter = new StringWriter(stringBuilder)
                 {
                     NewLine = "<br>"
                 };
-                StringWriter stringWriter2 = ((!paramValue2) ? null : new StringWriter(stringBuilder2)
+                StringWriter stringWriter2 = ((!attachIcs) ? null : new StringWriter(stringBuilder2)
                 {
                     NewLine = "\\n"
                 });
@@ -1065,7 +1065,7 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                 str = TranslationManager.Translate("am_stat_absence_date_period", "Absence period", defaultLanguage) + ": " + leaveAnnounce.DateFrom.ToLongDateString() + " - " + leaveAnnounce.DateTo.ToLongDateString();
                 stringWriter.WriteLine(str);
                 stringWriter2?.WriteLine(str);
-                str = TranslationManager.Translate("am_permit_exit_reason", "Type of absence", defaultLanguage) + ": " + text;
+                str = TranslationManager.Translate("am_permit_exit_reason", "Type of absence", defaultLanguage) + ": " + absenceName;
                 stringWriter.WriteLine(str);
                 stringWriter2?.WriteLine(str);
                 if (!string.IsNullOrEmpty(leaveAnnounce.PermitComment))
@@ -1075,7 +1075,7 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                     stringWriter2?.WriteLine(str);
                 }
 
-                User user2 = UsersRepository.GetUser(leaveAnnounce.RequestedBy);
+                User requestedByUser = UsersRepository.GetUser(leaveAnnounce.RequestedBy);
                 if (leaveAnnounce.RequestedBy == user.Id)
                 {
                     str = TranslationManager.Translate("am_announced_by", "Announced by", defaultLanguage) + ": " + user.LastAndFirstName;
@@ -1084,7 +1084,7 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                 }
                 else
                 {
-                    str = TranslationManager.Translate("am_announced_by", "Announced by", defaultLanguage) + ": " + user2?.LastAndFirstName;
+                    str = TranslationManager.Translate("am_announced_by", "Announced by", defaultLanguage) + ": " + requestedByUser?.LastAndFirstName;
                     stringWriter.WriteLine(str);
                     stringWriter2?.WriteLine(str);
                     str = TranslationManager.Translate("am_announced_for", "Announced for", defaultLanguage) + ": " + user.LastAndFirstName;
@@ -1119,7 +1119,7 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                     stringWriter.WriteLine(str);
                     stringWriter2?.WriteLine(str);
                 }
-                if (paramValue1)
+                if (doNotSendLinks)
                 {
                     str = TranslationManager.Translate("csm_edit_absence_permission", "Edit absence permission in Codeks application.", defaultLanguage);
                     stringWriter.WriteLine(str);
@@ -1127,9 +1127,9 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                 }
                 else if (grouping.Key.Item1)
                 {
-                    empty = TASettings.ServerURL + "/addons/announces/showannounces.html";
-                    stringWriter.WriteLine("<a href=\"" + empty + "\">" + TranslationManager.Translate("am_menu_announce_absence", "Announce absence", defaultLanguage) + "</a>");
-                    stringWriter2?.WriteLine(TranslationManager.Translate("am_menu_announce_absence", "Announce absence", defaultLanguage) + ": " + empty);
+                    link = TASettings.ServerURL + "/addons/announces/showannounces.html";
+                    stringWriter.WriteLine("<a href=\"" + link + "\">" + TranslationManager.Translate("am_menu_announce_absence", "Announce absence", defaultLanguage) + "</a>");
+                    stringWriter2?.WriteLine(TranslationManager.Translate("am_menu_announce_absence", "Announce absence", defaultLanguage) + ": " + link);
                 }
                 else
                 {
@@ -1139,35 +1139,35 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                         case AnnounceStatus.ReplacementRejected:
                         case AnnounceStatus.CanceledReplacementApprovalRequired:
                         case AnnounceStatus.CanceledReplacementRejected:
-                            empty = TASettings.ServerURL + "/addons/announces/leavereplacement.html?id=" + leaveAnnounce.Id;
-                            stringWriter.WriteLine("<a href=\"" + empty + "\">" + TranslationManager.Translate("am_menu_announce_absence", "Announce absence", defaultLanguage) + "</a>");
-                            stringWriter2?.WriteLine(TranslationManager.Translate("am_menu_announce_absence", "Announce absence", defaultLanguage) + ": " + empty);
+                            link = TASettings.ServerURL + "/addons/announces/leavereplacement.html?id=" + leaveAnnounce.Id;
+                            stringWriter.WriteLine("<a href=\"" + link + "\">" + TranslationManager.Translate("am_menu_announce_absence", "Announce absence", defaultLanguage) + "</a>");
+                            stringWriter2?.WriteLine(TranslationManager.Translate("am_menu_announce_absence", "Announce absence", defaultLanguage) + ": " + link);
                             break;
                         default:
-                            empty = TASettings.ServerURL + "/addons/announces/showpendingannounces.html?id=" + leaveAnnounce.Id;
-                            stringWriter.WriteLine("<a href=\"" + empty + "\">" + TranslationManager.Translate("am_menu_announce_absence", "Announce absence", defaultLanguage) + "</a>");
-                            stringWriter2?.WriteLine(TranslationManager.Translate("am_menu_announce_absence", "Announce absence", defaultLanguage) + ": " + empty);
+                            link = TASettings.ServerURL + "/addons/announces/showpendingannounces.html?id=" + leaveAnnounce.Id;
+                            stringWriter.WriteLine("<a href=\"" + link + "\">" + TranslationManager.Translate("am_menu_announce_absence", "Announce absence", defaultLanguage) + "</a>");
+                            stringWriter2?.WriteLine(TranslationManager.Translate("am_menu_announce_absence", "Announce absence", defaultLanguage) + ": " + link);
                             break;
                     }
                 }
-                string icsDescription = paramValue2 ? stringBuilder.ToString() : string.Empty;
+                string icsDescription = attachIcs ? stringBuilder.ToString() : string.Empty;
                 stringWriter.WriteLine();
                 stringWriter.Write(TranslationManager.Translate("csm_this_is_an_automated_message", "This is an automated message, please do not reply to it.", defaultLanguage));
                 log.LogMessage(Message.MESSAGE_CSENGINE_LOGIC_EMAIL_SENDING, "Sending email for " + user + ".", "Id = " + leaveAnnounce.Id, "SendEmail");
-                if (paramValue2)
+                if (attachIcs)
                 {
-                    MailResource calendarMailResource = CreateIcsAttachment(leaveAnnounce, text3, empty, stringBuilder2.ToString(), icsDescription);
+                    MailResource calendarMailResource = CreateIcsAttachment(leaveAnnounce, icsSummary, link, stringBuilder2.ToString(), icsDescription);
                     List<MailResource> a = new List<MailResource> { calendarMailResource };
                     MailManager.Send(null, from u in grouping
-                                           select u.Email, text2, stringBuilder.ToString(), isHtml: true, a);
+                                           select u.Email, subject, stringBuilder.ToString(), isHtml: true, a);
                 }
                 else
                 {
                     MailManager.Send(null, from u in grouping
-                                           select u.Email, text2, stringBuilder.ToString(), true, Array.Empty<string>());
+                                           select u.Email, subject, stringBuilder.ToString(), true, Array.Empty<string>());
                 }
             }
-            if (paramValue2)
+            if (attachIcs)
             {
                 leaveAnnounce.IcsSequence++;
                 LeaveAnnouncesRepository.Update(leaveAnnounce);
@@ -1206,26 +1206,26 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
 
         private static string GetTraceMessage(LeaveAnnounce leaveAnnounce, AbsenceConfirmationAction confirmationAction, DateTime dateFrom, DateTime dateTo, HashSet<DateTime> deletedDays)
         {
-            string text;
+            string absenceName;
             if (leaveAnnounce.StatisticId == 0)
             {
-                text = TranslationManager.Translate("mm_leave", null, CodeksConfigManager.codeksDefaultLanguage);
+                absenceName = TranslationManager.Translate("mm_leave", null, CodeksConfigManager.codeksDefaultLanguage);
             }
             else
             {
                 Statistic byId = StatisticsRepository.GetById(leaveAnnounce.StatisticId);
-                text = (byId?.ToString() ?? leaveAnnounce.StatisticId.ToString());
+                absenceName = (byId?.ToString() ?? leaveAnnounce.StatisticId.ToString());
             }
-            string text2 = string.Join(" ", TranslationManager.Translate("am_stat_" + leaveAnnounce.Status.DeclaredName().ToLower(), CodeksConfigManager.codeksDefaultLanguage), text, TranslationManager.Translate("mm_from", CodeksConfigManager.codeksDefaultLanguage).ToLower(), leaveAnnounce.DateFrom.ToString(CodeksConfigManager.defaultDateTimeFormats.ShortDatePattern), TranslationManager.Translate("mm_to", CodeksConfigManager.codeksDefaultLanguage).ToLower(), leaveAnnounce.DateTo.ToString(CodeksConfigManager.defaultDateTimeFormats.ShortDatePattern));
+            string message = string.Join(" ", TranslationManager.Translate("am_stat_" + leaveAnnounce.Status.DeclaredName().ToLower(), CodeksConfigManager.codeksDefaultLanguage), absenceName, TranslationManager.Translate("mm_from", CodeksConfigManager.codeksDefaultLanguage).ToLower(), leaveAnnounce.DateFrom.ToString(CodeksConfigManager.defaultDateTimeFormats.ShortDatePattern), TranslationManager.Translate("mm_to", CodeksConfigManager.codeksDefaultLanguage).ToLower(), leaveAnnounce.DateTo.ToString(CodeksConfigManager.defaultDateTimeFormats.ShortDatePattern));
             if (deletedDays?.Count < (dateTo.Date - dateFrom.Date).Days + 1)
             {
                 List<DateTime> list = new List<DateTime>();
                 for (DateTime date = dateFrom.Date; date <= dateTo.Date; date = date.AddDays(1.0))
                     if (!deletedDays.Contains(date)) list.Add(date);
-                text2 = text2 + ", " + GetAbsenceConfirmationActionTranslation(confirmationAction);
-                text2 = text2 + ": " + string.Join(", ",list.Select((DateTime d) => d.ToString(CodeksConfigManager.defaultDateTimeFormats.ShortDatePattern)));
+                message = message + ", " + GetAbsenceConfirmationActionTranslation(confirmationAction);
+                message = message + ": " + string.Join(", ",list.Select((DateTime d) => d.ToString(CodeksConfigManager.defaultDateTimeFormats.ShortDatePattern)));
             }
-            return text2;
+            return message;
         }
 
         private static string GetAbsenceConfirmationActionTranslation(AbsenceConfirmationAction confirmationAction)
@@ -1241,11 +1241,11 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
 
         private static MailResource CreateIcsAttachment(LeaveAnnounce leaveAnnounce, string summary, string url, string description, string htmlDescription)
         {
-            string value = SettingsRepository.GetValue("mail_name", string.Empty);
-            string value2 = SettingsRepository.GetValue("mail_sender", string.Empty);
-            string text = string.Empty;
-            string text2 = string.Empty;
-            bool flag = (leaveAnnounce.IcsSequence > 0 ? SettingsRepository.GetValue("mail_ics_use_method_request_for_changes", defaultValue: false) : false);
+            string organizerName = SettingsRepository.GetValue("mail_name", string.Empty);
+            string organizerEmail = SettingsRepository.GetValue("mail_sender", string.Empty);
+            string method = string.Empty;
+            string status = string.Empty;
+            bool useRequestMethod = (leaveAnnounce.IcsSequence > 0 ? SettingsRepository.GetValue("mail_ics_use_method_request_for_changes", defaultValue: false) : false);
             switch (leaveAnnounce.Status)
             {
                 case AnnounceStatus.Canceled:
@@ -1253,30 +1253,30 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                 case AnnounceStatus.ReplacementRejected:
                 case AnnounceStatus.CanceledApproved:
                 case AnnounceStatus.MiddleAddresseeRejected:
-                    text = "CANCEL";
-                    text2 = "CANCELLED";
+                    method = "CANCEL";
+                    status = "CANCELLED";
                     break;
                 case AnnounceStatus.Requested:
                 case AnnounceStatus.ReplacementRequired:
                 case AnnounceStatus.CanceledApprovalRequired:
                 case AnnounceStatus.CanceledReplacementApprovalRequired:
                 case AnnounceStatus.MiddleAddresseeRequired:
-                    text = ((!flag) ? "PUBLISH" : "REQUEST");
-                    text2 = "TENTATIVE";
+                    method = ((!useRequestMethod) ? "PUBLISH" : "REQUEST");
+                    status = "TENTATIVE";
                     break;
                 case AnnounceStatus.Approved:
                 case AnnounceStatus.CanceledRejected:
                 case AnnounceStatus.CanceledReplacementRejected:
-                    text = ((!flag) ? "PUBLISH" : "REQUEST");
-                    text2 = "CONFIRMED";
+                    method = ((!useRequestMethod) ? "PUBLISH" : "REQUEST");
+                    status = "CONFIRMED";
                     break;
             }
-            byte[] content = IcsUtils.CreateIcsContent(text, leaveAnnounce.IcsGuid, leaveAnnounce.IcsSequence, text2, leaveAnnounce.DateFrom, leaveAnnounce.DateTo, value, value2, summary, url, description, htmlDescription);
+            byte[] content = IcsUtils.CreateIcsContent(method, leaveAnnounce.IcsGuid, leaveAnnounce.IcsSequence, status, leaveAnnounce.DateFrom, leaveAnnounce.DateTo, organizerName, organizerEmail, summary, url, description, htmlDescription);
             ContentType contentType = new ContentType("text", "calendar")
             {
                 Charset = Encoding.UTF8.WebName
             };
-            contentType.Parameters.Add("method", text);
+            contentType.Parameters.Add("method", method);
             return new MailResource("calendar.ics", null, contentType, content, false, false);
         }
     }
