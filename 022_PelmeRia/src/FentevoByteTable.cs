@@ -302,7 +302,7 @@ namespace PelmeRia
             for (int i = 0; i < _length; i++)
             {
                 b[i] = (byte)(data[j] & ~_mask);
-                b[i] = (byte)(data[j]);
+                b[i] = data[j];
                 j++;
             }
             try
@@ -894,7 +894,7 @@ namespace PelmeRia
                 }
                 // Chunks are joined most significant first, e.g. bits 11 from byte 0 and 01 from
                 // byte 1 give 0b1101 = 13.
-                v = (int)(v << temp) + GetBits(data[byteid], bitStartCur, temp);
+                v = (v << temp) + GetBits(data[byteid], bitStartCur, temp);
                 shl = temp;
                 sum += temp;
             }

@@ -199,10 +199,10 @@ namespace PelmeRia
             // BitConverter follows machine byte order, so on little-endian hosts byte 16 holds the
             // lowest byte of the identifier.
             byte[] idTab = BitConverter.GetBytes((uint)DeviceIdentificator);
-            toReturn[16] = (byte)idTab[0];
-            toReturn[17] = (byte)(idTab[1]);
-            toReturn[18] = (byte)(idTab[2]);
-            toReturn[19] = (byte)(idTab[3]);
+            toReturn[16] = idTab[0];
+            toReturn[17] = idTab[1];
+            toReturn[18] = idTab[2];
+            toReturn[19] = idTab[3];
 
             CommercialNameKey = toReturn;
         }

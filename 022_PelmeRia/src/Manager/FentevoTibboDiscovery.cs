@@ -860,7 +860,7 @@ namespace PelmeRia.Manager
                         {
                             // The delay doubles each round. In batch mode that is 64, 128, 256,
                             // 512 and so on, capped by the time left before maxTime.
-                            int delayMax = (int)(delayBase << iter);
+                            int delayMax = delayBase << iter;
                             int delay = Math.Min(delayMax, maxTime - time);
                             System.Threading.Thread.Sleep(delay);
                             time += delay;

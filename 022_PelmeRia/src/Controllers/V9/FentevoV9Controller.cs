@@ -60,7 +60,7 @@ namespace PelmeRia.Controllers.V9
             // Keeps the low bytes set by CardNumberLength. With 4 bytes the shift is 32, which
             // gives 0xFFFFFFFF. Min stops lengths of 8 or more from producing a shift of 64 or
             // less.
-            CardMask = (ulong)(0xFFFFFFFFFFFFFFFF >> (64 - Math.Min((int)cardNumberLength * 8, 64)));
+            CardMask = 0xFFFFFFFFFFFFFFFF >> (64 - Math.Min((int)cardNumberLength * 8, 64));
 
             //check if configured controller type matches the connected controller type
             if (configuredControllerDescriptor.controllerType != connectedControllerType)
