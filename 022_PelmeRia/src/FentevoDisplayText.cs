@@ -171,7 +171,7 @@ public class FentevoDisplayText
 
     public void PrepareLine(int row, LcdLineContent contentType)
     {
-        if (contentType != 0 && !Lines.ContainsKey(row))
+        if (contentType != LcdLineContent.Empty && !Lines.ContainsKey(row))
         {
             // Data lines only fill rows not already set explicitly; content 0 leaves the row
             // alone, and an unset content throws KeyNotFoundException.

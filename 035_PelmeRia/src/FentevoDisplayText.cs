@@ -119,7 +119,7 @@ public class FentevoDisplayText
 	public void PrepareLine(int row,LcdLineContent contentType)
 	{
 		// Content type zero means nothing to show for this row.
-		if(contentType==0)
+		if(contentType==LcdLineContent.Empty)
 			return;
 
 		// Rows set explicitly win over prepared data.
