@@ -212,8 +212,7 @@ namespace Fentevo.SDK.V9
 
         public int SetCounter(byte controllerAddress, byte param, byte counterId, long counterValue)
         {
-               var result = SDKCommLineImportWrapper.V9CommLine_SetCounter(handle, controllerAddress, param, counterId, counterValue);
-                    return result;
+            return SDKCommLineImportWrapper.V9CommLine_SetCounter(handle, controllerAddress, param, counterId, counterValue);
         }
 
         /// <summary>

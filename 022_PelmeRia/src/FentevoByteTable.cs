@@ -698,8 +698,7 @@ namespace PelmeRia
             {
                 byte[] bvalue = (byte[])value;
                 var v = Encoding.ASCII;
-                string res = v.GetString(bvalue);
-                return res;
+                return v.GetString(bvalue);
             }
             else
             {

@@ -137,14 +137,12 @@ namespace PelmeRia.Controllers.StandaloneReader
 
         public FentevoData GetSettings()
         {
-            var s = new FentevoData();
-            return s;
+            return new FentevoData();
         }
 
         public FentevoData GetApplicationSettings()
         {
-            var s = new FentevoData();
-            return s;
+            return new FentevoData();
         }
 
         public FentevoData GetSystemSettings()
@@ -165,8 +163,7 @@ namespace PelmeRia.Controllers.StandaloneReader
         public void UpdateSystemSettings(FentevoData data) { }
         public FentevoData GetMACSettings()
         {
-            var s = new FentevoData();
-            return s;
+            return new FentevoData();
         }
 
         public void UpdateMACSettings(FentevoData data) { }
@@ -354,8 +351,7 @@ namespace PelmeRia.Controllers.StandaloneReader
         #region Users
         public List<FentevoData> GetUsers()
         {
-            var u = new List<FentevoData>();
-            return u;
+            return new List<FentevoData>();
         }
 
         public List<FentevoData> GetStructures()
