@@ -145,13 +145,13 @@ public class FentevoDisplayText
 
     public void AddLine(string textLeft = "", string textRight = "")
     {
-        int num = 0;
+        int index = 0;
         if (Lines.Keys.Count > 0)
         {
             // Appends after the highest index used, so gaps left by SetLine are not filled.
-            num = Lines.Keys.Max() + 1;
+            index = Lines.Keys.Max() + 1;
         }
-        Lines.Add(num, new FentevoDisplayLine(textLeft, textRight));
+        Lines.Add(index, new FentevoDisplayLine(textLeft, textRight));
     }
 
     public void SetData(LcdLineContent row, string textLeft = "", string textRight = "")
@@ -193,16 +193,16 @@ public class FentevoDisplayText
             lines = GetLines();
         }
         // Rows are joined by carriage returns and terminated with a null byte.
-        string @string = string.Join("\r", lines) + "\0";
+        string text = string.Join("\r", lines) + "\0";
         if (descriptor.v7Legacy)
         {
-            return new FentevoUnicodeEncoding().GetBytes(@string);
+            return new FentevoUnicodeEncoding().GetBytes(text);
         }
         if (unicode)
         {
-            return new FentevoUnicodeEncoding().GetFentevoBytes(@string);
+            return new FentevoUnicodeEncoding().GetFentevoBytes(text);
         }
-        return new FentevoYUAsciiEncoding().GetBytesChangeYU(@string);
+        return new FentevoYUAsciiEncoding().GetBytesChangeYU(text);
     }
 
     /// <returns>Array of strings reflecting the configured grid (rows and columns)</returns>
@@ -228,9 +228,9 @@ public class FentevoDisplayText
                 // the blank rows that would follow it; earlier wrapped overflow past i is
                 // discarded.
                 list = list.GetRange(0, i);
-                foreach (string item2 in WrapText(value.GetText(), grid.Columns))
+                foreach (string wrappedLine in WrapText(value.GetText(), grid.Columns))
                 {
-                    list.Add(item2);
+                    list.Add(wrappedLine);
                 }
             }
             else
@@ -246,28 +246,28 @@ public class FentevoDisplayText
     {
         List<string> list = new List<string>();
         // Explicit newlines always start a new display row.
-        string[] array = text.Split('\n');
-        foreach (string line in array)
+        string[] lines = text.Split('\n');
+        foreach (string line in lines)
         {
-            string text2 = string.Empty;
-            string[] array2 = SplitLine(line, lineLength).ToArray();
-            foreach (string text3 in array2)
+            string partial = string.Empty;
+            string[] pieces = SplitLine(line, lineLength).ToArray();
+            foreach (string piece in pieces)
             {
-                if (text2.Length == 0)
+                if (partial.Length == 0)
                 {
-                    text2 = text3;
+                    partial = piece;
                 }
-                else if (text2.Length + text3.Length + 1 > lineLength)
+                else if (partial.Length + piece.Length + 1 > lineLength)
                 {
-                    list.Add(text2);
-                    text2 = text3;
+                    list.Add(partial);
+                    partial = piece;
                 }
                 else
                 {
-                    text2 = text2 + " " + text3;
+                    partial = partial + " " + piece;
                 }
             }
-            list.Add(text2);
+            list.Add(partial);
         }
         return list;
     }
@@ -275,8 +275,8 @@ public class FentevoDisplayText
     private static List<string> SplitLine(string line, int lineLength)
     {
         List<string> list = new List<string>();
-        string[] array = line.Split(' ');
-        foreach (string word in array)
+        string[] words = line.Split(' ');
+        foreach (string word in words)
         {
             List<string> collection = SplitWord(word, lineLength);
             list.AddRange(collection);

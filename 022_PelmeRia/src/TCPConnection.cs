@@ -116,10 +116,10 @@ public class TCPConnection
                 if (DelayStopwatch.IsRunning)
                 {
                     // Holds off so at least Delay ms pass since the last send or receive finished.
-                    long num = Delay - DelayStopwatch.ElapsedMilliseconds;
-                    if (num > 0)
+                    long wait = Delay - DelayStopwatch.ElapsedMilliseconds;
+                    if (wait > 0)
                     {
-                        Thread.Sleep((int)num);
+                        Thread.Sleep((int)wait);
                     }
                 }
                 // Send timeout grows with payload; e.g. Timeout 1000, size 64, multiplier 2.5
@@ -158,14 +158,14 @@ public class TCPConnection
                 {
                     Connect();
                 }
-                int num = (int)Math.Ceiling(size * TimeoutMultiplier);
-                Socket.ReceiveTimeout = Timeout + num;
+                int extraTime = (int)Math.Ceiling(size * TimeoutMultiplier);
+                Socket.ReceiveTimeout = Timeout + extraTime;
                 Stopwatch stopwatch = Stopwatch.StartNew();
                 // Polls until enough bytes are buffered or the scaled timeout passes; the sleep
                 // step equals the per-size extra, so a zero multiplier spins without sleeping.
                 while (stopwatch.IsRunning && stopwatch.ElapsedMilliseconds < Socket.ReceiveTimeout && Socket.Available < size)
                 {
-                    Thread.Sleep(num);
+                    Thread.Sleep(extraTime);
                 }
                 if (Socket.Available < size)
                 {
@@ -198,22 +198,22 @@ public class TCPConnection
     /// </summary>
     public int Clear()
     {
-        int num = 0;
+        int count = 0;
         lock (Locker)
         {
             if (Socket.Connected)
             {
-                num = Socket.Available;
+                count = Socket.Available;
             }
         }
-        if (num > 0)
+        if (count > 0)
         {
-            byte[] array = new byte[num];
+            byte[] buffer = new byte[count];
             // Receive is called outside the lock, so other traffic can slip in between measuring
             // and reading.
-            num = Receive(array, 0, array.Length);
+            count = Receive(buffer, 0, buffer.Length);
         }
-        return num;
+        return count;
     }
 
     /// <summary>
