@@ -50,7 +50,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 			using(LockManager.Locker.UpgradableReadLock()) {
 				UsersServiceResponse r = new UsersServiceResponse();
 				r.UserCards = HotelGuestRepository.GetAvailableCardsForGuestForPeriod(request.TimeIn, request.TimeOut);
-				SaveTraceMessage((ServiceIds)39001, TraceAction.READ, typeof(User), 0, "Got availible hotel guest cards");
+				SaveTraceMessage(ServiceIds.HotelService_GetAvailibleHotelGuestCards, TraceAction.READ, typeof(User), 0, "Got availible hotel guest cards");
 				return r;
 			}
 		}
@@ -61,7 +61,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 			using(LockManager.Locker.UpgradableReadLock()) {
 				UsersServiceResponse r = new UsersServiceResponse();
 				r.UserCards = HotelGuestRepository.GetAvailiblePermanentCards();
-				SaveTraceMessage((ServiceIds)39033, TraceAction.READ, typeof(UserCard), 0, "Got available hotel permanent cards");
+				SaveTraceMessage(ServiceIds.HotelService_GetAvailablePermanentCards, TraceAction.READ, typeof(UserCard), 0, "Got available hotel permanent cards");
 				return r;
 			}
 		}
@@ -83,7 +83,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 				HotelGuestResponse r = new HotelGuestResponse();
 				ActiveVisitor av = HotelGuestRepository.GetActiveHotelGuestById(request.ActiveVisitorId);
 				r.HotelVisitors = HotelGuestRepository.GetHotelUsersForGroupReservationId(av.GuestGroupResevationId);
-				SaveTraceMessage((ServiceIds)39002, TraceAction.READ, typeof(ActiveVisitor), 0, "Got active hotel guests");
+				SaveTraceMessage(ServiceIds.HotelService_GetActiveHotelGuest, TraceAction.READ, typeof(ActiveVisitor), 0, "Got active hotel guests");
 				return r;
 			}
 		}
@@ -97,7 +97,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 				// If the generated code does not parse as an int, the code sent back is 0.
 				int.TryParse(HotelGuestRepository.GenerateAccessCodeForGuest(), out code);
 				r.HotelAccessCode = code;
-				SaveTraceMessage((ServiceIds)39023, TraceAction.READ, typeof(ActiveVisitor), 0, null);
+				SaveTraceMessage(ServiceIds.HotelService_GenerateHotelAccessCode, TraceAction.READ, typeof(ActiveVisitor), 0, null);
 				return r;
 			}
 		}
@@ -149,7 +149,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 					p.HotelRoomId = hr.Id;
 					PlacesRepository.UpdatePlace(p);
 				}
-				SaveTraceMessage((ServiceIds)39003, TraceAction.UPDATE, typeof(HotelRoom), hr.Id, "Saved room description");
+				SaveTraceMessage(ServiceIds.HotelService_SaveRoomDescription, TraceAction.UPDATE, typeof(HotelRoom), hr.Id, "Saved room description");
 			}
 			return r;
 		}
@@ -164,7 +164,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 					HotelRoom hr = HotelRoomRepository.GetHotelRoomById(request.RoomId);
 					hr.RoomGroups = HotelRoomRepository.GetAccessGroupsForRoom(hr.Id);
 					r.SingleRoomDescription = hr;
-					SaveTraceMessage((ServiceIds)39004, TraceAction.READ, typeof(HotelRoom), hr.Id, "Got room description");
+					SaveTraceMessage(ServiceIds.HotelService_GetHotelRoomDescription, TraceAction.READ, typeof(HotelRoom), hr.Id, "Got room description");
 				}
 				return r;
 			}
@@ -177,7 +177,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 				HotelRoomResponse r = new HotelRoomResponse();
 				List<HotelRoom> allRooms = HotelRoomRepository.GetAllHotelRoomsStructured();
 				r.RoomDescription = allRooms;
-				SaveTraceMessage((ServiceIds)39005, TraceAction.READ, typeof(HotelRoom), 0, "Got all hotel rooms");
+				SaveTraceMessage(ServiceIds.HotelService_GetAllHotelRooms, TraceAction.READ, typeof(HotelRoom), 0, "Got all hotel rooms");
 				return r;
 			}
 		}
@@ -190,7 +190,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 				r.RoomStatuses = new List<RoomStatus>();
 				// The list set just above is replaced by the repository result.
 				r.RoomStatuses = HotelReportsRepository.GetHotelRoomStatusForDay(request.ValidFrom);
-				SaveTraceMessage((ServiceIds)39006, TraceAction.READ, typeof(HotelRoom), 0, "Got hotel room statuses");
+				SaveTraceMessage(ServiceIds.HotelService_GetHotelRoomStatuses, TraceAction.READ, typeof(HotelRoom), 0, "Got hotel room statuses");
 				return r;
 			}
 		}
@@ -228,7 +228,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 					}
 				r.RoomStatuses.Add(roomState);
 				}
-				SaveTraceMessage((ServiceIds)39024, TraceAction.READ, typeof(HotelRoom), 0, "Got available rooms for period from " + request.ValidFrom.ToShortDateString() + " to " + request.ValidTo.ToShortDateString(),ServiceTraceTypes.PASSED,request.ValidFrom,request.ValidTo);
+				SaveTraceMessage(ServiceIds.HotelService_GetAvailibleRoomsForPeriod, TraceAction.READ, typeof(HotelRoom), 0, "Got available rooms for period from " + request.ValidFrom.ToShortDateString() + " to " + request.ValidTo.ToShortDateString(),ServiceTraceTypes.PASSED,request.ValidFrom,request.ValidTo);
 				return r;
 			}
 		}
@@ -291,7 +291,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 					}
 					r.RoomStatuses.Add(roomState);
 				}
-				SaveTraceMessage((ServiceIds)39025, TraceAction.READ, typeof(HotelReservation), request.ReservationId, "Got available rooms for reservation from " + request.ValidFrom.ToShortDateString() + " to " + request.ValidTo.ToShortDateString(),ServiceTraceTypes.PASSED,request.ValidFrom,request.ValidTo);
+				SaveTraceMessage(ServiceIds.HotelService_GetAvailibleRoomsForReservation, TraceAction.READ, typeof(HotelReservation), request.ReservationId, "Got available rooms for reservation from " + request.ValidFrom.ToShortDateString() + " to " + request.ValidTo.ToShortDateString(),ServiceTraceTypes.PASSED,request.ValidFrom,request.ValidTo);
 				return r;
 			}
 		}
@@ -302,7 +302,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 			using(LockManager.Locker.UpgradableReadLock()) {
 				HotelGuestResponse r = new HotelGuestResponse();
 				r.HotelVisitors = HotelGuestRepository.GetAllActiveGuests();
-				SaveTraceMessage((ServiceIds)39007, TraceAction.READ, typeof(ActiveVisitor), 0, "Got all active hotel guests");
+				SaveTraceMessage(ServiceIds.HotelService_GetAllActiveHotelGuests, TraceAction.READ, typeof(ActiveVisitor), 0, "Got all active hotel guests");
 				return r;
 			}
 		}
@@ -313,7 +313,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 			using(LockManager.Locker.UpgradableReadLock()) {
 				HotelGuestResponse r = new HotelGuestResponse();
 				r.HotelVisitors = HotelGuestRepository.GetActiveVisitorsForPeriod(request.ValidFrom, request.ValidTo, request.SingleRecordPerGroupReservation);
-				SaveTraceMessage((ServiceIds)39017, TraceAction.READ, typeof(ActiveVisitor), 0, "Got active hotel guests");
+				SaveTraceMessage(ServiceIds.HotelService_GetHotelGuestsForPeriod, TraceAction.READ, typeof(ActiveVisitor), 0, "Got active hotel guests");
 				return r;
 			}
 		}
@@ -406,7 +406,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 					additionMarker.MarkAffectedControllers();
 				}
 				r.Message = "Guest has been successfully added";
-				SaveTraceMessage((ServiceIds)39008, TraceAction.INSERT, typeof(ActiveVisitor), singleId, "Guest has been successfully added",ServiceTraceTypes.PASSED);
+				SaveTraceMessage(ServiceIds.HotelService_AddHotelGuest, TraceAction.INSERT, typeof(ActiveVisitor), singleId, "Guest has been successfully added",ServiceTraceTypes.PASSED);
 				string hotelMailType = CodeksConfigManager.HotelEmailSendingMode;
 				// A code e-mail is built only in Manual sending mode, when the client asked for
 				// it, and once the visitor was inserted.
@@ -590,7 +590,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 						HotelGuestRepository.BuildGuestCodeEmail(av.Id, typeof(ActiveVisitor));
 					}
 
-					SaveTraceMessage((ServiceIds)39009, TraceAction.UPDATE, typeof(ActiveVisitor), av.Id, "Guest has been successfully edited",ServiceTraceTypes.PASSED);
+					SaveTraceMessage(ServiceIds.HotelService_EditHotelGuest, TraceAction.UPDATE, typeof(ActiveVisitor), av.Id, "Guest has been successfully edited",ServiceTraceTypes.PASSED);
 					r.Message = "Guest has been successfully edited";
 				} else {
 					r.Status = -3;
@@ -620,7 +620,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 				}
 				// The trace is written even when no visitor was found. In that case Message stays
 				// empty.
-				SaveTraceMessage((ServiceIds)39018, TraceAction.UPDATE, typeof(ActiveVisitor), request.ActiveVisitorId, "Guest has been successfully deleted");
+				SaveTraceMessage(ServiceIds.HotelService_DeleteHotelGuest, TraceAction.UPDATE, typeof(ActiveVisitor), request.ActiveVisitorId, "Guest has been successfully deleted");
 
 			}
 			return r;
@@ -643,7 +643,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 				// The response always carries the full active guest list, whether or not anything
 				// was removed.
 				r.HotelVisitors = HotelGuestRepository.GetAllActiveGuests();
-				SaveTraceMessage((ServiceIds)39010, TraceAction.UPDATE, typeof(ActiveVisitor), request.ActiveVisitorId, "Hotel guest was removed");
+				SaveTraceMessage(ServiceIds.HotelService_RemoveHotelGuest, TraceAction.UPDATE, typeof(ActiveVisitor), request.ActiveVisitorId, "Hotel guest was removed");
 			}
 			return r;
 		}
@@ -656,7 +656,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 				DateTime from = request.TimeIn;
 				DateTime to = request.TimeOut;
 				r.HotelReservations = HotelReservationRepository.GetHotelReservations(from, to);
-				SaveTraceMessage((ServiceIds)39011, TraceAction.READ, typeof(HotelReservation), 0, "Got all hotel reservations");
+				SaveTraceMessage(ServiceIds.HotelService_GetHotelReservations, TraceAction.READ, typeof(HotelReservation), 0, "Got all hotel reservations");
 				return r;
 			}
 		}
@@ -668,7 +668,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 				HotelReservationResponse r = new HotelReservationResponse();
 				r.SingleReservation = HotelReservationRepository.GetHotelReservationById(request.ReservationId);
 				r.SingleReservationActiveVisitors = HotelReservationRepository.GetHotelReservationActiveVisitors(request.ReservationId);
-				SaveTraceMessage((ServiceIds)39016, TraceAction.READ, typeof(HotelReservation), request.ReservationId, "Got single hotel reservation");
+				SaveTraceMessage(ServiceIds.HotelService_GetReservation, TraceAction.READ, typeof(HotelReservation), request.ReservationId, "Got single hotel reservation");
 				return r;
 			}
 		}
@@ -722,7 +722,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 				foreach(var kv in mySortedStructure) {
 					r.HotelReservationRooms.Add(kv.Value);
 				}
-				SaveTraceMessage((ServiceIds)39012, TraceAction.READ, typeof(HotelReservation), 0, "Got reservations to display");
+				SaveTraceMessage(ServiceIds.HotelService_GetReservationsForDisplay, TraceAction.READ, typeof(HotelReservation), 0, "Got reservations to display");
 				return r;
 			}
 		}
@@ -761,7 +761,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 					HotelReservationGuestMap.Insert(rg);
 				}
 				r.SingleReservation = hr;
-				SaveTraceMessage((ServiceIds)39013, TraceAction.INSERT, typeof(HotelReservation), hr.Id, "Added hotel reservation");
+				SaveTraceMessage(ServiceIds.HotelService_AddHotelReservation, TraceAction.INSERT, typeof(HotelReservation), hr.Id, "Added hotel reservation");
 
 				return r;
 			}
@@ -840,7 +840,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 
 						r.SingleReservation = hr;
 						r.Message = "Hotel reservation successfully edited !";
-						SaveTraceMessage((ServiceIds)39014, TraceAction.UPDATE, typeof(HotelReservation), hr.Id, "Edited hotel reservation");
+						SaveTraceMessage(ServiceIds.HotelService_EditHotelReservation, TraceAction.UPDATE, typeof(HotelReservation), hr.Id, "Edited hotel reservation");
 					} else {
 						r.Status = -3;
 						r.Message = "Reservation not found in database";
@@ -966,7 +966,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 						}
 						HotelReservationRepository.RemoveHotelReservationGuestById(hrgs.Id);
 					}
-					SaveTraceMessage((ServiceIds)39026, TraceAction.DELETE, typeof(HotelReservation), request.ReservationId);
+					SaveTraceMessage(ServiceIds.HotelService_DeleteHotelReservation, TraceAction.DELETE, typeof(HotelReservation), request.ReservationId);
 				} else {
 					r.Status = -9;
 					r.Message = TranslationManager.Translate("hotel_active_reservation_cannot_be_deleted", "A reservation with active guests cannot be deleted !", GetUsersLanguage());
@@ -1102,7 +1102,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 					}
 					// This trace entry is written with ServiceTraceTypes.FAILED and the guest's
 					// stay period.
-					SaveTraceMessage((ServiceIds)39027, action, typeof(HotelReservationGuest), hrGuest.Id, "Edited hotel reservation guest", ServiceTraceTypes.FAILED, hrGuest.TimeIn, hrGuest.TimeOut);
+					SaveTraceMessage(ServiceIds.HotelService_AddEditHotelReservationGuest, action, typeof(HotelReservationGuest), hrGuest.Id, "Edited hotel reservation guest", ServiceTraceTypes.FAILED, hrGuest.TimeIn, hrGuest.TimeOut);
 
 				}
 				// When an active visitor is named, the checked-in copy of the guest is also
@@ -1216,10 +1216,10 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 					// and service change.
 					HotelGuestRepository.UpdateReservationGuestDataFromActiveVisitorData(request.ActiveVisitorId);
 					avMark.MarkAffectedControllers();
-					SaveTraceMessage((ServiceIds)39027, TraceAction.UPDATE, typeof(HotelReservationGuest), av.Id, "Edited hotel reservation guest", ServiceTraceTypes.FAILED, av.TimeIn, av.TimeOut);
+					SaveTraceMessage(ServiceIds.HotelService_AddEditHotelReservationGuest, TraceAction.UPDATE, typeof(HotelReservationGuest), av.Id, "Edited hotel reservation guest", ServiceTraceTypes.FAILED, av.TimeIn, av.TimeOut);
 				}
 
-				SaveTraceMessage((ServiceIds)39027, TraceAction.UPDATE, typeof(HotelReservation), 0, "Added / edited  hotel guest");
+				SaveTraceMessage(ServiceIds.HotelService_AddEditHotelReservationGuest, TraceAction.UPDATE, typeof(HotelReservation), 0, "Added / edited  hotel guest");
 				return r;
 			}
 		}
@@ -1242,7 +1242,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 						HotelReservationRepository.RemoveHotelReservationGuestCardById(hgc.Id);
 					}
 					HotelReservationRepository.RemoveHotelReservationGuestById(hrg.Id);
-					SaveTraceMessage((ServiceIds)39028, TraceAction.DELETE, typeof(HotelReservationGuest), hrg.Id);
+					SaveTraceMessage(ServiceIds.HotelService_RemoveHotelReservationGuest, TraceAction.DELETE, typeof(HotelReservationGuest), hrg.Id);
 				}
 				return r;
 			}
@@ -1338,7 +1338,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 				}
 				Application.Services.ChangedControllerMarkers.ActiveVisitorsControllerMarker avMarkers = new Application.Services.ChangedControllerMarkers.ActiveVisitorsControllerMarker(av,actionTime);
 				avMarkers.MarkAffectedControllers();
-				SaveTraceMessage((ServiceIds)39029, TraceAction.INSERT, typeof(ActiveVisitor), av.Id, "Checked in reservation guest with id: "+hg.Id.ToString(),ServiceTraceTypes.PASSED,av.TimeIn,av.TimeOut);
+				SaveTraceMessage(ServiceIds.HotelService_CheckInReservationGuest, TraceAction.INSERT, typeof(ActiveVisitor), av.Id, "Checked in reservation guest with id: "+hg.Id.ToString(),ServiceTraceTypes.PASSED,av.TimeIn,av.TimeOut);
 				return r;
 			}
 		}
@@ -1367,7 +1367,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 					}
 				}
 				avMark.MarkAffectedControllers();
-				SaveTraceMessage((ServiceIds)39030, TraceAction.UPDATE, typeof(ActiveVisitor), av.Id, "", ServiceTraceTypes.PASSED, av.TimeIn, av.TimeOut);
+				SaveTraceMessage(ServiceIds.HotelService_CheckOutReservationGuest, TraceAction.UPDATE, typeof(ActiveVisitor), av.Id, "", ServiceTraceTypes.PASSED, av.TimeIn, av.TimeOut);
 				return r;
 			}
 		}
@@ -1412,7 +1412,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 				}
 
 				avMark.MarkAffectedControllers();
-				SaveTraceMessage((ServiceIds)39031, action, typeof(ActiveVisitor), av.Id, null);
+				SaveTraceMessage(ServiceIds.HotelService_ReverseReservationGuestState, action, typeof(ActiveVisitor), av.Id, null);
 				return r;
 			}
 			
@@ -1515,7 +1515,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 							break;
 						}
 				}
-				SaveTraceMessage((ServiceIds)39032, TraceAction.READ, reportSourceData, 0);
+				SaveTraceMessage(ServiceIds.HotelService_GetHotelReportData, TraceAction.READ, reportSourceData, 0);
 				return r;
 			}
 		}
@@ -1559,7 +1559,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 							break;
 						}
 				}
-				SaveTraceMessage((ServiceIds)39015, TraceAction.INSERT, tt, 0, "Generated report: "+fileName);
+				SaveTraceMessage(ServiceIds.HotelService_GenerateHotelReport, TraceAction.INSERT, tt, 0, "Generated report: "+fileName);
 				// Path separators become '/' in Filename. The url uses the name as the generator
 				// returned it.
 				r.Filename = fileName.Replace(Path.DirectorySeparatorChar, '/');
@@ -2061,7 +2061,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 				}
 
 				PlacesRepository.GetStructuredPlaces();
-				SaveTraceMessage((ServiceIds)39019, TraceAction.INSERT, typeof(Communication), 0, "Hotel kit hardware added");
+				SaveTraceMessage(ServiceIds.HotelService_AddUpdateHotelHardware, TraceAction.INSERT, typeof(Communication), 0, "Hotel kit hardware added");
 			}
 			// Initialisation is awaited outside the lock so hardware I/O does not hold the write
 			// lock.
@@ -2099,7 +2099,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 					HardwareRepository.DeleteCommunicationLine(controllerToRemove.Parent);
 				}
 				result.Message = "HOTEL ROOM REMOVED";
-				SaveTraceMessage((ServiceIds)39020, TraceAction.DELETE, typeof(Controller), request.ControllerId, "Hotel kit removed");
+				SaveTraceMessage(ServiceIds.HotelService_RemoveHotelRoomAndHardware, TraceAction.DELETE, typeof(Controller), request.ControllerId, "Hotel kit removed");
 			}
 			// Initialising the removed controller's id runs after the lock is released.
 			await HardwareManager.Instance.InitController(request.ControllerId);
@@ -2127,7 +2127,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 							}
 							PlacesRepository.RemovePlace(room);
 
-							SaveTraceMessage((ServiceIds)39021, TraceAction.DELETE, typeof(Controller), cont.Id, "Hotel kit and room removed");
+							SaveTraceMessage(ServiceIds.HotelService_RemoveHotelCommunicationLine, TraceAction.DELETE, typeof(Controller), cont.Id, "Hotel kit and room removed");
 
 						}
 					}
@@ -2135,7 +2135,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 				}
 				// The line is deleted even when no controllers were on it.
 				HardwareRepository.DeleteCommunicationLine(request.CommunicationLineId);
-				SaveTraceMessage((ServiceIds)39021, TraceAction.DELETE, typeof(Communication), request.CommunicationLineId, "Removed communication line and all hotel kits on in");
+				SaveTraceMessage(ServiceIds.HotelService_RemoveHotelCommunicationLine, TraceAction.DELETE, typeof(Communication), request.CommunicationLineId, "Removed communication line and all hotel kits on in");
 			}
 			await HardwareManager.Instance.InitCommunication(request.CommunicationLineId);
 			return result;
@@ -2161,7 +2161,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 					}
 					
 				}
-				SaveTraceMessage((ServiceIds)39022, TraceAction.READ, typeof(User), 0, "Got permanent users for hotel room");
+				SaveTraceMessage(ServiceIds.HotelService_GetHotelRoomPermanentAccesses, TraceAction.READ, typeof(User), 0, "Got permanent users for hotel room");
 				return result;
 			}
 		}
@@ -2237,7 +2237,7 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 								controller.NeedTableSend = true;
 								FentevoObjectCollection<Controller>.Save(controller);
 							}
-							SaveTraceMessage((ServiceIds)39034, TraceAction.UPDATE, typeof(Reader), reader.Id, "Set protocol reader address to "+request.Address);
+							SaveTraceMessage(ServiceIds.HotelService_SetReaderProtocolAddress, TraceAction.UPDATE, typeof(Reader), reader.Id, "Set protocol reader address to "+request.Address);
 						}
 					}
 				}
