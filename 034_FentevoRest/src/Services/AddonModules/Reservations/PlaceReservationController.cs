@@ -144,7 +144,7 @@ namespace Fentevo.Rest.Services.AddonModules.Reservations
                             bool isRestDay = taNav.IsRestday(locationId, date);
                             if (TimetablesRepository.IsIntervalActiveOnDate(interval, date, isHoliday, isRestDay))
                             {
-                                workIntervals[i].Add(new Tuple<int, int>((int)interval.StartMin, (int)(interval.StopMin > 0 ? interval.StopMin : 1440)));
+                                workIntervals[i].Add(new Tuple<int, int>(interval.StartMin, interval.StopMin > 0 ? interval.StopMin : 1440));
                             }
 
                             date = date.AddDays(1);
@@ -174,7 +174,7 @@ namespace Fentevo.Rest.Services.AddonModules.Reservations
         [HttpPost]
         public JsonResult GetReservations(ReservationsRequest request)
         {
-            int locationId = (int)request.LocationId;
+            int locationId = request.LocationId;
             DateTime dateFrom = request.DateFrom;
             DateTime dateTo = request.DateTo;
 
