@@ -1078,8 +1078,7 @@ namespace Fentevo.Rest.Services.AddonModules.PresenceAnnounces
             // The MIME method parameter must match the METHOD written inside the calendar content,
             // so both come from the same variable.
             contentType.Parameters.Add("method", method);
-            var resource = new MailResource("calendar.ics", null, contentType, icsContent, false, false);
-            return resource;
+            return new MailResource("calendar.ics", null, contentType, icsContent, false, false);
         }
     }
 }
