@@ -29,7 +29,7 @@ namespace Fentevo.Rest.Controllers
                 case SessionTypes.Admin:
                     // The true argument is passed for both caller kinds so the same filter applies
                     // to admins and users.
-                    response.Notifications = NotificationsRepository.GetForAdmin(((FentevoObject)sessionData.Admin).Id, true);
+                    response.Notifications = NotificationsRepository.GetForAdmin(sessionData.Admin.Id, true);
                     SaveTraceMessage(
                         ServiceIds.GetUnConfirmedNotifications,
                         TraceAction.Get,
@@ -39,7 +39,7 @@ namespace Fentevo.Rest.Controllers
                     return response;
 
                 case SessionTypes.User:
-                    response.Notifications = NotificationsRepository.GetForUser(((FentevoObject)sessionData.User).Id, true);
+                    response.Notifications = NotificationsRepository.GetForUser(sessionData.User.Id, true);
                     SaveTraceMessage(
                         ServiceIds.GetUnConfirmedNotifications,
                         TraceAction.Get,
@@ -82,9 +82,9 @@ namespace Fentevo.Rest.Controllers
                     // A RecipientId of 0 addresses every caller of this kind, so any admin may
                     // confirm it; otherwise only the admin with that id can.
                     if (notification.RecipientId == 0 ||
-                        notification.RecipientId == ((FentevoObject)sessionData.Admin).Id)
+                        notification.RecipientId == sessionData.Admin.Id)
                     {
-                        NotificationsRepository.ConfirmNotification(notification, ((FentevoObject)sessionData.Admin).Id);
+                        NotificationsRepository.ConfirmNotification(notification, sessionData.Admin.Id);
                         SaveTraceMessage(
                             ServiceIds.ConfirmNotification,
                             TraceAction.Update,
@@ -99,9 +99,9 @@ namespace Fentevo.Rest.Controllers
                     // As for admins, a RecipientId of 0 lets any user confirm it; otherwise only
                     // the addressed user can.
                     if (notification.RecipientId == 0 ||
-                        notification.RecipientId == ((FentevoObject)sessionData.User).Id)
+                        notification.RecipientId == sessionData.User.Id)
                     {
-                        NotificationsRepository.ConfirmNotification(notification, ((FentevoObject)sessionData.User).Id);
+                        NotificationsRepository.ConfirmNotification(notification, sessionData.User.Id);
                         SaveTraceMessage(
                             ServiceIds.ConfirmNotification,
                             TraceAction.Update,

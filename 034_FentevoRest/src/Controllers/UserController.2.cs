@@ -48,8 +48,8 @@ namespace Fentevo.Rest.Controllers
 
             // A new user keeps Id 0. Every comparison with a stored user's Id below then treats
             // any match as belonging to someone else.
-            if (((Fentevo.DomainMapper.FentevoObject)request.User).Id != 0)
-                r.Id = ((Fentevo.DomainMapper.FentevoObject)request.User).Id;
+            if (request.User.Id != 0)
+                r.Id = request.User.Id;
 
 
             if (un == "")
@@ -102,7 +102,7 @@ namespace Fentevo.Rest.Controllers
                 // this same user and the stored card text differs from the trimmed input. An
                 // untrimmed stored value or a match that is not exact can therefore end up
                 // reported as a duplicate.
-                if (userWithCard != null && ((Fentevo.DomainMapper.FentevoObject)userWithCard).Id == ((Fentevo.DomainMapper.FentevoObject)request.User).Id && userWithCard.Card != card)
+                if (userWithCard != null && userWithCard.Id == request.User.Id && userWithCard.Card != card)
                     exists3.Add(card);
 
 
@@ -114,10 +114,10 @@ namespace Fentevo.Rest.Controllers
                     if (uc.CardMediaType == PelmeRia.UserIDType.RegistrationPlate) // If the card is a plate set for each controller a value 0 (not allowed but needed for access)
                     {
                         Fentevo.Domain.User? usrV = Fentevo.Application.Repositories.UsersRepository.FindByVehicleRegistrationPlate(uc.VehicleRegistrationPlate);
-                        if (usrV != null && usrV.Id != ((Fentevo.DomainMapper.FentevoObject)request.User).Id)
+                        if (usrV != null && usrV.Id != request.User.Id)
                             exists3.Add(uc.VehicleRegistrationPlate);
                         else
-                            if (usrV != null && usrV.Id == ((Fentevo.DomainMapper.FentevoObject)request.User).Id && usrV.CardType == Fentevo.Domain.UserCardType.Vehicle_registration_plate && usrV.VehicleRegistrationPlate == uc.VehicleRegistrationPlate)
+                            if (usrV != null && usrV.Id == request.User.Id && usrV.CardType == Fentevo.Domain.UserCardType.Vehicle_registration_plate && usrV.VehicleRegistrationPlate == uc.VehicleRegistrationPlate)
                             exists3.Add(uc.VehicleRegistrationPlate);
                     }
                     else
@@ -164,7 +164,7 @@ namespace Fentevo.Rest.Controllers
                 if (request.User.CardType == UserCardType.Vehicle_registration_plate && !string.IsNullOrWhiteSpace(request.User.VehicleRegistrationPlate)) // If the card is a plate set for each controller a value 0 (not allowed but needed for access)
                 {
                     Fentevo.Domain.User? usrV = Fentevo.Application.Repositories.UsersRepository.FindByVehicleRegistrationPlate(request.User.VehicleRegistrationPlate);
-                    if (usrV != null && usrV.Id != ((Fentevo.DomainMapper.FentevoObject)request.User).Id)
+                    if (usrV != null && usrV.Id != request.User.Id)
                         exists3.Add(request.User.VehicleRegistrationPlate);
                 }
 
@@ -183,7 +183,7 @@ namespace Fentevo.Rest.Controllers
                         if (Enum.IsDefined(typeof(Fentevo.FentevoLib.Definitions.ReservedUserCardNumbers), iV))
                         {
                             r.Message = "Requested card is from reserved list.";
-                            r.Id = ((Fentevo.DomainMapper.FentevoObject)request.User).Id;
+                            r.Id = request.User.Id;
                             r.Status = 30;
                             return false;
                         }
@@ -193,7 +193,7 @@ namespace Fentevo.Rest.Controllers
                     Fentevo.Domain.User? usr = Fentevo.Application.Repositories.UsersRepository.FindByCardNumber(c);
                     // Empty entries are not counted as duplicates even if a user is stored with an
                     // empty card. An absent primary card can therefore never collide.
-                    if (usr != null && usr.Id != ((Fentevo.DomainMapper.FentevoObject)request.User).Id && !string.IsNullOrEmpty(c))
+                    if (usr != null && usr.Id != request.User.Id && !string.IsNullOrEmpty(c))
                     {
                         exists3.Add(c);
                     }
@@ -204,7 +204,7 @@ namespace Fentevo.Rest.Controllers
                 if (exists3.Count > 0)
                 {
                     r.Message = "CardExists";
-                    r.Id = ((Fentevo.DomainMapper.FentevoObject)request.User).Id;
+                    r.Id = request.User.Id;
                     r.Status = 1;
                     r.ClientMessage = new List<MessageToTranslate>();
                     r.AddMessagePart(new MessageToTranslate("mm_user_card", false));
@@ -216,10 +216,10 @@ namespace Fentevo.Rest.Controllers
                 {
                     //Check if one or more users have the same personal ID
                     Fentevo.Domain.User? usr = Fentevo.Application.Repositories.UsersRepository.FindByPersonalId(request.User.PersonalId?.Trim() ?? "");
-                    if (usr != null && ((Fentevo.DomainMapper.FentevoObject)request.User).Id != ((Fentevo.DomainMapper.FentevoObject)usr).Id)
+                    if (usr != null && request.User.Id != usr.Id)
                     {
                         r.Message = "PersonalIdExists";
-                        r.Id = ((Fentevo.DomainMapper.FentevoObject)usr).Id;
+                        r.Id = usr.Id;
                         r.Status = 2;
                         r.ClientMessage = new List<MessageToTranslate>();
                         r.AddMessagePart(new MessageToTranslate("mm_personal_ID", false));
@@ -264,10 +264,10 @@ namespace Fentevo.Rest.Controllers
                                 // The lookup uses the untrimmed username, while the message shows
                                 // the trimmed one.
                                 usr = Fentevo.Application.Repositories.UsersRepository.FindByUsername(request.User.Username);
-                                if (usr != null && ((Fentevo.DomainMapper.FentevoObject)request.User).Id != ((Fentevo.DomainMapper.FentevoObject)usr).Id)
+                                if (usr != null && request.User.Id != usr.Id)
                                 {
                                     r.Message = "UsernameExists";
-                                    r.Id = ((Fentevo.DomainMapper.FentevoObject)usr).Id;
+                                    r.Id = usr.Id;
                                     r.Status = 3;
 
                                     // This branch appends to any existing ClientMessage instead of
@@ -311,7 +311,7 @@ namespace Fentevo.Rest.Controllers
                         {
                             // At most one user may have the NoAccess card type; the user being
                             // saved is excluded from the search.
-                            if (request.User.CardType == UserCardType.NoAccess && Fentevo.DomainMapper.FentevoObjectCollection<Fentevo.Domain.User>.GetAll().Exists(usr => usr.CardType == UserCardType.NoAccess && usr.Id != ((Fentevo.DomainMapper.FentevoObject)request.User).Id))
+                            if (request.User.CardType == UserCardType.NoAccess && Fentevo.DomainMapper.FentevoObjectCollection<Fentevo.Domain.User>.GetAll().Exists(usr => usr.CardType == UserCardType.NoAccess && usr.Id != request.User.Id))
                             {
                                 r.Message = "mm_only_one_noaccess";
                                 r.Translated = false;
@@ -391,16 +391,16 @@ namespace Fentevo.Rest.Controllers
             if (user.CardType == UserCardType.FrontDeskVisitor)
             {
 
-                foreach (var accessCol in Fentevo.Application.Repositories.AccessGroupsRepository.GetAccessCollectionsByUserId(((Fentevo.DomainMapper.FentevoObject)user).Id, user.Card, now))
+                foreach (var accessCol in Fentevo.Application.Repositories.AccessGroupsRepository.GetAccessCollectionsByUserId(user.Id, user.Card, now))
                 {
 
                     if (accessCol.Type == Fentevo.Domain.AccessCollectionType.lift)
                     {
 
 
-                        var users = Fentevo.Application.Repositories.UsersRepository.GetUsersForGroup(((Fentevo.DomainMapper.FentevoObject)accessCol).Id, now);
+                        var users = Fentevo.Application.Repositories.UsersRepository.GetUsersForGroup(accessCol.Id, now);
                         // Another visitor remaining in the group lets this group pass.
-                        if (users.Any(u => u.CardType == UserCardType.FrontDeskVisitor && u.Id != ((Fentevo.DomainMapper.FentevoObject)user).Id))
+                        if (users.Any(u => u.CardType == UserCardType.FrontDeskVisitor && u.Id != user.Id))
                             continue;
 
                         r.Status = 16;
