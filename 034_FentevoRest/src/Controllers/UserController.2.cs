@@ -55,7 +55,7 @@ namespace Fentevo.Rest.Controllers
             if (un == "")
             {
                 r.Message = "First name is empty";
-                r.Status = 6;
+                r.Status = (int)UsersServiceResponseStatus.FirstNameIsEmpty;
                 r.ClientMessage = new List<MessageToTranslate>();
                 r.AddMessagePart(new MessageToTranslate("mm_name_is_required", false));
             }
@@ -71,7 +71,7 @@ namespace Fentevo.Rest.Controllers
                     if (!ulong.TryParse(card, out cardNumber))
                     {
                         r.Message = "Wrong user card, can't transform to number: " + card;
-                        r.Status = 31;
+                        r.Status = (int)UsersServiceResponseStatus.CardNotNumber;
                         r.ClientMessage = new List<MessageToTranslate>();
                         r.AddMessagePart(new MessageToTranslate("card_not_number", false));
                         r.AddMessagePart(new MessageToTranslate(card, true));
@@ -125,7 +125,7 @@ namespace Fentevo.Rest.Controllers
                         if (!ulong.TryParse(uc.Card.Trim(), out cardNumber))
                         {
                             r.Message = "Wrong user card, can't transform to number: " + uc.Card;
-                            r.Status = 31;
+                            r.Status = (int)UsersServiceResponseStatus.CardNotNumber;
                             r.ClientMessage = new List<MessageToTranslate>();
                             r.AddMessagePart(new MessageToTranslate("card_not_number", false));
                             r.AddMessagePart(new MessageToTranslate(uc.Card, true));
@@ -184,7 +184,7 @@ namespace Fentevo.Rest.Controllers
                         {
                             r.Message = "Requested card is from reserved list.";
                             r.Id = request.User.Id;
-                            r.Status = 30;
+                            r.Status = (int)UsersServiceResponseStatus.ReservedCard;
                             return false;
                         }
                     }
@@ -205,7 +205,7 @@ namespace Fentevo.Rest.Controllers
                 {
                     r.Message = "CardExists";
                     r.Id = request.User.Id;
-                    r.Status = 1;
+                    r.Status = (int)UsersServiceResponseStatus.CardExist;
                     r.ClientMessage = new List<MessageToTranslate>();
                     r.AddMessagePart(new MessageToTranslate("mm_user_card", false));
                     r.AddMessagePart(new MessageToTranslate(string.Join(", ", exists3.Distinct()), true, 2));
@@ -220,7 +220,7 @@ namespace Fentevo.Rest.Controllers
                     {
                         r.Message = "PersonalIdExists";
                         r.Id = usr.Id;
-                        r.Status = 2;
+                        r.Status = (int)UsersServiceResponseStatus.PersonalIdExists;
                         r.ClientMessage = new List<MessageToTranslate>();
                         r.AddMessagePart(new MessageToTranslate("mm_personal_ID", false));
                         r.AddMessagePart(new MessageToTranslate(usr.PersonalId.ToString(), true, 2));
@@ -240,7 +240,7 @@ namespace Fentevo.Rest.Controllers
                             if (!ulong.TryParse(request.User.Pin, out pinNumberValue))
                             {
                                 r.Message = "mm_InvalidPIN";
-                                r.Status = 11;
+                                r.Status = (int)UsersServiceResponseStatus.InvalidPIN;
                                 r.Translated = false;
                                 return false;
                             }
@@ -268,7 +268,7 @@ namespace Fentevo.Rest.Controllers
                                 {
                                     r.Message = "UsernameExists";
                                     r.Id = usr.Id;
-                                    r.Status = 3;
+                                    r.Status = (int)UsersServiceResponseStatus.UsernameExists;
 
                                     // This branch appends to any existing ClientMessage instead of
                                     // replacing it, unlike the other failures.
@@ -293,7 +293,7 @@ namespace Fentevo.Rest.Controllers
                                 {
                                     r.Message = "mm_invalid_email";
                                     r.Translated = false;
-                                    r.Status = 4;
+                                    r.Status = (int)UsersServiceResponseStatus.InvalidEmail;
                                     return false;
                                 }
                             }
@@ -305,7 +305,7 @@ namespace Fentevo.Rest.Controllers
                         {
                             r.Message = "mm_tastartdate_missing";
                             r.Translated = false;
-                            r.Status = 5;
+                            r.Status = (int)UsersServiceResponseStatus.StartDateMising;
                         }
                         else
                         {
@@ -315,7 +315,7 @@ namespace Fentevo.Rest.Controllers
                             {
                                 r.Message = "mm_only_one_noaccess";
                                 r.Translated = false;
-                                r.Status = 10;
+                                r.Status = (int)UsersServiceResponseStatus.MultipleNoAccessCards;
                             }
                             else
                             {
@@ -403,7 +403,7 @@ namespace Fentevo.Rest.Controllers
                         if (users.Any(u => u.CardType == UserCardType.FrontDeskVisitor && u.Id != user.Id))
                             continue;
 
-                        r.Status = 16;
+                        r.Status = (int)UsersServiceResponseStatus.LastAccessCard;
                         r.Message = "csm_last_access_card";
                         r.Translated = false;
                         return false;
