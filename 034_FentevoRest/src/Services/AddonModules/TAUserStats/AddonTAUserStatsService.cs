@@ -95,25 +95,25 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                     return addonTAUserStatsResponse;
                 }
                 request.ForUserId = user.Id;
-                bool flag = true;
+                bool canView = true;
                 if (sessionData.User.Id == user.Id)
                 {
-                    flag = sessionData.User.ViewOwnTimeAndAttendance;
+                    canView = sessionData.User.ViewOwnTimeAndAttendance;
                 }
                 else
                 {
-                    flag = userACL.HasRight(ObjectTypeEnum.OTE_UserAttendance_ViewOthers, ActionsEnum.AE_Show, user.DepartmentId.ToString());
+                    canView = userACL.HasRight(ObjectTypeEnum.OTE_UserAttendance_ViewOthers, ActionsEnum.AE_Show, user.DepartmentId.ToString());
                 }
-                if (!flag)
+                if (!canView)
                 {
                     addonTAUserStatsResponse.Status = -2;
                     addonTAUserStatsResponse.Message = "User does not have right to read TA for user " + request.ForUserId;
                     return addonTAUserStatsResponse;
                 }
                 DateTime today = DateTime.Today;
-                DateTime dateTime = new DateTime(today.Year, today.Month, 1);
-                DateTime dateTime2 = dateTime.AddMonths(-TASettings.TaLimitUserTAHistory);
-                if (request.DateFrom < dateTime2)
+                DateTime monthStart = new DateTime(today.Year, today.Month, 1);
+                DateTime oldestAllowedDate = monthStart.AddMonths(-TASettings.TaLimitUserTAHistory);
+                if (request.DateFrom < oldestAllowedDate)
                 {
                     addonTAUserStatsResponse.Status = -10;
                     addonTAUserStatsResponse.Message = "ta_invalid_period";
@@ -129,8 +129,8 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                     addonTAUserStatsResponse.UserAttendanceData.User.AccessGroupsList = AccessGroupsRepository.GetAccessCollectionsByUserId(user.Id, request.DateFrom).FindAll((AccessesCollection g) => g.Type == AccessCollectionType.AccessList);
                     addonTAUserStatsResponse.AverageWorkObligation = tAWorktimesNavigator.GetLeaveDayHours(0, request.DateFrom, null);
                 }
-                List<MonthlyStatisticSum> list = MonthlyStatisticSumRepository.FindAllHourFundsForUser(user.Id, request.DateFrom.Year, request.DateFrom.Month);
-                addonTAUserStatsResponse.UserAttendanceData.HourFundSums = list.Select((MonthlyStatisticSum mss) => new UserHourFundSum
+                List<MonthlyStatisticSum> hourFunds = MonthlyStatisticSumRepository.FindAllHourFundsForUser(user.Id, request.DateFrom.Year, request.DateFrom.Month);
+                addonTAUserStatsResponse.UserAttendanceData.HourFundSums = hourFunds.Select((MonthlyStatisticSum mss) => new UserHourFundSum
                 {
                     FundId = mss.Id,
                     Name = mss.Name,
@@ -248,8 +248,8 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                         return result;
                     }
                 }
-                DateTime dateTime = DateTimeUtils.RoundTimeToSeconds(DateTime.Now);
-                DateTime date = dateTime.Date;
+                DateTime now = DateTimeUtils.RoundTimeToSeconds(DateTime.Now);
+                DateTime date = now.Date;
                 if (request.DateFrom < date.AddDays(TASettings.LeaveAnnouncesDaysInAdvance) || TAUtils.IsEditingLocked(user.Id, request.DateFrom) || request.DateFrom > request.DateTo || request.DateTo >= date.AddYears(1))
                 {
                     result.Status = -6;
@@ -287,18 +287,18 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                 }
                 if (CodeksConfigManager.RemoveLunchOrdersOnAbsencePresence)
                 {
-                    List<Fentevo.Domain.Lunch.LunchUserSelectedMeal> list = LunchUserSelectedMealsRepository.GetOrderedMenues(user.Id, request.DateFrom, request.DateTo);
-                    if (list != null && list.Count > 0)
+                    List<Fentevo.Domain.Lunch.LunchUserSelectedMeal> orderedMeals = LunchUserSelectedMealsRepository.GetOrderedMenues(user.Id, request.DateFrom, request.DateTo);
+                    if (orderedMeals != null && orderedMeals.Count > 0)
                     {
-                        List<string> list4 = new List<string>();
-                        foreach (Fentevo.Domain.Lunch.LunchUserSelectedMeal item3 in list)
+                        List<string> orderedDates = new List<string>();
+                        foreach (Fentevo.Domain.Lunch.LunchUserSelectedMeal orderedMeal in orderedMeals)
                         {
-                            if (item3.Status == Fentevo.Domain.Lunch.LunchUserSelectedMeal.LunchStatus.LUNCH_STATUS_ORDERED)
+                            if (orderedMeal.Status == Fentevo.Domain.Lunch.LunchUserSelectedMeal.LunchStatus.LUNCH_STATUS_ORDERED)
                             {
-                                list4.Add(item3.Date.ToShortDateString());
+                                orderedDates.Add(orderedMeal.Date.ToShortDateString());
                             }
                         }
-                        if (list4.Count > 0)
+                        if (orderedDates.Count > 0)
                         {
                             result.Status = 2;
                             result.Message = "lunch_selected_period_contains_orders_that_will_be_canceled";
@@ -307,40 +307,40 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                     }
                 }
                 List<Statistic> all = StatisticsRepository.GetAll();
-                List<int> list5 = all.Where((Statistic stat) => stat.isAbsent).Select((Statistic st) => st.Id).ToList();
-                List<int> list6 = all.Where((Statistic stat) => stat.IsPresenceAnnounce).Select((Statistic st) => st.Id).ToList();
-                bool flag = false;
-                bool flag2 = false;
-                List<string> list7 = new List<string>();
-                List<string> list8 = new List<string>();
+                List<int> absenceStatIds = all.Where((Statistic stat) => stat.isAbsent).Select((Statistic st) => st.Id).ToList();
+                List<int> presenceStatIds = all.Where((Statistic stat) => stat.IsPresenceAnnounce).Select((Statistic st) => st.Id).ToList();
+                bool hasAbsences = false;
+                bool hasPresences = false;
+                List<string> absenceDays = new List<string>();
+                List<string> presenceDays = new List<string>();
                 foreach (Worktime worktime in worktimesNavigator.GetWorktimes(request.DateFrom, request.DateTo))
                 {
-                    if (list5.Contains(worktime.StatId))
+                    if (absenceStatIds.Contains(worktime.StatId))
                     {
-                        flag = true;
-                        list7.Add(worktime.startDay.ToShortDateString() + " - " + StatisticsRepository.GetById(worktime.StatId).Description);
+                        hasAbsences = true;
+                        absenceDays.Add(worktime.startDay.ToShortDateString() + " - " + StatisticsRepository.GetById(worktime.StatId).Description);
                     }
-                    else if (list6.Contains(worktime.StatId))
+                    else if (presenceStatIds.Contains(worktime.StatId))
                     {
-                        flag2 = true;
-                        list8.Add(worktime.startDay.ToShortDateString() + " - " + StatisticsRepository.GetById(worktime.StatId).Description);
+                        hasPresences = true;
+                        presenceDays.Add(worktime.startDay.ToShortDateString() + " - " + StatisticsRepository.GetById(worktime.StatId).Description);
                     }
                 }
-                if (flag)
+                if (hasAbsences)
                 {
                     result.Status = -13;
-                    result.Message = TranslationManager.Translate("csm_period_contains_absences", "The selected period already contains an absence statistics:", user.Language) + " " + Environment.NewLine + string.Join(Environment.NewLine, list7);
+                    result.Message = TranslationManager.Translate("csm_period_contains_absences", "The selected period already contains an absence statistics:", user.Language) + " " + Environment.NewLine + string.Join(Environment.NewLine, absenceDays);
                     result.Translated = true;
                     return result;
                 }
-                if (flag2)
+                if (hasPresences)
                 {
                     result.Status = -13;
-                    result.Message = TranslationManager.Translate("csm_period_contains_presences", "The selected period already contains presence statistics:", user.Language) + " " + Environment.NewLine + string.Join(Environment.NewLine, list8);
+                    result.Message = TranslationManager.Translate("csm_period_contains_presences", "The selected period already contains presence statistics:", user.Language) + " " + Environment.NewLine + string.Join(Environment.NewLine, presenceDays);
                     result.Translated = true;
                     return result;
                 }
-                if (!TAUtils.CheckAbsence(request.ForUserId, request.StatisticId, request.DateFrom, request.DateTo, dateTime))
+                if (!TAUtils.CheckAbsence(request.ForUserId, request.StatisticId, request.DateFrom, request.DateTo, now))
                 {
                     result.SetMessage(-14, "am_invalid_usage_of_days", translated: false);
                     return result;
@@ -376,7 +376,7 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                     PermitComment = request.Comment,
                     Status = status,
                     RequestedBy = session.User.Id,
-                    DateRequested = dateTime,
+                    DateRequested = now,
                     Recipients = string.Join(", ", recipients.Where((User u) => u.Id != session.User.Id).Select((User u) => u.Email).Distinct().OrderBy((string m) => m))
                         .Truncate(254),
                     IcsGuid = Guid.NewGuid().ToString(),
@@ -610,8 +610,8 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                     return addonLeaveAnnounceResponse;
                 }
                 Session session = sessionData;
-                int num = (request.ForUserId > 0) ? request.ForUserId : session.User.Id;
-                User user = UsersRepository.GetUser(num);
+                int userId = (request.ForUserId > 0) ? request.ForUserId : session.User.Id;
+                User user = UsersRepository.GetUser(userId);
                 addonLeaveAnnounceResponse.LeaveAddressees = UsersRepository.GetUsersWithDepartmentRight(ObjectTypeEnum.OTE_LeaveAnnouncesThirdAddressee, user.DepartmentId).Where((User u) => u.Id != user.Id).Select((User u) => new LeaveAddressee(u.Id, u.Firstname, u.Lastname))
                     .ToList();
                 if (user.DepartmentId > 0)
@@ -630,7 +630,7 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                             .ToList();
                     }
                 }
-                SaveTraceMessage(ServiceIds.TAUserStatsGetThirdAddresseeList, TraceAction.Read, typeof(Fentevo.Domain.User), num);
+                SaveTraceMessage(ServiceIds.TAUserStatsGetThirdAddresseeList, TraceAction.Read, typeof(Fentevo.Domain.User), userId);
                 return addonLeaveAnnounceResponse;
             }
         }
@@ -687,9 +687,9 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                     return addonTAUserStatsResponse;
                 }
                 DateTime today = DateTime.Today;
-                DateTime dateTime = new DateTime(today.Year, today.Month, 1);
-                DateTime dateTime2 = dateTime.AddMonths(-TASettings.TaLimitAnnounceHistory);
-                if (request.DateFrom < dateTime2)
+                DateTime monthStart = new DateTime(today.Year, today.Month, 1);
+                DateTime oldestAllowedDate = monthStart.AddMonths(-TASettings.TaLimitAnnounceHistory);
+                if (request.DateFrom < oldestAllowedDate)
                 {
                     addonTAUserStatsResponse.Status = -10;
                     addonTAUserStatsResponse.Message = "ta_invalid_period";
@@ -702,13 +702,13 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                                                          {
                                                              DepartmentName = DepartmentsRepository.Get(u.DepartmentId)?.FullName
                                                          }).ToList();
-                List<int> list = addonTAUserStatsResponse.MinimalUsers.Select((MinimalUser u) => u.Id).ToList();
+                List<int> userIds = addonTAUserStatsResponse.MinimalUsers.Select((MinimalUser u) => u.Id).ToList();
                 addonTAUserStatsResponse.LeaveUsers = TADailySumRepository.GetLeaveUsers(sessionData.User.Id, ObjectTypeEnum.OTE_UserAttendanceList, today);
-                addonTAUserStatsResponse.Permits = PermitsRepository.GetPermitInfos(list, request.DateFrom, request.DateTo, includePending: false, includeIgnored: false);
-                addonTAUserStatsResponse.OvertimeAnnounces = OvertimeAnnouncesRepository.GetOvertimeAnnounceInfos(list, request.DateFrom, request.DateTo, includePending: false, includeIgnored: false);
-                addonTAUserStatsResponse.LeaveAnnounces = LeaveAnnouncesRepository.GetLeaveAnnounceInfos(list, request.DateFrom, request.DateTo, includePending: false, includeIgnored: false);
-                addonTAUserStatsResponse.PresenceAnnounces = PresenceAnnounceRepository.GetPresenceAnnounceInfos(list, request.DateFrom, request.DateTo, includePending: false, includeIgnored: false);
-                addonTAUserStatsResponse.WorkIntervals = WorktimesRepository.GetAbsenceDays(list, request.DateFrom, request.DateTo);
+                addonTAUserStatsResponse.Permits = PermitsRepository.GetPermitInfos(userIds, request.DateFrom, request.DateTo, includePending: false, includeIgnored: false);
+                addonTAUserStatsResponse.OvertimeAnnounces = OvertimeAnnouncesRepository.GetOvertimeAnnounceInfos(userIds, request.DateFrom, request.DateTo, includePending: false, includeIgnored: false);
+                addonTAUserStatsResponse.LeaveAnnounces = LeaveAnnouncesRepository.GetLeaveAnnounceInfos(userIds, request.DateFrom, request.DateTo, includePending: false, includeIgnored: false);
+                addonTAUserStatsResponse.PresenceAnnounces = PresenceAnnounceRepository.GetPresenceAnnounceInfos(userIds, request.DateFrom, request.DateTo, includePending: false, includeIgnored: false);
+                addonTAUserStatsResponse.WorkIntervals = WorktimesRepository.GetAbsenceDays(userIds, request.DateFrom, request.DateTo);
                 addonTAUserStatsResponse.Holidays = HolidayRepository.GetForUser(sessionData.User.Id, today).FindAll((Holiday h) => h.IsValid(request.DateFrom, request.DateTo));
                 addonTAUserStatsResponse.Statistics = StatisticsRepository.GetAll().FindAll((Statistic s) => s.isAbsent || s.IsPresenceAnnounce || s.Alias == StatAliasType.IntervalCodeTypeAbsence || s.Alias == StatAliasType.IntervalCodeTypePresence || s.Alias == StatAliasType.IntervalCodeTypeSickAbsence);
                 addonTAUserStatsResponse.Buttons = TimetablesRepository.GetKeypadButtons();
@@ -809,9 +809,9 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                         TAWorktimesNavigator tAWorktimesNavigator = new TAWorktimesNavigator(leaveAnnounce.UserId, leaveAnnounce.DateFrom, leaveAnnounce.DateTo, true, true);
                         AbsenceConfirmationAction action = TASettings.LeaveAnnouncesConfirmationAction;
                         if (action == AbsenceConfirmationAction.AbsenceConfirmationActionAsk) action = request.Confirm.Action;
-                        bool flag = false;
-                        bool flag2 = false;
-                        bool flag3 = false;
+                        bool skipManual = false;
+                        bool overwriteManual = false;
+                        bool deleteManual = false;
                         switch (action)
                         {
                             case AbsenceConfirmationAction.AbsenceConfirmationActionAsk:
@@ -820,16 +820,16 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                                     addonLeaveAnnounceResponse.Status = 1;
                                     return addonLeaveAnnounceResponse;
                                 }
-                                flag = true;
+                                skipManual = true;
                                 break;
                             case AbsenceConfirmationAction.AbsenceConfirmationActionSkipManualChanges:
-                                flag = true;
+                                skipManual = true;
                                 break;
                             case AbsenceConfirmationAction.AbsenceConfirmationActionOverwriteManualChanges:
-                                flag2 = true;
+                                overwriteManual = true;
                                 break;
                             case AbsenceConfirmationAction.AbsenceConfirmationActionResetManualChanges:
-                                flag3 = true;
+                                deleteManual = true;
                                 break;
                             default:
                                 throw new ArgumentOutOfRangeException("Action", request.Confirm.Action, "Absence confirmation action not supported!");
@@ -847,31 +847,31 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                         }
                         if (CodeksConfigManager.RemoveLunchOrdersOnAbsencePresence && request.action != AnnounceStatus.Rejected && request.action != AnnounceStatus.CanceledRejected && request.action != AnnounceStatus.MiddleAddresseeRejected)
                         {
-                            List<Fentevo.Domain.Lunch.LunchUserSelectedMeal> list = LunchUserSelectedMealsRepository.GetOrderedMenues(user.Id, leaveAnnounce.DateFrom, leaveAnnounce.DateTo);
-                            if (list != null && list.Count > 0)
+                            List<Fentevo.Domain.Lunch.LunchUserSelectedMeal> orderedMeals = LunchUserSelectedMealsRepository.GetOrderedMenues(user.Id, leaveAnnounce.DateFrom, leaveAnnounce.DateTo);
+                            if (orderedMeals != null && orderedMeals.Count > 0)
                             {
-                                List<Place> list2 = new List<Place>();
-                                List<Interval> list3 = new List<Interval>();
-                                List<string> list4 = new List<string>();
-                                foreach (int item in list.Select((Fentevo.Domain.Lunch.LunchUserSelectedMeal lp) => lp.PlaceId).Distinct())
+                                List<Place> places = new List<Place>();
+                                List<Interval> intervals = new List<Interval>();
+                                List<string> orderedDates = new List<string>();
+                                foreach (int placeId in orderedMeals.Select((Fentevo.Domain.Lunch.LunchUserSelectedMeal lp) => lp.PlaceId).Distinct())
                                 {
-                                    list2.Add(PlacesRepository.GetPlace(item));
+                                    places.Add(PlacesRepository.GetPlace(placeId));
                                 }
-                                foreach (int item2 in list.Select((Fentevo.Domain.Lunch.LunchUserSelectedMeal mfp) => mfp.IntervalId).Distinct())
+                                foreach (int intervalId in orderedMeals.Select((Fentevo.Domain.Lunch.LunchUserSelectedMeal mfp) => mfp.IntervalId).Distinct())
                                 {
-                                    list3.Add(TimetablesRepository.GetInterval(item2));
+                                    intervals.Add(TimetablesRepository.GetInterval(intervalId));
                                 }
-                                foreach (Fentevo.Domain.Lunch.LunchUserSelectedMeal meal in list)
+                                foreach (Fentevo.Domain.Lunch.LunchUserSelectedMeal meal in orderedMeals)
                                 {
                                     if (meal.Status == Fentevo.Domain.Lunch.LunchUserSelectedMeal.LunchStatus.LUNCH_STATUS_ORDERED)
                                     {
-                                        list4.Add(meal.Date.ToShortDateString());
+                                        orderedDates.Add(meal.Date.ToShortDateString());
                                     }
-                                    Place place = list2.FirstOrDefault((Place lp) => lp.Id == meal.PlaceId);
-                                    Interval interval = list3.FirstOrDefault((Interval li) => li.Id == meal.IntervalId);
+                                    Place place = places.FirstOrDefault((Place lp) => lp.Id == meal.PlaceId);
+                                    Interval interval = intervals.FirstOrDefault((Interval li) => li.Id == meal.IntervalId);
                                     LunchChangesRepository.ChangeUserLunch(meal.Date, place, interval, 0, new List<int> { user.Id });
                                 }
-                                if (list4.Count > 0)
+                                if (orderedDates.Count > 0)
                                 {
                                     addonLeaveAnnounceResponse.Status = 2;
                                 }
@@ -894,9 +894,9 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                                     CallerSessionData = sessionData,
                                     UserId = leaveAnnounce.UserId,
                                     TraceMasterId = 0,
-                                    SkipManual = flag,
-                                    OverwriteManual = flag2,
-                                    DeleteManual = flag3,
+                                    SkipManual = skipManual,
+                                    OverwriteManual = overwriteManual,
+                                    DeleteManual = deleteManual,
                                     CheckMonthLocking = true,
                                     StartDay = leaveAnnounce.DateFrom,
                                     EndDay = leaveAnnounce.DateTo,
@@ -1017,19 +1017,19 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                 log.LogMessage(Message.MESSAGE_CSENGINE_LOGIC_EMAIL_NO_RECIPIENTS, "No email recipients for " + user + ".", "Id = " + leaveAnnounce.Id, "SendEmail");
                 return true;
             }
-            string text;
+            string statisticName;
             if (leaveAnnounce.StatisticId == 0)
             {
-                text = TranslationManager.Translate("mm_leave", null, CodeksConfigManager.codeksDefaultLanguage);
+                statisticName = TranslationManager.Translate("mm_leave", null, CodeksConfigManager.codeksDefaultLanguage);
             }
             else
             {
                 Statistic byId = StatisticsRepository.GetById(leaveAnnounce.StatisticId);
-                text = (byId?.ToString() ?? leaveAnnounce.StatisticId.ToString());
+                statisticName = (byId?.ToString() ?? leaveAnnounce.StatisticId.ToString());
             }
-            bool paramValue1 = SettingsRepository.GetValue("mail_do_not_send_links", defaultValue: false);
-            bool paramValue2 = SettingsRepository.GetValue("mail_include_ics_calendar_attachement", defaultValue: true) && !string.IsNullOrEmpty(leaveAnnounce.IcsGuid) && leaveAnnounce.IcsSequence is not null;
-            if (paramValue2 && !SettingsRepository.GetValue("mail_ics_notify_pending_announcements", defaultValue: false))
+            bool doNotSendLinks = SettingsRepository.GetValue("mail_do_not_send_links", defaultValue: false);
+            bool includeIcs = SettingsRepository.GetValue("mail_include_ics_calendar_attachement", defaultValue: true) && !string.IsNullOrEmpty(leaveAnnounce.IcsGuid) && leaveAnnounce.IcsSequence is not null;
+            if (includeIcs && !SettingsRepository.GetValue("mail_ics_notify_pending_announcements", defaultValue: false))
             {
                 switch (leaveAnnounce.Status)
                 {
@@ -1039,19 +1039,19 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                     case AnnounceStatus.MiddleAddresseeRejected:
                         if (leaveAnnounce.IcsSequence == 0)
                         {
-                            paramValue2 = false;
+                            includeIcs = false;
                         }
                         break;
                     case AnnounceStatus.Approved:
                         if (leaveAnnounce.IcsSequence > 1)
                         {
-                            paramValue2 = false;
+                            includeIcs = false;
                         }
                         break;
                     case AnnounceStatus.CanceledApproved:
                         break;
                     default:
-                        paramValue2 = false;
+                        includeIcs = false;
                         break;
                 }
             }
@@ -1063,93 +1063,93 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                 {
                     defaultLanguage = grouping.Key.Item2;
                 }
-                string text2 = TranslationManager.Translate("am_menu_announce_absence", "Announce absence", defaultLanguage) + " (" + user.LastAndFirstName + ")";
-                string text3 = (paramValue2 ? (user.LastAndFirstName + " - " + TranslationManager.Translate("am_menu_announce_absence", "Announce absence", defaultLanguage)) : string.Empty);
-                string empty = string.Empty;
-                string str = TranslationManager.Translate("mm_user", "user", defaultLanguage) + " " + user.LastAndFirstName + " " + TranslationManager.Translate("csm_has_announced_absence", "has announced absence", defaultLanguage);
-                StringBuilder stringBuilder = new StringBuilder(str, 768);
-                StringBuilder stringBuilder2 = (paramValue2 ? new StringBuilder(str, 512) : null);
+                string subject = TranslationManager.Translate("am_menu_announce_absence", "Announce absence", defaultLanguage) + " (" + user.LastAndFirstName + ")";
+                string icsSummary = (includeIcs ? (user.LastAndFirstName + " - " + TranslationManager.Translate("am_menu_announce_absence", "Announce absence", defaultLanguage)) : string.Empty);
+                string url = string.Empty;
+                string line = TranslationManager.Translate("mm_user", "user", defaultLanguage) + " " + user.LastAndFirstName + " " + TranslationManager.Translate("csm_has_announced_absence", "has announced absence", defaultLanguage);
+                StringBuilder stringBuilder = new StringBuilder(line, 768);
+                StringBuilder stringBuilder2 = (includeIcs ? new StringBuilder(line, 512) : null);
                 StringWriter stringWriter = new StringWriter(stringBuilder)
                 {
                     NewLine = "<br>"
                 };
-                StringWriter stringWriter2 = ((!paramValue2) ? null : new StringWriter(stringBuilder2)
+                StringWriter stringWriter2 = ((!includeIcs) ? null : new StringWriter(stringBuilder2)
                 {
                     NewLine = "\\n"
                 });
                 stringWriter.WriteLine(".<br>");
                 stringWriter2?.WriteLine(".\\n");
-                str = TranslationManager.Translate("am_permit_date_requested", "Date requestes", defaultLanguage) + ": " + leaveAnnounce.DateRequested.ToString("g");
-                stringWriter.WriteLine(str);
-                stringWriter2?.WriteLine(str);
-                str = TranslationManager.Translate("am_stat_absence_date_period", "Absence period", defaultLanguage) + ": " + leaveAnnounce.DateFrom.ToLongDateString() + " - " + leaveAnnounce.DateTo.ToLongDateString();
-                stringWriter.WriteLine(str);
-                stringWriter2?.WriteLine(str);
-                str = TranslationManager.Translate("am_permit_exit_reason", "Type of absence", defaultLanguage) + ": " + text;
-                stringWriter.WriteLine(str);
-                stringWriter2?.WriteLine(str);
+                line = TranslationManager.Translate("am_permit_date_requested", "Date requestes", defaultLanguage) + ": " + leaveAnnounce.DateRequested.ToString("g");
+                stringWriter.WriteLine(line);
+                stringWriter2?.WriteLine(line);
+                line = TranslationManager.Translate("am_stat_absence_date_period", "Absence period", defaultLanguage) + ": " + leaveAnnounce.DateFrom.ToLongDateString() + " - " + leaveAnnounce.DateTo.ToLongDateString();
+                stringWriter.WriteLine(line);
+                stringWriter2?.WriteLine(line);
+                line = TranslationManager.Translate("am_permit_exit_reason", "Type of absence", defaultLanguage) + ": " + statisticName;
+                stringWriter.WriteLine(line);
+                stringWriter2?.WriteLine(line);
                 if (!string.IsNullOrEmpty(leaveAnnounce.PermitComment))
                 {
-                    str = TranslationManager.Translate("am_permit_comment", "Comment", defaultLanguage) + ": " + leaveAnnounce.PermitComment;
-                    stringWriter.WriteLine(System.Net.WebUtility.HtmlEncode(str));
-                    stringWriter2?.WriteLine(str);
+                    line = TranslationManager.Translate("am_permit_comment", "Comment", defaultLanguage) + ": " + leaveAnnounce.PermitComment;
+                    stringWriter.WriteLine(System.Net.WebUtility.HtmlEncode(line));
+                    stringWriter2?.WriteLine(line);
                 }
 
                 User user2 = UsersRepository.GetUser(leaveAnnounce.RequestedBy);
                 if (leaveAnnounce.RequestedBy == user.Id)
                 {
-                    str = TranslationManager.Translate("am_announced_by", "Announced by", defaultLanguage) + ": " + user.LastAndFirstName;
-                    stringWriter.WriteLine(str);
-                    stringWriter2?.WriteLine(str);
+                    line = TranslationManager.Translate("am_announced_by", "Announced by", defaultLanguage) + ": " + user.LastAndFirstName;
+                    stringWriter.WriteLine(line);
+                    stringWriter2?.WriteLine(line);
                 }
                 else
                 {
-                    str = TranslationManager.Translate("am_announced_by", "Announced by", defaultLanguage) + ": " + user2?.LastAndFirstName;
-                    stringWriter.WriteLine(str);
-                    stringWriter2?.WriteLine(str);
-                    str = TranslationManager.Translate("am_announced_for", "Announced for", defaultLanguage) + ": " + user.LastAndFirstName;
-                    stringWriter.WriteLine(str);
-                    stringWriter2?.WriteLine(str);
+                    line = TranslationManager.Translate("am_announced_by", "Announced by", defaultLanguage) + ": " + user2?.LastAndFirstName;
+                    stringWriter.WriteLine(line);
+                    stringWriter2?.WriteLine(line);
+                    line = TranslationManager.Translate("am_announced_for", "Announced for", defaultLanguage) + ": " + user.LastAndFirstName;
+                    stringWriter.WriteLine(line);
+                    stringWriter2?.WriteLine(line);
                 }
 
                 stringWriter.WriteLine();
                 stringWriter2?.WriteLine();
-                str = TranslationManager.Translate("am_stat_status", "Status", defaultLanguage) + ": " + TranslationManager.Translate("am_stat_" + leaveAnnounce.Status.DeclaredName().ToLower(), "?", defaultLanguage);
-                stringWriter.WriteLine(str);
-                stringWriter2?.WriteLine(str);
+                line = TranslationManager.Translate("am_stat_status", "Status", defaultLanguage) + ": " + TranslationManager.Translate("am_stat_" + leaveAnnounce.Status.DeclaredName().ToLower(), "?", defaultLanguage);
+                stringWriter.WriteLine(line);
+                stringWriter2?.WriteLine(line);
                 if (!isOriginalAnnounceEmail)
                 {
-                    str = TranslationManager.Translate("am_processed_by", "Processed by", defaultLanguage) + ": " + sessionData.LastAndFirstName;
-                    stringWriter.WriteLine(str);
-                    stringWriter2?.WriteLine(str);
+                    line = TranslationManager.Translate("am_processed_by", "Processed by", defaultLanguage) + ": " + sessionData.LastAndFirstName;
+                    stringWriter.WriteLine(line);
+                    stringWriter2?.WriteLine(line);
                 }
 
                 if (!string.IsNullOrEmpty(leaveAnnounce.Notes))
                 {
-                    str = TranslationManager.Translate("am_permit_notes", "Notes", defaultLanguage) + ": " + leaveAnnounce.Notes;
-                    stringWriter.WriteLine(System.Net.WebUtility.HtmlEncode(str));
-                    stringWriter2?.WriteLine(str);
+                    line = TranslationManager.Translate("am_permit_notes", "Notes", defaultLanguage) + ": " + leaveAnnounce.Notes;
+                    stringWriter.WriteLine(System.Net.WebUtility.HtmlEncode(line));
+                    stringWriter2?.WriteLine(line);
                 }
 
                 stringWriter.WriteLine();
                 stringWriter2?.WriteLine();
                 if (canceledMeals?.Count > 0)
                 {
-                    str = TranslationManager.Translate("lunch_selected_period_contains_orders_that_will_be_canceled", "Selected period contains lunch orders that will be canceled", defaultLanguage);
-                    stringWriter.WriteLine(str);
-                    stringWriter2?.WriteLine(str);
+                    line = TranslationManager.Translate("lunch_selected_period_contains_orders_that_will_be_canceled", "Selected period contains lunch orders that will be canceled", defaultLanguage);
+                    stringWriter.WriteLine(line);
+                    stringWriter2?.WriteLine(line);
                 }
-                if (paramValue1)
+                if (doNotSendLinks)
                 {
-                    str = TranslationManager.Translate("csm_edit_absence_permission", "Edit absence permission in Codeks application.", defaultLanguage);
-                    stringWriter.WriteLine(str);
-                    stringWriter2?.WriteLine(str);
+                    line = TranslationManager.Translate("csm_edit_absence_permission", "Edit absence permission in Codeks application.", defaultLanguage);
+                    stringWriter.WriteLine(line);
+                    stringWriter2?.WriteLine(line);
                 }
                 else if (grouping.Key.Item1)
                 {
-                    empty = TASettings.ServerURL + "/addons/announces/showannounces.html";
-                    stringWriter.WriteLine("<a href=\"" + empty + "\">" + TranslationManager.Translate("am_menu_announce_absence", "Announce absence", defaultLanguage) + "</a>");
-                    stringWriter2?.WriteLine(TranslationManager.Translate("am_menu_announce_absence", "Announce absence", defaultLanguage) + ": " + empty);
+                    url = TASettings.ServerURL + "/addons/announces/showannounces.html";
+                    stringWriter.WriteLine("<a href=\"" + url + "\">" + TranslationManager.Translate("am_menu_announce_absence", "Announce absence", defaultLanguage) + "</a>");
+                    stringWriter2?.WriteLine(TranslationManager.Translate("am_menu_announce_absence", "Announce absence", defaultLanguage) + ": " + url);
                 }
                 else
                 {
@@ -1159,35 +1159,35 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                         case AnnounceStatus.ReplacementRejected:
                         case AnnounceStatus.CanceledReplacementApprovalRequired:
                         case AnnounceStatus.CanceledReplacementRejected:
-                            empty = TASettings.ServerURL + "/addons/announces/leavereplacement.html?id=" + leaveAnnounce.Id;
-                            stringWriter.WriteLine("<a href=\"" + empty + "\">" + TranslationManager.Translate("am_menu_announce_absence", "Announce absence", defaultLanguage) + "</a>");
-                            stringWriter2?.WriteLine(TranslationManager.Translate("am_menu_announce_absence", "Announce absence", defaultLanguage) + ": " + empty);
+                            url = TASettings.ServerURL + "/addons/announces/leavereplacement.html?id=" + leaveAnnounce.Id;
+                            stringWriter.WriteLine("<a href=\"" + url + "\">" + TranslationManager.Translate("am_menu_announce_absence", "Announce absence", defaultLanguage) + "</a>");
+                            stringWriter2?.WriteLine(TranslationManager.Translate("am_menu_announce_absence", "Announce absence", defaultLanguage) + ": " + url);
                             break;
                         default:
-                            empty = TASettings.ServerURL + "/addons/announces/showpendingannounces.html?id=" + leaveAnnounce.Id;
-                            stringWriter.WriteLine("<a href=\"" + empty + "\">" + TranslationManager.Translate("am_menu_announce_absence", "Announce absence", defaultLanguage) + "</a>");
-                            stringWriter2?.WriteLine(TranslationManager.Translate("am_menu_announce_absence", "Announce absence", defaultLanguage) + ": " + empty);
+                            url = TASettings.ServerURL + "/addons/announces/showpendingannounces.html?id=" + leaveAnnounce.Id;
+                            stringWriter.WriteLine("<a href=\"" + url + "\">" + TranslationManager.Translate("am_menu_announce_absence", "Announce absence", defaultLanguage) + "</a>");
+                            stringWriter2?.WriteLine(TranslationManager.Translate("am_menu_announce_absence", "Announce absence", defaultLanguage) + ": " + url);
                             break;
                     }
                 }
-                string icsDescription = paramValue2 ? stringBuilder.ToString() : string.Empty;
+                string icsDescription = includeIcs ? stringBuilder.ToString() : string.Empty;
                 stringWriter.WriteLine();
                 stringWriter.Write(TranslationManager.Translate("csm_this_is_an_automated_message", "This is an automated message, please do not reply to it.", defaultLanguage));
                 log.LogMessage(Message.MESSAGE_CSENGINE_LOGIC_EMAIL_SENDING, "Sending email for " + user + ".", "Id = " + leaveAnnounce.Id, "SendEmail");
-                if (paramValue2)
+                if (includeIcs)
                 {
-                    MailResource calendarMailResource = CreateIcsAttachment(leaveAnnounce, text3, empty, stringBuilder2.ToString(), icsDescription);
+                    MailResource calendarMailResource = CreateIcsAttachment(leaveAnnounce, icsSummary, url, stringBuilder2.ToString(), icsDescription);
                     List<MailResource> a = new List<MailResource> { calendarMailResource };
                     MailManager.Send(null, from u in grouping
-                                           select u.Email, text2, stringBuilder.ToString(), isHtml: true, a);
+                                           select u.Email, subject, stringBuilder.ToString(), isHtml: true, a);
                 }
                 else
                 {
                     MailManager.Send(null, from u in grouping
-                                           select u.Email, text2, stringBuilder.ToString(), true, Array.Empty<string>());
+                                           select u.Email, subject, stringBuilder.ToString(), true, Array.Empty<string>());
                 }
             }
-            if (paramValue2)
+            if (includeIcs)
             {
                 leaveAnnounce.IcsSequence++;
                 LeaveAnnouncesRepository.Update(leaveAnnounce);
@@ -1228,26 +1228,26 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
 
         private static string GetTraceMessage(LeaveAnnounce leaveAnnounce, AbsenceConfirmationAction confirmationAction, DateTime dateFrom, DateTime dateTo, HashSet<DateTime> deletedDays)
         {
-            string text;
+            string statisticName;
             if (leaveAnnounce.StatisticId == 0)
             {
-                text = TranslationManager.Translate("mm_leave", null, CodeksConfigManager.codeksDefaultLanguage);
+                statisticName = TranslationManager.Translate("mm_leave", null, CodeksConfigManager.codeksDefaultLanguage);
             }
             else
             {
                 Statistic byId = StatisticsRepository.GetById(leaveAnnounce.StatisticId);
-                text = (byId?.ToString() ?? leaveAnnounce.StatisticId.ToString());
+                statisticName = (byId?.ToString() ?? leaveAnnounce.StatisticId.ToString());
             }
-            string text2 = string.Join(" ", TranslationManager.Translate("am_stat_" + leaveAnnounce.Status.DeclaredName().ToLower(), CodeksConfigManager.codeksDefaultLanguage), text, TranslationManager.Translate("mm_from", CodeksConfigManager.codeksDefaultLanguage).ToLower(), leaveAnnounce.DateFrom.ToString(CodeksConfigManager.defaultDateTimeFormats.ShortDatePattern), TranslationManager.Translate("mm_to", CodeksConfigManager.codeksDefaultLanguage).ToLower(), leaveAnnounce.DateTo.ToString(CodeksConfigManager.defaultDateTimeFormats.ShortDatePattern));
+            string message = string.Join(" ", TranslationManager.Translate("am_stat_" + leaveAnnounce.Status.DeclaredName().ToLower(), CodeksConfigManager.codeksDefaultLanguage), statisticName, TranslationManager.Translate("mm_from", CodeksConfigManager.codeksDefaultLanguage).ToLower(), leaveAnnounce.DateFrom.ToString(CodeksConfigManager.defaultDateTimeFormats.ShortDatePattern), TranslationManager.Translate("mm_to", CodeksConfigManager.codeksDefaultLanguage).ToLower(), leaveAnnounce.DateTo.ToString(CodeksConfigManager.defaultDateTimeFormats.ShortDatePattern));
             if (deletedDays?.Count < (dateTo.Date - dateFrom.Date).Days + 1)
             {
-                List<DateTime> list = new List<DateTime>();
+                List<DateTime> days = new List<DateTime>();
                 for (DateTime date = dateFrom.Date; date <= dateTo.Date; date = date.AddDays(1.0))
-                    if (!deletedDays.Contains(date)) list.Add(date);
-                text2 = text2 + ", " + GetAbsenceConfirmationActionTranslation(confirmationAction);
-                text2 = text2 + ": " + string.Join(", ",list.Select((DateTime d) => d.ToString(CodeksConfigManager.defaultDateTimeFormats.ShortDatePattern)));
+                    if (!deletedDays.Contains(date)) days.Add(date);
+                message = message + ", " + GetAbsenceConfirmationActionTranslation(confirmationAction);
+                message = message + ": " + string.Join(", ",days.Select((DateTime d) => d.ToString(CodeksConfigManager.defaultDateTimeFormats.ShortDatePattern)));
             }
-            return text2;
+            return message;
         }
 
         private static string GetAbsenceConfirmationActionTranslation(AbsenceConfirmationAction confirmationAction)
@@ -1263,11 +1263,11 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
 
         private static MailResource CreateIcsAttachment(LeaveAnnounce leaveAnnounce, string summary, string url, string description, string htmlDescription)
         {
-            string value = SettingsRepository.GetValue("mail_name", string.Empty);
-            string value2 = SettingsRepository.GetValue("mail_sender", string.Empty);
-            string text = string.Empty;
-            string text2 = string.Empty;
-            bool flag = (leaveAnnounce.IcsSequence > 0 ? SettingsRepository.GetValue("mail_ics_use_method_request_for_changes", defaultValue: false) : false);
+            string senderName = SettingsRepository.GetValue("mail_name", string.Empty);
+            string senderEmail = SettingsRepository.GetValue("mail_sender", string.Empty);
+            string method = string.Empty;
+            string status = string.Empty;
+            bool useRequestMethod = (leaveAnnounce.IcsSequence > 0 ? SettingsRepository.GetValue("mail_ics_use_method_request_for_changes", defaultValue: false) : false);
             switch (leaveAnnounce.Status)
             {
                 case AnnounceStatus.Canceled:
@@ -1275,30 +1275,30 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                 case AnnounceStatus.ReplacementRejected:
                 case AnnounceStatus.CanceledApproved:
                 case AnnounceStatus.MiddleAddresseeRejected:
-                    text = "CANCEL";
-                    text2 = "CANCELLED";
+                    method = "CANCEL";
+                    status = "CANCELLED";
                     break;
                 case AnnounceStatus.Requested:
                 case AnnounceStatus.ReplacementRequired:
                 case AnnounceStatus.CanceledApprovalRequired:
                 case AnnounceStatus.CanceledReplacementApprovalRequired:
                 case AnnounceStatus.MiddleAddresseeRequired:
-                    text = ((!flag) ? "PUBLISH" : "REQUEST");
-                    text2 = "TENTATIVE";
+                    method = ((!useRequestMethod) ? "PUBLISH" : "REQUEST");
+                    status = "TENTATIVE";
                     break;
                 case AnnounceStatus.Approved:
                 case AnnounceStatus.CanceledRejected:
                 case AnnounceStatus.CanceledReplacementRejected:
-                    text = ((!flag) ? "PUBLISH" : "REQUEST");
-                    text2 = "CONFIRMED";
+                    method = ((!useRequestMethod) ? "PUBLISH" : "REQUEST");
+                    status = "CONFIRMED";
                     break;
             }
-            byte[] content = IcsUtils.CreateIcsContent(text, leaveAnnounce.IcsGuid, leaveAnnounce.IcsSequence, text2, leaveAnnounce.DateFrom, leaveAnnounce.DateTo, value, value2, summary, url, description, htmlDescription);
+            byte[] content = IcsUtils.CreateIcsContent(method, leaveAnnounce.IcsGuid, leaveAnnounce.IcsSequence, status, leaveAnnounce.DateFrom, leaveAnnounce.DateTo, senderName, senderEmail, summary, url, description, htmlDescription);
             ContentType contentType = new ContentType("text", "calendar")
             {
                 Charset = Encoding.UTF8.WebName
             };
-            contentType.Parameters.Add("method", text);
+            contentType.Parameters.Add("method", method);
             return new MailResource("calendar.ics", null, contentType, content, false, false);
         }
     }
