@@ -44,7 +44,7 @@ namespace Fentevo.Rest.Services.Admins
                     }
 
                     List<Domain.Administrator> qret = AdminsRepository.All();
-                    response.Admins = (List<Domain.Administrator>)qret;
+                    response.Admins = qret;
                 }
                 catch (CodeksACLException)
                 {

@@ -377,7 +377,7 @@ public class ShiftController : FentevoWebApiControllerBase {
         ShiftsRepository.RemoveAllUsersFromShiftSchedule(shiftScheduleId);
         // return new shift schedule
         response.ShiftSchedules.Add(shiftSchedule);
-        ((List<object>)response.ShiftScheduleUserCounts).Add(new object[] { 0, shiftSchedule.ScheduleDay.ToString("s") });
+        response.ShiftScheduleUserCounts.Add(new object[] { 0, shiftSchedule.ScheduleDay.ToString("s") });
         // save trace
         string serviceTrace = TranslationManager.Translate("takit_day", null, sessionData.Language) + " " + shiftSchedule.ScheduleDay.ToString("d");
         SaveTraceMessage(ServiceIds.ClearShiftSchedule, TraceAction.Update, typeof(Shift), shiftSchedule.ShiftId, serviceTrace, ServiceTraceTypes.Ok, shiftSchedule.ScheduleDay);
