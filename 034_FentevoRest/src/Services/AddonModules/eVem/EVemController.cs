@@ -282,9 +282,8 @@ namespace Fentevo.Rest.Services.AddonModules.eVem
                             // generic server error.
                             tran.Rollback();
                         }
-                        catch (Exception x1)
+                        catch (Exception ex1)
                         {
-                            var ex1 = x1;
                             log.LogMessage(Message.EBOL_IMPORTUSER_FAILED, "Processing user ebol documents rollback exception", ex1);
                         }
 
@@ -724,9 +723,8 @@ namespace Fentevo.Rest.Services.AddonModules.eVem
                         {
                             tran.Rollback();
                         }
-                        catch (Exception x1)
+                        catch (Exception ex1)
                         {
-                            var ex1 = x1;
                             log.LogMessage(Message.EBOL_UPDATE_FAILED, "Processing UserDocument changes rollback exception", ex1);
                         }
                         response.Status = (int)eServiceResponseStatus.ExceptionOccured;
