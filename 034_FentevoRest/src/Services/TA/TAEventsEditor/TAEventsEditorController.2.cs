@@ -408,7 +408,7 @@ public partial class TAEventsEditorController : FentevoWebApiControllerBase
             var wfn = WorktimesRepository.GetWorktime(request.WorktimeId);
             if (wfn == null)
             {
-                response.Status = -38;
+                response.Status = TAEventsEditorResponse.WorktimeNotFound;
                 response.Message = "Worktime with id=" + request.WorktimeId + " was not found";
                 return response;
             }
@@ -445,7 +445,7 @@ public partial class TAEventsEditorController : FentevoWebApiControllerBase
                         var myWorktime = wNavigator.GetById(request.WorktimeId);
                         if (myWorktime == null)
                         {
-                            response.Status = -38;
+                            response.Status = TAEventsEditorResponse.WorktimeNotFound;
                             response.Message = "Worktime with id=" + request.WorktimeId + " was not found";
                             transaction.Rollback();
                             return response;

@@ -416,7 +416,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
             var userFormat = new Fentevo.Application.TA.TAWorktimesNavigator(user.Id, worktime.startDay);
             worktime = userFormat.GetById (request.WorktimeId.FirstOrDefault ());
             if (worktime == null) {
-              response.Status = -38;
+              response.Status = TAEventsEditorResponse.WorktimeNotFound;
               response.Message = "Worktime with id=" + request.WorktimeId?.FirstOrDefault().ToString() + " was not found";
               tr.Rollback ();
               return response;
@@ -459,7 +459,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
         return response;
       }
       if (request.WorktimeUserNote == null) {
-        response.Status = -32;
+        response.Status = TAEventsEditorResponse.NoWorktimeUserNoteData;
         response.Message = "User note data missing from request.";
         return response;
       }

@@ -27,7 +27,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
             {
                 if (request.WorktimeUserNote is null)
                 {
-                    response.Status = -32;
+                    response.Status = TAEventsEditorResponse.NoWorktimeUserNoteData;
                     response.Message = "User note data missing from request.";
                     return response;
                 }
@@ -66,7 +66,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                 var hardwareEvent = HardwareEventsRepository.Select(request.Id);
                 if (hardwareEvent == null)
                 {
-                    response.Status = -15;
+                    response.Status = TAEventsEditorResponse.UnknownHardwareEvent;
                     response.Message = "Unknown HardwareEvent: " + request.Id;
                     return response;
                 }
@@ -136,7 +136,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                 var automaticStatistic = AutomaticStatisticsRepository.Select(request.Id);
                 if (automaticStatistic == null)
                 {
-                    response.Status = -34;
+                    response.Status = TAEventsEditorResponse.UnknownAutomaticStatistic;
                     response.Message = "Unknown AutomaticStatistic: " + request.Id;
                     return response;
                 }
@@ -207,7 +207,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                 var leaveAnnounce = LeaveAnnouncesRepository.Select(request.Id);
                 if (leaveAnnounce == null)
                 {
-                    response.Status = -35;
+                    response.Status = TAEventsEditorResponse.UnknownLeaveAnnounce;
                     response.Message = "Unknown LeaveAnnounce: " + request.Id;
                     return response;
                 }
@@ -285,7 +285,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                 var permit = PermitsRepository.Select(request.Id);
                 if (permit == null)
                 {
-                    response.Status = -36;
+                    response.Status = TAEventsEditorResponse.UnknownPermit;
                     response.Message = "Unknown Permit: " + request.Id;
                     return response;
                 }
@@ -362,7 +362,7 @@ namespace Fentevo.Rest.Services.TA.TAEventsEditor
                 var overtimeAnnounce = OvertimeAnnouncesRepository.Select(request.Id);
                 if (overtimeAnnounce == null)
                 {
-                    response.Status = -53;
+                    response.Status = TAEventsEditorResponse.UnknownOvertimeAnnounce;
                     response.Message = "Unknown Overtime Announce: " + request.Id;
                     return response;
                 }

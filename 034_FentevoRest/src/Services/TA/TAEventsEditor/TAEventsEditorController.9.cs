@@ -59,7 +59,7 @@ public partial class TAEventsEditorController : FentevoWebApiControllerBase
         if (!user.IsTimeAttendance)
         {
             result.Message = "Failed, user " + user + " without time attendance.";
-            result.Status = -47;
+            result.Status = TAEventsEditorResponse.UserWithoutTimeAttendance;
             return result;
         }
 
@@ -78,7 +78,7 @@ public partial class TAEventsEditorController : FentevoWebApiControllerBase
                         case EventSource.Undefined:
                         case EventSource.AccessPluginAccept:
                             result.Message = "Failed, wrong event source. EventSource=" + request.EventSource;
-                            result.Status = -29;
+                            result.Status = TAEventsEditorResponse.WrongEventSource;
                             return result;
 
                         case EventSource.Manual:
@@ -110,7 +110,7 @@ public partial class TAEventsEditorController : FentevoWebApiControllerBase
                         case EventSource.Undefined:
                         case EventSource.AccessPluginAccept:
                             result.Message = "Failed, wrong event source. EventSource=" + request.EventSource;
-                            result.Status = -29;
+                            result.Status = TAEventsEditorResponse.WrongEventSource;
                             return result;
 
                         case EventSource.Web:
@@ -319,7 +319,7 @@ public partial class TAEventsEditorController : FentevoWebApiControllerBase
                     if (!card.MobileCard || card.CardMediaType != UserIDType.Card && card.CardMediaType != UserIDType.Finger)
                     {
                         result.Message = "Failed, wrong event source. EventSource=" + request.EventSource + ", MobileCard=" + card.MobileCard;
-                        result.Status = -29;
+                        result.Status = TAEventsEditorResponse.WrongEventSource;
                         return result;
                     }
                     break;
@@ -329,7 +329,7 @@ public partial class TAEventsEditorController : FentevoWebApiControllerBase
                     if (card.MobileCard || card.CardMediaType != UserIDType.Card && card.CardMediaType != UserIDType.Pin && card.CardMediaType != UserIDType.IP)
                     {
                         result.Message = "Failed, wrong event source. EventSource=" + request.EventSource + ", MobileCard=" + card.MobileCard;
-                        result.Status = -29;
+                        result.Status = TAEventsEditorResponse.WrongEventSource;
                         return result;
                     }
                     break;
@@ -339,14 +339,14 @@ public partial class TAEventsEditorController : FentevoWebApiControllerBase
                     if (card.CardMediaType != UserIDType.Card && card.CardMediaType != UserIDType.Pin && card.CardMediaType != UserIDType.IP && card.CardMediaType != UserIDType.Finger)
                     {
                         result.Message = "Failed, wrong event source. EventSource=" + request.EventSource + ", MobileCard=" + card.MobileCard;
-                        result.Status = -29;
+                        result.Status = TAEventsEditorResponse.WrongEventSource;
                         return result;
                     }
                     break;
 
                 default:
                     result.Message = "Failed, wrong event source. EventSource=" + request.EventSource + ", MobileCard=" + card.MobileCard;
-                    result.Status = -29;
+                    result.Status = TAEventsEditorResponse.WrongEventSource;
                     return result;
             }
 
@@ -378,7 +378,7 @@ public partial class TAEventsEditorController : FentevoWebApiControllerBase
             if (!timetable.IsTimeAttendance)
             {
                 result.Message = "Failed, timetable " + timetable + " without time attendance.";
-                result.Status = -49;
+                result.Status = TAEventsEditorResponse.TimetableWithoutTimeAttendance;
                 return result;
             }
 
@@ -418,7 +418,7 @@ public partial class TAEventsEditorController : FentevoWebApiControllerBase
             if (evtType is not 1 and not 2 and not 3)
             {
                 result.Message = "Failed, event type out of range. EventType=" + evtType;
-                result.Status = -50;
+                result.Status = TAEventsEditorResponse.EventTypeOutOfRange;
                 return result;
             }
 
