@@ -313,7 +313,7 @@ public sealed partial class HardwareManager
             hwMacro.Time1Macro = macroIndex.GetValueOrDefault(m.Time1Macro);
             hwMacro.Time2Macro = macroIndex.GetValueOrDefault(m.Time2Macro);
             hwMacro.Time3Macro = macroIndex.GetValueOrDefault(m.Time3Macro);
-            hwMacro.Type = (MacroType)m.Type;
+            hwMacro.Type = m.Type;
 
             // The skip runs before the switch, but the counter only advances in the default
             // branch. Typed macros therefore never use up a generated name.

@@ -370,7 +370,7 @@ namespace Fentevo.Application.Reports
                                 base.WriteData(exit.ToString(), row, TIME_OUT_COLUMN, 0, null);
                                 // Hours include whole days, so a 1 day 2:05 stay shows as
                                 // 26:05:00.
-                                string difference = string.Format("{0:00}:{1:00}:{2:00}", (int)timeDifference.TotalHours, (int)timeDifference.Minutes, (int)timeDifference.Seconds);
+                                string difference = string.Format("{0:00}:{1:00}:{2:00}", (int)timeDifference.TotalHours, timeDifference.Minutes, timeDifference.Seconds);
                                 base.WriteData(difference, row, TIME_DIFFERENCE_COLUMN, 0, null);
 
                                 RowDataError(row, TIME_DIFFERENCE_COLUMN);

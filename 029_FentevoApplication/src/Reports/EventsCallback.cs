@@ -228,7 +228,7 @@ namespace Fentevo.Application.Reports
 
 						counter++;
 
-						if (OnProgress != null && (counter % (int) updateProgress) == 0)
+						if (OnProgress != null && (counter % updateProgress) == 0)
 						{
 							operationProgress.Progress = (int) (100f * counter / events.Count);
 							OnProgress(operationProgress);

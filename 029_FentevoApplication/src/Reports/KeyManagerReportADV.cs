@@ -150,14 +150,14 @@ namespace Fentevo.Application.Reports
                     kmr.CurrentStatus = KeyManagerStatus.KEY_AVAILABLE;
                     // A missing LastUserId is passed as 0. A null user gives an empty name, and a
                     // missing LastChange gives DateTime.MinValue.
-                    user = UsersRepository.GetUser((int)(slotInfo?.SlotData?.LastUserId ?? 0));
+                    user = UsersRepository.GetUser(slotInfo?.SlotData?.LastUserId ?? 0);
                     kmr.UserName = user?.LastAndFirstName ?? string.Empty;
                     kmr.EventTime = slotInfo?.SlotData?.LastChange ?? DateTime.MinValue;
                     kmr.EventStatus = KeyManagerStatus.KEY_HOLDER_IN;
                     break;
                 case FifoSlotStatuses.RENTED:
                     kmr.CurrentStatus = KeyManagerStatus.KEY_ISSUED;
-                    user = UsersRepository.GetUser((int)(slotInfo?.SlotData?.LastUserId ?? 0));
+                    user = UsersRepository.GetUser(slotInfo?.SlotData?.LastUserId ?? 0);
                     kmr.UserName = user?.LastAndFirstName ?? string.Empty;
                     kmr.EventTime = slotInfo?.SlotData?.LastChange ?? DateTime.MinValue;
                     kmr.EventStatus = KeyManagerStatus.KEY_HOLDER_OUT;

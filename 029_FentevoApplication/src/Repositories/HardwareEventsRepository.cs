@@ -854,7 +854,7 @@ FROM (
   FROM
     HardwareEvents
   WHERE
-    EventId IN ({(int)EventNumbers.Key_Available}, {(int)EventNumbers.Key_Unavailable}) AND EventTime <= :forDateTime
+    EventId IN ({EventNumbers.Key_Available}, {EventNumbers.Key_Unavailable}) AND EventTime <= :forDateTime
     AND UserId IS NOT NULL
     AND UserId > 0
   GROUP BY
@@ -875,7 +875,7 @@ FROM (
   FROM
     HardwareEvents
   WHERE
-    EventId IN (48, {(int)EventNumbers.Key_Available}, {(int)EventNumbers.Key_Unavailable}, 54, 55, 56, 57)
+    EventId IN (48, {EventNumbers.Key_Available}, {EventNumbers.Key_Unavailable}, 54, 55, 56, 57)
     AND EventTime <= :forDateTime
   GROUP BY
     ControllerId,
@@ -953,7 +953,7 @@ AND lastEvents.EventTIme = he.EventTime
         {
             // BETWEEN includes both bounds. The newest reset wins, and Id decides between resets
             // with equal times.
-            string SQL_where = $@"WHERE EventId = {(int)EventNumbers.Counters_Were_Reset}
+            string SQL_where = $@"WHERE EventId = {EventNumbers.Counters_Were_Reset}
 AND EventTime BETWEEN {DBManager.DbParamChar}fromTime AND {DBManager.DbParamChar}toTime
 ORDER BY EventTime DESC, Id DESC";
 

@@ -862,7 +862,7 @@ namespace Fentevo.Application.Repositories
 		public static bool UpdateReaderParameters(int readerId, List<string> keywords, List<string> values, bool replace)
 		{
 			Reader r = FentevoObjectCollection<Reader>.Get(readerId);
-			Controller c = r.GetParent() as Controller;
+			Controller c = r.GetParent();
 
 			List<ReaderParameter> parameters = FentevoObjectCollection<ReaderParameter>.GetByPropertyIfSet("Parent", readerId);
 			List<ReaderParameter> defaultParams = HardwareDefaultsRepository.GetDefaultReaderParametersList(r.Type);

@@ -216,8 +216,8 @@ public class PlaceCountersRepository
     /// </summary>
     public static bool ConditionMet(Condition cond, int oldValue, int newValue, PlaceCounterAction action)
     {
-        bool oldValueMet = ValueComparer(oldValue, cond.OldValue, (FentevoLib.Definitions.OperandTypes)cond.OldValueOperand);
-        bool newValueMet = ValueComparer(newValue, cond.NewValue, (FentevoLib.Definitions.OperandTypes)cond.NewValueOperand);
+        bool oldValueMet = ValueComparer(oldValue, cond.OldValue, cond.OldValueOperand);
+        bool newValueMet = ValueComparer(newValue, cond.NewValue, cond.NewValueOperand);
         bool actionMatched = false;
 
         // A change type outside these four leaves actionMatched false, so such a condition never

@@ -146,7 +146,7 @@ namespace Fentevo.Application.Services
                     if (operation.ControllerAddress == controllerStatus.ControllerAddress)
                         controllerStatus.ControllerId = operationBase.ControllerId;
                     else
-                        controllerStatus.ControllerId = HardwareManager.Instance.GetExtenderId(operation.CommLineId, operationBase.ControllerId, (int)controllerStatus.ControllerAddress);
+                        controllerStatus.ControllerId = HardwareManager.Instance.GetExtenderId(operation.CommLineId, operationBase.ControllerId, controllerStatus.ControllerAddress);
 
                     controllerStatus.CommunicationLineId = operation.CommLineId;
 
@@ -218,7 +218,7 @@ namespace Fentevo.Application.Services
                         if (operation.ControllerAddress == controllerStatus.ControllerAddress)
                             controllerStatus.ControllerId = operationBase.ControllerId;
                         else
-                            controllerStatus.ControllerId = HardwareManager.Instance.GetExtenderId(operation.CommLineId, operationBase.ControllerId, (int)controllerStatus.ControllerAddress);
+                            controllerStatus.ControllerId = HardwareManager.Instance.GetExtenderId(operation.CommLineId, operationBase.ControllerId, controllerStatus.ControllerAddress);
 
                         controllerStatus.CommunicationLineId = operation.CommLineId;
                         allControllerStatuses.Add(controllerStatus);

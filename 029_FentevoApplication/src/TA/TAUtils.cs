@@ -180,7 +180,7 @@ namespace Fentevo.Application.TA
                         // This is the overtime above the leave-day obligation, rounded down to
                         // whole hours. For example, 600 present minutes with a 480-minute
                         // obligation give 120, while 530 minutes give 50, which becomes 0.
-                        dayMaster.Lunch2Minutes = ((int)(presentSumTime - workObligationMinutes) / 60) * 60;
+                        dayMaster.Lunch2Minutes = ((presentSumTime - workObligationMinutes) / 60) * 60;
                     }
                     break;
                 case LunchCountModeType.NEVER:

@@ -787,7 +787,7 @@ namespace Fentevo.Application.Reports.Lunch
 		{
 			// Accumulates the height of the finished row so the fit checks can compare the running
 			// total with maxRowTopOffset and the twip constants.
-			currentRowTopOffset += (int)this.workSheet.Rows[currentWsRow].Height;
+			currentRowTopOffset += this.workSheet.Rows[currentWsRow].Height;
 			currentWsRow++;
 			coloffset = indent;
 		}

@@ -234,7 +234,7 @@ namespace Fentevo.Application.Reports.TA
                 // For example, bytes 1 and 2 give 258, written "00258". Together with UTC
                 // milliseconds this separates reports saved in the same millisecond.
                 byte[] buf = Crypto.GetRandomBytes(2);
-                int randomNumber = (int)(((int)buf[0]) << 8) | (int)buf[1];
+                int randomNumber = (((int)buf[0]) << 8) | (int)buf[1];
 
                 // Month is not zero-padded. The extension is the FileFormat name, for example
                 // ".PDF".

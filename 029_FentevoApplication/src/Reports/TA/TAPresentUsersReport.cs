@@ -159,7 +159,7 @@ namespace Fentevo.Application.Reports.TA
 
                 // Items comes back through the out parameter. The initial empty array is replaced
                 // by the call.
-                UsersRepository.PagedGetUsers((int)0, -1, sort, "", false, data, allowedDepartments, executingUser, out items, ref total, true);
+                UsersRepository.PagedGetUsers(0, -1, sort, "", false, data, allowedDepartments, executingUser, out items, ref total, true);
 
 
                 AddUserData(items.ToList());

@@ -124,7 +124,7 @@ namespace Fentevo.Application.Reports.TA
 
                 // Apart from the TA-only flag, no filter or sort parameters are passed, so every
                 // visible TA user is a candidate.
-                UsersRepository.PagedGetUsers((int)0, -1, 0, "", false, data, allowedDepartments, executingUser, out items, ref total, false);
+                UsersRepository.PagedGetUsers(0, -1, 0, "", false, data, allowedDepartments, executingUser, out items, ref total, false);
 
                 AddUserData(items.ToList());
 

@@ -275,7 +275,7 @@ namespace Fentevo.Application.Repositories.Lunch
                     {
                         guestLunch.PlaceId = guestMeal.PlaceId;
                         guestLunch.IntervalId = guestMeal.IntervalId;
-                        guestLunch.OrderedMenuId = (int)(guestMeal.MealId);
+                        guestLunch.OrderedMenuId = guestMeal.MealId;
                         LunchUserSelectedMealMap.Update(guestLunch);
                     }
                     else
@@ -285,7 +285,7 @@ namespace Fentevo.Application.Repositories.Lunch
                         guestLunch.PlaceId = guestMeal.PlaceId;
                         guestLunch.IntervalId = guestMeal.IntervalId;
                         guestLunch.ScheduleId = 0;
-                        guestLunch.OrderedMenuId = (int)guestMeal.MealId;
+                        guestLunch.OrderedMenuId = guestMeal.MealId;
                         // The meal is booked under the host user stored on the visitor.
                         guestLunch.UserId = v.visitoid;
                         guestLunch.VisitorId = v.Id;

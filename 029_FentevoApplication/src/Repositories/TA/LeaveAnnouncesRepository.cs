@@ -355,36 +355,36 @@ namespace Fentevo.Application.Repositories.TA
                     {
                         // NULL columns become 0, an empty string or default(DateTime) rather than
                         // being left unset.
-                        int id = (int)(reader.IsDBNull(0) ? 0 : reader.GetInt32(0));
-                        int userId = (int)(reader.IsDBNull(1) ? 0 : reader.GetInt32(1));
-                        string firstname = (string)(reader.IsDBNull(2) ? string.Empty : reader.GetString(2));
-                        string lastname = (string)(reader.IsDBNull(3) ? string.Empty : reader.GetString(3));
-                        DateTime rowDateFrom = (DateTime)(reader.IsDBNull(4) ? default(DateTime) : reader.GetDateTime(4));
-                        DateTime rowDateTo = (DateTime)(reader.IsDBNull(5) ? default(DateTime) : reader.GetDateTime(5));
-                        int statisticId = (int)(reader.IsDBNull(6) ? 0 : reader.GetInt32(6));
-                        string permitComment = (string)(reader.IsDBNull(7) ? string.Empty : reader.GetString(7));
-                        string notes = (string)(reader.IsDBNull(8) ? string.Empty : reader.GetString(8));
+                        int id = reader.IsDBNull(0) ? 0 : reader.GetInt32(0);
+                        int userId = reader.IsDBNull(1) ? 0 : reader.GetInt32(1);
+                        string firstname = reader.IsDBNull(2) ? string.Empty : reader.GetString(2);
+                        string lastname = reader.IsDBNull(3) ? string.Empty : reader.GetString(3);
+                        DateTime rowDateFrom = reader.IsDBNull(4) ? default(DateTime) : reader.GetDateTime(4);
+                        DateTime rowDateTo = reader.IsDBNull(5) ? default(DateTime) : reader.GetDateTime(5);
+                        int statisticId = reader.IsDBNull(6) ? 0 : reader.GetInt32(6);
+                        string permitComment = reader.IsDBNull(7) ? string.Empty : reader.GetString(7);
+                        string notes = reader.IsDBNull(8) ? string.Empty : reader.GetString(8);
                         AnnounceStatus status = (AnnounceStatus)(reader.IsDBNull(9) ? 0 : reader.GetInt32(9));
-                        DateTime rowDateRequested = (DateTime)(reader.IsDBNull(10) ? default(DateTime) : reader.GetDateTime(10));
-                        int requestedBy = (int)(reader.IsDBNull(11) ? 0 : reader.GetInt32(11));
-                        string rFirstname = (string)(reader.IsDBNull(12) ? string.Empty : reader.GetString(12));
-                        string rLastname = (string)(reader.IsDBNull(13) ? string.Empty : reader.GetString(13));
-                        DateTime dateProcesed = (DateTime)(reader.IsDBNull(14) ? default(DateTime) : reader.GetDateTime(14));
-                        int processedBy = (int)(reader.IsDBNull(15) ? 0 : reader.GetInt32(15));
-                        string pFirstname = (string)(reader.IsDBNull(16) ? string.Empty : reader.GetString(16));
-                        string pLastname = (string)(reader.IsDBNull(17) ? string.Empty : reader.GetString(17));
-                        string recipients = (string)(reader.IsDBNull(18) ? string.Empty : reader.GetString(18));
-                        int replacementId = (int)(reader.IsDBNull(19) ? 0 : reader.GetInt32(19));
-                        string replacementFirstname = (string)(reader.IsDBNull(20) ? string.Empty : reader.GetString(20));
-                        string replacementLastname = (string)(reader.IsDBNull(21) ? string.Empty : reader.GetString(21));
-                        int middleAddresseeId = (int)(reader.IsDBNull(22) ? 0 : reader.GetInt32(22));
+                        DateTime rowDateRequested = reader.IsDBNull(10) ? default(DateTime) : reader.GetDateTime(10);
+                        int requestedBy = reader.IsDBNull(11) ? 0 : reader.GetInt32(11);
+                        string rFirstname = reader.IsDBNull(12) ? string.Empty : reader.GetString(12);
+                        string rLastname = reader.IsDBNull(13) ? string.Empty : reader.GetString(13);
+                        DateTime dateProcesed = reader.IsDBNull(14) ? default(DateTime) : reader.GetDateTime(14);
+                        int processedBy = reader.IsDBNull(15) ? 0 : reader.GetInt32(15);
+                        string pFirstname = reader.IsDBNull(16) ? string.Empty : reader.GetString(16);
+                        string pLastname = reader.IsDBNull(17) ? string.Empty : reader.GetString(17);
+                        string recipients = reader.IsDBNull(18) ? string.Empty : reader.GetString(18);
+                        int replacementId = reader.IsDBNull(19) ? 0 : reader.GetInt32(19);
+                        string replacementFirstname = reader.IsDBNull(20) ? string.Empty : reader.GetString(20);
+                        string replacementLastname = reader.IsDBNull(21) ? string.Empty : reader.GetString(21);
+                        int middleAddresseeId = reader.IsDBNull(22) ? 0 : reader.GetInt32(22);
                         // The flag and permission columns are read with Convert.ToBoolean, because
                         // the CASE results and ProcessOwnAbsences may come back as integers rather
                         // than booleans. NULL reads as false.
-                        bool ignoreInTA = (bool)(reader.IsDBNull(23) ? false : Convert.ToBoolean(reader.GetValue(23)));
-                        bool canApprove = (bool)(reader.IsDBNull(24) ? false : Convert.ToBoolean(reader.GetValue(24)));
-                        bool canReject = (bool)(reader.IsDBNull(25) ? false : Convert.ToBoolean(reader.GetValue(25)));
-                        bool canCancel = (bool)(reader.IsDBNull(26) ? false : Convert.ToBoolean(reader.GetValue(26)));
+                        bool ignoreInTA = reader.IsDBNull(23) ? false : Convert.ToBoolean(reader.GetValue(23));
+                        bool canApprove = reader.IsDBNull(24) ? false : Convert.ToBoolean(reader.GetValue(24));
+                        bool canReject = reader.IsDBNull(25) ? false : Convert.ToBoolean(reader.GetValue(25));
+                        bool canCancel = reader.IsDBNull(26) ? false : Convert.ToBoolean(reader.GetValue(26));
 
                         result.Add(new LeaveAnnounce
                         {
