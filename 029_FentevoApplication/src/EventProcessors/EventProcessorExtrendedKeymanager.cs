@@ -433,7 +433,7 @@ namespace Fentevo.Application.EventProcessors
             FentevoDisplayGrid fentevoDisplayGrid = ScreenKeypadsRepository.GetDisplayGrid(ec.Controller);
 
             // Every text stays up for _lcdTime units with no sound.
-            FentevoDisplayText fentevoDisplayText = new FentevoDisplayText(fentevoDisplayGrid, false, _lcdTime, (ControllerSound)0);
+            FentevoDisplayText fentevoDisplayText = new FentevoDisplayText(fentevoDisplayGrid, false, _lcdTime, ControllerSound.None);
 
             foreach (String message in messages)
             {

@@ -46,7 +46,7 @@ namespace Fentevo.Application.EventProcessors {
 
             // Events 52 and 53 are only filled in when they carry no user. Either way they stop
             // here and never reach the access checks below.
-            if (eventContext.Event.EventId == 52 || eventContext.Event.EventId == 53) {
+            if (eventContext.Event.EventId == EventNumbers.KMKeyInserted || eventContext.Event.EventId == EventNumbers.KMKeyOut) {
                 if (eventContext.User == null) {
                     ProcessKeyEventProcessing();
                 }

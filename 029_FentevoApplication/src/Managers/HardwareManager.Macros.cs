@@ -322,16 +322,16 @@ public sealed partial class HardwareManager
 
             switch (hwMacro.Type)
             {
-                case (MacroType)1:
+                case MacroType.TFStarter:
                     hwMacro.MacroHwName = 83;
                     break;
-                case (MacroType)2:
+                case MacroType.Fire:
                     hwMacro.MacroHwName = 85;
                     break;
-                case (MacroType)3:
+                case MacroType.TamperA:
                     hwMacro.MacroHwName = 84;
                     break;
-                case (MacroType)4:
+                case MacroType.TamperB:
                     hwMacro.MacroHwName = 84;
                     break;
                 default:

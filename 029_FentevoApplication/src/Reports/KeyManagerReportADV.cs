@@ -207,7 +207,7 @@ namespace Fentevo.Application.Reports
             IEnumerable<HardwareEvent> readerEvents = currentKeyManagerEvents.Where(e => e.Reader == reader.ReaderNumber);
 
             HardwareEvent lastUserActionEvent = readerEvents
-                                        .Where(e => e.UserId > 0 && (e.EventId == 52 || e.EventId == 53))
+                                        .Where(e => e.UserId > 0 && (e.EventId == EventNumbers.KMKeyInserted || e.EventId == EventNumbers.KMKeyOut))
                                         .OrderByDescending(e => e.EventTime)
                                         .FirstOrDefault();
 
@@ -217,10 +217,10 @@ namespace Fentevo.Application.Reports
                 kmr.EventTime = lastUserActionEvent.EventTime;
                 switch (lastUserActionEvent.EventId)
                 {
-                    case 52:
+                    case EventNumbers.KMKeyInserted:
                         kmr.EventStatus = KeyManagerStatus.KEY_HOLDER_IN;
                         break;
-                    case 53:
+                    case EventNumbers.KMKeyOut:
                         kmr.EventStatus = KeyManagerStatus.KEY_HOLDER_OUT;
                         break;
                     default:
@@ -243,17 +243,17 @@ namespace Fentevo.Application.Reports
                     // its kind. Ids not listed here give STATUS_UNDEFINED.
                     switch (lastReaderActivityEvent.EventId)
                     {
-                        case 52:
-                        case 54:
-                        case 56:
+                        case EventNumbers.KMKeyInserted:
+                        case EventNumbers.KMKeyInPLC:
+                        case EventNumbers.KMStatusKeyIn:
                             kmr.CurrentStatus = KeyManagerStatus.KEY_HOLDER_IN;
                             break;
-                        case 53:
-                        case 55:
-                        case 57:
+                        case EventNumbers.KMKeyOut:
+                        case EventNumbers.KMKeyOutPLC:
+                        case EventNumbers.KMStatusKeyOut:
                             kmr.CurrentStatus = KeyManagerStatus.KEY_HOLDER_OUT;
                             break;
-                        case 48:
+                        case EventNumbers.KMUnauthorizedPullOut:
                             kmr.CurrentStatus = KeyManagerStatus.BREAK_IN;
                             break;
                         default:

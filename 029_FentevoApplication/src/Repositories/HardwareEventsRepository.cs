@@ -875,7 +875,7 @@ FROM (
   FROM
     HardwareEvents
   WHERE
-    EventId IN (48, {EventNumbers.Key_Available}, {EventNumbers.Key_Unavailable}, 54, 55, 56, 57)
+    EventId IN ({EventNumbers.KMUnauthorizedPullOut}, {EventNumbers.Key_Available}, {EventNumbers.Key_Unavailable}, {EventNumbers.KMKeyInPLC}, {EventNumbers.KMKeyOutPLC}, {EventNumbers.KMStatusKeyIn}, {EventNumbers.KMStatusKeyOut})
     AND EventTime <= :forDateTime
   GROUP BY
     ControllerId,

@@ -194,7 +194,7 @@ namespace Fentevo.Application.Reports.TA
                 {
                     tCell.Alignment = new Alignment(HorizontalAlignment.Center, VerticalAlignment.Middle);
                     // A DayOfWeek value of 0 is Sunday, so weekend days are drawn in bold gray.
-                    if ((int)tmpDate.DayOfWeek == 0 || tmpDate.DayOfWeek == DayOfWeek.Saturday)
+                    if (tmpDate.DayOfWeek == DayOfWeek.Sunday || tmpDate.DayOfWeek == DayOfWeek.Saturday)
                     {
                         cText.Style = cellTextBoldGray;
                     }
