@@ -218,8 +218,8 @@ namespace Fentevo.Cloud.CloudUsersManagement.Client
         /// </summary>
         public async Task<GetPublicKeyResponse> GetJentarCloudPublicKey()
         {
-            // Status uses raw integers here: -4 means the reply could not be read or parsed, -5
-            // means the request failed.
+            // Status: ReadingCloudResponseFailed (-4) means the reply could not be read or parsed,
+            // CloudResponseFailed (-5) means the request failed.
             GetPublicKeyResponse result = new GetPublicKeyResponse();
             try
             {
@@ -232,7 +232,7 @@ namespace Fentevo.Cloud.CloudUsersManagement.Client
                     string responseContent = await httpResponseMessage.Content.ReadAsStringAsync();
                     if (string.IsNullOrEmpty(responseContent))
                     {
-                        result.Status = -4;
+                        result.Status = GetPublicKeyResponse.ReadingCloudResponseFailed;
                         result.Message = "Reading response from Fentevo Cloud failed. Please try again.";
                         return result;
                     }
@@ -245,7 +245,7 @@ namespace Fentevo.Cloud.CloudUsersManagement.Client
                         {
                             result = new GetPublicKeyResponse
                             {
-                                Status = -4,
+                                Status = GetPublicKeyResponse.ReadingCloudResponseFailed,
                                 Message = "Reading response from Fentevo Cloud failed. Please try again."
                             };
                             return result;
@@ -255,7 +255,7 @@ namespace Fentevo.Cloud.CloudUsersManagement.Client
                 }
                 else
                 {
-                    result.Status = -5;
+                    result.Status = GetPublicKeyResponse.CloudResponseFailed;
                     result.Message = "Sending request to Fentevo Cloud failed. Please try again.";
                     return result;
                 }
@@ -268,7 +268,7 @@ namespace Fentevo.Cloud.CloudUsersManagement.Client
             }
             return new GetPublicKeyResponse
             {
-                Status = -5,
+                Status = GetPublicKeyResponse.CloudResponseFailed,
                 Message = "Sending request to Cloud failed. Please try again."
             };
         }
