@@ -333,8 +333,7 @@ namespace Fentevo.Application.Reports
         {
             // The same margin values that CreateHeader sets, 0.3 on each side, reduce the usable
             // width.
-            double maxWidth = workSheet.PrintOptions.PageWidth - workSheet.PrintOptions.LeftMargin - workSheet.PrintOptions.RightMargin;
-            return maxWidth;
+            return workSheet.PrintOptions.PageWidth - workSheet.PrintOptions.LeftMargin - workSheet.PrintOptions.RightMargin;
         }
 
         /// <summary>
