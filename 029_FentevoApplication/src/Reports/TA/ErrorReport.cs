@@ -279,11 +279,11 @@ namespace Fentevo.Application.Reports.TA
                 {
                     // These cell values are reused across both loops. Each row sets every one of
                     // them before it is written.
-                    var dddd = String.Empty;
-                    var ssss = "--:--";
-                    var eee = "--:--";
-                    var ttt = "--:--";
-                    var eeee = Absent;
+                    var dateText = String.Empty;
+                    var startText = "--:--";
+                    var endText = "--:--";
+                    var totalText = "--:--";
+                    var errorText = Absent;
 
                     int i = 0;
                     addUser(grid, user);
@@ -297,10 +297,10 @@ namespace Fentevo.Application.Reports.TA
                         // The saldo rows show the whole month as their start and end dates.
                         DateTime start = new DateTime(saldo.ForYear, saldo.Month, 1);
                         DateTime end = FentevoLib.Utils.DateTimeUtils.GetLastDayOfMonth(new DateTime(saldo.ForYear, saldo.Month, 1));
-                        dddd = String.Format($"{GetMonthName(saldo.Month)} {saldo.ForYear}");
+                        dateText = String.Format($"{GetMonthName(saldo.Month)} {saldo.ForYear}");
 
-                        ssss = start.ToShortDateString();
-                        eee = end.ToShortDateString();
+                        startText = start.ToShortDateString();
+                        endText = end.ToShortDateString();
 
                         int overtime = saldo.isHandOvertime ? saldo.HandOvertime : saldo.Overtime;
                         int stimulation = saldo.isHandStimulation ? saldo.HandStimulation : saldo.Stimulation;
@@ -311,52 +311,52 @@ namespace Fentevo.Application.Reports.TA
                         switch (errorType)
                         {
                             case SaldoType.Overtime:
-                                ttt = FentevoLib.Utils.DateTimeUtils.FormatTime(overtime);
-                                eeee = Overtime;
+                                totalText = FentevoLib.Utils.DateTimeUtils.FormatTime(overtime);
+                                errorText = Overtime;
                                 break;
                             case SaldoType.Stimulation:
-                                ttt = FentevoLib.Utils.DateTimeUtils.FormatTime(stimulation);
-                                eeee = Stimulation;
+                                totalText = FentevoLib.Utils.DateTimeUtils.FormatTime(stimulation);
+                                errorText = Stimulation;
                                 break;
                             case SaldoType.Transfer:
-                                ttt = FentevoLib.Utils.DateTimeUtils.FormatTime(plus);
-                                eeee = Transfer;
+                                totalText = FentevoLib.Utils.DateTimeUtils.FormatTime(plus);
+                                errorText = Transfer;
                                 break;
                             case SaldoType.PeriodSaldo:
-                                ttt = FentevoLib.Utils.DateTimeUtils.FormatTime(periodSaldo);
-                                eeee = PeriodSaldo;
+                                totalText = FentevoLib.Utils.DateTimeUtils.FormatTime(periodSaldo);
+                                errorText = PeriodSaldo;
                                 break;
                             case SaldoType.Saldo:
-                                ttt = FentevoLib.Utils.DateTimeUtils.FormatTime(finalSaldo);
-                                eeee = Saldo;
+                                totalText = FentevoLib.Utils.DateTimeUtils.FormatTime(finalSaldo);
+                                errorText = Saldo;
                                 break;
                             case SaldoType.ConfirmedTA:
                                 // An unconfirmed month has no amount to show, so the Total cell is
                                 // left blank.
-                                ttt = "";
-                                eeee = ConfirmedTA;
+                                totalText = "";
+                                errorText = ConfirmedTA;
                                 break;
                         }
-                        createRow(grid, dddd, ssss, eee, ttt, eeee, ref i);
+                        createRow(grid, dateText, startText, endText, totalText, errorText, ref i);
                     }
                     //worktimes errory
                     foreach (Domain.TA.Worktime worktime in worktimes.OrderBy(w => w.startDay).ThenBy(w => w.Id > 0).ThenBy(w => w.master != Domain.TA.WorktimesRecordType.INMovementRecord).ThenBy(w => w.master == Domain.TA.WorktimesRecordType.HalfOvertime).ThenBy(w => w.InTime == DateTime.MinValue).ThenBy(w => w.InTime).ThenBy(w => w.OutTime))
                     {
-                        dddd = String.Format(GetDayOfWeek(worktime.startDay.DayOfWeek) + " " + worktime.startDay.Date.ToShortDateString());
+                        dateText = String.Format(GetDayOfWeek(worktime.startDay.DayOfWeek) + " " + worktime.startDay.Date.ToShortDateString());
 
-                        ssss = "--:--";
-                        eee = "--:--";
-                        ttt = "--:--";
+                        startText = "--:--";
+                        endText = "--:--";
+                        totalText = "--:--";
                         // Rows with Id 0, such as the synthetic summary rows, are labelled Sum.
                         // Other rows are labelled Absent unless a statistic description replaces
                         // the label below.
-                        eeee = worktime.Id == 0 ? Sum : Absent;
+                        errorText = worktime.Id == 0 ? Sum : Absent;
 
                         // A not-present record with no time is written with placeholders and the
                         // default label. The statistic lookup is skipped for it.
                         if (worktime.sumtime == 0 && worktime.StatId == NotPresent)
                         {
-                            createRow(grid, dddd, ssss, eee, ttt, eeee, ref i);
+                            createRow(grid, dateText, startText, endText, totalText, errorText, ref i);
                             continue;
                         }
 
@@ -364,42 +364,42 @@ namespace Fentevo.Application.Reports.TA
                         if (worktime.InTime > DateTime.MinValue)
                         {
                             // A leading asterisk marks an in time that was changed by hand.
-                            ssss = worktime.InChanged ? String.Format("*") : string.Empty;
-                            ssss += FentevoLib.Utils.DateTimeUtils.FormatTime(worktime.InTime);
-                            ssss += " " + worktime.InTimeText;
+                            startText = worktime.InChanged ? String.Format("*") : string.Empty;
+                            startText += FentevoLib.Utils.DateTimeUtils.FormatTime(worktime.InTime);
+                            startText += " " + worktime.InTimeText;
 
                             // When the shown time differs from the recorded event time, the event
                             // time is appended in brackets after an asterisk.
                             if (worktime.InTime != worktime.EventInTime)
                             {
-                                ssss += String.Format($" (*{FentevoLib.Utils.DateTimeUtils.FormatTime(worktime.EventInTime)})");
+                                startText += String.Format($" (*{FentevoLib.Utils.DateTimeUtils.FormatTime(worktime.EventInTime)})");
                             }
                         }
                         //End
                         if (worktime.OutTime > DateTime.MinValue)
                         {
-                            eee = worktime.OutChanged ? String.Format("*") : string.Empty;
-                            eee += FentevoLib.Utils.DateTimeUtils.FormatTime(worktime.OutTime);
-                            eee += " " + worktime.OutTimeText;
+                            endText = worktime.OutChanged ? String.Format("*") : string.Empty;
+                            endText += FentevoLib.Utils.DateTimeUtils.FormatTime(worktime.OutTime);
+                            endText += " " + worktime.OutTimeText;
 
                             if (worktime.OutTime != worktime.EventOutTime)
                             {
-                                eee += String.Format($" (*{FentevoLib.Utils.DateTimeUtils.FormatTime(worktime.EventOutTime)})");
+                                endText += String.Format($" (*{FentevoLib.Utils.DateTimeUtils.FormatTime(worktime.EventOutTime)})");
                             }
 
                             // The total is shown only when an out time exists. Otherwise it stays
                             // "--:--".
-                            ttt = FentevoLib.Utils.DateTimeUtils.FormatTime(worktime.sumtime);
+                            totalText = FentevoLib.Utils.DateTimeUtils.FormatTime(worktime.sumtime);
                         }
 
                         // An unknown statistic id keeps the Sum or Absent label.
                         Domain.Statistic statistic = Repositories.StatisticsRepository.GetById(worktime.StatId);
                         if (statistic != null)
                         {
-                            eeee = statistic.Description;
+                            errorText = statistic.Description;
                         }
                         
-                        createRow(grid, dddd, ssss, eee, ttt, eeee, ref i);
+                        createRow(grid, dateText, startText, endText, totalText, errorText, ref i);
                     }
                 }
             }
