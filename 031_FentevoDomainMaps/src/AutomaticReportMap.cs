@@ -51,7 +51,7 @@ public class AutomaticReportMap
 		// The table name is wrapped in DBManager.IQC on both sides, so TableName must be given
 		// without its own quoting.
 		string sql = "INSERT INTO " + DBManager.IQC + TableName + DBManager.IQC + InsertProperties;
-		using ( FentevoCommand command = (FentevoCommand) DBManager.dbHelper.CreateCommand() )
+		using ( FentevoCommand command = DBManager.dbHelper.CreateCommand() )
 		{
 			command.CommandText = sql;
 			AutomaticReportMap.AddParameters( command, objAutomaticReport );
@@ -66,7 +66,7 @@ public class AutomaticReportMap
 		string sql = "UPDATE " + DBManager.IQC + TableName + DBManager.IQC + " SET " + UpdateProperties +
 				 PrimaryKeyWhereClause;
 
-		using ( FentevoCommand command = (FentevoCommand) DBManager.dbHelper.CreateCommand() )
+		using ( FentevoCommand command = DBManager.dbHelper.CreateCommand() )
 		{
 			command.CommandText = sql;
 			
@@ -89,7 +89,7 @@ public class AutomaticReportMap
 		string sql = "SELECT " + SelectProperties + " FROM " + DBManager.IQC + TableName + DBManager.IQC +
 				 PrimaryKeyWhereClause;
 
-		using ( FentevoCommand command = (FentevoCommand) DBManager.dbHelper.CreateCommand() )
+		using ( FentevoCommand command = DBManager.dbHelper.CreateCommand() )
 		{
 			command.CommandText = sql;
 			
@@ -130,7 +130,7 @@ public class AutomaticReportMap
 			sql += " " + cacheWhereClause;
 		}
 
-		using ( FentevoCommand command = (FentevoCommand) DBManager.dbHelper.CreateCommand() )
+		using ( FentevoCommand command = DBManager.dbHelper.CreateCommand() )
 		{
 			if(!includeDeleted)
 			{
@@ -191,7 +191,7 @@ public class AutomaticReportMap
 		string sql = "SELECT " + SelectProperties + " FROM " + DBManager.IQC + TableName + DBManager.IQC + " " + sqlWhere;
 		sql = DBManager.dbHelper.AddOffsetLimitClauses( sql, limit, offset );
 
-		using ( FentevoCommand command = (FentevoCommand) DBManager.dbHelper.CreateCommand() )
+		using ( FentevoCommand command = DBManager.dbHelper.CreateCommand() )
 		{
 			command.CommandText = sql;
 
@@ -232,7 +232,7 @@ public class AutomaticReportMap
 		sql = DBManager.dbHelper.PrepareWhereClause( sql );		
 		sql = DBManager.dbHelper.AddOffsetLimitClauses( sql, limit, offset );
 		
-		using ( FentevoCommand command = (FentevoCommand) DBManager.dbHelper.CreateCommand() )
+		using ( FentevoCommand command = DBManager.dbHelper.CreateCommand() )
 		{
 			command.CommandText = sql;
 
@@ -281,7 +281,7 @@ public class AutomaticReportMap
 		// them itself.
 		string sql = "SELECT count(*) FROM " + DBManager.IQC + TableName + DBManager.IQC + " " + sqlWhere;
 
-		using ( FentevoCommand command = (FentevoCommand) DBManager.dbHelper.CreateCommand() )
+		using ( FentevoCommand command = DBManager.dbHelper.CreateCommand() )
 		{
 			command.CommandText = sql;
 
@@ -311,7 +311,7 @@ public class AutomaticReportMap
 		// returned if no row matched.
 		string sql = "DELETE FROM " + DBManager.IQC + TableName + DBManager.IQC + PrimaryKeyWhereClause;
 
-		using ( FentevoCommand command = (FentevoCommand) DBManager.dbHelper.CreateCommand() )
+		using ( FentevoCommand command = DBManager.dbHelper.CreateCommand() )
 		{
 			command.CommandText = sql;
 			
@@ -332,7 +332,7 @@ public class AutomaticReportMap
 
 		string sql = "DELETE FROM " + DBManager.IQC + TableName + DBManager.IQC + " " + sqlWhere;
 
-		using ( FentevoCommand command = (FentevoCommand) DBManager.dbHelper.CreateCommand() )
+		using ( FentevoCommand command = DBManager.dbHelper.CreateCommand() )
 		{
 			command.CommandText = sql;
 

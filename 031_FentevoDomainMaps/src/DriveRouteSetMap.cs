@@ -52,7 +52,7 @@ namespace Fentevo.DomainMaps
         public static int Insert(DriveRouteSet objDriveRouteSet)
         {
             // The table name is wrapped on both sides in the character given by DBManager.IQC.
-            String sql = @"INSERT INTO " + ((char)DBManager.IQC) + TableName + ((char)DBManager.IQC) + InsertProperties;
+            String sql = @"INSERT INTO " + DBManager.IQC + TableName + DBManager.IQC + InsertProperties;
 
             using (FentevoCommand command = DBManager.dbHelper.CreateCommand())
             {
@@ -70,7 +70,7 @@ namespace Fentevo.DomainMaps
         {
             // The SET list comes from UpdateProperties and the row is chosen by
             // PrimaryKeyWhereClause, which reads par_Id.
-            String sql = @"UPDATE " + ((char)DBManager.IQC) + TableName + ((char)DBManager.IQC) + " SET " + UpdateProperties + PrimaryKeyWhereClause;
+            String sql = @"UPDATE " + DBManager.IQC + TableName + DBManager.IQC + " SET " + UpdateProperties + PrimaryKeyWhereClause;
 
             using (FentevoCommand command = DBManager.dbHelper.CreateCommand())
             {
@@ -94,7 +94,7 @@ namespace Fentevo.DomainMaps
         public static DriveRouteSet Select(int id)
         {
             String sql =
-                @"SELECT " + SelectProperties + " FROM " + ((char)DBManager.IQC) + TableName + ((char)DBManager.IQC) + PrimaryKeyWhereClause;
+                @"SELECT " + SelectProperties + " FROM " + DBManager.IQC + TableName + DBManager.IQC + PrimaryKeyWhereClause;
 
             using (FentevoCommand command = DBManager.dbHelper.CreateCommand())
             {
@@ -128,7 +128,7 @@ namespace Fentevo.DomainMaps
         /// </summary>
         public static List<DriveRouteSet> SelectAll(string cacheWhereClause = null, List<DbMapParameter> dbParams = null)
         {
-            String sql = @"SELECT " + SelectProperties + " FROM " + ((char)DBManager.IQC) + TableName + ((char)DBManager.IQC);
+            String sql = @"SELECT " + SelectProperties + " FROM " + DBManager.IQC + TableName + DBManager.IQC;
 
             if (cacheWhereClause != null)
                 sql = sql + " " + cacheWhereClause;
@@ -179,7 +179,7 @@ namespace Fentevo.DomainMaps
         {
             sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
 
-            String sql = @"SELECT " + SelectProperties + " FROM " + ((char)DBManager.IQC) + TableName + ((char)DBManager.IQC) + " " + sqlWhere;
+            String sql = @"SELECT " + SelectProperties + " FROM " + DBManager.IQC + TableName + DBManager.IQC + " " + sqlWhere;
             sql = DBManager.dbHelper.AddOffsetLimitClauses(sql, limit, offset);
             using (FentevoCommand command = DBManager.dbHelper.CreateCommand())
             {
@@ -269,7 +269,7 @@ namespace Fentevo.DomainMaps
         {
             sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
 
-            String sql = @"SELECT count(*) FROM " + ((char)DBManager.IQC) + TableName + ((char)DBManager.IQC) + " " + sqlWhere;
+            String sql = @"SELECT count(*) FROM " + DBManager.IQC + TableName + DBManager.IQC + " " + sqlWhere;
             using (FentevoCommand command = DBManager.dbHelper.CreateCommand())
             {
                 command.CommandText = sql;
@@ -298,7 +298,7 @@ namespace Fentevo.DomainMaps
         public static int Delete(DriveRouteSet objDriveRouteSet)
         {
             String sql =
-                @"DELETE FROM " + ((char)DBManager.IQC) + TableName + ((char)DBManager.IQC) + PrimaryKeyWhereClause;
+                @"DELETE FROM " + DBManager.IQC + TableName + DBManager.IQC + PrimaryKeyWhereClause;
 
             using (FentevoCommand command = DBManager.dbHelper.CreateCommand())
             {
@@ -318,7 +318,7 @@ namespace Fentevo.DomainMaps
         {
             sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
 
-            String sql = @"DELETE FROM " + ((char)DBManager.IQC) + TableName + ((char)DBManager.IQC) + " " + sqlWhere;
+            String sql = @"DELETE FROM " + DBManager.IQC + TableName + DBManager.IQC + " " + sqlWhere;
             using (FentevoCommand command = DBManager.dbHelper.CreateCommand())
             {
                 command.CommandText = sql;

@@ -353,7 +353,7 @@ namespace Fentevo.DomainMaps
         public static PhoneCall MapFromReader(DbDataReader dbReader)
         {
             PhoneCall objPhoneCall = new PhoneCall();
-            if(!dbReader.IsDBNull(0)) objPhoneCall.Id = (int)dbReader.GetInt32(0);
+            if(!dbReader.IsDBNull(0)) objPhoneCall.Id = dbReader.GetInt32(0);
 			if(!dbReader.IsDBNull(1)) objPhoneCall.Deleted = Convert.ToBoolean(dbReader.GetValue(1));
 			if(!dbReader.IsDBNull(2)) objPhoneCall.State = (Fentevo.FentevoLib.Definitions.DbRecordState)dbReader.GetInt32(2);
 			if(!dbReader.IsDBNull(3)) objPhoneCall.CallStart = dbReader.GetDateTime(3);
@@ -362,13 +362,13 @@ namespace Fentevo.DomainMaps
 			if(!dbReader.IsDBNull(6)) objPhoneCall.Ongoing = Convert.ToBoolean(dbReader.GetValue(6));
 			if(!dbReader.IsDBNull(7)) objPhoneCall.PartnerContactNumber = dbReader.GetString(7);
 			if(!dbReader.IsDBNull(8)) objPhoneCall.UserNumber = dbReader.GetString(8);
-			if(!dbReader.IsDBNull(9)) objPhoneCall.PartnerContactId = (int)dbReader.GetInt32(9);
+			if(!dbReader.IsDBNull(9)) objPhoneCall.PartnerContactId = dbReader.GetInt32(9);
 			if(!dbReader.IsDBNull(10)) objPhoneCall.TemporaryPartner = dbReader.GetString(10);
 			if(!dbReader.IsDBNull(11)) objPhoneCall.TemporaryPartnerContact = dbReader.GetString(11);
-			if(!dbReader.IsDBNull(12)) objPhoneCall.UserId = (int)dbReader.GetInt32(12);
-			if(!dbReader.IsDBNull(13)) objPhoneCall.WorkTaskId = (int)dbReader.GetInt32(13);
+			if(!dbReader.IsDBNull(12)) objPhoneCall.UserId = dbReader.GetInt32(12);
+			if(!dbReader.IsDBNull(13)) objPhoneCall.WorkTaskId = dbReader.GetInt32(13);
 			if(!dbReader.IsDBNull(14)) objPhoneCall.Notes = dbReader.GetString(14);
-			if(!dbReader.IsDBNull(15)) objPhoneCall.CallId = (long)dbReader.GetInt64(15);
+			if(!dbReader.IsDBNull(15)) objPhoneCall.CallId = dbReader.GetInt64(15);
 			if(!dbReader.IsDBNull(16)) objPhoneCall.RingingStart = dbReader.GetDateTime(16);
             return objPhoneCall;
         }

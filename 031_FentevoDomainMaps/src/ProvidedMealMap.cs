@@ -449,7 +449,7 @@ namespace Fentevo.DomainMaps
 
 
             if (!dbReader.IsDBNull(2))
-                objProvidedMeal.Date = (DateTime)dbReader.GetDateTime(2);
+                objProvidedMeal.Date = dbReader.GetDateTime(2);
 
 
             // The value is read with GetValue and Convert.ToBoolean, so a bool column and a

@@ -362,13 +362,13 @@ namespace Fentevo.DomainMaps
             if (!dbReader.IsDBNull(2))
                 objRegion.CountryId = dbReader.GetInt32(2);
             if (!dbReader.IsDBNull(3))
-                objRegion.Name = (string)dbReader.GetString(3);
+                objRegion.Name = dbReader.GetString(3);
             if (!dbReader.IsDBNull(4))
-                objRegion.Code = (string)dbReader.GetString(4);
+                objRegion.Code = dbReader.GetString(4);
             if (!dbReader.IsDBNull(5))
                 objRegion.TimeZoneId = dbReader.GetInt32(5);
             if (!dbReader.IsDBNull(6))
-                objRegion.Language = (string)dbReader.GetString(6);
+                objRegion.Language = dbReader.GetString(6);
 
             return objRegion;
         }

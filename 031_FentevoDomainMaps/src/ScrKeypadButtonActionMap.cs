@@ -68,7 +68,7 @@ namespace Fentevo.DomainMaps
 		    // No space is added between the table name and InsertProperties, so that fragment must
 		    // begin with one.
 		    string insertCommand = "INSERT INTO " + Fentevo.DAL.DBManager.IQC + TableName + Fentevo.DAL.DBManager.IQC +InsertProperties;
-		    using (FentevoCommand command = (FentevoCommand)DBManager.dbHelper.CreateCommand() )
+		    using (FentevoCommand command = DBManager.dbHelper.CreateCommand() )
 		    {
 				command.CommandText = insertCommand;
 				
@@ -86,7 +86,7 @@ namespace Fentevo.DomainMaps
 	    public static int Update(ScrKeypadButtonAction objScrKeypadButtonAction)
 	    {
 		    string updateCommand = "UPDATE " + Fentevo.DAL.DBManager.IQC +  TableName + Fentevo.DAL.DBManager.IQC +  " SET " + UpdateProperties +  PrimaryKeyWhereClause;
-		    using (FentevoCommand command = (FentevoCommand) DBManager.dbHelper.CreateCommand() )
+		    using (FentevoCommand command = DBManager.dbHelper.CreateCommand() )
 		    {
 		        command.CommandText = updateCommand;
 		        // This par_Id parameter drives the primary-key where clause, while AddParameters
@@ -107,7 +107,7 @@ namespace Fentevo.DomainMaps
 	    public static ScrKeypadButtonAction Select( int id )
 	    { 
 		    string selectCommand = "SELECT " + SelectProperties + " FROM " + Fentevo.DAL.DBManager.IQC +  TableName + Fentevo.DAL.DBManager.IQC + PrimaryKeyWhereClause;
-		    using (FentevoCommand command = (FentevoCommand) DBManager.dbHelper.CreateCommand() )
+		    using (FentevoCommand command = DBManager.dbHelper.CreateCommand() )
 		    {
 		        command.CommandText = selectCommand;
 		        DbParameter idParam = command.CreateParameter();
@@ -122,7 +122,7 @@ namespace Fentevo.DomainMaps
 		        {
 		            if (reader.HasRows &&  reader.Read() )
 		            {
-		                objScrKeypadButtonAction = (ScrKeypadButtonAction) MapFromReader(reader);
+		                objScrKeypadButtonAction = MapFromReader(reader);
 		            }
 		            else{               return null;}
 		        }
@@ -147,7 +147,7 @@ namespace Fentevo.DomainMaps
 		    {
 		        selectCommand += " " + cacheWhereClause;
 		    }
-		    using (FentevoCommand command = (FentevoCommand)DBManager.dbHelper.CreateCommand() )
+		    using (FentevoCommand command = DBManager.dbHelper.CreateCommand() )
 		    {
 		        if (includeDeleted == false)
 		        {
@@ -180,7 +180,7 @@ namespace Fentevo.DomainMaps
 		        {
 		            while (reader.HasRows && reader.Read() )
 		            {
-                        objScrKeypadButtonActionList.Add((ScrKeypadButtonAction) MapFromReader(reader));
+                        objScrKeypadButtonActionList.Add(MapFromReader(reader));
                     }
 		        }
 		        return objScrKeypadButtonActionList;
@@ -205,7 +205,7 @@ namespace Fentevo.DomainMaps
 		    string selectCommand = "SELECT " +  SelectProperties + " FROM " + Fentevo.DAL.DBManager.IQC +  TableName + Fentevo.DAL.DBManager.IQC + " " + sqlWhere;
             // adding pagination clauses if any
             selectCommand = DBManager.dbHelper.AddOffsetLimitClauses(selectCommand, limit, offset);
-		    using (FentevoCommand command = (FentevoCommand)DBManager.dbHelper.CreateCommand() )
+		    using (FentevoCommand command = DBManager.dbHelper.CreateCommand() )
 		    {
 		        command.CommandText = selectCommand;
 		        if (dbParams != null && dbParams.Count > 0)
@@ -225,7 +225,7 @@ namespace Fentevo.DomainMaps
 		        {
 		            while (reader.HasRows && reader.Read() )
 		            {
-                        objScrKeypadButtonActionList.Add((ScrKeypadButtonAction) MapFromReader(reader));
+                        objScrKeypadButtonActionList.Add(MapFromReader(reader));
                     }
                 }
 		        return objScrKeypadButtonActionList;
@@ -249,7 +249,7 @@ namespace Fentevo.DomainMaps
             selectCommand = DBManager.dbHelper.PrepareWhereClause(selectCommand);
             // adding pagination clauses if any
             selectCommand = DBManager.dbHelper.AddOffsetLimitClauses(selectCommand, limit, offset);
-            using (FentevoCommand command = (FentevoCommand)DBManager.dbHelper.CreateCommand())
+            using (FentevoCommand command = DBManager.dbHelper.CreateCommand())
             {
                 command.CommandText = selectCommand;
                 if (dbParams != null && dbParams.Count > 0)
@@ -269,7 +269,7 @@ namespace Fentevo.DomainMaps
                 {
                     while (reader.HasRows && reader.Read())
                     {
-                        objScrKeypadButtonActionList.Add((ScrKeypadButtonAction)MapFromReader(reader));
+                        objScrKeypadButtonActionList.Add(MapFromReader(reader));
                     }
                 }
                 return objScrKeypadButtonActionList;
@@ -294,7 +294,7 @@ namespace Fentevo.DomainMaps
 			// Counts every matching row, including soft-deleted ones unless sqlWhere excludes
 			// them.
 			string selectCommand = "SELECT count(*) FROM " + Fentevo.DAL.DBManager.IQC +  TableName + Fentevo.DAL.DBManager.IQC + " " + sqlWhere;
-			using (FentevoCommand command = (FentevoCommand) DBManager.dbHelper.CreateCommand())
+			using (FentevoCommand command = DBManager.dbHelper.CreateCommand())
 			{
 				command.CommandText = selectCommand;
 				if (dbParams != null && dbParams.Count > 0)
@@ -325,7 +325,7 @@ namespace Fentevo.DomainMaps
 	    public static int Delete( ScrKeypadButtonAction objScrKeypadButtonAction )
 	    {
 		    string deleteCommand = "DELETE FROM " + Fentevo.DAL.DBManager.IQC +  TableName + Fentevo.DAL.DBManager.IQC + PrimaryKeyWhereClause;
-		    using (FentevoCommand command = (FentevoCommand) DBManager.dbHelper.CreateCommand() )
+		    using (FentevoCommand command = DBManager.dbHelper.CreateCommand() )
 		    {
 		        command.CommandText = deleteCommand;
 		        DbParameter idParam = command.CreateParameter();
@@ -346,7 +346,7 @@ namespace Fentevo.DomainMaps
 	    {
 		    sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);	
 		    string deleteCommand = "DELETE FROM " + Fentevo.DAL.DBManager.IQC +  TableName + Fentevo.DAL.DBManager.IQC + " " + sqlWhere;
-		    using (FentevoCommand command = (FentevoCommand) DBManager.dbHelper.CreateCommand() )
+		    using (FentevoCommand command = DBManager.dbHelper.CreateCommand() )
 		    {
 		        command.CommandText = deleteCommand;
 		        if (dbParams != null && dbParams.Count > 0)

@@ -297,7 +297,7 @@ namespace Fentevo.DomainMaps
             // sqlWhere, which row comes first is decided by the database.
             List<SensorView> aList = SlicedSelectAllWhere(sqlWhere, dbParams, 1, 0);
             if (aList != null && aList.Count > 0)
-                return (SensorView)aList[0];
+                return aList[0];
             else
                 return null;
         }

@@ -281,7 +281,7 @@ namespace Fentevo.DomainMaps
             // is left to the database.
             List<SentMailAttachment> aList = SlicedSelectAllWhere(sqlWhere, dbParams, 1, 0);
             if (aList != null && aList.Count > 0)
-                return (SentMailAttachment)aList[0];
+                return aList[0];
             else
                 return null;
         }

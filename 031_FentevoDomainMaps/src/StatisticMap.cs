@@ -586,9 +586,9 @@ namespace Fentevo.DomainMaps
       if (!dbReader.IsDBNull(54))
         objStatistic.ShowInMenus = Convert.ToBoolean(dbReader.GetValue(54));
       if (!dbReader.IsDBNull(55))
-        objStatistic.StatisticStartDate = (DateTime)dbReader.GetDateTime(55);
+        objStatistic.StatisticStartDate = dbReader.GetDateTime(55);
       if (!dbReader.IsDBNull(56))
-        objStatistic.StatisticEndDate = (DateTime)dbReader.GetDateTime(56);
+        objStatistic.StatisticEndDate = dbReader.GetDateTime(56);
       if (!dbReader.IsDBNull(57))
         objStatistic.isZENDENIAOvertime = Convert.ToBoolean(dbReader.GetValue(57));
       if (!dbReader.IsDBNull(58))

@@ -290,7 +290,7 @@ namespace Fentevo.DomainMaps
 
                 // Convert.ToInt32 accepts whatever numeric type the provider returns for count(*).
                 // It throws if the count exceeds Int32 range.
-                Int32 _count = (Int32)Convert.ToInt32(command.ExecuteScalar());
+                Int32 _count = Convert.ToInt32(command.ExecuteScalar());
                 return _count;
             }
         }
@@ -346,7 +346,7 @@ namespace Fentevo.DomainMaps
                 }
 
                 // Returns the number of rows removed, which may be 0.
-                Int32 affectedRows = (Int32)Convert.ToInt32(command.ExecuteNonQuery());
+                Int32 affectedRows = Convert.ToInt32(command.ExecuteNonQuery());
                 return affectedRows;
             }
         }

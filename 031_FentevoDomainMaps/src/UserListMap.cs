@@ -406,9 +406,9 @@ namespace Fentevo.DomainMaps
 			if (!dbReader.IsDBNull(0))	result.Id = dbReader.GetInt32(0);
 			// Deleted goes through Convert.ToBoolean, so a bit column or a numeric 0/1 column can
 			// both be read.
-			if (!dbReader.IsDBNull(1))	result.Deleted = (bool)Convert.ToBoolean(dbReader.GetValue(1));
-			if (!dbReader.IsDBNull(2))	result.Name = (string)dbReader.GetString(2);
-			if (!dbReader.IsDBNull(3))	result.Description = (string)dbReader.GetString(3);
+			if (!dbReader.IsDBNull(1))	result.Deleted = Convert.ToBoolean(dbReader.GetValue(1));
+			if (!dbReader.IsDBNull(2))	result.Name = dbReader.GetString(2);
+			if (!dbReader.IsDBNull(3))	result.Description = dbReader.GetString(3);
 			if (!dbReader.IsDBNull(4))	result.Owner = dbReader.GetInt32(4);
 			// The stored integer is cast directly to UserListType. Values that have no named
 			// member are still kept.

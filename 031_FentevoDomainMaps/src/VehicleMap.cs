@@ -249,7 +249,7 @@ public class VehicleMap
             }
             // Convert.ToInt32 handles providers that return count(*) as a 64-bit or decimal value;
             // a count above Int32.MaxValue throws OverflowException.
-            int result = (int)Convert.ToInt32(command.ExecuteScalar());
+            int result = Convert.ToInt32(command.ExecuteScalar());
             return result;
         }
     }
@@ -292,7 +292,7 @@ public class VehicleMap
                     command.Parameters.Add(parameter);
                 }
             }
-            int result = (int)Convert.ToInt32(command.ExecuteNonQuery());
+            int result = Convert.ToInt32(command.ExecuteNonQuery());
             return result;
         }
     }

@@ -51,7 +51,7 @@ namespace Fentevo.DomainMaps
 			// carry its own leading space, column list and VALUES placeholders, named as in
 			// AddParameters.
 			string sqlInsert = "INSERT INTO " + DBManager.IQC + TableName + DBManager.IQC + InsertProperties;
-			using (FentevoCommand command = (FentevoCommand)DBManager.dbHelper.CreateCommand())
+			using (FentevoCommand command = DBManager.dbHelper.CreateCommand())
 			{
 				command.CommandText = sqlInsert;
 
@@ -70,7 +70,7 @@ namespace Fentevo.DomainMaps
 			// UpdateProperties and PrimaryKeyWhereClause are joined with nothing between them. The
 			// where clause must begin with its own space and must use the par_Id parameter.
 			string sqlUpdate = "UPDATE " + DBManager.IQC + TableName + DBManager.IQC + " SET " + UpdateProperties + PrimaryKeyWhereClause;
-			using (FentevoCommand command = (FentevoCommand)DBManager.dbHelper.CreateCommand())
+			using (FentevoCommand command = DBManager.dbHelper.CreateCommand())
 			{
 				command.CommandText = sqlUpdate;
 				// par_Id is added before the column parameters. Keep this order if the provider
@@ -91,7 +91,7 @@ namespace Fentevo.DomainMaps
 		{
 			string sqlSelect = "SELECT " + SelectProperties + " FROM " + DBManager.IQC + TableName + DBManager.IQC + PrimaryKeyWhereClause;
 			
-			using (FentevoCommand command = (FentevoCommand)DBManager.dbHelper.CreateCommand())
+			using (FentevoCommand command = DBManager.dbHelper.CreateCommand())
 			{
 				command.CommandText = sqlSelect;
 				var p = command.CreateParameter();
@@ -128,7 +128,7 @@ namespace Fentevo.DomainMaps
 			string sqlSelect = "SELECT " + SelectProperties + " FROM " + DBManager.IQC + TableName + DBManager.IQC;
 			if (cacheWhereClause != null)
 				sqlSelect += " " + cacheWhereClause;
-			using (FentevoCommand command = (FentevoCommand)DBManager.dbHelper.CreateCommand())
+			using (FentevoCommand command = DBManager.dbHelper.CreateCommand())
 			{
 				if (!includeDeleted)
 				{
@@ -188,7 +188,7 @@ namespace Fentevo.DomainMaps
 			sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
 			string sqlSelect = "SELECT " + SelectProperties + " FROM " + DBManager.IQC + TableName + DBManager.IQC + " " + sqlWhere;
 			sqlSelect = DBManager.dbHelper.AddOffsetLimitClauses(sqlSelect, limit, offset);
-			using (FentevoCommand command = (FentevoCommand)DBManager.dbHelper.CreateCommand())
+			using (FentevoCommand command = DBManager.dbHelper.CreateCommand())
 			{
 				command.CommandText = sqlSelect;
 
@@ -228,7 +228,7 @@ namespace Fentevo.DomainMaps
 			// AddOffsetLimitClauses. Its columns must follow the order MapFromReader expects.
 			sqlSelect = DBManager.dbHelper.PrepareWhereClause(sqlSelect);
 			sqlSelect = DBManager.dbHelper.AddOffsetLimitClauses(sqlSelect, limit, offset);
-			using (FentevoCommand command = (FentevoCommand)DBManager.dbHelper.CreateCommand())
+			using (FentevoCommand command = DBManager.dbHelper.CreateCommand())
 			{
 				command.CommandText = sqlSelect;
 
@@ -270,7 +270,7 @@ namespace Fentevo.DomainMaps
 		{
 			sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
 			string sqlSelect = "SELECT count(*) FROM " + DBManager.IQC + TableName + DBManager.IQC + " " + sqlWhere;
-			using (FentevoCommand command = (FentevoCommand)DBManager.dbHelper.CreateCommand())
+			using (FentevoCommand command = DBManager.dbHelper.CreateCommand())
 			{
 				command.CommandText = sqlSelect;
 
@@ -300,7 +300,7 @@ namespace Fentevo.DomainMaps
 			// par_Id. The return value is the number of rows removed, 0 when the Id no longer
 			// exists.
 			string sqlDelete = "DELETE FROM " + DBManager.IQC + TableName + DBManager.IQC + PrimaryKeyWhereClause;
-			using (FentevoCommand command = (FentevoCommand)DBManager.dbHelper.CreateCommand())
+			using (FentevoCommand command = DBManager.dbHelper.CreateCommand())
 			{
 				command.CommandText = sqlDelete;
 				var p = command.CreateParameter();
@@ -318,7 +318,7 @@ namespace Fentevo.DomainMaps
 			// An empty where clause leaves nothing after the table name and deletes every row.
 			sqlWhere = DBManager.dbHelper.PrepareWhereClause(sqlWhere);
 			string sqlDelete = "DELETE FROM " + DBManager.IQC + TableName + DBManager.IQC + " " + sqlWhere;
-			using (FentevoCommand command = (FentevoCommand)DBManager.dbHelper.CreateCommand())
+			using (FentevoCommand command = DBManager.dbHelper.CreateCommand())
 			{
 				command.CommandText = sqlDelete;
 

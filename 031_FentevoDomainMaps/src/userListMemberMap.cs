@@ -388,7 +388,7 @@ namespace Fentevo.DomainMaps
 			if (!dbReader.IsDBNull(0))	result.Id = dbReader.GetInt32(0);
 			// Converting through GetValue lets Deleted be read from either a bit or a numeric
 			// column.
-			if (!dbReader.IsDBNull(1))	result.Deleted = (bool)Convert.ToBoolean(dbReader.GetValue(1));
+			if (!dbReader.IsDBNull(1))	result.Deleted = Convert.ToBoolean(dbReader.GetValue(1));
 			if (!dbReader.IsDBNull(2))	result.UserListId = dbReader.GetInt32(2);
 			if (!dbReader.IsDBNull(3))	result.UserId = dbReader.GetInt32(3);
 			
