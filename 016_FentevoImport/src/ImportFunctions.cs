@@ -1847,51 +1847,51 @@ namespace Fentevo.Import
                         data = GetText(node, "Input0Macro");
                         // Input and time macro references are names of macros from the same file.
                         // An unknown name unboxes null and throws.
-                        if (data != "") newMacroDefinition.Input0Macro = ((Macro)FentevoObjectCollection<Macro>.Get((int)macroData2Id[data])).Id;
+                        if (data != "") newMacroDefinition.Input0Macro = FentevoObjectCollection<Macro>.Get((int)macroData2Id[data]).Id;
                         data = GetText(node, "Input1Condition");
                         if (data != "") newMacroDefinition.Input1Condition = Int32.Parse(data);
                         data = GetText(node, "Input1Macro");
-                        if (data != "") newMacroDefinition.Input1Macro = ((Macro)FentevoObjectCollection<Macro>.Get((int)macroData2Id[data])).Id;
+                        if (data != "") newMacroDefinition.Input1Macro = FentevoObjectCollection<Macro>.Get((int)macroData2Id[data]).Id;
                         data = GetText(node, "Input2Condition");
                         if (data != "") newMacroDefinition.Input2Condition = Int32.Parse(data);
                         data = GetText(node, "Input2Macro");
-                        if (data != "") newMacroDefinition.Input2Macro = ((Macro)FentevoObjectCollection<Macro>.Get((int)macroData2Id[data])).Id;
+                        if (data != "") newMacroDefinition.Input2Macro = FentevoObjectCollection<Macro>.Get((int)macroData2Id[data]).Id;
                         data = GetText(node, "Input3Condition");
                         if (data != "") newMacroDefinition.Input3Condition = Int32.Parse(data);
                         data = GetText(node, "Input3Macro");
-                        if (data != "") newMacroDefinition.Input3Macro = ((Macro)FentevoObjectCollection<Macro>.Get((int)macroData2Id[data])).Id;
+                        if (data != "") newMacroDefinition.Input3Macro = FentevoObjectCollection<Macro>.Get((int)macroData2Id[data]).Id;
                         data = GetText(node, "Input4Condition");
                         if (data != "") newMacroDefinition.Input4Condition = Int32.Parse(data);
                         data = GetText(node, "Input4Macro");
-                        if (data != "") newMacroDefinition.Input4Macro = ((Macro)FentevoObjectCollection<Macro>.Get((int)macroData2Id[data])).Id;
+                        if (data != "") newMacroDefinition.Input4Macro = FentevoObjectCollection<Macro>.Get((int)macroData2Id[data]).Id;
                         data = GetText(node, "Input5Condition");
                         if (data != "") newMacroDefinition.Input5Condition = Int32.Parse(data);
                         data = GetText(node, "Input5Macro");
-                        if (data != "") newMacroDefinition.Input5Macro = ((Macro)FentevoObjectCollection<Macro>.Get((int)macroData2Id[data])).Id;
+                        if (data != "") newMacroDefinition.Input5Macro = FentevoObjectCollection<Macro>.Get((int)macroData2Id[data]).Id;
                         data = GetText(node, "Input6Condition");
                         if (data != "") newMacroDefinition.Input6Condition = Int32.Parse(data);
                         data = GetText(node, "Input6Macro");
-                        if (data != "") newMacroDefinition.Input6Macro = ((Macro)FentevoObjectCollection<Macro>.Get((int)macroData2Id[data])).Id;
+                        if (data != "") newMacroDefinition.Input6Macro = FentevoObjectCollection<Macro>.Get((int)macroData2Id[data]).Id;
                         data = GetText(node, "Input7Condition");
                         if (data != "") newMacroDefinition.Input7Condition = Int32.Parse(data);
                         data = GetText(node, "Input7Macro");
-                        if (data != "") newMacroDefinition.Input7Macro = ((Macro)FentevoObjectCollection<Macro>.Get((int)macroData2Id[data])).Id;
+                        if (data != "") newMacroDefinition.Input7Macro = FentevoObjectCollection<Macro>.Get((int)macroData2Id[data]).Id;
                         data = GetText(node, "Time0Duration");
                         if (data != "") newMacroDefinition.Time0Duration = Int32.Parse(data);
                         data = GetText(node, "Time0Macro");
-                        if (data != "") newMacroDefinition.Time0Macro = ((Macro)FentevoObjectCollection<Macro>.Get((int)macroData2Id[data])).Id;
+                        if (data != "") newMacroDefinition.Time0Macro = FentevoObjectCollection<Macro>.Get((int)macroData2Id[data]).Id;
                         data = GetText(node, "Time1Duration");
                         if (data != "") newMacroDefinition.Time1Duration = Int32.Parse(data);
                         data = GetText(node, "Time1Macro");
-                        if (data != "") newMacroDefinition.Time1Macro = ((Macro)FentevoObjectCollection<Macro>.Get((int)macroData2Id[data])).Id;
+                        if (data != "") newMacroDefinition.Time1Macro = FentevoObjectCollection<Macro>.Get((int)macroData2Id[data]).Id;
                         data = GetText(node, "Time2Duration");
                         if (data != "") newMacroDefinition.Time2Duration = Int32.Parse(data);
                         data = GetText(node, "Time2Macro");
-                        if (data != "") newMacroDefinition.Time2Macro = ((Macro)FentevoObjectCollection<Macro>.Get((int)macroData2Id[data])).Id;
+                        if (data != "") newMacroDefinition.Time2Macro = FentevoObjectCollection<Macro>.Get((int)macroData2Id[data]).Id;
                         data = GetText(node, "Time3Duration");
                         if (data != "") newMacroDefinition.Time3Duration = Int32.Parse(data);
                         data = GetText(node, "Time3Macro");
-                        if (data != "") newMacroDefinition.Time3Macro = ((Macro)FentevoObjectCollection<Macro>.Get((int)macroData2Id[data])).Id;
+                        if (data != "") newMacroDefinition.Time3Macro = FentevoObjectCollection<Macro>.Get((int)macroData2Id[data]).Id;
                         FentevoObjectCollection<Macro>.Save(newMacroDefinition);
                     }
                     catch (Exception ex)
@@ -3143,7 +3143,7 @@ namespace Fentevo.Import
             string cell = "";
             try
             {
-                while ((row = (List<object>)csv.ReadRow()) != null)
+                while ((row = csv.ReadRow()) != null)
                 {
                     // Rows are keyed "col_0", "col_1", … in column order. Mapping these keys to
                     // the ImportColumns names happens outside this method.
