@@ -29,9 +29,9 @@ namespace DrameLio
             if (places.Count() < 1)
             {
                 RootPlace = PlacesRepository.GetPlace(
-                    (int)(PlacesRepository.Add(new Fentevo.Domain.Place("Blocker building") { Parent = 0,
+                    PlacesRepository.Add(new Fentevo.Domain.Place("Blocker building") { Parent = 0,
                      Type = PlaceTypes.Building, isTimeAttendance = true, reservationIntervalDuration = 10,
-                     reservationMinIntervalCount = 1, reservationMaxTimeBefore = int.MaxValue })));
+                     reservationMinIntervalCount = 1, reservationMaxTimeBefore = int.MaxValue }));
             }
             else
             {

@@ -1120,7 +1120,7 @@ namespace CodeksServiceManager
 						// The code is offset by 192 to fall in 193–255. For example, code 5 sends
 						// 197.
 						var ccmd = 192 + code;
-						sw.Write((int)ccmd);
+						sw.Write(ccmd);
 					} 
 				}
 				MessageBox.Show($"Local admin login is enabled for 1 hour. \n Username: localadmin \n Password: {CodeksConfigManager.LocalAdminPass}", "Temporary login password", MessageBoxButtons.OK, MessageBoxIcon.Information);
