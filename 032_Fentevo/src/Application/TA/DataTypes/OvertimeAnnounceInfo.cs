@@ -12,9 +12,8 @@ namespace Fentevo.Application.TA.DataTypes {
 
         public OvertimeAnnounceInfo(OvertimeAnnounce overtimeAnnounce) {
             this.OvertimeAnnounceId = overtimeAnnounce.Id;
-            // UserId and KeyCode are narrowed to int here with an explicit cast.
-            this.UserId = (int)overtimeAnnounce.UserId;
-            this.KeyCode = (int)overtimeAnnounce.KeyCode;
+            this.UserId = overtimeAnnounce.UserId;
+            this.KeyCode = overtimeAnnounce.KeyCode;
             // FromTime and ToTime become DateStart and DateEnd in the XML.
             this.DateStart = overtimeAnnounce.FromTime;
             this.DateEnd = overtimeAnnounce.ToTime;
