@@ -108,7 +108,7 @@ namespace Fentevo.Models.Fifo
             {
                 if (stateTimeoutTimer != null)
                 {
-                    log.LogMessage((Message)1006, "Clear state timer", "", "StopStateTimeoutTimer", null, 10);
+                    log.LogMessage(Message.ServerDebug, "Clear state timer", "", "StopStateTimeoutTimer", null, 10);
                     // Disarming first keeps a pending callback from being scheduled again before
                     // disposal.
                     stateTimeoutTimer.Change(Timeout.Infinite, Timeout.Infinite);
@@ -118,7 +118,7 @@ namespace Fentevo.Models.Fifo
             }
             catch (ObjectDisposedException)
             {
-                log.LogMessage((Message)1006, "State timer already disposed", "", "StopStateTimeoutTimer", null, 10);
+                log.LogMessage(Message.ServerDebug, "State timer already disposed", "", "StopStateTimeoutTimer", null, 10);
             }
             // Released outside the try, so an exception other than ObjectDisposedException would
             // leave the mutex held.
@@ -149,7 +149,7 @@ namespace Fentevo.Models.Fifo
                     stateTimeoutTimer.Change(_stateTimeout, -1);
                 }
 
-                log.LogMessage((Message)1006, "Set state timer after " + _stateTimeout, "", "SetStateTimeoutTimer", null, 10);
+                log.LogMessage(Message.ServerDebug, "Set state timer after " + _stateTimeout, "", "SetStateTimeoutTimer", null, 10);
             }
             timerMutex.ReleaseMutex();
         }
@@ -160,7 +160,7 @@ namespace Fentevo.Models.Fifo
         /// </summary>
         private void OnStateTimeout(object stateInfo)
         {
-            log.LogMessage((Message)1006, "State timeout while " + State.ToString() + ". Timer info: " + stateInfo, "", "OnStateTimeout", null, 3);
+            log.LogMessage(Message.ServerDebug, "State timeout while " + State.ToString() + ". Timer info: " + stateInfo, "", "OnStateTimeout", null, 3);
             ReSetState();
         }
 
@@ -198,7 +198,7 @@ namespace Fentevo.Models.Fifo
         {
             lock (stateMutex)
             {
-                log.LogMessage((Message)1006, "Reset state", "", "ReSetState", null, 10);
+                log.LogMessage(Message.ServerDebug, "Reset state", "", "ReSetState", null, 10);
                 StopStateTimeoutTimer();
                 lastUser = null;
                 lastUserButton = -1;
@@ -211,7 +211,7 @@ namespace Fentevo.Models.Fifo
         {
             lock (stateMutex)
             {
-                log.LogMessage((Message)1006, $"Set state to {newState}, old state {this.State}", "", "SetState", null, 10);
+                log.LogMessage(Message.ServerDebug, $"Set state to {newState}, old state {this.State}", "", "SetState", null, 10);
                 State = newState;
                 // Re-arms the timeout on every state change, so each step gets a full timeout
                 // window.
@@ -228,7 +228,7 @@ namespace Fentevo.Models.Fifo
             {
                 if (State == FifoApplianceStates.Ready)
                 {
-                    log.LogMessage((Message)1006, $"User {user.LastAndFirstName} started returning key with button {button}", "", "ReturnKeyStart", null, 10);
+                    log.LogMessage(Message.ServerDebug, $"User {user.LastAndFirstName} started returning key with button {button}", "", "ReturnKeyStart", null, 10);
                     // State is set before lastUser, but both happen under stateMutex, so no reader
                     // sees them apart.
                     SetState(FifoApplianceStates.WaitingKeyCard);
@@ -237,7 +237,7 @@ namespace Fentevo.Models.Fifo
                 }
                 else
                 {
-                    log.LogMessage((Message)1002, $"Wrong state for starting return key process: {State}", "", "ReturnKeyStart", null, 10);
+                    log.LogMessage(Message.ServerError, $"Wrong state for starting return key process: {State}", "", "ReturnKeyStart", null, 10);
                 }
             }
         }
@@ -257,7 +257,7 @@ namespace Fentevo.Models.Fifo
                 }
                 else
                 {
-                    log.LogMessage((Message)1006, $"Wrong state for returning key: {State}", "", "GetReturnedKeySlot", null, 10);
+                    log.LogMessage(Message.ServerDebug, $"Wrong state for returning key: {State}", "", "GetReturnedKeySlot", null, 10);
                     return null;
                 }
             }
@@ -309,12 +309,12 @@ namespace Fentevo.Models.Fifo
 
                 if (lastUser != null)
                 {
-                    log.LogMessage((Message)1006, $"User {lastUser.LastAndFirstName} returned key {this.returningKey.LastAndFirstName}", "", "KeyReturned", null, 10);
+                    log.LogMessage(Message.ServerDebug, $"User {lastUser.LastAndFirstName} returned key {this.returningKey.LastAndFirstName}", "", "KeyReturned", null, 10);
                     returnedKeySlot.ReturnKey(lastUser.Id, this.lastUserButton);
                 }
                 else
                 {
-                    log.LogMessage((Message)1002, $"Unkonwn user returning key {returningKey.LastAndFirstName}", "", "KeyReturned", null, 10);
+                    log.LogMessage(Message.ServerError, $"Unkonwn user returning key {returningKey.LastAndFirstName}", "", "KeyReturned", null, 10);
                     // User id 0 marks a return with no known user.
                     returnedKeySlot.ReturnKey(0, lastUserButton);
                 }
@@ -494,7 +494,7 @@ namespace Fentevo.Models.Fifo
                 FifoSlotStateHolder takenSlot = slotInfos[placeId];
                 if (!slotsQueue.Contains(takenSlot))
                 {
-                    log.LogMessage((Message)1002, $"Failed to dequeue slot after key taken for place {placeId}", "", "KeyTaken", null, 10);
+                    log.LogMessage(Message.ServerError, $"Failed to dequeue slot after key taken for place {placeId}", "", "KeyTaken", null, 10);
                 }
                 else
                 {
