@@ -18,15 +18,14 @@ namespace Fentevo.Rest.Services.AddonModules.UsersLogin
     public const int LoginTokenExpired = -4;
     public const int InvalidAuthenticationCode = -5;
     /// <summary>
-    /// Starts as success with a session type of -1, so the response names no session type until a
+    /// Starts as success with a session type of None (-1), so the response names no session type until a
     /// handler assigns one.
     /// </summary>
     public AddonUsersLoginServiceResponse()
     {
       Status = 0;
       Message = "Success";
-      // The cast lets -1 be stored even if SessionTypes names no such value.
-      SessionType = (SessionTypes) (-1);
+      SessionType = SessionTypes.None;
       // Local server time, not UTC.
       CurrentTime = DateTime.Now;
       CodeksVersion = "1.0.0.0";
