@@ -287,15 +287,15 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                 }
                 if (CodeksConfigManager.RemoveLunchOrdersOnAbsencePresence)
                 {
-                    List<Fentevo.Domain.Lunch.LunchUserSelectedMeal> orderedMeals = LunchUserSelectedMealsRepository.GetOrderedMenues(user.Id, request.DateFrom, request.DateTo);
-                    if (orderedMeals != null && orderedMeals.Count > 0)
+                    List<Fentevo.Domain.Lunch.LunchUserSelectedMeal> selectedMeals = LunchUserSelectedMealsRepository.GetOrderedMenues(user.Id, request.DateFrom, request.DateTo);
+                    if (selectedMeals != null && selectedMeals.Count > 0)
                     {
                         List<string> orderedDates = new List<string>();
-                        foreach (Fentevo.Domain.Lunch.LunchUserSelectedMeal orderedMeal in orderedMeals)
+                        foreach (Fentevo.Domain.Lunch.LunchUserSelectedMeal selectedMeal in selectedMeals)
                         {
-                            if (orderedMeal.Status == Fentevo.Domain.Lunch.LunchUserSelectedMeal.LunchStatus.LUNCH_STATUS_ORDERED)
+                            if (selectedMeal.Status == Fentevo.Domain.Lunch.LunchUserSelectedMeal.LunchStatus.LUNCH_STATUS_ORDERED)
                             {
-                                orderedDates.Add(orderedMeal.Date.ToShortDateString());
+                                orderedDates.Add(selectedMeal.Date.ToShortDateString());
                             }
                         }
                         if (orderedDates.Count > 0)
@@ -847,21 +847,21 @@ namespace Fentevo.Rest.Services.AddonModules.TAUserStats
                         }
                         if (CodeksConfigManager.RemoveLunchOrdersOnAbsencePresence && request.action != AnnounceStatus.Rejected && request.action != AnnounceStatus.CanceledRejected && request.action != AnnounceStatus.MiddleAddresseeRejected)
                         {
-                            List<Fentevo.Domain.Lunch.LunchUserSelectedMeal> orderedMeals = LunchUserSelectedMealsRepository.GetOrderedMenues(user.Id, leaveAnnounce.DateFrom, leaveAnnounce.DateTo);
-                            if (orderedMeals != null && orderedMeals.Count > 0)
+                            List<Fentevo.Domain.Lunch.LunchUserSelectedMeal> selectedMeals = LunchUserSelectedMealsRepository.GetOrderedMenues(user.Id, leaveAnnounce.DateFrom, leaveAnnounce.DateTo);
+                            if (selectedMeals != null && selectedMeals.Count > 0)
                             {
                                 List<Place> places = new List<Place>();
                                 List<Interval> intervals = new List<Interval>();
                                 List<string> orderedDates = new List<string>();
-                                foreach (int placeId in orderedMeals.Select((Fentevo.Domain.Lunch.LunchUserSelectedMeal lp) => lp.PlaceId).Distinct())
+                                foreach (int placeId in selectedMeals.Select((Fentevo.Domain.Lunch.LunchUserSelectedMeal lp) => lp.PlaceId).Distinct())
                                 {
                                     places.Add(PlacesRepository.GetPlace(placeId));
                                 }
-                                foreach (int intervalId in orderedMeals.Select((Fentevo.Domain.Lunch.LunchUserSelectedMeal mfp) => mfp.IntervalId).Distinct())
+                                foreach (int intervalId in selectedMeals.Select((Fentevo.Domain.Lunch.LunchUserSelectedMeal mfp) => mfp.IntervalId).Distinct())
                                 {
                                     intervals.Add(TimetablesRepository.GetInterval(intervalId));
                                 }
-                                foreach (Fentevo.Domain.Lunch.LunchUserSelectedMeal meal in orderedMeals)
+                                foreach (Fentevo.Domain.Lunch.LunchUserSelectedMeal meal in selectedMeals)
                                 {
                                     if (meal.Status == Fentevo.Domain.Lunch.LunchUserSelectedMeal.LunchStatus.LUNCH_STATUS_ORDERED)
                                     {
