@@ -62,16 +62,17 @@ namespace CodeksServiceManager
 
                 // The stored lock month comes as a "yyyy-MM" string. The fallback is the month
                 // before the initial revision date, in the same format from Truncate(7) on the
-                // sortable "s" form. MinDate is set from this value, so no date inside a locked
-                // month can be picked.
-                dtpChangeDate.Text = SettingsRepository.GetValue("taLockEditingMonth", AccessRevision.InitialRevisionDate.AddMonths(-1).ToString("s").Truncate(7));
+                // sortable "s" form. The date and MinDate are the first day after that month, so no
+                // date inside a locked month can be picked.
+                dtpChangeDate.Value = DateTime.Parse(SettingsRepository.GetValue("taLockEditingMonth", AccessRevision.InitialRevisionDate.AddMonths(-1).ToString("s").Truncate(7))).AddMonths(1);
                 dtpChangeDate.MinDate = dtpChangeDate.Value;
             }
 
             firstDayOfCurrentMonth = DateTimeUtils.GetFirstDayOfMonth(DateTime.Now);
 
             // The start date is then raised to the first day of the current month at the earliest.
-            // MinDate stays at the lock month, so the user may still move it back to that.
+            // MinDate stays at the first day after the lock month, so the user may still move it back
+            // to that.
             if (dtpChangeDate.Value < firstDayOfCurrentMonth)
             {
                 dtpChangeDate.Value = firstDayOfCurrentMonth;
