@@ -2,8 +2,12 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
+using CodeksServiceManager;
 using Fentevo.Application.Managers;
+using Fentevo.Application.Repositories;
 using Fentevo.Listeners;
 using Xunit;
 
@@ -59,6 +63,26 @@ namespace WinForms.Tests
             finally
             {
                 NamedPipesListener.Stop();
+            }
+        }
+
+        /// <summary>
+        /// "Change statistic type" takes change dates from the first day after the locked month on,
+        /// so work records inside it stay as they are; so too when the list loads again after a change.
+        /// </summary>
+        [Fact]
+        public void TheStatisticTypeChangeDateStartsAfterTheLockedMonth()
+        {
+            TestDatabase.Open();
+            SettingsRepository.SetValue("taLockEditingMonth", "2020-05");
+            using (var form = new frmChangeStatisticType(null))
+            {
+                MethodInfo load = typeof(frmChangeStatisticType).GetMethod("frmChangeStatisticType_Load", BindingFlags.NonPublic | BindingFlags.Instance);
+                load.Invoke(form, new object[] { null, EventArgs.Empty });
+                load.Invoke(form, new object[] { null, EventArgs.Empty });
+
+                var changeDate = (DateTimePicker)typeof(frmChangeStatisticType).GetField("dtpChangeDate", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                Assert.Equal(new DateTime(2020, 6, 1), changeDate.MinDate);
             }
         }
     }
