@@ -5,9 +5,13 @@ using System.Xml.Serialization;
 using Fentevo.Application.Exports;
 using Fentevo.Application.Managers;
 using Fentevo.Application.Repositories;
+using Fentevo.Application.Repositories.Lunch;
 using Fentevo.Application.Repositories.TA;
 using Fentevo.Application.Services;
+using Fentevo.Application.TA.DataTypes;
 using Fentevo.Domain;
+using Fentevo.Domain.Lunch;
+using Fentevo.DomainMapper;
 using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.Listeners;
@@ -258,6 +262,40 @@ public class ApplicationCoreTests
         }
         // Stamped only after the export, so the next run starts where this one ended.
         Assert.Equal(now, AutomaticReportRepository.Get(report.Id).LastGenerated, TimeSpan.FromSeconds(1));
+    }
+
+    /// <summary>
+    /// An automatic lunch usage report checked against its recipient's rights lists only the users
+    /// of the departments the recipient may see reports of.
+    /// </summary>
+    [Fact]
+    public void AutomaticLunchReportListsOnlyTheUsersTheRecipientMaySee()
+    {
+        InitializeDatabase();
+        CodeksConfigManager.Configure(false);
+        Directory.CreateDirectory(CodeksConfigManager.GeneratedReportsDirectory);
+        int kitchen = DepartmentsRepository.Add("Kitchen", "K", 0, 0, 0, DepartmentType.ORGANIZATION_UNIT, 0, false, false, 0);
+        int garage = DepartmentsRepository.Add("Garage", "G", 0, 0, 0, DepartmentType.ORGANIZATION_UNIT, 0, false, false, 0);
+        foreach (var (lastname, department) in new[] { ("Cook", kitchen), ("Driver", garage) })
+        {
+            int user = UsersRepository.Add(new User { Firstname = "Lunch", Lastname = lastname, DepartmentId = department });
+            LunchUserSelectedMealsRepository.Save(new LunchUserSelectedMeal { UserId = user, Date = DateTime.Today, PlaceId = 71, IntervalId = 72, Status = LunchUserSelectedMeal.LunchStatus.ON_PLACE });
+        }
+        int admin = AdminsRepository.Add(new Administrator { Username = "kitchenhead", Language = "en" });
+        FentevoObjectCollection<AdminRight>.Save(new AdminRight(AdminRight.ObjectTypeEnum.Reports, AdminRight.ActionsEnum.View, kitchen.ToString()) { AdminId = admin });
+        var filters = new ReportLunchFilters { LocationId = 71, IntervalIds = { 72 }, ReportType = ReportLunchFilters.LunchReportType.Usage, Format = FileFormat.xlsx };
+        StringWriter definition = new StringWriter();
+        new XmlSerializer(typeof(ReportLunchFilters)).Serialize(definition, filters);
+        DateTime now = DateTime.Now;
+        AutomaticReport report = new AutomaticReport { Title = "Lunch", ReportType = ReportTypes.LunchReport, TriggerPeriod = PeriodModes.Daily, ReportStartDate = ReportStartDateMode.Day, CheckRecipientsPermissions = true, AdminRecipients = admin.ToString(), ReportDefinition = definition.ToString(), LastGenerated = now.AddDays(-2) };
+        AutomaticReportRepository.Save(report);
+
+        AutomaticReportGenerator.GetDataAndGenerateReport(now.AddMinutes(-1), now.Date, now, report);
+
+        string file = Directory.GetFiles(CodeksConfigManager.GeneratedReportsDirectory, "LunchUserReport_*.xlsx").OrderBy(File.GetLastWriteTimeUtc).Last();
+        var texts = GemBox.Spreadsheet.ExcelFile.Load(file).Worksheets[0].Cells.Select(c => c.StringValue).ToList();
+        Assert.Contains(texts, t => t.Contains("Cook"));
+        Assert.DoesNotContain(texts, t => t.Contains("Driver"));
     }
 
     [Fact]

@@ -433,7 +433,7 @@ namespace Fentevo.Application.Services
                         locationIntervals.Add(request.LocationId, request.IntervalIds);
                     }
 
-                    path = reportADV.GenerateReport(reportFrom, reportTo, locationIntervals, 0, null, false, 0, request.DetailedView, request.Format, request.LunchStatus, request.UsersFilter);
+                    path = reportADV.GenerateReport(reportFrom, reportTo, locationIntervals, 1, userIds, false, 0, request.DetailedView, request.Format, request.LunchStatus, request.UsersFilter);
                 }
                 else if (request.ReportType == ReportLunchFilters.LunchReportType.Order)
                 {
@@ -449,7 +449,7 @@ namespace Fentevo.Application.Services
                         locationIntervals.Add(request.LocationId, request.IntervalIds);
                     }
 
-                    path = reportADV.GenerateReport(reportFrom, reportTo, locationIntervals, 0, null, false, 0, request.DetailedView, request.ShowLunchSummary, request.Format, request.UsersFilter);
+                    path = reportADV.GenerateReport(reportFrom, reportTo, locationIntervals, 1, userIds, false, 0, request.DetailedView, request.ShowLunchSummary, request.Format, request.UsersFilter);
                 }
             }
 
