@@ -5,17 +5,16 @@ namespace Fentevo.DAL
 {
     public class DbObjectMapBase
     {
-        protected static string InsertProperties = "";
-        protected static string SelectProperties = "";
-        protected static string UpdateProperties = "";
-        protected static string PrimaryKeyWhereClause = "";
-        protected static string TableName = "";
+        protected string InsertProperties = "";
+        protected string SelectProperties = "";
+        protected string UpdateProperties = "";
+        protected string PrimaryKeyWhereClause = "";
+        protected string TableName = "";
 
         /// <summary>
-        /// These are static fields shared by every subclass, so each call overwrites the values for
-        /// all derived maps.
+        /// Sets the SQL fragments and table name of this map only; each derived map keeps its own.
         /// </summary>
-        public static void SetSQLs(string insert, string select, string update, string primaryKeyWhereClause, string tableName)
+        public void SetSQLs(string insert, string select, string update, string primaryKeyWhereClause, string tableName)
         {
             InsertProperties = insert;
             SelectProperties = select;

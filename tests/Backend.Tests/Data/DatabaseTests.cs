@@ -153,6 +153,24 @@ public class DatabaseTests
         Assert.Equal("DLT", read.Code);
     }
 
+    /// <summary>
+    /// Two maps built on DbObjectMapBase each keep the table and SQL that SetSQLs gave them.
+    /// </summary>
+    [Fact]
+    public void TwoMapsOnTheBaseMapKeepTheirOwnTable()
+    {
+        var users = new NamedMap("Users");
+        var places = new NamedMap("Places");
+
+        Assert.Equal(("Users", "Places"), (users.Table, places.Table));
+    }
+
+    private class NamedMap : Fentevo.DAL.DbObjectMapBase
+    {
+        public NamedMap(string table) { SetSQLs("", "", "", "", table); }
+        public string Table => TableName;
+    }
+
     private static string WriteConfig(string folder, string dialect, string connectionString)
     {
         string config = Path.Combine(folder, "Database.config");
