@@ -215,13 +215,13 @@ public class HttpController : FentevoWebApiControllerBase {
         // With no session, the value is null and falls to the default 404.
         SessionTypes? mySessionType = sessionData?.SessionType;
         switch (mySessionType) {
-            // A caller reaches only the folder whose id equals their own admin or user id. Any
-            // other combination answers 404.
-            case SessionTypes.Admin when sessionData.Admin.Id == id: {
+            // A caller reaches only the folder of their own session type whose id equals their own
+            // admin or user id. Any other combination answers 404.
+            case SessionTypes.Admin when sessionType == SessionTypes.Admin && sessionData.Admin.Id == id: {
                 return await HttpFileServer(@"assets\" + directory + @"\" + sessionType.ToString() + @"\" + id.ToString() + @"\" + fileName);
             }
 
-            case SessionTypes.User when sessionData.User.Id == id: {
+            case SessionTypes.User when sessionType == SessionTypes.User && sessionData.User.Id == id: {
                 // This builds the same path as the admin branch, only written as an interpolated
                 // string.
                 return await HttpFileServer($@"assets\{directory}\{sessionType.ToString()}\{id.ToString()}\{fileName}");

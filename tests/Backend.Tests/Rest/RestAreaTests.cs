@@ -944,6 +944,24 @@ public partial class RestApiTests
     }
 
     /// <summary>
+    /// An administrator gets no file from the user folder of its own id: a generated file's folder
+    /// is that of the caller's session type as well as of its id.
+    /// </summary>
+    [Fact]
+    public async Task AnAdministratorGetsNoFileFromTheUserFolderOfItsId()
+    {
+        HttpClient client = host.NewClient();
+        int id = (await Post(client, "/access/login", new { Username = "admin", Password = "admin" })).GetProperty("Admin").GetProperty("Id").GetInt32();
+        string folder = Path.Combine(CodeksConfigManager.GeneratedReportsDirectory, Fentevo.FentevoLib.Definitions.SessionTypes.User.ToString(), id.ToString());
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, "users-report.txt"), "a user's report");
+
+        using HttpResponseMessage file = await client.GetAsync($"/assets/GeneratedReports/User/{id}/users-report.txt");
+
+        Assert.Equal(HttpStatusCode.NotFound, file.StatusCode);
+    }
+
+    /// <summary>
     /// An uploaded PNG is stored as a user picture at the size asked for, and the user's picture
     /// reads it back.
     /// </summary>
