@@ -439,6 +439,12 @@ namespace Fentevo.Rest.Services.Http
 
         public Stream HttpFolderFolderFolderFolderFileServer(string folderName, string subfolderName, string subfolderName1, string subfolderName2, string documentName)
         {
+            // A generated report or export is served only from the caller's own folder, named by its session type and id (Session.DirectoryName).
+            if (string.Equals(folderName, "assets", StringComparison.OrdinalIgnoreCase)
+                && (string.Equals(subfolderName, "GeneratedReports", StringComparison.OrdinalIgnoreCase) || string.Equals(subfolderName, "GeneratedExports", StringComparison.OrdinalIgnoreCase))
+                && !string.Equals(sessionData?.DirectoryName, subfolderName1 + "/" + subfolderName2 + "/", StringComparison.OrdinalIgnoreCase))
+                return ThrowUnauthorizedAccess(folderName + "/" + subfolderName, subfolderName1 + "/" + subfolderName2, documentName);
+
             var filePath = $"{folderName}\\{subfolderName}\\{subfolderName1}\\{subfolderName2}\\{documentName}";
             return HttpFileServer(filePath);
         }
