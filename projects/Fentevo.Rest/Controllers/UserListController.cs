@@ -60,10 +60,12 @@ namespace Fentevo.Rest.Controllers
                     {
                         int originalOwner = request.UserList.Owner;
 
-                        // Preserve the server-side owner unless the caller authorises ownership transfer.
+                        // Only a superhero or the list's owner saves a list, as for its members; a new list is the
+                        // administrator's own. Preserve the server-side owner unless the caller authorises ownership transfer.
                         UserList existing = UserListsRepository.Get(request.UserList.Id, false);
-                        if (existing != null)
-                            request.UserList.Owner = existing.Owner;
+                        if (sessionData.Admin == null || (existing != null && !canModifyUserList(existing.Id)))
+                            return response;
+                        request.UserList.Owner = existing != null ? existing.Owner : sessionData.Admin.Id;
 
                         // SuperHero can change owner
                         Session session = sessionData;

@@ -137,6 +137,26 @@ public partial class RestApiTests : IClassFixture<RestHost>
         Assert.Equal(0, Fentevo.Application.Repositories.DepartmentsRepository.Get(hall).ParentId);
     }
 
+    /// <summary>
+    /// An administrator who is no superhero neither overwrites another administrator's user list nor
+    /// creates one in its name: a new list is its own.
+    /// </summary>
+    [Fact]
+    public async Task AnAdministratorSavesNoUserListOfAnotherOwner()
+    {
+        int owner = FentevoObjectCollection<Administrator>.GetAll().Single(a => a.Username == "admin").Id;
+        var list = new UserList("Gate staff", "", UserListType.Users, owner);
+        Fentevo.Application.Repositories.UserListsRepository.Save(list);
+        HttpClient client = await AdministratorWithoutRights("lina");
+
+        await Post(client, "/access/userlist/updateadd", new { UserList = new { list.Id, Name = "Lina's staff", Owner = owner } });
+        await Post(client, "/access/userlist/updateadd", new { UserList = new { Name = "Lina's list", Owner = owner } });
+
+        Assert.Equal("Gate staff", Fentevo.Application.Repositories.UserListsRepository.Get(list.Id).Name);
+        Assert.Equal(FentevoObjectCollection<Administrator>.GetAll().Single(a => a.Username == "lina").Id,
+            Fentevo.Application.Repositories.UserListsRepository.GetAllLists().Single(l => l.Name == "Lina's list").Owner);
+    }
+
     [Fact]
     public async Task TheTestMailGoesThroughTheServerOfTheSettingsSent()
     {
