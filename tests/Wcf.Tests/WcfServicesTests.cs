@@ -227,6 +227,32 @@ namespace Wcf.Tests
             Assert.Equal("", response.Content.ReadAsStringAsync().Result);
         }
 
+        /// <summary>
+        /// An administrator who is no superhero neither overwrites another administrator's user list nor creates one in
+        /// its name: a new list is its own.
+        /// </summary>
+        [Fact]
+        public void AnAdministratorSavesNoUserListOfAnotherOwner()
+        {
+            HttpClient admin = host.AdminClient();
+            int owner = FentevoObjectCollection<Administrator>.GetAll().Single(a => a.Username == "admin").Id;
+            int list = (int)PostXml(admin, "/access/userlist/updateadd", new XElement("userlist_request", new XElement("userlist",
+                new XAttribute("name", "Wcf gate staff"), new XAttribute("owner", owner)))).Element("userlist").Attribute("id");
+            int lina = (int)PostXml(admin, "/access/admins/create", new XElement("admins_request", new XElement("admin",
+                new XAttribute("username", "wcflina"), new XAttribute("password", "secret")))).Element("id");
+            HttpClient client = new HttpClient { BaseAddress = admin.BaseAddress };
+            XElement login = PostXml(client, "/access/login", new XElement("login_request", new XElement("username", "wcflina"), new XElement("password", "secret")));
+            client.DefaultRequestHeaders.Add("sessionid", (string)login.Element("sessionid"));
+
+            PostXml(client, "/access/userlist/updateadd", new XElement("userlist_request", new XElement("userlist",
+                new XAttribute("id", list), new XAttribute("name", "Lina's staff"), new XAttribute("owner", owner))));
+            PostXml(client, "/access/userlist/updateadd", new XElement("userlist_request", new XElement("userlist",
+                new XAttribute("name", "Wcf Lina's list"), new XAttribute("owner", owner))));
+
+            Assert.Equal("Wcf gate staff", Fentevo.Application.Repositories.UserListsRepository.Get(list).Name);
+            Assert.Equal(lina, Fentevo.Application.Repositories.UserListsRepository.GetAllLists().Single(l => l.Name == "Wcf Lina's list").Owner);
+        }
+
         [Fact]
         public void CallWithoutSessionIsRefused()
         {

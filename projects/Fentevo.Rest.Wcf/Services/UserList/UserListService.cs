@@ -68,9 +68,11 @@ namespace Fentevo.Rest.Services.UserList
                     {
                         int oldOwner = request.UserList.Owner;
 
+                        // Only a superhero or the list's owner saves a list, as for its members; a new list is the administrator's own.
                         Fentevo.Domain.UserList oldUserList = UserListsRepository.Get(request.UserList.Id, false);
-                        if (oldUserList != null)
-                            request.UserList.Owner = oldUserList.Owner;
+                        if (sessionData.Admin == null || (oldUserList != null && !canModifyUserList(oldUserList.Id)))
+                            return response;
+                        request.UserList.Owner = oldUserList != null ? oldUserList.Owner : sessionData.Admin.Id;
 
                         Session session = sessionData;
                         if (session.SessionType == Fentevo.FentevoLib.Definitions.SessionTypes.Administrator)
