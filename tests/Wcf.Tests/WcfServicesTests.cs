@@ -1,8 +1,12 @@
+using System;
+using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Xml.Linq;
 using Fentevo.Domain;
 using Fentevo.DomainMapper;
+using GemBox.Spreadsheet;
 using Xunit;
 using static Wcf.Tests.WcfHost;
 
@@ -260,6 +264,49 @@ namespace Wcf.Tests
 
             Assert.False(response.IsSuccessStatusCode);
             Assert.Contains("Invalid session", response.Content.ReadAsStringAsync().Result);
+        }
+
+        /// <summary>
+        /// An employee, who has no administrator's time and attendance rights, posts an overtime document and is
+        /// refused. (Mono's web endpoint loses a raw body that the message inspector logs, as it does at the debug
+        /// level, so the log runs at the info level here.)
+        /// </summary>
+        [Fact]
+        public void AnEmployeeImportsNoTADocument()
+        {
+            HttpClient client = EmployeeClient("lea");
+            ((log4net.Repository.Hierarchy.Hierarchy)log4net.LogManager.GetRepository()).Root.Level = log4net.Core.Level.Info;
+            ((log4net.Repository.Hierarchy.Hierarchy)log4net.LogManager.GetRepository()).RaiseConfigurationChanged(EventArgs.Empty);
+            ExcelFile workbook = new ExcelFile();
+            ExcelWorksheet sheet = workbook.Worksheets.Add("Overtime");
+            sheet.Cells[0, 0].Value = "PersonalId";
+            sheet.Cells[1, 0].Value = "4712";
+            sheet.Cells[1, 3].Value = "7:30";
+            MemoryStream file = new MemoryStream();
+            workbook.Save(file, new XlsxSaveOptions());
+            ByteArrayContent body = new ByteArrayContent(file.ToArray());
+            body.Headers.ContentType = new MediaTypeHeaderValue("application/octet-stream");
+
+            string data = client.PostAsync("/TA/Import/ImportTADataDocument?ForDate=2026-03-01", body).Result.Content.ReadAsStringAsync().Result;
+
+            Assert.Contains("\"Status\":-2", data);
+        }
+
+        /// <summary>
+        /// A client logged in as a new employee, added by the administrator with login allowed and the password secret;
+        /// an employee has no rights of an administrator.
+        /// </summary>
+        private HttpClient EmployeeClient(string username)
+        {
+            XElement added = PostXml(host.AdminClient(), "/access/users/add", UserRequest(new XElement("user", new XAttribute("name", username),
+                new XAttribute("lastname", "Employee"), new XAttribute("cardtype", "Card"), new XAttribute("username", username),
+                new XAttribute("password", "secret"), new XAttribute("isloginallowed", "true"))));
+            Assert.Equal("0", (string)added.Element("status"));
+            HttpClient client = new HttpClient { BaseAddress = new Uri(BaseAddress) };
+            XElement login = PostXml(client, "/addons/userlogin", new XElement("jam_user_login_request", new XElement("username", username), new XElement("password", "secret")));
+            Assert.Equal("0", (string)login.Element("status"));
+            client.DefaultRequestHeaders.Add("sessionid", (string)login.Element("sessionid"));
+            return client;
         }
 
         private static XElement UserRequest(XElement user)
