@@ -267,8 +267,8 @@ namespace Wcf.Tests
         }
 
         /// <summary>
-        /// An employee, who has no administrator's time and attendance rights, posts an overtime document and is
-        /// refused. (Mono's web endpoint loses a raw body that the message inspector logs, as it does at the debug
+        /// An employee, who has no administrator's time and attendance rights, posts an overtime or a leave document and
+        /// is refused. (Mono's web endpoint loses a raw body that the message inspector logs, as it does at the debug
         /// level, so the log runs at the info level here.)
         /// </summary>
         [Fact]
@@ -284,12 +284,15 @@ namespace Wcf.Tests
             sheet.Cells[1, 3].Value = "7:30";
             MemoryStream file = new MemoryStream();
             workbook.Save(file, new XlsxSaveOptions());
-            ByteArrayContent body = new ByteArrayContent(file.ToArray());
-            body.Headers.ContentType = new MediaTypeHeaderValue("application/octet-stream");
 
-            string data = client.PostAsync("/TA/Import/ImportTADataDocument?ForDate=2026-03-01", body).Result.Content.ReadAsStringAsync().Result;
+            foreach (string document in new[] { "ImportTADataDocument", "ImportTALeaveDocument" })
+            {
+                ByteArrayContent body = new ByteArrayContent(file.ToArray());
+                body.Headers.ContentType = new MediaTypeHeaderValue("application/octet-stream");
+                string response = client.PostAsync("/TA/Import/" + document + "?ForDate=2026-03-01", body).Result.Content.ReadAsStringAsync().Result;
 
-            Assert.Contains("\"Status\":-2", data);
+                Assert.Contains("\"Status\":-2", response);
+            }
         }
 
         /// <summary>
