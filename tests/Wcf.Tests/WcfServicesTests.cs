@@ -3,9 +3,13 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Transactions;
 using System.Xml.Linq;
+using Fentevo.Application.Repositories;
+using Fentevo.Application.Repositories.Hotel;
 using Fentevo.Domain;
 using Fentevo.DomainMapper;
+using Fentevo.DomainMaps;
 using GemBox.Spreadsheet;
 using Xunit;
 using static Wcf.Tests.WcfHost;
@@ -296,14 +300,45 @@ namespace Wcf.Tests
         }
 
         /// <summary>
-        /// A client logged in as a new employee, added by the administrator with login allowed and the password secret;
-        /// an employee has no rights of an administrator.
+        /// A front desk manager of one department edits no announce made for an employee of another, whatever target
+        /// employee the update names. (The test thread carries a transaction of the host's start, so the data it writes
+        /// itself is written outside it.)
         /// </summary>
-        private HttpClient EmployeeClient(string username)
+        [Fact]
+        public void AManagerEditsNoAnnounceOfAnotherDepartment()
+        {
+            int department;
+            HotelReservation announce = new HotelReservation { Firstname = "Suppliers", GroupReasonId = 1, TimeIn = DateTime.Today.AddDays(1), TimeOut = DateTime.Today.AddDays(1).AddHours(2) };
+            using (new TransactionScope(TransactionScopeOption.Suppress))
+            {
+                department = DepartmentsRepository.Add("Front", "F", 0, 0, 0, DepartmentType.Sector, 0, false, false, 0);
+                User other = new User { Firstname = "Ivo", Lastname = "Horvat" };
+                FentevoObjectCollection<User>.Save(other);
+                announce.RequestedBy = announce.ForUserId = other.Id;
+                HotelReservationMap.Insert(announce);
+            }
+            HttpClient manager = EmployeeClient("mara", new XAttribute("department", department));
+            int mara = UsersRepository.GetAllUsers().Single(u => u.Username == "mara").Id;
+            using (new TransactionScope(TransactionScopeOption.Suppress))
+                FentevoObjectCollection<UserRight>.Save(new UserRight { UserId = mara, ObjectType = AdminRight.ObjectTypeEnum.FrontDeskNew, Action = AdminRight.ActionsEnum.Edit, ObjectId = department.ToString() });
+
+            XElement updated = PostXml(manager, "/addons/frontdesk/updatevisitorarrivalannounce", new XElement("AddonFrontDeskVisitorAnnounceRequest",
+                new XElement("AnnounceData", new XAttribute("Id", announce.Id), new XAttribute("Firstname", "Guests"), new XAttribute("GroupReasonId", 1), new XAttribute("ForUserId", mara))));
+
+            Assert.Equal("-4", (string)updated.Element("status"));
+            using (new TransactionScope(TransactionScopeOption.Suppress))
+                Assert.Equal("Suppliers", HotelReservationRepository.GetHotelReservationById(announce.Id).Firstname);
+        }
+
+        /// <summary>
+        /// A client logged in as a new employee, added by the administrator with login allowed, the password secret and
+        /// the attributes given; an employee has no rights of an administrator.
+        /// </summary>
+        private HttpClient EmployeeClient(string username, params XAttribute[] attributes)
         {
             XElement added = PostXml(host.AdminClient(), "/access/users/add", UserRequest(new XElement("user", new XAttribute("name", username),
                 new XAttribute("lastname", "Employee"), new XAttribute("cardtype", "Card"), new XAttribute("username", username),
-                new XAttribute("password", "secret"), new XAttribute("isloginallowed", "true"))));
+                new XAttribute("password", "secret"), new XAttribute("isloginallowed", "true"), attributes)));
             Assert.Equal("0", (string)added.Element("status"));
             HttpClient client = new HttpClient { BaseAddress = new Uri(BaseAddress) };
             XElement login = PostXml(client, "/addons/userlogin", new XElement("jam_user_login_request", new XElement("username", username), new XElement("password", "secret")));

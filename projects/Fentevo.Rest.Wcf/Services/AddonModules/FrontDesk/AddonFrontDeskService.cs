@@ -827,7 +827,7 @@ namespace Fentevo.Rest.Services.AddonModules.FrontDesk
                 }
 
                 HotelReservation existingAnnounce = HotelReservationRepository.GetHotelReservationById(VisitorAnnounce.Id);
-                if (sessionData.User.Id != existingAnnounce.RequestedBy && !UsersRepository.GetUsersForDepartmentManager(sessionData.User.Id, false, AdminRight.ObjectTypeEnum.FrontDeskNew).Any(u => u.Id == VisitorAnnounce.ForUserId))
+                if (sessionData.User.Id != existingAnnounce.RequestedBy && !UsersRepository.GetUsersForDepartmentManager(sessionData.User.Id, false, AdminRight.ObjectTypeEnum.FrontDeskNew).Any(u => u.Id == existingAnnounce.ForUserId))
                 {
                     r.Status = -4;
                     r.Message = "User is not department manager.";
