@@ -235,6 +235,32 @@ public partial class RestApiTests
     }
 
     /// <summary>
+    /// A front desk manager of one department edits no announce made for an employee of another,
+    /// whatever target employee the update names.
+    /// </summary>
+    [Fact]
+    public async Task AManagerEditsNoAnnounceOfAnotherDepartment()
+    {
+        int department = DepartmentsRepository.Add("Front desk", "F", 0, 0, 0, DepartmentType.Sector, 0, false, false, 0);
+        var manager = new User { Firstname = "Mara", Lastname = "Kos", Username = "mara", IsLoginAllowed = true, DepartmentId = department };
+        manager.Password = Hashing.SHA256Hash(CodeksConfigManager.SystemGUID + "mara" + "secret");
+        FentevoObjectCollection<User>.Save(manager);
+        FentevoObjectCollection<UserRight>.Save(new UserRight { UserId = manager.Id, ObjectType = AdminRight.ObjectTypeEnum.FrontDeskNew, Action = AdminRight.ActionsEnum.Edit, ObjectId = department.ToString() });
+        var other = new User { Firstname = "Ivo", Lastname = "Horvat" };
+        FentevoObjectCollection<User>.Save(other);
+        var announce = new HotelReservation { Firstname = "Suppliers", GroupReasonId = 1, RequestedBy = other.Id, ForUserId = other.Id, TimeIn = DateTime.Today.AddDays(1), TimeOut = DateTime.Today.AddDays(1).AddHours(2) };
+        Fentevo.DomainMaps.HotelReservationMap.Insert(announce);
+        HttpClient client = host.NewClient();
+        await Post(client, "/addons/userlogin", new { Username = "mara", Password = "secret" });
+
+        JsonElement response = await WithLicence(FentevoApplicationNumber.CodeksAddons, FentevoAddonsNumber.CodeksAddonFrontDesk, () =>
+            Post(client, "/addons/frontdesk/updatevisitorarrivalannounce", new { AnnounceData = new { announce.Id, Firstname = "Guests", GroupReasonId = 1, ForUserId = manager.Id } }));
+
+        Assert.Equal((int)Fentevo.Rest.Services.AddonModules.FrontDesk.ServiceResponseStatus.InsufficientRights, response.GetProperty("Status").GetInt32());
+        Assert.Equal("Suppliers", Fentevo.Application.Repositories.Hotel.HotelReservationRepository.GetHotelReservationById(announce.Id).Firstname);
+    }
+
+    /// <summary>
     /// A menu the administrator orders for an employee is read back among the employee's orders.
     /// </summary>
     [Fact]

@@ -880,7 +880,7 @@ namespace Fentevo.Rest.Services.AddonModules.FrontDesk
                 }
 
                 HotelReservation hr = HotelReservationRepository.GetHotelReservationById(VisitorAnnounce.Id);
-                if (sessionData.User.Id != hr.RequestedBy && !UsersRepository.GetUsersForDepartmentManager(sessionData.User.Id, false, AdminRight.ObjectTypeEnum.FrontDeskNew).Any(u => u.Id == VisitorAnnounce.ForUserId))
+                if (sessionData.User.Id != hr.RequestedBy && !UsersRepository.GetUsersForDepartmentManager(sessionData.User.Id, false, AdminRight.ObjectTypeEnum.FrontDeskNew).Any(u => u.Id == hr.ForUserId))
                 {
                     response.Status = (int)ServiceResponseStatus.InsufficientRights;
                     response.Message = "User is not department manager.";
