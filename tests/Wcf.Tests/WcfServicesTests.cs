@@ -331,6 +331,30 @@ namespace Wcf.Tests
         }
 
         /// <summary>
+        /// An employee, who has no administrator's rights on intervals, reorders no timetable's intervals.
+        /// </summary>
+        [Fact]
+        public void AnEmployeeReordersNoTimetableIntervals()
+        {
+            HttpClient client = EmployeeClient("tine");
+            int timetable;
+            using (new TransactionScope(TransactionScopeOption.Suppress))
+            {
+                timetable = TimetablesRepository.Save(new Timetable(Timetable.TimetableType.AC) { Name = "Wcf shifts" });
+                TimetablesRepository.CreateInterval(timetable, new Interval { Type = IntervalTypes.Access, Name = "Morning" }, true);
+                TimetablesRepository.CreateInterval(timetable, new Interval { Type = IntervalTypes.Access, Name = "Evening" }, true);
+            }
+            var order = TimetablesRepository.GetIntervalsForTimetable(timetable).Select(ti => ti.IntervalId).ToList();
+
+            XElement reply = PostXml(client, "/access/timetables/setintervalsposition", new XElement("interval_position_request_response",
+                new XElement("intervalsintimetable", new XElement("timetableid", timetable), order.Select((interval, i) => new XElement("intervalsposition",
+                    new XAttribute("timetableid", timetable), new XAttribute("intervalid", interval), new XAttribute("position", order.Count - i))))));
+
+            Assert.Equal(order, TimetablesRepository.GetIntervalsForTimetable(timetable).Select(ti => ti.IntervalId));
+            Assert.Empty(reply.Elements("intervalsintimetable"));
+        }
+
+        /// <summary>
         /// A client logged in as a new employee, added by the administrator with login allowed, the password secret and
         /// the attributes given; an employee has no rights of an administrator.
         /// </summary>

@@ -1404,6 +1404,13 @@ namespace Fentevo.Rest.Services.Timetables
     {
       using (RWLSExtension.WriteLock(LockManager.Locker))
       {
+        // Check admin rights
+        List<AdminRight> adminRights = new List<AdminRight>();
+        adminRights.Add(new AdminRight(AdminRight.ObjectTypeEnum.System, AdminRight.ActionsEnum.EDIT, AdminRight.MenuActions.Intervals.ToString()));
+        if (!checkAdminAnyRights(adminRights))
+        {
+          return new IntervalPositionRequestAndResponse();
+        }
         foreach (IntervalsInTimetable iit in request.IntervalsInTimetables)
         {
           List<TimetableInterval> timetableIntervals = TimetablesRepository.GetIntervalsForTimetable(iit.TimetableId);
