@@ -1379,6 +1379,14 @@ namespace Fentevo.Rest.Controllers
         {
             using (LockManager.Locker.WriteLock())
             {
+                List<AdminRight> rights = new List<AdminRight>
+                {
+                    new AdminRight(AdminRight.ObjectTypeEnum.Timetables, AdminRight.ActionsEnum.Update, AdminRight.MenuActions.Timetables.ToString())
+                };
+
+                if (!checkAdminAnyRights(rights))
+                    return new IntervalPositionRequestAndResponse();
+
                 foreach (var interval in request.IntervalsInTimetables)
                 {
                     List<TimetableInterval> intervalsForTimetable = TimetablesRepository.GetIntervalsForTimetable(interval.TimetableId);

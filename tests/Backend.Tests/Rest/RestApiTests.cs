@@ -157,6 +157,23 @@ public partial class RestApiTests : IClassFixture<RestHost>
             Fentevo.Application.Repositories.UserListsRepository.GetAllLists().Single(l => l.Name == "Lina's list").Owner);
     }
 
+    /// <summary>
+    /// An administrator without the timetables right reorders no timetable's intervals.
+    /// </summary>
+    [Fact]
+    public async Task AnAdministratorWithoutTimetableRightsReordersNoIntervals()
+    {
+        int timetable = Fentevo.Application.Repositories.TimetablesRepository.Save(new Timetable(Timetable.TimetableType.AC) { Name = "Rest shifts" });
+        Fentevo.Application.Repositories.TimetablesRepository.CreateInterval(timetable, new Interval { Type = IntervalTypes.Access, Name = "Morning" }, true);
+        Fentevo.Application.Repositories.TimetablesRepository.CreateInterval(timetable, new Interval { Type = IntervalTypes.Access, Name = "Evening" }, true);
+        var order = Fentevo.Application.Repositories.TimetablesRepository.GetIntervalsForTimetable(timetable).Select(ti => ti.IntervalId).ToList();
+
+        await Post(await AdministratorWithoutRights("vida"), "/access/timetables/setintervalsposition", new { IntervalsInTimetables = new[] { new {
+            TimetableId = timetable, TimetableIntervals = order.Select((interval, i) => new { TimetableId = timetable, IntervalId = interval, Position = order.Count - i }) } } });
+
+        Assert.Equal(order, Fentevo.Application.Repositories.TimetablesRepository.GetIntervalsForTimetable(timetable).Select(ti => ti.IntervalId));
+    }
+
     [Fact]
     public async Task TheTestMailGoesThroughTheServerOfTheSettingsSent()
     {
