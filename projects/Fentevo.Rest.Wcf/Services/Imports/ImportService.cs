@@ -56,17 +56,8 @@ namespace Fentevo.Rest.Services.Imports
         {
             ImportServiceResponse response = new ImportServiceResponse();
 
-            Session session = this.sessionData;
-
-            if (session == null || session.ACL == null || session.ACL.HasRight(
-                AdminRight.ObjectTypeEnum.MENU,
-                AdminRight.ActionsEnum.EDIT,
-                AdminRight.MenuActions.MenuTimeAttendance.ToString()) == false)
+            if (this.sessionData?.ACL == null || this.sessionData.ACL.HasRight(AdminRight.ObjectTypeEnum.MENU, AdminRight.ActionsEnum.EDIT, AdminRight.MenuActions.MenuTimeAttendance.ToString()) == false)
             {
-                response.Message = "User does not have required right " + AdminRight.ActionsEnum.EDIT.ToString()
-                    + " on object " + AdminRight.MenuActions.MenuTimeAttendance.ToString()
-                    + " [" + ((int)AdminRight.MenuActions.MenuTimeAttendance).ToString()
-                    + "]";
                 response.Status = ImportServiceResponse.StatusInvalidSession;
                 return response;
             }
@@ -81,17 +72,8 @@ namespace Fentevo.Rest.Services.Imports
         {
             ImportServiceResponse response = new ImportServiceResponse();
 
-            Session session = this.sessionData;
-
-            if (session == null || session.ACL == null || session.ACL.HasRight(
-                AdminRight.ObjectTypeEnum.MENU,
-                AdminRight.ActionsEnum.EDIT,
-                AdminRight.MenuActions.MenuTimeAttendance.ToString()) == false)
+            if (this.sessionData?.ACL == null || this.sessionData.ACL.HasRight(AdminRight.ObjectTypeEnum.MENU, AdminRight.ActionsEnum.EDIT, AdminRight.MenuActions.MenuTimeAttendance.ToString()) == false)
             {
-                response.Message = "User does not have required right " + AdminRight.ActionsEnum.EDIT.ToString()
-                    + " on object " + AdminRight.MenuActions.MenuTimeAttendance.ToString()
-                    + " [" + ((int)AdminRight.MenuActions.MenuTimeAttendance).ToString()
-                    + "]";
                 response.Status = ImportServiceResponse.StatusInvalidSession;
                 return response;
             }
