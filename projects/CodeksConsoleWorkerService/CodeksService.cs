@@ -142,14 +142,14 @@ namespace CodeksConsoleWorkerService
                     app.UseRouting();
                 }
 
-                // Placed ahead of forwarded headers, so the redirect decision sees the
-                // connection's own scheme rather than X-Forwarded-Proto.
-                app.UseHttpsRedirection();
-
                 if (proxyOptions?.Enabled ?? false)
                 {
                     app.UseForwardedHeaders();
                 }
+
+                // Placed after forwarded headers, so the redirect decision sees the
+                // X-Forwarded-Proto scheme behind a proxy.
+                app.UseHttpsRedirection();
 
                 // Adds the two headers to every response that passes this point, before the
                 // remaining middleware runs.

@@ -201,7 +201,7 @@ namespace Fentevo.Domain
         public UserIDType GetIDType()
         {
             if (UseKeypad)
-                return UserIDType.Fingerprint;
+                return UserIDType.KeypadPIN;
 
             if (MobileCard)
                 return UserIDType.MifareUltralyte;

@@ -205,12 +205,12 @@ public class FentevoConnector : IDisposable
                 fentevoController = new FentevoV9Controller(0);
                 (fentevoController as FentevoV9Controller).SetCommunicationLine(communication);
                 // The SDK is told about each address once per connector; repeated connects to the
-                // same address skip AddController.
+                // same address skip AddController once it has succeeded.
                 if (!addresses.Contains(address))
                 {
-                    addresses.Add(address);
                     int reply = communication.AddController(address);
                     FentevoV9Controller.CheckReply(reply);
+                    addresses.Add(address);
                 }
                 break;
             default:

@@ -75,10 +75,11 @@ namespace Fentevo.SDK.V9
 
         /// <summary>
         /// A byte[] return cannot be marshalled from a native pointer because its length is
-        /// unknown; the managed wrapper uses GetReplyData2 with a caller-sized buffer instead.
+        /// unknown, so this returns the pointer; the managed wrapper uses GetReplyData2 with a
+        /// caller-sized buffer instead.
         /// </summary>
         [DllImport(DllName, CallingConvention = CallingConvention.Cdecl)]
-        public static extern byte[] V9CommLine_GetReplyData(FentevoSDKSafeHandle ptrHandle);
+        public static extern IntPtr V9CommLine_GetReplyData(FentevoSDKSafeHandle ptrHandle);
 
         /// <summary>
         /// Fills at most dataLen bytes at data; the managed wrapper treats a return of zero as
@@ -95,7 +96,7 @@ namespace Fentevo.SDK.V9
         /// instead.
         /// </summary>
         [DllImport(DllName, CallingConvention = CallingConvention.Cdecl)]
-        public static extern byte[] V9CommLine_GetTransmitData(FentevoSDKSafeHandle ptrHandle);
+        public static extern IntPtr V9CommLine_GetTransmitData(FentevoSDKSafeHandle ptrHandle);
 
         [DllImport(DllName, CallingConvention = CallingConvention.Cdecl)]
         public static extern int V9CommLine_GetTransmitData2(FentevoSDKSafeHandle ptrHandle, IntPtr data, int dataLen);

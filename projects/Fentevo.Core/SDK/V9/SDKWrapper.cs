@@ -51,14 +51,14 @@ namespace Fentevo.SDK.V9
         public static extern int V9SDKAddController(int commLineId, byte controllerAddress);
 
         /// <summary>
-        /// The marshaller cannot size an array return from a bare pointer, so these byte[] return
-        /// signatures fail at runtime when called.
+        /// The marshaller cannot size an array return from a bare pointer, so these return the
+        /// native pointer; the caller copies the data out with Marshal.Copy.
         /// </summary>
         [DllImport(DllName)]
-        public static extern byte[] V9SDKGetReplyData(int commLineId);
+        public static extern IntPtr V9SDKGetReplyData(int commLineId);
 
         [DllImport(DllName)]
-        public static extern byte[] V9SDKGetTransmitData(int commLineId);
+        public static extern IntPtr V9SDKGetTransmitData(int commLineId);
 
         [DllImport(DllName)]
         public static extern int V9SDKGetTransmitDataLength(int commLineId);

@@ -183,8 +183,8 @@ public class HotelVisitorsReport : ReportBase
                 // Only the detailed layout uses the 9 pt, top-aligned wrapping style, so long
                 // notes wrap inside their cell and neighbouring cells stay top-aligned.
                 base.WriteData(guestStatus[rd.GuestStatus], currentWsRow, coloffset++, 0, "AlignTopFont9WrapText");
-                base.WriteData(rd.Lastname, currentWsRow, coloffset++, 0, "AlignTopFont9WrapText");
                 base.WriteData(rd.Firstname, currentWsRow, coloffset++, 0, "AlignTopFont9WrapText");
+                base.WriteData(rd.Lastname, currentWsRow, coloffset++, 0, "AlignTopFont9WrapText");
                 base.WriteData(rd.ReservationName, currentWsRow, coloffset++, 0, "AlignTopFont9WrapText");
                 base.WriteData(rd.RoomName, currentWsRow, coloffset++, 0, "AlignTopFont9WrapText");
                 base.WriteData(rd.TimeIn.ToString("dd.MM.yyyy"), currentWsRow, coloffset++, 0, "AlignTopFont9WrapText");

@@ -53,6 +53,10 @@ public class SmartHubEditSmartDeviceControlsIsChartVisible : SmartHubCommandProc
 
                 FentevoObjectCollection<Fentevo.Domain.SmartDeviceControl>.Save(smartDeviceControl);
 
+                // The hardware change date moves on with the saved change, so the publish below
+                // sends the new date.
+                CodeksConfigManager.UpdateLastDbChangeForHardware();
+
                 // Commit happens before the hardware change date is published below, so the
                 // publish runs outside the lock and only for a saved change.
                 transaction.Commit();
