@@ -208,6 +208,30 @@ public class RepositoryTests
     }
 
     /// <summary>
+    /// An employee's additional keypad card is collected for the controller as a keypad PIN entry.
+    /// </summary>
+    [Fact]
+    public void AnAdditionalKeypadCardIsCollectedAsAKeypadPin()
+    {
+        OpenDatabase();
+        CodeksConfigManager.Configure();
+        var line = HardwareRepository.AddCommunicationLine("Office line", CommType.TcpIp);
+        var controller = HardwareRepository.AddController(line.Id, "Office doors", ControllerType.Focus);
+        var group = AccessGroupsRepository.Add("Office staff", AccessCollectionType.Standard);
+        var place = new Place { Name = "Office", Type = PlaceTypes.Passage };
+        PlacesRepository.UpdatePlace(place);
+        PlacesRepository.UpdateReaders(place.Id, HardwareRepository.AddReader(controller.Id, ReaderType.R1D, "Office", 1).Id);
+        AccessGroupsRepository.AddAccess(new Access { AccessRevisionId = AccessRevisionsRepository.GetByGroupId(group.Id).Single().Id, AccessGroup = group.Id, PlaceId = place.Id, Action = 1 });
+        var keypad = new UserCard { Card = "4711", UseKeypad = true, Status = UserCardStatus.Active, UserReferenceId = CodeksConfigManager.GetNewUserReferenceId() };
+        UsersRepository.Add(new User { Firstname = "Ana", Lastname = "Novak", Card = "100200", CardType = UserCardType.UserCard }, new List<int> { group.Id }, cards: new List<UserCard> { keypad });
+
+        var collector = new HardwareDataCollector();
+        collector.CollectHardwareDataForPlaces(new List<Controller> { HardwareRepository.GetController(controller.Id) }, DateTime.Now, false);
+
+        Assert.Equal(UserIDType.KeypadPIN, Assert.Single(collector.Users.Single().Value, u => u.Card == "4711").IDType);
+    }
+
+    /// <summary>
     /// The users list shows the card types its filters ask for, each row coloured by its card type.
     /// </summary>
     [Fact]
