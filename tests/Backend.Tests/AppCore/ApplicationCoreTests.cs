@@ -8,6 +8,7 @@ using Fentevo.Application.Repositories;
 using Fentevo.Application.Repositories.Lunch;
 using Fentevo.Application.Repositories.TA;
 using Fentevo.Application.Services;
+using Fentevo.Application.Services.MqttMsgHandlers.SmartHubCommandProcessors.Editing;
 using Fentevo.Application.TA.DataTypes;
 using Fentevo.Domain;
 using Fentevo.Domain.Lunch;
@@ -16,6 +17,7 @@ using Fentevo.FentevoLib.Definitions;
 using Fentevo.FentevoLib.Utils;
 using Fentevo.Listeners;
 using Fentevo.Models.Cloud;
+using Fentevo.Models.DTO;
 using Fentevo.Utils;
 using MailKit.Security;
 using MQTTnet;
@@ -342,6 +344,27 @@ public class ApplicationCoreTests
             await MqttListener.Instance.DisconnectAsync();
             await broker.StopAsync();
         }
+    }
+
+    /// <summary>
+    /// A chart visibility edit from the smart hub saves the control and moves the hardware change date on.
+    /// </summary>
+    [Fact]
+    public async Task AChartVisibilityEditMovesTheHardwareChangeDateOn()
+    {
+        InitializeDatabase();
+        int control = FentevoObjectCollection<SmartDeviceControl>.Save(new SmartDeviceControl { Name = "Heating" });
+        DateTime stale = new DateTime(2020, 1, 1);
+        CodeksConfigManager.UpdateLastDbChangeForHardware(stale);
+        MqttMsgHandlerParameters handlerParams = new MqttMsgHandlerParameters
+        {
+            Request = new CloudRequest { Payload = JsonSerializer.Serialize(new EditSmartDeviceControlIsChartVisibleRequest { Id = control, IsChartVisible = true }) },
+        };
+
+        await new SmartHubEditSmartDeviceControlsIsChartVisible().ProcessCommandAsync(handlerParams, null);
+
+        Assert.True(SmartDeviceControlRepository.GetSmartControlById(control).IsChartVisible);
+        Assert.True(CodeksConfigManager.LastDbChangeForHardware > stale);
     }
 
     [Fact]
