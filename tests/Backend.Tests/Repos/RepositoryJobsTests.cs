@@ -1,3 +1,5 @@
+using Fentevo.Application.Managers;
+using Fentevo.Application.Reports.Hotel;
 using Fentevo.Application.Repositories;
 using Fentevo.Application.Repositories.Crm;
 using Fentevo.Application.Repositories.Hotel;
@@ -63,6 +65,20 @@ public class RepositoryJobsTests
         ivoIn.PresentStatus = false;
         ActiveVisitorMap.Update(ivoIn);
         Assert.Equal(ReservationStatus.Done, HotelReservationRepository.GetHotelReservationStatus(reservation.Id));
+
+        // the detailed guest report writes each first name under its Firstname header
+        CodeksConfigManager.Configure(false);
+        var report = new VisitorsReport(new ReportCreatorInfo("en"));
+        report.GenerateReport(new HotelReportFilters { DateFrom = new DateTime(2026, 5, 4), DateTo = new DateTime(2026, 5, 6), IsHotelKitReport = false });
+        var header = report.Sheet.Cells.First(c => c.StringValue == "Firstname");
+        var firstnames = Enumerable.Range(header.Row.Index + 1, 4).Select(r => report.Sheet.Cells[r, header.Column.Index].StringValue).ToList();
+        Assert.Contains("Ana", firstnames);
+        Assert.DoesNotContain("Novak", firstnames);
+    }
+
+    private class VisitorsReport(ReportCreatorInfo creatorInfo) : HotelVisitorsReport(creatorInfo)
+    {
+        public GemBox.Spreadsheet.ExcelWorksheet Sheet => workSheet;
     }
 
     [Fact]
