@@ -11,7 +11,8 @@ namespace Fentevo.DAL
     public FentevoTransaction(System.Data.IsolationLevel isolationLevel, string connectionString)
       : base(isolationLevel)
     {
-      this.Connection = new FentevoConnection<T>(this, connectionString);
+      try { this.Connection = new FentevoConnection<T>(this, connectionString); }
+      catch { this.Dispose(); throw; }
     }
   }
 
@@ -105,7 +106,7 @@ namespace Fentevo.DAL
     {
       // The shared connection is closed before the scope ends, and the registry entry is removed
       // last.
-      this.Connection.Connection.Dispose();
+      this.Connection?.Connection.Dispose();
       this.TransactionScope.Dispose();
       Transactions.TryRemove(this.LocalIdentifier, out _);
     }

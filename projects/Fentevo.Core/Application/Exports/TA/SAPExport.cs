@@ -358,8 +358,9 @@ namespace Fentevo.Application.Exports.TA
             catch (Exception e)
             {
                 // Any error stops the whole export; the file written so far is still closed or
-                // saved, and its name is returned.
+                // saved, and the error goes on to the caller instead of its name.
                 log.LogMessage(Message.CRITICAL, "Unexpected error", "", "Generate", e, -1);
+                throw;
             }
             finally
             {

@@ -177,7 +177,7 @@ public class TblSystem2 : SdkTableBase, ISDKTable
     }
 
     /// SSID
-    [SdkProperty(Offset = 0x10, DataType = SDKV9TablePropertyTypes.CHAR, Length = 32)]
+    [SdkProperty(Offset = 0x10, DataType = SDKV9TablePropertyTypes.CHAR, Length = 16)]
     public byte[] ssid
     {
         // ssid, pass and cloudHost start at 0x10, 0x20 and 0x30, sixteen bytes apart.
@@ -186,7 +186,7 @@ public class TblSystem2 : SdkTableBase, ISDKTable
     }
 
     /// Password
-    [SdkProperty(Offset = 0x20, DataType = SDKV9TablePropertyTypes.CHAR, Length = 32)]
+    [SdkProperty(Offset = 0x20, DataType = SDKV9TablePropertyTypes.CHAR, Length = 16)]
     public byte[] pass
     {
         get { return this.GetDataBytes(thisType); }

@@ -725,7 +725,7 @@ namespace Fentevo.Rest.Services.AddonModules.Reservations
                                 //init
                                 DateTime now = DateTime.Now;
 
-                                DateTime minTime = now.AddMinutes(-minTimeBefore - now.Minute % intervalDuration);
+                                DateTime minTime = now.AddMinutes(minTimeBefore - now.Minute % intervalDuration);
                                 DateTime maxTime = now.AddMinutes(maxTimeBefore + (intervalDuration - now.Minute % intervalDuration));
 
                                 //Calculate rest of the things

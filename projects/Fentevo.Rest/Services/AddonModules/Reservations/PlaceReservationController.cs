@@ -768,7 +768,7 @@ namespace Fentevo.Rest.Services.AddonModules.Reservations
                             int maxResTimeMins = placeRL.reservationMaxTimeBefore;
 
                             DateTime now = DateTime.Now;
-                            DateTime minResTime = now.AddMinutes( -minResTimeMins - now.Minute % intervalDuration);
+                            DateTime minResTime = now.AddMinutes(minResTimeMins - now.Minute % intervalDuration);
                             DateTime maxResTime = now.AddMinutes(maxResTimeMins + (intervalDuration - now.Minute % intervalDuration));
 
                             DateTime startTime = placeRes.reservationStart;
