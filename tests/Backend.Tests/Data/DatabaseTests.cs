@@ -154,6 +154,20 @@ public class DatabaseTests
     }
 
     /// <summary>
+    /// A transaction whose database can't be opened ends the scope it began, so the thread's later
+    /// commands don't run inside it.
+    /// </summary>
+    [Fact]
+    public void ATransactionThatCannotOpenItsDatabaseLeavesNoScopeBehind()
+    {
+        Fentevo.DAL.IDbHelper helper = new Fentevo.DAL.DbHelper.DbHelperSQLite();
+        helper.Initialize("Data Source=" + Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "Codeks.db"), 30, 30, new());
+
+        Assert.ThrowsAny<Exception>(() => helper.BeginTransaction());
+        Assert.Null(System.Transactions.Transaction.Current);
+    }
+
+    /// <summary>
     /// Two maps built on DbObjectMapBase each keep the table and SQL that SetSQLs gave them.
     /// </summary>
     [Fact]
