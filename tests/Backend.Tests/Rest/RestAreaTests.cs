@@ -219,6 +219,33 @@ public partial class RestApiTests
     }
 
     /// <summary>
+    /// A period reservation that starts sooner than the place's minimum lead time is refused.
+    /// </summary>
+    [Fact]
+    public async Task APeriodReservationInsideThePlacesLeadTimeIsRefused()
+    {
+        var user = new User { Firstname = "Urban", Lastname = "Zupan", Username = "urban", IsLoginAllowed = true, AllowPlaceReservations = true };
+        user.Password = Hashing.SHA256Hash(CodeksConfigManager.SystemGUID + "urban" + "secret");
+        FentevoObjectCollection<User>.Save(user);
+        var place = new Place { Name = "Board room", isReservationLocation = true, reservationIntervalDuration = 60, reservationMinIntervalCount = 1, reservationMinTimeBefore = 1440, reservationMaxTimeBefore = 10080 };
+        PlacesRepository.UpdatePlace(place);
+        int timetableId = TimetablesRepository.Save(new Timetable(Timetable.TimetableType.Reservations) { Name = "Board room hours" });
+        TimetablesRepository.CreateInterval(timetableId, new Interval { Type = IntervalTypes.Access, Name = "All day", Monday = true, Tuesday = true, Wednesday = true, Thursday = true, Friday = true, Saturday = true, Sunday = true, Holiday = true });
+        var revision = new AccessRevision { UserId = user.Id, RevisionDate = DateTime.Now.AddDays(-1) };
+        AccessRevisionsRepository.Save(revision);
+        AccessGroupsRepository.AddAccess(new Access { AccessRevisionId = revision.Id, UserId = user.Id, Place = place.Id, Timetable = timetableId });
+        HttpClient client = host.NewClient();
+        await Post(client, "/addons/userlogin", new { Username = "urban", Password = "secret" });
+        DateTime start = DateTime.Today.AddHours(DateTime.Now.Hour + 2);
+
+        JsonElement response = await WithLicence(FentevoApplicationNumber.CodeksAddons, FentevoAddonsNumber.CodeksAddonReservations, () =>
+            Post(client, "/json/AddEditReservationForPeriod", new { placeReservation = new { userId = user.Id, locationId = place.Id, reservationStart = start, reservationEnd = start.AddHours(1) } }));
+
+        Assert.Equal(-4, response.GetProperty("Status").GetInt32());
+        Assert.Empty(AddonReservationsRepository.GetReservations(place.Id, start, start.AddHours(1)));
+    }
+
+    /// <summary>
     /// The front desk lets a visitor in under a front-desk visitor group.
     /// </summary>
     [Fact]
