@@ -415,6 +415,22 @@ public partial class RestApiTests
     }
 
     /// <summary>
+    /// A payroll lines export (7) that fails part way, here on a user id that no longer exists, is
+    /// answered as a failure without the name of the partial file.
+    /// </summary>
+    [Fact]
+    public async Task APayrollExportThatFailsPartWayReportsTheFailure()
+    {
+        HttpClient client = await host.AdminClient();
+
+        JsonElement response = await WithLicence(FentevoApplicationNumber.CodeksAddons, FentevoAddonsNumber.CodeksAddonSAPExport, () =>
+            Post(client, "/ta/export/generate", new { ExportType = 7, UserIds = new[] { 987654 }, FromDate = DateTime.Today.AddDays(-7), ToDate = DateTime.Today }));
+
+        Assert.Equal(-1, response.GetProperty("Status").GetInt32());
+        Assert.True(!response.TryGetProperty("Filename", out JsonElement filename) || string.IsNullOrEmpty(filename.GetString()));
+    }
+
+    /// <summary>
     /// With the presence announces licence, a user allowed to process their own presence sees their
     /// announce as "Pending" (the first commit's name) and approves it under the default
     /// confirmation action for manual changes.
