@@ -692,31 +692,6 @@ namespace Fentevo.Rest.Services.AddonModules.Reservations
                                     }
                                 }
 
-                                List<DateTime> dtFilteredDate = new List<DateTime>();
-                                bool bRepeatEnabled = placeReservation.repeatUntil != DateTime.MinValue;
-                                if(bRepeatEnabled)//repeat daily multiple days
-                                {
-                                    for(DateTime dtRepeatStart = placeReservation.reservationStart, dtRepeatEnd = placeReservation.reservationEnd; dtRepeatEnd.Date <= placeReservation.repeatUntil.Date; dtRepeatStart = dtRepeatStart.AddDays(1), dtRepeatEnd = dtRepeatEnd.AddDays(1))
-                                    {
-                                        if(!PR.AddonReservationsRepository.CheckIfReservationPeriodAvailable(placeReservation.Id, placeReservation.locationId, dtRepeatStart, dtRepeatEnd))
-                                        {
-                                            response.Status = -5;
-                                            response.Message = "Error! Location can not be reserved at given time.";
-                                            return response;
-                                        }
-                                    }
-                                }
-                                else//single reservation
-                                {
-                                    if(!PR.AddonReservationsRepository.CheckIfReservationPeriodAvailable(placeReservation.Id, placeReservation.locationId, placeReservation.reservationStart, placeReservation.reservationEnd))
-                                    {
-                                        response.Status = -5;
-                                        response.Message = "Error! Location can not be reserved at given time.";
-                                        return response;
-                                    }
-                                }
-
-
                                 int intervalDuration = place.reservationIntervalDuration;
                                 int minIntervalCount = place.reservationMinIntervalCount;
                                 int minTimeBefore = place.reservationMinTimeBefore;
@@ -748,6 +723,30 @@ namespace Fentevo.Rest.Services.AddonModules.Reservations
                                 {
                                     //pikendab end bajtime'i nii, et vahe suureks saada
                                     endTime = startTime.AddMinutes(minDurationMin);
+                                }
+
+                                List<DateTime> dtFilteredDate = new List<DateTime>();
+                                bool bRepeatEnabled = placeReservation.repeatUntil != DateTime.MinValue;
+                                if(bRepeatEnabled)//repeat daily multiple days
+                                {
+                                    for(DateTime dtRepeatStart = startTime, dtRepeatEnd = endTime; dtRepeatEnd.Date <= placeReservation.repeatUntil.Date; dtRepeatStart = dtRepeatStart.AddDays(1), dtRepeatEnd = dtRepeatEnd.AddDays(1))
+                                    {
+                                        if(!PR.AddonReservationsRepository.CheckIfReservationPeriodAvailable(placeReservation.Id, placeReservation.locationId, dtRepeatStart, dtRepeatEnd))
+                                        {
+                                            response.Status = -5;
+                                            response.Message = "Error! Location can not be reserved at given time.";
+                                            return response;
+                                        }
+                                    }
+                                }
+                                else//single reservation
+                                {
+                                    if(!PR.AddonReservationsRepository.CheckIfReservationPeriodAvailable(placeReservation.Id, placeReservation.locationId, startTime, endTime))
+                                    {
+                                        response.Status = -5;
+                                        response.Message = "Error! Location can not be reserved at given time.";
+                                        return response;
+                                    }
                                 }
 
                                 List<Interval> timetable = AllIntervalsForUserOnLocation(placeReservation.userId, placeReservation.locationId).Where(i => i.StartMin <= startTime.TimeOfDay.TotalMinutes && (i.StopMin >= endTime.TimeOfDay.TotalMinutes || i.StopMin == 0)).ToList();
@@ -829,6 +828,7 @@ namespace Fentevo.Rest.Services.AddonModules.Reservations
                                                 placeReservation.reservationEnd = endTime;
                                                 placeReservation.reservedOn = now;
                                                 PR.AddonReservationsRepository.SaveReservation(placeReservation);
+                                                placeReservation.Id = 0;
                                             }
                                         }
                                         startTime = startTime.AddDays(1);

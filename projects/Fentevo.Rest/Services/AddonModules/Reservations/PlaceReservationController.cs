@@ -735,32 +735,6 @@ namespace Fentevo.Rest.Services.AddonModules.Reservations
                                 }
                             }
 
-                            //check if possible slots are available
-                            List<DateTime> timesReserved = new List<DateTime>();
-                            bool isRepeat = placeRes.repeatUntil != DateTime.MinValue;
-
-                            if (isRepeat) {
-                                DateTime checkFrom = placeRes.reservationStart;
-                                DateTime checkTo = placeRes.reservationEnd;
-                                while (checkTo.Date <= placeRes.repeatUntil.Date) {
-                                    if (!AddonReservationsRepository.CheckIfReservationPeriodAvailable(placeRes.Id, placeRes.locationId, checkFrom, checkTo)) {
-                                        response.Status = -5;
-                                        response.Message = "Error! Location can not be reserved at given time.";
-                                        return response.JsonResultWrapped();
-                                    }
-
-                                    checkFrom = checkFrom.AddDays(1);
-                                    checkTo = checkTo.AddDays(1);
-                                }
-                            }
-                            else {
-                                if (!AddonReservationsRepository.CheckIfReservationPeriodAvailable(placeRes.Id, placeRes.locationId, placeRes.reservationStart, placeRes.reservationEnd)) {
-                                    response.Status = -5;
-                                    response.Message = "Error! Location can not be reserved at given time.";
-                                    return response.JsonResultWrapped();
-                                }
-                            }
-
                             //start processing new or changed reservation
                             int intervalDuration = placeRL.reservationIntervalDuration;
                             int minIntervalCount = placeRL.reservationMinIntervalCount;
@@ -786,6 +760,31 @@ namespace Fentevo.Rest.Services.AddonModules.Reservations
                             if ((endTime - startTime).TotalMinutes < minResMins) {
                                 // add at least the minimum number of intervals
                                 endTime = startTime.AddMinutes(minResMins);
+                            }
+                            //check if possible slots are available
+                            List<DateTime> timesReserved = new List<DateTime>();
+                            bool isRepeat = placeRes.repeatUntil != DateTime.MinValue;
+
+                            if (isRepeat) {
+                                DateTime checkFrom = startTime;
+                                DateTime checkTo = endTime;
+                                while (checkTo.Date <= placeRes.repeatUntil.Date) {
+                                    if (!AddonReservationsRepository.CheckIfReservationPeriodAvailable(placeRes.Id, placeRes.locationId, checkFrom, checkTo)) {
+                                        response.Status = -5;
+                                        response.Message = "Error! Location can not be reserved at given time.";
+                                        return response.JsonResultWrapped();
+                                    }
+
+                                    checkFrom = checkFrom.AddDays(1);
+                                    checkTo = checkTo.AddDays(1);
+                                }
+                            }
+                            else {
+                                if (!AddonReservationsRepository.CheckIfReservationPeriodAvailable(placeRes.Id, placeRes.locationId, startTime, endTime)) {
+                                    response.Status = -5;
+                                    response.Message = "Error! Location can not be reserved at given time.";
+                                    return response.JsonResultWrapped();
+                                }
                             }
                             //check user workinterval who is making reservation
                             List<Interval> intervals = AllIntervalsForUserOnLocation(placeRes.userId, placeRes.locationId).Where(i =>
@@ -868,6 +867,7 @@ namespace Fentevo.Rest.Services.AddonModules.Reservations
                                             placeRes.reservationEnd = endTime;
                                             placeRes.reservedOn = now;
                                             AddonReservationsRepository.SaveReservation(placeRes);
+                                            placeRes.Id = 0;
                                         }
                                     }
                                     startTime = startTime.AddDays(1);
