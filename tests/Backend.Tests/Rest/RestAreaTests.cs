@@ -246,6 +246,34 @@ public partial class RestApiTests
     }
 
     /// <summary>
+    /// A period reservation that the place's minimum interval count lengthens into another booking is refused.
+    /// </summary>
+    [Fact]
+    public async Task APeriodReservationLengthenedIntoAnotherBookingIsRefused()
+    {
+        var user = new User { Firstname = "Tilen", Lastname = "Mlakar", Username = "tilen", IsLoginAllowed = true, AllowPlaceReservations = true };
+        user.Password = Hashing.SHA256Hash(CodeksConfigManager.SystemGUID + "tilen" + "secret");
+        FentevoObjectCollection<User>.Save(user);
+        var place = new Place { Name = "Quiet room", isReservationLocation = true, reservationIntervalDuration = 60, reservationMinIntervalCount = 2, reservationMinTimeBefore = 0, reservationMaxTimeBefore = 10080 };
+        PlacesRepository.UpdatePlace(place);
+        int timetableId = TimetablesRepository.Save(new Timetable(Timetable.TimetableType.Reservations) { Name = "Quiet room hours" });
+        TimetablesRepository.CreateInterval(timetableId, new Interval { Type = IntervalTypes.Access, Name = "All day", Monday = true, Tuesday = true, Wednesday = true, Thursday = true, Friday = true, Saturday = true, Sunday = true, Holiday = true });
+        var revision = new AccessRevision { UserId = user.Id, RevisionDate = DateTime.Now.AddDays(-1) };
+        AccessRevisionsRepository.Save(revision);
+        AccessGroupsRepository.AddAccess(new Access { AccessRevisionId = revision.Id, UserId = user.Id, Place = place.Id, Timetable = timetableId });
+        HttpClient client = host.NewClient();
+        await Post(client, "/addons/userlogin", new { Username = "tilen", Password = "secret" });
+        DateTime start = DateTime.Today.AddDays(1).AddHours(10);
+        AddonReservationsRepository.AddReservation(user.Id, place.Id, start.AddHours(1), start.AddHours(2), DateTime.Now);
+
+        JsonElement response = await WithLicence(FentevoApplicationNumber.CodeksAddons, FentevoAddonsNumber.CodeksAddonReservations, () =>
+            Post(client, "/json/AddEditReservationForPeriod", new { placeReservation = new { userId = user.Id, locationId = place.Id, reservationStart = start, reservationEnd = start.AddHours(1) } }));
+
+        Assert.Equal(-5, response.GetProperty("Status").GetInt32());
+        Assert.Single(AddonReservationsRepository.GetReservations(place.Id, start, start.AddHours(2)));
+    }
+
+    /// <summary>
     /// The front desk lets a visitor in under a front-desk visitor group.
     /// </summary>
     [Fact]
