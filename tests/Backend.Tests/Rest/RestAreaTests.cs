@@ -274,6 +274,34 @@ public partial class RestApiTests
     }
 
     /// <summary>
+    /// Editing a reservation to repeat until a later day reserves each day up to it.
+    /// </summary>
+    [Fact]
+    public async Task EditingAReservationToRepeatOverSeveralDaysReservesEachDay()
+    {
+        var user = new User { Firstname = "Bor", Lastname = "Kovac", Username = "bor", IsLoginAllowed = true, AllowPlaceReservations = true };
+        user.Password = Hashing.SHA256Hash(CodeksConfigManager.SystemGUID + "bor" + "secret");
+        FentevoObjectCollection<User>.Save(user);
+        var place = new Place { Name = "Study room", isReservationLocation = true, reservationIntervalDuration = 60, reservationMinIntervalCount = 1, reservationMinTimeBefore = 0, reservationMaxTimeBefore = 10080 };
+        PlacesRepository.UpdatePlace(place);
+        int timetableId = TimetablesRepository.Save(new Timetable(Timetable.TimetableType.Reservations) { Name = "Study room hours" });
+        TimetablesRepository.CreateInterval(timetableId, new Interval { Type = IntervalTypes.Access, Name = "All day", Monday = true, Tuesday = true, Wednesday = true, Thursday = true, Friday = true, Saturday = true, Sunday = true, Holiday = true });
+        var revision = new AccessRevision { UserId = user.Id, RevisionDate = DateTime.Now.AddDays(-1) };
+        AccessRevisionsRepository.Save(revision);
+        AccessGroupsRepository.AddAccess(new Access { AccessRevisionId = revision.Id, UserId = user.Id, Place = place.Id, Timetable = timetableId });
+        HttpClient client = host.NewClient();
+        await Post(client, "/addons/userlogin", new { Username = "bor", Password = "secret" });
+        DateTime start = DateTime.Today.AddDays(1).AddHours(10);
+        var reservation = AddonReservationsRepository.AddReservation(user.Id, place.Id, start, start.AddHours(1), DateTime.Now);
+
+        JsonElement response = await WithLicence(FentevoApplicationNumber.CodeksAddons, FentevoAddonsNumber.CodeksAddonReservations, () =>
+            Post(client, "/json/AddEditReservationForPeriod", new { placeReservation = new { reservation.Id, userId = user.Id, locationId = place.Id, reservationStart = start, reservationEnd = start.AddHours(1), repeatUntil = start.Date.AddDays(2) } }));
+
+        Assert.Equal(0, response.GetProperty("Status").GetInt32());
+        Assert.Equal(3, AddonReservationsRepository.GetReservations(place.Id, start, start.AddDays(3)).Count);
+    }
+
+    /// <summary>
     /// The front desk lets a visitor in under a front-desk visitor group.
     /// </summary>
     [Fact]
