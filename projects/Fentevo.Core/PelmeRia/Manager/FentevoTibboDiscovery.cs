@@ -623,7 +623,7 @@ namespace PelmeRia.Manager
         /// <param name="networkIPAddress"></param>
         /// <param name="nextNetworkIpAddress"></param>
         /// <returns>true if successfull</returns>
-        public static bool getNextAvailableIp(string networkIPAddress, string nextNetworkIpAddress)
+        public static bool getNextAvailableIp(string networkIPAddress, ref string nextNetworkIpAddress)
         {
             string[] networkIPAddressSegments = networkIPAddress.Split(new[] { "." }, StringSplitOptions.RemoveEmptyEntries);
             // Only the first three octets are kept, so this assumes a /24 network. An address with
@@ -639,8 +639,7 @@ namespace PelmeRia.Manager
                 PingReply pingReply = ping.Send(networkIp);
                 if (pingReply.Status != IPStatus.Success)
                 {
-                    // The parameter is passed by value, so the address found does not reach the
-                    // caller. Only the true or false result does.
+                    // The address found goes back to the caller through the ref parameter.
                     nextNetworkIpAddress = networkIp.ToString();
                     return true;
                 }

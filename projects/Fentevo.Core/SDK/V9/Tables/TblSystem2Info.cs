@@ -261,7 +261,7 @@ namespace Fentevo.SDK.V9.Tables
             set { SetByte(thisType, value, "versionSwSub"); }
         }
 
-        [SdkProperty(DataType = SDKV9TablePropertyTypes.UINT_16, Offset = deviceDescriptorOffset + 2)]
+        [SdkProperty(DataType = SDKV9TablePropertyTypes.UINT_16, Offset = deviceDescriptorOffset + 4 + 4 + 10)]
         public UInt16 versionSwDev
         {
             get { return GetUInt16(thisType, "versionSwDev"); }
