@@ -21,6 +21,11 @@ namespace Fentevo.Application.Managers
         public User User { get; }
         public TAWorktimesNavigator TANavigator { get; }
         public TAUserStatus UserStatus { get; }
+        /// <summary>
+        /// A copy of the user's TA status as it was before the event's own processing changed
+        /// UserStatus; null when there is no status.
+        /// </summary>
+        public TAUserStatus OldUserStatus { get; }
         public List<Permit> Permits { get; }
         public List<OvertimeAnnounce> OvertimeAnnounces { get; }
         /// <summary>
@@ -85,6 +90,11 @@ namespace Fentevo.Application.Managers
             givenPlace = place;
             givenAccess = access;
             Initialize();
+            if (userStatus != null)
+            {
+                OldUserStatus = new TAUserStatus(userStatus.userId, userStatus.isTemp);
+                OldUserStatus.CopyFrom(userStatus);
+            }
         }
 
         private readonly Timetable givenTimetable;

@@ -907,7 +907,7 @@ AND lastEvents.EventTIme = he.EventTime
             if (filterKeyCodes.Length > 0)
                 SQL_where += " AND Button NOT IN (" + string.Join(", ", filterKeyCodes) + ")";
 
-            var theRestOfEvents = HardwareEventMap.SelectAllWhere(SQL_where + SQL_order, null);
+            var theRestOfEvents = HardwareEventMap.SlicedSelectAllWhere(SQL_where + SQL_order, null, maxResults, 0);
             return theRestOfEvents;
         }
 

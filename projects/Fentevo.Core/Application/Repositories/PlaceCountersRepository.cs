@@ -317,7 +317,7 @@ public class PlaceCountersRepository
                 // A user who is not under time attendance never matches a presence condition.
                 if (ec.User != null && ec.User.IsTimeAttendance)
                 {
-                    Domain.TA.TAUserStatus oldstatus = null;
+                    Domain.TA.TAUserStatus oldstatus = ec.OldUserStatus;
 
                     Domain.TA.TAUserStatus stat = ec.UserStatus;
                     bool oldstatusRes = true;

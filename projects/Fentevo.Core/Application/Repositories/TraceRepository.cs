@@ -140,12 +140,17 @@ public class TraceRepository
             if (traceAction.Contains(TraceAction.SimpleQuery))
             {
                 string tmpFilterStr;
+                string otherActionsIdFilterStr = "";
                 // With an id filter, SimpleQuery rows are matched by login rather than by id. Each
                 // selected user or admin username is bound as a parameter and compared with
-                // Message on User or Administrator rows. userId and adminId are then nulled, so
-                // the AdminId/UserId condition further down is not added.
+                // Message on User or Administrator rows. The AdminId/UserId condition is kept for
+                // the other actions only; userId and adminId are then nulled, so it is not added
+                // again further down for every row.
                 if (userId != null || adminId != null)
                 {
+                    otherActionsIdFilterStr = " AND (" + string.Join(" OR ", new[] {
+                        adminId != null ? $"AdminId IN ({String.Join(", ", adminId)})" : null,
+                        userId != null ? $"UserId IN ({String.Join(", ", userId)})" : null }.Where(c => c != null)) + ")";
                     var tmpUserLogin = new List<string>();
                     var tmpAdminLogin = new List<string>();
 
@@ -194,13 +199,13 @@ public class TraceRepository
                     tmpFilterStr = $"Action = {((int)TraceAction.SimpleQuery).ToString()}";
                 }
 
-                // The remaining actions are ORed with the SimpleQuery condition, so rows of either
-                // kind are returned.
+                // The remaining actions, held to the id filter, are ORed with the SimpleQuery
+                // condition, so rows of either kind are returned.
                 traceAction.Remove(TraceAction.SimpleQuery);
 
                 if (traceAction.Count > 0)
                 {
-                    var tmpCond = $"(Action IN ({String.Join(", ", traceAction.Select(action => (int)action))}) OR " + tmpFilterStr + ")";
+                    var tmpCond = $"((Action IN ({String.Join(", ", traceAction.Select(action => (int)action))}){otherActionsIdFilterStr}) OR " + tmpFilterStr + ")";
                     conditions.Add(tmpCond);
                 }
                 else
