@@ -387,6 +387,19 @@ public class RepositoryTests
     }
 
     [Fact]
+    public void TheRestOfTheUsersEventsStopsAtTheAskedNumber()
+    {
+        OpenDatabase();
+        var user = AddUser("Ana", "Novak", "100400");
+        var events = new[] { 8, 9, 10 }.Select(h => new HardwareEvent { UserId = user.Id, EventId = EventNumbers.Entry, EventTime = new DateTime(2026, 3, 2, h, 0, 0) }).ToList();
+        events.ForEach(e => HardwareEventMap.Insert(e));
+
+        var rest = HardwareEventsRepository.GetTheRestOfUserEvents(0, 2, new int[0]);
+
+        Assert.Equal(events.Take(2).Select(e => e.Id), rest.Select(e => e.Id));
+    }
+
+    [Fact]
     public void ASecondEventTypeWithTheSameCodeIsRefused()
     {
         OpenDatabase();
