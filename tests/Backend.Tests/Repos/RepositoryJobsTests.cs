@@ -195,6 +195,22 @@ public class RepositoryJobsTests
         Assert.NotNull(CountersRepository.Get(master.Id));
     }
 
+    /// <summary>
+    /// A place counter's condition on the presence before the event does not hold for a user who
+    /// was off the clock.
+    /// </summary>
+    [Fact]
+    public void ACounterConditionOnTheOldPresenceFailsForAUserWhoWasOffTheClock()
+    {
+        RepositoryTests.OpenDatabase();
+        TASettings.Load();
+        var user = AddUser("Ana", "Novak");
+        var offTheClock = new TAUserStatus(user.Id, false);
+        var ec = new EventContext(new HardwareEvent { UserId = user.Id, EventId = EventNumbers.Entry, EventTime = new DateTime(2026, 3, 2, 8, 0, 0) }, user, null, offTheClock, null, null, 0, false);
+
+        Assert.False(PlaceCountersRepository.EvaluateCondition(new Condition { COldTAPresence = TAPresenceFilter.Present }, ec));
+    }
+
     [Fact]
     public void WorkTasksAreSavedAndTheDeletedOnesLeaveThePagedSearch()
     {
