@@ -211,6 +211,24 @@ public class RepositoryJobsTests
         Assert.False(PlaceCountersRepository.EvaluateCondition(new Condition { COldTAPresence = TAPresenceFilter.Present }, ec));
     }
 
+    /// <summary>
+    /// The trace of one user, asked for with the user-record queries and the logins, leaves out
+    /// another user's logins.
+    /// </summary>
+    [Fact]
+    public void AUsersTraceWithTheRecordQueriesLeavesOutAnotherUsersLogins()
+    {
+        RepositoryTests.OpenDatabase();
+        var ana = AddUser("Ana", "Novak");
+        var bor = AddUser("Bor", "Kos");
+        TraceMessageMap.Insert(new TraceMessage { UserId = ana.Id, Action = TraceAction.Login, Time = new DateTime(2026, 3, 2, 8, 0, 0) });
+        TraceMessageMap.Insert(new TraceMessage { UserId = bor.Id, Action = TraceAction.Login, Time = new DateTime(2026, 3, 2, 9, 0, 0) });
+
+        var trace = TraceRepository.GetTrace(userId: new List<int> { ana.Id }, traceAction: new List<TraceAction> { TraceAction.SimpleQuery, TraceAction.Login });
+
+        Assert.Equal(ana.Id, Assert.Single(trace.Traces).UserId);
+    }
+
     [Fact]
     public void WorkTasksAreSavedAndTheDeletedOnesLeaveThePagedSearch()
     {
