@@ -9,7 +9,7 @@ namespace PelmeRia.Manager
         /// The controller's returned status is stored here; only CardData is sent to the
         /// controller.
         /// </summary>
-        public PelmeRiaProtocolCardStatus Settings;                //not used for write
+        public PelmeRiaProtocolCardStatus Settings;
         public PelmeRiaProtocolCardData CardData;
 
         public FentevoOperationSetProtocolCardData(PelmeRiaProtocolCardData cardData) : base()

@@ -72,6 +72,7 @@ namespace Fentevo.Rest.Services.AddonModules.FrontDesk
                                 vis.Comments = request.Comments;
                                 vis.IsFrontDeskVisitor = true;
                                 VisitorMap.Insert(vis);
+                                request.VisitorId = vis.Id;
                             }
                             DateTime lastUserChangeTime = DateTime.Now; //Time for last user change
 
@@ -1214,6 +1215,7 @@ namespace Fentevo.Rest.Services.AddonModules.FrontDesk
                             ActiveVisitor newVisitor = new ActiveVisitor();
                             newVisitor.PresentStatus = true;
                             newVisitor.GuestGroupResevationId = reservationGroupId;
+                            int visitorId = request.VisitorId;
 
                             if (request.VisitorType == ActiveVisitorType.UnknownPerson)
                             {
@@ -1242,11 +1244,11 @@ namespace Fentevo.Rest.Services.AddonModules.FrontDesk
                                     vis.visitto = request.visitto;
                                     VisitorMap.Insert(vis);
                                 }
-                                request.VisitorId = vis.Id;
+                                visitorId = vis.Id;
                                 rg.VisitorId = vis.Id;
                             }
 
-                            newVisitor.VisitorId = request.VisitorId;
+                            newVisitor.VisitorId = visitorId;
                             newVisitor.VisitorType = request.VisitorType;
                             newVisitor.Firstname = rg.Firstname;
                             newVisitor.Lastname = rg.Lastname;
@@ -1270,7 +1272,7 @@ namespace Fentevo.Rest.Services.AddonModules.FrontDesk
 
                             if (reservationGuests.Count == 1)
                             {
-                                newVisitor.VisitorId = request.VisitorId;
+                                newVisitor.VisitorId = visitorId;
                                 newVisitor.Firstname = request.Firstname;
                                 newVisitor.Lastname = request.Lastname;
                                 newVisitor.BirthDate = request.BirthDate;

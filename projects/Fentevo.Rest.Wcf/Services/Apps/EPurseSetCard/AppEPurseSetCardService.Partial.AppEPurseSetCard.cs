@@ -118,9 +118,9 @@ namespace Fentevo.Rest.Services.Apps.EPurseSetCard
                             FentevoOperationSetProtocolCardData operationSetCardData = new FentevoOperationSetProtocolCardData(cardData);
                             await HardwareManager.Instance.FENVIRO.ExecuteOperation(request.ControllerId, operationSetCardData, 10000);
 
-                            if (operationSetCardData.IsCompleted == true && cardStatus.ErrorCode > 0)
+                            if (operationSetCardData.IsCompleted == true && operationSetCardData.Settings.ErrorCode > 0)
                             {
-                                r.CardStatus = cardStatus;
+                                r.CardStatus = operationSetCardData.Settings;
                                 r.CardData = cardData;
 
                                 r.Status = StatusSuccess;

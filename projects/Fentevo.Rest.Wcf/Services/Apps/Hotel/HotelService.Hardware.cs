@@ -105,6 +105,8 @@ namespace Fentevo.Rest.Services.Apps.Hotel
                             HardwareRepository.UpdateCommunicationParameters(line.Id, Keywords, Values);
 
                             request.CommunicationLineId = line.Id;
+                            controller.Parent = line.Id;
+                            FentevoObjectCollection<Controller>.Save(controller);
                         }
                     }
 

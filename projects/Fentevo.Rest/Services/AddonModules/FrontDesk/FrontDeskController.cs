@@ -82,6 +82,7 @@ namespace Fentevo.Rest.Services.AddonModules.FrontDesk
                             v.Comments = request.Comments;
                             v.IsFrontDeskVisitor = true;
                             VisitorMap.Insert(v);
+                            request.VisitorId = v.Id;
                         }
                         DateTime lastChange = DateTime.Now;
                         if (request.VisitorType == ActiveVisitorType.Master)
@@ -1242,6 +1243,7 @@ namespace Fentevo.Rest.Services.AddonModules.FrontDesk
                             ActiveVisitor visitor = new ActiveVisitor();
                             visitor.PresentStatus = true;
                             visitor.GuestGroupResevationId = reservationId;
+                            int visitorId = request.VisitorId;
                             if (request.VisitorType == ActiveVisitorType.Visitor)
                             {
                                 Visitor v = null;
@@ -1269,10 +1271,10 @@ namespace Fentevo.Rest.Services.AddonModules.FrontDesk
                                     v.visitto = request.visitto;
                                     VisitorMap.Insert(v);
                                 }
-                                request.VisitorId = v.Id;
+                                visitorId = v.Id;
                                 guestFromRequest.VisitorId = v.Id;
                             }
-                            visitor.VisitorId = request.VisitorId;
+                            visitor.VisitorId = visitorId;
                             visitor.VisitorType = request.VisitorType;
                             visitor.Firstname = guestFromRequest.Firstname;
                             visitor.Lastname = guestFromRequest.Lastname;
@@ -1300,7 +1302,7 @@ namespace Fentevo.Rest.Services.AddonModules.FrontDesk
                                 {
                                     return response;
                                 }
-                                visitor.VisitorId = request.VisitorId;
+                                visitor.VisitorId = visitorId;
                                 visitor.Firstname = request.Firstname;
                                 visitor.Lastname = request.Lastname;
                                 visitor.BirthDate = request.BirthDate;

@@ -162,9 +162,9 @@ public class EPurseSetCardController : FentevoWebApiControllerBase
 
                         await HardwareManager.Instance.FENVIRO.ExecuteOperation(request.ControllerId, operationSetCardData);
 
-                        if (operationSetCardData.IsCompleted == true && cardStatus.ErrorCode > 0)
+                        if (operationSetCardData.IsCompleted == true && operationSetCardData.Settings.ErrorCode > 0)
                         {
-                            r.CardStatus = cardStatus;
+                            r.CardStatus = operationSetCardData.Settings;
                             r.CardData = cardData;
                             r.Status = StatusSuccess;
                             r.Message = "Success";

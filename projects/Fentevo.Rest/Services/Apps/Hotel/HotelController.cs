@@ -1613,6 +1613,8 @@ namespace Fentevo.Rest.Services.Apps.Hotel {
 							Values.Add("true");
 							HardwareRepository.UpdateCommunicationParameters(line.Id, Keywords, Values);
 							request.CommunicationLineId = line.Id;
+							controller.Parent = line.Id;
+							FentevoObjectCollection<Controller>.Save(controller);
 
 						}
 					}
