@@ -318,6 +318,24 @@ public partial class RestApiTests
     }
 
     /// <summary>
+    /// A visitor let in without a visitor id is linked to the visitor record the front desk stores
+    /// for it.
+    /// </summary>
+    [Fact]
+    public async Task ANewVisitorIsLinkedToTheVisitorRecordStoredForIt()
+    {
+        var group = AccessGroupsRepository.Add("Guests", AccessCollectionType.FrontDeskVisitors);
+        HttpClient client = await host.AdminClient();
+
+        JsonElement response = await WithLicence(FentevoApplicationNumber.CodeksAddons, FentevoAddonsNumber.CodeksAddonFrontDesk, () =>
+            Post(client, "/addons/frontdesk/addvisitor", new { VisitorType = "Visitor", Firstname = "Ana", Lastname = "Golob", visitto = "Reception", TimeIn = DateTime.Now.AddMinutes(-5), TimeOut = DateTime.Now.AddHours(2), Card = "0", AccessGroup = group.Id }));
+
+        Assert.Equal(0, response.GetProperty("Status").GetInt32());
+        int visitorId = Fentevo.DomainMaps.ActiveVisitorMap.SelectAll().Single(v => v.Lastname == "Golob").VisitorId;
+        Assert.Equal("Golob", Fentevo.DomainMaps.VisitorMap.Select(visitorId)?.Lastname);
+    }
+
+    /// <summary>
     /// A front desk manager of one department edits no announce made for an employee of another,
     /// whatever target employee the update names.
     /// </summary>
