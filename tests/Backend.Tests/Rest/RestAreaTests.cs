@@ -336,6 +336,29 @@ public partial class RestApiTests
     }
 
     /// <summary>
+    /// Two announced guests let in together as visitors without a visitor id are each linked to a
+    /// visitor record of their own.
+    /// </summary>
+    [Fact]
+    public async Task AnnouncedGuestsLetInTogetherGetAVisitorRecordEach()
+    {
+        var employee = new User { Firstname = "Tina", Lastname = "Rozman" };
+        FentevoObjectCollection<User>.Save(employee);
+        var announce = new HotelReservation { Firstname = "Auditors", GroupReasonId = 1, RequestedBy = employee.Id, ForUserId = employee.Id, TimeIn = DateTime.Today, TimeOut = DateTime.Today.AddDays(1) };
+        Fentevo.DomainMaps.HotelReservationMap.Insert(announce);
+        int[] guests = new[] { "Lah", "Vidmar" }.Select(lastname => Fentevo.Application.Repositories.Hotel.HotelReservationRepository.SaveHotelReservationGuest(
+            new HotelReservationGuest { ReservationId = announce.Id, Firstname = "Guest", Lastname = lastname })).ToArray();
+        HttpClient client = await host.AdminClient();
+
+        await WithLicence(FentevoApplicationNumber.CodeksAddons, FentevoAddonsNumber.CodeksAddonFrontDesk, () =>
+            Post(client, "/addons/frontdesk/addgroupvisitor", new { VisitorType = "Visitor", GroupReservationId = announce.Id, ReservationGuestIds = guests, Card = "0", TimeIn = DateTime.Now, TimeOut = DateTime.Now.AddHours(2) }));
+
+        List<ActiveVisitor> visitors = Fentevo.DomainMaps.ActiveVisitorMap.SelectAll().Where(v => v.GuestGroupResevationId == announce.Id).ToList();
+        Assert.Equal(2, visitors.Count);
+        Assert.Equal(2, visitors.Select(v => v.VisitorId).Distinct().Count());
+    }
+
+    /// <summary>
     /// A front desk manager of one department edits no announce made for an employee of another,
     /// whatever target employee the update names.
     /// </summary>
