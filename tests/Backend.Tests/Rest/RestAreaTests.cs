@@ -586,6 +586,29 @@ public partial class RestApiTests
     }
 
     /// <summary>
+    /// A hotel kit edited to have an embedded communication line it had no line for is moved onto
+    /// the line the edit creates.
+    /// </summary>
+    [Fact]
+    public async Task AHotelKitGivenAnEmbeddedLineIsMovedOntoIt()
+    {
+        Communication line = HardwareRepository.AddCommunicationLine("Rooms", PelmeRia.CommType.TcpIp);
+        var room = new Place { Name = "Room 7", Type = PlaceTypes.Room };
+        PlacesRepository.Add(room);
+        Controller controller = HardwareRepository.AddController(line.Id, "Room 7", PelmeRia.ControllerType.CN354, [new ControllerParameter(0, "Address", "1"), new ControllerParameter(0, "Place", room.Id.ToString())]);
+        TimetablesRepository.Save(new Timetable(Timetable.TimetableType.Access) { Name = "HotelRoomTimetable" });
+
+        await Post(await host.AdminClient(), "/apps/hotel/addupdatehotelhardware", new
+        {
+            ControllerId = controller.Id, ControllerAddress = 1, LocationName = "Room 7", IsEmbeadedCommunication = true, CommunicationLineAddress = "127.0.0.1", CommonPlaceIds = new int[0], GuestCards = new object[0]
+        });
+
+        Communication moved = FentevoObjectCollection<Communication>.Get(FentevoObjectCollection<Controller>.Get(controller.Id).Parent);
+        HardwareManager.Instance.FENVIRO.RemoveCommLine(moved.Id);
+        Assert.Equal("TcpIp 127.0.0.1", moved.Name);
+    }
+
+    /// <summary>
     /// The add-ons, apps and modules with licences of their own refuse without them, each with its
     /// own status and message.
     /// </summary>
