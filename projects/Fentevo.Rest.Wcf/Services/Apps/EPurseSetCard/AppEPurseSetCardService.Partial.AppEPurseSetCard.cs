@@ -45,7 +45,7 @@ namespace Fentevo.Rest.Services.Apps.EPurseSetCard
                     PelmeRiaProtocolCardStatus cardStatus = operationGetData.Settings;
                     PelmeRiaProtocolCardData cardData = operationGetData.CardData;
 
-                    if (operationGetData.IsCompleted == true && cardStatus.ErrorCode > 0)
+                    if (operationGetData.IsCompleted == true && cardStatus.ErrorCode == 0)
                     {
                         r.CardStatus = cardStatus;
                         r.CardData = cardData;
@@ -103,7 +103,7 @@ namespace Fentevo.Rest.Services.Apps.EPurseSetCard
                     PelmeRiaProtocolCardStatus cardStatus = operationGetData.Settings;
                     PelmeRiaProtocolCardData cardData = operationGetData.CardData;
 
-                    if (operationGetData.IsCompleted == true && cardStatus.ErrorCode > 0)
+                    if (operationGetData.IsCompleted == true && cardStatus.ErrorCode == 0)
                     {
                         if (cardData.Code == request.CardData.Code)
                         {
@@ -118,7 +118,7 @@ namespace Fentevo.Rest.Services.Apps.EPurseSetCard
                             FentevoOperationSetProtocolCardData operationSetCardData = new FentevoOperationSetProtocolCardData(cardData);
                             await HardwareManager.Instance.FENVIRO.ExecuteOperation(request.ControllerId, operationSetCardData, 10000);
 
-                            if (operationSetCardData.IsCompleted == true && operationSetCardData.Settings.ErrorCode > 0)
+                            if (operationSetCardData.IsCompleted == true && operationSetCardData.Settings.ErrorCode == 0)
                             {
                                 r.CardStatus = operationSetCardData.Settings;
                                 r.CardData = cardData;

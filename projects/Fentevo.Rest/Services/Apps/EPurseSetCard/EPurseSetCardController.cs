@@ -71,8 +71,8 @@ public class EPurseSetCardController : FentevoWebApiControllerBase
                 PelmeRiaProtocolCardData  cardData    = operationGetData.CardData;
 
                 // A read counts as usable only when the operation completed and the reported
-                // ErrorCode is above zero. A zero or negative code gives the read-failure status.
-                if (operationGetData.IsCompleted == true && cardStatus.ErrorCode > 0)
+                // ErrorCode is NoError (0). Any error code gives the read-failure status.
+                if (operationGetData.IsCompleted == true && cardStatus.ErrorCode == 0)
                 {
                     r.CardStatus = cardStatus;
                     r.CardData = cardData;
@@ -140,7 +140,7 @@ public class EPurseSetCardController : FentevoWebApiControllerBase
                 PelmeRiaProtocolCardStatus cardStatus = operationGetData.Settings as PelmeRiaProtocolCardStatus;
                 PelmeRiaProtocolCardData  cardData    = operationGetData.CardData;
 
-                if (operationGetData.IsCompleted == true && cardStatus.ErrorCode > 0)
+                if (operationGetData.IsCompleted == true && cardStatus.ErrorCode == 0)
                 {
                     // The write proceeds only when the card on the reader has the same Code as the
                     // one the client sent. This stops one card's values from being written onto
@@ -162,7 +162,7 @@ public class EPurseSetCardController : FentevoWebApiControllerBase
 
                         await HardwareManager.Instance.FENVIRO.ExecuteOperation(request.ControllerId, operationSetCardData);
 
-                        if (operationSetCardData.IsCompleted == true && operationSetCardData.Settings.ErrorCode > 0)
+                        if (operationSetCardData.IsCompleted == true && operationSetCardData.Settings.ErrorCode == 0)
                         {
                             r.CardStatus = operationSetCardData.Settings;
                             r.CardData = cardData;
