@@ -1122,6 +1122,10 @@ namespace Fentevo.Application.Reports
             {
                 int.TryParse(iniFormater, out size);
             }
+            // The field is never wider than its maximum length, so the cut below keeps the data
+            // and not the alignment padding.
+            if ((decimals > 0) && (size > decimals))
+                size = decimals;
 
             format = format + "," + sign + size.ToString();
 
@@ -1140,7 +1144,7 @@ namespace Fentevo.Application.Reports
             }
 
             // Truncation runs after padding and keeps the leading characters. So "-10.3" on
-            // "Smith" gives "Smi", while right-aligned "10.3" gives three spaces.
+            // "Smith" gives "Smi", as does right-aligned "10.3", and "10.3" on "AB" gives " AB".
             if ((decimals > 0) && (res.Length > decimals))
             {
                 res = res.Substring(0, decimals);

@@ -579,10 +579,10 @@ public class TravelOrderReport : ReportBase
             workSheet.Cells.GetSubrangeAbsolute(_row, 4, _row, 5).Style.HorizontalAlignment =
                 HorizontalAlignmentStyle.Right;
             WriteCell(r: _row, c: 10, mergeAcross: 2,
-                value: FormatMoney(expense.Price, HOME_CURRENCY));
+                value: FormatMoney(expense.ConvertedPrice, HOME_CURRENCY));
             workSheet.Cells.GetSubrangeAbsolute(_row, 10, _row, 11).Style.HorizontalAlignment =
                 HorizontalAlignmentStyle.Right;
-            _totalAmount += expense.Price;
+            _totalAmount += expense.ConvertedPrice;
             _row++;
         }
     }

@@ -22,7 +22,8 @@ namespace Fentevo.Application.Exports.TA
 {
     /// <summary>
     /// Collects the sums of exported statistics per user and period, serializes them to XML in
-    /// memory, and turns them into the file through StatisticsExportCSV.xsl beside the assembly.
+    /// memory, and turns them into the file through StatisticsExportCSV.xsl beside the assembly;
+    /// the xml format writes that XML as it is.
     /// </summary>
     public class StatisticsExport
     {
@@ -86,9 +87,12 @@ namespace Fentevo.Application.Exports.TA
             Encoding charset = SettingsRepository.TAExportsCharSet;
             XmlTextWriter strXML = new XmlTextWriter(fileStream, charset);
             XsltArgumentList lst = new XsltArgumentList();
-            // The same stylesheet runs for every format; its output uses the configured export
-            // charset.
-            xTr.Transform(xDoc, lst, strXML);
+            // The xml format is the serialized list itself; the other formats run the stylesheet.
+            // Both use the configured export charset.
+            if (format == ExportFormat.xml)
+                xsIntervalExportWrapper.Serialize(strXML, statsList);
+            else
+                xTr.Transform(xDoc, lst, strXML);
             fileStream.Close();
 
             #endregion

@@ -340,6 +340,10 @@ namespace Fentevo.Application.Reports.TA
             {
                 int.TryParse(iniFormater, out fieldSize);
             }
+            // The field is never wider than its maximum length, so the cut below keeps the data
+            // and not the alignment padding.
+            if (decimals > 0 && fieldSize > decimals)
+                fieldSize = decimals;
             formater += "," + leftalign + fieldSize.ToString();
             formater += "}";
             s = s.Trim();

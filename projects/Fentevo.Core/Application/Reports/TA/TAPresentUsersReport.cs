@@ -317,6 +317,14 @@ namespace Fentevo.Application.Reports.TA
                 WriteData((presenceItem.IsPresent ? enabled : disabled), row, col++);
                 WriteData((presenceItem.IsInHouse ? enabled : disabled), row, col++);
                 WriteData(presenceItem.DepartmentName, row, col++);
+                // The custom field columns CreateColumnHeaders added, from the user of this item.
+                if (!isPDF)
+                {
+                    MinimalUser user = users[monitorData.IndexOf(presenceItem)];
+                    if (!string.IsNullOrEmpty(customField1Name)) WriteData(user.CustomField1, row, col++);
+                    if (!string.IsNullOrEmpty(customField2Name)) WriteData(user.CustomField2, row, col++);
+                    if (!string.IsNullOrEmpty(customField3Name)) WriteData(user.CustomField3, row, col++);
+                }
 
                 if (isPDF)
                 {

@@ -156,13 +156,14 @@ namespace Fentevo.Application.Reports.TA
                     "_" + DateTime.Now.Month + "_" + DateTimeUtils.GetUTCTimeInMiliseconds() + "." + OutputFormat.ToString();
                 try
                 {
-                    // A failed save is only logged, and the file name is still returned.
+                    // A failed save is logged and returns null instead of a file name.
                     Save(reportFilename, OutputFormat);
                     base.Log(Message.ActionFromService, reportName, "Generation successfully finished");
                 }
                 catch (Exception ex)
                 {
                     base.Log(Message.ErrorFromService, reportName, "Error saving report: " + ex.Message, ex);
+                    return null;
 
                 }
 
