@@ -1189,4 +1189,16 @@ public partial class RestApiTests
         string csv = await client.GetStringAsync(export.GetProperty("url").GetString());
         Assert.Contains($"815;Golob;Ema;{from:yyyy-MM-dd};{DateTime.Today:yyyy-MM-dd};E000;", csv);
     }
+
+    /// <summary>
+    /// A worktime report whose file can't be saved, here in a format no file is written in, is
+    /// answered as not generated instead of with the name of the missing file.
+    /// </summary>
+    [Fact]
+    public async Task AWorktimeReportThatCannotBeSavedIsNotGenerated()
+    {
+        JsonElement report = await Post(await host.AdminClient(), "/ta/reports/generate", new { ReportType = 190, OutputFormat = "None", FromTime = DateTime.Today.AddDays(-7), ToTime = DateTime.Today });
+
+        Assert.Equal(-7, report.GetProperty("Status").GetInt32());
+    }
 }
