@@ -1201,4 +1201,18 @@ public partial class RestApiTests
 
         Assert.Equal(-7, report.GetProperty("Status").GetInt32());
     }
+
+    /// <summary>
+    /// The statistics export asked for in xml writes the list of users' statistics as XML.
+    /// </summary>
+    [Fact]
+    public async Task TheStatisticsExportInXmlIsWrittenAsXml()
+    {
+        HttpClient client = await host.AdminClient();
+
+        JsonElement export = await Post(client, "/ta/export/generate", new { ExportType = "STATS", ExportFormat = "XML", UserIds = Array.Empty<int>(), FromDate = DateTime.Today.AddDays(-7), ToDate = DateTime.Today });
+
+        string xml = await client.GetStringAsync(export.GetProperty("url").GetString());
+        Assert.Contains("<userstatslist", xml);
+    }
 }
