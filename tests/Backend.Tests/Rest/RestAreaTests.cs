@@ -1215,4 +1215,28 @@ public partial class RestApiTests
         string xml = await client.GetStringAsync(export.GetProperty("url").GetString());
         Assert.Contains("<userstatslist", xml);
     }
+
+    /// <summary>
+    /// The presence report fills the column of a custom user field named in the settings with
+    /// each user's value.
+    /// </summary>
+    [Fact]
+    public async Task ThePresenceReportFillsACustomFieldColumn()
+    {
+        var user = new User { Firstname = "Tina", Lastname = "Rozman", Username = "tina", IsTimeAttendance = true, CustomField1 = "Badge-77" };
+        FentevoObjectCollection<User>.Save(user);
+        SettingsRepository.SetValue("UserCustomField1", "Badge");
+        try
+        {
+            HttpClient client = await host.AdminClient();
+            JsonElement report = await Post(client, "/ta/reports/generate", new { ReportType = 118, OutputFormat = "csv" });
+
+            string csv = await client.GetStringAsync(report.GetProperty("url").GetString());
+            Assert.Contains("Badge-77", csv);
+        }
+        finally
+        {
+            SettingsRepository.SetValue("UserCustomField1", "");
+        }
+    }
 }
