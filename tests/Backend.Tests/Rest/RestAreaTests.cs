@@ -1239,4 +1239,42 @@ public partial class RestApiTests
             SettingsRepository.SetValue("UserCustomField1", "");
         }
     }
+
+    /// <summary>
+    /// A right-aligned field of the payroll lines export (7) cut to a maximum length shorter than
+    /// its width keeps the start of the data, not the blanks that align it.
+    /// </summary>
+    [Fact]
+    public async Task ARightAlignedPayrollFieldCutShorterThanItsWidthKeepsItsData()
+    {
+        var user = new User { Firstname = "Ana", Lastname = "Smithson", Username = "anas", ExportId = "A1", IsTimeAttendance = true };
+        FentevoObjectCollection<User>.Save(user);
+        int timetableId = TimetablesRepository.Save(new Timetable(Timetable.TimetableType.TA) { Name = "Payroll shift", WorkMonday = 480, WorkTuesday = 480, WorkWensday = 480, WorkThursday = 480, WorkFriday = 480, WorkSaturday = 480, WorkSunday = 480 });
+        var group = new AccessesCollection { Name = "Payroll staff", Type = AccessCollectionType.UserGroup };
+        FentevoObjectCollection<AccessesCollection>.Save(group);
+        var revision = new AccessRevision { UserId = user.Id, TimetableId = timetableId, RevisionDate = DateTime.Today.AddYears(-1) };
+        AccessRevisionsRepository.Save(revision);
+        Fentevo.DomainMaps.UserAccessGroupMap.Insert(new UserAccessGroup { Uid = user.Id, Aid = group.Id, AccessRevisionId = revision.Id });
+        Statistic error = FentevoObjectCollection<Statistic>.GetAll().Single(s => s.Name == "E000");
+        string infoType = error.InfoType;
+        error.Export = true;
+        error.InfoType = "X";
+        FentevoObjectCollection<Statistic>.Save(error);
+        SettingsRepository.SetValue("SAPExportLine0", "StatInfotypeLine_X=[{USER_LASTNAME()10.3}]");
+        try
+        {
+            HttpClient client = await host.AdminClient();
+            JsonElement export = await WithLicence(FentevoApplicationNumber.CodeksAddons, FentevoAddonsNumber.CodeksAddonSAPExport, () =>
+                Post(client, "/ta/export/generate", new { ExportType = 7, UserIds = new[] { user.Id }, FromDate = DateTime.Today.AddDays(-7), ToDate = DateTime.Today }));
+
+            string lines = await client.GetStringAsync(export.GetProperty("url").GetString());
+            Assert.Contains("[Smi]", lines);
+        }
+        finally
+        {
+            SettingsRepository.SetValue("SAPExportLine0", "");
+            error.InfoType = infoType;
+            FentevoObjectCollection<Statistic>.Save(error);
+        }
+    }
 }
