@@ -146,6 +146,7 @@ public class TravelOrderReport : ReportBase
         {
             spreadsheetDoc.DocumentProperties.BuiltIn[BuiltInDocumentProperties.Company] = CodeksConfigManager.CompanyName;
             spreadsheetDoc.DocumentProperties.BuiltIn[BuiltInDocumentProperties.Category] = TranslationManager.Translate("pn_travel_order", "Travel order", reportLang);
+            spreadsheetDoc.DocumentProperties.BuiltIn[BuiltInDocumentProperties.Title] = TranslationManager.Translate("pn_travel_order", "Travel order", reportLang);
             workSheet = spreadsheetDoc.Worksheets.Add(TranslationManager.Translate("mm_report", "Report", reportLang));
             workSheet.PrintOptions.PrintGridlines = false;
             workSheet.PrintOptions.PaperType = PaperType.A4;
