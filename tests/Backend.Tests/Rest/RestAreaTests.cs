@@ -1133,6 +1133,26 @@ public partial class RestApiTests
     }
 
     /// <summary>
+    /// A travel order's report counts an expense paid in another currency at its price converted
+    /// to the home currency, in the expense's amount and in the total.
+    /// </summary>
+    [Fact]
+    public async Task ATravelOrderReportCountsAForeignExpenseAtItsConvertedPrice()
+    {
+        var user = new User { Firstname = "Eva", Lastname = "Kranjc", Username = "eva" };
+        FentevoObjectCollection<User>.Save(user);
+        int orderId = Fentevo.DomainMaps.TravelOrderMap.Insert(new TravelOrder { UserId = user.Id, TravelOrderNumber = 7 });
+        Fentevo.DomainMaps.TravelOrderExpenseMap.Insert(new TravelOrderExpense { TravelOrderId = orderId, ExpenseDate = DateTime.Today, TravelExpenseTypeId = TravelExpenseTypeRepository.Add("Parking"), Price = 100m, CurrencyCode = "USD", ConvertedPrice = 92m });
+        HttpClient client = await host.AdminClient();
+
+        JsonElement report = await Post(client, "/access/reports/generate", new { ReportType = 131, TravelOrderId = orderId, OutputFormat = "csv" });
+
+        string csv = await client.GetStringAsync(report.GetProperty("url").GetString());
+        Assert.Contains($"{92m:F2} EUR", csv);
+        Assert.DoesNotContain($"{100m:F2} EUR", csv);
+    }
+
+    /// <summary>
     /// An administrator gets no file from the user folder of its own id: a generated file's folder
     /// is that of the caller's session type as well as of its id.
     /// </summary>
