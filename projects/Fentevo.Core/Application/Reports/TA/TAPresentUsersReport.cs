@@ -183,7 +183,7 @@ namespace Fentevo.Application.Reports.TA
 
                 reportFilename = @"TAPresentUsersReport_" + DateTime.Now.Year +
                     "_" + DateTime.Now.Month + "_" + DateTimeUtils.GetUTCTimeInMiliseconds() + "." + OutputFormat.ToString();
-                // A failed save is only logged, and the file name is still returned.
+                // A failed save is logged and returns null instead of a file name.
                 try
                 {
  
@@ -194,7 +194,7 @@ namespace Fentevo.Application.Reports.TA
                 catch (Exception ex)
                 {
                     base.Log(Message.ErrorFromService, reportName, "Error saving report: " + ex.Message, ex);
-
+                    return null;
                 }
 
 
