@@ -1211,13 +1211,15 @@ public partial class RestApiTests
     }
 
     /// <summary>
-    /// A worktime report whose file can't be saved, here in a format no file is written in, is
-    /// answered as not generated instead of with the name of the missing file.
+    /// A worktime or present users report whose file can't be saved, here in a format no file is
+    /// written in, is answered as not generated instead of with the name of the missing file.
     /// </summary>
-    [Fact]
-    public async Task AWorktimeReportThatCannotBeSavedIsNotGenerated()
+    [Theory]
+    [InlineData(190)]
+    [InlineData(118)]
+    public async Task AWorktimeReportThatCannotBeSavedIsNotGenerated(int reportType)
     {
-        JsonElement report = await Post(await host.AdminClient(), "/ta/reports/generate", new { ReportType = 190, OutputFormat = "None", FromTime = DateTime.Today.AddDays(-7), ToTime = DateTime.Today });
+        JsonElement report = await Post(await host.AdminClient(), "/ta/reports/generate", new { ReportType = reportType, OutputFormat = "None", FromTime = DateTime.Today.AddDays(-7), ToTime = DateTime.Today });
 
         Assert.Equal(-7, report.GetProperty("Status").GetInt32());
     }
